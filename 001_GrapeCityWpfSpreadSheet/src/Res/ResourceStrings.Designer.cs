@@ -1,0 +1,6 @@
+namespace GrapeCity.Wpf.SpreadSheet.Res {
+    internal class ResourceStrings {
+
+        
+    }
+}

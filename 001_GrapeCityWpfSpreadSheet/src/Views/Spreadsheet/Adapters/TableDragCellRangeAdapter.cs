@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using System.Windows;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
+
+namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
+{
+    /// <summary>
+    /// Handles dragging whole table rows or columns; a drop that does not land on the table's
+    /// header line falls back to an ordinary range move.
+    /// </summary>
+    class TableDragCellRangeAdapter : DragCellRangeAdapter
+    {
+        private TableControl _tableControl;
+
+        private bool _isRow;
+        public TableDragCellRangeAdapter(BelnoRex spread, TableControl tableControl, bool isRow) 
+            : base(spread, DragDropMode.Range)
+        {
+            _tableControl = tableControl;
+            _isRow = isRow;
+        }
+
+        internal override TableSelection TableSelection
+        {
+            get {
+                var tableSelection = _isRow ? TableSelection.Row : TableSelection.Column;
+                return tableSelection;
+            }
+        }
+
+        protected override RangeActionsCommand CreateActionCommand(Reference sourceRange, int currentRow, int currentCol, int targetRow, int targetColumn)
+        {
+            var tableControl = _tableControl;
+            var table = tableControl.Source;
+            var tableRange = table.Range;
+            var sp = _spread;
+
+            //判断拖动行是否在表格中
+            if (tableRange.Contains(currentRow, currentCol))
+            {
+                int fromIndex, toIndex, count;
+                var isRow = this.TableSelection == TableSelection.Row;
+                if (isRow)
+                {
+                    // A row move is valid only when the target column is the table's first column
+                    // and the row lies within the table.
+                    if (currentRow < tableRange.Row || currentRow > tableRange.Row2 || targetColumn != tableRange.Column)
+                    {
+                        return base.CreateActionCommand(sourceRange, currentRow, currentCol, targetRow, targetColumn);
+                    }
+                    fromIndex = sourceRange.Row;
+                    // A drop on the lower half of a cell inserts after it. The next visible row is
+                    // looked up through view indexes so hidden rows are skipped.
+                    if (_lastHistPositionOnCellPart == MousePositionOnCellPart.BottomLeft || _lastHistPositionOnCellPart == MousePositionOnCellPart.BottomRight)
+                    {
+                        var rowModel = sp.LayoutData.GetRowLayoutModel(ViewportType.Cell);
+                        var viewIndex = rowModel.GetViewIndex(currentRow);
+                        toIndex = rowModel.GetModelIndex(viewIndex + 1);
+                    }
+                    else
+                    {
+                        toIndex = currentRow;
+                    }
+                    count = sourceRange.RowCount;
+                }
+                else
+                {
+                    if (currentCol < tableRange.Column || currentCol > tableRange.Column2 || targetRow != tableRange.Row)
+                    {
+                        return base.CreateActionCommand(sourceRange, currentRow, currentCol, targetRow, targetColumn);
+                    }
+                    fromIndex = sourceRange.Column;
+                    // For columns, the right half of a cell means after it, again skipping hidden
+                    // columns.
+                    if (_lastHistPositionOnCellPart == MousePositionOnCellPart.BottomRight || _lastHistPositionOnCellPart == MousePositionOnCellPart.TopRight)
+                    {
+                        var colModel = sp.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
+                        var viewIndex = colModel.GetViewIndex(currentCol);
+                        toIndex = colModel.GetModelIndex(viewIndex + 1);
+                    }
+                    else
+                    {
+                        toIndex = currentCol;
+                    }
+                    count = sourceRange.ColumnCount;
+                }
+
+                // Indexes are sheet rows or columns, not table-relative; the move is marked as a
+                // UI action.
+                var command = new TableActionsCommand(tableControl.Source, fromIndex, toIndex, count, isRow, ManipulationOptions.All, RangeActionsCommand.Actions.Move);
+                command.IsUIAction = true;
+                return command;
+            }
+            else
+            {
+                return base.CreateActionCommand(sourceRange, currentRow, currentCol, targetRow, targetColumn);
+            }
+        }
+
+        internal override object ConsumerObject
+        {
+            get { return _tableControl; }
+        }
+    }
+}

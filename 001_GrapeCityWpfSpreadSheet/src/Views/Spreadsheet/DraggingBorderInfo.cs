@@ -1,0 +1,47 @@
+using System.Windows.Controls;
+
+namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
+{
+    /// <summary>
+    /// Holds the state of one cell-range drag: the source range, the current model range, the
+    /// current model row and column, and the drag mode in use.
+    /// </summary>
+    internal class DraggingBorderInfo
+    {
+        internal GrapeCity.Spreadsheet.Reference SourceRange;
+        internal GrapeCity.Spreadsheet.Reference ModelRange;
+        internal TableSelection TableSelection;
+        internal MousePositionOnCellPart MousePositionOnCellPart;
+        internal int CurrentModelRow;
+        internal int CurrentModelColumn;
+        internal object ConsumerObject;
+        internal ExpandDirection TooltipDirection;
+        internal DragDropMode _dragDropMode;
+        /// <summary>
+        /// Valid starts false and SetData never changes it, so a refilled instance keeps its
+        /// earlier Valid value.
+        /// </summary>
+        public bool Valid = false;
+
+        public DraggingBorderInfo(GrapeCity.Spreadsheet.Reference sourceRange, GrapeCity.Spreadsheet.Reference range, TableSelection tableSelection, MousePositionOnCellPart mousePositionOnCellPart,
+             int currentRow, int currentColumn, object consumerObject, ExpandDirection tooltipDirection, DragDropMode dragDropMode)
+        {
+            // The constructor only forwards to SetData, so both paths set the same fields.
+            SetData(sourceRange, range, tableSelection, mousePositionOnCellPart, currentRow, currentColumn, consumerObject, tooltipDirection, dragDropMode);
+        }
+
+        public void SetData(GrapeCity.Spreadsheet.Reference sourceRange, GrapeCity.Spreadsheet.Reference range, TableSelection tableSelection, MousePositionOnCellPart mousePositionOnCellPart,
+            int currentRow, int currentColumn, object consumerObject, ExpandDirection tooltipDirection, DragDropMode dragDropMode)
+        {
+            SourceRange = sourceRange;
+            ModelRange = range;
+            TableSelection = tableSelection;
+            MousePositionOnCellPart = mousePositionOnCellPart;
+            CurrentModelRow = currentRow;
+            CurrentModelColumn = currentColumn;
+            ConsumerObject = consumerObject;
+            TooltipDirection = tooltipDirection;
+            _dragDropMode = dragDropMode;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace GrapeCity.Windows.Text.Filters
+{
+	/// <summary>
+	/// 大文字カタカナ/ひらかなを定義するフィルタです。
+	///</summary>
+	[Serializable]
+	internal class UpperKanaFilter : CharacterFilter
+	{
+		/// <summary>
+		/// <see cref="GrapeCity.Windows.Text.Filters.UpperKanaFilter"/> クラスのインスタンスを初期化します。 
+		/// </summary>
+		public UpperKanaFilter() 
+		{ 
+		}
+
+		/// <summary>
+		///  フィルタでチェックします。満たされていれば、true。
+		///  フィルタを満たなければ、false。
+		/// </summary>
+		public override bool Accepts(char ch)
+		{
+			// Small kana are accepted before the base check.
+			if (CharCase.IsSmallKana(ch))
+				return true;
+			
+			return base.Accepts(ch);
+		}	
+	}
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace DevComponents.WPF.Controls;
+
+/// <summary>
+/// Reflection-based depth-first search over every public enumerable property of each item.
+/// </summary>
+public class TreeDataTraversalHelper
+{
+    public T FindItemInTree<T>(IEnumerable root, Predicate<T> itemMatch, ref Stack path)
+    {
+        foreach (var item in root)
+        {
+            if (item is T asT)
+            {
+                if (itemMatch(asT))
+                {
+                    // The path is filled from the match upwards, so the root-level item ends up on
+                    // top of the stack.
+                    path.Push(asT);
+                    return asT;
+                }
+            }
+
+            foreach (var prop in item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (prop.PropertyType.IsEnumerable() != true) continue;
+                // Strings and other enumerable values are searched too. Cyclic object graphs are
+                // not guarded against.
+                if (prop.GetValue(item, null) is not IEnumerable subRoot) continue;
+                var foundItem = this.FindItemInTree(subRoot, itemMatch, ref path);
+                // This null test means a match that equals default(T) for value types counts as
+                // not found.
+                if (foundItem == null) continue;
+                path.Push(item);
+                return foundItem;
+            }
+        }
+        return default;
+    }
+}

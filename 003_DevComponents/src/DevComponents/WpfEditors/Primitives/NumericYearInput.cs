@@ -1,0 +1,11 @@
+namespace DevComponents.WpfEditors.Primitives
+{
+    /// <summary>
+    /// Represents editor structure that allows user to select numeric year
+    /// value.
+    /// </summary>
+    [System.ComponentModel.DesignTimeVisibleAttribute(false)]
+    public class NumericYearInput : EditorIntegerInput
+    {
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Windows;
+using System.Windows.Interop;
+using System.Diagnostics;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+
+/// <summary>
+/// Ties designer windows to the host IDE window only when the app was started from the IDE
+/// extension.
+/// </summary>
+class WindowOwnerHelper
+{
+    /// <summary>
+    /// Does nothing for a standalone launch, leaving the window unowned.
+    /// </summary>
+    public static void SetOwner(Window window)
+    {
+        if (System.Windows.Application.Current is App &&
+            ((App)System.Windows.Application.Current).IsVsixActivation)
+        {
+            var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
+            // Unlike ReleaseOwner, the returned id is not checked for being positive before the
+            // process lookup.
+            int vsProcId = ProcessHelper._dqf(currentProcess);
+
+            var vsProcess = Process.GetProcessById(vsProcId);
+            SetOwner(vsProcess, window);
+        }
+    }
+    public static void ReleaseOwner(Window window)
+    {
+        if (System.Windows.Application.Current is App &&
+            ((App)System.Windows.Application.Current).IsVsixActivation)
+        {
+            var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
+            int vsProcId = ProcessHelper._dqf(currentProcess);
+            // A non-positive id means no host process was found, so only the focus step below
+            // runs.
+            if (vsProcId>0)
+            {
+                var vsProcess = Process.GetProcessById(vsProcId);
+                NativeWindowMethods._dqo(vsProcess.MainWindowHandle, true);
+            }
+            // Runs even without a host process so the window still gets focus handled on release.
+            WindowFocusHelper._dqz(window);
+        }
+    }
+
+    private static void SetOwner(Process vsProcess, Window window)
+    {
+        var vsHandle = vsProcess.MainWindowHandle;
+        // A process without a visible main window has a zero handle; ownership is skipped rather
+        // than attached to nothing.
+        if (vsHandle == IntPtr.Zero)
+            return;
+        WindowFocusHelper._dqy(vsHandle, window);
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace XLSX_Viewer_WPF
+{
+    public partial class App : Application
+    {
+    }
+}
