@@ -1,0 +1,14 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.CalcEngine
+{
+    public enum PrimitiveValueType
+    {
+        Empty,
+        Number,
+        Text,
+        Boolean,
+        Error,
+    }
+}

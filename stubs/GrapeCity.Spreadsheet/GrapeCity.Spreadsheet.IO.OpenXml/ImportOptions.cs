@@ -1,0 +1,13 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet.IO.OpenXml
+{
+    [Flags]
+    public enum ImportOptions
+    {
+        None = 0,
+        Default = None,
+        UseInfinityFormula = 1,
+    }
+}

@@ -1,0 +1,14 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet.IO
+{
+    public enum FileFormat
+    {
+        OpenXml = 0,
+        OpenXMLWorkbook = OpenXml,
+        OpenXmlExcel = OpenXml,
+        OpenXmlMacroEnabled,
+        Csv,
+    }
+}

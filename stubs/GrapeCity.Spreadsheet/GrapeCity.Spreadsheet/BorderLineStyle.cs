@@ -1,0 +1,24 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    public enum BorderLineStyle
+    {
+        None,
+        Thin,
+        Medium,
+        Dashed,
+        Dotted,
+        Thick,
+        Double,
+        Hair,
+        MediumDashed,
+        DashDot,
+        MediumDashDot,
+        DashDotDot,
+        MediumDashDotDot,
+        SlantedDashDot,
+        Empty = -1,
+    }
+}

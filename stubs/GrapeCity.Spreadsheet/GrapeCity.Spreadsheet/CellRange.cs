@@ -1,0 +1,267 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Linq;
+using ClosedXML.Excel;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>
+    /// A block of cells of one worksheet, read and written through its ClosedXML worksheet.
+    /// Indexes are zero-based; ClosedXML's are one-based.
+    /// </summary>
+    internal sealed partial class CellRange : IRange
+    {
+        private readonly Worksheet _sheet;
+        private readonly int _row;
+        private readonly int _column;
+        private readonly int _row2;
+        private readonly int _column2;
+
+        internal CellRange(Worksheet sheet, int row, int column, int row2, int column2)
+        {
+            _sheet = sheet;
+            _row = Math.Min(row, row2);
+            _column = Math.Min(column, column2);
+            _row2 = Math.Max(row, row2);
+            _column2 = Math.Max(column, column2);
+        }
+
+        /// <summary>A reference such as "B4:B10" or "C3", read relative to this block's first cell.</summary>
+        public IRange this[string reference]
+        {
+            get
+            {
+                var address = _sheet.Xl.Range(reference).RangeAddress;
+                return this[address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1,
+                    address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1];
+            }
+        }
+
+        public IRange this[int row, int column]
+        {
+            get { return this[row, column, row, column]; }
+        }
+
+        public IRange this[int row, int column, int row2, int column2]
+        {
+            get { return new CellRange(_sheet, _row + row, _column + column, _row + row2, _column + column2); }
+        }
+
+        public IWorksheet Worksheet
+        {
+            get { return _sheet; }
+        }
+
+        public int Row
+        {
+            get { return _row; }
+        }
+
+        public int Column
+        {
+            get { return _column; }
+        }
+
+        public int Row2
+        {
+            get { return _row2; }
+        }
+
+        public int Column2
+        {
+            get { return _column2; }
+        }
+
+        public int RowCount
+        {
+            get { return _row2 - _row + 1; }
+        }
+
+        public int ColumnCount
+        {
+            get { return _column2 - _column + 1; }
+        }
+
+        private IXLCell First
+        {
+            get { return _sheet.Xl.Cell(_row + 1, _column + 1); }
+        }
+
+        private IXLRange XlRange
+        {
+            get { return _sheet.Xl.Range(_row + 1, _column + 1, _row2 + 1, _column2 + 1); }
+        }
+
+        public object Value
+        {
+            get { return ToObject(First.Value); }
+            set
+            {
+                _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
+                if (value is object[,] values)
+                {
+                    int rows = Math.Min(values.GetLength(0), RowCount);
+                    int columns = Math.Min(values.GetLength(1), ColumnCount);
+                    for (int r = 0; r < rows; r++)
+                    {
+                        for (int c = 0; c < columns; c++)
+                        {
+                            _sheet.Xl.Cell(_row + r + 1, _column + c + 1).Value = ToCellValue(values[r, c]);
+                        }
+                    }
+                }
+                else
+                {
+                    XlRange.Value = ToCellValue(value);
+                }
+            }
+        }
+
+        public string Formula
+        {
+            get
+            {
+                var cell = First;
+                return cell.HasFormula ? "=" + cell.FormulaA1 : cell.Value.ToString();
+            }
+            set
+            {
+                _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
+                if (value != null && value.Length > 1 && value[0] == '=')
+                {
+                    XlRange.FormulaA1 = value.Substring(1);
+                }
+                else
+                {
+                    XlRange.Value = string.IsNullOrEmpty(value) ? Blank.Value : ParseInput(value);
+                }
+            }
+        }
+
+        public string Text
+        {
+            get { return First.GetFormattedString(); }
+        }
+
+        public string NumberFormat
+        {
+            get
+            {
+                var format = First.Style.NumberFormat;
+                return string.IsNullOrEmpty(format.Format) && format.NumberFormatId == 0 ? "General" : format.Format;
+            }
+            set
+            {
+                _sheet.CheckFormatEditable();
+                XlRange.Style.NumberFormat.Format = value == "General" ? string.Empty : value;
+            }
+        }
+
+        public bool? Locked
+        {
+            get
+            {
+                var values = XlRange.Cells(false).Take(65536).Select(c => c.Style.Protection.Locked).Distinct().ToArray();
+                return values.Length == 1 ? values[0] : (bool?)null;
+            }
+            set
+            {
+                _sheet.CheckFormatEditable();
+                XlRange.Style.Protection.Locked = value ?? true;
+            }
+        }
+
+        public bool? MergeCells
+        {
+            get { return First.IsMerged(); }
+            set
+            {
+                if (value == true)
+                {
+                    Merge();
+                }
+                else
+                {
+                    UnMerge();
+                }
+            }
+        }
+
+        public void Merge()
+        {
+            _sheet.CheckFormatEditable();
+            XlRange.Merge();
+        }
+
+        public void UnMerge()
+        {
+            _sheet.CheckFormatEditable();
+            XlRange.Unmerge();
+        }
+
+        public void Clear()
+        {
+            _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
+            XlRange.Clear(XLClearOptions.Contents);
+        }
+
+        /// <summary>Typed input: a number or TRUE/FALSE is kept as such, anything else as text.</summary>
+        private XLCellValue ParseInput(string text)
+        {
+            var culture = _sheet.WorkbookSet?.Culture ?? System.Globalization.CultureInfo.CurrentCulture;
+            if (double.TryParse(text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, culture, out double number))
+            {
+                return number;
+            }
+            if (bool.TryParse(text, out bool flag))
+            {
+                return flag;
+            }
+            return text;
+        }
+
+        internal static object ToObject(XLCellValue value)
+        {
+            switch (value.Type)
+            {
+                case XLDataType.Blank:
+                    return null;
+                case XLDataType.Boolean:
+                    return value.GetBoolean();
+                case XLDataType.Number:
+                    return value.GetNumber();
+                case XLDataType.Text:
+                    return value.GetText();
+                case XLDataType.DateTime:
+                    return value.GetDateTime();
+                case XLDataType.TimeSpan:
+                    return value.GetTimeSpan();
+                default:
+                    return value.ToString();
+            }
+        }
+
+        internal static XLCellValue ToCellValue(object value)
+        {
+            switch (value)
+            {
+                case null:
+                    return Blank.Value;
+                case XLCellValue cellValue:
+                    return cellValue;
+                case string text:
+                    return text;
+                case bool flag:
+                    return flag;
+                case DateTime date:
+                    return date;
+                case TimeSpan time:
+                    return time;
+                case IConvertible convertible when value is not char:
+                    return convertible.ToDouble(System.Globalization.CultureInfo.InvariantCulture);
+                default:
+                    return value.ToString();
+            }
+        }
+    }
+}

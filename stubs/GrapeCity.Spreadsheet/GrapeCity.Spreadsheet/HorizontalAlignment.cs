@@ -1,0 +1,18 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    public enum HorizontalAlignment
+    {
+        General,
+        Left,
+        Center,
+        Right,
+        Fill,
+        Justify,
+        CenterAcrossSelection,
+        Distributed,
+        CenterContinuous = CenterAcrossSelection,
+    }
+}

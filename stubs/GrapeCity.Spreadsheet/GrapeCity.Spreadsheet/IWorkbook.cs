@@ -1,0 +1,33 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System.IO;
+using System.Text;
+using GrapeCity.Spreadsheet.IO;
+using GrapeCity.Spreadsheet.IO.OpenXml;
+
+namespace GrapeCity.Spreadsheet
+{
+    public partial interface IWorkbook
+    {
+        string Name { get; set; }
+
+        IWorksheet ActiveSheet { get; }
+
+        IWorksheets Worksheets { get; }
+
+        WorkbookSet WorkbookSet { get; }
+
+        WorkbookLocks Locks { get; }
+
+        void Protect(WorkbookLocks locks, string password);
+
+        bool Unprotect(string password);
+
+        void Calculate();
+
+        bool SaveAs(Stream stream, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null);
+
+        bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null);
+
+        void Close();
+    }
+}

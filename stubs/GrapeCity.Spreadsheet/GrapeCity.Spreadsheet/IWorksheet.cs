@@ -1,0 +1,27 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    public partial interface IWorksheet
+    {
+        string Name { get; set; }
+
+        IWorkbook Workbook { get; }
+
+        WorkbookSet WorkbookSet { get; }
+
+        int RowCount { get; }
+
+        int ColumnCount { get; }
+
+        /// <summary>All cells of the sheet; index it with "A1:B2", [row, column] or [row, column, row2, column2].</summary>
+        IRange Cells { get; }
+
+        IRange Range(string reference);
+
+        IRange Range(int row, int column, int row2, int column2);
+
+        object GetValue(int row, int column);
+
+        bool ProtectContents { get; }
+    }
+}

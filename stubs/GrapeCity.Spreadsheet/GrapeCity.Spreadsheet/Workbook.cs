@@ -1,0 +1,242 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ClosedXML.Excel;
+using GrapeCity.Spreadsheet.IO;
+using GrapeCity.Spreadsheet.IO.OpenXml;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>
+    /// A workbook. Its cells, styles and protection live in a ClosedXML workbook, which reads and
+    /// writes the .xlsx package and evaluates the formulas.
+    /// </summary>
+    public partial class Workbook : IWorkbook
+    {
+        private readonly WorkbookSet _workbookSet;
+        private readonly Worksheets _worksheets;
+        private readonly Styles _styles;
+        private XLWorkbook _xl;
+        private Worksheet _activeSheet;
+        private WorkbookLocks _locks;
+        private string _lockPassword;
+
+        public Workbook(WorkbookSet workbookSet, bool legacyMode)
+        {
+            _workbookSet = workbookSet;
+            _worksheets = new Worksheets(this);
+            _xl = new XLWorkbook();
+            _styles = workbookSet.Factory.CreateStyles(this);
+        }
+
+        internal XLWorkbook Xl
+        {
+            get { return _xl; }
+        }
+
+        public string Name { get; set; }
+
+        /// <summary>The path the workbook was opened from, if any.</summary>
+        public string FullName { get; set; }
+
+        public WorkbookSet WorkbookSet
+        {
+            get { return _workbookSet; }
+        }
+
+        public Styles Styles
+        {
+            get { return _styles; }
+        }
+
+        public Worksheets Worksheets
+        {
+            get { return _worksheets; }
+        }
+
+        IWorksheets IWorkbook.Worksheets
+        {
+            get { return _worksheets; }
+        }
+
+        public Worksheet ActiveSheet
+        {
+            get { return _activeSheet; }
+            set
+            {
+                if (value != null && value.Workbook != this)
+                {
+                    throw new ArgumentException("The worksheet does not belong to this workbook.");
+                }
+                _activeSheet = value;
+                if (value != null)
+                {
+                    value.Xl.SetTabActive();
+                }
+            }
+        }
+
+        IWorksheet IWorkbook.ActiveSheet
+        {
+            get { return _activeSheet; }
+        }
+
+        public WorkbookLocks Locks
+        {
+            get { return _locks; }
+        }
+
+        public void Protect(WorkbookLocks locks, string password)
+        {
+            _locks = locks;
+            _lockPassword = string.IsNullOrEmpty(password) ? null : password;
+            if ((locks & WorkbookLocks.Structure) != 0)
+            {
+                _xl.Protect(_lockPassword);
+            }
+        }
+
+        public bool Unprotect(string password)
+        {
+            if (_lockPassword != null && _lockPassword != password)
+            {
+                return false;
+            }
+            if ((_locks & WorkbookLocks.Structure) != 0)
+            {
+                _xl.Unprotect(_lockPassword);
+            }
+            _locks = WorkbookLocks.None;
+            _lockPassword = null;
+            return true;
+        }
+
+        internal void CheckStructureEditable()
+        {
+            if ((_locks & WorkbookLocks.Structure) != 0)
+            {
+                throw new InvalidOperationException("The workbook structure is protected.");
+            }
+        }
+
+        /// <summary>Recalculates every formula of the workbook.</summary>
+        public void Calculate()
+        {
+            _xl.RecalculateAllFormulas();
+        }
+
+        public bool SaveAs(Stream stream, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null)
+        {
+            if (fileFormat == FileFormat.Csv)
+            {
+                WriteCsv(stream, encoding ?? Encoding.UTF8);
+                return true;
+            }
+            _xl.SaveAs(stream, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+            return true;
+        }
+
+        public bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null)
+        {
+            using (var stream = File.Create(filename))
+            {
+                var saved = SaveAs(stream, fileFormat, encoding, context);
+                if (saved)
+                {
+                    Name = Path.GetFileName(filename);
+                    FullName = Path.GetFullPath(filename);
+                }
+                return saved;
+            }
+        }
+
+        private void WriteCsv(Stream stream, Encoding encoding)
+        {
+            var sheet = _activeSheet;
+            var writer = new StreamWriter(stream, encoding, 1024, true);
+            var used = sheet?.Xl.RangeUsed();
+            if (used != null)
+            {
+                foreach (var row in used.Rows())
+                {
+                    writer.WriteLine(string.Join(",", row.Cells().Select(c => CsvField(c.GetFormattedString()))));
+                }
+            }
+            writer.Flush();
+        }
+
+        private static string CsvField(string text)
+        {
+            if (text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+            {
+                return text;
+            }
+            return "\"" + text.Replace("\"", "\"\"") + "\"";
+        }
+
+        public void Close()
+        {
+            _workbookSet.Workbooks.Remove(this);
+        }
+
+        /// <summary>Gives a new workbook its first worksheet.</summary>
+        internal void InitializeBlank()
+        {
+            _worksheets.Add("Sheet1");
+        }
+
+        /// <summary>Takes over the sheets of a workbook ClosedXML has read.</summary>
+        internal void Load(XLWorkbook xl, ImportContext context)
+        {
+            _xl = xl;
+            _worksheets.Clear();
+            Worksheet active = null;
+            foreach (var xlSheet in xl.Worksheets)
+            {
+                var sheet = _worksheets.Attach(xlSheet);
+                if (xlSheet.TabActive && active == null)
+                {
+                    active = sheet;
+                }
+            }
+            if (_worksheets.Count == 0)
+            {
+                _worksheets.Add("Sheet1");
+            }
+            _activeSheet = active ?? _worksheets[0];
+            if (xl.IsProtected)
+            {
+                _locks = WorkbookLocks.Structure;
+            }
+        }
+
+        internal void RaiseWorksheetCreated(Worksheet worksheet)
+        {
+            OnWorksheetCreated(worksheet);
+        }
+
+        internal void RaiseWorksheetMoved(Worksheet worksheet, int newPosition)
+        {
+            OnWorksheetMoved(worksheet, newPosition);
+        }
+
+        protected virtual void OnWorksheetCreated(Worksheet createdWorksheet, bool init = true, bool createEmptyChart = true)
+        {
+            if (_activeSheet == null)
+            {
+                _activeSheet = createdWorksheet;
+            }
+        }
+
+        protected virtual void OnWorksheetMoved(Worksheet movedWorksheet, int newPosition)
+        {
+        }
+
+        /// <summary>Shows or hides the marquee of a worksheet copied to the clipboard.</summary>
+        protected virtual void ShowCopyingUI(Worksheet worksheet, CutCopyMode cutCopyMode)
+        {
+        }
+    }
+}

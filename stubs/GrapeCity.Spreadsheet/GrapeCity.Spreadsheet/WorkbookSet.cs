@@ -1,0 +1,105 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System.Globalization;
+using GrapeCity.CalcEngine;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>
+    /// A group of workbooks that share one culture, one calculation engine and one undo history.
+    /// </summary>
+    public partial class WorkbookSet
+    {
+        private readonly Factory _factory;
+        private readonly CultureInfo _culture;
+        private Workbooks _workbooks;
+        private CalculationEngine _calculationEngine;
+        private int _updateCount;
+
+        public WorkbookSet(Factory factory, CultureInfo culture)
+        {
+            _factory = factory ?? Factory.Default;
+            _culture = culture ?? CultureInfo.CurrentCulture;
+        }
+
+        public Factory Factory
+        {
+            get { return _factory; }
+        }
+
+        public CultureInfo Culture
+        {
+            get { return _culture; }
+        }
+
+        public Workbooks Workbooks
+        {
+            get { return _workbooks ?? (_workbooks = new Workbooks(this)); }
+        }
+
+        public CalculationEngine CalculationEngine
+        {
+            get
+            {
+                if (_calculationEngine == null)
+                {
+                    _calculationEngine = new CalculationEngine(this);
+                    if (!DefaultCompatibleCalcFeatures)
+                    {
+                        _calculationEngine.CalcFeatures |= CalcFeatures.DynamicArray;
+                    }
+                }
+                return _calculationEngine;
+            }
+        }
+
+        /// <summary>The workbook whose worksheet is being copied to the clipboard, if any.</summary>
+        public Workbook CopyingWorkbook { get; set; }
+
+        public bool IsUpdating
+        {
+            get { return _updateCount > 0; }
+        }
+
+        public void BeginUpdate()
+        {
+            _updateCount++;
+        }
+
+        public void EndUpdate()
+        {
+            if (_updateCount > 0)
+            {
+                _updateCount--;
+            }
+        }
+
+        /// <summary>When false, new calculation engines start with the modern features (dynamic arrays) on.</summary>
+        protected virtual bool DefaultCompatibleCalcFeatures
+        {
+            get { return true; }
+        }
+
+        protected virtual void OnWorkbookRemoved(Workbook removedWorkbook, bool disposeAssociators)
+        {
+        }
+
+        protected virtual bool IsSupported(SupportedFeatures feature)
+        {
+            return false;
+        }
+
+        internal void RaiseWorkbookRemoved(Workbook workbook)
+        {
+            if (CopyingWorkbook == workbook)
+            {
+                CopyingWorkbook = null;
+            }
+            OnWorkbookRemoved(workbook, true);
+        }
+
+        internal bool Supports(SupportedFeatures feature)
+        {
+            return IsSupported(feature);
+        }
+    }
+}

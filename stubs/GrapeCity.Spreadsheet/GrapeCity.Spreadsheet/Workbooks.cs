@@ -1,0 +1,151 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using ClosedXML.Excel;
+using GrapeCity.Spreadsheet.IO.OpenXml;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>
+    /// The workbooks of a set. Opening reads an .xlsx package through ClosedXML.
+    /// </summary>
+    public partial class Workbooks : IEnumerable<IWorkbook>
+    {
+        private readonly WorkbookSet _workbookSet;
+        private readonly List<Workbook> _items = new List<Workbook>();
+
+        internal Workbooks(WorkbookSet workbookSet)
+        {
+            _workbookSet = workbookSet;
+        }
+
+        public int Count
+        {
+            get { return _items.Count; }
+        }
+
+        public IWorkbook this[int index]
+        {
+            get { return _items[index]; }
+        }
+
+        public IWorkbook this[string name]
+        {
+            get { return _items.Find(w => string.Equals(w.Name, name, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        /// <summary>Adds a blank workbook with one worksheet.</summary>
+        public IWorkbook Add()
+        {
+            return Add(NextName());
+        }
+
+        public IWorkbook Add(string name)
+        {
+            var workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
+            workbook.Name = string.IsNullOrEmpty(name) ? NextName() : name;
+            workbook.InitializeBlank();
+            _items.Add(workbook);
+            return workbook;
+        }
+
+        /// <summary>
+        /// Opens a workbook file. Returns null when the file can't be read; the reason is kept in
+        /// context.Error.
+        /// </summary>
+        public IWorkbook Open(string filename, ImportContext context = null)
+        {
+            context = context ?? new ImportContext();
+            try
+            {
+                using (var stream = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    var workbook = Load(stream, context);
+                    workbook.Name = Path.GetFileName(filename);
+                    workbook.FullName = Path.GetFullPath(filename);
+                    return workbook;
+                }
+            }
+            catch (Exception ex)
+            {
+                context.Error = ex;
+                return null;
+            }
+        }
+
+        public IWorkbook Open(Stream stream, ImportContext context = null, bool closeStream = true)
+        {
+            context = context ?? new ImportContext();
+            try
+            {
+                var workbook = Load(stream, context);
+                if (stream is FileStream fileStream)
+                {
+                    workbook.Name = Path.GetFileName(fileStream.Name);
+                    workbook.FullName = fileStream.Name;
+                }
+                else
+                {
+                    workbook.Name = NextName();
+                }
+                return workbook;
+            }
+            catch (Exception ex)
+            {
+                context.Error = ex;
+                return null;
+            }
+            finally
+            {
+                if (closeStream)
+                {
+                    stream.Dispose();
+                }
+            }
+        }
+
+        private Workbook Load(Stream stream, ImportContext context)
+        {
+            var xl = new XLWorkbook(stream);
+            var workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
+            workbook.Load(xl, context);
+            _items.Add(workbook);
+            return workbook;
+        }
+
+        internal void Remove(Workbook workbook)
+        {
+            if (_items.Remove(workbook))
+            {
+                _workbookSet.RaiseWorkbookRemoved(workbook);
+            }
+        }
+
+        private string NextName()
+        {
+            for (int i = 1; ; i++)
+            {
+                var name = "Book" + i;
+                if (this[name] == null)
+                {
+                    return name;
+                }
+            }
+        }
+
+        public IEnumerator<IWorkbook> GetEnumerator()
+        {
+            foreach (var workbook in _items.ToArray())
+            {
+                yield return workbook;
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}
