@@ -114,6 +114,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     XlRange.Value = ToCellValue(value);
                 }
+                _sheet.Workbook?.OnCellsChanged();
             }
         }
 
@@ -135,6 +136,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     XlRange.Value = string.IsNullOrEmpty(value) ? Blank.Value : ParseInput(value);
                 }
+                _sheet.Workbook?.OnCellsChanged();
             }
         }
 
@@ -203,6 +205,7 @@ namespace GrapeCity.Spreadsheet
         {
             _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
             XlRange.Clear(XLClearOptions.Contents);
+            _sheet.Workbook?.OnCellsChanged();
         }
 
         /// <summary>Typed input: a number or TRUE/FALSE is kept as such, anything else as text.</summary>

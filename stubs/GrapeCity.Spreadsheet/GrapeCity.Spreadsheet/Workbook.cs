@@ -127,6 +127,15 @@ namespace GrapeCity.Spreadsheet
             _xl.RecalculateAllFormulas();
         }
 
+        /// <summary>After input, formulas follow it unless calculation is manual.</summary>
+        internal void OnCellsChanged()
+        {
+            if (_workbookSet.CalculationEngine.Calculation != Calculation.Manual)
+            {
+                _xl.RecalculateAllFormulas();
+            }
+        }
+
         public bool SaveAs(Stream stream, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null)
         {
             if (fileFormat == FileFormat.Csv)

@@ -108,7 +108,12 @@ namespace GrapeCity.Spreadsheet
 
         private Workbook Load(Stream stream, ImportContext context)
         {
-            var xl = new XLWorkbook(stream);
+            // ClosedXML copies untouched parts from the source stream when saving, so it reads a
+            // copy that lives as long as the workbook.
+            var copy = new MemoryStream();
+            stream.CopyTo(copy);
+            copy.Position = 0;
+            var xl = new XLWorkbook(copy);
             var workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
             workbook.Load(xl, context);
             _items.Add(workbook);
