@@ -77,9 +77,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
       buttonCenter.Click += OnCommonButtonClick;
       buttonRight.Click += OnCommonButtonClick;
       buttonWrapText.Click += OnButtonWrapTextClick;
-      cmbFontName.RecordCommand = new ValueCommand(BuiltInCommands.FontCommand, Spread, true);
-      cmbFontSize.RecordCommand = new ValueCommand(BuiltInCommands.FontCommand, Spread, true);
-      cmbNumberFormat.RecordCommand = new ValueCommand(BuiltInCommands.NumberFormat, Spread, true);
+      cmbFontName.Command = new ValueCommand(BuiltInCommands.FontCommand, Spread, true);
+      cmbFontSize.Command = new ValueCommand(BuiltInCommands.FontCommand, Spread, true);
+      cmbNumberFormat.Command = new ValueCommand(BuiltInCommands.NumberFormat, Spread, true);
 
       cmbFontName.PreviewKeyDown += OnCmbFontNamePreviewKeyDown;
       cmbNumberFormat.PreviewKeyDown += OnCmbNumberFormatPreviewKeyDown;

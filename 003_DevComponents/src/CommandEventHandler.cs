@@ -1,0 +1,4 @@
+/// <summary>
+/// Handler for RecentFileList.FileOpened.
+/// </summary>
+internal delegate void CommandEventHandler(object sender, FileOpenedEventArgs e);

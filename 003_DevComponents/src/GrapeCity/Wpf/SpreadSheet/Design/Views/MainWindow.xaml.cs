@@ -1,0 +1,222 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using GrapeCity.Wpf.SpreadSheet.Design.Common;
+
+namespace GrapeCity.Wpf.SpreadSheet.Design.Views
+{
+    /// <summary>
+    /// The designer's main window: the ribbon, the formula bar and the design surface holding the
+    /// spread. It opens the workbook the application was started with and asks, through
+    /// DocumentManager, whether to save a changed workbook before it closes.
+    /// </summary>
+    partial class MainWindow
+    {
+        private readonly SpreadSheetDesignerViewModel viewModel;
+        private bool isDirtied;
+        private Visibility formulaBarVisibility = Visibility.Visible;
+
+        public MainWindow()
+        {
+            // Filed before the views are built, so the file menu and DocumentManager can reach
+            // this window from the moment they exist.
+            AppServices.Services.SpreadContext.SetValue(new ApplicationInstance(this));
+            viewModel = new SpreadSheetDesignerViewModel();
+            DataContext = viewModel;
+
+            InitializeComponent();
+
+            Title = string.Format(ResourceHelper.GetString("File_GcDesigner", false), string.Empty);
+            RestorePlacement();
+            WindowOwnerHelper.SetOwner(this);
+
+            Loaded += OnLoaded;
+            Closing += OnClosing;
+            Closed += OnClosed;
+        }
+
+        /// <summary>
+        /// The spread at the top of the design surface, the one every command works on.
+        /// </summary>
+        internal BelnoRex MainSpread => designSurface.TopSpread;
+
+        /// <summary>
+        /// True once the workbook has changes that are not saved. Changes raised while a workbook
+        /// is being loaded do not count.
+        /// </summary>
+        internal bool IsDirtied
+        {
+            get { return isDirtied; }
+            set
+            {
+                var service = AppServices.Services.SpreadContext.GetValue<SpreadService>();
+                if (value && service != null && service.IsLoading)
+                {
+                    return;
+                }
+                isDirtied = value;
+            }
+        }
+
+        /// <summary>
+        /// Set while one of the ribbon's drop-downs is open.
+        /// </summary>
+        internal bool HasDropDownOpened { get; set; }
+
+        /// <summary>
+        /// The view model the file menu binds to.
+        /// </summary>
+        internal SpreadSheetDesignerViewModel _eht => viewModel;
+
+        internal static Uri UriRibbonResource()
+        {
+            return new Uri("pack://application:,,,/SpreadSheetDesigner;component/src/GrapeCity/Wpf/SpreadSheet/Design/Themes/RibbonResources.xaml", UriKind.Absolute);
+        }
+
+        internal static Uri GetDesignResourceUri()
+        {
+            return new Uri("pack://application:,,,/SpreadSheetDesigner;component/src/GrapeCity/Wpf/SpreadSheet/Design/Themes/DesignResources.xaml", UriKind.Absolute);
+        }
+
+        /// <summary>
+        /// Brings the ribbon in line with the spread: its tabs are enabled unless a cell is being
+        /// edited.
+        /// </summary>
+        internal void RefreshRibbon()
+        {
+            UpdateRibbonContent(!MainSpread.IsEditing);
+        }
+
+        internal void UpdateRibbonContent(bool bUpdate)
+        {
+            ribbonView.RefreshRibbon(bUpdate, MainSpread);
+        }
+
+        /// <summary>
+        /// After a new workbook: the style galleries reload from it.
+        /// </summary>
+        internal void ResetStyles()
+        {
+            ribbonView.ResetHomeTab();
+        }
+
+        /// <summary>
+        /// After a workbook was opened: the name box and the ribbon show the new workbook.
+        /// </summary>
+        internal void UpdateWorkbookToWindow()
+        {
+            formulaBar.UpdateLocationText(MainSpread);
+            RefreshRibbon();
+        }
+
+        /// <summary>
+        /// After a workbook was opened from a recent place.
+        /// </summary>
+        internal void _ehk()
+        {
+            ribbonView.homeTabItem.RefreshStyles();
+            UpdateWorkbookToWindow();
+            ribbonView.UpdateContextualTabs(MainSpread);
+        }
+
+        /// <summary>
+        /// The runtime tab previews the sheet as its users see it, without the formula bar.
+        /// </summary>
+        internal void ShowRuntime()
+        {
+            formulaBarVisibility = formulaBar.Visibility;
+            formulaBar.Visibility = Visibility.Collapsed;
+        }
+
+        internal void HideRuntime()
+        {
+            formulaBar.Visibility = formulaBarVisibility;
+        }
+
+        /// <summary>
+        /// Disables the window while a modeless dialog works on the spread.
+        /// </summary>
+        internal void SetEnabledState(bool enabled)
+        {
+            IsEnabled = enabled;
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            Loaded -= OnLoaded;
+            var app = Application.Current as App;
+            if (app == null || string.IsNullOrEmpty(app.FileName))
+            {
+                return;
+            }
+            DocumentManager.Instance.OpenPath(app.FileName);
+            WriteDataFields(app.DataFields);
+            _ehk();
+        }
+
+        /// <summary>
+        /// The data fields given with the file become the headings of the active sheet's first
+        /// row, unless that row already holds something in their columns.
+        /// </summary>
+        private void WriteDataFields(string[] dataFields)
+        {
+            var sheet = MainSpread.Workbook.ActiveSheet;
+            if (dataFields == null || dataFields.Length == 0 || sheet == null)
+            {
+                return;
+            }
+            for (int column = 0; column < dataFields.Length; column++)
+            {
+                if (sheet.Cells[0, column].Value != null)
+                {
+                    return;
+                }
+            }
+            for (int column = 0; column < dataFields.Length; column++)
+            {
+                sheet.Cells[0, column].Value = dataFields[column];
+            }
+            IsDirtied = true;
+        }
+
+        private void OnClosing(object sender, CancelEventArgs e)
+        {
+            DocumentManager.Instance.ConfirmClose(e);
+        }
+
+        private void OnClosed(object sender, EventArgs e)
+        {
+            RegistrySettings.SaveWindowState(WindowState == WindowState.Minimized ? WindowState.Normal : WindowState);
+            RegistrySettings.SaveLastSize(new Size(RestoreBounds.Width, RestoreBounds.Height));
+            RegistrySettings.SaveLastLocation(new Point(RestoreBounds.Left, RestoreBounds.Top));
+            WindowOwnerHelper.ReleaseOwner(this);
+        }
+
+        /// <summary>
+        /// Size, place and state come from the last session; a saved place off every screen is not
+        /// used.
+        /// </summary>
+        private void RestorePlacement()
+        {
+            Size size = RegistrySettings.LoadLastSize();
+            Width = size.Width;
+            Height = size.Height;
+            Point? location = RegistrySettings.LoadLastLocation();
+            if (location.HasValue
+                && location.Value.X >= SystemParameters.VirtualScreenLeft
+                && location.Value.Y >= SystemParameters.VirtualScreenTop
+                && location.Value.X < SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth
+                && location.Value.Y < SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight)
+            {
+                WindowStartupLocation = WindowStartupLocation.Manual;
+                Left = location.Value.X;
+                Top = location.Value.Y;
+            }
+            else
+            {
+                WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            }
+            WindowState = RegistrySettings.LoadWindowState();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+/// <summary>
+/// The pinned folders as filed in AppServices' SpreadContext.
+/// </summary>
+internal class PinnedPlacesBinding
+{
+    public PinnedPlacesBinding(PinnedPlaceTracker tracker)
+    {
+        Tracker = tracker;
+    }
+
+    public PinnedPlaceTracker Tracker { get; }
+
+    public PinnedPlaceTracker _cvc => Tracker;
+}

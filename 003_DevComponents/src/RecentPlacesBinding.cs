@@ -1,0 +1,14 @@
+/// <summary>
+/// The recent (unpinned) folders as filed in AppServices' SpreadContext.
+/// </summary>
+internal class RecentPlacesBinding
+{
+    public RecentPlacesBinding(RecentPlaceTracker tracker)
+    {
+        Tracker = tracker;
+    }
+
+    public RecentPlaceTracker Tracker { get; }
+
+    public RecentPlaceTracker _cva => Tracker;
+}
