@@ -13,6 +13,8 @@ internal class GroupController
     public static RoutedCommand Delete = new RoutedCommand();
     public static RoutedCommand MoveUp = new RoutedCommand("MoveUp", typeof(GroupController));
     public static RoutedCommand MoveDown = new RoutedCommand("MoveDown", typeof(GroupController));
+    public static RoutedCommand CollapseAll = new RoutedCommand();
+    public static RoutedCommand ExpandAll = new RoutedCommand();
     #endregion
 
 }

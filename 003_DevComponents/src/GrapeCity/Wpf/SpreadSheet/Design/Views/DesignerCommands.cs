@@ -179,5 +179,37 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// Same mismatch: the field is SetPagePrintScale but the command name is SetPrintScale.
         /// </summary>
         public static RoutedCommand SetPagePrintScale = new RoutedCommand("SetPrintScale", typeof(DesignerCommands));
+
+        /// <summary>
+        /// The page layout tab and the print settings bindings name the page commands above under
+        /// these names; each is the same instance, so a gallery pick reaches its binding.
+        /// </summary>
+        public static RoutedCommand SetHeaderFooterStyleCommand = SetPagePrintMargins;
+        public static RoutedCommand SetPageOrientationCommand = SetPagePrintOrientation;
+        public static RoutedCommand SetPaperSize = SetPagePrintSize;
+        public static RoutedCommand PageMargins = SetPagePrintMargins;
+        public static RoutedCommand PageOrientation = SetPagePrintOrientation;
+        public static RoutedCommand PaperSize = SetPagePrintSize;
+        public static RoutedCommand _csc = SetPagePrintMargins;
+        public static RoutedCommand _csd = SetPagePrintOrientation;
+        public static RoutedCommand _cse = SetPagePrintSize;
+        public static RoutedCommand _csh = SetPageArea;
+        public static RoutedCommand _csi = SetPageBreak;
+        public static RoutedCommand _csj = SetSheetOptions;
+        public static RoutedCommand _csl = SetPagePrintScale;
+        public static RoutedCommand Print = new RoutedCommand("Print", typeof(DesignerCommands));
+
+        public static RoutedCommand EditRule = new RoutedCommand();
+        public static RoutedCommand FreezePanes = new RoutedCommand();
+        public static RoutedCommand HideRow = new RoutedCommand();
+        public static RoutedCommand HideColumn = new RoutedCommand();
+        public static RoutedCommand Hyperlink = new RoutedCommand();
+        public static RoutedCommand InsertChart = new RoutedCommand();
+        public static RoutedCommand InsertPicture = new RoutedCommand();
+        public static RoutedCommand InsertShape = new RoutedCommand();
+        public static RoutedCommand InsertSymbol = new RoutedCommand();
+        public static RoutedCommand InsertTextBox = new RoutedCommand();
+        public static RoutedCommand ProtectWorkbook = new RoutedCommand();
+        public static RoutedCommand UnprotectWorkbook = new RoutedCommand();
     }
 }

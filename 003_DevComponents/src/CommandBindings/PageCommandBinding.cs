@@ -1,0 +1,39 @@
+using System.Windows.Input;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Printing;
+
+/// <summary>
+/// Base of the page layout tab's bindings: they act on the active worksheet's page setup and are
+/// available whenever a worksheet is active. A change marks the designer window dirty.
+/// </summary>
+internal abstract class PageCommandBinding : SpreadSheetCommandBinding
+{
+    protected PageCommandBinding(RoutedCommand command)
+    {
+        this.Command = command;
+    }
+
+    protected Worksheet ActiveWorksheet
+    {
+        get { return this.Spread?.Workbook.ActiveSheet as Worksheet; }
+    }
+
+    protected override void OnCanExecute(object sender, CanExecuteRoutedEventArgs e)
+    {
+        e.CanExecute = ActiveWorksheet != null;
+    }
+
+    protected override void OnExecuted(object sender, ExecutedRoutedEventArgs e)
+    {
+        Worksheet worksheet = ActiveWorksheet;
+        if (worksheet != null && Apply(worksheet, worksheet.PageSetup, e.Parameter))
+        {
+            SelectionUtilities.ExecuteOnWindow(this.Spread);
+        }
+    }
+
+    /// <summary>
+    /// Applies the parameter; false when it was not understood and nothing changed.
+    /// </summary>
+    protected abstract bool Apply(Worksheet worksheet, IPageSetup pageSetup, object parameter);
+}

@@ -1,0 +1,15 @@
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.UI;
+
+/// <summary>
+/// Ctrl+B and the view model's Bold: toggles bold on the selection.
+/// </summary>
+internal class SpreadCommandBinding1 : SpreadBuiltInCommandBinding
+{
+    public SpreadCommandBinding1()
+        : base(DesignerCommands.ToggleBold, BuiltInCommands.FontBoldCommand, null, true)
+    {
+    }
+}

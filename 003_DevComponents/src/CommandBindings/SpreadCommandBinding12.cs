@@ -1,0 +1,35 @@
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Printing;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+
+/// <summary>
+/// Set Print Area and Clear Print Area: the parameter is { "Set", reference } or
+/// { "Clear", Reference.Empty }.
+/// </summary>
+internal class SpreadCommandBinding12 : PageCommandBinding
+{
+    public SpreadCommandBinding12()
+        : base(DesignerCommands.SetPageArea)
+    {
+    }
+
+    protected override bool Apply(Worksheet worksheet, IPageSetup pageSetup, object parameter)
+    {
+        object[] args = parameter as object[];
+        if (args == null || args.Length != 2 || !(args[1] is Reference))
+        {
+            return false;
+        }
+        switch (args[0] as string)
+        {
+            case "Set":
+                pageSetup.PrintArea = (Reference)args[1];
+                return true;
+            case "Clear":
+                pageSetup.PrintArea = Reference.Empty;
+                return true;
+            default:
+                return false;
+        }
+    }
+}

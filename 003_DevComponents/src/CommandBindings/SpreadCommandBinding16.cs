@@ -1,0 +1,20 @@
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Printing;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+
+/// <summary>
+/// Print gridlines on or off: a bool parameter sets it, anything else toggles it.
+/// </summary>
+internal class SpreadCommandBinding16 : PageCommandBinding
+{
+    public SpreadCommandBinding16()
+        : base(DesignerCommands.PrintGridLine)
+    {
+    }
+
+    protected override bool Apply(Worksheet worksheet, IPageSetup pageSetup, object parameter)
+    {
+        pageSetup.PrintGridlines = parameter is bool ? (bool)parameter : !pageSetup.PrintGridlines;
+        return true;
+    }
+}

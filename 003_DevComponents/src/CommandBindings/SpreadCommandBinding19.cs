@@ -1,0 +1,15 @@
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.UI;
+
+/// <summary>
+/// Clears the formats of the selected cells and keeps their contents.
+/// </summary>
+internal class SpreadCommandBinding19 : SpreadBuiltInCommandBinding
+{
+    public SpreadCommandBinding19()
+        : base(DesignerCommands.ClearFormats, BuiltInCommands.ClearFormat, null, true)
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.UI;
+
+/// <summary>
+/// Ctrl+I and the view model's Italic: toggles italic on the selection.
+/// </summary>
+internal class SpreadCommandBinding2 : SpreadBuiltInCommandBinding
+{
+    public SpreadCommandBinding2()
+        : base(DesignerCommands.ToggleItalic, BuiltInCommands.FontItalicCommand, null, true)
+    {
+    }
+}

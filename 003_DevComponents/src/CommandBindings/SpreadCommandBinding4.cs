@@ -1,0 +1,15 @@
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.UI;
+
+/// <summary>
+/// Ctrl+X: cuts the selected cells (the built-in command's true argument means cut).
+/// </summary>
+internal class SpreadCommandBinding4 : SpreadBuiltInCommandBinding
+{
+    public SpreadCommandBinding4()
+        : base(DesignerCommands.Cut, BuiltInCommands.CutSelectedCells, true, true)
+    {
+    }
+}

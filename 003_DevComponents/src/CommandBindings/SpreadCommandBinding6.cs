@@ -1,0 +1,17 @@
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.UI;
+
+/// <summary>
+/// Paste: pastes everything the clipboard holds into the selection.
+/// </summary>
+internal class SpreadCommandBinding6 : SpreadBuiltInCommandBinding
+{
+    public SpreadCommandBinding6()
+        : base(DesignerCommands.Paste, BuiltInCommands.PasteContentFromClipboard, ManipulationOptions.All, true)
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.UI;
+
+/// <summary>
+/// Clears the contents of the selected cells and keeps their formats.
+/// </summary>
+internal class SpreadCommandBinding7 : SpreadBuiltInCommandBinding
+{
+    public SpreadCommandBinding7()
+        : base(DesignerCommands.ClearContents, BuiltInCommands.Delete, null, true)
+    {
+    }
+}

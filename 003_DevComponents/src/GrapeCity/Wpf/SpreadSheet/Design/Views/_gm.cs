@@ -1,0 +1,31 @@
+using System;
+using System.Windows.Input;
+
+namespace GrapeCity.Wpf.SpreadSheet.Design.Views
+{
+    /// <summary>
+    /// DesignerCommands.FirstCustomCommand: runs the host's PrimaryCommand, and is disabled while
+    /// the host has set none.
+    /// </summary>
+    internal class _gm : ICommand
+    {
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return DesignerCommands.PrimaryCommand != null && DesignerCommands.PrimaryCommand.CanExecute(parameter);
+        }
+
+        public void Execute(object parameter)
+        {
+            if (CanExecute(parameter))
+            {
+                DesignerCommands.PrimaryCommand.Execute(parameter);
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A rule that formats blank cells.
+/// </summary>
+internal class BlankRuleModel : RuleOwner
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A rule that formats cells that are not blank.
+/// </summary>
+internal class BlankRuleSourceModel : RuleOwner
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A rule whose kind has no description in the rules list.
+/// </summary>
+internal class EmptyRuleSource : RuleOwner
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A rule on the text of cells.
+/// </summary>
+internal class PlainRuleModel : RuleOwner
+{
+}

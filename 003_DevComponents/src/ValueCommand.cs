@@ -1,0 +1,52 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+
+/// <summary>
+/// Raises a spread command with a value on one fixed target. A Tuple of element and argument is
+/// unwrapped to its argument. With focusTarget the target takes the keyboard focus afterwards, so
+/// typing goes on in the sheet.
+/// </summary>
+internal class ValueCommand : ICommand
+{
+    private readonly RoutedCommand command;
+    private readonly UIElement target;
+    private readonly bool focusTarget;
+
+    public ValueCommand(RoutedCommand command, UIElement target, bool focusTarget)
+    {
+        this.command = command;
+        this.target = target;
+        this.focusTarget = focusTarget;
+    }
+
+    public event EventHandler CanExecuteChanged
+    {
+        add { CommandManager.RequerySuggested += value; }
+        remove { CommandManager.RequerySuggested -= value; }
+    }
+
+    public bool CanExecute(object parameter)
+    {
+        return target != null && command.CanExecute(Unwrap(parameter), target);
+    }
+
+    public void Execute(object parameter)
+    {
+        if (target == null)
+        {
+            return;
+        }
+        command.Execute(Unwrap(parameter), target);
+        if (focusTarget)
+        {
+            Keyboard.Focus(target);
+        }
+    }
+
+    private static object Unwrap(object parameter)
+    {
+        var args = parameter as Tuple<UIElement, object>;
+        return args != null ? args.Item2 : parameter;
+    }
+}
