@@ -3,6 +3,7 @@ using System;
 
 namespace GrapeCity.Drawing.Effects
 {
+    /// <summary>A visual effect (shadow, glow, ...) applied to a shape.</summary>
     public partial class Effect
     {
     }

@@ -3,7 +3,12 @@ using System;
 
 namespace GrapeCity.Drawing
 {
+    /// <summary>Small geometry helpers.</summary>
     public static partial class GeometryHelper
     {
+        public static double ToRadians(double degrees)
+        {
+            return degrees * Math.PI / 180.0;
+        }
     }
 }

@@ -1,8 +1,7 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
-using System;
-
 namespace GrapeCity.Drawing
 {
+    /// <summary>A picture the view renders a shape into, for copying it as an image.</summary>
     public partial interface IDrawingVisual
     {
     }

@@ -1,9 +1,22 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
-using System;
-
 namespace GrapeCity.Drawing
 {
+    /// <summary>
+    /// What a view draws a shape as: a tree of visual shapes, each with its bounds and paint.
+    /// The view implements it.
+    /// </summary>
     public partial interface IVisualShape
     {
+        Rectangle Bounds { get; set; }
+
+        IVisualShape Parent { get; }
+
+        bool ClipToBounds { get; set; }
+
+        int ChildCount { get; }
+
+        IVisualShape this[int index] { get; }
+
+        void AddChild(IVisualShape child);
     }
 }

@@ -1,9 +1,351 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Drawing;
 
 namespace GrapeCity.Spreadsheet.Charts
 {
-    public partial class ChartObject
+    /// <summary>
+    /// A chart placed on a worksheet. Its series are read from a source range: the first row and
+    /// column give series names and categories when they hold text, the rest are data. Plotted by
+    /// column, each data column is a series; by row, each data row is.
+    /// </summary>
+    public partial class ChartObject : IChart
     {
+        private Dictionary<KeyValuePair<AxisType, AxisGroup>, bool[]> _gridlines = new Dictionary<KeyValuePair<AxisType, AxisGroup>, bool[]>();
+        private HashSet<KeyValuePair<AxisType, AxisGroup>> _axisTitles = new HashSet<KeyValuePair<AxisType, AxisGroup>>();
+        private List<Series> _series = new List<Series>();
+        private RowCol _plotBy;
+
+        internal ChartObject(WorksheetDrawing worksheetDrawing, string name, Reference source)
+        {
+            WorksheetDrawing = worksheetDrawing;
+            Name = name;
+            Source = source;
+            Legend = new Legend { Position = LegendPosition.Right };
+            ChartTitle = new ChartTitle();
+            ChartColor = 10;
+            _gridlines[new KeyValuePair<AxisType, AxisGroup>(AxisType.Value, AxisGroup.Primary)] = new[] { true, false };
+        }
+
+        public string Name { get; set; }
+
+        public double Left { get; set; }
+
+        public double Top { get; set; }
+
+        public double Width { get; set; }
+
+        public double Height { get; set; }
+
+        public WorksheetDrawing WorksheetDrawing { get; }
+
+        /// <summary>The chart itself, as the chart objects of a worksheet hand it out.</summary>
+        public IChart Chart
+        {
+            get { return this; }
+        }
+
+        /// <summary>The cells the series are read from.</summary>
+        internal Reference Source { get; set; }
+
+        public ChartType ChartType
+        {
+            get
+            {
+                if (_series.Count == 0)
+                {
+                    return EmptyType;
+                }
+                ChartType first = _series[0].ChartType;
+                foreach (Series s in _series)
+                {
+                    if (s.ChartType != first || s.AxisGroup != AxisGroup.Primary)
+                    {
+                        return ChartType.Combo;
+                    }
+                }
+                return first;
+            }
+            set
+            {
+                EmptyType = value;
+                foreach (Series s in _series)
+                {
+                    s.ChartType = value;
+                    s.AxisGroup = AxisGroup.Primary;
+                }
+            }
+        }
+
+        /// <summary>The type kept while the chart has no series.</summary>
+        private ChartType EmptyType { get; set; }
+
+        public RowCol PlotBy
+        {
+            get { return _plotBy; }
+            set
+            {
+                ChartType type = ChartType == ChartType.Combo ? ChartType.ColumnClustered : ChartType;
+                ReadSeries(value, type);
+            }
+        }
+
+        public ISeriesCollection Series
+        {
+            get { return new SeriesCollection(_series); }
+        }
+
+        public IChartGroups ChartGroups
+        {
+            get { return new ChartGroups(_series); }
+        }
+
+        public Axes Axes
+        {
+            get
+            {
+                var axes = new List<Axis>();
+                ChartType type = _series.Count > 0 ? _series[0].ChartType : EmptyType;
+                if (HasAxes(type))
+                {
+                    axes.Add(MakeAxis(AxisType.Category, AxisGroup.Primary));
+                    axes.Add(MakeAxis(AxisType.Value, AxisGroup.Primary));
+                    if (HasDepthAxis(type))
+                    {
+                        axes.Add(MakeAxis(AxisType.Depth, AxisGroup.Primary));
+                    }
+                    if (_series.Exists(s => s.AxisGroup == AxisGroup.Secondary))
+                    {
+                        axes.Add(MakeAxis(AxisType.Category, AxisGroup.Secondary));
+                        axes.Add(MakeAxis(AxisType.Value, AxisGroup.Secondary));
+                    }
+                }
+                return new Axes(axes);
+            }
+        }
+
+        public Legend Legend { get; internal set; }
+
+        public ChartTitle ChartTitle { get; internal set; }
+
+        public int ChartColor { get; internal set; }
+
+        public bool RightAngleAxesAvailable
+        {
+            get { return HasDepthAxis(ChartType) || Is3DWithAxes(ChartType); }
+        }
+
+        /// <summary>Whether series lines, drop lines and high-low lines are drawn.</summary>
+        internal bool[] Lines { get; set; } = new bool[3];
+
+        internal void SetGridlines(AxisType type, AxisGroup group, bool major, bool shown)
+        {
+            var key = new KeyValuePair<AxisType, AxisGroup>(type, group);
+            bool[] flags;
+            if (!_gridlines.TryGetValue(key, out flags))
+            {
+                flags = new bool[2];
+                _gridlines[key] = flags;
+            }
+            flags[major ? 0 : 1] = shown;
+        }
+
+        internal bool GetGridlines(AxisType type, AxisGroup group, bool major)
+        {
+            bool[] flags;
+            return _gridlines.TryGetValue(new KeyValuePair<AxisType, AxisGroup>(type, group), out flags) && flags[major ? 0 : 1];
+        }
+
+        /// <summary>Shows the axis title when it is hidden and hides it when it is shown.</summary>
+        internal void ToggleAxisTitle(AxisType type, AxisGroup group)
+        {
+            var key = new KeyValuePair<AxisType, AxisGroup>(type, group);
+            if (!_axisTitles.Remove(key))
+            {
+                _axisTitles.Add(key);
+            }
+        }
+
+        internal List<Series> SeriesList
+        {
+            get { return _series; }
+        }
+
+        /// <summary>Reads the series again from the source; Undefined plots by column when there are at least as many data rows as data columns.</summary>
+        internal void ReadSeries(RowCol plotBy, ChartType type)
+        {
+            Worksheet sheet = WorksheetDrawing.Worksheet;
+            Reference src = Source;
+            bool headerRow = false;
+            bool headerColumn = false;
+            for (int c = src.Column + 1; c <= src.Column2 && src.Row < src.Row2; c++)
+            {
+                headerRow |= IsText(sheet.GetValue(src.Row, c));
+            }
+            for (int r = src.Row + 1; r <= src.Row2 && src.Column < src.Column2; r++)
+            {
+                headerColumn |= IsText(sheet.GetValue(r, src.Column));
+            }
+            if (src.Row < src.Row2 && src.Column < src.Column2 && sheet.GetValue(src.Row, src.Column) == null)
+            {
+                headerRow = true;
+                headerColumn = true;
+            }
+            int firstRow = src.Row + (headerRow ? 1 : 0);
+            int firstColumn = src.Column + (headerColumn ? 1 : 0);
+            int dataRows = src.Row2 - firstRow + 1;
+            int dataColumns = src.Column2 - firstColumn + 1;
+            if (plotBy == RowCol.Undefined)
+            {
+                plotBy = dataRows >= dataColumns ? RowCol.Column : RowCol.Row;
+            }
+            _plotBy = plotBy;
+            EmptyType = type;
+            var series = new List<Series>();
+            if (plotBy == RowCol.Column)
+            {
+                for (int c = firstColumn; c <= src.Column2; c++)
+                {
+                    string name = headerRow ? Text(sheet.GetValue(src.Row, c)) : null;
+                    series.Add(new Series(name, type, Math.Max(0, dataRows)));
+                }
+            }
+            else
+            {
+                for (int r = firstRow; r <= src.Row2; r++)
+                {
+                    string name = headerColumn ? Text(sheet.GetValue(r, src.Column)) : null;
+                    series.Add(new Series(name, type, Math.Max(0, dataColumns)));
+                }
+            }
+            foreach (Series s in series)
+            {
+                s.Owner = this;
+            }
+            _series = series;
+        }
+
+        /// <summary>A copy of everything a chart command can change, for undo.</summary>
+        internal ChartObject Snapshot()
+        {
+            ChartObject copy = (ChartObject)MemberwiseClone();
+            copy._series = _series.ConvertAll(s => s.Clone());
+            copy.Legend = Legend == null ? null : new Legend { Position = Legend.Position };
+            copy.ChartTitle = ChartTitle == null ? null : new ChartTitle { IncludeInLayout = ChartTitle.IncludeInLayout };
+            copy.Lines = (bool[])Lines.Clone();
+            copy._gridlines = new Dictionary<KeyValuePair<AxisType, AxisGroup>, bool[]>();
+            foreach (var pair in _gridlines)
+            {
+                copy._gridlines[pair.Key] = (bool[])pair.Value.Clone();
+            }
+            copy._axisTitles = new HashSet<KeyValuePair<AxisType, AxisGroup>>(_axisTitles);
+            return copy;
+        }
+
+        internal void Restore(ChartObject snapshot)
+        {
+            ChartObject s = snapshot.Snapshot();
+            _series = s._series;
+            foreach (Series series in _series)
+            {
+                series.Owner = this;
+            }
+            _plotBy = s._plotBy;
+            EmptyType = s.EmptyType;
+            Legend = s.Legend;
+            ChartTitle = s.ChartTitle;
+            ChartColor = s.ChartColor;
+            Lines = s.Lines;
+            _gridlines = s._gridlines;
+            _axisTitles = s._axisTitles;
+            Source = s.Source;
+            Name = s.Name;
+            Left = s.Left;
+            Top = s.Top;
+            Width = s.Width;
+            Height = s.Height;
+        }
+
+        private Axis MakeAxis(AxisType type, AxisGroup group)
+        {
+            return new Axis(type, group)
+            {
+                HasMajorGridlines = GetGridlines(type, group, true),
+                HasMinorGridlines = GetGridlines(type, group, false),
+                HasTitle = _axisTitles.Contains(new KeyValuePair<AxisType, AxisGroup>(type, group)),
+            };
+        }
+
+        private static bool IsText(object value)
+        {
+            return value is string s && s.Length > 0;
+        }
+
+        private static string Text(object value)
+        {
+            return value == null ? null : Convert.ToString(value, CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>Pie, doughnut and the hierarchy charts have no axes.</summary>
+        internal static bool HasAxes(ChartType type)
+        {
+            switch (type)
+            {
+                case ChartType.Pie:
+                case ChartType.PieExploded:
+                case ChartType.Pie3D:
+                case ChartType.Pie3DExploded:
+                case ChartType.PieOfPie:
+                case ChartType.BarOfPie:
+                case ChartType.Doughnut:
+                case ChartType.DoughnutExploded:
+                case ChartType.Doughnut3D:
+                case ChartType.Treemap:
+                case ChartType.Sunburst:
+                    return false;
+                default:
+                    return true;
+            }
+        }
+
+        /// <summary>The 3-D charts that spread their series along a depth axis.</summary>
+        internal static bool HasDepthAxis(ChartType type)
+        {
+            switch (type)
+            {
+                case ChartType.Column3D:
+                case ChartType.Line3D:
+                case ChartType.Area3D:
+                case ChartType.Surface3D:
+                case ChartType.SurfaceWireframe:
+                case ChartType.ConeCol:
+                case ChartType.CylinderCol:
+                case ChartType.PyramidCol:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        private static bool Is3DWithAxes(ChartType type)
+        {
+            switch (type)
+            {
+                case ChartType.Column3DClustered:
+                case ChartType.Column3DStacked:
+                case ChartType.Column3DStacked100:
+                case ChartType.Bar3DClustered:
+                case ChartType.Bar3DStacked:
+                case ChartType.Bar3DStacked100:
+                case ChartType.Area3DStacked:
+                case ChartType.Area3DStacked100:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
 }

@@ -1,9 +1,57 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
-using System;
+using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet.Commands
 {
-    public partial class CommandResult
+    /// <summary>
+    /// What running or undoing a command came to: whether it worked, what it did, on which sheet,
+    /// and the ranges to select afterwards.
+    /// </summary>
+    public partial struct CommandResult
     {
+        /// <summary>A plain success that asks nothing of the view.</summary>
+        public static readonly CommandResult Succeed = new CommandResult(true, CommandActions.None, null, null);
+
+        private readonly Reference[] _selections;
+
+        public CommandResult(bool success, CommandActions commandAction, IWorksheet worksheet, Reference[] selections)
+            : this(success, commandAction, worksheet, selections, CellReference.Empty)
+        {
+        }
+
+        public CommandResult(bool success, CommandActions commandAction, IWorksheet worksheet, Reference[] selections, CellReference activeCell)
+        {
+            Success = success;
+            CommandAction = commandAction;
+            Worksheet = worksheet;
+            _selections = selections;
+            ActiveCell = activeCell;
+            ActionCategory = CommandCategory.None;
+            TriggerVolatileCells = false;
+        }
+
+        public bool Success { get; }
+
+        public CommandActions CommandAction { get; }
+
+        public IWorksheet Worksheet { get; }
+
+        /// <summary>The cell to make active; empty means the top-left cell of the last selection.</summary>
+        public CellReference ActiveCell { get; set; }
+
+        public CommandCategory ActionCategory { get; set; }
+
+        /// <summary>Whether volatile cells (NOW, RAND, ...) are to be recalculated after the command.</summary>
+        public bool TriggerVolatileCells { get; set; }
+
+        public int SelectionLength
+        {
+            get { return _selections == null ? 0 : _selections.Length; }
+        }
+
+        public Reference GetSelection(int index)
+        {
+            return _selections[index];
+        }
     }
 }

@@ -1,9 +1,22 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
-using System;
-
 namespace GrapeCity.Spreadsheet.Drawing
 {
+    /// <summary>A drawing object as the worksheet's shape list hands it out.</summary>
     public partial interface IShape
     {
+        string Name { get; set; }
+
+        ShapeType Type { get; }
+
+        double Left { get; set; }
+
+        double Top { get; set; }
+
+        double Width { get; set; }
+
+        double Height { get; set; }
+
+        /// <summary>Removes the object from its worksheet.</summary>
+        void Delete();
     }
 }

@@ -3,7 +3,14 @@ using System;
 
 namespace GrapeCity.Spreadsheet.Drawing
 {
-    public partial class ShapeEventArgs
+    /// <summary>Tells which drawing object was added, removed or changed.</summary>
+    public partial class ShapeEventArgs : EventArgs
     {
+        public ShapeEventArgs(DrawingObject shape)
+        {
+            Shape = shape;
+        }
+
+        public DrawingObject Shape { get; }
     }
 }

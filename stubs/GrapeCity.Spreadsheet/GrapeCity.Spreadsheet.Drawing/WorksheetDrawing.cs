@@ -1,9 +1,166 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using GrapeCity.Drawing;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Charts;
 
 namespace GrapeCity.Spreadsheet.Drawing
 {
-    public partial class WorksheetDrawing
+    /// <summary>
+    /// The drawing layer of one worksheet: its shapes and chart frames, bottom to top. The view
+    /// derives from it to measure objects on screen.
+    /// </summary>
+    public partial class WorksheetDrawing : IShapes, IChartObjects
     {
+        private readonly List<DrawingObject> _objects = new List<DrawingObject>();
+        private int _chartNumber;
+
+        public WorksheetDrawing(Worksheet worksheet)
+        {
+            Worksheet = worksheet;
+        }
+
+        public Worksheet Worksheet { get; }
+
+        public int Count
+        {
+            get { return _objects.Count; }
+        }
+
+        public IShape this[int index]
+        {
+            get { return (IShape)_objects[index]; }
+        }
+
+        int IChartObjects.Count
+        {
+            get { return Charts().Count; }
+        }
+
+        ChartObject IChartObjects.this[int index]
+        {
+            get { return Charts()[index]; }
+        }
+
+        /// <summary>Whether any drawing object of the sheet is selected.</summary>
+        public bool ContainsSelectedDrawingObjects
+        {
+            get { return _objects.Exists(o => o.Selected); }
+        }
+
+        /// <summary>The selected drawing objects, the ones the user is working on.</summary>
+        public DrawingObject[] GetProcessingDrawingObjects()
+        {
+            return _objects.FindAll(o => o.Selected).ToArray();
+        }
+
+        public IShapeRange Range(DrawingObject[] drawingObjects)
+        {
+            return new ShapeRange(drawingObjects);
+        }
+
+        /// <summary>
+        /// Places a new chart. With fromSource its series are read from the sheet's cells in use;
+        /// otherwise it starts without series.
+        /// </summary>
+        public ChartObject AddChart(ChartType chartType, double left, double top, double width, double height, bool fromSource)
+        {
+            Reference source = fromSource ? UsedRange() : Reference.Empty;
+            ChartObject chart = CreateChart(source);
+            chart.Left = left;
+            chart.Top = top;
+            chart.Width = width;
+            chart.Height = height;
+            if (source.IsEmpty)
+            {
+                chart.ChartType = chartType;
+            }
+            else
+            {
+                chart.ReadSeries(RowCol.Undefined, chartType);
+            }
+            Add(new GraphicFrame(chart) { Name = chart.Name, Left = left, Top = top, Width = width, Height = height });
+            return chart;
+        }
+
+        public void Delete()
+        {
+            foreach (DrawingObject o in _objects)
+            {
+                o.Owner = null;
+            }
+            _objects.Clear();
+        }
+
+        /// <summary>A new chart named after the sheet's chart count ("Chart 1", "Chart 2", ...), not yet placed.</summary>
+        internal ChartObject CreateChart(Reference source)
+        {
+            _chartNumber++;
+            return new ChartObject(this, "Chart " + _chartNumber.ToString(CultureInfo.InvariantCulture), source);
+        }
+
+        internal void Add(DrawingObject drawingObject)
+        {
+            drawingObject.Owner = this;
+            _objects.Add(drawingObject);
+        }
+
+        internal void Remove(DrawingObject drawingObject)
+        {
+            if (_objects.Remove(drawingObject))
+            {
+                drawingObject.Owner = null;
+            }
+        }
+
+        /// <summary>The frame that holds the chart, or null when the chart is not on this sheet.</summary>
+        internal GraphicFrame FrameOf(ChartObject chart)
+        {
+            return (GraphicFrame)_objects.Find(o => o is GraphicFrame f && ReferenceEquals(f.GraphicObject, chart));
+        }
+
+        /// <summary>
+        /// Where an object is shown: its own place and size, in the drawing's units, when the
+        /// view does not measure it otherwise.
+        /// </summary>
+        public virtual Rectangle GetDisplayRectangle(IDrawingContext context, DrawingObject drawingObject)
+        {
+            return new Rectangle(drawingObject.Left, drawingObject.Top,
+                drawingObject.Left + drawingObject.Width, drawingObject.Top + drawingObject.Height);
+        }
+
+        /// <summary>Where an object is shown when painted into the given rectangle: the rectangle itself unless the view measures it.</summary>
+        public virtual Rectangle GetDisplayRectangle(IDrawingContext context, DrawingObject drawingObject, Rectangle paintingRectangle)
+        {
+            return paintingRectangle;
+        }
+
+        private List<ChartObject> Charts()
+        {
+            var charts = new List<ChartObject>();
+            foreach (DrawingObject o in _objects)
+            {
+                GraphicFrame frame = o as GraphicFrame;
+                if (frame != null && frame.GraphicObject is ChartObject chart)
+                {
+                    charts.Add(chart);
+                }
+            }
+            return charts;
+        }
+
+        /// <summary>The block from the first to the last cell that holds anything.</summary>
+        internal Reference UsedRange()
+        {
+            var used = Worksheet.Xl.RangeUsed();
+            if (used == null)
+            {
+                return Reference.Empty;
+            }
+            return new Reference(used.FirstRow().RowNumber() - 1, used.FirstColumn().ColumnNumber() - 1,
+                used.LastRow().RowNumber() - 1, used.LastColumn().ColumnNumber() - 1);
+        }
     }
 }

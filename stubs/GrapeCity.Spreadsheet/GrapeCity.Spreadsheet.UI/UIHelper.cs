@@ -1,9 +1,70 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
+using GrapeCity.Drawing;
+using GrapeCity.Spreadsheet.Charts;
 
 namespace GrapeCity.Spreadsheet.UI
 {
+    /// <summary>Helpers the chart dialogs use.</summary>
     public static partial class UIHelper
     {
+        /// <summary>The six accent colours of the default Office theme, in order.</summary>
+        private static readonly uint[] Accents = { 0xFF4472C4, 0xFFED7D31, 0xFFA5A5A5, 0xFFFFC000, 0xFF5B9BD5, 0xFF70AD47 };
+
+        /// <summary>
+        /// The fill and the line a series is shown with in the legend. Series take the theme's
+        /// accent colours in turn, the colour style shifting where the turn starts; line and
+        /// scatter-with-lines series have a line and no fill, the others a fill and no line.
+        /// </summary>
+        public static (Brush, Pen) GetLegendEntryColor(ISeries series)
+        {
+            Series s = (Series)series;
+            ChartObject chart = s.Owner;
+            int index = chart == null ? 0 : chart.SeriesList.IndexOf(s);
+            int shift = chart == null ? 0 : Math.Max(0, chart.ChartColor - 10);
+            Brush brush = new Brush(Accents[(index + shift) % Accents.Length]);
+            if (IsLine(s.ChartType))
+            {
+                return (Brush.Empty, new Pen(brush, 2.25));
+            }
+            return (brush, null);
+        }
+
+        /// <summary>Sets, in the per-series settings, the type and axis of the given series of a combo chart.</summary>
+        public static void UpdateComboChartData(ChartCommand.SeriesChartTypeData[] settings, ISeries series, ChartType chartType, bool isSecondaryAxis)
+        {
+            Series s = (Series)series;
+            int index = s.Owner == null ? -1 : s.Owner.SeriesList.IndexOf(s);
+            foreach (ChartCommand.SeriesChartTypeData data in settings)
+            {
+                if (data.SeriesIndex == index)
+                {
+                    data.Type = chartType;
+                    data.IsSecondaryAxis = isSecondaryAxis;
+                }
+            }
+        }
+
+        private static bool IsLine(ChartType type)
+        {
+            switch (type)
+            {
+                case ChartType.Line:
+                case ChartType.LineStacked:
+                case ChartType.LineStacked100:
+                case ChartType.LineMarkers:
+                case ChartType.LineMarkersStacked:
+                case ChartType.LineMarkersStacked100:
+                case ChartType.XYScatterLines:
+                case ChartType.XYScatterLinesNoMarkers:
+                case ChartType.XYScatterSmooth:
+                case ChartType.XYScatterSmoothNoMarkers:
+                case ChartType.Radar:
+                case ChartType.RadarMarkers:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
 }

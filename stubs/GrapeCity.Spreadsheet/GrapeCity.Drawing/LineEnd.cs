@@ -1,0 +1,13 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+namespace GrapeCity.Drawing
+{
+    /// <summary>What a line ends in, and how big that end is.</summary>
+    public partial struct LineEnd
+    {
+        public ArrowheadStyle Type { get; set; }
+
+        public ArrowheadWidth Width { get; set; }
+
+        public ArrowheadLength Length { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+using System;
+
+namespace GrapeCity.Spreadsheet.Charts
+{
+    /// <summary>Which axis of a chart.</summary>
+    public enum AxisType
+    {
+        Category,
+        Value,
+        Series,
+        Depth
+    }
+}

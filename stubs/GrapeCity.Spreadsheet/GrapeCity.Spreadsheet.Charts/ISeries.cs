@@ -1,0 +1,19 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+namespace GrapeCity.Spreadsheet.Charts
+{
+    /// <summary>One series of a chart: a row or column of its source.</summary>
+    public partial interface ISeries
+    {
+        string Name { get; }
+
+        ChartType ChartType { get; set; }
+
+        AxisGroup AxisGroup { get; set; }
+
+        bool Visible { get; }
+
+        Points Points { get; }
+
+        DataLabels DataLabels { get; }
+    }
+}

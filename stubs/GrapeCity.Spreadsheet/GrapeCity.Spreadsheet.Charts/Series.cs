@@ -1,0 +1,44 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+namespace GrapeCity.Spreadsheet.Charts
+{
+    /// <summary>A series of a chart object.</summary>
+    public partial class Series : ISeries
+    {
+        internal Series(string name, ChartType chartType, int pointCount)
+        {
+            Name = name;
+            ChartType = chartType;
+            Points = new Points(pointCount);
+            DataLabels = new DataLabels();
+            Visible = true;
+        }
+
+        public string Name { get; }
+
+        /// <summary>The chart the series belongs to.</summary>
+        internal ChartObject Owner { get; set; }
+
+        public ChartType ChartType { get; set; }
+
+        public AxisGroup AxisGroup { get; set; }
+
+        /// <summary>False when the series' cells are hidden and the chart leaves them out.</summary>
+        public bool Visible { get; internal set; }
+
+        public Points Points { get; private set; }
+
+        public DataLabels DataLabels { get; private set; }
+
+        internal ErrorBarType ErrorBarType { get; set; }
+
+        /// <summary>The size of the error bars: a percentage, or a number of standard deviations.</summary>
+        internal int ErrorBarAmount { get; set; }
+
+        internal Series Clone()
+        {
+            Series copy = (Series)MemberwiseClone();
+            copy.DataLabels = DataLabels.Clone();
+            return copy;
+        }
+    }
+}

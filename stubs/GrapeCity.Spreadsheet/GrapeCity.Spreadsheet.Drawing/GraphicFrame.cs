@@ -1,0 +1,27 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+namespace GrapeCity.Spreadsheet.Drawing
+{
+    /// <summary>A frame on the sheet that holds a graphic object such as a chart.</summary>
+    public partial class GraphicFrame : DrawingObject, IShape
+    {
+        public GraphicFrame(object graphicObject)
+        {
+            GraphicObject = graphicObject;
+        }
+
+        public override ShapeType Type
+        {
+            get { return ShapeType.GraphicFrame; }
+        }
+
+        public object GraphicObject { get; }
+
+        public void Delete()
+        {
+            if (Owner != null)
+            {
+                Owner.Remove(this);
+            }
+        }
+    }
+}

@@ -1,0 +1,193 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.ComponentModel;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
+using GrapeCity.Spreadsheet.Drawing;
+
+namespace GrapeCity.Spreadsheet.UI
+{
+    /// <summary>
+    /// The view side of a workbook set: the engine tells it what changed (data, visibility, shapes,
+    /// the active sheet, executed commands) and the view overrides what it needs. Data changes
+    /// made while the set is updating are held back and handed on, one by one, when it ends;
+    /// RemainedDataChangedCount says how many are still to come.
+    /// </summary>
+    public abstract partial class UIManager
+    {
+        private readonly List<Tuple<IWorksheet, Reference, ActionCategory>> _pendingDataChanges =
+            new List<Tuple<IWorksheet, Reference, ActionCategory>>();
+
+        protected UIManager()
+        {
+        }
+
+        public WorkbookSet WorkbookSet { get; internal set; }
+
+        /// <summary>How many held-back data changes are still to be handed on after the current one.</summary>
+        protected int RemainedDataChangedCount { get; private set; }
+
+        /// <summary>Tells the view that the active sheet changed, so it redraws everything.</summary>
+        public void SheetActivateChanged()
+        {
+            Invalidate(null, -1, -1, -1, -1, ActionCategory.InvalidateAll);
+        }
+
+        /// <summary>Reports a change of cell data; while the set is updating it is held back.</summary>
+        internal void DataChanged(IWorksheet worksheet, int row, int column, int row2, int column2, ActionCategory category)
+        {
+            if (WorkbookSet != null && WorkbookSet.IsUpdating)
+            {
+                _pendingDataChanges.Add(Tuple.Create(worksheet, new Reference(row, column, row2, column2), category));
+                return;
+            }
+            RemainedDataChangedCount = 0;
+            OnDataChanged(worksheet, row, column, row2, column2, category);
+        }
+
+        /// <summary>Hands on the data changes held back while the set was updating.</summary>
+        internal void FlushDataChanges()
+        {
+            List<Tuple<IWorksheet, Reference, ActionCategory>> pending =
+                new List<Tuple<IWorksheet, Reference, ActionCategory>>(_pendingDataChanges);
+            _pendingDataChanges.Clear();
+            for (int i = 0; i < pending.Count; i++)
+            {
+                RemainedDataChangedCount = pending.Count - i - 1;
+                Reference r = pending[i].Item2;
+                OnDataChanged(pending[i].Item1, r.Row, r.Column, r.Row2, r.Column2, pending[i].Item3);
+            }
+            RemainedDataChangedCount = 0;
+        }
+
+        internal void ExecutedCommand(ref CommandResult result)
+        {
+            OnExecutedCommand(ref result);
+        }
+
+        internal bool ActivatingSheet(ISheet sheet)
+        {
+            return BeforeActivateSheet(sheet);
+        }
+
+        internal void SheetActivated(ISheet sheet)
+        {
+            AfterActivateSheet(sheet);
+        }
+
+        internal void ShapeChanged(IWorksheet worksheet, ShapeEventArgs e)
+        {
+            OnShapeChanged(worksheet, e);
+        }
+
+        /// <summary>Called when the view is to wake up and redraw after being idle.</summary>
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void OnShapeChanged(IWorksheet worksheet, ShapeEventArgs e)
+        {
+        }
+
+        protected virtual void OnCircularChanged(bool detected)
+        {
+        }
+
+        protected virtual void OnDataChanged(IWorksheet worksheet, int row, int column)
+        {
+            OnDataChanged(worksheet, row, column, row, column, ActionCategory.Data);
+        }
+
+        protected virtual void OnDataChanged(IWorksheet worksheet, int row, int column, int row2, int column2, ActionCategory invalidateCategory = ActionCategory.None)
+        {
+            Invalidate(worksheet, row, column, row2, column2, invalidateCategory);
+        }
+
+        protected virtual void OnColumnVisibilityChanged(IWorksheet worksheet, int column, int column2)
+        {
+        }
+
+        protected virtual void OnRowVisibilityChanged(IWorksheet worksheet, int row, int row2, bool fireEvent)
+        {
+        }
+
+        /// <summary>Asked before another sheet becomes active; false keeps the current one.</summary>
+        protected virtual bool BeforeActivateSheet(ISheet worksheet)
+        {
+            return true;
+        }
+
+        protected virtual void AfterActivateSheet(ISheet worksheet)
+        {
+        }
+
+        protected virtual void OnActiveCellChanged(IWorksheet worksheet, int row, int column)
+        {
+        }
+
+        /// <summary>Asks the view to redraw the cells given; -1 stands for every row or column.</summary>
+        protected virtual void Invalidate(IWorksheet changedWorksheet, int row, int column, int row2, int column2, ActionCategory category = ActionCategory.None, object context = null)
+        {
+        }
+
+        /// <summary>Asks the view to redraw one drawing object, or all of a sheet's when it is null.</summary>
+        protected virtual void Invalidate(Worksheet worksheet, DrawingObject shape)
+        {
+        }
+
+        protected virtual void OnExecutedCommand(ref CommandResult result)
+        {
+        }
+
+        /// <summary>Marks the cells that fail data validation; false when the view cannot show them.</summary>
+        protected virtual bool CircleInvalid(IWorksheet worksheet, CellReference[] invalidCells)
+        {
+            return false;
+        }
+
+        /// <summary>Whether the object can be bound as a data source.</summary>
+        protected virtual bool ResolveDataSource(object source)
+        {
+            return source is IList || source is IListSource || source is IEnumerable;
+        }
+
+        /// <summary>The rows of a data source as a list, or null when it has none.</summary>
+        protected virtual IList GetSourceCollectionList(object source)
+        {
+            IListSource listSource = source as IListSource;
+            if (listSource != null)
+            {
+                return listSource.GetList();
+            }
+            return source as IList;
+        }
+
+        /// <summary>Adds a new item to the sheet's data source; false when the source cannot grow.</summary>
+        protected virtual bool AddNewItem(Worksheet worksheet, out object newItem)
+        {
+            newItem = null;
+            return false;
+        }
+
+        /// <summary>Reads the pixel size of a picture; false when the data is not a picture the view can read.</summary>
+        protected virtual bool ResolveImageData(IMedia media, out int width, out int height)
+        {
+            width = 0;
+            height = 0;
+            return false;
+        }
+
+        /// <summary>Opens a picture file by its path; null when there is no such file.</summary>
+        protected virtual Stream ResolveImageData(string path)
+        {
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            {
+                return null;
+            }
+            return File.OpenRead(path);
+        }
+    }
+}
