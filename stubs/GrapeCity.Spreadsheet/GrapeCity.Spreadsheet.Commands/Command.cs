@@ -12,7 +12,11 @@ namespace GrapeCity.Spreadsheet.Commands
         protected Command(Worksheet worksheet)
         {
             Worksheet = worksheet;
+            UndoSupport = UndoSupport.Full;
         }
+
+        /// <summary>Whether the command manager keeps the command for undo.</summary>
+        public UndoSupport UndoSupport { get; set; }
 
         /// <summary>The sheet the command works on; a command made without one works on the active sheet of the workbook it is run for.</summary>
         public Worksheet Worksheet { get; internal set; }
@@ -23,14 +27,34 @@ namespace GrapeCity.Spreadsheet.Commands
             return (Command)MemberwiseClone();
         }
 
-        /// <summary>Runs the command; on the first run (not a redo) the undo state is saved first.</summary>
-        internal CommandResult Execute(bool redo)
+        /// <summary>
+        /// Checks, without changing anything, whether the command can run now; when it can and
+        /// keeps undo, it also saves what undo puts back.
+        /// </summary>
+        public CommandResult BeforeExecute()
         {
-            if (!redo)
+            CommandResult result = CanExecuteCore();
+            if (result.Success && UndoSupport != UndoSupport.None)
             {
                 SaveUndoStateCore();
             }
-            CommandResult result = default(CommandResult);
+            return result;
+        }
+
+        /// <summary>Whether the command can run now; a refusal may carry its reason in CustomData.</summary>
+        protected virtual CommandResult CanExecuteCore()
+        {
+            return new CommandResult(true, CommandActions.None, Worksheet, null);
+        }
+
+        /// <summary>Runs the command; on the first run (not a redo) the undo state is saved first.</summary>
+        internal CommandResult Execute(bool redo)
+        {
+            CommandResult result = redo ? new CommandResult(true, CommandActions.None, Worksheet, null) : BeforeExecute();
+            if (!result.Success)
+            {
+                return result;
+            }
             ExecuteCore(ref result, redo);
             return result;
         }

@@ -33,7 +33,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 command.Worksheet = book.ActiveSheet;
             }
             CommandResult result = command.Execute(false);
-            if (result.Success)
+            if (result.Success && command.UndoSupport != UndoSupport.None)
             {
                 _undo.Push(command.Clone());
                 _redo.Clear();

@@ -32,6 +32,9 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public bool Success { get; }
 
+        /// <summary>Anything more the command reports, such as the message of a refusal.</summary>
+        public object CustomData { get; set; }
+
         public CommandActions CommandAction { get; }
 
         public IWorksheet Worksheet { get; }

@@ -18,9 +18,9 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         public void Delete()
         {
-            if (Owner != null)
+            if (WorksheetDrawing != null)
             {
-                Owner.Remove(this);
+                WorksheetDrawing.Remove(this);
             }
         }
     }

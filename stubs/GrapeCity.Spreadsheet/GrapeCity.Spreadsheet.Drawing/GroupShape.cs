@@ -16,7 +16,7 @@ namespace GrapeCity.Spreadsheet.Drawing
         public void AddChild(DrawingObject child)
         {
             child.Parent = this;
-            child.Owner = Owner;
+            child.WorksheetDrawing = WorksheetDrawing;
             _children.Add(child);
         }
 

@@ -6,11 +6,14 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>Tells which drawing object was added, removed or changed.</summary>
     public partial class ShapeEventArgs : EventArgs
     {
-        public ShapeEventArgs(DrawingObject shape)
+        public ShapeEventArgs(DrawingObject shape, ShapeChangeType type)
         {
             Shape = shape;
+            Type = type;
         }
 
         public DrawingObject Shape { get; }
+
+        public ShapeChangeType Type { get; }
     }
 }

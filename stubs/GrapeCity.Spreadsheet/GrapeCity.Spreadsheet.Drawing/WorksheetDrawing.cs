@@ -87,11 +87,10 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         public void Delete()
         {
-            foreach (DrawingObject o in _objects)
+            foreach (DrawingObject o in _objects.ToArray())
             {
-                o.Owner = null;
+                Remove(o);
             }
-            _objects.Clear();
         }
 
         /// <summary>A new chart named after the sheet's chart count ("Chart 1", "Chart 2", ...), not yet placed.</summary>
@@ -103,15 +102,27 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         internal void Add(DrawingObject drawingObject)
         {
-            drawingObject.Owner = this;
+            drawingObject.WorksheetDrawing = this;
             _objects.Add(drawingObject);
+            Changed(drawingObject, ShapeChangeType.Insert);
         }
 
         internal void Remove(DrawingObject drawingObject)
         {
             if (_objects.Remove(drawingObject))
             {
-                drawingObject.Owner = null;
+                drawingObject.WorksheetDrawing = null;
+                Changed(drawingObject, ShapeChangeType.Delete);
+            }
+        }
+
+        /// <summary>Tells the workbook set's view that an object was added or removed.</summary>
+        private void Changed(DrawingObject drawingObject, ShapeChangeType type)
+        {
+            UI.UIManager uiManager = Worksheet.WorkbookSet == null ? null : Worksheet.WorkbookSet.UIManager;
+            if (uiManager != null)
+            {
+                uiManager.ShapeChanged(Worksheet, new ShapeEventArgs(drawingObject, type));
             }
         }
 
