@@ -1,9 +1,23 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+using GrapeCity.Spreadsheet;
+
 namespace GrapeCity.Drawing
 {
-    /// <summary>A surface shapes are drawn on; it measures what a visual shape covers.</summary>
+    /// <summary>A surface shapes are drawn on, as the view provides it.</summary>
     public partial interface IDrawingContext
     {
+        /// <summary>The workbook being drawn.</summary>
+        IWorkbook Workbook { get; }
+
+        /// <summary>The zoom factor of the view (1 is 100 %).</summary>
+        double ZoomScale { get; }
+
+        /// <summary>Horizontal dots per inch of the surface.</summary>
+        double DpiX { get; }
+
+        /// <summary>The zoom factor times the surface's scale against 96 dpi.</summary>
+        double ZoomScaleIncludeDpi();
+
         /// <summary>The rectangle the shape covers, relative to its own origin.</summary>
         Rectangle MeasureVisualShape(IVisualShape visualShape);
     }

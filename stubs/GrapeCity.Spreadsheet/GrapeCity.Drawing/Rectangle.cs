@@ -78,12 +78,13 @@ namespace GrapeCity.Drawing
             }
         }
 
-        public void Offset(double dx, double dy)
+        /// <summary>Moves the rectangle by the point's coordinates.</summary>
+        public void Offset(Point offset)
         {
-            Left += dx;
-            Right += dx;
-            Top += dy;
-            Bottom += dy;
+            Left += offset.X;
+            Right += offset.X;
+            Top += offset.Y;
+            Bottom += offset.Y;
         }
     }
 }

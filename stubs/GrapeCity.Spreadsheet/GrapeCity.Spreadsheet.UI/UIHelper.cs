@@ -45,6 +45,52 @@ namespace GrapeCity.Spreadsheet.UI
             }
         }
 
+        /// <summary>
+        /// Whether a chart of the type can show that many series: the stock charts need exactly
+        /// their price series (high-low-close 3, open-high-low-close and volume-high-low-close 4,
+        /// volume-open-high-low-close 5); other types take any number.
+        /// </summary>
+        public static bool IsCompatibleSeriesCount(ChartType chartType, int count)
+        {
+            switch (chartType)
+            {
+                case ChartType.StockHLC:
+                    return count == 3;
+                case ChartType.StockOHLC:
+                case ChartType.StockVHLC:
+                    return count == 4;
+                case ChartType.StockVOHLC:
+                    return count == 5;
+                default:
+                    return true;
+            }
+        }
+
+        /// <summary>The name of the known web colour nearest to the colour (by distance in red, green and blue).</summary>
+        public static string GetClosestColorName(System.Drawing.Color color)
+        {
+            string best = string.Empty;
+            double bestDistance = double.MaxValue;
+            foreach (System.Drawing.KnownColor known in Enum.GetValues(typeof(System.Drawing.KnownColor)))
+            {
+                System.Drawing.Color candidate = System.Drawing.Color.FromKnownColor(known);
+                if (candidate.IsSystemColor || candidate.A < 255)
+                {
+                    continue;
+                }
+                double dr = candidate.R - color.R;
+                double dg = candidate.G - color.G;
+                double db = candidate.B - color.B;
+                double distance = dr * dr + dg * dg + db * db;
+                if (distance < bestDistance)
+                {
+                    bestDistance = distance;
+                    best = candidate.Name;
+                }
+            }
+            return best;
+        }
+
         private static bool IsLine(ChartType type)
         {
             switch (type)

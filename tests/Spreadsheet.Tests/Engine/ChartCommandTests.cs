@@ -1,0 +1,54 @@
+using GrapeCity.Drawing;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Charts;
+using Xunit;
+
+namespace Spreadsheet.Tests.Engine
+{
+    public class ChartCommandTests
+    {
+        [Fact]
+        public void AddChangeAndUndoGoThroughTheCommandManager()
+        {
+            Workbook book = EngineFiles.Open(EngineFiles.EventBudgetPath);
+            Worksheet sheet = book.ActiveSheet;
+            var manager = book.WorkbookSet.CommandManager;
+
+            Assert.True(manager.Execute(ChartCommand.AddChart(-1, ChartType.Pie, new Rectangle(0, 0, 300, 200)), book).Success);
+            Assert.Equal(1, sheet.ChartObjects.Count);
+            IChart chart = sheet.ChartObjects[0].Chart;
+            Assert.Equal(ChartType.Pie, chart.ChartType);
+            Assert.True(chart.Series.Count > 0);
+            Assert.Equal(0, chart.Axes.Count);
+
+            manager.Execute(ChartCommand.ChangeChartType(chart, ChartType.ColumnClustered), book);
+            Assert.Equal(ChartType.ColumnClustered, chart.ChartType);
+            Assert.NotNull(chart.Axes[AxisType.Value]);
+
+            manager.Undo();
+            Assert.Equal(ChartType.Pie, chart.ChartType);
+            manager.Undo();
+            Assert.Equal(0, sheet.ChartObjects.Count);
+            manager.Redo();
+            Assert.Equal(1, sheet.ChartObjects.Count);
+        }
+
+        [Fact]
+        public void SecondarySeriesMakeACombo()
+        {
+            Workbook book = EngineFiles.Open(EngineFiles.EventBudgetPath);
+            var manager = book.WorkbookSet.CommandManager;
+            manager.Execute(ChartCommand.AddChart(-1, ChartType.ColumnClustered, new Rectangle(0, 0, 300, 200), RowCol.Row), book);
+            IChart chart = book.ActiveSheet.ChartObjects[0].Chart;
+            Assert.True(chart.Series.Count > 1);
+
+            var data = new ChartCommand.SeriesChartTypeData { SeriesIndex = 1, Type = ChartType.Line, IsSecondaryAxis = true };
+            manager.Execute(ChartCommand.ChangeChartType(chart, new[] { data }), book);
+
+            Assert.Equal(ChartType.Combo, chart.ChartType);
+            Assert.Equal(AxisGroup.Secondary, chart.Series[1].AxisGroup);
+            Assert.NotNull(chart.Axes[AxisType.Value, AxisGroup.Secondary]);
+            Assert.Equal(2, chart.ChartGroups.Count);
+        }
+    }
+}
