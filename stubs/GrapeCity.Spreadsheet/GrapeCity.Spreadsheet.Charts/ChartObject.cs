@@ -138,6 +138,13 @@ namespace GrapeCity.Spreadsheet.Charts
             get { return HasDepthAxis(ChartType) || Is3DWithAxes(ChartType); }
         }
 
+        /// <summary>The element the user picked in the chart; null when none is.</summary>
+        public ChartHitTestResult SelectedElement { get; set; }
+
+        public bool RightAngleAxes { get; set; } = true;
+
+        public int Perspective { get; set; } = 30;
+
         /// <summary>Whether series lines, drop lines and high-low lines are drawn.</summary>
         internal bool[] Lines { get; set; } = new bool[3];
 

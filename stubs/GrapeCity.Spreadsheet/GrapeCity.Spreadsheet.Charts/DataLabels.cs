@@ -37,7 +37,7 @@ namespace GrapeCity.Spreadsheet.Charts
             DataLabels copy = new DataLabels { Position = Position, Visible = Visible, Shape = Shape };
             foreach (var pair in _points)
             {
-                copy._points.Add(pair.Key, new DataLabel(copy) { OwnPosition = pair.Value.OwnPosition });
+                copy._points.Add(pair.Key, new DataLabel(copy) { OwnPosition = pair.Value.OwnPosition, OwnVisible = pair.Value.OwnVisible });
             }
             return copy;
         }
@@ -54,6 +54,14 @@ namespace GrapeCity.Spreadsheet.Charts
         }
 
         internal DataLabelPosition? OwnPosition { get; set; }
+
+        internal bool? OwnVisible { get; set; }
+
+        /// <summary>Whether this point's label is shown: its own setting, else the series'.</summary>
+        internal bool Visible
+        {
+            get { return OwnVisible ?? _owner.Visible; }
+        }
 
         public DataLabelPosition Position
         {

@@ -28,5 +28,11 @@ namespace GrapeCity.Spreadsheet.Charts
 
         /// <summary>Whether the chart is 3-D with axes, so its axes can be kept at right angles.</summary>
         bool RightAngleAxesAvailable { get; }
+
+        /// <summary>Whether a 3-D chart keeps its axes at right angles, without perspective.</summary>
+        bool RightAngleAxes { get; set; }
+
+        /// <summary>The perspective of a 3-D chart in degrees of field of view (0 to 100).</summary>
+        int Perspective { get; set; }
     }
 }

@@ -15,5 +15,8 @@ namespace GrapeCity.Spreadsheet.Charts
         Points Points { get; }
 
         DataLabels DataLabels { get; }
+
+        /// <summary>Whether the series' data labels are shown.</summary>
+        bool ShowDataLabels { get; }
     }
 }

@@ -4,11 +4,19 @@ namespace GrapeCity.Spreadsheet.Charts
     /// <summary>The data points of a series, one for each category.</summary>
     public partial class Points
     {
-        internal Points(int count)
+        private readonly Series _series;
+
+        internal Points(Series series, int count)
         {
+            _series = series;
             Count = count;
         }
 
         public int Count { get; }
+
+        public ChartPoint this[int index]
+        {
+            get { return new ChartPoint(_series, index); }
+        }
     }
 }

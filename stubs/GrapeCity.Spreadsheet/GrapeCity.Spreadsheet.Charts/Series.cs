@@ -8,7 +8,7 @@ namespace GrapeCity.Spreadsheet.Charts
         {
             Name = name;
             ChartType = chartType;
-            Points = new Points(pointCount);
+            Points = new Points(this, pointCount);
             DataLabels = new DataLabels();
             Visible = true;
         }
@@ -28,6 +28,11 @@ namespace GrapeCity.Spreadsheet.Charts
         public Points Points { get; private set; }
 
         public DataLabels DataLabels { get; private set; }
+
+        public bool ShowDataLabels
+        {
+            get { return DataLabels.Visible; }
+        }
 
         internal ErrorBarType ErrorBarType { get; set; }
 

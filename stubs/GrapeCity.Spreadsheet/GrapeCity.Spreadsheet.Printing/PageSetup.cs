@@ -1,65 +1,198 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+using System;
+using System.Linq;
+using ClosedXML.Excel;
+
 namespace GrapeCity.Spreadsheet.Printing
 {
     /// <summary>
-    /// A worksheet's page setup. It starts with the values a new Excel sheet has: letter paper,
-    /// portrait, 100 %, normal margins (0.7 in left and right, 0.75 in top and bottom, 0.3 in for
-    /// header and footer).
+    /// A worksheet's page setup, kept in the sheet's file model so that it is saved and opened
+    /// with the workbook. Fitting to pages keeps the page counts asked for while it is off.
     /// </summary>
     public partial class PageSetup : IPageSetup
     {
-        public PageSetup()
+        private readonly IXLPageSetup _xl;
+        private int _pagesWide;
+        private int _pagesTall;
+
+        internal PageSetup(IXLPageSetup xl)
         {
-            LeftMargin = 0.7;
-            RightMargin = 0.7;
-            TopMargin = 0.75;
-            BottomMargin = 0.75;
-            HeaderMargin = 0.3;
-            FooterMargin = 0.3;
-            Orientation = PageOrientation.Portrait;
-            PaperSize = PaperSize.Letter;
-            Zoom = 100;
-            FitToPagesWide = 1;
-            FitToPagesTall = 1;
+            _xl = xl;
+            _pagesWide = xl.PagesWide > 0 ? xl.PagesWide : 1;
+            _pagesTall = xl.PagesTall > 0 ? xl.PagesTall : 1;
         }
 
-        public double LeftMargin { get; set; }
+        public double LeftMargin
+        {
+            get { return _xl.Margins.Left; }
+            set { _xl.Margins.Left = value; }
+        }
 
-        public double RightMargin { get; set; }
+        public double RightMargin
+        {
+            get { return _xl.Margins.Right; }
+            set { _xl.Margins.Right = value; }
+        }
 
-        public double TopMargin { get; set; }
+        public double TopMargin
+        {
+            get { return _xl.Margins.Top; }
+            set { _xl.Margins.Top = value; }
+        }
 
-        public double BottomMargin { get; set; }
+        public double BottomMargin
+        {
+            get { return _xl.Margins.Bottom; }
+            set { _xl.Margins.Bottom = value; }
+        }
 
-        public double HeaderMargin { get; set; }
+        public double HeaderMargin
+        {
+            get { return _xl.Margins.Header; }
+            set { _xl.Margins.Header = value; }
+        }
 
-        public double FooterMargin { get; set; }
+        public double FooterMargin
+        {
+            get { return _xl.Margins.Footer; }
+            set { _xl.Margins.Footer = value; }
+        }
 
-        public PageOrientation Orientation { get; set; }
+        /// <summary>The file knows portrait and landscape only; reverse portrait is printed as portrait.</summary>
+        public PageOrientation Orientation
+        {
+            get { return _xl.PageOrientation == XLPageOrientation.Landscape ? PageOrientation.Landscape : PageOrientation.Portrait; }
+            set { _xl.PageOrientation = value == PageOrientation.Landscape ? XLPageOrientation.Landscape : XLPageOrientation.Portrait; }
+        }
 
-        public PaperSize PaperSize { get; set; }
+        /// <summary>The file numbers paper sizes as the printer drivers do, as PaperKind does.</summary>
+        public PaperSize PaperSize
+        {
+            get { return new PaperSize((PaperKind)(int)_xl.PaperSize); }
+            set { _xl.PaperSize = (XLPaperSize)(int)value.Kind; }
+        }
 
-        /// <summary>Print scale in percent.</summary>
-        public int Zoom { get; set; }
+        public int Zoom
+        {
+            get { return _xl.Scale; }
+            set { _xl.Scale = value; }
+        }
 
-        public bool FitToPages { get; set; }
+        public bool FitToPages
+        {
+            get { return _xl.PagesWide > 0 || _xl.PagesTall > 0; }
+            set
+            {
+                _xl.PagesWide = value ? _pagesWide : 0;
+                _xl.PagesTall = value ? _pagesTall : 0;
+            }
+        }
 
-        /// <summary>0 leaves the width free; only the height is fitted then.</summary>
-        public int FitToPagesWide { get; set; }
+        public int FitToPagesWide
+        {
+            get { return _pagesWide; }
+            set
+            {
+                _pagesWide = value;
+                if (FitToPages)
+                {
+                    _xl.PagesWide = value;
+                }
+            }
+        }
 
-        /// <summary>0 leaves the height free; only the width is fitted then.</summary>
-        public int FitToPagesTall { get; set; }
+        public int FitToPagesTall
+        {
+            get { return _pagesTall; }
+            set
+            {
+                _pagesTall = value;
+                if (FitToPages)
+                {
+                    _xl.PagesTall = value;
+                }
+            }
+        }
 
-        public string PrintArea { get; set; }
+        /// <summary>The print areas as A1 references joined by commas; null or empty prints the used range.</summary>
+        public string PrintArea
+        {
+            get
+            {
+                string areas = string.Join(",", _xl.PrintAreas.Select(r => r.RangeAddress.ToStringRelative()));
+                return areas.Length == 0 ? null : areas;
+            }
+            set
+            {
+                _xl.PrintAreas.Clear();
+                if (!string.IsNullOrEmpty(value))
+                {
+                    foreach (string area in value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        _xl.PrintAreas.Add(area.Trim());
+                    }
+                }
+            }
+        }
 
-        public bool PrintGridlines { get; set; }
+        public bool PrintGridlines
+        {
+            get { return _xl.ShowGridlines; }
+            set { _xl.ShowGridlines = value; }
+        }
 
-        public bool PrintHeadings { get; set; }
+        public bool PrintHeadings
+        {
+            get { return _xl.ShowRowAndColumnHeadings; }
+            set { _xl.ShowRowAndColumnHeadings = value; }
+        }
 
-        public bool BlackAndWhite { get; set; }
+        public bool BlackAndWhite
+        {
+            get { return _xl.BlackAndWhite; }
+            set { _xl.BlackAndWhite = value; }
+        }
 
-        public bool Draft { get; set; }
+        public bool Draft
+        {
+            get { return _xl.DraftQuality; }
+            set { _xl.DraftQuality = value; }
+        }
 
-        public PrintErrors PrintErrors { get; set; }
+        public PrintErrors PrintErrors
+        {
+            get
+            {
+                switch (_xl.PrintErrorValue)
+                {
+                    case XLPrintErrorValues.Blank:
+                        return PrintErrors.Blank;
+                    case XLPrintErrorValues.Dash:
+                        return PrintErrors.Dash;
+                    case XLPrintErrorValues.NA:
+                        return PrintErrors.NA;
+                    default:
+                        return PrintErrors.Displayed;
+                }
+            }
+            set
+            {
+                switch (value)
+                {
+                    case PrintErrors.Blank:
+                        _xl.PrintErrorValue = XLPrintErrorValues.Blank;
+                        break;
+                    case PrintErrors.Dash:
+                        _xl.PrintErrorValue = XLPrintErrorValues.Dash;
+                        break;
+                    case PrintErrors.NA:
+                        _xl.PrintErrorValue = XLPrintErrorValues.NA;
+                        break;
+                    default:
+                        _xl.PrintErrorValue = XLPrintErrorValues.Displayed;
+                        break;
+                }
+            }
+        }
     }
 }

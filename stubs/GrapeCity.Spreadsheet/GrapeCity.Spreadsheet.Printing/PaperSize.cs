@@ -6,8 +6,6 @@ namespace GrapeCity.Spreadsheet.Printing
     /// <summary>A paper size a page setup can print on; two sizes are equal when they are of the same kind.</summary>
     public sealed partial class PaperSize : IEquatable<PaperSize>
     {
-        internal static readonly PaperSize Letter = new PaperSize(PaperKind.Size1);
-
         internal PaperSize(PaperKind kind)
         {
             Kind = kind;

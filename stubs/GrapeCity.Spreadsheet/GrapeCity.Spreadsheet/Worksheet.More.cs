@@ -25,7 +25,7 @@ namespace GrapeCity.Spreadsheet
 
         public IPageSetup PageSetup
         {
-            get { return _pageSetup ?? (_pageSetup = new PageSetup()); }
+            get { return _pageSetup ?? (_pageSetup = new PageSetup(Xl.PageSetup)); }
         }
 
         private WorksheetDrawing Drawing

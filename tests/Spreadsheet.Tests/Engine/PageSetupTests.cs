@@ -1,0 +1,42 @@
+using System.IO;
+using GrapeCity.Spreadsheet.IO;
+using GrapeCity.Spreadsheet.Printing;
+using Xunit;
+
+namespace Spreadsheet.Tests.Engine
+{
+    public class PageSetupTests
+    {
+        [Fact]
+        public void PageSetupIsSavedAndOpenedAgain()
+        {
+            var book = EngineFiles.Open(EngineFiles.EventBudgetPath);
+            IPageSetup setup = book.ActiveSheet.PageSetup;
+            setup.Orientation = PageOrientation.Landscape;
+            setup.LeftMargin = 1.25;
+            setup.FitToPagesWide = 2;
+            setup.FitToPagesTall = 0;
+            setup.FitToPages = true;
+            setup.PrintErrors = PrintErrors.Dash;
+            setup.PrintArea = "A1:C12";
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
+            try
+            {
+                Assert.True(book.SaveAs(path, FileFormat.OpenXml));
+                IPageSetup reopened = EngineFiles.Open(path).ActiveSheet.PageSetup;
+
+                Assert.Equal(PageOrientation.Landscape, reopened.Orientation);
+                Assert.Equal(1.25, reopened.LeftMargin, 6);
+                Assert.True(reopened.FitToPages);
+                Assert.Equal(2, reopened.FitToPagesWide);
+                Assert.Equal(PrintErrors.Dash, reopened.PrintErrors);
+                Assert.Equal("A1:C12", reopened.PrintArea);
+                Assert.Equal(setup.PaperSize, reopened.PaperSize);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
