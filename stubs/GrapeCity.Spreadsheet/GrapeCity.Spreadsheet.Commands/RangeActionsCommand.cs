@@ -1,9 +1,0 @@
-// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
-using System;
-
-namespace GrapeCity.Spreadsheet.Commands
-{
-    public partial class RangeActionsCommand
-    {
-    }
-}
