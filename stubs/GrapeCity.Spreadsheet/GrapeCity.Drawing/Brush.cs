@@ -6,6 +6,9 @@ namespace GrapeCity.Drawing
     {
         public static readonly Brush Empty = new Brush(0);
 
+        /// <summary>Stands for "the fill of the group the shape is in", not a paint of its own.</summary>
+        public static readonly Brush Group = new Brush(0);
+
         public Brush(uint argb)
         {
             Argb = argb;

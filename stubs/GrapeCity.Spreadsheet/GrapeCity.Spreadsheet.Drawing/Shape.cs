@@ -8,6 +8,10 @@ namespace GrapeCity.Spreadsheet.Drawing
         {
             ShowSelection = true;
             ShowRotation = true;
+            ShowAdjustHandles = true;
+            Selectable = true;
+            AdjustHandles = new System.Collections.Generic.List<AdjustHandle>();
+            ConnectionSites = new System.Collections.Generic.List<ConnectionSite>();
         }
 
         public override ShapeType Type
@@ -20,6 +24,33 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         /// <summary>Whether the selected shape shows its rotation handle.</summary>
         public bool ShowRotation { get; set; }
+
+        /// <summary>Whether the selected shape shows the handles of its adjustments.</summary>
+        public bool ShowAdjustHandles { get; set; }
+
+        /// <summary>Whether clicking the shape selects it; a shape that is not passes the click to its group.</summary>
+        public bool Selectable { get; set; }
+
+        /// <summary>For a 3-D shape: its outline is laid along the depth (x becomes z) instead of across the face.</summary>
+        public bool UseXAsZ { get; set; }
+
+        public System.Collections.Generic.IList<AdjustHandle> AdjustHandles { get; }
+
+        public System.Collections.Generic.IList<ConnectionSite> ConnectionSites { get; }
+
+        /// <summary>The frame of the chart the shape belongs to (itself, or a group it is in), or null.</summary>
+        public DrawingObject FindChartShape()
+        {
+            for (DrawingObject o = this; o != null; o = o.Parent)
+            {
+                GraphicFrame frame = o as GraphicFrame;
+                if (frame != null && frame.GraphicObject is Charts.ChartObject)
+                {
+                    return frame;
+                }
+            }
+            return null;
+        }
 
         /// <summary>A connector joins two shapes; it has no rotation handle or bounds of its own.</summary>
         public bool Connector { get; set; }

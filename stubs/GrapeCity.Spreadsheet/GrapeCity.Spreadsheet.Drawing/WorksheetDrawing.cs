@@ -50,6 +50,11 @@ namespace GrapeCity.Spreadsheet.Drawing
             get { return _objects.Exists(o => o.Selected); }
         }
 
+        public int SelectedDrawingObjectCount
+        {
+            get { return _objects.FindAll(o => o.Selected).Count; }
+        }
+
         /// <summary>The selected drawing objects, the ones the user is working on.</summary>
         public DrawingObject[] GetProcessingDrawingObjects()
         {

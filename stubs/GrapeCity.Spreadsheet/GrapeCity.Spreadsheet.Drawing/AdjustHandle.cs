@@ -1,0 +1,18 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+namespace GrapeCity.Spreadsheet.Drawing
+{
+    /// <summary>A handle that changes one adjustment of a preset shape (such as the rounding of a rounded rectangle).</summary>
+    public partial class AdjustHandle
+    {
+        public AdjustHandle(string name, double value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        /// <summary>The adjustment's name in the shape's geometry ("adj", "adj1", ...).</summary>
+        public string Name { get; }
+
+        public double Value { get; set; }
+    }
+}
