@@ -16,6 +16,9 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         double Height { get; set; }
 
+        /// <summary>The object's 3-D settings.</summary>
+        IThreeDFormat ThreeD { get; }
+
         /// <summary>Removes the object from its worksheet.</summary>
         void Delete();
     }

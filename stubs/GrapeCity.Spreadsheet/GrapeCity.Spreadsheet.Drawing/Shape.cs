@@ -2,7 +2,7 @@
 namespace GrapeCity.Spreadsheet.Drawing
 {
     /// <summary>A shape: a drawn figure with optional text, which can be selected, moved and sized.</summary>
-    public partial class Shape : DrawingObject, IShape
+    public partial class Shape : DrawingObject, IShape, IThreeDFormat
     {
         public Shape()
         {
@@ -69,6 +69,74 @@ namespace GrapeCity.Spreadsheet.Drawing
             {
                 WorksheetDrawing.Remove(this);
             }
+        }
+
+        // A shape is its own 3-D format: these read and write its ThreeD settings.
+
+        double IThreeDFormat.RotationX
+        {
+            get { return ThreeD.RotationX; }
+            set { ThreeD.RotationX = value; }
+        }
+
+        double IThreeDFormat.RotationY
+        {
+            get { return ThreeD.RotationY; }
+            set { ThreeD.RotationY = value; }
+        }
+
+        double IThreeDFormat.RotationZ
+        {
+            get { return ThreeD.RotationZ; }
+            set { ThreeD.RotationZ = value; }
+        }
+
+        double IThreeDFormat.Depth
+        {
+            get { return ThreeD.Depth; }
+            set { ThreeD.Depth = value; }
+        }
+
+        double IThreeDFormat.Z
+        {
+            get { return ThreeD.Z; }
+            set { ThreeD.Z = value; }
+        }
+
+        double IThreeDFormat.ContourWidth
+        {
+            get { return ThreeD.ContourWidth; }
+            set { ThreeD.ContourWidth = value; }
+        }
+
+        GrapeCity.Spreadsheet.Charts.Drawing.LightRigType IThreeDFormat.PresetLighting
+        {
+            get { return ThreeD.PresetLighting; }
+            set { ThreeD.PresetLighting = value; }
+        }
+
+        GrapeCity.Spreadsheet.Charts.Drawing.LightRigDirection IThreeDFormat.PresetLightingDirection
+        {
+            get { return ThreeD.PresetLightingDirection; }
+            set { ThreeD.PresetLightingDirection = value; }
+        }
+
+        GrapeCity.Drawing.PresetCamera IThreeDFormat.PresetCamera
+        {
+            get { return ThreeD.PresetCamera; }
+            set { ThreeD.PresetCamera = value; }
+        }
+
+        Point3D IThreeDFormat.CameraPosition
+        {
+            get { return ThreeD.CameraPosition; }
+            set { ThreeD.CameraPosition = value; }
+        }
+
+        double IThreeDFormat.CameraWidth
+        {
+            get { return ThreeD.CameraWidth; }
+            set { ThreeD.CameraWidth = value; }
         }
     }
 }
