@@ -1,0 +1,14 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Core
+{
+    public enum ColorTransformType
+    {
+        Tint,
+        Shade,
+        LumMod,
+        LumOff,
+        Alpha,
+    }
+}

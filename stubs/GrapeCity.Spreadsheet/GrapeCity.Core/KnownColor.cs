@@ -1,0 +1,18 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Core
+{
+    public enum KnownColor
+    {
+        Black,
+        White,
+        Red,
+        Green,
+        Blue,
+        Yellow,
+        Magenta,
+        Cyan,
+        Gray,
+    }
+}

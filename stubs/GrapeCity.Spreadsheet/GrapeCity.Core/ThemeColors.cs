@@ -1,0 +1,25 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Core
+{
+    public enum ThemeColors
+    {
+        Light1,
+        Dark1,
+        Light2,
+        Dark2,
+        Accent1,
+        Accent2,
+        Accent3,
+        Accent4,
+        Accent5,
+        Accent6,
+        Hyperlink,
+        FollowedHyperlink,
+        Background1 = Light1,
+        Text1 = Dark1,
+        Background2 = Light2,
+        Text2 = Dark2,
+    }
+}

@@ -1,0 +1,20 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    public enum CfValueType
+    {
+        NotSpecified,
+        Number,
+        Lowest,
+        Highest,
+        Percent,
+        Formula,
+        Percentile,
+        Min,
+        CellValue,
+        ColorScale,
+        ColorScaleDataBar,
+    }
+}

@@ -1,0 +1,22 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    public enum TableStyleElementType
+    {
+        WholeTable,
+        HeaderRow,
+        TotalRow,
+        FirstColumn,
+        LastColumn,
+        FirstRowStripe,
+        SecondRowStripe,
+        FirstColumnStripe,
+        SecondColumnStripe,
+        FirstHeaderCell,
+        LastHeaderCell,
+        FirstTotalCell,
+        LastTotalCell,
+    }
+}

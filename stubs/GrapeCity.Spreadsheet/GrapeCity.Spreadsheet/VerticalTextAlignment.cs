@@ -1,0 +1,13 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    public enum VerticalTextAlignment
+    {
+        None,
+        Baseline,
+        Superscript,
+        Subscript,
+    }
+}
