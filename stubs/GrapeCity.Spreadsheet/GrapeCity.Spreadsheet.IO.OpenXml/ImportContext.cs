@@ -1,14 +1,9 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
-using System;
-
 namespace GrapeCity.Spreadsheet.IO.OpenXml
 {
     /// <summary>Settings and outcome of reading one workbook package.</summary>
     public partial class ImportContext
     {
         public ImportOptions Options { get; set; }
-
-        /// <summary>Why the last read failed, or null.</summary>
-        public Exception Error { get; set; }
     }
 }

@@ -52,26 +52,18 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Opens a workbook file. Returns null when the file can't be read; the reason is kept in
-        /// context.Error.
+        /// Opens a workbook file. A missing or unreadable file throws, with the reason in the
+        /// exception's message.
         /// </summary>
         public IWorkbook Open(string filename, ImportContext context = null)
         {
             context = context ?? new ImportContext();
-            try
+            using (var stream = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
-                using (var stream = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                {
-                    var workbook = Load(stream, context);
-                    workbook.Name = Path.GetFileName(filename);
-                    workbook.FullName = Path.GetFullPath(filename);
-                    return workbook;
-                }
-            }
-            catch (Exception ex)
-            {
-                context.Error = ex;
-                return null;
+                var workbook = Load(stream, context);
+                workbook.Name = Path.GetFileName(filename);
+                workbook.FullName = Path.GetFullPath(filename);
+                return workbook;
             }
         }
 
@@ -91,11 +83,6 @@ namespace GrapeCity.Spreadsheet
                     workbook.Name = NextName();
                 }
                 return workbook;
-            }
-            catch (Exception ex)
-            {
-                context.Error = ex;
-                return null;
             }
             finally
             {

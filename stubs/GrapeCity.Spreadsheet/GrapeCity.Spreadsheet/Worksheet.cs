@@ -1,5 +1,6 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
 using System;
+using System.Linq;
 using ClosedXML.Excel;
 
 namespace GrapeCity.Spreadsheet
@@ -207,6 +208,268 @@ namespace GrapeCity.Spreadsheet
             return cell.Style.Protection.Locked;
         }
 
+        #endregion
+
+        #region View and layout
+        private WorksheetView _view;
+        private LayoutManager _layoutManager;
+        private SubWorksheet _rowHeader;
+        private SubWorksheet _columnHeader;
+        private SubWorksheet _columnFooter;
+
+        public WorksheetView View
+        {
+            get { return _view ?? (_view = new WorksheetView(this)); }
+        }
+
+        public LayoutManager LayoutManager
+        {
+            get { return _layoutManager ?? (_layoutManager = new LayoutManager(this)); }
+        }
+
+        /// <summary>The header column(s) left of the cells.</summary>
+        public SubWorksheet RowHeader
+        {
+            get { return _rowHeader ?? (_rowHeader = new SubWorksheet(this, WorksheetSubType.RowHeader, RowCount, 1)); }
+        }
+
+        /// <summary>The header row(s) above the cells.</summary>
+        public SubWorksheet ColumnHeader
+        {
+            get { return _columnHeader ?? (_columnHeader = new SubWorksheet(this, WorksheetSubType.ColumnHeader, 1, ColumnCount)); }
+        }
+
+        /// <summary>The footer row(s) below the cells; hidden until shown.</summary>
+        public SubWorksheet ColumnFooter
+        {
+            get { return _columnFooter ?? (_columnFooter = new SubWorksheet(this, WorksheetSubType.ColumnFooter, 1, ColumnCount) { Visible = false }); }
+        }
+
+        public virtual WorksheetSubType SubType
+        {
+            get { return WorksheetSubType.None; }
+        }
+
+        /// <summary>True for this sheet and for its header and footer sheets.</summary>
+        public bool Contains_ReCheck(Worksheet worksheet)
+        {
+            return worksheet == this || (worksheet is SubWorksheet sub && sub.Owner == this);
+        }
+
+        /// <summary>Host data attached to the sheet.</summary>
+        public object Tag { get; set; }
+
+        /// <summary>Sizes rows to their content; the base gives each row the default height.</summary>
+        protected virtual bool AutoFitRow(int row, int row2, bool includeCustomSize, bool includeHidden = true)
+        {
+            bool changed = false;
+            for (int r = row; r <= row2; r++)
+            {
+                var xlRow = Xl.Row(r + 1);
+                if ((!includeHidden && xlRow.IsHidden) || (!includeCustomSize && xlRow.Height != Xl.RowHeight))
+                {
+                    continue;
+                }
+                int size = 0;
+                foreach (var cell in xlRow.CellsUsed())
+                {
+                    var cfResult = CfExecutedResult.Empty;
+                    size = Math.Max(size, GetPreferredCellSize(r, cell.Address.ColumnNumber - 1, ref cfResult, CellRange.ToObject(cell.Value), LayoutManager.GetColumnWidth(cell.Address.ColumnNumber - 1), true));
+                }
+                if (size > 0)
+                {
+                    xlRow.Height = LayoutManager.PixelsToPoints(size);
+                    changed = true;
+                }
+            }
+            return changed;
+        }
+
+        /// <summary>Sizes columns to their content.</summary>
+        protected virtual bool AutoFitColumn(int column, int column2, bool includeCustomSize, bool includeHidden = true)
+        {
+            bool changed = false;
+            for (int c = column; c <= column2; c++)
+            {
+                var xlColumn = Xl.Column(c + 1);
+                if (!includeHidden && xlColumn.IsHidden)
+                {
+                    continue;
+                }
+                int size = 0;
+                foreach (var cell in xlColumn.CellsUsed())
+                {
+                    var cfResult = CfExecutedResult.Empty;
+                    size = Math.Max(size, GetPreferredCellSize(cell.Address.RowNumber - 1, c, ref cfResult, CellRange.ToObject(cell.Value), LayoutManager.GetRowHeight(cell.Address.RowNumber - 1), false));
+                }
+                if (size > 0)
+                {
+                    xlColumn.Width = LayoutManager.PixelsToCharacters(size);
+                    changed = true;
+                }
+            }
+            return changed;
+        }
+
+        /// <summary>
+        /// The pixel size a cell's content needs (its height when preferHeight, else its width);
+        /// the base measures text at 7 pixels a character and 20 pixels a line.
+        /// </summary>
+        protected virtual int GetPreferredCellSize(int row, int column, ref CfExecutedResult cfResult, object cellValue, double fixedSize, bool preferHeight)
+        {
+            var text = Xl.Cell(row + 1, column + 1).GetFormattedString();
+            if (string.IsNullOrEmpty(text))
+            {
+                return 0;
+            }
+            var lines = text.Split('\n');
+            return preferHeight ? lines.Length * LayoutManager.GetRowHeight(-1) : lines.Max(l => l.Length) * 7 + 10;
+        }
+        #endregion
+
+        #region Cell content
+        /// <summary>True when the cell holds neither a value nor a formula.</summary>
+        public bool IsEmpty(int row, int column)
+        {
+            var cell = Xl.Cell(row + 1, column + 1);
+            return !cell.HasFormula && cell.Value.IsBlank;
+        }
+
+        /// <summary>The formula of a cell, or null.</summary>
+        public GrapeCity.CalcEngine.Expression GetExpression(int row, int column)
+        {
+            var cell = Xl.Cell(row + 1, column + 1);
+            return cell.HasFormula ? new GrapeCity.CalcEngine.Expression(cell.FormulaA1) : null;
+        }
+
+        /// <summary>The formula of a cell, or null; isSpilled tells whether the cell only shows part of another cell's array result.</summary>
+        public GrapeCity.CalcEngine.Expression GetExpression2(int row, int column, out bool isSpilled)
+        {
+            var cell = Xl.Cell(row + 1, column + 1);
+            isSpilled = cell.HasArrayFormula && cell.FormulaReference != null
+                && (cell.FormulaReference.FirstAddress.RowNumber != row + 1 || cell.FormulaReference.FirstAddress.ColumnNumber != column + 1);
+            return cell.HasFormula ? new GrapeCity.CalcEngine.Expression(cell.FormulaA1) : null;
+        }
+
+        /// <summary>The cell's value as its number format shows it.</summary>
+        public string GetFormattedValue(int row, int column)
+        {
+            return Xl.Cell(row + 1, column + 1).GetFormattedString();
+        }
+
+        public NumberFormat GetNumberFormat(int row, int column)
+        {
+            return new NumberFormat(new CellRange(this, row, column, row, column).NumberFormat);
+        }
+
+        /// <summary>The block an array formula at the cell fills, or Empty.</summary>
+        public Reference GetDynamicArrayRange(int row, int column, bool direct, bool includeSpill)
+        {
+            var cell = Xl.Cell(row + 1, column + 1);
+            if (!cell.HasArrayFormula || cell.FormulaReference == null)
+            {
+                return Reference.Empty;
+            }
+            var address = cell.FormulaReference;
+            return new Reference(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
+        }
+
+        /// <summary>The next row below row in the column holding a value (notBlank: a non-empty value), or -1.</summary>
+        public int NextNonEmptyRowInColumn(int column, int row, bool notBlank)
+        {
+            return Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 > row && Holds(c, notBlank)).Select(c => c.Address.RowNumber - 1).DefaultIfEmpty(-1).Min();
+        }
+
+        public int PreviousNonEmptyRowInColumn(int column, int row, bool notBlank)
+        {
+            return Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 < row && Holds(c, notBlank)).Select(c => c.Address.RowNumber - 1).DefaultIfEmpty(-1).Max();
+        }
+
+        public int NextNonEmptyColumnInRow(int row, int column, bool notBlank)
+        {
+            return Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 > column && Holds(c, notBlank)).Select(c => c.Address.ColumnNumber - 1).DefaultIfEmpty(-1).Min();
+        }
+
+        public int PreviousNonEmptyColumnInRow(int row, int column, bool notBlank, bool includeHidden)
+        {
+            return Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 < column && Holds(c, notBlank)
+                && (includeHidden || !Xl.Column(c.Address.ColumnNumber).IsHidden)).Select(c => c.Address.ColumnNumber - 1).DefaultIfEmpty(-1).Max();
+        }
+
+        private static bool Holds(IXLCell cell, bool notBlank)
+        {
+            if (cell.HasFormula)
+            {
+                return !notBlank || !(cell.Value.IsText && cell.Value.GetText().Length == 0);
+            }
+            return !cell.Value.IsBlank && (!notBlank || !(cell.Value.IsText && cell.Value.GetText().Length == 0));
+        }
+
+        /// <summary>
+        /// Copies a block (contents and formats, as options say) to another place, in this sheet
+        /// or another.
+        /// </summary>
+        public void Copy(int fromRow, int fromColumn, int toRow, int toColumn, int rowCount, int columnCount, ManipulationOptions options, Worksheet destination = null)
+        {
+            destination = destination ?? this;
+            destination.CheckCellsEditable(toRow, toColumn, toRow + rowCount - 1, toColumn + columnCount - 1);
+            for (int r = 0; r < rowCount; r++)
+            {
+                for (int c = 0; c < columnCount; c++)
+                {
+                    var source = Xl.Cell(fromRow + r + 1, fromColumn + c + 1);
+                    var target = destination.Xl.Cell(toRow + r + 1, toColumn + c + 1);
+                    if ((options & ManipulationOptions.Values) != 0)
+                    {
+                        if (source.HasFormula && (options & ManipulationOptions.Formulas) != 0)
+                        {
+                            target.FormulaA1 = source.FormulaA1;
+                        }
+                        else
+                        {
+                            target.Value = source.Value;
+                        }
+                    }
+                    if ((options & ManipulationOptions.Formats) != 0)
+                    {
+                        target.Style = source.Style;
+                    }
+                }
+            }
+            destination.Workbook?.OnCellsChanged();
+        }
+
+        /// <summary>Removes the sheet from its workbook.</summary>
+        public void Delete(bool force = false)
+        {
+            _workbook?.Worksheets.Remove(this);
+        }
+        #endregion
+
+        #region Selection
+        /// <summary>The first selection range.</summary>
+        public IRange Selection
+        {
+            get
+            {
+                var view = View;
+                if (view.SelectionCount == 0)
+                {
+                    return ActiveCell;
+                }
+                var r = view.GetSelection(0);
+                return Range(Math.Max(0, r.Row), Math.Max(0, r.Column), r.Row2 < 0 ? RowCount - 1 : r.Row2, r.Column2 < 0 ? ColumnCount - 1 : r.Column2);
+            }
+        }
+
+        public IRange ActiveCell
+        {
+            get
+            {
+                View.GetActiveCell(out int row, out int column);
+                return Range(row, column, row, column);
+            }
+        }
         #endregion
 
         public void Activate()

@@ -1,0 +1,7 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet.IO.Exchangeable
+{
+    public partial interface IExtension<T>
+    {
+    }
+}

@@ -1,0 +1,34 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>Which rows (or columns) of a sheet are visible.</summary>
+    public partial class AxisVisibility
+    {
+        private readonly Func<int, bool> _isVisible;
+
+        internal AxisVisibility(Func<int, bool> isVisible)
+        {
+            _isVisible = isVisible;
+        }
+
+        public bool IsVisible(int index)
+        {
+            return _isVisible(index);
+        }
+
+        /// <summary>True when no index from start to end is visible.</summary>
+        public bool IsEmpty(int start, int end)
+        {
+            for (int i = Math.Min(start, end); i <= Math.Max(start, end); i++)
+            {
+                if (_isVisible(i))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>A number format code such as "#,##0.00"; empty means General.</summary>
+    public partial struct NumberFormat : IEquatable<NumberFormat>
+    {
+        public static readonly NumberFormat Empty = new NumberFormat();
+
+        public static readonly NumberFormat General = new NumberFormat("General");
+
+        public NumberFormat(string formatCode)
+        {
+            FormatCode = formatCode;
+            CellType = null;
+        }
+
+        public string FormatCode { get; }
+
+        /// <summary>The cell type that shows and edits the cells, if any.</summary>
+        public ICellType CellType { get; set; }
+
+        public bool IsEmpty
+        {
+            get { return string.IsNullOrEmpty(FormatCode) && CellType == null; }
+        }
+
+        public bool Equals(NumberFormat other)
+        {
+            return FormatCode == other.FormatCode && Equals(CellType, other.CellType);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is NumberFormat other && Equals(other);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(FormatCode, CellType);
+        }
+
+        public override string ToString()
+        {
+            return FormatCode ?? string.Empty;
+        }
+    }
+}

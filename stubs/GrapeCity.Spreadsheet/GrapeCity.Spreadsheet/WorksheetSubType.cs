@@ -1,0 +1,11 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    public enum WorksheetSubType
+    {
+        None,
+        RowHeader,
+        ColumnHeader,
+        ColumnFooter,
+    }
+}
