@@ -23,6 +23,19 @@ namespace GrapeCity.CalcEngine
 
         public Calculation Calculation { get; set; }
 
+        public ReferenceStyle ReferenceStyle { get; set; }
+
+        public EvaluationContext EvaluationContext { get; } = new EvaluationContext();
+
+        /// <summary>Recalculates volatile formulas (NOW, TODAY, RAND, ...): ClosedXML recalculates them with the rest.</summary>
+        public void TriggerVolatileCells()
+        {
+            if (Calculation != Calculation.Manual)
+            {
+                Recalculate();
+            }
+        }
+
         /// <summary>Recalculates every workbook of the set.</summary>
         public void Recalculate()
         {

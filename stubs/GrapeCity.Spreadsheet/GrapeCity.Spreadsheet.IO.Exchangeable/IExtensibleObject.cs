@@ -1,7 +1,9 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
 namespace GrapeCity.Spreadsheet.IO.Exchangeable
 {
+    /// <summary>An engine object that carries extensions.</summary>
     public partial interface IExtensibleObject<T>
     {
+        ExtensionCollection<T> Extensions { get; }
     }
 }

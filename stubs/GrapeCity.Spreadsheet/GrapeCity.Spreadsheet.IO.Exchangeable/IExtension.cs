@@ -1,7 +1,21 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Xml;
+using GrapeCity.Spreadsheet.IO.OpenXml;
+
 namespace GrapeCity.Spreadsheet.IO.Exchangeable
 {
+    /// <summary>Host data carried by an engine object (a workbook, its styles) through save and load.</summary>
     public partial interface IExtension<T>
     {
+        Guid Key { get; }
+
+        void Attach(T owner);
+
+        void Detach(T owner);
+
+        bool IsRequiredExport(ExportContext context, Guid key);
+
+        void ExportExtensionData(XmlWriter writer, ExportContext context, IExtensibleObject<T> extensibleObject, Guid key);
     }
 }

@@ -32,9 +32,9 @@ namespace GrapeCity.Spreadsheet
 
         public BorderLine DiagonalDown { get; set; }
 
-        public bool IsEmpty
+        public bool IsEmpty()
         {
-            get { return Equals(Empty) || Equals(new Border()); }
+            return Equals(Empty) || Equals(new Border());
         }
 
         public BorderLine this[BordersIndex index]

@@ -22,9 +22,9 @@ namespace GrapeCity.Spreadsheet
 
         public Color Color { get; set; }
 
-        public bool IsEmpty
+        public bool IsEmpty()
         {
-            get { return Style == BorderLineStyle.Empty; }
+            return Style == BorderLineStyle.Empty;
         }
 
         public bool IsNoLine

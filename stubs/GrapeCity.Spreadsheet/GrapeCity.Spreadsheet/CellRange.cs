@@ -223,6 +223,172 @@ namespace GrapeCity.Spreadsheet
             return text;
         }
 
+        #region Formats
+        internal IXLStyle FirstStyle
+        {
+            get { return First.Style; }
+        }
+
+        /// <summary>Changes the style of every cell; refused on a protected sheet.</summary>
+        internal void SetStyle(Action<IXLStyle> change)
+        {
+            _sheet.CheckFormatEditable();
+            change(XlRange.Style);
+        }
+
+        public IFont Font
+        {
+            get { return new RangeFont(this); }
+        }
+
+        public IBorders Borders
+        {
+            get { return new RangeBorders(this); }
+        }
+
+        public IInterior Interior
+        {
+            get { return new RangeInterior(this); }
+        }
+
+        public HorizontalAlignment HorizontalAlignment
+        {
+            get { return (HorizontalAlignment)(int)FirstStyle.Alignment.Horizontal; }
+            set { SetStyle(style => style.Alignment.Horizontal = (XLAlignmentHorizontalValues)(int)value); }
+        }
+
+        public VerticalAlignment VerticalAlignment
+        {
+            get { return (VerticalAlignment)(int)FirstStyle.Alignment.Vertical; }
+            set { SetStyle(style => style.Alignment.Vertical = (XLAlignmentVerticalValues)(int)value); }
+        }
+
+        public bool WrapText
+        {
+            get { return FirstStyle.Alignment.WrapText; }
+            set { SetStyle(style => style.Alignment.WrapText = value); }
+        }
+
+        public bool ShrinkToFit
+        {
+            get { return FirstStyle.Alignment.ShrinkToFit; }
+            set { SetStyle(style => style.Alignment.ShrinkToFit = value); }
+        }
+
+        public int IndentLevel
+        {
+            get { return FirstStyle.Alignment.Indent; }
+            set { SetStyle(style => style.Alignment.Indent = value); }
+        }
+
+        public int Orientation
+        {
+            get { return FirstStyle.Alignment.TextRotation; }
+            set { SetStyle(style => style.Alignment.TextRotation = value); }
+        }
+
+        public double RowHeight
+        {
+            get { return _sheet.LayoutManager.GetRowHeight(_row); }
+            set
+            {
+                _sheet.CheckFormatEditable();
+                _sheet.LayoutManager.SetRowHeight(_row, _row2, (int)Math.Round(value));
+            }
+        }
+
+        public double ColumnWidth
+        {
+            get { return _sheet.LayoutManager.GetColumnWidth(_column); }
+            set
+            {
+                _sheet.CheckFormatEditable();
+                _sheet.LayoutManager.SetColumnWidth(_column, _column2, (int)Math.Round(value));
+            }
+        }
+
+        public ICellType CellType
+        {
+            get { return _sheet.GetCellType(_row, _column); }
+            set
+            {
+                _sheet.CheckFormatEditable();
+                _sheet.SetCellType(new Reference(_row, _column, _row2, _column2), value);
+            }
+        }
+
+        public IStyle Style
+        {
+            get { return _sheet.Workbook?.Styles[_sheet.GetStyleName(_row, _column)]; }
+        }
+
+        /// <summary>Gives the cells a named style's format and remembers the name.</summary>
+        public void ApplyStyle(string styleName)
+        {
+            var style = _sheet.Workbook?.Styles[styleName] as Style;
+            if (style == null)
+            {
+                throw new ArgumentException("No style is named '" + styleName + "'.", nameof(styleName));
+            }
+            SetStyle(xl => XlStyles.Apply(style.Format, xl));
+            _sheet.SetStyleName(new Reference(_row, _column, _row2, _column2), style.Name);
+        }
+        #endregion
+
+        #region Shape
+        public IRange Rows
+        {
+            get { return new CellRange(_sheet, _row, 0, _row2, _sheet.ColumnCount - 1); }
+        }
+
+        public IRange Columns
+        {
+            get { return new CellRange(_sheet, 0, _column, _sheet.RowCount - 1, _column2); }
+        }
+
+        public long Count
+        {
+            get { return (long)RowCount * ColumnCount; }
+        }
+
+        public IAreas Areas
+        {
+            get { return new RangeAreas(this); }
+        }
+
+        public bool IsWholeRow
+        {
+            get { return _column == 0 && _column2 >= _sheet.ColumnCount - 1; }
+        }
+
+        public bool IsWholeColumn
+        {
+            get { return _row == 0 && _row2 >= _sheet.RowCount - 1; }
+        }
+
+        public IRange CurrentArray
+        {
+            get
+            {
+                var reference = _sheet.GetDynamicArrayRange(_row, _column, false, false);
+                return reference.IsEmpty() ? null : new CellRange(_sheet, reference.Row, reference.Column, reference.Row2, reference.Column2);
+            }
+        }
+
+        public ITable CreateTable(bool hasHeaders)
+        {
+            return _sheet.Tables.Add(_row, _column, _row2, _column2, hasHeaders);
+        }
+
+        public void Select()
+        {
+            var view = _sheet.View;
+            view.ClearSelections(false);
+            view.AddSelection(_row, _column, _row2, _column2, false);
+            view.SetActiveCell(_row, _column, false, false);
+        }
+        #endregion
+
         internal static object ToObject(XLCellValue value)
         {
             switch (value.Type)

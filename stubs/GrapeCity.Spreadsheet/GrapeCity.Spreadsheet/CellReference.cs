@@ -18,9 +18,9 @@ namespace GrapeCity.Spreadsheet
 
         public int Column { get; set; }
 
-        public bool IsEmpty
+        public bool IsEmpty()
         {
-            get { return Row == -1 && Column == -1; }
+            return Row == -1 && Column == -1;
         }
 
         public bool Equals(CellReference other)

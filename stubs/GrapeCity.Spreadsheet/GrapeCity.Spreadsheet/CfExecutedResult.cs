@@ -6,8 +6,9 @@ namespace GrapeCity.Spreadsheet
     {
         public static readonly CfExecutedResult Empty = new CfExecutedResult();
 
-        public StyleFormat Format { get; set; }
+        /// <summary>A field, so that callers can pass it by reference.</summary>
+        public StyleFormat Format;
 
-        public CfIcon Icon { get; set; }
+        public CfIcon Icon;
     }
 }

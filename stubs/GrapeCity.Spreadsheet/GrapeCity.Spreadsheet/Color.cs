@@ -58,9 +58,9 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The palette index or theme color number when Type says so.</summary>
         public int Index { get; set; }
 
-        public bool IsEmpty
+        public bool IsEmpty()
         {
-            get { return Equals(Empty); }
+            return Equals(Empty);
         }
 
         public static Color FromArgb(int argb)
@@ -142,7 +142,12 @@ namespace GrapeCity.Spreadsheet
         /// <summary>True for the empty color and for automatic.</summary>
         public bool IsNoDefinedColor()
         {
-            return IsEmpty || Type == ColorType.Auto;
+            return IsEmpty() || Type == ColorType.Auto;
+        }
+
+        public bool IsAutoColor()
+        {
+            return Type == ColorType.Auto;
         }
 
         /// <summary>The ARGB value with the tint applied.</summary>

@@ -43,14 +43,22 @@ namespace GrapeCity.Spreadsheet
             get { return GradientEffect != null; }
         }
 
-        public bool IsEmpty
+        public bool IsEmpty()
         {
-            get { return !IsSet; }
+            return !IsSet;
         }
 
-        public bool IsNoFill
+        public bool IsNoFill()
         {
-            get { return IsSet && PatternType == PatternType.None && GradientEffect == null; }
+            return IsSet && PatternType == PatternType.None && GradientEffect == null;
+        }
+
+        /// <summary>Exchanges the pattern and background colors.</summary>
+        public void SwapColors()
+        {
+            var pattern = PatternColor;
+            PatternColor = BackgroundColor;
+            BackgroundColor = pattern;
         }
 
         public bool Equals(Fill other)

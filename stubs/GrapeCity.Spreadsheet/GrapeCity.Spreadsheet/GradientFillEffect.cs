@@ -47,6 +47,11 @@ namespace GrapeCity.Spreadsheet
             get { return _stops.Length; }
         }
 
+        public System.Collections.Generic.IReadOnlyList<GradientStop> ColorStops
+        {
+            get { return _stops; }
+        }
+
         public GradientStop this[int index]
         {
             get { return _stops[index]; }

@@ -1,7 +1,18 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
 namespace GrapeCity.Spreadsheet
 {
+    /// <summary>The fill of a range or style.</summary>
     public partial interface IInterior
     {
+        PatternType Pattern { get; }
+
+        Color Color { get; }
+
+        Color PatternColor { get; }
+
+        /// <summary>The gradient, or null.</summary>
+        GradientFillEffect Gradient { get; }
+
+        void ApplyInterior(Fill fill);
     }
 }

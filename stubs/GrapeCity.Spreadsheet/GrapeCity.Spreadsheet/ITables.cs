@@ -1,7 +1,15 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System.Collections.Generic;
+
 namespace GrapeCity.Spreadsheet
 {
-    public partial interface ITables
+    /// <summary>The tables of a worksheet.</summary>
+    public partial interface ITables : IEnumerable<ITable>
     {
+        int Count { get; }
+
+        ITable this[int index] { get; }
+
+        ITable this[string name] { get; }
     }
 }

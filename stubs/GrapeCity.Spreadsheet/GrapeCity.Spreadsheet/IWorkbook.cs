@@ -29,5 +29,17 @@ namespace GrapeCity.Spreadsheet
         bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null);
 
         void Close();
+
+        GrapeCity.Core.Theme Theme { get; set; }
+
+        IColorPalette Colors { get; set; }
+
+        TableStyles TableStyles { get; }
+
+        ITableStyle DefaultTableStyle { get; set; }
+
+        WorkbookFeatures Features { get; }
+
+        Styles Styles { get; }
     }
 }

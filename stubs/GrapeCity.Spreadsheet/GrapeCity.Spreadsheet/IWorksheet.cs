@@ -23,5 +23,17 @@ namespace GrapeCity.Spreadsheet
         object GetValue(int row, int column);
 
         bool ProtectContents { get; }
+
+        ITables Tables { get; }
+
+        WorksheetType Type { get; }
+
+        WorksheetView View { get; }
+
+        IRange Selection { get; }
+
+        IRange ActiveCell { get; }
+
+        void Activate();
     }
 }

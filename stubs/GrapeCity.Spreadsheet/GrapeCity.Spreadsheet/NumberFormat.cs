@@ -21,9 +21,9 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The cell type that shows and edits the cells, if any.</summary>
         public ICellType CellType { get; set; }
 
-        public bool IsEmpty
+        public bool IsEmpty()
         {
-            get { return string.IsNullOrEmpty(FormatCode) && CellType == null; }
+            return string.IsNullOrEmpty(FormatCode) && CellType == null;
         }
 
         public bool Equals(NumberFormat other)

@@ -1,14 +1,29 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using ClosedXML.Excel;
+using GrapeCity.Spreadsheet.IO.Exchangeable;
+using GrapeCity.Spreadsheet.IO.OpenXml;
+
 namespace GrapeCity.Spreadsheet
 {
-    /// <summary>The named cell styles of a workbook.</summary>
-    public partial class Styles
+    /// <summary>
+    /// The named cell styles of a workbook and the formats cells are drawn with. The Normal style
+    /// is the ClosedXML workbook's default style.
+    /// </summary>
+    public partial class Styles : IEnumerable<IStyle>, IExtensibleObject<Styles>
     {
         private readonly Workbook _workbook;
+        private readonly List<Style> _items = new List<Style>();
+        private ExtensionCollection<Styles> _extensions;
 
         public Styles(Workbook workbook)
         {
             _workbook = workbook;
+            _items.Add(new Style(this, "Normal", true, null));
         }
 
         public Workbook Workbook
@@ -16,10 +31,213 @@ namespace GrapeCity.Spreadsheet
             get { return _workbook; }
         }
 
+        public int Count
+        {
+            get { return _items.Count; }
+        }
+
+        public IStyle this[int index]
+        {
+            get { return _items[index]; }
+        }
+
+        public IStyle this[string name]
+        {
+            get { return _items.Find(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        ExtensionCollection<Styles> IExtensibleObject<Styles>.Extensions
+        {
+            get { return _extensions ?? (_extensions = new ExtensionCollection<Styles>(this)); }
+        }
+
+        /// <summary>Adds a named style, based on the format given (or the Normal format).</summary>
+        public IStyle Add(string name, StyleFormat format = null)
+        {
+            if (this[name] != null)
+            {
+                throw new ArgumentException("A style named '" + name + "' already exists.", nameof(name));
+            }
+            var style = new Style(this, name, false, format?.Clone() ?? NormalStyle);
+            _items.Add(style);
+            return style;
+        }
+
+        internal void Remove(Style style)
+        {
+            if (style.BuiltIn && style.Name == "Normal")
+            {
+                throw new InvalidOperationException("The Normal style cannot be deleted.");
+            }
+            _items.Remove(style);
+        }
+
+        /// <summary>The workbook's default format, which unformatted cells show.</summary>
+        public StyleFormat NormalStyle
+        {
+            get
+            {
+                var format = XlStyles.ToStyleFormat(_workbook.Xl.Style);
+                format.StyleName = "Normal";
+                return format;
+            }
+        }
+
+        /// <summary>Pixels one indent level moves text.</summary>
+        public int PixelsPerIndent
+        {
+            get { return 9; }
+        }
+
+        /// <summary>
+        /// The format a cell (row -1: a column's, column -1: a row's) is drawn with; false when it
+        /// is the Normal format.
+        /// </summary>
+        public bool GetRenderStyle(Worksheet worksheet, int row, int column, CellRenderOptions options, out CfExecutedResult result)
+        {
+            IXLStyle style;
+            if (row < 0 && column < 0)
+            {
+                style = worksheet.Xl.Style;
+            }
+            else if (row < 0)
+            {
+                style = worksheet.Xl.Column(column + 1).Style;
+            }
+            else if (column < 0)
+            {
+                style = worksheet.Xl.Row(row + 1).Style;
+            }
+            else
+            {
+                style = worksheet.Xl.Cell(row + 1, column + 1).Style;
+            }
+            var format = XlStyles.ToStyleFormat(style);
+            if (row >= 0 && column >= 0)
+            {
+                format.NumberFormat = new NumberFormat(format.NumberFormat.FormatCode) { CellType = worksheet.GetCellType(row, column) };
+                format.StyleName = worksheet.GetStyleName(row, column);
+            }
+            result = new CfExecutedResult { Format = format, Icon = CfIcon.NoIcon };
+            return !SameAsNormal(format);
+        }
+
+        private bool SameAsNormal(StyleFormat format)
+        {
+            var normal = NormalStyle;
+            return format.NumberFormat.FormatCode == normal.NumberFormat.FormatCode && format.NumberFormat.CellType == null && format.Font == normal.Font
+                && format.Fill == normal.Fill && format.Border == normal.Border && format.Alignment == normal.Alignment;
+        }
+
+        /// <summary>
+        /// The format shared by every cell of a block; isCommon is false when the cells differ
+        /// (the first cell's format is given then).
+        /// </summary>
+        public static StyleFormat GetCommonStyle(Worksheet worksheet, int row, int column, int row2, int column2, out bool? isCommon, bool includeCellType)
+        {
+            var first = XlStyles.ToStyleFormat(worksheet.Xl.Cell(row + 1, column + 1).Style);
+            isCommon = true;
+            long count = (long)(row2 - row + 1) * (column2 - column + 1);
+            var cells = worksheet.Xl.Range(row + 1, column + 1, row2 + 1, column2 + 1).Cells(count > 65536);
+            foreach (var cell in cells.Take(65536))
+            {
+                var format = XlStyles.ToStyleFormat(cell.Style);
+                if (format.Font != first.Font || format.Fill != first.Fill || format.Border != first.Border || format.Alignment != first.Alignment
+                    || format.NumberFormat.FormatCode != first.NumberFormat.FormatCode)
+                {
+                    isCommon = false;
+                    break;
+                }
+            }
+            if (includeCellType)
+            {
+                first.NumberFormat = new NumberFormat(first.NumberFormat.FormatCode) { CellType = worksheet.GetCellType(row, column) };
+            }
+            return first;
+        }
+
+        /// <summary>True when the fill draws like the Normal style's (nothing or the same pattern).</summary>
+        public bool IsSameAsNormalFill(ref Fill fill)
+        {
+            return fill.IsEmpty() || fill.IsNoFill() || fill == NormalStyle.Fill;
+        }
+
+        public Fill CreateGradientFill(GradientFillEffect effect)
+        {
+            return new Fill(effect);
+        }
+
+        public GradientFillEffect GetGradientEffect(Fill fill)
+        {
+            return fill.GradientEffect;
+        }
+
+        /// <summary>A table style name not yet used in the workbook: the name, else the name with 1, 2, ...</summary>
+        public string GenerateUniqueTableStyleName(string baseName)
+        {
+            var names = new HashSet<string>(_workbook.TableStyles.Select(s => s.Name), StringComparer.OrdinalIgnoreCase);
+            if (!names.Contains(baseName))
+            {
+                return baseName;
+            }
+            for (int i = 1; ; i++)
+            {
+                if (!names.Contains(baseName + i))
+                {
+                    return baseName + i;
+                }
+            }
+        }
+
+        /// <summary>The pen width in pixels a border line style is drawn with.</summary>
+        public static float GetBorderLineWidth(BorderLineStyle style)
+        {
+            switch (style)
+            {
+                case BorderLineStyle.None:
+                case BorderLineStyle.Empty:
+                    return 0f;
+                case BorderLineStyle.Medium:
+                case BorderLineStyle.MediumDashed:
+                case BorderLineStyle.MediumDashDot:
+                case BorderLineStyle.MediumDashDotDot:
+                case BorderLineStyle.SlantedDashDot:
+                    return 2f;
+                case BorderLineStyle.Thick:
+                case BorderLineStyle.Double:
+                    return 3f;
+                default:
+                    return 1f;
+            }
+        }
+
+        /// <summary>Height in pixels a row needs for a font; the base gives 4/3 of the point size plus padding.</summary>
+        protected virtual int GetPreferredRowHeight(ref Font font, bool autoFit = false)
+        {
+            double size = font.Size > 0 ? font.Size : 11;
+            return (int)Math.Ceiling(size * 96.0 / 72.0 * 1.25);
+        }
+
         /// <summary>Width in pixels of the row header when nothing else decides it.</summary>
         protected virtual int GetDefaultRowHeaderWidth()
         {
             return 35;
+        }
+
+        /// <summary>Makes the extension a saved package names by key; the base knows none.</summary>
+        protected virtual IExtension<Styles> CreateExtension(XmlReader reader, ImportContext context, Guid key)
+        {
+            return null;
+        }
+
+        public IEnumerator<IStyle> GetEnumerator()
+        {
+            return _items.Cast<IStyle>().GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 }

@@ -1,7 +1,127 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using ClosedXML.Excel;
+
 namespace GrapeCity.Spreadsheet
 {
-    public partial class Table
+    /// <summary>A table kept as a ClosedXML table, so it is saved with the workbook.</summary>
+    public partial class Table : ITable
     {
+        private readonly Worksheet _sheet;
+        private readonly IXLTable _xl;
+        private ITableStyle _tableStyle;
+
+        internal Table(Worksheet sheet, IXLTable xl)
+        {
+            _sheet = sheet;
+            _xl = xl;
+        }
+
+        internal IXLTable Xl
+        {
+            get { return _xl; }
+        }
+
+        public string Name
+        {
+            get { return _xl.Name; }
+            set { _xl.Name = value; }
+        }
+
+        public IWorksheet Worksheet
+        {
+            get { return _sheet; }
+        }
+
+        public Reference Reference
+        {
+            get
+            {
+                var address = _xl.RangeAddress;
+                return new Reference(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
+            }
+        }
+
+        public IRange Range
+        {
+            get
+            {
+                var r = Reference;
+                return _sheet.Range(r.Row, r.Column, r.Row2, r.Column2);
+            }
+        }
+
+        public IRange TotalsRowRange
+        {
+            get
+            {
+                if (!_xl.ShowTotalsRow)
+                {
+                    return null;
+                }
+                var r = Reference;
+                return _sheet.Range(r.Row2, r.Column, r.Row2, r.Column2);
+            }
+        }
+
+        public bool ShowHeaders
+        {
+            get { return _xl.ShowHeaderRow; }
+            set { _xl.ShowHeaderRow = value; }
+        }
+
+        public bool ShowTotals
+        {
+            get { return _xl.ShowTotalsRow; }
+            set { _xl.ShowTotalsRow = value; }
+        }
+
+        public bool ShowTableStyleRowStripes
+        {
+            get { return _xl.ShowRowStripes; }
+            set { _xl.ShowRowStripes = value; }
+        }
+
+        public bool ShowTableStyleColumnStripes
+        {
+            get { return _xl.ShowColumnStripes; }
+            set { _xl.ShowColumnStripes = value; }
+        }
+
+        public bool ShowTableStyleFirstColumn
+        {
+            get { return _xl.EmphasizeFirstColumn; }
+            set { _xl.EmphasizeFirstColumn = value; }
+        }
+
+        public bool ShowTableStyleLastColumn
+        {
+            get { return _xl.EmphasizeLastColumn; }
+            set { _xl.EmphasizeLastColumn = value; }
+        }
+
+        public bool ShowAutoFilterDropDown
+        {
+            get { return _xl.ShowAutoFilter; }
+            set { _xl.ShowAutoFilter = value; }
+        }
+
+        /// <summary>The table's style; a built-in style is also written to the package.</summary>
+        public ITableStyle TableStyle
+        {
+            get { return _tableStyle ?? _sheet.Workbook?.TableStyles[_xl.Theme.Name]; }
+            set
+            {
+                _tableStyle = value;
+                if (value != null && value.BuiltIn)
+                {
+                    _xl.Theme = XLTableTheme.FromName(value.Name);
+                }
+            }
+        }
+
+        public void Delete()
+        {
+            _sheet.Tables.Remove(this);
+        }
     }
 }

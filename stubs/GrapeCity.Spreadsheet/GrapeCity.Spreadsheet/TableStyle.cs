@@ -1,7 +1,56 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
 namespace GrapeCity.Spreadsheet
 {
-    public partial class TableStyle
+    public partial class TableStyle : ITableStyle
     {
+        private TableStyles _owner;
+
+        internal TableStyle(TableStyles owner, string name, bool builtIn, TableStyleElements elements = null)
+        {
+            _owner = owner;
+            Name = name;
+            BuiltIn = builtIn;
+            TableStyleElements = elements ?? new TableStyleElements();
+        }
+
+        public string Name { get; }
+
+        public string NameLocal
+        {
+            get { return Name; }
+        }
+
+        public bool BuiltIn { get; }
+
+        public TableStyleElements TableStyleElements { get; }
+
+        public ITableStyleElement this[TableStyleElementType elementType]
+        {
+            get { return TableStyleElements[elementType]; }
+        }
+
+        /// <summary>A copy of this style that belongs to another workbook (not yet added to it).</summary>
+        public TableStyle Clone(Workbook workbook)
+        {
+            return new TableStyle(workbook.TableStyles, Name, BuiltIn, new TableStyleElements(TableStyleElements));
+        }
+
+        public ITableStyle Duplicate(string newName)
+        {
+            var copy = new TableStyle(_owner, newName, false, new TableStyleElements(TableStyleElements));
+            _owner.Add(copy);
+            return copy;
+        }
+
+        public void Delete()
+        {
+            if (BuiltIn)
+            {
+                throw new InvalidOperationException("A built-in table style cannot be deleted.");
+            }
+            _owner.Remove(this);
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using ClosedXML.Excel;
 using GrapeCity.Spreadsheet.IO;
+using GrapeCity.Spreadsheet.IO.Exchangeable;
 using GrapeCity.Spreadsheet.IO.OpenXml;
 
 namespace GrapeCity.Spreadsheet
@@ -13,7 +14,7 @@ namespace GrapeCity.Spreadsheet
     /// A workbook. Its cells, styles and protection live in a ClosedXML workbook, which reads and
     /// writes the .xlsx package and evaluates the formulas.
     /// </summary>
-    public partial class Workbook : IWorkbook
+    public partial class Workbook : IWorkbook, IExtensibleObject<Workbook>
     {
         private readonly WorkbookSet _workbookSet;
         private readonly Worksheets _worksheets;
@@ -126,6 +127,141 @@ namespace GrapeCity.Spreadsheet
         {
             _xl.RecalculateAllFormulas();
         }
+
+        #region Settings
+        private GrapeCity.Core.Theme _theme = new GrapeCity.Core.Theme();
+        private readonly int[] _palette = (int[])Color.Palette.Clone();
+        private TableStyles _tableStyles;
+        private ITableStyle _defaultTableStyle;
+        private ExtensionCollection<Workbook> _extensions;
+
+        public GrapeCity.Core.Theme Theme
+        {
+            get { return _theme; }
+            set { _theme = value ?? new GrapeCity.Core.Theme(); }
+        }
+
+        /// <summary>Takes over a copy of another theme.</summary>
+        public void ApplyTheme(GrapeCity.Core.Theme theme)
+        {
+            Theme = theme?.Clone();
+        }
+
+        internal int[] Palette
+        {
+            get { return _palette; }
+        }
+
+        public IColorPalette Colors
+        {
+            get { return new ColorPalette(_palette); }
+            set
+            {
+                for (int i = 0; i < _palette.Length && value != null && i < value.Count; i++)
+                {
+                    _palette[i] = value[i].ToArgb() & 0xFFFFFF;
+                }
+            }
+        }
+
+        public TableStyles TableStyles
+        {
+            get { return _tableStyles ?? (_tableStyles = new TableStyles()); }
+        }
+
+        public ITableStyle DefaultTableStyle
+        {
+            get { return _defaultTableStyle ?? TableStyles["TableStyleMedium2"]; }
+            set { _defaultTableStyle = value; }
+        }
+
+        public WorkbookFeatures Features { get; } = new WorkbookFeatures();
+
+        public WorkbookFeatures CompatibleFeatures { get; } = new WorkbookFeatures();
+
+        /// <summary>Dates count from 1904 instead of 1900.</summary>
+        public bool Date1904
+        {
+            get { return _xl.Use1904DateSystem; }
+            set { _xl.Use1904DateSystem = value; }
+        }
+
+        /// <summary>How values are formatted for display and editing in this workbook.</summary>
+        public FormatOptions FormatOptions
+        {
+            get { return Date1904 ? FormatOptions.Date1904Mode : FormatOptions.None; }
+        }
+
+        public bool ShowHorizontalScroll { get; set; } = true;
+
+        public bool ShowVerticalScroll { get; set; } = true;
+
+        public bool ShowSheetTabs { get; set; } = true;
+
+        /// <summary>Share of the bottom bar the sheet tabs take (0..1).</summary>
+        public double SheetTabRatio { get; set; } = 0.6;
+
+        /// <summary>Index of the first sheet tab shown.</summary>
+        public int FirstSheet { get; set; }
+
+        public UpdateLinks UpdateLinks { get; set; }
+
+        public bool SaveLinkValues { get; set; } = true;
+
+        public DocumentProperties BuiltinDocumentProperties
+        {
+            get { return new DocumentProperties(_xl.Properties); }
+            set { value?.CopyTo(_xl.Properties); }
+        }
+
+        public Worksheets Sheets
+        {
+            get { return _worksheets; }
+        }
+
+        /// <summary>The blocks cut or copied to the clipboard, or null.</summary>
+        public WorksheetReference[] CopyingRanges { get; set; }
+
+        public GrapeCity.CalcEngine.FormulaEngine FormulaEngine
+        {
+            get { return new GrapeCity.CalcEngine.FormulaEngine(this); }
+        }
+
+        ExtensionCollection<Workbook> IExtensibleObject<Workbook>.Extensions
+        {
+            get { return _extensions ?? (_extensions = new ExtensionCollection<Workbook>(this)); }
+        }
+
+        /// <summary>
+        /// True when the text can name a table or range: it starts with a letter, underscore or
+        /// backslash, holds no spaces or operators, and reads as no cell reference.
+        /// </summary>
+        public static bool IsValidName(string name, IWorksheet sheet, GrapeCity.CalcEngine.ReferenceStyle referenceStyle)
+        {
+            if (string.IsNullOrEmpty(name) || name.Length > 255)
+            {
+                return false;
+            }
+            if (!(char.IsLetter(name[0]) || name[0] == '_' || name[0] == '\\'))
+            {
+                return false;
+            }
+            foreach (char c in name)
+            {
+                if (!(char.IsLetterOrDigit(c) || c == '_' || c == '.' || c == '\\'))
+                {
+                    return false;
+                }
+            }
+            if (name.Length == 1 && "cCrR".IndexOf(name[0]) >= 0)
+            {
+                return false;
+            }
+            var a1 = System.Text.RegularExpressions.Regex.IsMatch(name, "^[A-Za-z]{1,3}[0-9]+$");
+            var r1c1 = System.Text.RegularExpressions.Regex.IsMatch(name, "^[Rr][0-9]*([Cc][0-9]*)?$|^[Cc][0-9]*$");
+            return !a1 && !r1c1;
+        }
+        #endregion
 
         /// <summary>After input, formulas follow it unless calculation is manual.</summary>
         internal void OnCellsChanged()

@@ -52,6 +52,13 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        private ColorManager _colorManager;
+
+        public ColorManager ColorManager
+        {
+            get { return _colorManager ?? (_colorManager = new ColorManager()); }
+        }
+
         /// <summary>The workbook whose worksheet is being copied to the clipboard, if any.</summary>
         public Workbook CopyingWorkbook { get; set; }
 

@@ -339,7 +339,7 @@ namespace GrapeCity.Spreadsheet
         public GrapeCity.CalcEngine.Expression GetExpression(int row, int column)
         {
             var cell = Xl.Cell(row + 1, column + 1);
-            return cell.HasFormula ? new GrapeCity.CalcEngine.Expression(cell.FormulaA1) : null;
+            return cell.HasFormula ? new GrapeCity.CalcEngine.Expression(cell.FormulaA1, row, column) : null;
         }
 
         /// <summary>The formula of a cell, or null; isSpilled tells whether the cell only shows part of another cell's array result.</summary>
@@ -348,7 +348,7 @@ namespace GrapeCity.Spreadsheet
             var cell = Xl.Cell(row + 1, column + 1);
             isSpilled = cell.HasArrayFormula && cell.FormulaReference != null
                 && (cell.FormulaReference.FirstAddress.RowNumber != row + 1 || cell.FormulaReference.FirstAddress.ColumnNumber != column + 1);
-            return cell.HasFormula ? new GrapeCity.CalcEngine.Expression(cell.FormulaA1) : null;
+            return cell.HasFormula ? new GrapeCity.CalcEngine.Expression(cell.FormulaA1, row, column) : null;
         }
 
         /// <summary>The cell's value as its number format shows it.</summary>
@@ -443,6 +443,61 @@ namespace GrapeCity.Spreadsheet
         public void Delete(bool force = false)
         {
             _workbook?.Worksheets.Remove(this);
+        }
+        #endregion
+
+        private Tables _tables;
+
+        public Tables Tables
+        {
+            get { return _tables ?? (_tables = new Tables(this)); }
+        }
+
+        ITables IWorksheet.Tables
+        {
+            get { return Tables; }
+        }
+
+        #region Cell types and named styles
+        private readonly System.Collections.Generic.List<(Reference Range, ICellType CellType)> _cellTypes = new System.Collections.Generic.List<(Reference, ICellType)>();
+        private readonly System.Collections.Generic.List<(Reference Range, string Name)> _styleNames = new System.Collections.Generic.List<(Reference, string)>();
+
+        /// <summary>The cell type last given to a block holding the cell, or null.</summary>
+        internal ICellType GetCellType(int row, int column)
+        {
+            for (int i = _cellTypes.Count - 1; i >= 0; i--)
+            {
+                if (_cellTypes[i].Range.Contains(row, column))
+                {
+                    return _cellTypes[i].CellType;
+                }
+            }
+            return null;
+        }
+
+        internal void SetCellType(Reference range, ICellType cellType)
+        {
+            _cellTypes.RemoveAll(entry => range.Contains(entry.Range));
+            _cellTypes.Add((range, cellType));
+        }
+
+        /// <summary>The named style last applied to a block holding the cell; "Normal" when none was.</summary>
+        internal string GetStyleName(int row, int column)
+        {
+            for (int i = _styleNames.Count - 1; i >= 0; i--)
+            {
+                if (_styleNames[i].Range.Contains(row, column))
+                {
+                    return _styleNames[i].Name;
+                }
+            }
+            return "Normal";
+        }
+
+        internal void SetStyleName(Reference range, string name)
+        {
+            _styleNames.RemoveAll(entry => range.Contains(entry.Range));
+            _styleNames.Add((range, name));
         }
         #endregion
 

@@ -1,0 +1,59 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace GrapeCity.Spreadsheet.IO.Exchangeable
+{
+    /// <summary>The extensions of one owner; adding attaches an extension, removing detaches it.</summary>
+    public partial class ExtensionCollection<T> : IEnumerable<IExtension<T>>
+    {
+        private readonly T _owner;
+        private readonly List<IExtension<T>> _items = new List<IExtension<T>>();
+
+        public ExtensionCollection(T owner)
+        {
+            _owner = owner;
+        }
+
+        public int Count
+        {
+            get { return _items.Count; }
+        }
+
+        public IExtension<T> this[Guid key]
+        {
+            get { return _items.Find(e => e.Key == key); }
+        }
+
+        public void Add(IExtension<T> extension)
+        {
+            if (this[extension.Key] != null)
+            {
+                throw new ArgumentException("An extension with key " + extension.Key + " is already attached.");
+            }
+            _items.Add(extension);
+            extension.Attach(_owner);
+        }
+
+        public bool Remove(IExtension<T> extension)
+        {
+            if (!_items.Remove(extension))
+            {
+                return false;
+            }
+            extension.Detach(_owner);
+            return true;
+        }
+
+        public IEnumerator<IExtension<T>> GetEnumerator()
+        {
+            return _items.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    [Flags]
+    public enum CellRenderOptions
+    {
+        None = 0,
+        IgnoreConditionalFormats = 1,
+    }
+}

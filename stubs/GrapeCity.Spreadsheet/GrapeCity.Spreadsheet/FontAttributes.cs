@@ -1,0 +1,21 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    [Flags]
+    public enum FontAttributes
+    {
+        None = 0,
+        Name = 1,
+        Size = 2,
+        Bold = 4,
+        Italic = 8,
+        Strikethrough = 16,
+        Color = 32,
+        Underline = 64,
+        VerticalAlign = 128,
+        ThemeFont = 256,
+        All = 511,
+    }
+}

@@ -1,0 +1,11 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>The separate blocks of a range.</summary>
+    public partial interface IAreas
+    {
+        int Count { get; }
+
+        IRange this[int index] { get; }
+    }
+}

@@ -1,0 +1,12 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>The borders of a range or style.</summary>
+    public partial interface IBorders
+    {
+        BorderLine this[BordersIndex index] { get; set; }
+
+        /// <summary>Sets every edge the border has set.</summary>
+        void ApplyBorder(Border border);
+    }
+}

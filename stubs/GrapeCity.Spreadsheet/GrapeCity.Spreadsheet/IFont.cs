@@ -1,0 +1,34 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>The font of a range or style; reading gives the first cell's, setting changes all.</summary>
+    public partial interface IFont
+    {
+        string Name { get; set; }
+
+        double Size { get; set; }
+
+        bool Bold { get; set; }
+
+        bool Italic { get; set; }
+
+        bool Strikethrough { get; set; }
+
+        UnderlineStyle Underline { get; set; }
+
+        Color Color { get; set; }
+
+        VerticalTextAlignment VerticalAlign { get; set; }
+
+        bool Superscript { get; }
+
+        bool Subscript { get; }
+
+        ThemeFont ThemeFont { get; }
+
+        FontStyle Style { get; }
+
+        /// <summary>Sets every attribute the font has set.</summary>
+        void ApplyFont(Font font);
+    }
+}

@@ -1,0 +1,40 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    internal sealed partial class RangeInterior : IInterior
+    {
+        private readonly CellRange _range;
+        private GradientFillEffect _gradient;
+
+        internal RangeInterior(CellRange range)
+        {
+            _range = range;
+        }
+
+        public PatternType Pattern
+        {
+            get { return XlStyles.ToPatternType(_range.FirstStyle.Fill.PatternType); }
+        }
+
+        public Color Color
+        {
+            get { return XlStyles.ToColor(_range.FirstStyle.Fill.BackgroundColor); }
+        }
+
+        public Color PatternColor
+        {
+            get { return XlStyles.ToColor(_range.FirstStyle.Fill.PatternColor); }
+        }
+
+        public GradientFillEffect Gradient
+        {
+            get { return _gradient; }
+        }
+
+        public void ApplyInterior(Fill fill)
+        {
+            _range.SetStyle(style => XlStyles.Apply(fill, style.Fill));
+            _gradient = fill.GradientEffect;
+        }
+    }
+}

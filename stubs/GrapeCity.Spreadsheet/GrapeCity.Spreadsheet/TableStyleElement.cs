@@ -1,0 +1,34 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    public partial class TableStyleElement : ITableStyleElement
+    {
+        private int _stripeSize = 1;
+
+        internal TableStyleElement(TableStyleElementType elementType)
+        {
+            ElementType = elementType;
+            Formatting = new StyleFormat();
+        }
+
+        public TableStyleElementType ElementType { get; }
+
+        public StyleFormat Formatting { get; private set; }
+
+        public bool HasFormat
+        {
+            get { return !Formatting.IsClear(); }
+        }
+
+        public int StripeSize
+        {
+            get { return _stripeSize; }
+            set { _stripeSize = value < 1 ? 1 : value; }
+        }
+
+        internal TableStyleElement Clone()
+        {
+            return new TableStyleElement(ElementType) { Formatting = Formatting.Clone(), _stripeSize = _stripeSize };
+        }
+    }
+}

@@ -1,0 +1,101 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using ClosedXML.Excel;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>The tables of a worksheet, over the ClosedXML sheet's tables.</summary>
+    public partial class Tables : ITables
+    {
+        private readonly Worksheet _sheet;
+        private readonly Dictionary<IXLTable, Table> _wrappers = new Dictionary<IXLTable, Table>();
+
+        internal Tables(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        private IEnumerable<Table> Items
+        {
+            get
+            {
+                foreach (var xl in _sheet.Xl.Tables)
+                {
+                    if (!_wrappers.TryGetValue(xl, out var table))
+                    {
+                        _wrappers[xl] = table = new Table(_sheet, xl);
+                    }
+                    yield return table;
+                }
+            }
+        }
+
+        public int Count
+        {
+            get { return _sheet.Xl.Tables.Count(); }
+        }
+
+        public ITable this[int index]
+        {
+            get { return Items.ElementAt(index); }
+        }
+
+        public ITable this[string name]
+        {
+            get { return Items.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        /// <summary>True when no table overlaps the block, so a table can go there.</summary>
+        public bool IsAvailable(int row, int column, int row2, int column2)
+        {
+            return Query(row, column, row2, column2).Length == 0;
+        }
+
+        /// <summary>The tables overlapping the block (withinOnly: only those holding all of it).</summary>
+        public Table[] Query(int row, int column, int row2, int column2, bool withinOnly = false)
+        {
+            return Items.Where(t => withinOnly ? t.Reference.Contains(row, column, row2, column2) : t.Reference.IsIntersected(row, column, row2, column2)).ToArray();
+        }
+
+        /// <summary>The table holding the cell, or null.</summary>
+        public Table Find(int row, int column)
+        {
+            return Items.FirstOrDefault(t => t.Reference.Contains(row, column));
+        }
+
+        /// <summary>Makes a table of the block; without headers a header row is inserted above it.</summary>
+        public Table Add(int row, int column, int row2, int column2, bool hasHeaders)
+        {
+            if (!IsAvailable(row, column, row2, column2))
+            {
+                throw new InvalidOperationException("A table cannot overlap another table.");
+            }
+            _sheet.CheckFormatEditable();
+            var range = _sheet.Xl.Range(row + 1, column + 1, row2 + 1, column2 + 1);
+            var xl = hasHeaders ? range.CreateTable() : range.InsertRowsAbove(1).First().AsRange().Worksheet.Range(row + 1, column + 1, row2 + 2, column2 + 1).CreateTable();
+            var table = new Table(_sheet, xl);
+            _wrappers[xl] = table;
+            return table;
+        }
+
+        internal void Remove(Table table)
+        {
+            _sheet.CheckFormatEditable();
+            _wrappers.Remove(table.Xl);
+            _sheet.Xl.Tables.Remove(table.Name);
+        }
+
+        public IEnumerator<ITable> GetEnumerator()
+        {
+            return Items.Cast<ITable>().GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}
