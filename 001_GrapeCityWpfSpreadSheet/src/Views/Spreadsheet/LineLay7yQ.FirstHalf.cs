@@ -1,4 +1,3 @@
-using BelnoRex = GrapeCity.Spreadsheet;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -7,13 +6,16 @@ using GrapeCity.Wpf.SpreadSheet.Extensions;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
+    // Inside the namespace so that the alias wins over the BelnoRex control class.
+    using BelnoRex = GrapeCity.Spreadsheet;
+
     /// <summary>
     /// Base layer for grid border lines. Each child is a RowBorderPresenter, kept sorted by
     /// RowIndex so FindRowPresenter can binary-search it. Each row's children are
     /// CellBorderPresenters, kept sorted by Column. Every insert below goes through a search result
     /// so that this order holds.
     /// </summary>
-    internal abstract class LineLayer : UILayer
+    internal abstract partial class LineLayer : UILayer
     {
         public const int HORIZONTAL = 0;
         public const int VERTICAL = 1;

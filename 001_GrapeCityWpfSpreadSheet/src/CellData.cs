@@ -1,0 +1,93 @@
+using System.Windows.Media;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.CellType;
+
+namespace GrapeCity.Wpf.SpreadSheet
+{
+    /// <summary>
+    /// What a viewport paints for one cell: its value, formula text and rendered format, plus the
+    /// background that selection painting puts over the cell's own fill.
+    /// </summary>
+    public class CellData
+    {
+        /// <summary>
+        /// Stands for a cell with nothing to paint (normal style, no value, no formula). Compared by
+        /// reference, so it must never be changed.
+        /// </summary>
+        public static readonly CellData Empty = new CellData();
+
+        /// <summary>
+        /// The rendered format (style after conditional formats) of the cell. A field, so callers
+        /// can change parts of it in place.
+        /// </summary>
+        internal CfExecutedResult CellFormatInternal;
+
+        internal object Value;
+
+        internal string Formula;
+
+        internal bool IsSpilled;
+
+        internal bool IsFormulaArray;
+
+        /// <summary>
+        /// A background that replaces the cell's fill, such as the selection colour; null for none.
+        /// </summary>
+        internal Brush OverrideBackground;
+
+        public CellData()
+        {
+        }
+
+        /// <summary>
+        /// Creates the data of a cell that is not on a sheet, such as a cell type measuring a value.
+        /// </summary>
+        public static CellData Create(object value, CfExecutedResult cellFormat)
+        {
+            CellData data = new CellData();
+            data.Value = value;
+            data.CellFormatInternal = cellFormat;
+            return data;
+        }
+
+        /// <summary>
+        /// Gets the rendered format of the cell.
+        /// </summary>
+        public CfExecutedResult CellFormat => CellFormatInternal;
+
+        /// <summary>
+        /// Gets the cell's value.
+        /// </summary>
+        public object CellValue => Value;
+
+        /// <summary>
+        /// Gets the cell type of the cell's number format, or null for the default one.
+        /// </summary>
+        public CellTypeBase CellType => CellFormatInternal.Format.NumberFormat.CellType as CellTypeBase;
+
+        /// <summary>
+        /// Returns the line of one edge of a border; a diagonal returns the diagonal line only when
+        /// that diagonal is switched on.
+        /// </summary>
+        internal static BorderLine GetBorder(Border border, BordersIndex index)
+        {
+            switch (index)
+            {
+                case BordersIndex.EdgeLeft:
+                    return border.Left;
+                case BordersIndex.EdgeTop:
+                    return border.Top;
+                case BordersIndex.EdgeRight:
+                    return border.Right;
+                case BordersIndex.EdgeBottom:
+                    return border.Bottom;
+                case BordersIndex.DiagonalDown:
+                    return border.DiagonalDown ? border.Diagonal : BorderLine.NoLine;
+                case BordersIndex.DiagonalUp:
+                    return border.DiagonalUp ? border.Diagonal : BorderLine.NoLine;
+                default:
+                    return BorderLine.NoLine;
+            }
+        }
+    }
+}

@@ -1,0 +1,223 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Input;
+using System.Xml;
+using GrapeCity.CalcEngine;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
+using GrapeCity.Spreadsheet.IO.OpenXml;
+
+namespace GrapeCity.Wpf.SpreadSheet.CellType
+{
+    /// <summary>
+    /// The base of every cell type of the control: how a cell paints its background and content,
+    /// how big its content wants to be, which editor edits it and what the editor's value is.
+    /// The defaults paint like <see cref="UniversalCellType"/>.
+    /// </summary>
+    public abstract class CellTypeBase : ICellType, ICloneable<ICellType>
+    {
+        /// <summary>
+        /// Returned instead of an edit command when the edit must not happen (for example when the
+        /// data validation rejected the value).
+        /// </summary>
+        public static readonly Command CancelCommand = new CancelEditCommand();
+
+        protected CellTypeBase()
+        {
+        }
+
+        /// <summary>
+        /// Paints the background of a cell; null when the cell has none.
+        /// </summary>
+        public virtual UIElement PaintBackground(PaintingContext paintingContext, int row, int column, CellData cellData)
+        {
+            return UniversalCellType.FromWorkbook(paintingContext.Workbook).PaintBackground(paintingContext, row, column, cellData, true);
+        }
+
+        /// <summary>
+        /// Paints the content of a cell; null when there is nothing to show.
+        /// </summary>
+        public virtual UIElement PaintContent(PaintingContext paintingContext, int row, int column, CellData cellData)
+        {
+            return UniversalCellType.FromWorkbook(paintingContext.Workbook).PaintContent(paintingContext, row, column, cellData);
+        }
+
+        /// <summary>
+        /// Creates the editor of a cell; null when the cell type has no editor of its own, in which
+        /// case the control edits it as text.
+        /// </summary>
+        public virtual FrameworkElement GetEditingElement(PaintingContext paintingContext, int row, int column, CellData paintingData, EventArgs triggerArgs)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Reads what the editor holds.
+        /// </summary>
+        public virtual EditingData GetEditingValue(Worksheet worksheet, int row, int column, FrameworkElement editor)
+        {
+            if (editor is System.Windows.Controls.TextBox textBox)
+            {
+                string text = textBox.Text;
+                if (text.Length > 1 && text[0] == '=')
+                {
+                    return EditingData.FromFormula(text);
+                }
+                return EditingData.FromValue(Parse(text));
+            }
+            return EditingData.Empty;
+        }
+
+        /// <summary>
+        /// Turns typed text into a cell value: a number when the text reads as one in the current
+        /// culture, a boolean for TRUE or FALSE, null for nothing, otherwise the text itself.
+        /// </summary>
+        public virtual object Parse(string s)
+        {
+            if (string.IsNullOrEmpty(s))
+            {
+                return null;
+            }
+            if (double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out double number))
+            {
+                return number;
+            }
+            if (string.Equals(s, bool.TrueString, StringComparison.OrdinalIgnoreCase))
+            {
+                return true;
+            }
+            if (string.Equals(s, bool.FalseString, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+            return s;
+        }
+
+        /// <summary>
+        /// The width in pixels the content of a cell wants for the given height.
+        /// </summary>
+        protected internal virtual int GetPreferredWidth(PaintingContext paintingContext, object cellValue, ref CfExecutedResult cellFormat, double height)
+        {
+            return UniversalCellType.FromWorkbook(paintingContext.Workbook).GetPreferredWidth(paintingContext, cellValue, ref cellFormat, height);
+        }
+
+        /// <summary>
+        /// The height in pixels the content of a cell wants for the given width.
+        /// </summary>
+        protected internal virtual int GetPreferredHeight(PaintingContext paintingContext, object cellValue, ref CfExecutedResult cellFormat, double width)
+        {
+            return UniversalCellType.FromWorkbook(paintingContext.Workbook).GetPreferredHeight(paintingContext, cellValue, ref cellFormat, width);
+        }
+
+        /// <summary>
+        /// Whether the element that has focus belongs to the editor.
+        /// </summary>
+        protected internal virtual bool ContainsFocus(FrameworkElement editor, IInputElement element)
+        {
+            DependencyObject current = element as DependencyObject;
+            while (current != null)
+            {
+                if (ReferenceEquals(current, editor))
+                {
+                    return true;
+                }
+                current = System.Windows.Media.VisualTreeHelper.GetParent(current) ?? LogicalTreeHelper.GetParent(current);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The command for a key the cell type reserves, or null when it does not reserve the key.
+        /// </summary>
+        protected internal virtual ICellTypeCommand ProcessReversedKey(KeyEventArgs e, IInputElement inputElement)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Whether the formula bar may edit the cell's text (a cell type with a value of its own,
+        /// such as a check box, says no).
+        /// </summary>
+        protected internal virtual bool IsFormulaEditorSupported()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// The key that stands for this cell type in saved files.
+        /// </summary>
+        protected abstract Guid UniqueKey { get; }
+
+        protected abstract ICellType Clone();
+
+        /// <summary>
+        /// Whether the cell type has settings to save.
+        /// </summary>
+        protected virtual bool IsRequiredExport()
+        {
+            return false;
+        }
+
+        protected virtual void Import(XmlReader reader, ImportContext context)
+        {
+            reader.Skip();
+        }
+
+        protected virtual void Export(XmlWriter writer, ExportContext context)
+        {
+        }
+
+        /// <summary>
+        /// The formatter that turns values into display text; null to use the cell's number format.
+        /// </summary>
+        protected virtual IFormatter GetFormatter(CultureInfo culture)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The number format the cell type stands for.
+        /// </summary>
+        protected virtual NumberFormat ToNumberFormat()
+        {
+            return NumberFormat.General;
+        }
+
+        ICellType ICloneable<ICellType>.Clone()
+        {
+            return Clone();
+        }
+
+        /// <summary>
+        /// Makes the command that puts an edit into a cell: the formula when the edit has one,
+        /// otherwise the value. A rejected data validation gives <see cref="CancelCommand"/>.
+        /// </summary>
+        internal static Command GetEditingCommand(Worksheet worksheet, int row, int column, bool arrayFormula, ref EditingData data)
+        {
+            if (worksheet.DataValidations != null)
+            {
+                var result = SpreadsheetHelper.ValidateCell(worksheet, row, column, ref data);
+                if (result == MessageBoxResult.No || result == MessageBoxResult.Cancel)
+                {
+                    return CancelCommand;
+                }
+            }
+            if (data.IsFormula)
+            {
+                return new CellEditCommand(worksheet, row, column, data.Formula, true, arrayFormula);
+            }
+            return new CellEditCommand(worksheet, row, column, data.Value, false, false);
+        }
+
+        /// <summary>
+        /// The command that stands for "no edit"; it changes nothing.
+        /// </summary>
+        private sealed class CancelEditCommand : Command
+        {
+            protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
+            {
+            }
+        }
+    }
+}
