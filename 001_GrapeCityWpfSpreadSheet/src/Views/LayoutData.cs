@@ -10,6 +10,7 @@ using GrapeCity.CalcEngine;
 using GrapeCity.Drawing;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.UI;
+using Brush = System.Windows.Media.Brush;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views
 {

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Controls;
 using Size = System.Windows.Size;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
@@ -16,7 +17,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
     /// Coordinates: a cell's place in the viewport is its start position in the layout model minus
     /// OffsetX/OffsetY, the layout position of the viewport's top-left corner.
     /// </summary>
-    internal class Viewport : Panel
+    internal class Viewport : Panel, GenericAdorner<ResizingLine>.IAdornerLayout
     {
         /// <summary>
         /// What counts as visible for <see cref="IsCellVisible"/>: the cell itself, or any cell of the
@@ -150,6 +151,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         internal ShapesLayer ShapesLayer { get; private set; }
 
+        internal EditingLayer EditingLayer { get; private set; }
+
         internal virtual void AddLayer(UILayer layer)
         {
             Children.Add(layer);
@@ -168,6 +171,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             else if (layer is ShapesLayer shapes)
             {
                 ShapesLayer = shapes;
+            }
+            else if (layer is EditingLayer editing)
+            {
+                EditingLayer = editing;
             }
         }
 
@@ -674,5 +681,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         #endregion
+
+        /// <summary>
+        /// A resizing guide line goes where its X, Y, Width and Height say.
+        /// </summary>
+        Rect GenericAdorner<ResizingLine>.IAdornerLayout.GetAdornerElementBounds(ResizingLine element)
+        {
+            return new Rect(element.X, element.Y, element.Width, element.Height);
+        }
     }
 }

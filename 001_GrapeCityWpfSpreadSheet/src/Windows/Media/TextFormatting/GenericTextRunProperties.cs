@@ -18,7 +18,6 @@ namespace GrapeCity.Windows.Media.TextFormatting
         private readonly Brush _foreground;
         private readonly TextDecorationCollection _decorations;
         private readonly CultureInfo _culture;
-        private readonly double _pixelsPerDip;
 
         internal GenericTextRunProperties(ref Font font, BelnoRex spread)
         {
@@ -28,7 +27,7 @@ namespace GrapeCity.Windows.Media.TextFormatting
             _foreground = color.IsAutoColor() ? Brushes.Black : spread.SharedObjects.GetBrush(ref color);
             _decorations = DrawingHelper.GetTextDecorations(ref font);
             _culture = spread.WorkbookInternal.WorkbookSet.Culture ?? CultureInfo.CurrentCulture;
-            _pixelsPerDip = spread.DpiX > 0 ? spread.DpiX / 96d : 1d;
+            PixelsPerDip = spread.DpiX > 0 ? spread.DpiX / 96d : 1d;
         }
 
         internal GenericTextRunProperties(Typeface typeface, double emSize, Brush foreground, TextDecorationCollection decorations, CultureInfo culture, double pixelsPerDip)
@@ -38,7 +37,7 @@ namespace GrapeCity.Windows.Media.TextFormatting
             _foreground = foreground;
             _decorations = decorations;
             _culture = culture;
-            _pixelsPerDip = pixelsPerDip;
+            PixelsPerDip = pixelsPerDip;
         }
 
         public override Typeface Typeface => _typeface;
@@ -56,12 +55,6 @@ namespace GrapeCity.Windows.Media.TextFormatting
         public override CultureInfo CultureInfo => _culture;
 
         public override TextEffectCollection TextEffects => null;
-
-        public override double PixelsPerDip
-        {
-            get => _pixelsPerDip;
-            set { }
-        }
 
         /// <summary>
         /// Changes the size, as shrink-to-fit does.

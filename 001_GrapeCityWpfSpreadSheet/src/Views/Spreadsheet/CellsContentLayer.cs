@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.CellType;
+using GrapeCity.Wpf.SpreadSheet.Common;
+using Size = System.Windows.Size;
+
+namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
+{
+    /// <summary>
+    /// The backgrounds and contents of the cells that are not merged: each cell's cell type paints
+    /// them, and the layer places them at the cell. Text that overflows runs over the empty cells
+    /// next to it, up to the first cell with a value.
+    /// </summary>
+    internal class CellsContentLayer : UILayer
+    {
+        /// <summary>
+        /// The elements of a cell, keyed by view row and column.
+        /// </summary>
+        private readonly Dictionary<(int Row, int Column), CellElements> _cells = new Dictionary<(int, int), CellElements>();
+
+        public CellsContentLayer(Viewport viewport) : base(viewport)
+        {
+        }
+
+        private sealed class CellElements
+        {
+            internal UIElement Background;
+            internal UIElement Content;
+        }
+
+        /// <summary>
+        /// Whether text may run into neighbouring cells in this layer.
+        /// </summary>
+        private protected virtual bool IsSupportedCellOverflow()
+        {
+            return Viewport.ViewportType == GcViewportPanel.NormalViewport && Spread.AllowCellOverflow;
+        }
+
+        public override void Draw(PaintingContext context, int row, int column, int row2, int column2, Size availableSize)
+        {
+            Draw(context, row, column, row2, column2, availableSize, Spread.WorkingWorksheet);
+        }
+
+        /// <summary>
+        /// Paints the cells of the range that have no elements yet. Cells inside merged ranges are
+        /// left to the merged-cell layer.
+        /// </summary>
+        internal virtual void Draw(PaintingContext context, int row, int column, int row2, int column2, Size availableSize, Worksheet editingWorksheet)
+        {
+            context._editingWorksheet = editingWorksheet;
+            Viewport viewport = Viewport;
+            ViewportData data = viewport.ViewportData;
+            int rowCount = Spread.LayoutData.GetRowLayoutModel(viewport.ViewportType).Count;
+            Reference merged = Reference.Empty;
+            for (int r = Math.Max(row, viewport.ShowNewRow ? -1 : 0); r <= row2; r++)
+            {
+                // The new data row sits at -1 or at the row count in the viewport's range.
+                int viewRow = r < 0 || r >= rowCount ? Viewport.NewRowIndex : r;
+                if (viewRow == Viewport.NewRowIndex && !viewport.ShowNewRow)
+                {
+                    continue;
+                }
+                for (int c = column; c <= column2; c++)
+                {
+                    if (_cells.ContainsKey((viewRow, c)) || viewport.TryGetMergedCell(viewRow, c, true, ref merged))
+                    {
+                        continue;
+                    }
+                    CellData cellData = data[viewRow, c];
+                    CellTypeBase cellType = cellData?.CellType ?? context.DefaultCellType;
+                    var elements = new CellElements
+                    {
+                        Background = cellType.PaintBackground(context, viewRow, c, cellData),
+                        Content = cellData == null ? null : cellType.PaintContent(context, viewRow, c, cellData),
+                    };
+                    if (elements.Background == null && elements.Content == null)
+                    {
+                        continue;
+                    }
+                    if (elements.Content is IBackgroundHoverSupport hoverSupport)
+                    {
+                        hoverSupport.HoverManager = context.HoverManager;
+                    }
+                    _cells[(viewRow, c)] = elements;
+                    if (elements.Background != null)
+                    {
+                        Children.Add(elements.Background);
+                    }
+                    if (elements.Content != null)
+                    {
+                        Children.Add(elements.Content);
+                    }
+                }
+            }
+            InvalidateMeasure();
+        }
+
+        public override void Clear(int row, int column, int row2, int column2)
+        {
+            var remove = new List<(int, int)>();
+            foreach (var key in _cells.Keys)
+            {
+                int r = key.Row == Viewport.NewRowIndex ? -1 : key.Row;
+                if (key.Column >= column && key.Column <= column2 && (r >= row && r <= row2 || key.Row == Viewport.NewRowIndex && row <= -1))
+                {
+                    remove.Add(key);
+                }
+            }
+            foreach (var key in remove)
+            {
+                CellElements elements = _cells[key];
+                _cells.Remove(key);
+                if (elements.Background != null)
+                {
+                    Children.Remove(elements.Background);
+                }
+                if (elements.Content != null)
+                {
+                    Children.Remove(elements.Content);
+                }
+            }
+            InvalidateMeasure();
+        }
+
+        internal override void Refresh()
+        {
+            _cells.Clear();
+            base.Refresh();
+        }
+
+        /// <summary>
+        /// Drops the cells that left the view and paints the ones that came in.
+        /// </summary>
+        public override void Scroll(PaintingContext context, int oldIndex, int oldIndex2, int newIndex, int newIndex2, bool isHorizontal, double offset = 0)
+        {
+            Viewport viewport = Viewport;
+            if (isHorizontal)
+            {
+                if (oldIndex < newIndex)
+                {
+                    Clear(int.MinValue, oldIndex, int.MaxValue, Math.Min(oldIndex2, newIndex - 1));
+                }
+                if (oldIndex2 > newIndex2)
+                {
+                    Clear(int.MinValue, Math.Max(oldIndex, newIndex2 + 1), int.MaxValue, oldIndex2);
+                }
+            }
+            else
+            {
+                if (oldIndex < newIndex)
+                {
+                    Clear(oldIndex, int.MinValue, Math.Min(oldIndex2, newIndex - 1), int.MaxValue);
+                }
+                if (oldIndex2 > newIndex2)
+                {
+                    Clear(Math.Max(oldIndex, newIndex2 + 1), int.MinValue, oldIndex2, int.MaxValue);
+                }
+            }
+            Draw(context, viewport.Row, viewport.Column, viewport.Row2, viewport.Column2, new Size(double.MaxValue, double.MaxValue));
+            InvalidateArrange();
+        }
+
+        /// <summary>
+        /// The background element of a cell that lights on hover, or null.
+        /// </summary>
+        internal virtual CellBackground FindCellBackgroundHoverSupport(int viewRow, int viewColumn)
+        {
+            if (_cells.TryGetValue((viewRow, viewColumn), out CellElements elements))
+            {
+                if (elements.Background is CellBackground background)
+                {
+                    return background;
+                }
+                if (elements.Background is IndexedControlPresenter wrapper && wrapper.Children.Count > 0)
+                {
+                    return wrapper.Children[0] as CellBackground;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The content element of a cell, or null.
+        /// </summary>
+        internal UIElement GetContent(int viewRow, int viewColumn)
+        {
+            return _cells.TryGetValue((viewRow, viewColumn), out CellElements elements) ? elements.Content : null;
+        }
+
+        protected override Size MeasureOverride(Size availableSize)
+        {
+            Viewport viewport = Viewport;
+            foreach (var pair in _cells)
+            {
+                viewport.GetLayoutInfo(pair.Key.Row, pair.Key.Column, out _, out _, out double width, out double height);
+                var size = new Size(Math.Max(0, width), Math.Max(0, height));
+                pair.Value.Background?.Measure(size);
+                pair.Value.Content?.Measure(size);
+            }
+            return new Size(
+                double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width,
+                double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height);
+        }
+
+        protected override Size ArrangeOverride(Size finalSize)
+        {
+            Viewport viewport = Viewport;
+            bool overflow = IsSupportedCellOverflow();
+            foreach (var pair in _cells)
+            {
+                viewport.GetLayoutInfo(pair.Key.Row, pair.Key.Column, out double x, out double y, out double width, out double height);
+                var cell = new Rect(x, y, Math.Max(0, width), Math.Max(0, height));
+                pair.Value.Background?.Arrange(cell);
+                UIElement content = pair.Value.Content;
+                if (content == null)
+                {
+                    continue;
+                }
+                if (content is ICellOverflow text)
+                {
+                    Rect span = overflow && text.Overflow != CellOverflow.Clip
+                        ? GetOverflowSpan(pair.Key.Row, pair.Key.Column, cell, text)
+                        : cell;
+                    text.Arrange(span, cell.X, cell.Width);
+                }
+                else
+                {
+                    content.Arrange(cell);
+                }
+            }
+            return finalSize;
+        }
+
+        /// <summary>
+        /// The span text may use: the cell widened over the empty cells beside it on the side(s)
+        /// its alignment writes to.
+        /// </summary>
+        private Rect GetOverflowSpan(int row, int column, Rect cell, ICellOverflow text)
+        {
+            Viewport viewport = Viewport;
+            double left = cell.Left, right = cell.Right;
+            bool toRight = text.TextAlignment != TextAlignment.Right;
+            bool toLeft = text.TextAlignment != TextAlignment.Left;
+            if (toRight)
+            {
+                for (int c = column + 1; c <= viewport.Column2 && !HasContent(row, c); c++)
+                {
+                    viewport.GetLayoutInfo(row, c, out double x, out _, out double w, out _);
+                    right = x + w;
+                }
+            }
+            if (toLeft)
+            {
+                for (int c = column - 1; c >= viewport.Column && !HasContent(row, c); c--)
+                {
+                    viewport.GetLayoutInfo(row, c, out double x, out _, out _, out _);
+                    left = x;
+                }
+            }
+            return new Rect(left, cell.Top, right - left, cell.Height);
+        }
+
+        private bool HasContent(int row, int column)
+        {
+            return _cells.TryGetValue((row, column), out CellElements elements) && elements.Content != null;
+        }
+    }
+}

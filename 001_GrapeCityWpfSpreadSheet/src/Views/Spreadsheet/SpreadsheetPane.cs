@@ -1,0 +1,614 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.UI;
+using GrapeCity.Wpf.SpreadSheet.CellType;
+using GrapeCity.Wpf.SpreadSheet.Controls;
+using Size = System.Windows.Size;
+
+namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
+{
+    /// <summary>
+    /// One pane of the active sheet: the cell viewport and, for the first pane row and column, the
+    /// column and row headers. The pane scrolls its viewports, starts and stops cell editing, and
+    /// hands mouse presses to the element under the mouse that provides an interaction.
+    /// </summary>
+    internal sealed class SpreadsheetPane : Pane
+    {
+        internal HeaderViewport _columnHeader;
+        internal HeaderViewport _rowHeader;
+        private readonly Border _corner;
+        private InteractionConsumer _consumer;
+        private Point _pressPoint;
+        private bool _isActive;
+
+        internal SpreadsheetPane(BelnoRex spread, int paneRow, int paneColumn)
+            : base(PaneType.Spreadsheet, spread)
+        {
+            PaneRow = paneRow;
+            PaneColumn = paneColumn;
+            Worksheet worksheet = spread.ActiveSheet;
+
+            Viewport = new Viewport(spread, this, worksheet);
+            Viewport.AddLayer(new GridLineLayer(Viewport));
+            Viewport.AddLayer(new CellsContentLayer(Viewport));
+            Viewport.AddLayer(new MergedCellsContentLayer(Viewport));
+            Viewport.AddLayer(new BorderLayer(Viewport));
+            Viewport.AddLayer(new SelectionLayer(Viewport));
+            Viewport.AddLayer(new ShapesLayer(Viewport));
+            Viewport.AddLayer(new EditingLayer(Viewport));
+            Children.Add(Viewport);
+
+            if (paneRow == 0)
+            {
+                var header = new ColumnHeaderViewport(spread, this, worksheet);
+                header.AddLayer(new ColumnHeaderCellsContentLayer(header));
+                header.AddLayer(new MergedCellsContentLayer(header));
+                header.AddLayer(new GridLineLayer(header));
+                header.AddLayer(new HeaderSelectionLayer(header));
+                header.AddLayer(new HeaderResizerLayer(header, true, false));
+                header.AddLayer(new DragDropRowColumnLayer(header));
+                header.BorderThickness = new Thickness(0, 0, 0, 1);
+                _columnHeader = header;
+                Children.Add(header);
+            }
+            if (paneColumn == 0)
+            {
+                var header = new RowHeaderViewport(spread, this, worksheet);
+                header.AddLayer(new CellsContentLayer(header));
+                header.AddLayer(new MergedCellsContentLayer(header));
+                header.AddLayer(new GridLineLayer(header));
+                header.AddLayer(new HeaderSelectionLayer(header));
+                header.AddLayer(new HeaderResizerLayer(header, false, false));
+                header.AddLayer(new DragDropRowColumnLayer(header));
+                header.BorderThickness = new Thickness(0, 0, 1, 0);
+                _rowHeader = header;
+                Children.Add(header);
+            }
+            if (_columnHeader != null && _rowHeader != null)
+            {
+                _corner = new Border
+                {
+                    Background = SystemColors.ControlBrush,
+                    BorderBrush = SystemColors.ControlDarkBrush,
+                    BorderThickness = new Thickness(0, 0, 1, 1),
+                };
+                Children.Add(_corner);
+            }
+        }
+
+        /// <summary>
+        /// The cell viewport of the pane.
+        /// </summary>
+        internal Viewport Viewport { get; }
+
+        private double ColumnHeaderHeight => _columnHeader == null ? 0 : Spread.LayoutData.GetRowLayoutModel(ViewportType.ColumnHeader).TotalSize;
+
+        private double RowHeaderWidth => _rowHeader == null ? 0 : Spread.LayoutData.GetColumnLayoutModel(ViewportType.RowHeader).TotalSize;
+
+        #region layout
+
+        protected override Size MeasureOverride(Size availableSize)
+        {
+            double width = double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width;
+            double height = double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height;
+            double headerWidth = Math.Min(RowHeaderWidth, width);
+            double headerHeight = Math.Min(ColumnHeaderHeight, height);
+            Viewport.Measure(new Size(Math.Max(0, width - headerWidth), Math.Max(0, height - headerHeight)));
+            _columnHeader?.Measure(new Size(Math.Max(0, width - headerWidth), headerHeight));
+            _rowHeader?.Measure(new Size(headerWidth, Math.Max(0, height - headerHeight)));
+            _corner?.Measure(new Size(headerWidth, headerHeight));
+            return new Size(width, height);
+        }
+
+        protected override Size ArrangeOverride(Size finalSize)
+        {
+            double headerWidth = Math.Min(RowHeaderWidth, finalSize.Width);
+            double headerHeight = Math.Min(ColumnHeaderHeight, finalSize.Height);
+            double cellWidth = Math.Max(0, finalSize.Width - headerWidth);
+            double cellHeight = Math.Max(0, finalSize.Height - headerHeight);
+            Viewport.Arrange(new Rect(headerWidth, headerHeight, cellWidth, cellHeight));
+            _columnHeader?.Arrange(new Rect(headerWidth, 0, cellWidth, headerHeight));
+            _rowHeader?.Arrange(new Rect(0, headerHeight, headerWidth, cellHeight));
+            _corner?.Arrange(new Rect(0, 0, headerWidth, headerHeight));
+            OnAfterArranged();
+            return finalSize;
+        }
+
+        /// <summary>
+        /// After the pane got its size the viewports know how much they show; a viewport whose
+        /// range changed with the size draws again.
+        /// </summary>
+        internal override void OnAfterArranged()
+        {
+            if (Viewport.UpdateRowColumn(Viewport.RenderSize))
+            {
+                Viewport.Refresh();
+            }
+        }
+
+        /// <summary>
+        /// The height the pane wants out of the sheet's height: a frozen top pane is as high as its
+        /// headers and frozen rows; other panes take what they get.
+        /// </summary>
+        internal override double CalculatePaneHeight(double worksheetHeight)
+        {
+            var view = Spread.ActiveSheet.View;
+            if (PaneRow == 0 && view.FreezePanes && view.SplitRow > 0)
+            {
+                LayoutModel rows = Spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
+                int index = rows.GetViewIndex(view.SplitRow);
+                index = index < 0 ? ~index : index;
+                return Math.Min(worksheetHeight, ColumnHeaderHeight + (index == 0 ? 0 : rows.GetDistance(0, index)));
+            }
+            return worksheetHeight;
+        }
+
+        internal override double CalculatePaneWidth(double worksheetWidth)
+        {
+            var view = Spread.ActiveSheet.View;
+            if (PaneColumn == 0 && view.FreezePanes && view.SplitColumn > 0)
+            {
+                LayoutModel columns = Spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
+                int index = columns.GetViewIndex(view.SplitColumn);
+                index = index < 0 ? ~index : index;
+                return Math.Min(worksheetWidth, RowHeaderWidth + (index == 0 ? 0 : columns.GetDistance(0, index)));
+            }
+            return worksheetWidth;
+        }
+
+        /// <summary>
+        /// Draws the viewports again.
+        /// </summary>
+        internal override void Refresh()
+        {
+            Viewport.Refresh();
+            _columnHeader?.Refresh();
+            _rowHeader?.Refresh();
+            InvalidateMeasure();
+        }
+
+        /// <summary>
+        /// Repaints the view cells row..row2, column..column2 of every layer; -1 on an axis means
+        /// the whole axis.
+        /// </summary>
+        internal void Invalidate(int row, int column, int row2, int column2, ActionCategory category)
+        {
+            Viewport viewport = Viewport;
+            if (row < 0)
+            {
+                row = viewport.Row;
+                row2 = viewport.Row2;
+            }
+            if (column < 0)
+            {
+                column = viewport.Column;
+                column2 = viewport.Column2;
+            }
+            row = Math.Max(row, viewport.Row);
+            row2 = Math.Min(row2, viewport.Row2);
+            column = Math.Max(column, viewport.Column);
+            column2 = Math.Min(column2, viewport.Column2);
+            if (row > row2 || column > column2)
+            {
+                return;
+            }
+            // The cell data of the range is read again.
+            viewport.Refresh();
+            _columnHeader?.Refresh();
+            _rowHeader?.Refresh();
+        }
+
+        #endregion
+
+        #region scrolling
+
+        /// <summary>
+        /// Works out where the pane must start so that view index newViewIndex shows as the mode
+        /// asks; returns false when the pane need not move.
+        /// </summary>
+        protected internal override bool Scroll(bool isHorizontal, ref int newViewIndex, ref double offset, ScrollMode scrollMode = ScrollMode.TopLeft)
+        {
+            LayoutData layoutData = Spread.LayoutData;
+            LayoutModel model = isHorizontal ? layoutData.GetColumnLayoutModel(ViewportType.Cell) : layoutData.GetRowLayoutModel(ViewportType.Cell);
+            int count = model.Count;
+            if (count == 0)
+            {
+                return false;
+            }
+            int target = Math.Max(0, Math.Min(newViewIndex, count - 1));
+            Viewport viewport = Viewport;
+            int first = isHorizontal ? viewport.Column : Math.Max(viewport.Row, 0);
+            int last = isHorizontal ? viewport.Column2 : Math.Min(viewport.Row2, count - 1);
+            double length = isHorizontal ? viewport.ActualWidth : viewport.ActualHeight;
+            switch (scrollMode)
+            {
+                case ScrollMode.TopLeft:
+                    newViewIndex = target;
+                    return true;
+                case ScrollMode.Center:
+                    double size = model.GetSize(target);
+                    newViewIndex = size >= length ? target : Math.Max(0, model.FindIndexBackward(target, (length - size) / 2, true));
+                    offset = 0;
+                    return newViewIndex != first;
+                default:
+                    // Nearest, OneStep and TwoStep move only as far as needed to show the target.
+                    if (target < first)
+                    {
+                        newViewIndex = target;
+                    }
+                    else if (target >= last && model.GetEndPostion(target) - model.GetStartPostion(first) > length)
+                    {
+                        int start = model.FindIndexBackward(target, length, true);
+                        if (start < count - 1 && model.GetSize(start, target) > length)
+                        {
+                            start++;
+                        }
+                        newViewIndex = Math.Min(Math.Max(start, first + 1), target);
+                    }
+                    else
+                    {
+                        newViewIndex = first;
+                        return false;
+                    }
+                    offset = 0;
+                    return newViewIndex != first;
+            }
+        }
+
+        #endregion
+
+        #region editing
+
+        /// <summary>
+        /// Starts editing the active cell: the cell type's editor, or a text box holding the
+        /// cell's editing text. Typed text replaces that text.
+        /// </summary>
+        internal override bool StartEditing(object parameter)
+        {
+            BelnoRex spread = Spread;
+            Worksheet worksheet = spread.ActiveSheet;
+            if (worksheet == null)
+            {
+                return false;
+            }
+            worksheet.View.GetActiveCell(out int row, out int column);
+            LayoutData layoutData = spread.LayoutData;
+            int viewRow = spread.IsNewRowSelected ? Viewport.NewRowIndex : layoutData.GetRowLayoutModel(ViewportType.Cell).GetViewIndex(row);
+            int viewColumn = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetViewIndex(column);
+            if (viewRow < 0 || viewColumn < 0)
+            {
+                return false;
+            }
+
+            var context = new PaintingContext(Viewport);
+            CellData data = spread.IsNewRowSelected
+                ? spread.GetNewRowCellData(column, false)
+                : LayoutData.CreateCellDataFromModelIndexes(worksheet, row, column, true);
+            CellTypeBase cellType = data?.CellType ?? context.DefaultCellType;
+            FrameworkElement editor = cellType.GetEditingElement(context, viewRow, viewColumn, data, parameter as EventArgs);
+            if (editor == null)
+            {
+                var textBox = new TextBox
+                {
+                    BorderThickness = new Thickness(0),
+                    Padding = new Thickness(1, 0, 1, 0),
+                    AcceptsReturn = false,
+                };
+                string text = spread.GetEditingText(out _, out _);
+                if (parameter is TextCompositionEventArgs typed)
+                {
+                    text = typed.Text;
+                }
+                textBox.Text = text;
+                textBox.CaretIndex = text.Length;
+                editor = textBox;
+            }
+
+            Viewport.EditingLayer.AttachEditingControl(editor, viewRow, viewColumn);
+            spread.SetEditingControl(viewRow, viewColumn, cellType, editor);
+            if (!(parameter is GcFormulaBar))
+            {
+                editor.Dispatcher.BeginInvoke(new Action(() => editor.Focus()), System.Windows.Threading.DispatcherPriority.Input);
+            }
+            return true;
+        }
+
+        internal override StopEditingResult StopEditing(bool cancel, bool changeSelections, bool arrayFormula)
+        {
+            return StopEditingInternal(Spread, cancel, changeSelections, arrayFormula);
+        }
+
+        /// <summary>
+        /// Ends the edit of the control, also when the edited sheet is not the active one: reads
+        /// the editor's value, checks it and puts it into the cell with an undoable command.
+        /// Returns Cancel when the value was refused and editing goes on.
+        /// </summary>
+        internal static StopEditingResult StopEditingInternal(BelnoRex spread, bool cancel, bool changeSelections, bool arrayFormula)
+        {
+            FrameworkElement editor = spread.EditingControl;
+            Worksheet worksheet = spread.WorkingWorksheet ?? spread.ActiveSheet;
+            if (editor == null || worksheet == null || cancel)
+            {
+                return StopEditingResult.Normal;
+            }
+            int row = spread.ModelEditingRow;
+            int column = spread.ModelEditingColumn;
+            CellTypeBase cellType = spread.EditingCellType ?? UniversalCellType.FromWorkbook(worksheet.Workbook);
+            EditingData data = cellType.GetEditingValue(worksheet, row, column, editor);
+            if (row < 0)
+            {
+                // The new data row keeps its values until the row is added.
+                spread.SetNewRowCellData(column, column, data);
+                return StopEditingResult.Normal;
+            }
+            var command = CellTypeBase.GetEditingCommand(worksheet, row, column, arrayFormula, ref data);
+            if (command == null)
+            {
+                return StopEditingResult.Normal;
+            }
+            if (ReferenceEquals(command, CellTypeBase.CancelCommand))
+            {
+                return StopEditingResult.Cancel;
+            }
+            worksheet.WorkbookSet.CommandManager.Execute(command, null, true);
+            return StopEditingResult.Normal;
+        }
+
+        internal override bool InsideEditingArea(MouseEventArgs mouseEvent)
+        {
+            FrameworkElement editor = Spread.EditingControl;
+            if (editor == null || !editor.IsVisible)
+            {
+                return false;
+            }
+            Point point = mouseEvent.GetPosition(editor);
+            return point.X >= 0 && point.Y >= 0 && point.X <= editor.ActualWidth && point.Y <= editor.ActualHeight;
+        }
+
+        /// <summary>
+        /// Turns the outline buttons of every pane on or off.
+        /// </summary>
+        internal static void SetOutlineEnable(bool enabled, BelnoRex spread)
+        {
+            if (!spread.ControlsCreated)
+            {
+                return;
+            }
+            for (int r = 0; r < spread.RowViewportCount; r++)
+            {
+                for (int c = 0; c < spread.ColumnViewportCount; c++)
+                {
+                    SpreadsheetPane pane = spread.GetPane(r, c);
+                    if (pane != null)
+                    {
+                        foreach (UIElement child in pane.Children)
+                        {
+                            if (child is GrapeCity.Wpf.SpreadSheet.Controls.Outline outline)
+                            {
+                                outline.IsEnabled = enabled;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        #region state and input
+
+        /// <summary>
+        /// Marks whether this pane holds the active cell; the active pane takes the keyboard.
+        /// </summary>
+        internal void UpdateActivePaneState()
+        {
+            Worksheet worksheet = Spread.ActiveSheet;
+            if (worksheet == null)
+            {
+                return;
+            }
+            worksheet.LayoutManager.GetActivePane(out int paneRow, out int paneColumn);
+            _isActive = paneRow == PaneRow && paneColumn == PaneColumn;
+        }
+
+        internal bool IsActive => _isActive;
+
+        internal override void RefreshVolatileCells()
+        {
+            Spread.WorkbookInternal.WorkbookSet.CalculationEngine.TriggerVolatileCells();
+            Refresh();
+        }
+
+        /// <summary>
+        /// Shapes are drawn by the shapes layer; a changed shape is drawn again there.
+        /// </summary>
+        internal void InvalidateDrawingObject(GrapeCity.Spreadsheet.Drawing.IShape shape)
+        {
+            Viewport.ShapesLayer?.Refresh();
+        }
+
+        protected internal override bool IsPreventCancellingAction()
+        {
+            return _consumer != null && _consumer.IsProcessing;
+        }
+
+        /// <summary>
+        /// Ends a running mouse interaction without finishing it.
+        /// </summary>
+        internal void CancelProcessingConsumer()
+        {
+            InteractionConsumer consumer = _consumer;
+            _consumer = null;
+            if (consumer != null)
+            {
+                consumer.CancelMouseProcessing();
+                if (IsMouseCaptured)
+                {
+                    ReleaseMouseCapture();
+                }
+            }
+        }
+
+        internal override bool IsGrayArea(MouseEventArgs e)
+        {
+            Point point = e.GetPosition(Viewport);
+            if (point.X < 0 || point.Y < 0)
+            {
+                return false;
+            }
+            Viewport.GetCellLocation(point, out int row, out int column);
+            return row < 0 || column < 0;
+        }
+
+        internal override void ProcessPreviewKeyDown(KeyEventArgs e)
+        {
+            Viewport.ShapesLayer?.ProcessPreviewKeyDown(e);
+        }
+
+        internal override void ProcessPreviewKeyUp(KeyEventArgs e)
+        {
+            Viewport.ShapesLayer?.ProcessPreviewKeyUp(e);
+        }
+
+        /// <summary>
+        /// A press on an element that provides an interaction starts it; the pane then keeps the
+        /// mouse until release.
+        /// </summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            if (e.Handled)
+            {
+                return;
+            }
+            IConsumerProvider provider = FindProvider(e.OriginalSource as DependencyObject);
+            if (provider == null || !provider.IsConsummerAvailable(e))
+            {
+                return;
+            }
+            if (Spread.IsEditing && provider.ShouldStopEditing(Spread, e)
+                && Spread.StopCellEditing() == StopEditingResult.Cancel)
+            {
+                e.Handled = true;
+                return;
+            }
+            InteractionConsumer consumer = provider.GetConsumer(e);
+            if (consumer == null)
+            {
+                return;
+            }
+            consumer.ProcessMouseDown(e);
+            if (consumer.ShouldFinishedByMouseDown(e))
+            {
+                consumer.OnFinishedByMouseDown(e);
+                consumer.StartMouseProcessing(CreateInfo(consumer, e));
+                consumer.FinishMouseProcessing(CreateInfo(consumer, e));
+                e.Handled = true;
+                return;
+            }
+            _consumer = consumer;
+            _pressPoint = e.GetPosition(this);
+            consumer.StartMouseProcessing(CreateInfo(consumer, e));
+            CaptureMouse();
+            e.Handled = true;
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            InteractionConsumer consumer = _consumer;
+            if (consumer != null)
+            {
+                consumer.ProcessingMouse(CreateInfo(consumer, e));
+                Cursor cursor = consumer.GetCursor();
+                if (cursor != null)
+                {
+                    Mouse.OverrideCursor = cursor;
+                }
+            }
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            InteractionConsumer consumer = _consumer;
+            if (consumer != null)
+            {
+                _consumer = null;
+                var info = CreateInfo(consumer, e);
+                consumer.FinishMouseProcessing(info);
+                Mouse.OverrideCursor = null;
+                ReleaseMouseCapture();
+                if (info.TriggerVolatileCellsAfterFinished)
+                {
+                    RefreshVolatileCells();
+                }
+                e.Handled = true;
+            }
+        }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
+            if (_consumer != null)
+            {
+                CancelProcessingConsumer();
+                Mouse.OverrideCursor = null;
+            }
+        }
+
+        private static IConsumerProvider FindProvider(DependencyObject element)
+        {
+            while (element != null)
+            {
+                if (element is IConsumerProvider provider)
+                {
+                    return provider;
+                }
+                if (element is SpreadsheetPane)
+                {
+                    return null;
+                }
+                element = VisualTreeHelper.GetParent(element);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The model cell under the mouse and the distance moved since the press.
+        /// </summary>
+        private ConsumerInfo CreateInfo(InteractionConsumer consumer, MouseEventArgs e)
+        {
+            Point inPane = e.GetPosition(this);
+            Vector moved = inPane - _pressPoint;
+            int modelRow = -1, modelColumn = -1;
+            MousePositionOnCellPart part = MousePositionOnCellPart.TopLeft;
+            if (consumer.IsRequiredCellPosition)
+            {
+                Point point = e.GetPosition(Viewport);
+                Viewport.GetCellLocation(point, out int row, out int column);
+                LayoutData layoutData = Spread.LayoutData;
+                if (row >= 0)
+                {
+                    modelRow = layoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(row);
+                }
+                if (column >= 0)
+                {
+                    modelColumn = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(column);
+                }
+                if (row >= 0 && column >= 0)
+                {
+                    Rect cell = Viewport.GetRangeBounds(new Reference(row, column, row, column), false);
+                    part = ConsumerInfo.GetPart(cell, point);
+                }
+            }
+            return new ConsumerInfo(modelRow, modelColumn, part, moved);
+        }
+
+        #endregion
+    }
+}
