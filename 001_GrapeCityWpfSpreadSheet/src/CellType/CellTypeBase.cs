@@ -15,7 +15,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// how big its content wants to be, which editor edits it and what the editor's value is.
     /// The defaults paint like <see cref="UniversalCellType"/>.
     /// </summary>
-    public abstract class CellTypeBase : ICellType, ICloneable<ICellType>
+    public abstract class CellTypeBase : ICellType, GrapeCity.CalcEngine.ICloneable<ICellType>
     {
         /// <summary>
         /// Returned instead of an edit command when the edit must not happen (for example when the
@@ -184,7 +184,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             return NumberFormat.General;
         }
 
-        ICellType ICloneable<ICellType>.Clone()
+        ICellType GrapeCity.CalcEngine.ICloneable<ICellType>.Clone()
         {
             return Clone();
         }

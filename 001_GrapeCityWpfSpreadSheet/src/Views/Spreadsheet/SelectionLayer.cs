@@ -20,6 +20,7 @@ using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adorners;
 using GrapeCity.Wpf.SpreadSheet.Shapes;
 using GrapeCity.Wpf.SpreadSheet.FormulaControl;
 using GrapeCity.Spreadsheet.UI;
+using Border = System.Windows.Controls.Border;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {

@@ -20,7 +20,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
     {
         internal HeaderViewport _columnHeader;
         internal HeaderViewport _rowHeader;
-        private readonly Border _corner;
+        private readonly System.Windows.Controls.Border _corner;
         private InteractionConsumer _consumer;
         private Point _pressPoint;
         private bool _isActive;
@@ -70,7 +70,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             }
             if (_columnHeader != null && _rowHeader != null)
             {
-                _corner = new Border
+                _corner = new System.Windows.Controls.Border
                 {
                     Background = SystemColors.ControlBrush,
                     BorderBrush = SystemColors.ControlDarkBrush,
