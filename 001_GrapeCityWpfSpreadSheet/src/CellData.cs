@@ -66,8 +66,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         public CellTypeBase CellType => CellFormatInternal.Format.NumberFormat.CellType as CellTypeBase;
 
         /// <summary>
-        /// Returns the line of one edge of a border; a diagonal returns the diagonal line only when
-        /// that diagonal is switched on.
+        /// Returns the line of one edge or diagonal of a border.
         /// </summary>
         internal static BorderLine GetBorder(Border border, BordersIndex index)
         {
@@ -82,9 +81,9 @@ namespace GrapeCity.Wpf.SpreadSheet
                 case BordersIndex.EdgeBottom:
                     return border.Bottom;
                 case BordersIndex.DiagonalDown:
-                    return border.DiagonalDown ? border.Diagonal : BorderLine.NoLine;
+                    return border.DiagonalDown;
                 case BordersIndex.DiagonalUp:
-                    return border.DiagonalUp ? border.Diagonal : BorderLine.NoLine;
+                    return border.DiagonalUp;
                 default:
                     return BorderLine.NoLine;
             }
