@@ -12,6 +12,7 @@ using GrapeCity.Spreadsheet.UI;
 using GrapeCity.Wpf.SpreadSheet.CellType;
 using GrapeCity.Wpf.SpreadSheet.Controls;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.FormulaControl;
 using GrapeCity.Wpf.SpreadSheet.UI;
 using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 using GrapeCity.Wpf.SpreadSheet.Views;
@@ -125,7 +126,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         public BelnoRex()
         {
             _children = new UIElementCollection(this, this);
-            _sharedObjects = new SharedObjects();
+            _sharedObjects = new SharedObjects(this);
             _spreadCommandManager = new SpreadCommandManager();
             _formulaSelectionFeature = new FormulaSelectionFeature(this);
             ClipToBounds = true;

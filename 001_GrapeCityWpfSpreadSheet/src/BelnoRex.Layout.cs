@@ -359,40 +359,75 @@ namespace GrapeCity.Wpf.SpreadSheet
         }
 
         /// <summary>
-        /// The model cell under a point of an element inside the control, and how far the point
-        /// lies into that cell.
+        /// Where a point of an element inside the control lies: the area and, in the cells, the
+        /// model cell and how far the point lies into it.
         /// </summary>
-        internal Reference GetCell(Visual visual, Point position, out int rowOffset, out int columnOffset)
+        internal SpreadsheetLocation GetCell(Visual visual, Point position, out int rowOffset, out int columnOffset)
         {
             rowOffset = columnOffset = 0;
             for (int r = 0; r < RowViewportCount; r++)
             {
                 for (int c = 0; c < ColumnViewportCount; c++)
                 {
-                    Viewport viewport = GetPane(r, c)?.Viewport;
-                    if (viewport == null || !viewport.IsVisible)
+                    SpreadsheetPane pane = GetPane(r, c);
+                    if (pane == null || !pane.IsVisible)
                     {
                         continue;
                     }
+                    Viewport viewport = pane.Viewport;
                     Point point = visual == viewport ? position : visual.TransformToVisual(viewport).Transform(position);
-                    if (point.X < 0 || point.Y < 0 || point.X > viewport.ActualWidth || point.Y > viewport.ActualHeight)
+                    if (point.X > viewport.ActualWidth || point.Y > viewport.ActualHeight)
                     {
                         continue;
+                    }
+                    if (point.X < 0 || point.Y < 0)
+                    {
+                        Point inPane = visual.TransformToVisual(pane).Transform(position);
+                        if (inPane.X < 0 || inPane.Y < 0 || inPane.X > pane.ActualWidth || inPane.Y > pane.ActualHeight)
+                        {
+                            continue;
+                        }
+                        SpreadsheetAreas header = point.X < 0 && point.Y < 0 ? SpreadsheetAreas.Corner
+                            : point.Y < 0 ? SpreadsheetAreas.ColumnHeader : SpreadsheetAreas.RowHeader;
+                        return new SpreadsheetLocation(header, -1, -1);
                     }
                     viewport.GetCellLocation(point, out int row, out int column);
                     if (row < 0 || column < 0)
                     {
-                        return Reference.Empty;
+                        return SpreadsheetLocation.None;
                     }
                     Rect cell = viewport.GetRangeBounds(new Reference(row, column, row, column), false);
                     rowOffset = (int)(point.Y - cell.Top);
                     columnOffset = (int)(point.X - cell.Left);
                     int modelRow = LayoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(row);
                     int modelColumn = LayoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(column);
-                    return new Reference(modelRow, modelColumn, modelRow, modelColumn);
+                    return new SpreadsheetLocation(SpreadsheetAreas.Cells, modelRow, modelColumn);
                 }
             }
-            return Reference.Empty;
+            return SpreadsheetLocation.None;
+        }
+
+        /// <summary>
+        /// Where an element inside the control lies (its top-left corner), and the pane row and
+        /// column that show it.
+        /// </summary>
+        internal SpreadsheetLocation GetCell(UIElement element, out int rowViewportIndex, out int columnViewportIndex)
+        {
+            rowViewportIndex = columnViewportIndex = -1;
+            for (int r = 0; r < RowViewportCount; r++)
+            {
+                for (int c = 0; c < ColumnViewportCount; c++)
+                {
+                    SpreadsheetPane pane = GetPane(r, c);
+                    if (pane != null && TreeHelper.IsBelongTo(pane, element))
+                    {
+                        rowViewportIndex = r;
+                        columnViewportIndex = c;
+                        return GetCell(element, new Point(1, 1), out _, out _);
+                    }
+                }
+            }
+            return SpreadsheetLocation.None;
         }
     }
 }

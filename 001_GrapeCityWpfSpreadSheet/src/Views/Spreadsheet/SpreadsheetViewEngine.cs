@@ -1,0 +1,74 @@
+using System;
+using System.Windows;
+using GrapeCity.Wpf.SpreadSheet.Controls;
+
+namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
+{
+    /// <summary>
+    /// The view engine of the ordinary spreadsheet view: panes of cells with headers.
+    /// </summary>
+    internal sealed class SpreadsheetViewEngine : ViewEngine
+    {
+        /// <summary>
+        /// The widths of the pane columns, as last laid out.
+        /// </summary>
+        internal double[] PaneWidths { get; private set; } = Array.Empty<double>();
+
+        internal double[] PaneHeights { get; private set; } = Array.Empty<double>();
+
+        internal override void UpdatePaneWidth(LayoutData layoutData, int paneColumn, double width)
+        {
+            PaneWidths = Store(PaneWidths, paneColumn, width);
+        }
+
+        internal override void UpdatePaneHeight(LayoutData layoutData, int paneRow, double height)
+        {
+            PaneHeights = Store(PaneHeights, paneRow, height);
+        }
+
+        private static double[] Store(double[] values, int index, double value)
+        {
+            if (index < 0)
+            {
+                return values;
+            }
+            if (index >= values.Length)
+            {
+                Array.Resize(ref values, index + 1);
+            }
+            values[index] = value;
+            return values;
+        }
+
+        internal override void RefreshDataValidationLayer(Pane pane, bool tooltipOnly)
+        {
+            if (pane is SpreadsheetPane spreadsheetPane)
+            {
+                if (tooltipOnly)
+                {
+                    spreadsheetPane.ReShowTooltip();
+                }
+                else
+                {
+                    spreadsheetPane.Viewport.SelectionLayer?.Refresh();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The bounds of a part of a pane in the control's coordinates; Rect.Empty when the pane is
+        /// not shown.
+        /// </summary>
+        internal Rect GetBound(BelnoRex spread, _SpreadsheetAreas area, int index, int paneRow, int paneColumn)
+        {
+            SpreadsheetPane pane = spread.GetPane(paneRow, paneColumn);
+            if (pane == null || !pane.IsVisible)
+            {
+                return Rect.Empty;
+            }
+            UIElement element = area == _SpreadsheetAreas.BackgroundCells ? (UIElement)pane.Viewport : pane;
+            Point origin = element.TranslatePoint(new Point(0, 0), spread);
+            return new Rect(origin, element.RenderSize);
+        }
+    }
+}
