@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Controls;
+using GcColor = GrapeCity.Spreadsheet.Color;
+
+namespace GrapeCity.Wpf.SpreadSheet.Dialogs
+{
+    /// <summary>
+    /// The Border tab of Format Cells: a line style and colour, the None/Outline/Inside presets
+    /// and one toggle per edge. Turning an edge on sets it to the chosen style and colour;
+    /// turning it off sets no line. Inside lines are offered only for a selection of several
+    /// cells.
+    /// </summary>
+    internal class BorderView : UserControl, IDialogControl
+    {
+        private static readonly BordersIndex[] OutlineEdges = { BordersIndex.EdgeTop, BordersIndex.EdgeBottom, BordersIndex.EdgeLeft, BordersIndex.EdgeRight };
+        private static readonly BordersIndex[] InsideEdges = { BordersIndex.InsideHorizontal, BordersIndex.InsideVertical };
+
+        private readonly FormatCellStyleInfo _info;
+        private readonly bool _hasInside;
+        private readonly ListBox _lineStyles;
+        private readonly ComboColorGallery _color;
+        private readonly Dictionary<BordersIndex, ToggleButton> _edges = new Dictionary<BordersIndex, ToggleButton>();
+        private bool _changing;
+        private bool _isChanged;
+
+        private System.Resources.ResourceManager resourceManager => UI.ResourceManagers.BorderView;
+
+        public BorderView(BelnoRex spread, IRange range, FormatCellStyleInfo info, bool isCf, bool isDxf)
+        {
+            _info = info;
+            _hasInside = range != null && (range.RowCount > 1 || range.ColumnCount > 1);
+
+            _lineStyles = new ListBox { Height = 200, MinWidth = 110 };
+            foreach (BorderLineStyle style in Enum.GetValues(typeof(BorderLineStyle)))
+            {
+                // Conditional formats take thin lines only.
+                if (style == BorderLineStyle.Empty || ((isCf || isDxf) && style != BorderLineStyle.None && style != BorderLineStyle.Thin && style != BorderLineStyle.Dotted && style != BorderLineStyle.Dashed && style != BorderLineStyle.Hair))
+                {
+                    continue;
+                }
+                _lineStyles.Items.Add(new ListBoxItem { Content = resourceManager.GetString("LineStyle." + style) ?? style.ToString(), Tag = style });
+            }
+            _lineStyles.SelectedIndex = Math.Min(1, _lineStyles.Items.Count - 1);
+            _color = new ComboColorGallery();
+            _color.AttachSpread(spread, true);
+            _color.SelectedColor = GcColor.Auto;
+
+            var left = new StackPanel { Margin = new Thickness(0, 0, 12, 0) };
+            left.Children.Add(new Label { Content = resourceManager.GetString("lblStyle.Text"), Target = _lineStyles });
+            left.Children.Add(_lineStyles);
+            left.Children.Add(new Label { Content = resourceManager.GetString("lblColor.Text"), Target = _color });
+            left.Children.Add(_color);
+
+            var presets = new StackPanel { Orientation = Orientation.Horizontal };
+            presets.Children.Add(CreateButton("btnNone.Text", (s, e) => ApplyPreset(false, false)));
+            presets.Children.Add(CreateButton("btnOutline.Text", (s, e) => ApplyPreset(true, null)));
+            var inside = CreateButton("btnInside.Text", (s, e) => ApplyPreset(null, true));
+            inside.IsEnabled = _hasInside;
+            presets.Children.Add(inside);
+
+            var edges = new UniformGrid { Columns = 4, Margin = new Thickness(0, 8, 0, 0) };
+            foreach (BordersIndex index in new[] { BordersIndex.EdgeTop, BordersIndex.InsideHorizontal, BordersIndex.EdgeBottom, BordersIndex.DiagonalUp,
+                BordersIndex.EdgeLeft, BordersIndex.InsideVertical, BordersIndex.EdgeRight, BordersIndex.DiagonalDown })
+            {
+                var toggle = new ToggleButton { Content = resourceManager.GetString("Edge." + index) ?? index.ToString(), Margin = new Thickness(2), Padding = new Thickness(4, 2, 4, 2) };
+                bool isInside = Array.IndexOf(InsideEdges, index) >= 0;
+                bool isDiagonal = index == BordersIndex.DiagonalUp || index == BordersIndex.DiagonalDown;
+                toggle.IsEnabled = (!isInside || _hasInside) && !(isDiagonal && (isCf || isDxf));
+                BordersIndex edge = index;
+                toggle.Click += (s, e) => SetEdge(edge, toggle.IsChecked == true);
+                _edges[index] = toggle;
+                edges.Children.Add(toggle);
+            }
+
+            var right = new StackPanel();
+            right.Children.Add(new Label { Content = resourceManager.GetString("lblPresets.Text") });
+            right.Children.Add(presets);
+            right.Children.Add(new Label { Content = resourceManager.GetString("lblBorder.Text"), Margin = new Thickness(0, 8, 0, 0) });
+            right.Children.Add(edges);
+            right.Children.Add(new TextBlock { Text = resourceManager.GetString("Description"), TextWrapping = TextWrapping.Wrap, MaxWidth = 300, Margin = new Thickness(0, 8, 0, 0) });
+
+            var root = new DockPanel { Margin = new Thickness(8) };
+            DockPanel.SetDock(left, Dock.Left);
+            root.Children.Add(left);
+            root.Children.Add(right);
+            Content = root;
+
+            _changing = true;
+            LoadEdges();
+            _changing = false;
+        }
+
+        public ICommand Command { get; set; }
+
+        public object Value { get; set; }
+
+        internal bool IsChanged()
+        {
+            return _isChanged;
+        }
+
+        private Button CreateButton(string key, RoutedEventHandler click)
+        {
+            var button = new Button { Content = resourceManager.GetString(key), Margin = new Thickness(0, 0, 6, 0), Padding = new Thickness(8, 2, 8, 2) };
+            button.Click += click;
+            return button;
+        }
+
+        private void LoadEdges()
+        {
+            if (_info == null)
+            {
+                return;
+            }
+            Border border = _info.Border;
+            foreach (KeyValuePair<BordersIndex, ToggleButton> pair in _edges)
+            {
+                BorderLine line = border[pair.Key];
+                pair.Value.IsChecked = line.Style != BorderLineStyle.None && line.Style != BorderLineStyle.Empty;
+            }
+        }
+
+        /// <summary>
+        /// The line the toggles set: the chosen style and colour.
+        /// </summary>
+        private BorderLine CurrentLine
+        {
+            get
+            {
+                var item = _lineStyles.SelectedItem as ListBoxItem;
+                var style = item != null ? (BorderLineStyle)item.Tag : BorderLineStyle.Thin;
+                if (style == BorderLineStyle.None)
+                {
+                    return BorderLine.NoLine;
+                }
+                return new BorderLine(style, _color.GetGCSelectedColor());
+            }
+        }
+
+        private void SetEdge(BordersIndex index, bool on)
+        {
+            if (_changing || _info == null)
+            {
+                return;
+            }
+            Border border = _info.Border;
+            border[index] = on ? CurrentLine : BorderLine.NoLine;
+            _info.Border = border;
+            _isChanged = true;
+            _changing = true;
+            LoadEdges();
+            _changing = false;
+        }
+
+        /// <summary>
+        /// True turns the group on, false off, null leaves it. None clears every line, diagonals
+        /// included.
+        /// </summary>
+        private void ApplyPreset(bool? outline, bool? inside)
+        {
+            if (_info == null)
+            {
+                return;
+            }
+            Border border = _info.Border;
+            if (outline == false && inside == false)
+            {
+                foreach (BordersIndex index in _edges.Keys)
+                {
+                    border[index] = BorderLine.NoLine;
+                }
+            }
+            if (outline == true)
+            {
+                foreach (BordersIndex index in OutlineEdges)
+                {
+                    border[index] = CurrentLine;
+                }
+            }
+            if (inside == true && _hasInside)
+            {
+                foreach (BordersIndex index in InsideEdges)
+                {
+                    border[index] = CurrentLine;
+                }
+            }
+            _info.Border = border;
+            _isChanged = true;
+            _changing = true;
+            LoadEdges();
+            _changing = false;
+        }
+
+        public bool ValidateValue()
+        {
+            return true;
+        }
+
+        public bool Execute()
+        {
+            return true;
+        }
+
+        void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)
+        {
+        }
+
+        void IDialogControl.OnClosing()
+        {
+        }
+
+        public void OnShown()
+        {
+        }
+    }
+}
