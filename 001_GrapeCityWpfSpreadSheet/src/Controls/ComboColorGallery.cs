@@ -67,9 +67,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                 Items.Add(new ColorGalleryItem(GcColor.Empty, CustomColorPicker.CustomColorPicker_NoColor, Colors.Transparent));
             }
             Items.Add(new ColorGalleryHeader(ColorPickerDropDown.ColorPickerDropDown_ThemeColors));
+            // Each theme colour once (some have two names), hyperlink colours left out as the
+            // theme palette shows them.
+            var themes = new List<GrapeCity.Core.ThemeColors>();
+            foreach (GrapeCity.Core.ThemeColors theme in Enum.GetValues(typeof(GrapeCity.Core.ThemeColors)))
+            {
+                if (!themes.Contains(theme) && theme.ToString().IndexOf("Hyperlink", StringComparison.Ordinal) < 0)
+                {
+                    themes.Add(theme);
+                }
+            }
             foreach (double tint in ThemeTints)
             {
-                foreach (GrapeCity.Core.ThemeColors theme in Enum.GetValues(typeof(GrapeCity.Core.ThemeColors)))
+                foreach (GrapeCity.Core.ThemeColors theme in themes)
                 {
                     AddColor(GcColor.FromThemeColor(theme, tint), theme + (tint == 0 ? "" : (tint > 0 ? ", lighter " : ", darker ") + Math.Abs(tint * 100) + "%"));
                 }

@@ -12,18 +12,15 @@ using GcColor = GrapeCity.Spreadsheet.Color;
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
     /// <summary>
-    /// The Border tab of Format Cells: a line style and colour, the None/Outline/Inside presets
-    /// and one toggle per edge. Turning an edge on sets it to the chosen style and colour;
-    /// turning it off sets no line. Inside lines are offered only for a selection of several
-    /// cells.
+    /// The Border tab of Format Cells: a line style and colour, the None and Outline presets and
+    /// one toggle per edge of the cell format (four sides and two diagonals). Turning an edge on
+    /// sets it to the chosen style and colour; turning it off sets no line.
     /// </summary>
     internal class BorderView : UserControl, IDialogControl
     {
         private static readonly BordersIndex[] OutlineEdges = { BordersIndex.EdgeTop, BordersIndex.EdgeBottom, BordersIndex.EdgeLeft, BordersIndex.EdgeRight };
-        private static readonly BordersIndex[] InsideEdges = { BordersIndex.InsideHorizontal, BordersIndex.InsideVertical };
 
         private readonly FormatCellStyleInfo _info;
-        private readonly bool _hasInside;
         private readonly ListBox _lineStyles;
         private readonly ComboColorGallery _color;
         private readonly Dictionary<BordersIndex, ToggleButton> _edges = new Dictionary<BordersIndex, ToggleButton>();
@@ -35,7 +32,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         public BorderView(BelnoRex spread, IRange range, FormatCellStyleInfo info, bool isCf, bool isDxf)
         {
             _info = info;
-            _hasInside = range != null && (range.RowCount > 1 || range.ColumnCount > 1);
 
             _lineStyles = new ListBox { Height = 200, MinWidth = 110 };
             foreach (BorderLineStyle style in Enum.GetValues(typeof(BorderLineStyle)))
@@ -59,20 +55,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             left.Children.Add(_color);
 
             var presets = new StackPanel { Orientation = Orientation.Horizontal };
-            presets.Children.Add(CreateButton("btnNone.Text", (s, e) => ApplyPreset(false, false)));
-            presets.Children.Add(CreateButton("btnOutline.Text", (s, e) => ApplyPreset(true, null)));
-            var inside = CreateButton("btnInside.Text", (s, e) => ApplyPreset(null, true));
-            inside.IsEnabled = _hasInside;
-            presets.Children.Add(inside);
+            presets.Children.Add(CreateButton("btnNone.Text", (s, e) => ApplyPreset(false)));
+            presets.Children.Add(CreateButton("btnOutline.Text", (s, e) => ApplyPreset(true)));
 
-            var edges = new UniformGrid { Columns = 4, Margin = new Thickness(0, 8, 0, 0) };
-            foreach (BordersIndex index in new[] { BordersIndex.EdgeTop, BordersIndex.InsideHorizontal, BordersIndex.EdgeBottom, BordersIndex.DiagonalUp,
-                BordersIndex.EdgeLeft, BordersIndex.InsideVertical, BordersIndex.EdgeRight, BordersIndex.DiagonalDown })
+            var edges = new UniformGrid { Columns = 3, Margin = new Thickness(0, 8, 0, 0) };
+            foreach (BordersIndex index in new[] { BordersIndex.EdgeTop, BordersIndex.EdgeBottom, BordersIndex.DiagonalUp,
+                BordersIndex.EdgeLeft, BordersIndex.EdgeRight, BordersIndex.DiagonalDown })
             {
                 var toggle = new ToggleButton { Content = resourceManager.GetString("Edge." + index) ?? index.ToString(), Margin = new Thickness(2), Padding = new Thickness(4, 2, 4, 2) };
-                bool isInside = Array.IndexOf(InsideEdges, index) >= 0;
                 bool isDiagonal = index == BordersIndex.DiagonalUp || index == BordersIndex.DiagonalDown;
-                toggle.IsEnabled = (!isInside || _hasInside) && !(isDiagonal && (isCf || isDxf));
+                toggle.IsEnabled = !(isDiagonal && (isCf || isDxf));
                 BordersIndex edge = index;
                 toggle.Click += (s, e) => SetEdge(edge, toggle.IsChecked == true);
                 _edges[index] = toggle;
@@ -160,36 +152,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
-        /// True turns the group on, false off, null leaves it. None clears every line, diagonals
+        /// Outline sets the four sides to the chosen line; None clears every line, diagonals
         /// included.
         /// </summary>
-        private void ApplyPreset(bool? outline, bool? inside)
+        private void ApplyPreset(bool outline)
         {
             if (_info == null)
             {
                 return;
             }
             Border border = _info.Border;
-            if (outline == false && inside == false)
+            foreach (BordersIndex index in outline ? OutlineEdges : new List<BordersIndex>(_edges.Keys).ToArray())
             {
-                foreach (BordersIndex index in _edges.Keys)
-                {
-                    border[index] = BorderLine.NoLine;
-                }
-            }
-            if (outline == true)
-            {
-                foreach (BordersIndex index in OutlineEdges)
-                {
-                    border[index] = CurrentLine;
-                }
-            }
-            if (inside == true && _hasInside)
-            {
-                foreach (BordersIndex index in InsideEdges)
-                {
-                    border[index] = CurrentLine;
-                }
+                border[index] = outline ? CurrentLine : BorderLine.NoLine;
             }
             _info.Border = border;
             _isChanged = true;

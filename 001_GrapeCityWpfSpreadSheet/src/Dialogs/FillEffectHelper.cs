@@ -85,33 +85,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         internal static GradientFillEffect GetGradientFillEffect(FillEffect effect, GcColor color1, GcColor color2)
         {
-            var gradient = new GradientFillEffect();
             if (IsPath(effect))
             {
                 double left, top, right, bottom;
                 GetPathRectangle(effect, out left, out top, out right, out bottom);
-                gradient.GradientType = GradientType.Path;
-                gradient.Left = left;
-                gradient.Top = top;
-                gradient.Right = right;
-                gradient.Bottom = bottom;
-                gradient.Add(new GradientStop(0, color1));
-                gradient.Add(new GradientStop(1, color2));
-                return gradient;
+                return GradientFillEffect.Create(left, top, right, bottom, new[] { new GradientStop(0, color1), new GradientStop(1, color2) });
             }
-            gradient.GradientType = GradientType.Linear;
-            gradient.Degree = GetDegree(effect);
-            gradient.Add(new GradientStop(0, color1));
-            if (HasThreeStops(effect))
-            {
-                gradient.Add(new GradientStop(0.5, color2));
-                gradient.Add(new GradientStop(1, color1));
-            }
-            else
-            {
-                gradient.Add(new GradientStop(1, color2));
-            }
-            return gradient;
+            GradientStop[] stops = HasThreeStops(effect)
+                ? new[] { new GradientStop(0, color1), new GradientStop(0.5, color2), new GradientStop(1, color1) }
+                : new[] { new GradientStop(0, color1), new GradientStop(1, color2) };
+            return GradientFillEffect.Create(GetDegree(effect), stops);
         }
     }
 }

@@ -1,0 +1,468 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Input;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
+using ICommand = System.Windows.Input.ICommand;
+
+namespace GrapeCity.Wpf.SpreadSheet
+{
+    /// <summary>
+    /// The commands of the spreadsheet control: editing, moving, formatting and the clipboard.
+    /// Each runs on a spread (<see cref="SpreadCommand.Execute(object, BelnoRex)"/>) and acts on
+    /// its active sheet's selection. The Register… methods bind their keyboard shortcuts.
+    /// </summary>
+    public static class BuiltInCommands
+    {
+        /// <summary>
+        /// A command whose checks and work are given as delegates.
+        /// </summary>
+        private sealed class DelegateSpreadCommand : SpreadCommand
+        {
+            private readonly Func<object, BelnoRex, bool> _canExecute;
+            private readonly Action<object, BelnoRex> _execute;
+
+            internal DelegateSpreadCommand(string name, Func<object, BelnoRex, bool> canExecute, Action<object, BelnoRex> execute)
+                : base(name)
+            {
+                _canExecute = canExecute;
+                _execute = execute;
+            }
+
+            protected override bool CanExecuteCore(object parameter, BelnoRex spread)
+            {
+                return _canExecute == null || _canExecute(parameter, spread);
+            }
+
+            protected override void ExecuteCore(object parameter, BelnoRex spread)
+            {
+                _execute(parameter, spread);
+            }
+        }
+
+        #region Editing and moving
+
+        /// <summary>
+        /// Starts editing the active cell; the parameter (a key or text event) gives the first
+        /// input.
+        /// </summary>
+        public static readonly SpreadCommand EditActiveCell = new DelegateSpreadCommand("EditActiveCell",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => s.StartCellEditing(p));
+
+        /// <summary>
+        /// Ends cell editing and keeps the edit; a parameter of true throws the edit away.
+        /// </summary>
+        public static readonly SpreadCommand StopEditing = new DelegateSpreadCommand("StopEditing",
+            (p, s) => s.IsEditing,
+            (p, s) => s.StopCellEditing(false, p is bool && (bool)p));
+
+        /// <summary>
+        /// Ends renaming a sheet tab; a parameter of true throws the new name away. It can run
+        /// only while a tab is being renamed.
+        /// </summary>
+        public static readonly SpreadCommand StopSheetTabEditing = new DelegateSpreadCommand("StopSheetTabEditing",
+            (p, s) => s.IsSheetTabEditing,
+            (p, s) => s.StopSheetTabEditing(p is bool && (bool)p, true));
+
+        /// <summary>
+        /// Moves the active cell one row down (not past the last row) and selects it.
+        /// </summary>
+        public static readonly SpreadCommand MoveDown = new DelegateSpreadCommand("MoveDown",
+            (p, s) => s.ActiveSheet != null,
+            (p, s) =>
+            {
+                Worksheet sheet = s.ActiveSheet;
+                int row, column;
+                sheet.View.GetActiveCell(out row, out column);
+                row = Math.Min(Math.Max(row, -1) + 1, sheet.RowCount - 1);
+                SelectCell(s, sheet, row, Math.Max(column, 0));
+            });
+
+        /// <summary>
+        /// Makes the cell of a <see cref="WorksheetReference"/> (row and column of its
+        /// reference) the active and only selected cell of that sheet.
+        /// </summary>
+        public static readonly SpreadCommand SelectActiveCell = new DelegateSpreadCommand("SelectActiveCell",
+            (p, s) => p is WorksheetReference && ((WorksheetReference)p).Worksheet != null,
+            (p, s) =>
+            {
+                var target = (WorksheetReference)p;
+                SelectCell(s, (Worksheet)target.Worksheet, target.Reference.Row, target.Reference.Column);
+            });
+
+        private static void SelectCell(BelnoRex spread, Worksheet sheet, int row, int column)
+        {
+            sheet.View.SetActiveCell(row, column, true, false);
+            spread.ScrollToActiveCell();
+        }
+
+        #endregion
+
+        #region Clipboard and clearing
+
+        public static readonly SpreadCommand CopySelectedCells = new DelegateSpreadCommand("CopySelectedCells",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).Copy());
+
+        public static readonly SpreadCommand CutSelectedCells = new DelegateSpreadCommand("CutSelectedCells",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).Cut());
+
+        /// <summary>
+        /// Pastes at the active cell what the parameter names (a <see cref="ManipulationOptions"/>;
+        /// everything when there is none).
+        /// </summary>
+        public static readonly SpreadCommand PasteContentFromClipboard = new DelegateSpreadCommand("PasteContentFromClipboard",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).Paste(p is ManipulationOptions ? (ManipulationOptions)p : ManipulationOptions.All));
+
+        /// <summary>
+        /// Clears the values of the selection, keeping its formats.
+        /// </summary>
+        public static readonly SpreadCommand Delete = new DelegateSpreadCommand("Delete",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).ClearContents());
+
+        public static readonly SpreadCommand ClearAll = new DelegateSpreadCommand("ClearAll",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).Clear());
+
+        public static readonly SpreadCommand ClearFormat = new DelegateSpreadCommand("ClearFormat",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).ClearFormats());
+
+        #endregion
+
+        #region Sort and filter
+
+        /// <summary>
+        /// Sorts the selection by its first column in the <see cref="SortOrder"/> given.
+        /// </summary>
+        public static readonly SpreadCommand SortSelection = new DelegateSpreadCommand("SortSelection",
+            (p, s) => p is SortOrder && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).Sort((SortOrder)p));
+
+        /// <summary>
+        /// Whether the selection can take an auto filter (sort and filter need one area).
+        /// </summary>
+        public static readonly SpreadCommand CheckAutoFilterAvailability = new DelegateSpreadCommand("CheckAutoFilterAvailability",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing && ((WorksheetView)s.ActiveSheet.View).SelectionCount <= 1,
+            (p, s) => { });
+
+        /// <summary>
+        /// Turns the auto filter of the selection on, or off when the sheet has one.
+        /// </summary>
+        public static readonly SpreadCommand ApplyFilterSelection = new DelegateSpreadCommand("ApplyFilterSelection",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).AutoFilter());
+
+        public static readonly SpreadCommand ReApplySortFilterSelection = new DelegateSpreadCommand("ReApplySortFilterSelection",
+            (p, s) => s.ActiveSheet != null && s.ActiveSheet.AutoFilter != null,
+            (p, s) => s.ActiveSheet.AutoFilter.ApplyFilter());
+
+        public static readonly SpreadCommand ClearSortFilterSelection = new DelegateSpreadCommand("ClearSortFilterSelection",
+            (p, s) => s.ActiveSheet != null && s.ActiveSheet.AutoFilter != null,
+            (p, s) => s.ActiveSheet.AutoFilter.ShowAllData());
+
+        #endregion
+
+        #region Formatting
+
+        /// <summary>
+        /// Applies one formatting value to the selection: a font name (string), a font size
+        /// (double), a font colour (<see cref="Color"/>), a fill (<see cref="Fill"/>), a border
+        /// (<see cref="Border"/>), or a border category as (name, value): a Border, or the line
+        /// styles of diagonal down, diagonal up, top, right, bottom, left, inside horizontal and
+        /// inside vertical, where None leaves that line as it is.
+        /// </summary>
+        public static readonly SpreadCommand FontCommand = new DelegateSpreadCommand("FontCommand",
+            (p, s) => p != null && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => ApplyFormatValue(Selection(s), p));
+
+        public static readonly SpreadCommand FontBoldCommand = new DelegateSpreadCommand("FontBoldCommand",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => { IRange range = Selection(s); range.Font.Bold = p is bool ? (bool)p : !(range.Font.Bold == true); });
+
+        public static readonly SpreadCommand FontItalicCommand = new DelegateSpreadCommand("FontItalicCommand",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => { IRange range = Selection(s); range.Font.Italic = p is bool ? (bool)p : !(range.Font.Italic == true); });
+
+        /// <summary>
+        /// Sets the underline given (an <see cref="UnderlineStyle"/>), or switches a single
+        /// underline on and off.
+        /// </summary>
+        public static readonly SpreadCommand FontUnderlineCommand = new DelegateSpreadCommand("FontUnderlineCommand",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) =>
+            {
+                IRange range = Selection(s);
+                range.Font.Underline = p is UnderlineStyle ? (UnderlineStyle)p
+                    : (range.Font.Underline == UnderlineStyle.None ? UnderlineStyle.Single : UnderlineStyle.None);
+            });
+
+        /// <summary>
+        /// The parameter is (spread, button, value, default): the alignment value is set when the
+        /// button is checked, the default when it is unchecked.
+        /// </summary>
+        public static readonly SpreadCommand AlignCells = new DelegateSpreadCommand("AlignCells",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) =>
+            {
+                object value = p;
+                var args = p as Tuple<UIElement, UIElement, object, object>;
+                if (args != null)
+                {
+                    var toggle = args.Item2 as System.Windows.Controls.Primitives.ToggleButton;
+                    value = toggle == null || toggle.IsChecked == true ? args.Item3 : args.Item4;
+                }
+                IRange range = Selection(s);
+                if (value is GrapeCity.Spreadsheet.HorizontalAlignment)
+                {
+                    range.HorizontalAlignment = (GrapeCity.Spreadsheet.HorizontalAlignment)value;
+                }
+                else if (value is GrapeCity.Spreadsheet.VerticalAlignment)
+                {
+                    range.VerticalAlignment = (GrapeCity.Spreadsheet.VerticalAlignment)value;
+                }
+            });
+
+        /// <summary>
+        /// Increases the indent by one (parameter true) or decreases it (false), between 0 and 15; a
+        /// mixed indent counts as 0.
+        /// </summary>
+        public static readonly SpreadCommand InsertIndent = new DelegateSpreadCommand("InsertIndent",
+            (p, s) => p is bool && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) =>
+            {
+                IRange range = Selection(s);
+                object current = range.IndentLevel;
+                int indent = current is int ? (int)current : 0;
+                range.IndentLevel = Math.Max(0, Math.Min(15, indent + ((bool)p ? 1 : -1)));
+            });
+
+        /// <summary>
+        /// Sets the number format given as a <see cref="NumberFormat"/> or a format code.
+        /// </summary>
+        public static readonly SpreadCommand NumberFormat = new DelegateSpreadCommand("NumberFormat",
+            (p, s) => (p is GrapeCity.Spreadsheet.NumberFormat || p is string) && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).NumberFormat = p is string ? (string)p : ((GrapeCity.Spreadsheet.NumberFormat)p).FormatCode);
+
+        /// <summary>
+        /// Applies a built-in cell style (a <see cref="BuiltInStyle"/>, such as Percent or Comma).
+        /// </summary>
+        public static readonly SpreadCommand ApplyBuiltInCellStyle = new DelegateSpreadCommand("ApplyBuiltInCellStyle",
+            (p, s) => p is BuiltInStyle && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Selection(s).ApplyStyle((BuiltInStyle)p));
+
+        /// <summary>
+        /// Opens Format Cells for the selection. The parameter is (command, tab): the tab as a
+        /// <see cref="FormatCellsTabs"/>, or a number category index to open the Number tab on;
+        /// the command runs after the format is applied. On OK the format is applied to the
+        /// selection.
+        /// </summary>
+        public static readonly SpreadCommand FormatCells = new DelegateSpreadCommand("FormatCells",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => ShowFormatCells(p, s));
+
+        private static void ShowFormatCells(object parameter, BelnoRex spread)
+        {
+            ICommand after = null;
+            object tab = parameter;
+            var args = parameter as Tuple<ICommand, object>;
+            if (args != null)
+            {
+                after = args.Item1;
+                tab = args.Item2;
+            }
+            IRange range = Selection(spread);
+            StyleFormat format = ((Workbook)spread.Workbook).Styles.GetStyleFormat(range);
+            FormatCellsTabs activeTab = tab is FormatCellsTabs ? (FormatCellsTabs)tab : (tab is int ? FormatCellsTabs.Number : spread.FormatCellsRecentTab);
+            int numberCategory = tab is int ? (int)tab : 0;
+            IDialog dialog = BuiltInDialogs.FormatCells(spread, range, format, activeTab, numberCategory, range.Value);
+            if (!dialog.ShowDialog())
+            {
+                return;
+            }
+            var control = (FormatCellsControl)((DesignerDialog)dialog).DialogControl;
+            ApplyFormat(range, control.StyleFormat, control.IsMergedCell);
+            spread.InvalidateLayout();
+            if (after != null && after.CanExecute(dialog.Value))
+            {
+                after.Execute(dialog.Value);
+            }
+        }
+
+        /// <summary>
+        /// Sets on the range every part the format carries, and merges or unmerges the cells
+        /// when that was chosen.
+        /// </summary>
+        internal static void ApplyFormat(IRange range, StyleFormat format, bool? merge)
+        {
+            if (!format.NumberFormat.IsEmpty())
+            {
+                range.NumberFormat = format.NumberFormatCode;
+            }
+            if (!format.Alignment.IsEmpty())
+            {
+                range.ApplyAlignment(format.Alignment);
+            }
+            if (!format.Font.IsEmpty())
+            {
+                range.Font.ApplyFont(format.Font);
+            }
+            if (!format.Border.IsEmpty())
+            {
+                range.Borders.ApplyBorder(format.Border);
+            }
+            if (!format.Fill.IsEmpty())
+            {
+                range.Interior.ApplyInterior(format.Fill);
+            }
+            if (!format.Protection.IsEmpty())
+            {
+                range.Locked = format.Protection.Locked;
+            }
+            if (merge.HasValue && merge != range.MergeCells)
+            {
+                if (merge.Value)
+                {
+                    range.Merge();
+                }
+                else
+                {
+                    range.UnMerge();
+                }
+            }
+        }
+
+        private static void ApplyFormatValue(IRange range, object value)
+        {
+            var category = value as Tuple<string, object>;
+            if (category != null)
+            {
+                value = category.Item2;
+            }
+            if (value is string)
+            {
+                range.Font.Name = (string)value;
+            }
+            else if (value is double)
+            {
+                range.Font.Size = (double)value;
+            }
+            else if (value is Color)
+            {
+                range.Font.Color = (Color)value;
+            }
+            else if (value is Fill)
+            {
+                range.Interior.ApplyInterior((Fill)value);
+            }
+            else if (value is Border)
+            {
+                range.Borders.ApplyBorder((Border)value);
+            }
+            else if (value is IList<BorderLineStyle>)
+            {
+                var styles = (IList<BorderLineStyle>)value;
+                BordersIndex[] order = { BordersIndex.DiagonalDown, BordersIndex.DiagonalUp, BordersIndex.EdgeTop, BordersIndex.EdgeRight,
+                    BordersIndex.EdgeBottom, BordersIndex.EdgeLeft, BordersIndex.InsideHorizontal, BordersIndex.InsideVertical };
+                for (int i = 0; i < order.Length && i < styles.Count; i++)
+                {
+                    if (styles[i] != BorderLineStyle.None)
+                    {
+                        range.Borders[order[i]].LineStyle = styles[i];
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// The selected cells of the active sheet (its active cell when nothing is selected).
+        /// </summary>
+        private static IRange Selection(BelnoRex spread)
+        {
+            return spread.ActiveSheet.Range(BuiltInDialogs.SelectedRanges(spread));
+        }
+
+        #region Shortcuts
+
+        private static void Bind(SpreadCommandManager manager, ICommand command, Key key, ModifierKeys modifiers, object parameter = null)
+        {
+            manager.RegisterInputBinding(new InputBinding(command, new KeyGesture(key, modifiers)) { CommandParameter = parameter });
+        }
+
+        internal static void RegisterNavigationShortcuts(SpreadCommandManager manager)
+        {
+            Bind(manager, MoveDown, Key.Enter, ModifierKeys.None);
+        }
+
+        internal static void RegisterCellEditModeShortcuts(SpreadCommandManager manager)
+        {
+            Bind(manager, EditActiveCell, Key.F2, ModifierKeys.None);
+            Bind(manager, StopEditing, Key.Escape, ModifierKeys.None, true);
+        }
+
+        internal static void RegisterNumberFormattingShortcuts(SpreadCommandManager manager)
+        {
+            Bind(manager, ApplyBuiltInCellStyle, Key.D5, ModifierKeys.Control | ModifierKeys.Shift, BuiltInStyle.Percent);
+            Bind(manager, ApplyBuiltInCellStyle, Key.D1, ModifierKeys.Control | ModifierKeys.Shift, BuiltInStyle.Comma);
+        }
+
+        internal static void RegisterFormattingShortcuts(SpreadCommandManager manager)
+        {
+            Bind(manager, FormatCells, Key.D1, ModifierKeys.Control);
+            Bind(manager, FontBoldCommand, Key.B, ModifierKeys.Control);
+            Bind(manager, FontItalicCommand, Key.I, ModifierKeys.Control);
+            Bind(manager, FontUnderlineCommand, Key.U, ModifierKeys.Control);
+        }
+
+        internal static void RegisterSelectionShortcuts(SpreadCommandManager manager)
+        {
+            Bind(manager, SelectAll, Key.A, ModifierKeys.Control);
+        }
+
+        internal static void RegisterGridOperations(SpreadCommandManager manager)
+        {
+            Bind(manager, Delete, Key.Delete, ModifierKeys.None);
+            Bind(manager, ClearAll, Key.Back, ModifierKeys.Control);
+        }
+
+        internal static void RegisterFormulasShortcuts(SpreadCommandManager manager)
+        {
+            Bind(manager, Calculate, Key.F9, ModifierKeys.None);
+        }
+
+        internal static void RegisterGeneralShortcuts(SpreadCommandManager manager)
+        {
+            Bind(manager, CopySelectedCells, Key.C, ModifierKeys.Control);
+            Bind(manager, CutSelectedCells, Key.X, ModifierKeys.Control);
+            Bind(manager, PasteContentFromClipboard, Key.V, ModifierKeys.Control);
+        }
+
+        /// <summary>
+        /// Selects every cell of the active sheet.
+        /// </summary>
+        internal static readonly SpreadCommand SelectAll = new DelegateSpreadCommand("SelectAll",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) =>
+            {
+                Worksheet sheet = s.ActiveSheet;
+                sheet.View.SetSelection(new Reference(0, 0, sheet.RowCount - 1, sheet.ColumnCount - 1));
+            });
+
+        /// <summary>
+        /// Recalculates the workbook's formulas.
+        /// </summary>
+        internal static readonly SpreadCommand Calculate = new DelegateSpreadCommand("Calculate",
+            (p, s) => s.Workbook != null,
+            (p, s) => s.Workbook.Calculate());
+
+        #endregion
+    }
+}
