@@ -65,11 +65,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs.FormatCell
 
         /// <summary>
         /// The code without its quoted literals and bracketed parts ("[Red]", "[$-409]"), lower
-        /// case, so that letters in them are not read as date or time parts.
+        /// case, so that letters in them are not read as date or time parts. Elapsed time
+        /// ("[h]", "[mm]", "[ss]") is kept, without its brackets.
         /// </summary>
         private static string Unquoted(string code)
         {
             var result = new System.Text.StringBuilder();
+            var bracket = new System.Text.StringBuilder();
             bool quoted = false;
             bool bracketed = false;
             for (int i = 0; i < code.Length; i++)
@@ -82,12 +84,22 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs.FormatCell
                 else if (!quoted && ch == '[')
                 {
                     bracketed = true;
+                    bracket.Clear();
                 }
                 else if (!quoted && ch == ']')
                 {
                     bracketed = false;
+                    string content = bracket.ToString().ToLowerInvariant();
+                    if (content.Length > 0 && (content.Trim('h').Length == 0 || content.Trim('m').Length == 0 || content.Trim('s').Length == 0))
+                    {
+                        result.Append(content);
+                    }
                 }
-                else if (!quoted && !bracketed)
+                else if (bracketed)
+                {
+                    bracket.Append(ch);
+                }
+                else if (!quoted)
                 {
                     if (ch == '\\')
                     {
@@ -113,10 +125,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs.FormatCell
         }
 
         /// <summary>
-        /// Digits, grouping, a decimal point and a minus or bracketed negative section only.
+        /// Digits, grouping, a decimal point and a minus or bracketed negative section only (a
+        /// colour may mark a section); any literal text makes the code custom.
         /// </summary>
         private static bool IsPlainNumber(string code)
         {
+            if (code.IndexOf('"') >= 0 || code.IndexOf('\\') >= 0)
+            {
+                return false;
+            }
             foreach (string section in code.Split(';'))
             {
                 string s = Unquoted(section);
