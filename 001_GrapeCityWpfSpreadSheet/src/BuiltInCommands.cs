@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
 using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 using ICommand = System.Windows.Input.ICommand;
@@ -287,54 +288,11 @@ namespace GrapeCity.Wpf.SpreadSheet
                 return;
             }
             var control = (FormatCellsControl)((DesignerDialog)dialog).DialogControl;
-            ApplyFormat(range, control.StyleFormat, control.IsMergedCell);
+            StyleFormatApplier.Apply(range, control.StyleFormat, control.IsMergedCell);
             spread.InvalidateLayout();
             if (after != null && after.CanExecute(dialog.Value))
             {
                 after.Execute(dialog.Value);
-            }
-        }
-
-        /// <summary>
-        /// Sets on the range every part the format carries, and merges or unmerges the cells
-        /// when that was chosen.
-        /// </summary>
-        internal static void ApplyFormat(IRange range, StyleFormat format, bool? merge)
-        {
-            if (!format.NumberFormat.IsEmpty())
-            {
-                range.NumberFormat = format.NumberFormatCode;
-            }
-            if (!format.Alignment.IsEmpty())
-            {
-                range.ApplyAlignment(format.Alignment);
-            }
-            if (!format.Font.IsEmpty())
-            {
-                range.Font.ApplyFont(format.Font);
-            }
-            if (!format.Border.IsEmpty())
-            {
-                range.Borders.ApplyBorder(format.Border);
-            }
-            if (!format.Fill.IsEmpty())
-            {
-                range.Interior.ApplyInterior(format.Fill);
-            }
-            if (!format.Protection.IsEmpty())
-            {
-                range.Locked = format.Protection.Locked;
-            }
-            if (merge.HasValue && merge != range.MergeCells)
-            {
-                if (merge.Value)
-                {
-                    range.Merge();
-                }
-                else
-                {
-                    range.UnMerge();
-                }
             }
         }
 

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Controls.CellStyle;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.Services;
 using GcColor = GrapeCity.Spreadsheet.Color;
 
 namespace GrapeCity.Wpf.SpreadSheet.Controls
@@ -56,7 +57,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                 return;
             }
             var control = new FormatCellsControl(_owner, null, style.Format, FormatCellsTabs.Font, true);
-            var dialog = new DesignerDialog(control) { Owner = Window.GetWindow(this) };
+            var dialog = new DesignerDialog(control);
+            DialogOwner.Assign(dialog, this);
             if (dialog.ShowDialog())
             {
                 style.Format = control.StyleFormat;

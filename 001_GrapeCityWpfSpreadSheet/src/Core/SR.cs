@@ -5,6 +5,7 @@ using System.Resources;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
+using GrapeCity.Wpf.SpreadSheet.Resources;
 
 namespace GrapeCity.Wpf.SpreadSheet.Core
 {
@@ -67,7 +68,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Core
         /// </summary>
         protected static BitmapImage GetImageCore(string resourceUri, CultureInfo culture)
         {
-            Uri uri = ResolveUri(resourceUri, culture);
+            Uri uri = ResourceUris.Resolve(resourceUri, culture);
             var image = new BitmapImage();
             image.BeginInit();
             image.UriSource = uri;
@@ -79,7 +80,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Core
 
         protected static Cursor GetCursorCore(string resourceUri, CultureInfo culture)
         {
-            Uri uri = ResolveUri(resourceUri, culture);
+            Uri uri = ResourceUris.Resolve(resourceUri, culture);
             var info = Application.GetResourceStream(uri);
             if (info == null)
             {
@@ -88,44 +89,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Core
             using (Stream stream = info.Stream)
             {
                 return new Cursor(stream);
-            }
-        }
-
-        private static Uri ResolveUri(string resourceUri, CultureInfo culture)
-        {
-            CultureInfo current = culture ?? CultureInfo.CurrentUICulture;
-            int slash = resourceUri.LastIndexOf('/');
-            while (current != null && !string.IsNullOrEmpty(current.Name))
-            {
-                string localized = resourceUri.Substring(0, slash + 1) + current.Name + "/" + resourceUri.Substring(slash + 1);
-                Uri candidate = ToPackUri(localized);
-                if (Exists(candidate))
-                {
-                    return candidate;
-                }
-                current = current.Parent;
-            }
-            return ToPackUri(resourceUri);
-        }
-
-        private static Uri ToPackUri(string resourceUri)
-        {
-            if (resourceUri.StartsWith("pack:", StringComparison.OrdinalIgnoreCase))
-            {
-                return new Uri(resourceUri, UriKind.Absolute);
-            }
-            return new Uri("pack://application:,,," + (resourceUri.StartsWith("/") ? "" : "/") + resourceUri, UriKind.Absolute);
-        }
-
-        private static bool Exists(Uri uri)
-        {
-            try
-            {
-                return Application.GetResourceStream(uri) != null;
-            }
-            catch (IOException)
-            {
-                return false;
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Services;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
@@ -108,11 +109,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private static DesignerDialog Create(BelnoRex spread, IDialogControl control)
         {
             var dialog = new DesignerDialog(control);
-            Window owner = Window.GetWindow(spread);
-            if (owner != null && owner.IsLoaded)
-            {
-                dialog.Owner = owner;
-            }
+            DialogOwner.Assign(dialog, spread);
             return dialog;
         }
     }

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Controls;
+using GrapeCity.Wpf.SpreadSheet.Services;
 using GcColor = GrapeCity.Spreadsheet.Color;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
@@ -176,7 +177,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private void FillEffects_Click(object sender, RoutedEventArgs e)
         {
             var control = new FillEffectsControl(_spread, _info.Fill);
-            var dialog = new DesignerDialog(control) { Owner = Window.GetWindow(this), Title = resourceManager.GetString("btnFillEffects.Text") };
+            var dialog = new DesignerDialog(control) { Title = resourceManager.GetString("btnFillEffects.Text") };
+            DialogOwner.Assign(dialog, this);
             if (dialog.ShowDialog() && dialog.Value is Fill)
             {
                 Change(() => _info.Fill = (Fill)dialog.Value);

@@ -1,0 +1,53 @@
+using GrapeCity.Spreadsheet;
+
+namespace GrapeCity.Wpf.SpreadSheet.Commands
+{
+    /// <summary>
+    /// Applies the format chosen in Format Cells to a range.
+    /// </summary>
+    internal static class StyleFormatApplier
+    {
+        /// <summary>
+        /// Sets on the range every part the format carries, and merges or unmerges the cells
+        /// when that was chosen.
+        /// </summary>
+        internal static void Apply(IRange range, StyleFormat format, bool? merge)
+        {
+            if (!format.NumberFormat.IsEmpty())
+            {
+                range.NumberFormat = format.NumberFormatCode;
+            }
+            if (!format.Alignment.IsEmpty())
+            {
+                range.ApplyAlignment(format.Alignment);
+            }
+            if (!format.Font.IsEmpty())
+            {
+                range.Font.ApplyFont(format.Font);
+            }
+            if (!format.Border.IsEmpty())
+            {
+                range.Borders.ApplyBorder(format.Border);
+            }
+            if (!format.Fill.IsEmpty())
+            {
+                range.Interior.ApplyInterior(format.Fill);
+            }
+            if (!format.Protection.IsEmpty())
+            {
+                range.Locked = format.Protection.Locked;
+            }
+            if (merge.HasValue && merge != range.MergeCells)
+            {
+                if (merge.Value)
+                {
+                    range.Merge();
+                }
+                else
+                {
+                    range.UnMerge();
+                }
+            }
+        }
+    }
+}
