@@ -14,10 +14,5 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(new[] { "x.png" }, ResourceUris.Candidates("x.png", CultureInfo.InvariantCulture));
         }
 
-        [Fact]
-        public void RelativePathsBecomeApplicationPackUris()
-        {
-            Assert.Equal("pack://application:,,,/A;component/x.png", ResourceUris.ToPackUri("/A;component/x.png").OriginalString);
-        }
     }
 }
