@@ -42,7 +42,7 @@ internal class SingleCharElement : ConvertedCharSet
     {
         private SingleCharElement _owner;
         /// <summary>
-        /// Starts at Start (0), so CurrentElement is null until the first AdvanceState.
+        /// Starts at Start (0), so Current is null until the first MoveNext.
         /// </summary>
         private SingleCharElement.SingleCharEnumerator.SingleCharState state;
 
@@ -53,7 +53,7 @@ internal class SingleCharElement : ConvertedCharSet
             this._owner = owner;
         }
 
-        public char[] CurrentElement
+        public char[] Current
         {
             get
             {
@@ -75,12 +75,12 @@ internal class SingleCharElement : ConvertedCharSet
             }
         }
 
-        public void ResetState()
+        public void Reset()
         {
             this.state = SingleCharElement.SingleCharEnumerator.SingleCharState.Start;
         }
 
-        public bool AdvanceState()
+        public bool MoveNext()
         {
             // Start -> Element returns true once; the next call reaches End and returns false, and
             // later calls stay at End.

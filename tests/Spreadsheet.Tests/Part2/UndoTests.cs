@@ -1,0 +1,39 @@
+using GrapeCity.Windows.Views.Documents;
+using Xunit;
+
+namespace Spreadsheet.Tests.Part2
+{
+    public class UndoTests
+    {
+        [Fact]
+        public void AdjacentInsertsMerge()
+        {
+            Undo undo = new Undo();
+            undo.RecordAction(EditKind.Insert, 3, 2, "");
+            undo.RecordAction(EditKind.Insert, 5, 1, "");
+            UndoAction action = undo.TakeUndoAction();
+            Assert.Equal(3, action.Start);
+            Assert.Equal(3, action.Length);
+            Assert.False(undo.CanUndo);
+        }
+
+        [Fact]
+        public void BackspacesMergeWithTextPrepended()
+        {
+            Undo undo = new Undo();
+            undo.RecordAction(EditKind.Delete, 4, 1, "d");
+            undo.RecordAction(EditKind.Delete, 3, 1, "c");
+            UndoAction action = undo.TakeUndoAction();
+            Assert.Equal(3, action.Start);
+            Assert.Equal("cd", action.Text);
+        }
+
+        [Fact]
+        public void DisabledUndoRecordsNothing()
+        {
+            Undo undo = new Undo { Enable = false };
+            undo.RecordAction(EditKind.Insert, 0, 1, "");
+            Assert.False(undo.CanUndo);
+        }
+    }
+}
