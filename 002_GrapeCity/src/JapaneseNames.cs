@@ -1,6 +1,7 @@
 #pragma warning disable CS1591
 
 using System.Globalization;
+using JapaneseCalendar = GrapeCity.Wpf.SpreadSheet.CellType.Editors.JapaneseCalendar;
 
 /// <summary>
 /// Japanese names using the ja-JP culture with its calendar switched to the Japanese era calendar.
