@@ -168,8 +168,8 @@ internal class ChoiceSegment : AbstractSegment, ISegment2
         // With auto-convert on, characters that differ but belong to the same converted set still
         // match, and each index moves by that set's own character count, which can be more than
         // one.
-        ConvertedCharSet ft1 = ConvertedCharSet.GetCharSet(src, srcIndex);
-        ConvertedCharSet ft2 = ConvertedCharSet.GetCharSet(dest, destIndex);
+        ConvertedCharSet ft1 = ConvertedCharSet.Create(src, srcIndex);
+        ConvertedCharSet ft2 = ConvertedCharSet.Create(dest, destIndex);
         if (ft1 == ft2)
         {
             srcIndex += ft1.Characters.Length;

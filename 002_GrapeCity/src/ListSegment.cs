@@ -121,8 +121,8 @@ internal class ListSegment : AbstractSegment, IDigitSegment
             // With autoConvert, characters that differ but fall in the same converted set still
             // match; each index moves by its own set's length, so the two strings can advance by
             // different amounts.
-            ConvertedCharSet cc = ConvertedCharSet._adh(source, sourceIndex);
-            ConvertedCharSet tc = ConvertedCharSet._adh(input, inputIndex);
+            ConvertedCharSet cc = ConvertedCharSet.Create(source, sourceIndex);
+            ConvertedCharSet tc = ConvertedCharSet.Create(input, inputIndex);
             if (cc == tc)
             {
                 sourceIndex += cc.Characters.Length;

@@ -1,0 +1,9 @@
+namespace GrapeCity.Windows.Text
+{
+    /// <summary>
+    /// Text with a selection.
+    /// </summary>
+    internal interface IText
+    {
+    }
+}

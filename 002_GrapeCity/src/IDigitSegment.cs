@@ -1,0 +1,6 @@
+/// <summary>
+/// Segment holding a number that can be stepped.
+/// </summary>
+internal interface IDigitSegment
+{
+}
