@@ -420,4 +420,6 @@ internal class PaperSizeOption : ICommandSource
     get => commandParameter;
     set => commandParameter = value;
   }
+
+  public IInputElement CommandTarget { get; set; }
 }

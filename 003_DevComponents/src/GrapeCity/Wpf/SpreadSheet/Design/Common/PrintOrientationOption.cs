@@ -69,5 +69,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
             set { parm = value; }
         }
 
+        public System.Windows.IInputElement CommandTarget { get; set; }
+
     }
 }

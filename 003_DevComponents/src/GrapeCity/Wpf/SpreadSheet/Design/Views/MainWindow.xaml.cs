@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using GrapeCity.Wpf.SpreadSheet.Design.Common;
+using GrapeCity.Wpf.SpreadSheet.Design.Resource;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 {
@@ -70,12 +71,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         internal static Uri UriRibbonResource()
         {
-            return new Uri("pack://application:,,,/SpreadSheetDesigner;component/src/GrapeCity/Wpf/SpreadSheet/Design/Themes/RibbonResources.xaml", UriKind.Absolute);
+            return DesignResources.Ribbon;
         }
 
         internal static Uri GetDesignResourceUri()
         {
-            return new Uri("pack://application:,,,/SpreadSheetDesigner;component/src/GrapeCity/Wpf/SpreadSheet/Design/Themes/DesignResources.xaml", UriKind.Absolute);
+            return DesignResources.Design;
         }
 
         /// <summary>

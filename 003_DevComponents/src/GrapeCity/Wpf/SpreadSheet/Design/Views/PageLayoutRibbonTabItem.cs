@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Fluent;
+using GrapeCity.Wpf.SpreadSheet.Design.Common;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 {

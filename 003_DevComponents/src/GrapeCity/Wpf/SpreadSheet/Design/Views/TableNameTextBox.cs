@@ -2,8 +2,9 @@ using Fluent;
 using System;
 using System.Windows;
 using System.Windows.Input;
+using GrapeCity.Wpf.SpreadSheet.Design.Views;
 
-namespace GrapeCity.Wpf.SpreadSheet.Design.Views;
+namespace GrapeCity.Wpf.SpreadSheet.Design.Controls;
 
 internal class TableNameTextBox:TextBox
 {

@@ -1,0 +1,198 @@
+using System.Windows;
+using Fluent;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Common;
+
+namespace GrapeCity.Wpf.SpreadSheet.Design.Views
+{
+    /// <summary>
+    /// The View tab: what the sheet shows (formula bar, headings, gridlines and their colour, sheet
+    /// tabs, scroll bars) and how its window is divided (frozen or split panes). RibbonView reads
+    /// the sheet back into these controls whenever the tab is refreshed.
+    /// </summary>
+    [System.ComponentModel.DesignTimeVisible(false)]
+    internal partial class ViewRibbonTabItem : RibbonTabItem
+    {
+        public ViewRibbonTabItem()
+        {
+            InitializeComponent();
+            InitLanguage();
+        }
+
+        private MainWindow MainWindow => Window.GetWindow(this) as MainWindow;
+
+        private BelnoRex Spread => MainWindow?.MainSpread;
+
+        private Worksheet ActiveWorksheet => Spread?.Workbook.ActiveSheet as Worksheet;
+
+        private void InitLanguage()
+        {
+            grpShow.Header = ResourceHelper.GetString("Ribbon_View_Show");
+            chkFormulaBar.Header = ResourceHelper.GetString("Ribbon_View_FormulaBar");
+            chkHeadings.Header = ResourceHelper.GetString("Ribbon_View_Headings");
+            chkGridLines.Header = ResourceHelper.GetString("Ribbon_View_Gridlines");
+            chkSheetTabs.Header = ResourceHelper.GetString("Ribbon_View_SheetTabs");
+            chkHorScrollbars.Header = ResourceHelper.GetString("Ribbon_View_HorizontalScrollBar");
+            chkVerScrollbars.Header = ResourceHelper.GetString("Ribbon_View_VerticalScrollBar");
+            btnGridlinesColor.Header = ResourceHelper.GetString("Ribbon_View_GridlinesColor");
+            mniGridlinesAutomatic.Header = ResourceHelper.GetString("Ribbon_Home_Font_ColorSelector_Automatic");
+            grpWindow.Header = ResourceHelper.GetString("Ribbon_View_Window");
+            btnFreeze.Header = ResourceHelper.GetString("Ribbon_View_FreezePanes");
+            mniFreezeTopRow.Header = ResourceHelper.GetString("Ribbon_View_FreezeTopRow");
+            mniFreezeFirstColumn.Header = ResourceHelper.GetString("Ribbon_View_FreezeFirstColumn");
+            btnSplit.Header = ResourceHelper.GetString("Ribbon_View_Split");
+            UpdateFreezeUI();
+        }
+
+        /// <summary>
+        /// The first freeze entry freezes at the active cell, or unfreezes while panes are frozen.
+        /// </summary>
+        internal void UpdateFreezeUI()
+        {
+            Worksheet sheet = ActiveWorksheet;
+            bool frozen = sheet != null && sheet.View.FreezePanes;
+            mniFreezePanes.Header = ResourceHelper.GetString(frozen ? "Ribbon_View_UnfreezePanes" : "Ribbon_View_FreezePanes");
+        }
+
+        private void Changed()
+        {
+            MainWindow window = MainWindow;
+            if (window != null)
+            {
+                window.IsDirtied = true;
+                Spread.Focus();
+            }
+        }
+
+        private void chkFormulaBar_Click(object sender, RoutedEventArgs e)
+        {
+            // The formula bar belongs to the window, not the workbook, so this is not a change.
+            if (MainWindow != null)
+            {
+                MainWindow.formulaBar.Visibility = chkFormulaBar.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            }
+        }
+
+        private void chkHeadings_Click(object sender, RoutedEventArgs e)
+        {
+            if (ActiveWorksheet != null)
+            {
+                ActiveWorksheet.View.DisplayHeadings = chkHeadings.IsChecked == true;
+                Changed();
+            }
+        }
+
+        private void chkGridLines_Click(object sender, RoutedEventArgs e)
+        {
+            if (ActiveWorksheet != null)
+            {
+                ActiveWorksheet.View.DisplayGridlines = chkGridLines.IsChecked == true;
+                Changed();
+            }
+        }
+
+        private void chkSheetTabs_Click(object sender, RoutedEventArgs e)
+        {
+            if (Spread != null)
+            {
+                Spread.Workbook.ShowSheetTabs = chkSheetTabs.IsChecked == true;
+                Changed();
+            }
+        }
+
+        private void chkHorScrollbars_Click(object sender, RoutedEventArgs e)
+        {
+            if (Spread != null)
+            {
+                Spread.Workbook.ShowHorizontalScroll = chkHorScrollbars.IsChecked == true;
+                Changed();
+            }
+        }
+
+        private void chkVerScrollbars_Click(object sender, RoutedEventArgs e)
+        {
+            if (Spread != null)
+            {
+                Spread.Workbook.ShowVerticalScroll = chkVerScrollbars.IsChecked == true;
+                Changed();
+            }
+        }
+
+        private void mniGridlinesAutomatic_Click(object sender, RoutedEventArgs e)
+        {
+            if (ActiveWorksheet != null)
+            {
+                ActiveWorksheet.View.DefaultGridlineColor = true;
+                Changed();
+            }
+        }
+
+        private void mniFreezePanes_Click(object sender, RoutedEventArgs e)
+        {
+            Worksheet sheet = ActiveWorksheet;
+            if (sheet == null)
+            {
+                return;
+            }
+            if (sheet.View.FreezePanes)
+            {
+                Freeze(sheet, 0, 0);
+            }
+            else
+            {
+                IRange cell = sheet.ActiveCell;
+                Freeze(sheet, cell == null ? 0 : cell.Row, cell == null ? 0 : cell.Column);
+            }
+        }
+
+        private void mniFreezeTopRow_Click(object sender, RoutedEventArgs e)
+        {
+            if (ActiveWorksheet != null)
+            {
+                Freeze(ActiveWorksheet, 1, 0);
+            }
+        }
+
+        private void mniFreezeFirstColumn_Click(object sender, RoutedEventArgs e)
+        {
+            if (ActiveWorksheet != null)
+            {
+                Freeze(ActiveWorksheet, 0, 1);
+            }
+        }
+
+        /// <summary>
+        /// Freezes the rows above and the columns left of (row, column); 0 and 0 unfreezes.
+        /// </summary>
+        private void Freeze(Worksheet sheet, int row, int column)
+        {
+            sheet.View.Split = false;
+            sheet.View.SplitRow = row;
+            sheet.View.SplitColumn = column;
+            sheet.View.FreezePanes = row > 0 || column > 0;
+            btnSplit.IsChecked = false;
+            UpdateFreezeUI();
+            Changed();
+        }
+
+        /// <summary>
+        /// Splits the window at the active cell, or removes the split.
+        /// </summary>
+        private void btnSplit_Click(object sender, RoutedEventArgs e)
+        {
+            Worksheet sheet = ActiveWorksheet;
+            if (sheet == null)
+            {
+                return;
+            }
+            bool split = btnSplit.IsChecked == true;
+            IRange cell = sheet.ActiveCell;
+            sheet.View.FreezePanes = false;
+            sheet.View.SplitRow = split && cell != null ? cell.Row : 0;
+            sheet.View.SplitColumn = split && cell != null ? cell.Column : 0;
+            sheet.View.Split = split;
+            UpdateFreezeUI();
+            Changed();
+        }
+    }
+}
