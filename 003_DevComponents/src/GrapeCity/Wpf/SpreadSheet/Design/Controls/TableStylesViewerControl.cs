@@ -6,6 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Models;
+using GrapeCity.Wpf.SpreadSheet.Design.Theme;
 using GrapeCity.Wpf.SpreadSheet.Design.Views;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
@@ -57,7 +59,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
             {
                 int index = styleNames.Count;
                 styleNames.Add(style.Name);
-                var item = new ToggleButton { Content = style.Name, Width = 60, Height = 44, Margin = new Thickness(2), ToolTip = style.Name, Tag = index };
+                var item = new ToggleButton { Content = new TableStyleItem(style.Name, index), Width = 60, Height = 44, Margin = new Thickness(2), ToolTip = style.Name };
                 item.Click += (s, e) => Execute(index, PopupAction.Apply);
                 item.ContextMenu = HomeRibbonTabItem.CreateNamedStyleContextMenu(OnMenuItemClick, true);
                 item.ContextMenuOpening += (s, e) => SetSelectedIndex(index);
@@ -74,8 +76,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
         {
             foreach (ToggleButton item in panel.Children)
             {
-                item.FontWeight = _isOnShowHeaders ? FontWeights.Bold : FontWeights.Normal;
-                item.BorderThickness = new Thickness(_isOnShowTableStyleFirstColumn ? 2 : 1, _isOnShowHeaders ? 2 : 1, _isOnShowTableStyleLastColumn ? 2 : 1, _isOnShowTotals ? 2 : 1);
+                TableStylePreview.Apply(item, _isOnShowHeaders, _isOnShowTotals, _isOnShowTableStyleFirstColumn, _isOnShowTableStyleLastColumn);
             }
         }
 
