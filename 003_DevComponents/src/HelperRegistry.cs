@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DevComponents.WPF.Controls;
 
 /// <summary>
 /// Maps elements to helpers through weak references, so the registry alone does not keep a helper

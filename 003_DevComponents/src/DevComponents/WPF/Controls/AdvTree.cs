@@ -1068,18 +1068,18 @@ namespace DevComponents.WPF.Controls
 		protected override void UpdateVisualStyle()
 		{
 			VisualStylesDictionary visualStylesDictionary;
-			VisualStyle visualStyle = VisualStyleManager._bxk(this, out visualStylesDictionary);
+			VisualStyle visualStyle = VisualStyleManager.GetCurrentVisualStyle(this, out visualStylesDictionary);
 
 			if (visualStyle == VisualStyle.Default || visualStylesDictionary == null)
 				return;
 
 			AdvTreeVisualStyleDictionary treeDictionary = visualStylesDictionary.MergedDictionaries.OfType<AdvTreeVisualStyleDictionary>().SingleOrDefault();
-			Office2010SkinColor skinColor = VisualStyleManager._bxl(visualStyle);
+			Office2010SkinColor skinColor = VisualStyleManager.GetOffice2010SkinColor(visualStyle);
 
-			// Every non-White Office 2010 skin uses the Office2010 dictionary. A tree dictionary
+			// Every known Office 2010 skin uses the Office2010 dictionary. A tree dictionary
 			// of another kind is swapped out, and an existing Office2010 one is given the new skin
 			// color in place instead of being replaced.
-			if (skinColor != Office2010SkinColor.White)
+			if (skinColor != Office2010SkinColor.Unknown)
 			{
 				if (treeDictionary != null && !(treeDictionary is AdvTreeOffice2010Style))
 				{

@@ -7,7 +7,6 @@ namespace DevComponents.WPF.Controls
     using System.Windows.Controls;
     using System.Windows.Data;
     using System.Windows.Media;
-    using DevComponents.WPF.Controls.AdvTree.CellEditors;
     #endregion
 
     [DesignTimeVisible(false)]

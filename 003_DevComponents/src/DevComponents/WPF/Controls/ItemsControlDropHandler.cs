@@ -11,7 +11,7 @@ namespace DevComponents.WPF.Controls
    public class ItemsControlDropHandler : DropHandler
    {
       private ScrollViewer _scrollViewer;
-      private AutoScroller _scrollViewManager;
+      private AutoScrollHelper _scrollViewManager;
       protected int _MinScrollBuffer = 16;
 
       private ItemsControl ItemsControl
@@ -24,7 +24,7 @@ namespace DevComponents.WPF.Controls
       protected override void OnDragComplete()
       {
          // Stops auto-scrolling once the drag ends so it does not keep scrolling the list.
-         if (this._scrollViewManager != null && this._scrollViewManager._isStarted)
+         if (this._scrollViewManager != null && this._scrollViewManager.IsScrolling)
             this._scrollViewManager.Stop();
 
          base.OnDragComplete();
@@ -243,7 +243,7 @@ namespace DevComponents.WPF.Controls
             if (scrollViewer == null)
                return false;
 
-            this._scrollViewManager = new AutoScroller(scrollViewer, this.Orientation);
+            this._scrollViewManager = new AutoScrollHelper(scrollViewer, this.Orientation);
          }
 
          double minDistance = this._MinScrollBuffer;

@@ -1406,7 +1406,7 @@ namespace DevComponents.WPF.Controls
                 VisualStyleManager.GetOffice2010SkinColor(visualStyle);
             // Any Office 2010 skin colour shares one dictionary type; only its SkinColor is
             // updated when the type already matches.
-            if (skin != Office2010SkinColor.Default)
+            if (skin != Office2010SkinColor.Unknown)
             {
                 if (propertyGridDict != null &&
                     !(propertyGridDict is PropertyGridOffice2010Style))

@@ -1459,10 +1459,10 @@ namespace DevComponents.WPF.Controls
             if (win != null)
             {
                 VisualStylesDictionary vs;
-                VisualStyle vstyle = VisualStyleManager.GetVisualStyleResources(_editedItem.ParentPropertyGrid, out vs);
+                VisualStyle vstyle = VisualStyleManager.GetCurrentVisualStyle(_editedItem.ParentPropertyGrid, out vs);
                 // The grid's visual style resources are merged into the dialog, so it takes on the
                 // grid's look.
-                if (vstyle != VisualStyle.None)
+                if (vstyle != VisualStyle.Default)
                     win.Resources.MergedDictionaries.Add(vs);
 
                 win.DataContext = this.Property;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
 
-namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls
+namespace DevComponents.WPF.Controls
 {
     /// <summary>
     /// Starts and stops a timer that scrolls a ScrollViewer one line per tick while the pointer

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls
+namespace DevComponents.WPF.Controls
 {
     /// <summary>
     /// Provides drag handling for a ColumnsPresenter's header columns.

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls
+namespace DevComponents.WPF.Controls
 {
     /// <summary>
     /// Provides drag-drop handling for a ColumnsPresenter's header columns.

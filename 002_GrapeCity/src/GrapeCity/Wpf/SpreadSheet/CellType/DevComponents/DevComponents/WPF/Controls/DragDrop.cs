@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls
+namespace DevComponents.WPF.Controls
 {
     /// <summary>
     /// Provides simple drag-drop support in WPF.
@@ -106,7 +106,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Con
                 // Re-entering the current target keeps its handler and adorner.
                 if (_DragHandler.ActiveDropHandler.DropTarget == e.Source) return;
                 
-                DropHandler newHandler = DropHandler.GetDropHandlerFor((UIElement)sender, _DragHandler);
+                DropHandler newHandler = DropHandler.CreateFor((UIElement)sender, _DragHandler);
 
                 // The active handler is switched only when the new target can actually accept the
                 // drop at the current cursor position. The old handler is aborted first.
@@ -118,7 +118,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Con
             }
             else
             {
-                _DragHandler.ActiveDropHandler = DropHandler.GetDropHandlerFor((UIElement)sender, _DragHandler);
+                _DragHandler.ActiveDropHandler = DropHandler.CreateFor((UIElement)sender, _DragHandler);
                 if (_DragHandler.ActiveDropHandler == null)
                     e.Effects = DragDropEffects.None;
             }
@@ -183,7 +183,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Con
             // capturing element has opted in through CapturesMouseOk.
             if(Mouse.Captured == null || Mouse.Captured == sender || GetCapturesMouseOk((DependencyObject)Mouse.Captured))
             {
-                _DragHandler = DragHandler.GetDragHandlerFor((UIElement)sender, e);
+                _DragHandler = DragHandler.CreateFor((UIElement)sender, e);
                 if (_DragHandler != null)
                     _DragHandler.DragComplete += (a, b) => _DragHandler = null; 
             }

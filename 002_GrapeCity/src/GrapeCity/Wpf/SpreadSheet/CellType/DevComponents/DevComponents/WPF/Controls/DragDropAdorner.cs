@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 
-namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls
+namespace DevComponents.WPF.Controls
 {
     /// <summary>
     /// Provides an adorner layer element used to show drop targets during drag-drop.

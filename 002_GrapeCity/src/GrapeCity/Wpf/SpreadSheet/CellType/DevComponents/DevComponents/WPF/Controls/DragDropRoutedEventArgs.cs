@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls
+namespace DevComponents.WPF.Controls
 {
     /// <summary>
     /// Contains event arguments for drag-drop attached events, such as Dropping and Dropped.

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls;
 
-namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls
+namespace DevComponents.WPF.Controls
 {
     public partial class VisualStylesDictionary : ResourceDictionary
     {

@@ -1,0 +1,11 @@
+namespace DevComponents.WPF.Controls
+{
+    /// <summary>
+    /// Which part of a node the selection box covers.
+    /// </summary>
+    public enum AdvTreeSelectionBoxType
+    {
+        Contained,
+        FullRow
+    }
+}

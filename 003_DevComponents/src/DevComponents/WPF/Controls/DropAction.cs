@@ -1,0 +1,11 @@
+namespace DevComponents.WPF.Controls
+{
+    /// <summary>
+    /// What happens to dragged data at the source after a drop elsewhere.
+    /// </summary>
+    public enum DropAction
+    {
+        Move,
+        Copy
+    }
+}
