@@ -13,6 +13,7 @@ namespace GrapeCity.Spreadsheet.Commands
         public static readonly CommandResult Succeed = new CommandResult(true, CommandActions.None, null, null);
 
         private readonly Reference[] _selections;
+        private WorksheetReference[] _copyingRanges;
 
         public CommandResult(bool success, CommandActions commandAction, IWorksheet worksheet, Reference[] selections)
             : this(success, commandAction, worksheet, selections, CellReference.Empty)
@@ -28,9 +29,22 @@ namespace GrapeCity.Spreadsheet.Commands
             ActiveCell = activeCell;
             ActionCategory = CommandCategory.None;
             TriggerVolatileCells = false;
+            _copyingRanges = null;
+            IsCutting = false;
+            CustomData = null;
         }
 
         public bool Success { get; }
+
+        /// <summary>The ranges a copy or cut command marked for pasting; empty when it marked none.</summary>
+        public WorksheetReference[] CopyingRanges
+        {
+            get { return _copyingRanges ?? new WorksheetReference[0]; }
+            set { _copyingRanges = value; }
+        }
+
+        /// <summary>Whether the marked ranges are cut (moved on paste) rather than copied.</summary>
+        public bool IsCutting { get; set; }
 
         /// <summary>Anything more the command reports, such as the message of a refusal.</summary>
         public object CustomData { get; set; }

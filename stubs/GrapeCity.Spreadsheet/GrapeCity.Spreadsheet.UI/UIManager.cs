@@ -96,6 +96,10 @@ namespace GrapeCity.Spreadsheet.UI
         {
         }
 
+        protected virtual void OnCircularCellChanged(ref WorksheetReference reference, bool included)
+        {
+        }
+
         protected virtual void OnDataChanged(IWorksheet worksheet, int row, int column)
         {
             OnDataChanged(worksheet, row, column, row, column, ActionCategory.Data);
@@ -146,6 +150,12 @@ namespace GrapeCity.Spreadsheet.UI
         protected virtual bool CircleInvalid(IWorksheet worksheet, CellReference[] invalidCells)
         {
             return false;
+        }
+
+        /// <summary>Makes the cell type for a data column of the given type; null leaves the cells plain.</summary>
+        protected virtual ICellType GenerateCellType(Type type)
+        {
+            return null;
         }
 
         /// <summary>Whether the object can be bound as a data source.</summary>

@@ -1,6 +1,7 @@
 // Stands in for the spreadsheet engine, which can't be had: the drawing, chart and printing
 // members of a worksheet that the parts call (the core of Worksheet is in Worksheet.cs).
 using GrapeCity.Spreadsheet.Charts;
+using GrapeCity.Spreadsheet.Data;
 using GrapeCity.Spreadsheet.Drawing;
 using GrapeCity.Spreadsheet.Printing;
 
@@ -10,6 +11,7 @@ namespace GrapeCity.Spreadsheet
     {
         private WorksheetDrawing _drawing;
         private PageSetup _pageSetup;
+        private DataManager _dataManager;
 
         /// <summary>The sheet's drawing objects; the factory makes the drawing layer the first time it is asked for.</summary>
         public IShapes Shapes
@@ -26,6 +28,25 @@ namespace GrapeCity.Spreadsheet
         public IPageSetup PageSetup
         {
             get { return _pageSetup ?? (_pageSetup = new PageSetup(Xl.PageSetup)); }
+        }
+
+        /// <summary>Binds the sheet to a data source.</summary>
+        public DataManager DataManager
+        {
+            get { return _dataManager ?? (_dataManager = new DataManager()); }
+        }
+
+        /// <summary>Fits the rows or columns from first to last to their contents, as the view measures them.</summary>
+        internal void AutoFit(bool isColumn, int first, int last)
+        {
+            if (isColumn)
+            {
+                AutoFitColumn(first, last, true);
+            }
+            else
+            {
+                AutoFitRow(first, last, true);
+            }
         }
 
         private WorksheetDrawing Drawing

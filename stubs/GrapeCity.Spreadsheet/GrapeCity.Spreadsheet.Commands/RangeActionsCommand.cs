@@ -1,0 +1,251 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+using System;
+using System.Collections.Generic;
+using ClosedXML.Excel;
+using GrapeCity.Spreadsheet;
+
+namespace GrapeCity.Spreadsheet.Commands
+{
+    /// <summary>
+    /// Moves, copies or merges cells. Before it runs it keeps a copy of every cell it may
+    /// change (values, formulas, formats and merges) and undo puts that copy back. On a
+    /// protected sheet it refuses to change locked cells and says why in CustomData.
+    /// </summary>
+    public sealed partial class RangeActionsCommand : Command
+    {
+        /// <summary>What a relocation does with the source cells.</summary>
+        public enum Actions
+        {
+            Copy,
+            Cut,
+            Move,
+            InsertSplitOverRow,
+            InsertSplitOverColumn
+        }
+
+        /// <summary>How cells are merged.</summary>
+        public enum MergeOption
+        {
+            Cells,
+            MergeCenter,
+            Across,
+            Unmerge
+        }
+
+        private readonly Worksheet _source;
+        private readonly Reference _sourceRange;
+        private readonly int _targetRow;
+        private readonly int _targetColumn;
+        private readonly Actions? _action;
+        private readonly bool _copyStyle;
+        private readonly Reference[] _ranges;
+        private readonly MergeOption _merge;
+        private XLWorkbook _saved;
+        private Reference _savedArea;
+
+        public RangeActionsCommand(Worksheet sourceWorksheet, int sourceRow, int sourceColumn, int rowCount, int columnCount,
+            Worksheet targetWorksheet, int targetRow, int targetColumn, ManipulationOptions options, Actions actions, bool copyStyle)
+            : base(targetWorksheet)
+        {
+            _source = sourceWorksheet;
+            _sourceRange = new Reference(sourceRow, sourceColumn, sourceRow + rowCount - 1, sourceColumn + columnCount - 1);
+            _targetRow = targetRow;
+            _targetColumn = targetColumn;
+            _action = actions;
+            _copyStyle = copyStyle;
+        }
+
+        public RangeActionsCommand(Worksheet worksheet, Reference[] ranges, MergeOption option)
+            : base(worksheet)
+        {
+            _ranges = ranges;
+            _merge = option;
+        }
+
+        /// <summary>Whether the user started the command with the mouse or keyboard, rather than code.</summary>
+        public bool IsUIAction { get; set; }
+
+        protected override CommandResult CanExecuteCore()
+        {
+            try
+            {
+                foreach (Reference r in Changed())
+                {
+                    Worksheet.CheckCellsEditable(r.Row, r.Column, r.Row2, r.Column2);
+                }
+                if (_action == Actions.Cut || _action == Actions.Move)
+                {
+                    _source.CheckCellsEditable(_sourceRange.Row, _sourceRange.Column, _sourceRange.Row2, _sourceRange.Column2);
+                }
+            }
+            catch (InvalidOperationException e)
+            {
+                return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
+            }
+            return base.CanExecuteCore();
+        }
+
+        protected override void SaveUndoStateCore()
+        {
+            _savedArea = Area();
+            _saved = new XLWorkbook();
+            IXLWorksheet copy = _saved.AddWorksheet("saved");
+            Worksheet.Xl.Range(_savedArea.Row + 1, _savedArea.Column + 1, _savedArea.Row2 + 1, _savedArea.Column2 + 1).CopyTo(copy.Cell(1, 1));
+        }
+
+        protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
+        {
+            IXLWorksheet xl = Worksheet.Xl;
+            Reference selection;
+            if (_action.HasValue)
+            {
+                selection = Relocate(xl);
+            }
+            else
+            {
+                foreach (Reference r in _ranges)
+                {
+                    Merge(xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1));
+                }
+                selection = _ranges.Length > 0 ? _ranges[0] : Reference.Empty;
+            }
+            Worksheet.Workbook?.OnCellsChanged();
+            commandResult = new CommandResult(true, CommandActions.Select, Worksheet, selection.IsEmpty() ? null : new[] { selection });
+        }
+
+        public override CommandResult Undo(bool fireEvent = true)
+        {
+            IXLWorksheet xl = Worksheet.Xl;
+            IXLRange area = xl.Range(_savedArea.Row + 1, _savedArea.Column + 1, _savedArea.Row2 + 1, _savedArea.Column2 + 1);
+            area.Unmerge();
+            area.Clear();
+            _saved.Worksheet(1).Range(1, 1, _savedArea.Row2 - _savedArea.Row + 1, _savedArea.Column2 - _savedArea.Column + 1).CopyTo(area.FirstCell());
+            Worksheet.Workbook?.OnCellsChanged();
+            return new CommandResult(true, CommandActions.Select, Worksheet, new[] { _action.HasValue ? _sourceRange : _ranges[0] });
+        }
+
+        private Reference Relocate(IXLWorksheet xl)
+        {
+            int rows = _sourceRange.Row2 - _sourceRange.Row + 1;
+            int columns = _sourceRange.Column2 - _sourceRange.Column + 1;
+            IXLRange source = _source.Xl.Range(_sourceRange.Row + 1, _sourceRange.Column + 1, _sourceRange.Row2 + 1, _sourceRange.Column2 + 1);
+            var scratch = new XLWorkbook();
+            IXLWorksheet held = scratch.AddWorksheet("held");
+            source.CopyTo(held.Cell(1, 1));
+            IXLRange cells = held.Range(1, 1, rows, columns);
+            int targetRow = _targetRow;
+            int targetColumn = _targetColumn;
+            switch (_action.Value)
+            {
+                case Actions.Cut:
+                case Actions.Move:
+                    source.Unmerge();
+                    source.Clear();
+                    break;
+                case Actions.InsertSplitOverRow:
+                    source.Delete(XLShiftDeletedCells.ShiftCellsUp);
+                    if (targetRow > _sourceRange.Row)
+                    {
+                        targetRow -= rows;
+                    }
+                    xl.Range(targetRow + 1, targetColumn + 1, targetRow + 1, targetColumn + columns).InsertRowsAbove(rows);
+                    break;
+                case Actions.InsertSplitOverColumn:
+                    source.Delete(XLShiftDeletedCells.ShiftCellsLeft);
+                    if (targetColumn > _sourceRange.Column)
+                    {
+                        targetColumn -= columns;
+                    }
+                    xl.Range(targetRow + 1, targetColumn + 1, targetRow + rows, targetColumn + 1).InsertColumnsBefore(columns);
+                    break;
+            }
+            IXLCell target = xl.Cell(targetRow + 1, targetColumn + 1);
+            if (_copyStyle)
+            {
+                cells.CopyTo(target);
+            }
+            else
+            {
+                foreach (IXLCell cell in cells.Cells())
+                {
+                    IXLCell to = target.CellBelow(cell.Address.RowNumber - 1).CellRight(cell.Address.ColumnNumber - 1);
+                    if (cell.HasFormula)
+                    {
+                        to.FormulaA1 = cell.FormulaA1;
+                    }
+                    else
+                    {
+                        to.Value = cell.Value;
+                    }
+                }
+            }
+            return new Reference(targetRow, targetColumn, targetRow + rows - 1, targetColumn + columns - 1);
+        }
+
+        private void Merge(IXLRange range)
+        {
+            switch (_merge)
+            {
+                case MergeOption.Unmerge:
+                    range.Unmerge();
+                    break;
+                case MergeOption.Across:
+                    foreach (IXLRangeRow row in range.Rows())
+                    {
+                        row.AsRange().Merge();
+                    }
+                    break;
+                case MergeOption.MergeCenter:
+                    range.Merge();
+                    range.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+                    break;
+                default:
+                    range.Merge();
+                    break;
+            }
+        }
+
+        /// <summary>The cells the command writes to.</summary>
+        private IEnumerable<Reference> Changed()
+        {
+            if (!_action.HasValue)
+            {
+                return _ranges;
+            }
+            int rows = _sourceRange.Row2 - _sourceRange.Row;
+            int columns = _sourceRange.Column2 - _sourceRange.Column;
+            return new[] { new Reference(_targetRow, _targetColumn, _targetRow + rows, _targetColumn + columns) };
+        }
+
+        /// <summary>
+        /// The block to keep for undo: every range merged, or the source and target together; an
+        /// insert also shifts the cells after it, so the block runs on to the last cell in use.
+        /// </summary>
+        private Reference Area()
+        {
+            var parts = new List<Reference>(Changed());
+            if (_action.HasValue && _source == Worksheet)
+            {
+                parts.Add(_sourceRange);
+            }
+            int row = int.MaxValue, column = int.MaxValue, row2 = 0, column2 = 0;
+            foreach (Reference r in parts)
+            {
+                row = Math.Min(row, r.Row);
+                column = Math.Min(column, r.Column);
+                row2 = Math.Max(row2, r.Row2);
+                column2 = Math.Max(column2, r.Column2);
+            }
+            IXLCell last = Worksheet.Xl.LastCellUsed();
+            if (last != null && _action == Actions.InsertSplitOverRow)
+            {
+                row2 = Math.Max(row2, last.Address.RowNumber - 1);
+            }
+            if (last != null && _action == Actions.InsertSplitOverColumn)
+            {
+                column2 = Math.Max(column2, last.Address.ColumnNumber - 1);
+            }
+            return new Reference(row, column, row2, column2);
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+using GrapeCity.Spreadsheet;
+
+namespace GrapeCity.Spreadsheet.Commands
+{
+    /// <summary>Sets a worksheet's zoom in percent; undo puts the previous zoom back.</summary>
+    public sealed partial class ZoomScaleCommand : Command
+    {
+        private readonly int _zoom;
+        private int _previous;
+
+        public ZoomScaleCommand(Worksheet worksheet, int zoom)
+            : base(worksheet)
+        {
+            _zoom = zoom;
+        }
+
+        protected override void SaveUndoStateCore()
+        {
+            _previous = Worksheet.View.ZoomScale;
+        }
+
+        protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
+        {
+            Worksheet.View.ZoomScale = _zoom;
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
+        }
+
+        public override CommandResult Undo(bool fireEvent = true)
+        {
+            Worksheet.View.ZoomScale = _previous;
+            return new CommandResult(true, CommandActions.None, Worksheet, null);
+        }
+    }
+}
