@@ -16,5 +16,17 @@ namespace GrapeCity.Drawing
 
         /// <summary>Alpha in the top byte, then red, green and blue.</summary>
         public uint Argb { get; }
+
+        /// <summary>Whether the brush paints anything: it is neither Empty nor the group's fill, and not fully transparent.</summary>
+        public bool Visible
+        {
+            get { return this != Empty && this != Group && (Argb >> 24) != 0; }
+        }
+
+        /// <summary>The brush's colour as a workbook colour.</summary>
+        public GrapeCity.Spreadsheet.Color GetColor()
+        {
+            return GrapeCity.Spreadsheet.Color.FromArgb(unchecked((int)Argb));
+        }
     }
 }

@@ -9,6 +9,11 @@ namespace GrapeCity.Spreadsheet.Commands
     /// </summary>
     public abstract partial class Command
     {
+        protected Command()
+            : this(null)
+        {
+        }
+
         protected Command(Worksheet worksheet)
         {
             Worksheet = worksheet;
@@ -61,10 +66,15 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected abstract void ExecuteCore(ref CommandResult commandResult, bool redo);
 
-        /// <summary>Keeps what Undo puts back.</summary>
-        protected abstract void SaveUndoStateCore();
+        /// <summary>Keeps what Undo puts back; a command that changes nothing keeps nothing.</summary>
+        protected virtual void SaveUndoStateCore()
+        {
+        }
 
-        /// <summary>Puts back what the command changed.</summary>
-        public abstract CommandResult Undo(bool fireEvent = true);
+        /// <summary>Puts back what the command changed; a command that changes nothing has nothing to put back.</summary>
+        public virtual CommandResult Undo(bool fireEvent = true)
+        {
+            return new CommandResult(true, CommandActions.None, Worksheet, null);
+        }
     }
 }

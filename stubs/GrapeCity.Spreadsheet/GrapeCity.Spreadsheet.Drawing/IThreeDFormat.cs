@@ -29,5 +29,11 @@ namespace GrapeCity.Spreadsheet.Drawing
         Point3D CameraPosition { get; set; }
 
         double CameraWidth { get; set; }
+
+        /// <summary>The colour of the extruded sides; automatic follows the shape's fill.</summary>
+        GrapeCity.Spreadsheet.Color ExtrusionColor { get; set; }
+
+        /// <summary>The colour of the outline around the 3-D shape; automatic follows the shape's line.</summary>
+        GrapeCity.Spreadsheet.Color ContourColor { get; set; }
     }
 }

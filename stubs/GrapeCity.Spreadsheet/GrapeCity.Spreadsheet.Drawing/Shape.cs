@@ -12,7 +12,11 @@ namespace GrapeCity.Spreadsheet.Drawing
             Selectable = true;
             AdjustHandles = new System.Collections.Generic.List<AdjustHandle>();
             ConnectionSites = new System.Collections.Generic.List<ConnectionSite>();
+            Brush = new GrapeCity.Drawing.Brush(0xFF4472C4);
         }
+
+        /// <summary>The shape's fill; a new shape is filled with the first accent colour of the default theme.</summary>
+        public GrapeCity.Drawing.Brush Brush { get; set; }
 
         public override ShapeType Type
         {
@@ -137,6 +141,18 @@ namespace GrapeCity.Spreadsheet.Drawing
         {
             get { return ThreeD.CameraWidth; }
             set { ThreeD.CameraWidth = value; }
+        }
+
+        GrapeCity.Spreadsheet.Color IThreeDFormat.ExtrusionColor
+        {
+            get { return ThreeD.ExtrusionColor; }
+            set { ThreeD.ExtrusionColor = value; }
+        }
+
+        GrapeCity.Spreadsheet.Color IThreeDFormat.ContourColor
+        {
+            get { return ThreeD.ContourColor; }
+            set { ThreeD.ContourColor = value; }
         }
     }
 }

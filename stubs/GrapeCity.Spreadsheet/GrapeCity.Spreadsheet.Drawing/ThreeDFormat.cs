@@ -11,6 +11,8 @@ namespace GrapeCity.Spreadsheet.Drawing
             PresetLighting = LightRigType.ThreePoint;
             PresetLightingDirection = LightRigDirection.TopLeft;
             PresetCamera = GrapeCity.Drawing.PresetCamera.OrthographicFront;
+            ExtrusionColor = GrapeCity.Spreadsheet.Color.Auto;
+            ContourColor = GrapeCity.Spreadsheet.Color.Auto;
         }
 
         public double RotationX { get; set; }
@@ -34,5 +36,11 @@ namespace GrapeCity.Spreadsheet.Drawing
         public Point3D CameraPosition { get; set; }
 
         public double CameraWidth { get; set; }
+
+        /// <summary>The colour of the extruded sides; automatic follows the shape's fill.</summary>
+        public GrapeCity.Spreadsheet.Color ExtrusionColor { get; set; }
+
+        /// <summary>The colour of the outline around the 3-D shape; automatic follows the shape's line.</summary>
+        public GrapeCity.Spreadsheet.Color ContourColor { get; set; }
     }
 }

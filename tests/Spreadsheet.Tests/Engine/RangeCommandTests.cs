@@ -26,6 +26,25 @@ namespace Spreadsheet.Tests.Engine
         }
 
         [Fact]
+        public void CellEditIsUndoneAndRefusedOnLockedCells()
+        {
+            Workbook book = EngineFiles.Open(EngineFiles.EventBudgetPath);
+            Worksheet sheet = book.ActiveSheet;
+            var manager = book.WorkbookSet.CommandManager;
+            double total = (double)sheet.Cells["B12"].Value;
+
+            Assert.True(manager.Execute(new CellEditCommand(sheet, 4, 1, 2000.0, false, false), book).Success);
+            Assert.NotEqual(total, (double)sheet.Cells["B12"].Value);
+            manager.Undo();
+            Assert.Equal(total, (double)sheet.Cells["B12"].Value, 6);
+
+            ((ISheet)sheet).Protect(null);
+            CommandResult refused = manager.Execute(new CellEditCommand(sheet, 11, 1, "=1", true, false), book);
+            Assert.False(refused.Success);
+            Assert.Equal(total, (double)sheet.Cells["B12"].Value, 6);
+        }
+
+        [Fact]
         public void ProtectedSheetRefusesToMergeLockedCells()
         {
             Workbook book = EngineFiles.Open(EngineFiles.EventBudgetPath);

@@ -1,0 +1,91 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+using System;
+using GrapeCity.Spreadsheet;
+
+namespace GrapeCity.Spreadsheet.Commands
+{
+    /// <summary>
+    /// Puts a value or a formula into one cell. Before it runs it keeps what the cell held (its
+    /// formula, or else its value) and undo puts that back. On a protected sheet a locked cell
+    /// is refused and CustomData says why.
+    /// </summary>
+    public sealed partial class CellEditCommand : Command
+    {
+        private readonly int _row;
+        private readonly int _column;
+        private readonly object _value;
+        private readonly bool _isFormula;
+        private readonly bool _arrayFormula;
+        private string _oldFormula;
+        private object _oldValue;
+
+        /// <summary>With isFormula the value is the formula text ("=..."); arrayFormula enters it as an array formula.</summary>
+        public CellEditCommand(Worksheet worksheet, int row, int column, object value, bool isFormula, bool arrayFormula)
+            : base(worksheet)
+        {
+            _row = row;
+            _column = column;
+            _value = value;
+            _isFormula = isFormula;
+            _arrayFormula = arrayFormula;
+        }
+
+        protected override CommandResult CanExecuteCore()
+        {
+            try
+            {
+                Worksheet.CheckCellsEditable(_row, _column, _row, _column);
+            }
+            catch (InvalidOperationException e)
+            {
+                return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
+            }
+            return base.CanExecuteCore();
+        }
+
+        protected override void SaveUndoStateCore()
+        {
+            IRange cell = Worksheet.Range(_row, _column, _row, _column);
+            string formula = cell.Formula;
+            _oldFormula = formula != null && formula.StartsWith("=", StringComparison.Ordinal) ? formula : null;
+            _oldValue = _oldFormula == null ? cell.Value : null;
+        }
+
+        protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
+        {
+            IRange cell = Worksheet.Range(_row, _column, _row, _column);
+            if (_isFormula)
+            {
+                string formula = Convert.ToString(_value);
+                if (_arrayFormula)
+                {
+                    Worksheet.Xl.Range(_row + 1, _column + 1, _row + 1, _column + 1).FormulaArrayA1 = formula.TrimStart('=');
+                    Worksheet.Workbook?.OnCellsChanged();
+                }
+                else
+                {
+                    cell.Formula = formula;
+                }
+            }
+            else
+            {
+                cell.Value = _value;
+            }
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, new[] { new Reference(_row, _column, _row, _column) });
+        }
+
+        public override CommandResult Undo(bool fireEvent = true)
+        {
+            IRange cell = Worksheet.Range(_row, _column, _row, _column);
+            if (_oldFormula != null)
+            {
+                cell.Formula = _oldFormula;
+            }
+            else
+            {
+                cell.Value = _oldValue;
+            }
+            return new CommandResult(true, CommandActions.Select, Worksheet, new[] { new Reference(_row, _column, _row, _column) });
+        }
+    }
+}
