@@ -11,7 +11,7 @@ namespace GrapeCity.Spreadsheet.Commands
     /// change (values, formulas, formats and merges) and undo puts that copy back. On a
     /// protected sheet it refuses to change locked cells and says why in CustomData.
     /// </summary>
-    public sealed partial class RangeActionsCommand : Command
+    public partial class RangeActionsCommand : Command
     {
         /// <summary>What a relocation does with the source cells.</summary>
         public enum Actions
@@ -53,6 +53,13 @@ namespace GrapeCity.Spreadsheet.Commands
             _targetColumn = targetColumn;
             _action = actions;
             _copyStyle = copyStyle;
+        }
+
+        /// <summary>For a derived command that changes something other than cells.</summary>
+        protected RangeActionsCommand(Worksheet worksheet)
+            : base(worksheet)
+        {
+            _ranges = new Reference[0];
         }
 
         public RangeActionsCommand(Worksheet worksheet, Reference[] ranges, MergeOption option)

@@ -1,0 +1,231 @@
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using GrapeCity.Spreadsheet;
+
+namespace GrapeCity.Spreadsheet.Commands
+{
+    /// <summary>
+    /// Changes a table: shows or hides one of its options, renames it, turns it back into a
+    /// plain range, or moves rows or columns inside it. Undo puts back the option, the name or
+    /// the table as it was.
+    /// </summary>
+    public sealed partial class TableActionsCommand : RangeActionsCommand
+    {
+        private enum Kind
+        {
+            Toggle,
+            Rename,
+            ConvertToRange,
+            Move
+        }
+
+        private static readonly Regex NamePattern = new Regex(@"^[A-Za-z_\\][A-Za-z0-9_.\\]*$");
+        private static readonly Regex CellPattern = new Regex(@"^([A-Za-z]{1,3}[0-9]+|[Rr][0-9]*[Cc][0-9]*)$");
+
+        private readonly Kind _kind;
+        private readonly TableActions _action;
+        private readonly bool _value;
+        private readonly string _name;
+        private Table _table;
+        private bool _oldValue;
+        private string _oldName;
+        private Reference _oldReference;
+        private bool[] _oldOptions;
+        private ITableStyle _oldStyle;
+
+        /// <summary>Shows (value true) or hides the table option.</summary>
+        public TableActionsCommand(ITable table, TableActions action, bool value)
+            : base((Worksheet)table.Worksheet)
+        {
+            _table = (Table)table;
+            _kind = Kind.Toggle;
+            _action = action;
+            _value = value;
+        }
+
+        /// <summary>Renames the table.</summary>
+        public TableActionsCommand(ITable table, string name)
+            : base((Worksheet)table.Worksheet)
+        {
+            _table = (Table)table;
+            _kind = Kind.Rename;
+            _name = name;
+        }
+
+        /// <summary>Turns the table into a plain range: the cells stay, the table goes.</summary>
+        public TableActionsCommand(ITable table)
+            : base((Worksheet)table.Worksheet)
+        {
+            _table = (Table)table;
+            _kind = Kind.ConvertToRange;
+        }
+
+        /// <summary>
+        /// Moves count rows (isRow) or columns of the table from fromIndex to before toIndex,
+        /// indexes being sheet rows or columns; only the table's own cells shift.
+        /// </summary>
+        public TableActionsCommand(ITable table, int fromIndex, int toIndex, int count, bool isRow, ManipulationOptions options, Actions action)
+            : base((Worksheet)table.Worksheet,
+                  isRow ? fromIndex : ((Table)table).Reference.Row,
+                  isRow ? ((Table)table).Reference.Column : fromIndex,
+                  isRow ? count : ((Table)table).Reference.Row2 - ((Table)table).Reference.Row + 1,
+                  isRow ? ((Table)table).Reference.Column2 - ((Table)table).Reference.Column + 1 : count,
+                  (Worksheet)table.Worksheet,
+                  isRow ? toIndex : ((Table)table).Reference.Row,
+                  isRow ? ((Table)table).Reference.Column : toIndex,
+                  options,
+                  isRow ? Actions.InsertSplitOverRow : Actions.InsertSplitOverColumn,
+                  true)
+        {
+            _table = (Table)table;
+            _kind = Kind.Move;
+        }
+
+        protected override CommandResult CanExecuteCore()
+        {
+            if (_kind == Kind.Move)
+            {
+                return base.CanExecuteCore();
+            }
+            string refusal = null;
+            if (Worksheet.ProtectContents)
+            {
+                refusal = "The table is on a protected sheet.";
+            }
+            else if (_kind == Kind.Rename)
+            {
+                refusal = CheckName(_name);
+            }
+            return refusal == null
+                ? new CommandResult(true, CommandActions.None, Worksheet, null)
+                : new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
+        }
+
+        protected override void SaveUndoStateCore()
+        {
+            if (_kind == Kind.Move)
+            {
+                base.SaveUndoStateCore();
+                return;
+            }
+            _oldName = _table.Name;
+            _oldReference = _table.Reference;
+            _oldStyle = _table.TableStyle;
+            _oldOptions = Options(_table);
+            if (_kind == Kind.Toggle)
+            {
+                _oldValue = Get(_action);
+            }
+        }
+
+        protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
+        {
+            switch (_kind)
+            {
+                case Kind.Move:
+                    base.ExecuteCore(ref commandResult, redo);
+                    return;
+                case Kind.Toggle:
+                    Set(_action, _value);
+                    break;
+                case Kind.Rename:
+                    _table.Name = _name;
+                    break;
+                case Kind.ConvertToRange:
+                    _table.Delete();
+                    break;
+            }
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
+        }
+
+        public override CommandResult Undo(bool fireEvent = true)
+        {
+            switch (_kind)
+            {
+                case Kind.Move:
+                    return base.Undo(fireEvent);
+                case Kind.Toggle:
+                    Set(_action, _oldValue);
+                    break;
+                case Kind.Rename:
+                    _table.Name = _oldName;
+                    break;
+                case Kind.ConvertToRange:
+                    Reference r = _oldReference;
+                    _table = Worksheet.Tables.Add(r.Row, r.Column, r.Row2, r.Column2, true);
+                    _table.Name = _oldName;
+                    _table.ShowHeaders = _oldOptions[0];
+                    _table.ShowTotals = _oldOptions[1];
+                    _table.ShowTableStyleRowStripes = _oldOptions[2];
+                    _table.ShowTableStyleColumnStripes = _oldOptions[3];
+                    _table.ShowTableStyleFirstColumn = _oldOptions[4];
+                    _table.ShowTableStyleLastColumn = _oldOptions[5];
+                    _table.ShowAutoFilterDropDown = _oldOptions[6];
+                    _table.TableStyle = _oldStyle;
+                    break;
+            }
+            return new CommandResult(true, CommandActions.None, Worksheet, null);
+        }
+
+        /// <summary>
+        /// Why the name cannot be a table name, or null when it can: it must start with a letter,
+        /// an underscore or a backslash, hold no spaces, not look like a cell reference, and no
+        /// other table of the workbook may have it (names are compared ignoring case).
+        /// </summary>
+        private string CheckName(string name)
+        {
+            if (string.IsNullOrEmpty(name) || !NamePattern.IsMatch(name) || CellPattern.IsMatch(name))
+            {
+                return "The table name is not valid.";
+            }
+            bool taken = Worksheet.Workbook.Worksheets.Cast<IWorksheet>().OfType<Worksheet>()
+                .SelectMany(ws => ws.Tables.Cast<ITable>())
+                .Any(t => t != _table && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+            return taken ? "Another table already has this name." : null;
+        }
+
+        private static bool[] Options(Table t)
+        {
+            return new[]
+            {
+                t.ShowHeaders, t.ShowTotals, t.ShowTableStyleRowStripes, t.ShowTableStyleColumnStripes,
+                t.ShowTableStyleFirstColumn, t.ShowTableStyleLastColumn, t.ShowAutoFilterDropDown
+            };
+        }
+
+        private bool Get(TableActions action)
+        {
+            return Options(_table)[(int)action];
+        }
+
+        private void Set(TableActions action, bool value)
+        {
+            switch (action)
+            {
+                case TableActions.ToggleHeaderRow:
+                    _table.ShowHeaders = value;
+                    break;
+                case TableActions.ToggleTotalRow:
+                    _table.ShowTotals = value;
+                    break;
+                case TableActions.ToggleBandedRows:
+                    _table.ShowTableStyleRowStripes = value;
+                    break;
+                case TableActions.ToggleBandedColumns:
+                    _table.ShowTableStyleColumnStripes = value;
+                    break;
+                case TableActions.ToggleFirstColumn:
+                    _table.ShowTableStyleFirstColumn = value;
+                    break;
+                case TableActions.ToggleLastColumn:
+                    _table.ShowTableStyleLastColumn = value;
+                    break;
+                case TableActions.ToggleFilterButton:
+                    _table.ShowAutoFilterDropDown = value;
+                    break;
+            }
+        }
+    }
+}
