@@ -40,8 +40,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly bool _copyStyle;
         private readonly Reference[] _ranges;
         private readonly MergeOption _merge;
-        private XLWorkbook _saved;
-        private Reference _savedArea;
+        private CellSnapshot _saved;
 
         public RangeActionsCommand(Worksheet sourceWorksheet, int sourceRow, int sourceColumn, int rowCount, int columnCount,
             Worksheet targetWorksheet, int targetRow, int targetColumn, ManipulationOptions options, Actions actions, bool copyStyle)
@@ -94,10 +93,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override void SaveUndoStateCore()
         {
-            _savedArea = Area();
-            _saved = new XLWorkbook();
-            IXLWorksheet copy = _saved.AddWorksheet("saved");
-            Worksheet.Xl.Range(_savedArea.Row + 1, _savedArea.Column + 1, _savedArea.Row2 + 1, _savedArea.Column2 + 1).CopyTo(copy.Cell(1, 1));
+            _saved = new CellSnapshot(Worksheet, Area());
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -122,12 +118,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
-            IXLWorksheet xl = Worksheet.Xl;
-            IXLRange area = xl.Range(_savedArea.Row + 1, _savedArea.Column + 1, _savedArea.Row2 + 1, _savedArea.Column2 + 1);
-            area.Unmerge();
-            area.Clear();
-            _saved.Worksheet(1).Range(1, 1, _savedArea.Row2 - _savedArea.Row + 1, _savedArea.Column2 - _savedArea.Column + 1).CopyTo(area.FirstCell());
-            Worksheet.Workbook?.OnCellsChanged();
+            _saved.Restore();
             return new CommandResult(true, CommandActions.Select, Worksheet, new[] { _action.HasValue ? _sourceRange : _ranges[0] });
         }
 

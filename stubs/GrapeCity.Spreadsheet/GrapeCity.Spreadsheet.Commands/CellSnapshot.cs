@@ -1,0 +1,36 @@
+// Stands in for the spreadsheet engine, which can't be had: a helper of the commands.
+using ClosedXML.Excel;
+using GrapeCity.Spreadsheet;
+
+namespace GrapeCity.Spreadsheet.Commands
+{
+    /// <summary>A copy of a block of cells (values, formulas, formats, merges) that can be put back over the block.</summary>
+    internal sealed class CellSnapshot
+    {
+        private readonly Worksheet _sheet;
+        private readonly Reference _area;
+        private readonly XLWorkbook _copy = new XLWorkbook();
+
+        internal CellSnapshot(Worksheet sheet, Reference area)
+        {
+            _sheet = sheet;
+            _area = area;
+            IXLWorksheet held = _copy.AddWorksheet("held");
+            Block(sheet.Xl).CopyTo(held.Cell(1, 1));
+        }
+
+        internal void Restore()
+        {
+            IXLRange block = Block(_sheet.Xl);
+            block.Unmerge();
+            block.Clear();
+            _copy.Worksheet(1).Range(1, 1, _area.Row2 - _area.Row + 1, _area.Column2 - _area.Column + 1).CopyTo(block.FirstCell());
+            _sheet.Workbook?.OnCellsChanged();
+        }
+
+        private IXLRange Block(IXLWorksheet xl)
+        {
+            return xl.Range(_area.Row + 1, _area.Column + 1, _area.Row2 + 1, _area.Column2 + 1);
+        }
+    }
+}
