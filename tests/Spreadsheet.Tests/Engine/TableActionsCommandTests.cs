@@ -27,5 +27,24 @@ namespace Spreadsheet.Tests.Engine
             manager.Undo();
             Assert.NotEqual("Costs", table.Name);
         }
+
+        [Fact]
+        public void ReplacingTheStyleClearsCellFormatsUntilUndone()
+        {
+            Workbook book = EngineFiles.Open(EngineFiles.EventBudgetPath);
+            Worksheet sheet = book.ActiveSheet;
+            Table table = sheet.Tables.Add(20, 0, 24, 1, true);
+            sheet.Cells["A22"].NumberFormat = "0.00%";
+            ITableStyle before = table.TableStyle;
+
+            book.WorkbookSet.CommandManager.Execute(TableStyleCommand.Replace(new[] { table }, "TableStyleMedium9"), book);
+            Assert.Equal("TableStyleMedium9", table.TableStyle.Name);
+            Assert.NotEqual("0.00%", sheet.Cells["A22"].NumberFormat);
+
+            book.WorkbookSet.CommandManager.Undo();
+            Assert.Equal(before?.Name, table.TableStyle?.Name);
+            Assert.Equal("0.00%", sheet.Cells["A22"].NumberFormat);
+            Assert.Equal(1, sheet.Tables.Count);
+        }
     }
 }
