@@ -18,7 +18,7 @@ namespace GrapeCity.Spreadsheet.Commands
             WorkbookSet = workbookSet;
         }
 
-        public WorkbookSet WorkbookSet { get; }
+        protected WorkbookSet WorkbookSet { get; }
 
         /// <summary>
         /// Runs the command. A command made without a sheet works on the active sheet of the

@@ -4,8 +4,5 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>Several drawing objects of a worksheet taken together.</summary>
     public partial interface IShapeRange
     {
-        int Count { get; }
-
-        IShape this[int index] { get; }
     }
 }

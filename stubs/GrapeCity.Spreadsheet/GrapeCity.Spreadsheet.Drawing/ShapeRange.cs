@@ -10,15 +10,5 @@ namespace GrapeCity.Spreadsheet.Drawing
         {
             _items = items;
         }
-
-        public int Count
-        {
-            get { return _items.Length; }
-        }
-
-        public IShape this[int index]
-        {
-            get { return (IShape)_items[index]; }
-        }
     }
 }
