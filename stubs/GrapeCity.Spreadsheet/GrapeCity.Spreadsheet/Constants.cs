@@ -3,5 +3,10 @@ namespace GrapeCity.Spreadsheet
 {
     public static partial class Constants
     {
+        /// <summary>The row index that stands for the add-new row of a data-bound sheet.</summary>
+        public const int NewRow = -2;
+
+        /// <summary>Title of the engine's message boxes.</summary>
+        public const string DefaultDialogTitle = "Spreadsheet";
     }
 }

@@ -1,7 +1,11 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
 namespace GrapeCity.Spreadsheet
 {
+    /// <summary>Where the summary rows and columns of outline groups sit.</summary>
     public partial interface IOutline
     {
+        SummaryRow SummaryRow { get; set; }
+
+        SummaryColumn SummaryColumn { get; set; }
     }
 }

@@ -7,6 +7,8 @@ namespace GrapeCity.Spreadsheet
 
         int Index { get; }
 
+        IWorkbook Workbook { get; }
+
         /// <summary>Protects the sheet; a null or empty password protects it without one.</summary>
         void Protect(string password);
 

@@ -8,6 +8,12 @@ namespace GrapeCity.Spreadsheet
 
         StyleFormat Formatting { get; }
 
+        IFont Font { get; }
+
+        IBorders Borders { get; }
+
+        IInterior Interior { get; }
+
         /// <summary>True once the element's format has anything set.</summary>
         bool HasFormat { get; }
 

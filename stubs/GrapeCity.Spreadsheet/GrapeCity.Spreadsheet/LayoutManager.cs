@@ -19,6 +19,7 @@ namespace GrapeCity.Spreadsheet
         private readonly int[] _paneRows = new int[2];
         private readonly int[] _paneColumns = new int[2];
         private readonly int[] _paneOffsetsY = new int[2];
+        private readonly int[] _paneOffsetsX = new int[2];
         private int _activePaneRow;
         private int _activePaneColumn;
 
@@ -209,9 +210,21 @@ namespace GrapeCity.Spreadsheet
         {
             return rows ? Xl.Rows().Select(r => r.OutlineLevel).DefaultIfEmpty(0).Max() : Xl.Columns().Select(c => c.OutlineLevel).DefaultIfEmpty(0).Max();
         }
+
+        /// <summary>True when the rows (or columns) have outline groups.</summary>
+        public bool IsOutlineAvailable(bool rows)
+        {
+            return GetMaxOutlineLevel(rows) > 0;
+        }
         #endregion
 
         #region Merged cells
+        /// <summary>True when the sheet has merged cells.</summary>
+        public bool IsMergedCellAvailable()
+        {
+            return Xl.MergedRanges.Any();
+        }
+
         private IEnumerable<Reference> MergedRanges
         {
             get
@@ -346,9 +359,26 @@ namespace GrapeCity.Spreadsheet
             return (int)Math.Round(_paneOffsetsY[Math.Max(0, Math.Min(1, paneRow))] * _sheet.View.ZoomScale / 100.0);
         }
 
+        /// <summary>The unscaled pixel offset into the first row of a pane.</summary>
+        public int GetPaneOffsetY(int paneRow)
+        {
+            return _paneOffsetsY[Math.Max(0, Math.Min(1, paneRow))];
+        }
+
         public void SetPaneOffsetY(int paneRow, int offset)
         {
             _paneOffsetsY[Math.Max(0, Math.Min(1, paneRow))] = offset;
+        }
+
+        /// <summary>The unscaled pixel offset into the first column of a pane.</summary>
+        public int GetPaneOffsetX(int paneColumn)
+        {
+            return _paneOffsetsX[Math.Max(0, Math.Min(1, paneColumn))];
+        }
+
+        public void SetPaneOffsetX(int paneColumn, int offset)
+        {
+            _paneOffsetsX[Math.Max(0, Math.Min(1, paneColumn))] = offset;
         }
         #endregion
     }

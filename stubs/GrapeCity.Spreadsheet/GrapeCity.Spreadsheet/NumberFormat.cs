@@ -21,6 +21,12 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The cell type that shows and edits the cells, if any.</summary>
         public ICellType CellType { get; set; }
 
+        /// <summary>The cell type when it formats values itself, else a formatter for the code.</summary>
+        public IFormatter GetFormatter(System.Globalization.CultureInfo culture)
+        {
+            return CellType as IFormatter ?? new NumberFormatter(FormatCode == null || FormatCode.Length == 0 ? "General" : FormatCode, culture);
+        }
+
         public bool IsEmpty()
         {
             return string.IsNullOrEmpty(FormatCode) && CellType == null;

@@ -1,7 +1,90 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Linq;
+using ClosedXML.Excel;
+
 namespace GrapeCity.Spreadsheet
 {
-    public partial class Outline
+    /// <summary>
+    /// The row outline (grouping) of a worksheet, read from the ClosedXML rows' outline levels. A
+    /// block is a run of rows with the same level.
+    /// </summary>
+    public partial class Outline : IOutline
     {
+        private readonly Worksheet _sheet;
+
+        internal Outline(Worksheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        public SummaryRow SummaryRow
+        {
+            get { return _sheet.Xl.Outline.SummaryVLocation == XLOutlineSummaryVLocation.Top ? SummaryRow.Above : SummaryRow.Below; }
+            set { _sheet.Xl.Outline.SummaryVLocation = value == SummaryRow.Above ? XLOutlineSummaryVLocation.Top : XLOutlineSummaryVLocation.Bottom; }
+        }
+
+        public SummaryColumn SummaryColumn
+        {
+            get { return _sheet.Xl.Outline.SummaryHLocation == XLOutlineSummaryHLocation.Left ? SummaryColumn.Left : SummaryColumn.Right; }
+            set { _sheet.Xl.Outline.SummaryHLocation = value == SummaryColumn.Left ? XLOutlineSummaryHLocation.Left : XLOutlineSummaryHLocation.Right; }
+        }
+
+        public int MaxOutlineLevel
+        {
+            get { return _sheet.LayoutManager.GetMaxOutlineLevel(true); }
+        }
+
+        private int Level(int row)
+        {
+            return row < 0 || row >= _sheet.RowCount ? 0 : _sheet.Xl.Row(row + 1).OutlineLevel;
+        }
+
+        /// <summary>The block holding start: its bounds, level and whether it is collapsed; returns its first row.</summary>
+        public int GetFirstBlock(int start, out int blockStart, out int blockEnd, out int level, out bool collapsed)
+        {
+            Block(start, out blockStart, out blockEnd, out level, out collapsed);
+            return blockStart;
+        }
+
+        /// <summary>The block after the one starting at modelIndex; returns its first row, or Int32.MaxValue after the last.</summary>
+        public int GetNextBlock(int modelIndex, out int blockStart, out int blockEnd, out int level, out bool collapsed)
+        {
+            Block(modelIndex, out int _, out int end, out int _, out bool _);
+            if (end >= _sheet.RowCount - 1)
+            {
+                blockStart = blockEnd = level = 0;
+                collapsed = false;
+                return int.MaxValue;
+            }
+            Block(end + 1, out blockStart, out blockEnd, out level, out collapsed);
+            return blockStart;
+        }
+
+        private void Block(int index, out int blockStart, out int blockEnd, out int level, out bool collapsed)
+        {
+            int lvl = level = Level(index);
+            if (lvl == 0)
+            {
+                // Rows never grouped have level 0, so a level-0 block reaches from the grouped row
+                // before it to the grouped row after it.
+                var grouped = _sheet.Xl.Rows().Where(r => r.OutlineLevel > 0).Select(r => r.RowNumber() - 1).ToArray();
+                blockStart = grouped.Where(i => i < index).DefaultIfEmpty(-1).Max() + 1;
+                blockEnd = grouped.Where(i => i > index).DefaultIfEmpty(_sheet.RowCount).Min() - 1;
+                collapsed = false;
+                return;
+            }
+            blockStart = index;
+            while (blockStart > 0 && Level(blockStart - 1) == lvl)
+            {
+                blockStart--;
+            }
+            blockEnd = index;
+            while (blockEnd < _sheet.RowCount - 1 && Level(blockEnd + 1) == lvl)
+            {
+                blockEnd++;
+            }
+            collapsed = _sheet.Xl.Row(blockStart + 1).IsHidden;
+        }
     }
 }

@@ -2,7 +2,7 @@
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>A named style: a format and which of its parts it carries.</summary>
-    public partial class Style : IStyle, IFont, IBorders, IInterior
+    public partial class Style : IStyle
     {
         private readonly Styles _styles;
 
@@ -24,17 +24,17 @@ namespace GrapeCity.Spreadsheet
 
         public IFont Font
         {
-            get { return this; }
+            get { return new FormatParts(this.Format); }
         }
 
         public IBorders Borders
         {
-            get { return this; }
+            get { return new FormatParts(this.Format); }
         }
 
         public IInterior Interior
         {
-            get { return this; }
+            get { return new FormatParts(this.Format); }
         }
 
         public string NumberFormat
@@ -77,125 +77,5 @@ namespace GrapeCity.Spreadsheet
         {
             _styles.Remove(this);
         }
-
-        #region IFont
-        private void SetFont(Font font)
-        {
-            Format.Font = Format.Font.Merge(font);
-        }
-
-        string IFont.Name
-        {
-            get { return Format.Font.Name; }
-            set { SetFont(new Font { Name = value }); }
-        }
-
-        double IFont.Size
-        {
-            get { return Format.Font.Size; }
-            set { SetFont(new Font { Size = value }); }
-        }
-
-        bool IFont.Bold
-        {
-            get { return Format.Font.Bold; }
-            set { SetFont(new Font { Bold = value }); }
-        }
-
-        bool IFont.Italic
-        {
-            get { return Format.Font.Italic; }
-            set { SetFont(new Font { Italic = value }); }
-        }
-
-        bool IFont.Strikethrough
-        {
-            get { return Format.Font.Strikethrough; }
-            set { SetFont(new Font { Strikethrough = value }); }
-        }
-
-        UnderlineStyle IFont.Underline
-        {
-            get { return Format.Font.Underline; }
-            set { SetFont(new Font { Underline = value }); }
-        }
-
-        Color IFont.Color
-        {
-            get { return Format.Font.Color; }
-            set { SetFont(new Font { Color = value }); }
-        }
-
-        VerticalTextAlignment IFont.VerticalAlign
-        {
-            get { return Format.Font.VerticalAlign; }
-            set { SetFont(new Font { VerticalAlign = value }); }
-        }
-
-        bool IFont.Superscript
-        {
-            get { return Format.Font.Superscript; }
-        }
-
-        bool IFont.Subscript
-        {
-            get { return Format.Font.Subscript; }
-        }
-
-        ThemeFont IFont.ThemeFont
-        {
-            get { return Format.Font.ThemeFont; }
-        }
-
-        FontStyle IFont.Style
-        {
-            get { return Format.Font.Style; }
-        }
-
-        void IFont.ApplyFont(Font font)
-        {
-            Format.Font = font.IsEmpty() ? GrapeCity.Spreadsheet.Font.Empty : Format.Font.Merge(font);
-        }
-        #endregion
-
-        #region IBorders
-        BorderLine IBorders.this[BordersIndex index]
-        {
-            get { return Format.Border[index]; }
-            set { var b = Format.Border; b[index] = value; Format.Border = b; }
-        }
-
-        void IBorders.ApplyBorder(Border border)
-        {
-            Format.Border = border;
-        }
-        #endregion
-
-        #region IInterior
-        PatternType IInterior.Pattern
-        {
-            get { return Format.Fill.PatternType; }
-        }
-
-        Color IInterior.Color
-        {
-            get { return Format.Fill.BackgroundColor; }
-        }
-
-        Color IInterior.PatternColor
-        {
-            get { return Format.Fill.PatternColor; }
-        }
-
-        GradientFillEffect IInterior.Gradient
-        {
-            get { return Format.Fill.GradientEffect; }
-        }
-
-        void IInterior.ApplyInterior(Fill fill)
-        {
-            Format.Fill = fill;
-        }
-        #endregion
     }
 }

@@ -52,6 +52,11 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        public IFormatter GetFormatter(Workbook workbook, System.Globalization.CultureInfo culture)
+        {
+            return NumberFormat.GetFormatter(culture ?? workbook?.WorkbookSet.Culture);
+        }
+
         /// <summary>True when no part is set.</summary>
         public bool IsClear()
         {

@@ -20,6 +20,21 @@ namespace GrapeCity.Spreadsheet
             get { return !Formatting.IsClear(); }
         }
 
+        public IFont Font
+        {
+            get { return new FormatParts(Formatting); }
+        }
+
+        public IBorders Borders
+        {
+            get { return new FormatParts(Formatting); }
+        }
+
+        public IInterior Interior
+        {
+            get { return new FormatParts(Formatting); }
+        }
+
         public int StripeSize
         {
             get { return _stripeSize; }

@@ -79,6 +79,11 @@ namespace GrapeCity.Spreadsheet
             get { return _workbook; }
         }
 
+        IWorkbook ISheet.Workbook
+        {
+            get { return _workbook; }
+        }
+
         public WorkbookSet WorkbookSet
         {
             get { return _workbook?.WorkbookSet; }
@@ -445,6 +450,14 @@ namespace GrapeCity.Spreadsheet
             _workbook?.Worksheets.Remove(this);
         }
         #endregion
+
+        private Outline _outline;
+
+        /// <summary>The row outline; its summary settings cover columns too.</summary>
+        public Outline Outline
+        {
+            get { return _outline ?? (_outline = new Outline(this)); }
+        }
 
         private Tables _tables;
 

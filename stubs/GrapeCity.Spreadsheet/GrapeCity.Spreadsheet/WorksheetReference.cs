@@ -13,5 +13,10 @@ namespace GrapeCity.Spreadsheet
         public IWorksheet Worksheet { get; }
 
         public Reference Reference { get; }
+
+        public Reference Range
+        {
+            get { return Reference; }
+        }
     }
 }

@@ -1,0 +1,134 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>The font, borders and fill of a StyleFormat, seen as the objects ranges give.</summary>
+    internal sealed partial class FormatParts : IFont, IBorders, IInterior
+    {
+        private readonly StyleFormat _format;
+
+        internal FormatParts(StyleFormat format)
+        {
+            _format = format;
+        }
+
+        #region IFont
+        private void SetFont(Font font)
+        {
+            _format.Font = _format.Font.Merge(font);
+        }
+
+        string IFont.Name
+        {
+            get { return _format.Font.Name; }
+            set { SetFont(new Font { Name = value }); }
+        }
+
+        double IFont.Size
+        {
+            get { return _format.Font.Size; }
+            set { SetFont(new Font { Size = value }); }
+        }
+
+        bool IFont.Bold
+        {
+            get { return _format.Font.Bold; }
+            set { SetFont(new Font { Bold = value }); }
+        }
+
+        bool IFont.Italic
+        {
+            get { return _format.Font.Italic; }
+            set { SetFont(new Font { Italic = value }); }
+        }
+
+        bool IFont.Strikethrough
+        {
+            get { return _format.Font.Strikethrough; }
+            set { SetFont(new Font { Strikethrough = value }); }
+        }
+
+        UnderlineStyle IFont.Underline
+        {
+            get { return _format.Font.Underline; }
+            set { SetFont(new Font { Underline = value }); }
+        }
+
+        Color IFont.Color
+        {
+            get { return _format.Font.Color; }
+            set { SetFont(new Font { Color = value }); }
+        }
+
+        VerticalTextAlignment IFont.VerticalAlign
+        {
+            get { return _format.Font.VerticalAlign; }
+            set { SetFont(new Font { VerticalAlign = value }); }
+        }
+
+        bool IFont.Superscript
+        {
+            get { return _format.Font.Superscript; }
+        }
+
+        bool IFont.Subscript
+        {
+            get { return _format.Font.Subscript; }
+        }
+
+        ThemeFont IFont.ThemeFont
+        {
+            get { return _format.Font.ThemeFont; }
+        }
+
+        FontStyle IFont.Style
+        {
+            get { return _format.Font.Style; }
+        }
+
+        void IFont.ApplyFont(Font font)
+        {
+            _format.Font = font.IsEmpty() ? GrapeCity.Spreadsheet.Font.Empty : _format.Font.Merge(font);
+        }
+        #endregion
+
+        #region IBorders
+        BorderLine IBorders.this[BordersIndex index]
+        {
+            get { return _format.Border[index]; }
+            set { var b = _format.Border; b[index] = value; _format.Border = b; }
+        }
+
+        void IBorders.ApplyBorder(Border border)
+        {
+            _format.Border = border;
+        }
+        #endregion
+
+        #region IInterior
+        PatternType IInterior.Pattern
+        {
+            get { return _format.Fill.PatternType; }
+        }
+
+        Color IInterior.Color
+        {
+            get { return _format.Fill.BackgroundColor; }
+        }
+
+        Color IInterior.PatternColor
+        {
+            get { return _format.Fill.PatternColor; }
+        }
+
+        GradientFillEffect IInterior.Gradient
+        {
+            get { return _format.Fill.GradientEffect; }
+        }
+
+        void IInterior.ApplyInterior(Fill fill)
+        {
+            _format.Fill = fill;
+        }
+        #endregion
+    }
+}
