@@ -3,7 +3,17 @@ using System;
 
 namespace GrapeCity.Spreadsheet.Drawing
 {
-    public partial class ShapeEventArgs
+    /// <summary>Tells which drawing object was added, removed or changed.</summary>
+    public partial class ShapeEventArgs : EventArgs
     {
+        public ShapeEventArgs(DrawingObject shape, ShapeChangeType type)
+        {
+            Shape = shape;
+            Type = type;
+        }
+
+        public DrawingObject Shape { get; }
+
+        public ShapeChangeType Type { get; }
     }
 }
