@@ -73,7 +73,7 @@ namespace GrapeCity.Spreadsheet.Drawing
             chart.Top = top;
             chart.Width = width;
             chart.Height = height;
-            if (source.IsEmpty)
+            if (source.IsEmpty())
             {
                 chart.ChartType = chartType;
             }

@@ -18,6 +18,8 @@ namespace GrapeCity.Spreadsheet
             Bottom = bottom;
             DiagonalUp = diagonalUp;
             DiagonalDown = diagonalDown;
+            Horizontal = BorderLine.Empty;
+            Vertical = BorderLine.Empty;
         }
 
         public BorderLine Left { get; set; }
@@ -31,6 +33,12 @@ namespace GrapeCity.Spreadsheet
         public BorderLine DiagonalUp { get; set; }
 
         public BorderLine DiagonalDown { get; set; }
+
+        /// <summary>The lines between the rows of a block.</summary>
+        public BorderLine Horizontal { get; set; }
+
+        /// <summary>The lines between the columns of a block.</summary>
+        public BorderLine Vertical { get; set; }
 
         public bool IsEmpty()
         {
@@ -49,6 +57,8 @@ namespace GrapeCity.Spreadsheet
                     case BordersIndex.EdgeBottom: return Bottom;
                     case BordersIndex.DiagonalUp: return DiagonalUp;
                     case BordersIndex.DiagonalDown: return DiagonalDown;
+                    case BordersIndex.InsideHorizontal: return Horizontal;
+                    case BordersIndex.InsideVertical: return Vertical;
                     default: return BorderLine.Empty;
                 }
             }
@@ -62,13 +72,16 @@ namespace GrapeCity.Spreadsheet
                     case BordersIndex.EdgeBottom: Bottom = value; break;
                     case BordersIndex.DiagonalUp: DiagonalUp = value; break;
                     case BordersIndex.DiagonalDown: DiagonalDown = value; break;
+                    case BordersIndex.InsideHorizontal: Horizontal = value; break;
+                    case BordersIndex.InsideVertical: Vertical = value; break;
                 }
             }
         }
 
         public bool Equals(Border other)
         {
-            return Left == other.Left && Top == other.Top && Right == other.Right && Bottom == other.Bottom && DiagonalUp == other.DiagonalUp && DiagonalDown == other.DiagonalDown;
+            return Left == other.Left && Top == other.Top && Right == other.Right && Bottom == other.Bottom && DiagonalUp == other.DiagonalUp && DiagonalDown == other.DiagonalDown
+                && Horizontal == other.Horizontal && Vertical == other.Vertical;
         }
 
         public override bool Equals(object obj)
@@ -78,7 +91,7 @@ namespace GrapeCity.Spreadsheet
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(Left, Top, Right, Bottom, DiagonalUp, DiagonalDown);
+            return HashCode.Combine(Left, Top, Right, Bottom, DiagonalUp, DiagonalDown, Horizontal, Vertical);
         }
 
         public static bool operator ==(Border left, Border right)

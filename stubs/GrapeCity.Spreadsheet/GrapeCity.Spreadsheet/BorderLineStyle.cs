@@ -19,6 +19,6 @@ namespace GrapeCity.Spreadsheet
         DashDotDot,
         MediumDashDotDot,
         SlantedDashDot,
-        Empty = -1,
+        Empty = 128,
     }
 }

@@ -92,10 +92,17 @@ namespace GrapeCity.Spreadsheet
         #endregion
 
         #region IBorders
-        BorderLine IBorders.this[BordersIndex index]
+        IBorder IBorders.this[BordersIndex index]
         {
-            get { return _format.Border[index]; }
-            set { var b = _format.Border; b[index] = value; _format.Border = b; }
+            get
+            {
+                return new BorderEdge(() => _format.Border[index], line =>
+                {
+                    var border = _format.Border;
+                    border[index] = line;
+                    _format.Border = border;
+                });
+            }
         }
 
         void IBorders.ApplyBorder(Border border)

@@ -4,7 +4,7 @@ namespace GrapeCity.Spreadsheet
     /// <summary>The borders of a range or style.</summary>
     public partial interface IBorders
     {
-        BorderLine this[BordersIndex index] { get; set; }
+        IBorder this[BordersIndex index] { get; }
 
         /// <summary>Sets every edge the border has set.</summary>
         void ApplyBorder(Border border);

@@ -359,6 +359,12 @@ namespace GrapeCity.Spreadsheet
             return (int)Math.Round(_paneOffsetsY[Math.Max(0, Math.Min(1, paneRow))] * _sheet.View.ZoomScale / 100.0);
         }
 
+        /// <summary>The pixel offset into the first column of a pane, at the current zoom.</summary>
+        public int GetScaledPaneOffsetX(int paneColumn)
+        {
+            return (int)Math.Round(_paneOffsetsX[Math.Max(0, Math.Min(1, paneColumn))] * _sheet.View.ZoomScale / 100.0);
+        }
+
         /// <summary>The unscaled pixel offset into the first row of a pane.</summary>
         public int GetPaneOffsetY(int paneRow)
         {

@@ -10,10 +10,14 @@ namespace GrapeCity.Spreadsheet
             _range = range;
         }
 
-        public BorderLine this[BordersIndex index]
+        public IBorder this[BordersIndex index]
         {
-            get { return XlStyles.ToBorder(_range.FirstStyle.Border)[index]; }
-            set { _range.SetStyle(style => XlStyles.Apply(index, value, style.Border)); }
+            get
+            {
+                return new BorderEdge(
+                    () => XlStyles.ToBorder(_range.FirstStyle.Border)[index],
+                    line => _range.SetStyle(style => XlStyles.Apply(index, line, style.Border)));
+            }
         }
 
         public void ApplyBorder(Border border)

@@ -42,6 +42,21 @@ namespace GrapeCity.Spreadsheet
             return Row == -1 && Column == -1 && Row2 == -1 && Column2 == -1;
         }
 
+        /// <summary>Moves the block by rows and columns (-1 bounds stay).</summary>
+        public void Offset(int rows, int columns)
+        {
+            if (Row != -1)
+            {
+                Row += rows;
+                Row2 += rows;
+            }
+            if (Column != -1)
+            {
+                Column += columns;
+                Column2 += columns;
+            }
+        }
+
         /// <summary>True when the cell lies inside; -1 bounds (whole rows or columns) match any index.</summary>
         public bool Contains(int row, int column)
         {

@@ -21,6 +21,12 @@ namespace GrapeCity.Spreadsheet
 
         public NumberFormat NumberFormat { get; set; }
 
+        public string NumberFormatCode
+        {
+            get { return NumberFormat.FormatCode; }
+            set { NumberFormat = new NumberFormat(value) { CellType = NumberFormat.CellType }; }
+        }
+
         public Font Font { get; set; }
 
         public Fill Fill { get; set; }
@@ -58,7 +64,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>True when no part is set.</summary>
-        public bool IsClear()
+        public bool IsEmpty()
         {
             return NumberFormat.IsEmpty() && Font.IsEmpty() && Fill.IsEmpty() && Border.IsEmpty() && Alignment.IsEmpty() && Protection.IsEmpty();
         }

@@ -156,6 +156,14 @@ namespace GrapeCity.Spreadsheet
             return first;
         }
 
+        /// <summary>The format of a range's first cell, with its cell type.</summary>
+        public StyleFormat GetStyleFormat(IRange range)
+        {
+            var sheet = (Worksheet)range.Worksheet;
+            GetRenderStyle(sheet, range.Row, range.Column, CellRenderOptions.None, out CfExecutedResult result);
+            return result.Format;
+        }
+
         /// <summary>True when the fill draws like the Normal style's (nothing or the same pattern).</summary>
         public bool IsSameAsNormalFill(ref Fill fill)
         {

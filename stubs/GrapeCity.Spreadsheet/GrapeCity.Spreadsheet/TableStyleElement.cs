@@ -17,7 +17,7 @@ namespace GrapeCity.Spreadsheet
 
         public bool HasFormat
         {
-            get { return !Formatting.IsClear(); }
+            get { return !Formatting.IsEmpty(); }
         }
 
         public IFont Font

@@ -57,6 +57,14 @@ namespace GrapeCity.Spreadsheet
             ActiveCellIndex = 0;
         }
 
+        /// <summary>Makes the block the only selection, its first cell active.</summary>
+        public void SetSelection(Reference reference)
+        {
+            ClearSelections(false);
+            AddSelection(reference.Row, reference.Column, reference.Row2, reference.Column2, false);
+            SetActiveCell(Math.Max(0, reference.Row), Math.Max(0, reference.Column), false, false);
+        }
+
         public Reference GetSelection(int index)
         {
             return _selections[index];

@@ -258,7 +258,7 @@ namespace GrapeCity.Spreadsheet
 
         private static XLBorderStyleValues ToXLBorderStyle(BorderLineStyle style)
         {
-            return style < 0 ? XLBorderStyleValues.None : (XLBorderStyleValues)(int)style;
+            return style == BorderLineStyle.Empty ? XLBorderStyleValues.None : (XLBorderStyleValues)(int)style;
         }
 
         public static void Apply(BordersIndex index, BorderLine line, IXLBorder target)

@@ -1,0 +1,38 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>An edge read and written through its owner's border.</summary>
+    internal sealed partial class BorderEdge : IBorder
+    {
+        private readonly Func<BorderLine> _get;
+        private readonly Action<BorderLine> _set;
+
+        internal BorderEdge(Func<BorderLine> get, Action<BorderLine> set)
+        {
+            _get = get;
+            _set = set;
+        }
+
+        public BorderLineStyle LineStyle
+        {
+            get { return _get().Style; }
+            set
+            {
+                var line = _get();
+                _set(new BorderLine(value, line.Color.IsEmpty() ? Color.Auto : line.Color));
+            }
+        }
+
+        public Color Color
+        {
+            get { return _get().Color; }
+            set
+            {
+                var line = _get();
+                _set(new BorderLine(line.Style == BorderLineStyle.Empty || line.Style == BorderLineStyle.None ? BorderLineStyle.Thin : line.Style, value));
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>One edge of the borders of a range or style.</summary>
+    public partial interface IBorder
+    {
+        BorderLineStyle LineStyle { get; set; }
+
+        Color Color { get; set; }
+    }
+}
