@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 
 namespace GrapeCity.Spreadsheet.IO.Exchangeable
 {

@@ -27,9 +27,9 @@ namespace GrapeCity.Spreadsheet
             return Style == BorderLineStyle.Empty;
         }
 
-        public bool IsNoLine
+        public bool IsNoLine()
         {
-            get { return Style == BorderLineStyle.None; }
+            return Style == BorderLineStyle.None;
         }
 
         public bool Equals(BorderLine other)

@@ -17,6 +17,60 @@ namespace GrapeCity.Spreadsheet
         private readonly int _row2;
         private readonly int _column2;
 
+        /// <summary>Rows or Columns of a range: indexing then steps by whole rows or columns.</summary>
+        private enum Kind
+        {
+            Cells,
+            Rows,
+            Columns,
+        }
+
+        private Kind _kind;
+
+        /// <summary>Set when the range has more than one block; the bounds are then the first block's.</summary>
+        private Reference[] _areas;
+
+        internal CellRange(Worksheet sheet, Reference[] areas)
+            : this(sheet, Math.Max(0, areas[0].Row), Math.Max(0, areas[0].Column), areas[0].Row2 < 0 ? sheet.RowCount - 1 : areas[0].Row2, areas[0].Column2 < 0 ? sheet.ColumnCount - 1 : areas[0].Column2)
+        {
+            if (areas.Length > 1)
+            {
+                _areas = areas;
+            }
+        }
+
+        /// <summary>Each block as a range of its own (whole rows or columns filled in).</summary>
+        internal CellRange[] AreaRanges
+        {
+            get
+            {
+                if (_areas == null)
+                {
+                    return new[] { this };
+                }
+                var ranges = new CellRange[_areas.Length];
+                for (int i = 0; i < _areas.Length; i++)
+                {
+                    ranges[i] = new CellRange(_sheet, new[] { _areas[i] });
+                }
+                return ranges;
+            }
+        }
+
+        /// <summary>Runs a change on every block of a range with several; false for a plain range.</summary>
+        private bool ForAreas(Action<CellRange> change)
+        {
+            if (_areas == null)
+            {
+                return false;
+            }
+            foreach (var area in AreaRanges)
+            {
+                change(area);
+            }
+            return true;
+        }
+
         internal CellRange(Worksheet sheet, int row, int column, int row2, int column2)
         {
             _sheet = sheet;
@@ -34,6 +88,22 @@ namespace GrapeCity.Spreadsheet
                 var address = _sheet.Xl.Range(reference).RangeAddress;
                 return this[address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1,
                     address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1];
+            }
+        }
+
+        public IRange this[int index]
+        {
+            get
+            {
+                switch (_kind)
+                {
+                    case Kind.Rows:
+                        return new CellRange(_sheet, _row + index, _column, _row + index, _column2) { _kind = Kind.Rows };
+                    case Kind.Columns:
+                        return new CellRange(_sheet, _row, _column + index, _row2, _column + index) { _kind = Kind.Columns };
+                    default:
+                        return this[index / ColumnCount, index % ColumnCount];
+                }
             }
         }
 
@@ -97,6 +167,10 @@ namespace GrapeCity.Spreadsheet
             get { return ToObject(First.Value); }
             set
             {
+                if (ForAreas(a => a.Value = value))
+                {
+                    return;
+                }
                 _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
                 if (value is object[,] values)
                 {
@@ -127,6 +201,10 @@ namespace GrapeCity.Spreadsheet
             }
             set
             {
+                if (ForAreas(a => a.Formula = value))
+                {
+                    return;
+                }
                 _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
                 if (value != null && value.Length > 1 && value[0] == '=')
                 {
@@ -152,11 +230,7 @@ namespace GrapeCity.Spreadsheet
                 var format = First.Style.NumberFormat;
                 return string.IsNullOrEmpty(format.Format) && format.NumberFormatId == 0 ? "General" : format.Format;
             }
-            set
-            {
-                _sheet.CheckFormatEditable();
-                XlRange.Style.NumberFormat.Format = value == "General" ? string.Empty : value;
-            }
+            set { SetStyle(style => style.NumberFormat.Format = value == "General" ? string.Empty : value); }
         }
 
         public bool? Locked
@@ -166,11 +240,7 @@ namespace GrapeCity.Spreadsheet
                 var values = XlRange.Cells(false).Take(65536).Select(c => c.Style.Protection.Locked).Distinct().ToArray();
                 return values.Length == 1 ? values[0] : (bool?)null;
             }
-            set
-            {
-                _sheet.CheckFormatEditable();
-                XlRange.Style.Protection.Locked = value ?? true;
-            }
+            set { SetStyle(style => style.Protection.Locked = value ?? true); }
         }
 
         public bool? MergeCells
@@ -191,18 +261,98 @@ namespace GrapeCity.Spreadsheet
 
         public void Merge()
         {
+            if (ForAreas(a => a.Merge()))
+            {
+                return;
+            }
             _sheet.CheckFormatEditable();
             XlRange.Merge();
         }
 
         public void UnMerge()
         {
+            if (ForAreas(a => a.UnMerge()))
+            {
+                return;
+            }
             _sheet.CheckFormatEditable();
             XlRange.Unmerge();
         }
 
+        public void ClearContents()
+        {
+            Clear();
+        }
+
+        public void ClearFormats()
+        {
+            if (ForAreas(a => a.ClearFormats()))
+            {
+                return;
+            }
+            _sheet.CheckFormatEditable();
+            XlRange.Clear(XLClearOptions.AllFormats);
+        }
+
+        public void ApplyAlignment(Alignment alignment)
+        {
+            SetStyle(style => XlStyles.Apply(alignment, style.Alignment));
+        }
+
+        public void Copy()
+        {
+            _sheet.WorkbookSet?.SetClipboard(_sheet, new Reference(_row, _column, _row2, _column2), false);
+        }
+
+        public void Cut()
+        {
+            _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
+            _sheet.WorkbookSet?.SetClipboard(_sheet, new Reference(_row, _column, _row2, _column2), true);
+        }
+
+        /// <summary>Copies the clipboard block here; a cut block is cleared at its source afterwards.</summary>
+        public void Paste(ManipulationOptions options = ManipulationOptions.All)
+        {
+            var set = _sheet.WorkbookSet;
+            if (set == null || set.ClipboardSheet == null)
+            {
+                throw new InvalidOperationException("Nothing has been copied.");
+            }
+            var source = set.ClipboardSheet;
+            var block = set.ClipboardReference;
+            source.Copy(block.Row, block.Column, _row, _column, block.RowCount, block.ColumnCount, options, _sheet);
+            if (set.ClipboardIsCut)
+            {
+                var moved = new Reference(_row, _column, _row + block.RowCount - 1, _column + block.ColumnCount - 1);
+                if (source != _sheet || !moved.IsIntersected(block))
+                {
+                    source.Xl.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1).Clear();
+                }
+                set.ClearClipboard();
+            }
+        }
+
+        public void AutoFilter()
+        {
+            _sheet.CheckFormatEditable();
+            if (_sheet.Xl.AutoFilter.IsEnabled)
+            {
+                _sheet.Xl.AutoFilter.Clear();
+                _sheet.Xl.AutoFilter.IsEnabled = false;
+            }
+            else
+            {
+                var range = RowCount == 1 && ColumnCount == 1 ? _sheet.Xl.Cell(_row + 1, _column + 1).CurrentRegion : XlRange;
+                range.SetAutoFilter();
+            }
+        }
+
         public void Clear()
         {
+            if (ForAreas(a => a.Clear()))
+            {
+                return;
+            }
             _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
             XlRange.Clear(XLClearOptions.Contents);
             _sheet.Workbook?.OnCellsChanged();
@@ -232,6 +382,10 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Changes the style of every cell; refused on a protected sheet.</summary>
         internal void SetStyle(Action<IXLStyle> change)
         {
+            if (ForAreas(a => a.SetStyle(change)))
+            {
+                return;
+            }
             _sheet.CheckFormatEditable();
             change(XlRange.Style);
         }
@@ -312,6 +466,10 @@ namespace GrapeCity.Spreadsheet
             get { return _sheet.GetCellType(_row, _column); }
             set
             {
+                if (ForAreas(a => a.CellType = value))
+                {
+                    return;
+                }
                 _sheet.CheckFormatEditable();
                 _sheet.SetCellType(new Reference(_row, _column, _row2, _column2), value);
             }
@@ -331,19 +489,26 @@ namespace GrapeCity.Spreadsheet
                 throw new ArgumentException("No style is named '" + styleName + "'.", nameof(styleName));
             }
             SetStyle(xl => XlStyles.Apply(style.Format, xl));
-            _sheet.SetStyleName(new Reference(_row, _column, _row2, _column2), style.Name);
+            foreach (var area in AreaRanges)
+            {
+                _sheet.SetStyleName(new Reference(area._row, area._column, area._row2, area._column2), style.Name);
+            }
+        }
+        public void ApplyStyle(BuiltInStyle builtInStyle)
+        {
+            ApplyStyle(BuiltInStyles.NameOf(builtInStyle));
         }
         #endregion
 
         #region Shape
         public IRange Rows
         {
-            get { return new CellRange(_sheet, _row, 0, _row2, _sheet.ColumnCount - 1); }
+            get { return new CellRange(_sheet, _row, 0, _row2, _sheet.ColumnCount - 1) { _kind = Kind.Rows }; }
         }
 
         public IRange Columns
         {
-            get { return new CellRange(_sheet, 0, _column, _sheet.RowCount - 1, _column2); }
+            get { return new CellRange(_sheet, 0, _column, _sheet.RowCount - 1, _column2) { _kind = Kind.Columns }; }
         }
 
         public long Count
@@ -353,7 +518,7 @@ namespace GrapeCity.Spreadsheet
 
         public IAreas Areas
         {
-            get { return new RangeAreas(this); }
+            get { return new RangeAreas(AreaRanges); }
         }
 
         public bool IsWholeRow

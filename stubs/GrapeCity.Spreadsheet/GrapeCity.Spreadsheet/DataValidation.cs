@@ -1,7 +1,10 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
 namespace GrapeCity.Spreadsheet
 {
+    /// <summary>A data validation rule of a worksheet.</summary>
     public partial class DataValidation
     {
+        /// <summary>Stands for an empty cell value handed to a validator, which never gets null.</summary>
+        public static readonly object Null = new object();
     }
 }

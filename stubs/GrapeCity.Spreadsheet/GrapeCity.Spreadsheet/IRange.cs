@@ -8,6 +8,9 @@ namespace GrapeCity.Spreadsheet
 
         IRange this[int row, int column] { get; }
 
+        /// <summary>The index-th row of Rows, column of Columns, or cell (row by row) of any other range.</summary>
+        IRange this[int index] { get; }
+
         IRange this[int row, int column, int row2, int column2] { get; }
 
         IWorksheet Worksheet { get; }
@@ -92,8 +95,30 @@ namespace GrapeCity.Spreadsheet
 
         void ApplyStyle(string styleName);
 
+        void ApplyStyle(BuiltInStyle builtInStyle);
+
         /// <summary>The block filled by the array formula of the first cell, or null.</summary>
         IRange CurrentArray { get; }
+
+        void ApplyAlignment(Alignment alignment);
+
+        /// <summary>Clears values and formulas, keeping formats.</summary>
+        void ClearContents();
+
+        /// <summary>Gives the cells the Normal format back, keeping values.</summary>
+        void ClearFormats();
+
+        /// <summary>Puts the range on the workbook set's clipboard.</summary>
+        void Copy();
+
+        /// <summary>Puts the range on the clipboard to be moved by the next paste.</summary>
+        void Cut();
+
+        /// <summary>Pastes the clipboard range at the range's first cell.</summary>
+        void Paste(ManipulationOptions options = ManipulationOptions.All);
+
+        /// <summary>Turns the sheet's filter on over the range, or off when it is on.</summary>
+        void AutoFilter();
 
         /// <summary>Makes a table of the range.</summary>
         ITable CreateTable(bool hasHeaders);

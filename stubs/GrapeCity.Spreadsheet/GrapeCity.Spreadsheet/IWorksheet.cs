@@ -20,6 +20,8 @@ namespace GrapeCity.Spreadsheet
 
         IRange Range(int row, int column, int row2, int column2);
 
+        IRange Range(Reference[] references);
+
         object GetValue(int row, int column);
 
         bool ProtectContents { get; }

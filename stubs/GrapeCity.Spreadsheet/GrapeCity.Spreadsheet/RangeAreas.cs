@@ -1,33 +1,24 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
-using System;
-
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>The blocks of a range; a plain range is its one block.</summary>
     internal sealed partial class RangeAreas : IAreas
     {
-        private readonly IRange _range;
+        private readonly IRange[] _ranges;
 
-        internal RangeAreas(IRange range)
+        internal RangeAreas(IRange[] ranges)
         {
-            _range = range;
+            _ranges = ranges;
         }
 
         public int Count
         {
-            get { return 1; }
+            get { return _ranges.Length; }
         }
 
         public IRange this[int index]
         {
-            get
-            {
-                if (index != 0)
-                {
-                    throw new ArgumentOutOfRangeException(nameof(index));
-                }
-                return _range;
-            }
+            get { return _ranges[index]; }
         }
     }
 }

@@ -2,7 +2,7 @@
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>A named style: a format and which of its parts it carries.</summary>
-    public partial class Style : IStyle
+    internal sealed partial class Style : IStyle
     {
         private readonly Styles _styles;
 

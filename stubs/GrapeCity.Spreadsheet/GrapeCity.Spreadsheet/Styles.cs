@@ -23,7 +23,15 @@ namespace GrapeCity.Spreadsheet
         public Styles(Workbook workbook)
         {
             _workbook = workbook;
-            _items.Add(new Style(this, "Normal", true, null));
+            foreach (BuiltInStyle builtIn in System.Enum.GetValues(typeof(BuiltInStyle)))
+            {
+                _items.Add(new Style(this, BuiltInStyles.NameOf(builtIn), true, builtIn == BuiltInStyle.Normal ? null : BuiltInStyles.FormatOf(builtIn)));
+            }
+        }
+
+        public IStyle this[BuiltInStyle builtIn]
+        {
+            get { return this[BuiltInStyles.NameOf(builtIn)]; }
         }
 
         public Workbook Workbook

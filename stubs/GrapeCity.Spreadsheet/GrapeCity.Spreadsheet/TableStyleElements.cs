@@ -21,7 +21,7 @@ namespace GrapeCity.Spreadsheet
             _items = source._items.Select(e => e.Clone()).ToArray();
         }
 
-        public ITableStyleElement this[TableStyleElementType elementType]
+        public TableStyleElement this[TableStyleElementType elementType]
         {
             get { return _items[(int)elementType]; }
         }

@@ -59,6 +59,36 @@ namespace GrapeCity.Spreadsheet
             get { return _colorManager ?? (_colorManager = new ColorManager()); }
         }
 
+        #region Clipboard
+        internal Worksheet ClipboardSheet { get; private set; }
+
+        internal Reference ClipboardReference { get; private set; }
+
+        internal bool ClipboardIsCut { get; private set; }
+
+        internal void SetClipboard(Worksheet sheet, Reference reference, bool cut)
+        {
+            ClearClipboard();
+            ClipboardSheet = sheet;
+            ClipboardReference = reference;
+            ClipboardIsCut = cut;
+            if (sheet.Workbook != null)
+            {
+                sheet.Workbook.CopyingRanges = new[] { new WorksheetReference(sheet, reference) };
+            }
+        }
+
+        internal void ClearClipboard()
+        {
+            if (ClipboardSheet?.Workbook != null)
+            {
+                ClipboardSheet.Workbook.CopyingRanges = null;
+            }
+            ClipboardSheet = null;
+            ClipboardIsCut = false;
+        }
+        #endregion
+
         /// <summary>The workbook whose worksheet is being copied to the clipboard, if any.</summary>
         public Workbook CopyingWorkbook { get; set; }
 

@@ -103,9 +103,46 @@ namespace GrapeCity.Spreadsheet
             get { return new CellRange(this, 0, 0, RowCount - 1, ColumnCount - 1); }
         }
 
+        /// <summary>All rows; index it by row.</summary>
+        public IRange Rows
+        {
+            get { return Cells.Rows; }
+        }
+
+        /// <summary>All columns; index it by column.</summary>
+        public IRange Columns
+        {
+            get { return Cells.Columns; }
+        }
+
+        /// <summary>The block from the first to the last cell holding anything, or A1 on an empty sheet.</summary>
+        public IRange UsedRange
+        {
+            get
+            {
+                var used = Xl.RangeUsed();
+                if (used == null)
+                {
+                    return Range(0, 0, 0, 0);
+                }
+                var address = used.RangeAddress;
+                return Range(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
+            }
+        }
+
         public IRange Range(string reference)
         {
             return Cells[reference];
+        }
+
+        /// <summary>A range of several blocks (-1 bounds: whole rows or columns).</summary>
+        public IRange Range(Reference[] references)
+        {
+            if (references == null || references.Length == 0)
+            {
+                throw new ArgumentException("No block was given.", nameof(references));
+            }
+            return new CellRange(this, references);
         }
 
         public IRange Range(int row, int column, int row2, int column2)
@@ -450,6 +487,21 @@ namespace GrapeCity.Spreadsheet
             _workbook?.Worksheets.Remove(this);
         }
         #endregion
+
+        private AutoFilter _autoFilter;
+
+        /// <summary>The sheet's filter, or null when it has none.</summary>
+        public AutoFilter AutoFilter
+        {
+            get
+            {
+                if (!Xl.AutoFilter.IsEnabled)
+                {
+                    return null;
+                }
+                return _autoFilter ?? (_autoFilter = new AutoFilter(this));
+            }
+        }
 
         private Outline _outline;
 

@@ -252,8 +252,9 @@ namespace GrapeCity.Spreadsheet
                 ToBorderLine(border.TopBorder, border.TopBorderColor),
                 ToBorderLine(border.RightBorder, border.RightBorderColor),
                 ToBorderLine(border.BottomBorder, border.BottomBorderColor),
-                border.DiagonalUp ? ToBorderLine(border.DiagonalBorder, border.DiagonalBorderColor) : BorderLine.NoLine,
-                border.DiagonalDown ? ToBorderLine(border.DiagonalBorder, border.DiagonalBorderColor) : BorderLine.NoLine);
+                ToBorderLine(border.DiagonalBorder, border.DiagonalBorderColor),
+                border.DiagonalUp,
+                border.DiagonalDown);
         }
 
         private static XLBorderStyleValues ToXLBorderStyle(BorderLineStyle style)
@@ -275,8 +276,22 @@ namespace GrapeCity.Spreadsheet
                 case BordersIndex.EdgeTop: target.TopBorder = style; target.TopBorderColor = color; break;
                 case BordersIndex.EdgeRight: target.RightBorder = style; target.RightBorderColor = color; break;
                 case BordersIndex.EdgeBottom: target.BottomBorder = style; target.BottomBorderColor = color; break;
-                case BordersIndex.DiagonalUp: target.DiagonalUp = !line.IsNoLine; target.DiagonalBorder = style; target.DiagonalBorderColor = color; break;
-                case BordersIndex.DiagonalDown: target.DiagonalDown = !line.IsNoLine; target.DiagonalBorder = style; target.DiagonalBorderColor = color; break;
+                case BordersIndex.DiagonalUp:
+                    target.DiagonalUp = !line.IsNoLine();
+                    if (target.DiagonalUp)
+                    {
+                        target.DiagonalBorder = style;
+                        target.DiagonalBorderColor = color;
+                    }
+                    break;
+                case BordersIndex.DiagonalDown:
+                    target.DiagonalDown = !line.IsNoLine();
+                    if (target.DiagonalDown)
+                    {
+                        target.DiagonalBorder = style;
+                        target.DiagonalBorderColor = color;
+                    }
+                    break;
             }
         }
 
@@ -286,8 +301,11 @@ namespace GrapeCity.Spreadsheet
             Apply(BordersIndex.EdgeTop, border.Top, target);
             Apply(BordersIndex.EdgeRight, border.Right, target);
             Apply(BordersIndex.EdgeBottom, border.Bottom, target);
-            Apply(BordersIndex.DiagonalUp, border.DiagonalUp, target);
-            Apply(BordersIndex.DiagonalDown, border.DiagonalDown, target);
+            if (!border.Diagonal.IsEmpty())
+            {
+                Apply(BordersIndex.DiagonalUp, border.DiagonalUp ? border.Diagonal : BorderLine.NoLine, target);
+                Apply(BordersIndex.DiagonalDown, border.DiagonalDown ? border.Diagonal : BorderLine.NoLine, target);
+            }
         }
 
         public static Alignment ToAlignment(IXLAlignment alignment)

@@ -1,9 +1,9 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
 using System;
 using System.Xml;
-using GrapeCity.Spreadsheet.IO.OpenXml;
+using GrapeCity.Spreadsheet.IO.Exchangeable;
 
-namespace GrapeCity.Spreadsheet.IO.Exchangeable
+namespace GrapeCity.Spreadsheet.IO.OpenXml
 {
     /// <summary>Host data carried by an engine object (a workbook, its styles) through save and load.</summary>
     public partial interface IExtension<T>
