@@ -107,6 +107,11 @@ namespace GrapeCity.CalcEngine
         /// <summary>The reference in A1 form, "$" marking absolute parts.</summary>
         public string UnparseA1Reference(RangeReference reference)
         {
+            return ToA1(reference);
+        }
+
+        internal static string ToA1(RangeReference reference)
+        {
             string first = A1(reference.TopLeft, reference.IsWholeRow, reference.IsWholeColumn);
             string second = A1(reference.BottomRight, reference.IsWholeRow, reference.IsWholeColumn);
             return first == second && !reference.IsWholeRow && !reference.IsWholeColumn ? first : first + ":" + second;
@@ -136,6 +141,11 @@ namespace GrapeCity.CalcEngine
 
         /// <summary>The reference in R1C1 form; relative parts are offsets in brackets.</summary>
         public string UnparseR1C1Reference(RangeReference reference)
+        {
+            return ToR1C1(reference);
+        }
+
+        internal static string ToR1C1(RangeReference reference)
         {
             string first = R1C1(reference.TopLeft, reference.IsWholeRow, reference.IsWholeColumn);
             string second = R1C1(reference.BottomRight, reference.IsWholeRow, reference.IsWholeColumn);

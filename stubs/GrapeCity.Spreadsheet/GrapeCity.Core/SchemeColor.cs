@@ -19,6 +19,12 @@ namespace GrapeCity.Core
 
         public double Value { get; }
 
+        /// <summary>The value of a transform the color has, or null.</summary>
+        public double? GetColorTransform(ColorTransformType type)
+        {
+            return Transform == type ? Value : (double?)null;
+        }
+
         /// <summary>As a cell color: shades darken, luminance changes lighten or darken.</summary>
         public Color ToColor()
         {

@@ -7,15 +7,31 @@ namespace GrapeCity.Spreadsheet
     public partial class AutoFilter
     {
         private readonly Worksheet _sheet;
+        private readonly IXLAutoFilter _xl;
 
-        internal AutoFilter(Worksheet sheet)
+        internal AutoFilter(Worksheet sheet, IXLAutoFilter xl = null)
         {
             _sheet = sheet;
+            _xl = xl;
         }
 
         private IXLAutoFilter Xl
         {
-            get { return _sheet.Xl.AutoFilter; }
+            get { return _xl ?? _sheet.Xl.AutoFilter; }
+        }
+
+        /// <summary>The sort the filter keeps, or null when it is not sorted.</summary>
+        public Sort Sort
+        {
+            get
+            {
+                if (!Xl.Sorted)
+                {
+                    return null;
+                }
+                int column = Xl.Range.RangeAddress.FirstAddress.ColumnNumber - 1 + Xl.SortColumn - 1;
+                return new Sort(new[] { new SortField(column, Xl.SortOrder == XLSortOrder.Descending ? SortOrder.Descending : SortOrder.Ascending) });
+            }
         }
 
         public Worksheet Worksheet

@@ -540,6 +540,41 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        public string Address(bool rowAbsolute, bool columnAbsolute, GrapeCity.CalcEngine.ReferenceStyle referenceStyle, bool external, IRange relativeTo)
+        {
+            var relation = (rowAbsolute ? GrapeCity.CalcEngine.CellRelation.None : GrapeCity.CalcEngine.CellRelation.Row)
+                | (columnAbsolute ? GrapeCity.CalcEngine.CellRelation.None : GrapeCity.CalcEngine.CellRelation.Column);
+            string text;
+            if (referenceStyle == GrapeCity.CalcEngine.ReferenceStyle.R1C1)
+            {
+                int baseRow = relativeTo?.Row ?? 0;
+                int baseColumn = relativeTo?.Column ?? 0;
+                var reference = new GrapeCity.CalcEngine.RangeReference(_row, _column, relation, _row2, _column2, relation)
+                    .ToContextWithoutReorder(-baseRow, -baseColumn);
+                text = GrapeCity.CalcEngine.FormulaEngine.ToR1C1(reference);
+            }
+            else
+            {
+                text = GrapeCity.CalcEngine.FormulaEngine.ToA1(new GrapeCity.CalcEngine.RangeReference(_row, _column, relation, _row2, _column2, relation));
+            }
+            if (external)
+            {
+                text = "'" + _sheet.Name.Replace("'", "''") + "'!" + text;
+            }
+            return text;
+        }
+
+        public Reference IntersectWith(ref Reference reference)
+        {
+            var own = new Reference(_row, _column, _row2, _column2);
+            return own.IntersectWith(ref reference);
+        }
+
+        public ITable Table
+        {
+            get { return _sheet.Tables.Find(_row, _column); }
+        }
+
         public ITable CreateTable(bool hasHeaders)
         {
             return _sheet.Tables.Add(_row, _column, _row2, _column2, hasHeaders);

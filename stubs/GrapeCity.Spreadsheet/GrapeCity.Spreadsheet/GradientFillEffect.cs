@@ -20,6 +20,9 @@ namespace GrapeCity.Spreadsheet
             _stops = (stops ?? new GradientStop[0]).OrderBy(s => s.Position).ToArray();
         }
 
+        /// <summary>A linear gradient with no stops.</summary>
+        public static readonly GradientFillEffect Empty = new GradientFillEffect(GradientType.Linear, 0, 0, 0, 0, 0, null);
+
         public static GradientFillEffect Create(double degree, GradientStop[] stops)
         {
             return new GradientFillEffect(GradientType.Linear, degree, 0, 0, 0, 0, stops);

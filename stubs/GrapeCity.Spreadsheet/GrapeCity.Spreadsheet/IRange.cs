@@ -120,6 +120,15 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Turns the sheet's filter on over the range, or off when it is on.</summary>
         void AutoFilter();
 
+        /// <summary>The address text, e.g. "B4:B10" or "$B$4" (R1C1 style relative to relativeTo's first cell).</summary>
+        string Address(bool rowAbsolute, bool columnAbsolute, GrapeCity.CalcEngine.ReferenceStyle referenceStyle, bool external, IRange relativeTo);
+
+        /// <summary>The overlap of the range's first block and the reference, or Reference.Empty.</summary>
+        Reference IntersectWith(ref Reference reference);
+
+        /// <summary>The table holding the range's first cell, or null.</summary>
+        ITable Table { get; }
+
         /// <summary>Makes a table of the range.</summary>
         ITable CreateTable(bool hasHeaders);
 

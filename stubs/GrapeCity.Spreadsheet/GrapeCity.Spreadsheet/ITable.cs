@@ -28,6 +28,8 @@ namespace GrapeCity.Spreadsheet
 
         bool ShowAutoFilterDropDown { get; set; }
 
+        bool ShowAutoFilter { get; set; }
+
         ITableStyle TableStyle { get; set; }
 
         void Delete();

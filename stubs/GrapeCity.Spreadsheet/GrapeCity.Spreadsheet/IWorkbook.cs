@@ -41,5 +41,15 @@ namespace GrapeCity.Spreadsheet
         WorkbookFeatures Features { get; }
 
         Styles Styles { get; }
+
+        bool ShowHorizontalScroll { get; set; }
+
+        bool ShowVerticalScroll { get; set; }
+
+        bool ShowSheetTabs { get; set; }
+
+        bool ProtectStructure { get; }
+
+        Names Names { get; }
     }
 }

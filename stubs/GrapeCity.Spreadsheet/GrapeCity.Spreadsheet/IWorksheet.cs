@@ -37,5 +37,23 @@ namespace GrapeCity.Spreadsheet
         IRange ActiveCell { get; }
 
         void Activate();
+
+        int Index { get; }
+
+        AutoFilter AutoFilter { get; }
+
+        Outline Outline { get; }
+
+        SubWorksheet RowHeader { get; }
+
+        SubWorksheet ColumnHeader { get; }
+
+        IRange Rows { get; }
+
+        IRange Columns { get; }
+
+        void Calculate();
+
+        void InsertRows(int row, int count);
     }
 }

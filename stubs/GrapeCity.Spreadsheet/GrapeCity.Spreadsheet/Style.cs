@@ -19,6 +19,14 @@ namespace GrapeCity.Spreadsheet
 
         public bool BuiltIn { get; }
 
+        /// <summary>Kept out of style galleries.</summary>
+        public bool Hidden { get; set; }
+
+        internal void SetFormat(StyleFormat format)
+        {
+            Format = format;
+        }
+
         /// <summary>The format the style gives, limited to the parts it includes.</summary>
         public StyleFormat Format { get; private set; }
 

@@ -37,6 +37,9 @@ namespace GrapeCity.Spreadsheet
 
         public Protection Protection { get; set; }
 
+        /// <summary>Which parts a named style built from this format applies.</summary>
+        public StyleFormatApplyment Applyment { get; set; } = StyleFormatApplyment.All;
+
         /// <summary>The name of the named style it is based on, if any.</summary>
         public string StyleName { get; set; }
 

@@ -66,7 +66,7 @@ namespace GrapeCity.Spreadsheet
             {
                 throw new ArgumentException("A style named '" + name + "' already exists.", nameof(name));
             }
-            var style = new Style(this, name, false, format?.Clone() ?? NormalStyle);
+            var style = new Style(this, name, false, format?.Clone() ?? new StyleFormat());
             _items.Add(style);
             return style;
         }
@@ -78,6 +78,73 @@ namespace GrapeCity.Spreadsheet
                 throw new InvalidOperationException("The Normal style cannot be deleted.");
             }
             _items.Remove(style);
+        }
+
+        /// <summary>How many built-in styles lead the collection; user styles follow.</summary>
+        public int BuiltInVisibleCount
+        {
+            get { return _items.Count(s => s.BuiltIn); }
+        }
+
+        /// <summary>True for a style kept out of style galleries.</summary>
+        public static bool IsHidden(IStyle style)
+        {
+            return style is Style own && own.Hidden;
+        }
+
+        /// <summary>Lays the parts set in source (those its Applyment names) over target.</summary>
+        public static void Composite(ref StyleFormat target, ref StyleFormat source)
+        {
+            var result = target?.Clone() ?? new StyleFormat();
+            if (source == null)
+            {
+                target = result;
+                return;
+            }
+            var parts = source.Applyment;
+            if ((parts & StyleFormatApplyment.NumberFormat) != 0 && !source.NumberFormat.IsEmpty()) result.NumberFormat = source.NumberFormat;
+            if ((parts & StyleFormatApplyment.Alignment) != 0 && !source.Alignment.IsEmpty()) result.Alignment = source.Alignment;
+            if ((parts & StyleFormatApplyment.Font) != 0 && !source.Font.IsEmpty()) result.Font = result.Font.Merge(source.Font);
+            if ((parts & StyleFormatApplyment.Border) != 0 && !source.Border.IsEmpty()) result.Border = source.Border;
+            if ((parts & StyleFormatApplyment.Interior) != 0 && !source.Fill.IsEmpty()) result.Fill = source.Fill;
+            if ((parts & StyleFormatApplyment.Protection) != 0 && !source.Protection.IsEmpty()) result.Protection = source.Protection;
+            target = result;
+        }
+
+        /// <summary>Lays a conditional format's fill over a cell fill: only the colors it sets replace.</summary>
+        public static void CompositeCfFill(ref Fill target, Fill source)
+        {
+            if (source.IsEmpty())
+            {
+                return;
+            }
+            if (source.HasGradientEffect || target.IsEmpty() || source.PatternType != PatternType.None)
+            {
+                target = source;
+                return;
+            }
+            var result = target;
+            if (!source.BackgroundColor.IsEmpty()) result.BackgroundColor = source.BackgroundColor;
+            if (!source.PatternColor.IsEmpty()) result.PatternColor = source.PatternColor;
+            target = result;
+        }
+
+        /// <summary>Changes a named style's format (adding the style when it is new) and gives it to the cells that use it.</summary>
+        public void Modify(string name, StyleFormat format, bool builtIn)
+        {
+            var style = this[name] as Style;
+            if (style == null)
+            {
+                style = (Style)Add(name, format);
+            }
+            else
+            {
+                style.SetFormat(format.Clone());
+            }
+            foreach (var sheet in _workbook.Worksheets)
+            {
+                ((Worksheet)sheet).ReapplyStyle(style);
+            }
         }
 
         /// <summary>The workbook's default format, which unformatted cells show.</summary>

@@ -105,6 +105,18 @@ namespace GrapeCity.Spreadsheet
             set { _xl.ShowAutoFilter = value; }
         }
 
+        public bool ShowAutoFilter
+        {
+            get { return _xl.ShowAutoFilter; }
+            set { _xl.ShowAutoFilter = value; }
+        }
+
+        /// <summary>The table's filter, or null when its buttons are off.</summary>
+        public AutoFilter AutoFilter
+        {
+            get { return _xl.ShowAutoFilter ? new AutoFilter(_sheet, _xl.AutoFilter) : null; }
+        }
+
         /// <summary>The table's style; a built-in style is also written to the package.</summary>
         public ITableStyle TableStyle
         {

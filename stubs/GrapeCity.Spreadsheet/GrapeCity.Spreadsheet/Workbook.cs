@@ -89,6 +89,22 @@ namespace GrapeCity.Spreadsheet
             get { return _locks; }
         }
 
+        public ProtectionMode Protection
+        {
+            get { return (ProtectionMode)(int)_locks; }
+        }
+
+        /// <summary>True while sheets cannot be added, removed, renamed or moved.</summary>
+        public bool ProtectStructure
+        {
+            get { return (_locks & WorkbookLocks.Structure) != 0; }
+        }
+
+        public Names Names
+        {
+            get { return new Names(this); }
+        }
+
         public void Protect(WorkbookLocks locks, string password)
         {
             _locks = locks;

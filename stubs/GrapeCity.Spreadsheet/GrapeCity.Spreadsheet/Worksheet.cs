@@ -481,6 +481,61 @@ namespace GrapeCity.Spreadsheet
             destination.Workbook?.OnCellsChanged();
         }
 
+        /// <summary>Recalculates the formulas (ClosedXML recalculates the whole workbook).</summary>
+        public void Calculate()
+        {
+            if (_workbook != null)
+            {
+                _workbook.Calculate();
+            }
+            else
+            {
+                Xl.Workbook.RecalculateAllFormulas();
+            }
+        }
+
+        /// <summary>Inserts empty rows before row, moving the rows below (and their formulas' references) down.</summary>
+        public void InsertRows(int row, int count)
+        {
+            if (Xl.IsProtected && !Xl.Protection.AllowedElements.HasFlag(XLSheetProtectionElements.InsertRows))
+            {
+                throw new InvalidOperationException("Rows cannot be inserted on the protected sheet '" + _name + "'.");
+            }
+            if (row < 0 || count <= 0)
+            {
+                return;
+            }
+            if (row == 0)
+            {
+                Xl.Row(1).InsertRowsAbove(count);
+            }
+            else
+            {
+                Xl.Row(row).InsertRowsBelow(count);
+            }
+            _workbook?.OnCellsChanged();
+        }
+
+        /// <summary>True when an array formula covers any cell of the block.</summary>
+        public bool ContainsArrayFormula(Reference reference)
+        {
+            var range = Xl.Range(Math.Max(0, reference.Row) + 1, Math.Max(0, reference.Column) + 1,
+                (reference.Row2 < 0 ? RowCount - 1 : reference.Row2) + 1, (reference.Column2 < 0 ? ColumnCount - 1 : reference.Column2) + 1);
+            return range.CellsUsed(c => c.HasArrayFormula).Any();
+        }
+
+        /// <summary>The format of a cell (with its cell type when includeCellType).</summary>
+        public StyleFormat GetStyleFormat(int row, int column, bool includeCellType)
+        {
+            var format = XlStyles.ToStyleFormat(Xl.Cell(row + 1, column + 1).Style);
+            format.StyleName = GetStyleName(row, column);
+            if (includeCellType)
+            {
+                format.NumberFormat = new NumberFormat(format.NumberFormat.FormatCode) { CellType = GetCellType(row, column) };
+            }
+            return format;
+        }
+
         /// <summary>Removes the sheet from its workbook.</summary>
         public void Delete(bool force = false)
         {
@@ -557,6 +612,19 @@ namespace GrapeCity.Spreadsheet
                 }
             }
             return "Normal";
+        }
+
+        /// <summary>Gives the cells that use a named style its (changed) format again.</summary>
+        internal void ReapplyStyle(Style style)
+        {
+            foreach (var entry in _styleNames)
+            {
+                if (entry.Name == style.Name)
+                {
+                    var r = entry.Range;
+                    XlStyles.Apply(style.Format, Xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1).Style);
+                }
+            }
         }
 
         internal void SetStyleName(Reference range, string name)

@@ -1,0 +1,12 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>A defined name of a workbook.</summary>
+    public partial interface IName
+    {
+        string Name { get; }
+
+        /// <summary>What the name stands for, as a formula ("=Sheet1!$A$1:$B$4").</summary>
+        string RefersTo { get; }
+    }
+}

@@ -1,0 +1,8 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    public partial interface ISort
+    {
+        System.Collections.Generic.IReadOnlyList<SortField> SortFields { get; }
+    }
+}

@@ -1,0 +1,69 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using ClosedXML.Excel;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>The defined names of a workbook, over the ClosedXML workbook's defined names.</summary>
+    public partial class Names : IEnumerable<IName>
+    {
+        private readonly Workbook _workbook;
+
+        internal Names(Workbook workbook)
+        {
+            _workbook = workbook;
+        }
+
+        public int Count
+        {
+            get { return _workbook.Xl.DefinedNames.Count(); }
+        }
+
+        /// <summary>The name, or null when the workbook defines none by that text.</summary>
+        public IName this[string name]
+        {
+            get
+            {
+                return _workbook.Xl.DefinedNames.TryGetValue(name, out IXLDefinedName defined) ? new Name(defined) : null;
+            }
+        }
+
+        /// <summary>Defines a name for a formula or reference text.</summary>
+        public IName Add(string name, string refersTo)
+        {
+            return new Name(_workbook.Xl.DefinedNames.Add(name, refersTo.StartsWith("=") ? refersTo.Substring(1) : refersTo));
+        }
+
+        public IEnumerator<IName> GetEnumerator()
+        {
+            return _workbook.Xl.DefinedNames.Select(d => (IName)new Name(d)).GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private sealed class Name : IName
+        {
+            private readonly IXLDefinedName _defined;
+
+            internal Name(IXLDefinedName defined)
+            {
+                _defined = defined;
+            }
+
+            string IName.Name
+            {
+                get { return _defined.Name; }
+            }
+
+            string IName.RefersTo
+            {
+                get { return "=" + _defined.RefersTo; }
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    [System.Flags]
+    public enum ProtectionMode
+    {
+        None = 0,
+        Structure = 1,
+        Windows = 2,
+    }
+}
