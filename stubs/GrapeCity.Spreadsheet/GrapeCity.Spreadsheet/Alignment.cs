@@ -3,44 +3,75 @@ using System;
 
 namespace GrapeCity.Spreadsheet
 {
-    /// <summary>How text sits in a cell.</summary>
+    /// <summary>How text sits in a cell; each attribute remembers whether it was set.</summary>
     public partial struct Alignment : IEquatable<Alignment>
     {
         public static readonly Alignment Empty = new Alignment();
 
-        public HorizontalAlignment HAlignment { get; set; }
+        private AlignmentAttributes _set;
+        private HorizontalAlignment _hAlignment;
+        private VerticalAlignment _vAlignment;
+        private int _textRotation;
+        private bool _wrapText;
+        private bool _shrinkToFit;
+        private int _indent;
 
-        public VerticalAlignment VAlignment { get; set; }
+        public HorizontalAlignment HAlignment
+        {
+            get { return _hAlignment; }
+            set { _hAlignment = value; _set |= AlignmentAttributes.HorizontalAlignment; }
+        }
+
+        public VerticalAlignment VAlignment
+        {
+            get { return _vAlignment; }
+            set { _vAlignment = value; _set |= AlignmentAttributes.VerticalAlignment; }
+        }
 
         /// <summary>Degrees -90..90, or 255 for vertical (stacked) text.</summary>
-        public int TextRotation { get; set; }
+        public int TextRotation
+        {
+            get { return _textRotation; }
+            set { _textRotation = value; _set |= AlignmentAttributes.Orientation; }
+        }
 
-        public bool WrapText { get; set; }
+        public bool WrapText
+        {
+            get { return _wrapText; }
+            set { _wrapText = value; _set |= AlignmentAttributes.WrapText; }
+        }
 
-        public bool ShrinkToFit { get; set; }
+        public bool ShrinkToFit
+        {
+            get { return _shrinkToFit; }
+            set { _shrinkToFit = value; _set |= AlignmentAttributes.ShrinkToFit; }
+        }
 
-        public int Indent { get; set; }
+        public int Indent
+        {
+            get { return _indent; }
+            set { _indent = value; _set |= AlignmentAttributes.Indent; }
+        }
 
         public bool Vertical
         {
-            get { return TextRotation == 255; }
+            get { return _textRotation == 255; }
         }
 
-        /// <summary>True once any attribute differs from the default.</summary>
-        public bool IsSet
+        public bool IsSet(AlignmentAttributes attributes)
         {
-            get { return !Equals(Empty); }
+            return (_set & attributes) == attributes;
         }
 
         public bool IsEmpty()
         {
-            return Equals(Empty);
+            return _set == AlignmentAttributes.None;
         }
 
         public bool Equals(Alignment other)
         {
-            return HAlignment == other.HAlignment && VAlignment == other.VAlignment && TextRotation == other.TextRotation
-                && WrapText == other.WrapText && ShrinkToFit == other.ShrinkToFit && Indent == other.Indent;
+            return _set == other._set && _hAlignment == other._hAlignment && _vAlignment == other._vAlignment && _textRotation == other._textRotation
+                && _wrapText == other._wrapText && _shrinkToFit == other._shrinkToFit && _indent == other._indent;
         }
 
         public override bool Equals(object obj)
@@ -60,7 +91,7 @@ namespace GrapeCity.Spreadsheet
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(HAlignment, VAlignment, TextRotation, WrapText, ShrinkToFit, Indent);
+            return HashCode.Combine(_set, _hAlignment, _vAlignment, _textRotation, _wrapText, _shrinkToFit, _indent);
         }
     }
 }

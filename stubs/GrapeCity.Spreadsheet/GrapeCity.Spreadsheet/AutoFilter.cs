@@ -40,12 +40,12 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>The filtered block, header row included.</summary>
-        public IRange Range
+        public Reference Range
         {
             get
             {
                 var address = Xl.Range.RangeAddress;
-                return _sheet.Range(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
+                return new Reference(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
             }
         }
 

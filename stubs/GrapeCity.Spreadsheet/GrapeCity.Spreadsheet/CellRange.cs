@@ -221,6 +221,19 @@ namespace GrapeCity.Spreadsheet
         public string Text
         {
             get { return First.GetFormattedString(); }
+            set { Formula = value; }
+        }
+
+        public bool Contains(int row, int column)
+        {
+            foreach (var area in AreaRanges)
+            {
+                if (row >= area._row && row <= area._row2 && column >= area._column && column <= area._column2)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public string NumberFormat

@@ -145,6 +145,12 @@ namespace GrapeCity.Spreadsheet
             return IsEmpty() || Type == ColorType.Auto;
         }
 
+        /// <summary>True for a fully transparent RGB color.</summary>
+        public bool IsTransparent()
+        {
+            return Type == ColorType.RGB && A == 0;
+        }
+
         public bool IsAutoColor()
         {
             return Type == ColorType.Auto;

@@ -68,11 +68,13 @@ namespace GrapeCity.Spreadsheet
         bool IFont.Superscript
         {
             get { return _format.Font.Superscript; }
+            set { SetFont(new Font { VerticalAlign = value ? VerticalTextAlignment.Superscript : VerticalTextAlignment.Baseline }); }
         }
 
         bool IFont.Subscript
         {
             get { return _format.Font.Subscript; }
+            set { SetFont(new Font { VerticalAlign = value ? VerticalTextAlignment.Subscript : VerticalTextAlignment.Baseline }); }
         }
 
         ThemeFont IFont.ThemeFont

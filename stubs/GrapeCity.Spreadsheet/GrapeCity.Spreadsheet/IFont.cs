@@ -20,9 +20,9 @@ namespace GrapeCity.Spreadsheet
 
         VerticalTextAlignment VerticalAlign { get; set; }
 
-        bool Superscript { get; }
+        bool Superscript { get; set; }
 
-        bool Subscript { get; }
+        bool Subscript { get; set; }
 
         ThemeFont ThemeFont { get; }
 

@@ -33,7 +33,10 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The formula of the first cell ("=..."), or its value as text.</summary>
         string Formula { get; set; }
 
-        string Text { get; }
+        /// <summary>The first cell as shown; setting enters the text as if typed.</summary>
+        string Text { get; set; }
+
+        bool Contains(int row, int column);
 
         string NumberFormat { get; set; }
 

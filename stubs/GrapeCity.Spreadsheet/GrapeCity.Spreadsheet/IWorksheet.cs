@@ -9,9 +9,9 @@ namespace GrapeCity.Spreadsheet
 
         WorkbookSet WorkbookSet { get; }
 
-        int RowCount { get; }
+        int RowCount { get; set; }
 
-        int ColumnCount { get; }
+        int ColumnCount { get; set; }
 
         /// <summary>All cells of the sheet; index it with "A1:B2", [row, column] or [row, column, row2, column2].</summary>
         IRange Cells { get; }
@@ -21,6 +21,8 @@ namespace GrapeCity.Spreadsheet
         IRange Range(int row, int column, int row2, int column2);
 
         IRange Range(Reference[] references);
+
+        IRange Range(Reference reference);
 
         object GetValue(int row, int column);
 

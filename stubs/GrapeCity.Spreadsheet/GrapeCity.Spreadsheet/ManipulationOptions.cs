@@ -3,13 +3,16 @@ using System;
 
 namespace GrapeCity.Spreadsheet
 {
+    /// <summary>What a copy or paste carries.</summary>
     [Flags]
     public enum ManipulationOptions
     {
         None = 0,
-        Values = 1,
+        Value = 1,
         Formulas = 2,
-        Formats = 4,
-        All = Values | Formulas | Formats,
+        Formatting = 4,
+        NumberFormat = 8,
+        CellType = 16,
+        All = Value | Formulas | Formatting | NumberFormat | CellType,
     }
 }

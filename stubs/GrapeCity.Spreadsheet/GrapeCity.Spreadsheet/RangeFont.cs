@@ -73,11 +73,13 @@ namespace GrapeCity.Spreadsheet
         public bool Superscript
         {
             get { return Current.Superscript; }
+            set { Set(new Font { VerticalAlign = value ? VerticalTextAlignment.Superscript : VerticalTextAlignment.Baseline }); }
         }
 
         public bool Subscript
         {
             get { return Current.Subscript; }
+            set { Set(new Font { VerticalAlign = value ? VerticalTextAlignment.Subscript : VerticalTextAlignment.Baseline }); }
         }
 
         public ThemeFont ThemeFont

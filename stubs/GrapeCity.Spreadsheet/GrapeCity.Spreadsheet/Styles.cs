@@ -239,6 +239,26 @@ namespace GrapeCity.Spreadsheet
             return result.Format;
         }
 
+        /// <summary>The format a named style gives.</summary>
+        public StyleFormat GetStyleFormat(IStyle style)
+        {
+            return (style as Style)?.Format.Clone() ?? new StyleFormat();
+        }
+
+        /// <summary>Fills the parts a render result leaves unset from the Normal style.</summary>
+        public void Normalize(ref CfExecutedResult result)
+        {
+            var normal = NormalStyle;
+            var format = result.Format?.Clone() ?? new StyleFormat();
+            if (format.Font.IsEmpty()) format.Font = normal.Font;
+            else format.Font = normal.Font.Merge(format.Font);
+            if (format.Fill.IsEmpty()) format.Fill = normal.Fill;
+            if (format.Border.IsEmpty()) format.Border = normal.Border;
+            if (format.NumberFormat.IsEmpty()) format.NumberFormat = normal.NumberFormat;
+            if (format.Protection.IsEmpty()) format.Protection = normal.Protection;
+            result.Format = format;
+        }
+
         /// <summary>True when the fill draws like the Normal style's (nothing or the same pattern).</summary>
         public bool IsSameAsNormalFill(ref Fill fill)
         {

@@ -26,7 +26,12 @@ namespace GrapeCity.Spreadsheet
 
         public TableStyleElements TableStyleElements { get; }
 
-        public ITableStyleElement this[TableStyleElementType elementType]
+        public TableStyleElement this[TableStyleElementType elementType]
+        {
+            get { return TableStyleElements[elementType]; }
+        }
+
+        ITableStyleElement ITableStyle.this[TableStyleElementType elementType]
         {
             get { return TableStyleElements[elementType]; }
         }

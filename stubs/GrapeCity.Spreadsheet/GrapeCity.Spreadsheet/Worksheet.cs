@@ -145,6 +145,12 @@ namespace GrapeCity.Spreadsheet
             return new CellRange(this, references);
         }
 
+        /// <summary>The block (-1 bounds: whole rows or columns).</summary>
+        public IRange Range(Reference reference)
+        {
+            return Range(new[] { reference });
+        }
+
         public IRange Range(int row, int column, int row2, int column2)
         {
             return new CellRange(this, row, column, row2, column2);
@@ -461,7 +467,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     var source = Xl.Cell(fromRow + r + 1, fromColumn + c + 1);
                     var target = destination.Xl.Cell(toRow + r + 1, toColumn + c + 1);
-                    if ((options & ManipulationOptions.Values) != 0)
+                    if ((options & (ManipulationOptions.Value | ManipulationOptions.Formulas)) != 0)
                     {
                         if (source.HasFormula && (options & ManipulationOptions.Formulas) != 0)
                         {
@@ -472,9 +478,21 @@ namespace GrapeCity.Spreadsheet
                             target.Value = source.Value;
                         }
                     }
-                    if ((options & ManipulationOptions.Formats) != 0)
+                    if ((options & ManipulationOptions.Formatting) != 0)
                     {
                         target.Style = source.Style;
+                    }
+                    else if ((options & ManipulationOptions.NumberFormat) != 0)
+                    {
+                        target.Style.NumberFormat.Format = XlStyles.GetFormatCode(source.Style.NumberFormat);
+                    }
+                    if ((options & ManipulationOptions.CellType) != 0)
+                    {
+                        var cellType = GetCellType(fromRow + r, fromColumn + c);
+                        if (cellType != null)
+                        {
+                            destination.SetCellType(new Reference(toRow + r, toColumn + c, toRow + r, toColumn + c), cellType);
+                        }
                     }
                 }
             }

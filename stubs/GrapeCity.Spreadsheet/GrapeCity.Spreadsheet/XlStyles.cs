@@ -321,14 +321,15 @@ namespace GrapeCity.Spreadsheet
             };
         }
 
+        /// <summary>Writes the attributes the alignment has set.</summary>
         public static void Apply(Alignment alignment, IXLAlignment target)
         {
-            target.Horizontal = (XLAlignmentHorizontalValues)(int)alignment.HAlignment;
-            target.Vertical = (XLAlignmentVerticalValues)(int)alignment.VAlignment;
-            target.TextRotation = alignment.TextRotation;
-            target.WrapText = alignment.WrapText;
-            target.ShrinkToFit = alignment.ShrinkToFit;
-            target.Indent = alignment.Indent;
+            if (alignment.IsSet(AlignmentAttributes.HorizontalAlignment)) target.Horizontal = (XLAlignmentHorizontalValues)(int)alignment.HAlignment;
+            if (alignment.IsSet(AlignmentAttributes.VerticalAlignment)) target.Vertical = (XLAlignmentVerticalValues)(int)alignment.VAlignment;
+            if (alignment.IsSet(AlignmentAttributes.Orientation)) target.TextRotation = alignment.TextRotation;
+            if (alignment.IsSet(AlignmentAttributes.WrapText)) target.WrapText = alignment.WrapText;
+            if (alignment.IsSet(AlignmentAttributes.ShrinkToFit)) target.ShrinkToFit = alignment.ShrinkToFit;
+            if (alignment.IsSet(AlignmentAttributes.Indent)) target.Indent = alignment.Indent;
         }
 
         public static StyleFormat ToStyleFormat(IXLStyle style)
@@ -354,10 +355,7 @@ namespace GrapeCity.Spreadsheet
             Apply(format.Font, target.Font);
             Apply(format.Fill, target.Fill);
             Apply(format.Border, target.Border);
-            if (format.Alignment.IsSet)
-            {
-                Apply(format.Alignment, target.Alignment);
-            }
+            Apply(format.Alignment, target.Alignment);
             if (!format.Protection.IsEmpty())
             {
                 target.Protection.Locked = format.Protection.Locked;
