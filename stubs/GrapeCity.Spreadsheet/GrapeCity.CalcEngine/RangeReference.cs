@@ -17,6 +17,12 @@ namespace GrapeCity.CalcEngine
             BottomRight = new RangeReferenceCorner(row2, column2, relation2);
         }
 
+        /// <summary>A single cell.</summary>
+        public RangeReference(int row, int column, CellRelation relation)
+            : this(row, column, relation, row, column, relation)
+        {
+        }
+
         public RangeReferenceCorner TopLeft { get; }
 
         public RangeReferenceCorner BottomRight { get; }

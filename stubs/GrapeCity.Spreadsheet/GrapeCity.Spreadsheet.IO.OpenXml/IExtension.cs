@@ -17,5 +17,7 @@ namespace GrapeCity.Spreadsheet.IO.OpenXml
         bool IsRequiredExport(ExportContext context, Guid key);
 
         void ExportExtensionData(XmlWriter writer, ExportContext context, IExtensibleObject<T> extensibleObject, Guid key);
+
+        void ImportExtensionData(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, IExtensibleObject<T> extensibleObject, Guid key);
     }
 }

@@ -35,9 +35,10 @@ namespace GrapeCity.Spreadsheet
             return null;
         }
 
-        internal WorkbookSet CreateWorkbookSet(CultureInfo culture)
+        /// <summary>A new workbook set made by the default factory.</summary>
+        public static WorkbookSet CreateWorkbookSet(CultureInfo culture)
         {
-            return GetWorkbookSet(culture ?? CultureInfo.CurrentCulture);
+            return Default.GetWorkbookSet(culture ?? CultureInfo.CurrentCulture);
         }
 
         internal Workbook CreateWorkbook(WorkbookSet workbookSet)

@@ -554,6 +554,34 @@ namespace GrapeCity.Spreadsheet
             return format;
         }
 
+        /// <summary>
+        /// Copies worksheets (cells, formats, merges, sizes) into a workbook, inserting them from
+        /// position index on; a name already there gets " (2)", " (3)", ... added.
+        /// </summary>
+        public static void Copy(int index, Workbook target, Worksheet[] worksheets)
+        {
+            target.CheckStructureEditable();
+            for (int i = 0; i < worksheets.Length; i++)
+            {
+                var source = worksheets[i];
+                var name = source.Name;
+                for (int n = 2; target.Worksheets[name] != null; n++)
+                {
+                    name = source.Name + " (" + n + ")";
+                }
+                var copy = target.Worksheets.Attach(source.Xl.CopyTo(target.Xl, name));
+                target.Worksheets.Move(copy, Math.Min(index + i, target.Worksheets.Count - 1));
+                copy.RowCount = source.RowCount;
+                copy.ColumnCount = source.ColumnCount;
+            }
+        }
+
+        /// <summary>Makes the sheet the active one.</summary>
+        public void Select()
+        {
+            Activate();
+        }
+
         /// <summary>Removes the sheet from its workbook.</summary>
         public void Delete(bool force = false)
         {

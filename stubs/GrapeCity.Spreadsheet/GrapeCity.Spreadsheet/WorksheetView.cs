@@ -46,7 +46,7 @@ namespace GrapeCity.Spreadsheet
             get { return _selections.Count; }
         }
 
-        public void AddSelection(int row, int column, int row2, int column2, bool notify)
+        public void AddSelection(int row, int column, int row2, int column2, bool notify = true)
         {
             _selections.Add(new Reference(Math.Min(row, row2), Math.Min(column, column2), Math.Max(row, row2), Math.Max(column, column2)));
         }
