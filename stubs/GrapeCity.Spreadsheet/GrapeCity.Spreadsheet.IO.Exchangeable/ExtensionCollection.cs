@@ -27,6 +27,19 @@ namespace GrapeCity.Spreadsheet.IO.Exchangeable
             get { return _items.Find(e => e.Key == key); }
         }
 
+        /// <summary>The first attached extension of a given kind, or null.</summary>
+        public TExtension Find<TExtension>() where TExtension : class, IExtension<T>
+        {
+            foreach (var extension in _items)
+            {
+                if (extension is TExtension found)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
         public void Add(IExtension<T> extension)
         {
             if (this[extension.Key] != null)
