@@ -127,7 +127,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         {
             _children = new UIElementCollection(this, this);
             _sharedObjects = new SharedObjects(this);
-            _spreadCommandManager = new SpreadCommandManager();
+            _spreadCommandManager = new SpreadCommandManager(this);
             _formulaSelectionFeature = new FormulaSelectionFeature(this);
             ClipToBounds = true;
             InitializeWorkbook();
@@ -323,7 +323,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         public static readonly DependencyProperty SelectionBackground_Property = DependencyProperty.Register(
             nameof(SelectionBackground), typeof(Brush), typeof(BelnoRex),
-            new PropertyMetadata(new SolidColorBrush(Color.FromArgb(0x33, 0x21, 0x73, 0x46)), OnViewPropertyChanged));
+            new PropertyMetadata(new SolidColorBrush(System.Windows.Media.Color.FromArgb(0x33, 0x21, 0x73, 0x46)), OnViewPropertyChanged));
 
         public static readonly DependencyProperty HoverCellBackground_Property = DependencyProperty.Register(
             nameof(HoverCellBackground), typeof(Brush), typeof(BelnoRex), new PropertyMetadata(null, OnViewPropertyChanged));

@@ -93,7 +93,7 @@ namespace GrapeCity.Wpf.SpreadSheet
             _tabStripGridSplitter = new GridSplitter
             {
                 Width = 4,
-                HorizontalAlignment = HorizontalAlignment.Stretch,
+                HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
                 ResizeDirection = GridResizeDirection.Columns,
             };
             _tabStripGridSplitter.DragStarted += TabStripGridSplitter_DragStarted;

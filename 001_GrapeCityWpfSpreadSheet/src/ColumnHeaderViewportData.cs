@@ -1,6 +1,7 @@
 using GrapeCity.CalcEngine;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.UI;
+using GrapeCity.Wpf.SpreadSheet.Views;
 
 namespace GrapeCity.Wpf.SpreadSheet
 {

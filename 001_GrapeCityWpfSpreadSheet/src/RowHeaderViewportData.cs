@@ -1,5 +1,6 @@
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.UI;
+using GrapeCity.Wpf.SpreadSheet.Views;
 
 namespace GrapeCity.Wpf.SpreadSheet
 {

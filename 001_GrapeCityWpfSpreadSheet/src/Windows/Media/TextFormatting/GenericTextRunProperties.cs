@@ -23,7 +23,7 @@ namespace GrapeCity.Windows.Media.TextFormatting
         {
             _typeface = DrawingHelper.GetTypeface(ref font);
             _emSize = DrawingHelper.PointsToPixels(font.Size);
-            Color color = font.Color;
+            GrapeCity.Spreadsheet.Color color = font.Color;
             _foreground = color.IsAutoColor() ? Brushes.Black : spread.SharedObjects.GetBrush(ref color);
             _decorations = DrawingHelper.GetTextDecorations(ref font);
             _culture = spread.WorkbookInternal.WorkbookSet.Culture ?? CultureInfo.CurrentCulture;
