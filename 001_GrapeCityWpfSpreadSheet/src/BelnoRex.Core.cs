@@ -743,6 +743,21 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         #endregion
 
+        #region editing
+
+        /// <summary>
+        /// Stops editing as the range-dragging code asks: isCanceled drops the edit, releaseFocus
+        /// leaves the keyboard focus where it is. forceExitEditingMode and addHistory are taken as
+        /// given by the edit command, which always records the change.
+        /// </summary>
+        internal StopEditingResult StopCellEditing(bool forceExitEditingMode, bool releaseFocus, bool isCanceled, bool addHistory)
+        {
+            return StopCellEditing(moveActiveCell: false, cancel: isCanceled, changeSelections: false, arrayFormula: false,
+                takeFocus: !releaseFocus, stopWithoutEditing: forceExitEditingMode && !IsEditing, triggerVolatileCells: true);
+        }
+
+        #endregion
+
         #region extensions
 
         /// <summary>

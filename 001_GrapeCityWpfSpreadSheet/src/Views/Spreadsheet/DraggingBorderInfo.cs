@@ -23,11 +23,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// </summary>
         public bool Valid = false;
 
-        public DraggingBorderInfo(GrapeCity.Spreadsheet.Reference sourceRange, GrapeCity.Spreadsheet.Reference range, TableSelection tableSelection, MousePositionOnCellPart mousePositionOnCellPart,
-             int currentRow, int currentColumn, object consumerObject, ExpandDirection tooltipDirection, DragDropMode dragDropMode)
+        public DraggingBorderInfo(GrapeCity.Spreadsheet.Reference sourceRange, GrapeCity.Spreadsheet.Reference currentRange, TableSelection tableSelection, MousePositionOnCellPart mousePositionOnCell,
+             int startCellSelectingRow, int startCellSelectingColumn, object consumerObject, ExpandDirection tooltipDirection, DragDropMode dragDropMode)
         {
             // The constructor only forwards to SetData, so both paths set the same fields.
-            SetData(sourceRange, range, tableSelection, mousePositionOnCellPart, currentRow, currentColumn, consumerObject, tooltipDirection, dragDropMode);
+            SetData(sourceRange, currentRange, tableSelection, mousePositionOnCell, startCellSelectingRow, startCellSelectingColumn, consumerObject, tooltipDirection, dragDropMode);
         }
 
         public void SetData(GrapeCity.Spreadsheet.Reference sourceRange, GrapeCity.Spreadsheet.Reference range, TableSelection tableSelection, MousePositionOnCellPart mousePositionOnCellPart,

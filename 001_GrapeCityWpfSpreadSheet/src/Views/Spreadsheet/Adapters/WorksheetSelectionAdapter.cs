@@ -1,0 +1,151 @@
+using System;
+using GrapeCity.Spreadsheet;
+
+namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
+{
+    /// <summary>
+    /// Selecting cells with the mouse: a press selects the cell (Ctrl adds a range, Shift extends
+    /// the current one from the active cell), dragging stretches the range to the cell under the
+    /// mouse. A merged cell is selected whole. While a formula is typed where a reference can go,
+    /// the range is written into the formula instead.
+    /// </summary>
+    internal sealed class WorksheetSelectionAdapter : SelectionAdapterBase
+    {
+        private int _anchorRow;
+        private int _anchorColumn;
+        private bool _pickingReference;
+
+        internal WorksheetSelectionAdapter(BelnoRex spread)
+            : base(spread)
+        {
+        }
+
+        protected override void OnAfterStartCellSelecting(ConsumerInfo info)
+        {
+            Worksheet sheet = Worksheet;
+            int row = info.CurrentRow;
+            int column = info.CurrentColumn;
+            if (sheet == null || row < 0 || column < 0)
+            {
+                _isCellSelecting = false;
+                return;
+            }
+            BelnoRex spread = _spread;
+            _pickingReference = (spread.IsEditing || spread.IsModelessSelecting) && spread.FormulaSelectionFeauture.InputableRange;
+            if (_pickingReference)
+            {
+                _anchorRow = row;
+                _anchorColumn = column;
+                PickReference(row, column);
+                return;
+            }
+            if (spread.IsNewRowSelected)
+            {
+                spread.DeselectNewRow();
+            }
+            WorksheetView view = sheet.View;
+            view.GetActiveCell(out int activeRow, out int activeColumn);
+            if (_isShiftPress && view.SelectionCount > 0)
+            {
+                _anchorRow = activeRow;
+                _anchorColumn = activeColumn;
+                ReplaceLastSelection(view, row, column);
+            }
+            else
+            {
+                if (spread.OnLeaveCell(activeRow, activeColumn, row, column))
+                {
+                    _isCellSelecting = false;
+                    return;
+                }
+                _anchorRow = row;
+                _anchorColumn = column;
+                if (!_isCtrlPress)
+                {
+                    view.ClearSelections(false);
+                }
+                Reference range = GetMergedRange(sheet, row, column, row, column);
+                view.AddSelection(range.Row, range.Column, range.Row2, range.Column2, false);
+                view.SetActiveCell(row, column, true, false);
+                spread.OnEnterCell(row, column);
+            }
+            spread.OnSelectionChanged(sheet);
+            spread.InvalidateSelections(false);
+        }
+
+        protected override void ProcessContinueCellSelecting(int modelRow, int modelColumn, int originalModelRow, int originalModelColumn, MousePositionOnCellPart mousePositionOnCell)
+        {
+            if (modelRow < 0 || modelColumn < 0)
+            {
+                return;
+            }
+            if (_pickingReference)
+            {
+                PickReference(modelRow, modelColumn);
+                return;
+            }
+            Worksheet sheet = Worksheet;
+            ReplaceLastSelection(sheet.View, modelRow, modelColumn);
+            _spread.OnSelectionChanged(sheet);
+            _spread.InvalidateSelections(false);
+        }
+
+        protected override void ProcessStopCellSelecting(ConsumerInfo consumerInfo)
+        {
+            if (_pickingReference)
+            {
+                _spread.FormulaSelectionFeauture.FormulaEditorConnector.ConfirmAppendingParam();
+                _spread.InvalidateFormulaSelectionLayer(true);
+            }
+        }
+
+        /// <summary>
+        /// The last selection becomes the range from the anchor to the given cell, widened over
+        /// every merged cell it cuts.
+        /// </summary>
+        private void ReplaceLastSelection(WorksheetView view, int row, int column)
+        {
+            Reference range = GetMergedRange(Worksheet, Math.Min(_anchorRow, row), Math.Min(_anchorColumn, column),
+                Math.Max(_anchorRow, row), Math.Max(_anchorColumn, column));
+            Reference[] selections = view.GetSelections(true);
+            view.ClearSelections(false);
+            for (int i = 0; i < selections.Length - 1; i++)
+            {
+                view.AddSelection(selections[i].Row, selections[i].Column, selections[i].Row2, selections[i].Column2, false);
+            }
+            view.AddSelection(range.Row, range.Column, range.Row2, range.Column2, false);
+        }
+
+        /// <summary>
+        /// Widens a range until no merged cell sticks out of it.
+        /// </summary>
+        private static Reference GetMergedRange(Worksheet sheet, int row, int column, int row2, int column2)
+        {
+            var layoutManager = sheet.LayoutManager;
+            bool grown = true;
+            while (grown && layoutManager.FindMergedCell(row, column, row2, column2, out Reference merged))
+            {
+                grown = false;
+                if (merged.Row < row) { row = merged.Row; grown = true; }
+                if (merged.Column < column) { column = merged.Column; grown = true; }
+                if (merged.Row2 > row2) { row2 = merged.Row2; grown = true; }
+                if (merged.Column2 > column2) { column2 = merged.Column2; grown = true; }
+            }
+            return new Reference(row, column, row2, column2);
+        }
+
+        /// <summary>
+        /// Writes the range from the anchor to the given cell into the formula being edited.
+        /// </summary>
+        private void PickReference(int row, int column)
+        {
+            var reference = new GrapeCity.CalcEngine.RangeReference(
+                Math.Min(_anchorRow, row), Math.Min(_anchorColumn, column), GrapeCity.CalcEngine.CellRelation.Both,
+                Math.Max(_anchorRow, row), Math.Max(_anchorColumn, column), GrapeCity.CalcEngine.CellRelation.Both);
+            _spread.FormulaSelectionFeauture.FormulaEditorConnector.AppendReference(reference, Worksheet);
+            _spread.FormulaChoosingRanges.Clear();
+            _spread.FormulaChoosingRanges.Add(new Reference(reference.Row, reference.Column, reference.Row2, reference.Column2));
+            _spread.InvalidateFormulaSelectionLayer(true);
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System.Windows.Input;
+using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters;
+
+namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
+{
+    /// <summary>
+    /// Hands a mouse interaction that starts on the selection layer (or a header) to a selection
+    /// adapter, which decides what the drag does.
+    /// </summary>
+    internal sealed class SelectionLayerConsumer : InteractionConsumer
+    {
+        private readonly SelectionLayer _layer;
+        private readonly SelectionAdapterBase _adapter;
+
+        internal SelectionLayerConsumer(SelectionLayer layer, SelectionAdapterBase adapter)
+        {
+            _layer = layer;
+            _adapter = adapter;
+        }
+
+        internal SelectionAdapterBase Adapter => _adapter;
+
+        internal override Cursor GetCursor()
+        {
+            return _adapter.GetCursor();
+        }
+
+        protected override void StartMouseProcessingCore(ConsumerInfo consumerInfo)
+        {
+            _layer.IsSelectingCells = true;
+            _adapter.StartCellSelecting(_layer.Viewport, consumerInfo);
+        }
+
+        protected override void ProcessingMouseCore(ConsumerInfo consumerInfo)
+        {
+            _adapter.ContinueCellSelecting(consumerInfo);
+        }
+
+        protected override void FinishMouseProcessingCore(ConsumerInfo consumerInfo)
+        {
+            _layer.IsSelectingCells = false;
+            _adapter.StopCellSelecting(consumerInfo);
+        }
+
+        protected override void CancelMouseProcessingCore()
+        {
+            _layer.IsSelectingCells = false;
+            _adapter.CancelCellSelecting();
+        }
+    }
+}
