@@ -237,6 +237,13 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         internal ViewEngine ViewEngine { get; } = new SpreadsheetViewEngine();
 
+        /// <summary>
+        /// Scrolls panes while a drag holds the mouse beyond their edges.
+        /// </summary>
+        internal AutoScrollManager AutoScrollManager => _autoScrollManager ?? (_autoScrollManager = new AutoScrollManager(this));
+
+        private AutoScrollManager _autoScrollManager;
+
         internal LayoutData LayoutData
         {
             get

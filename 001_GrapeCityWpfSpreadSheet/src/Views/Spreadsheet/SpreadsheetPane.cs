@@ -36,9 +36,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             Viewport.AddLayer(new GridLineLayer(Viewport));
             Viewport.AddLayer(new CellsContentLayer(Viewport));
             Viewport.AddLayer(new MergedCellsContentLayer(Viewport));
+            Viewport.AddLayer(new HoverCellLayer(Viewport));
             Viewport.AddLayer(new BorderLayer(Viewport));
+            Viewport.AddLayer(new TableLayer(Viewport));
             Viewport.AddLayer(new SelectionLayer(Viewport));
+            Viewport.AddLayer(new FormulaSelectionLayer(Viewport));
             Viewport.AddLayer(new ShapesLayer(Viewport));
+            Viewport.AddLayer(new DataValidationLayer(Viewport));
             Viewport.AddLayer(new EditingLayer(Viewport));
             Children.Add(Viewport);
 
@@ -443,6 +447,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         {
             InteractionConsumer consumer = _consumer;
             _consumer = null;
+            Spread.AutoScrollManager.Stop();
             if (consumer != null)
             {
                 consumer.CancelMouseProcessing();
@@ -524,6 +529,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             if (consumer != null)
             {
                 consumer.ProcessingMouse(CreateInfo(consumer, e));
+                // Beyond the viewport's edge the pane keeps scrolling and the drag follows.
+                Spread.AutoScrollManager.Update(this, e.GetPosition(Viewport), consumer.IsAllowHorizontalScroll, consumer.IsAllowVerticalScroll,
+                    () =>
+                    {
+                        if (_consumer != null)
+                        {
+                            _consumer.ProcessingMouse(CreateInfo(_consumer, new MouseEventArgs(Mouse.PrimaryDevice, 0)));
+                        }
+                    });
                 Cursor cursor = consumer.GetCursor();
                 if (cursor != null)
                 {
@@ -539,6 +553,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             if (consumer != null)
             {
                 _consumer = null;
+                Spread.AutoScrollManager.Stop();
                 var info = CreateInfo(consumer, e);
                 consumer.FinishMouseProcessing(info);
                 Mouse.OverrideCursor = null;

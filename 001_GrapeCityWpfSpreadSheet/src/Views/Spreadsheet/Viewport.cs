@@ -153,6 +153,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         internal EditingLayer EditingLayer { get; private set; }
 
+        internal FormulaSelectionLayer FormulaSelectionLayer { get; private set; }
+
+        internal HoverCellLayer HoverCellLayer { get; private set; }
+
+        internal TableLayer TableLayer { get; private set; }
+
+        internal DataValidationLayer DataValidationLayer { get; private set; }
+
         internal virtual void AddLayer(UILayer layer)
         {
             Children.Add(layer);
@@ -176,6 +184,22 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             {
                 EditingLayer = editing;
             }
+            else if (layer is FormulaSelectionLayer formulaSelection)
+            {
+                FormulaSelectionLayer = formulaSelection;
+            }
+            else if (layer is HoverCellLayer hoverCell)
+            {
+                HoverCellLayer = hoverCell;
+            }
+            else if (layer is TableLayer table)
+            {
+                TableLayer = table;
+            }
+            else if (layer is DataValidationLayer dataValidation)
+            {
+                DataValidationLayer = dataValidation;
+            }
         }
 
         /// <summary>
@@ -191,6 +215,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// Moves the data validation indicator to the active cell.
+        /// </summary>
+        internal void SyncDataValidationFloatingButton(bool moveMouse, bool placeFocus, bool selectionChanged)
+        {
+            DataValidationLayer?.Sync();
         }
 
         #endregion

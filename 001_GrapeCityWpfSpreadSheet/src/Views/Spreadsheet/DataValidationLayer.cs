@@ -1,0 +1,152 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using GrapeCity.Spreadsheet;
+using Size = System.Windows.Size;
+
+namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
+{
+    /// <summary>
+    /// Shows, when the control has a data validation template, an indicator beside the active cell
+    /// if that cell is validated, and a red frame around it while its edit holds a value the
+    /// validation refuses.
+    /// </summary>
+    internal sealed class DataValidationLayer : UILayer
+    {
+        private readonly Control _indicator = new Control { Focusable = false };
+        private bool _indicatorHidden;
+        private bool _isEditError;
+
+        public DataValidationLayer(Viewport viewport) : base(viewport)
+        {
+            Children.Add(_indicator);
+        }
+
+        /// <summary>
+        /// Hides the indicator; with the error state cleared too unless keepError.
+        /// </summary>
+        internal void HideActiveIndicator(bool keepError)
+        {
+            _indicatorHidden = true;
+            if (!keepError)
+            {
+                _isEditError = false;
+            }
+            InvalidateMeasure();
+            InvalidateVisual();
+        }
+
+        internal void ShowActiveIndicator()
+        {
+            _indicatorHidden = false;
+            InvalidateMeasure();
+            InvalidateVisual();
+        }
+
+        /// <summary>
+        /// Marks whether the value being edited is refused; show brings the indicator back.
+        /// </summary>
+        internal void UpdateEditError(bool isError, bool show)
+        {
+            _isEditError = isError;
+            if (show)
+            {
+                _indicatorHidden = false;
+            }
+            InvalidateMeasure();
+            InvalidateVisual();
+        }
+
+        /// <summary>
+        /// Moves the indicator to the active cell after the selection moved.
+        /// </summary>
+        internal void Sync()
+        {
+            InvalidateMeasure();
+            InvalidateArrange();
+            InvalidateVisual();
+        }
+
+        public override void Clear(int row, int column, int row2, int column2)
+        {
+        }
+
+        public override void Draw(PaintingContext context, int row, int column, int row2, int column2, Size availableSize)
+        {
+            Sync();
+        }
+
+        internal override void Refresh()
+        {
+            Sync();
+        }
+
+        /// <summary>
+        /// The bounds of the active cell in the viewport, or Rect.Empty when it is not shown or
+        /// not validated.
+        /// </summary>
+        private Rect GetActiveCellBounds()
+        {
+            BelnoRex spread = Spread;
+            Worksheet sheet = Viewport.Worksheet;
+            if (spread.DataValidationTemplate == null || sheet == null || spread.IsNewRowSelected)
+            {
+                return Rect.Empty;
+            }
+            sheet.View.GetActiveCell(out int row, out int column);
+            if (row < 0 || column < 0 || sheet.DataValidations == null || sheet.DataValidations[row, column] == null)
+            {
+                return Rect.Empty;
+            }
+            if (!spread.LayoutData.ConvertModelReferenceToViewReference(new Reference(row, column, row, column), out Reference viewRange))
+            {
+                return Rect.Empty;
+            }
+            Reference merged = Reference.Empty;
+            if (Viewport.TryGetMergedCell(viewRange.Row, viewRange.Column, true, ref merged))
+            {
+                viewRange = merged;
+            }
+            return Viewport.GetRangeBounds(viewRange, true);
+        }
+
+        protected override Size MeasureOverride(Size availableSize)
+        {
+            BelnoRex spread = Spread;
+            _indicator.Template = spread.DataValidationTemplate;
+            _indicator.Style = spread.DataValidationStyle;
+            _indicator.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            return base.MeasureOverride(availableSize);
+        }
+
+        protected override Size ArrangeOverride(Size finalSize)
+        {
+            Rect cell = GetActiveCellBounds();
+            if (cell.IsEmpty || _indicatorHidden)
+            {
+                _indicator.Visibility = Visibility.Collapsed;
+                _indicator.Arrange(new Rect(0, 0, 0, 0));
+            }
+            else
+            {
+                _indicator.Visibility = Visibility.Visible;
+                Size size = _indicator.DesiredSize;
+                _indicator.Arrange(new Rect(cell.Right, cell.Top, size.Width, size.Height > 0 ? size.Height : cell.Height));
+            }
+            return finalSize;
+        }
+
+        protected override void OnRender(DrawingContext dc)
+        {
+            if (!_isEditError)
+            {
+                return;
+            }
+            Rect cell = GetActiveCellBounds();
+            if (!cell.IsEmpty)
+            {
+                dc.DrawRectangle(null, new Pen(Brushes.Red, 2), cell);
+            }
+        }
+    }
+}
