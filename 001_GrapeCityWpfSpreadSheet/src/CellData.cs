@@ -66,6 +66,16 @@ namespace GrapeCity.Wpf.SpreadSheet
         public CellTypeBase CellType => CellFormatInternal.Format.NumberFormat.CellType as CellTypeBase;
 
         /// <summary>
+        /// Whether the cell shows only its conditional-format visual: an icon set that hides the
+        /// value, or a data bar that does.
+        /// </summary>
+        internal bool ShowCfOnly()
+        {
+            return (CellFormatInternal.IconSetRule != null && CellFormatInternal.IconSetRule.ShowIconOnly)
+                || (CellFormatInternal.DatabarRule != null && !CellFormatInternal.DatabarRule.ShowValue);
+        }
+
+        /// <summary>
         /// Returns the line of one edge or diagonal of a border.
         /// </summary>
         internal static BorderLine GetBorder(Border border, BordersIndex index)

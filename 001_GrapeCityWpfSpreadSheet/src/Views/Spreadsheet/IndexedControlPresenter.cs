@@ -4,10 +4,18 @@ using System.Windows.Controls;
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
     /// <summary>
+    /// A layer child that stands in for the element it holds; CellPresenter is that element.
+    /// </summary>
+    internal abstract class IndexedControlWrapper : Panel
+    {
+        internal abstract UIElement CellPresenter { get; }
+    }
+
+    /// <summary>
     /// Carries the index for an element that has none of its own: the element is its only child
     /// and fills it.
     /// </summary>
-    internal sealed class IndexedControlPresenter : Panel, IIndexedControlPresenter
+    internal sealed class IndexedControlPresenter : IndexedControlWrapper, IIndexedControlPresenter
     {
         private int _index;
 
@@ -16,6 +24,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         public int Index => _index;
+
+        internal override UIElement CellPresenter => Children.Count > 0 ? Children[0] : null;
 
         public void SetIndex(int index)
         {
