@@ -131,8 +131,8 @@ namespace GrapeCity.Wpf.SpreadSheet
             _formulaSelectionFeature = new FormulaSelectionFeature(this);
             ClipToBounds = true;
             InitializeWorkbook();
-            BuiltInCommands.RegisterNavigationShortcuts(this);
-            BuiltInCommands.RegisterCellEditModeShortcuts(this);
+            BuiltInCommands.RegisterNavigationShortcuts(_spreadCommandManager);
+            BuiltInCommands.RegisterCellEditModeShortcuts(_spreadCommandManager);
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace GrapeCity.Wpf.SpreadSheet
             nameof(DataValidationTemplate), typeof(ControlTemplate), typeof(BelnoRex), new PropertyMetadata(null, OnViewPropertyChanged));
 
         public static readonly DependencyProperty DataValidationStyle_Property = DependencyProperty.Register(
-            nameof(DataValidationStyle), typeof(Style), typeof(BelnoRex), new PropertyMetadata(null, OnViewPropertyChanged));
+            nameof(DataValidationStyle), typeof(System.Windows.Style), typeof(BelnoRex), new PropertyMetadata(null, OnViewPropertyChanged));
 
         private static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -453,9 +453,9 @@ namespace GrapeCity.Wpf.SpreadSheet
             set => SetValue(DataValidationTemplate_Property, value);
         }
 
-        public Style DataValidationStyle
+        public System.Windows.Style DataValidationStyle
         {
-            get => (Style)GetValue(DataValidationStyle_Property);
+            get => (System.Windows.Style)GetValue(DataValidationStyle_Property);
             set => SetValue(DataValidationStyle_Property, value);
         }
 
@@ -654,6 +654,25 @@ namespace GrapeCity.Wpf.SpreadSheet
         internal void InvalidateSelections4DragDrop()
         {
             InvalidateSelections(true);
+        }
+
+        /// <summary>
+        /// Repaints where dragged columns (isColumn) or rows would be dropped: the headers' drop
+        /// marks and the selection layers that draw the drop line.
+        /// </summary>
+        internal void InvalidateDragDropIndicator(bool isColumn)
+        {
+            if (!ControlsCreated)
+            {
+                return;
+            }
+            ForEachPane(pane =>
+            {
+                HeaderViewport header = isColumn ? pane._columnHeader : pane._rowHeader;
+                header?.DragDropRowColumnLayer?.InvalidateMeasure();
+                header?.DragDropRowColumnLayer?.InvalidateVisual();
+                pane.Viewport.SelectionLayer?.InvalidateMeasure();
+            });
         }
 
         /// <summary>

@@ -211,12 +211,26 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         }
 
         /// <summary>
-        /// The command that stands for "no edit"; it changes nothing.
+        /// The command that stands for "no edit"; it changes nothing, so there is nothing to undo.
         /// </summary>
         private sealed class CancelEditCommand : Command
         {
+            internal CancelEditCommand()
+                : base(null)
+            {
+            }
+
             protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
             {
+            }
+
+            protected override void SaveUndoStateCore()
+            {
+            }
+
+            public override CommandResult Undo(bool fireEvent = true)
+            {
+                return CommandResult.Succeed;
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Xml;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.IO.Exchangeable;
 using GrapeCity.Spreadsheet.IO.OpenXml;
 using GrapeCity.Wpf.SpreadSheet.Controls.Sheet;
 using GrapeCity.Wpf.SpreadSheet.UI;
@@ -144,26 +145,26 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         #region IExtension<Styles>
 
-        Guid IExtension<Styles>.Key => UNIVERSAL_CELL_TYPE_GUID;
+        public Guid Key => UNIVERSAL_CELL_TYPE_GUID;
 
-        void IExtension<Styles>.Attach(Styles owner)
+        public void Attach(Styles owner)
         {
         }
 
-        void IExtension<Styles>.Detach(Styles owner)
+        public void Detach(Styles owner)
         {
         }
 
-        void IExtension<Styles>.ExportExtensionData(XmlWriter writer, ExportContext context, IExtensibleObject<Styles> extensibleObject, Guid key)
+        public void ExportExtensionData(XmlWriter writer, ExportContext context, IExtensibleObject<Styles> extensibleObject, Guid key)
         {
         }
 
-        void IExtension<Styles>.ImportExtensionData(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, IExtensibleObject<Styles> extensibleObject, Guid key)
+        public void ImportExtensionData(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, IExtensibleObject<Styles> extensibleObject, Guid key)
         {
             reader.Skip();
         }
 
-        bool IExtension<Styles>.IsRequiredExport(ExportContext context, Guid key)
+        public bool IsRequiredExport(ExportContext context, Guid key)
         {
             return false;
         }

@@ -32,6 +32,11 @@ namespace GrapeCity.Wpf.SpreadSheet.FormulaControl
         /// <summary>The second sheet of a 3-D reference, or null.</summary>
         internal object EndSource { get; }
 
+        /// <summary>
+        /// Whether the mouse is over the reference's frame, which then shows its handles.
+        /// </summary>
+        internal bool IsMouseOvering { get; set; }
+
         /// <summary>The range as plain rows and columns; -1 stands for a whole row or column.</summary>
         internal Reference AbsoluteRange => new Reference(Range.Row, Range.Column, Range.Row2, Range.Column2);
     }

@@ -3,16 +3,17 @@ using System;
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
     /// <summary>
-    /// What a viewport shows. Cell and Top are the cell-area kinds (CellTypes masks both); Top is the
-    /// cell viewport that can also show the new data row.
+    /// What a viewport shows. Cell, the sheet's cells, is the default (0). The headers are
+    /// sub-sheets of their own cells; CellTypes masks both header kinds. Top is the cell viewport
+    /// that can also show the new data row.
     /// </summary>
     [Flags]
     internal enum ViewportType
     {
-        Cell = 1,
-        Top = 2,
-        CellTypes = Cell | Top,
-        ColumnHeader = 4,
-        RowHeader = 8,
+        Cell = 0,
+        ColumnHeader = 1,
+        RowHeader = 2,
+        CellTypes = ColumnHeader | RowHeader,
+        Top = 4,
     }
 }
