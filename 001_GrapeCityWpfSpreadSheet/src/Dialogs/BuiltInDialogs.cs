@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Charts;
 using GrapeCity.Wpf.SpreadSheet.Services;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
@@ -52,6 +53,46 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 throw new ArgumentNullException("spread");
             }
             return Create(spread, new TableStyleDialogControl(spread, tableStyle, duplicate));
+        }
+
+        /// <summary>
+        /// The Insert Chart dialog for the selection of the active sheet, starting on
+        /// <paramref name="chartType"/>.
+        /// </summary>
+        public static IDialog InsertChart(BelnoRex spread, ChartType chartType)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            var dialog = new ModelessWindow(spread, new InsertChart(spread, null, chartType));
+            DialogOwner.Assign(dialog, spread);
+            return dialog;
+        }
+
+        /// <summary>
+        /// The Change Chart Type dialog for the workbook's active chart; null when no chart is
+        /// active. With <paramref name="neededRepoly"/> the sheet is laid out again when the
+        /// dialog closes, so the changed chart is drawn anew.
+        /// </summary>
+        public static IDialog ChangeChartType(BelnoRex spread, bool neededRepoly = true)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            IChart chart = spread.Workbook.ActiveChart;
+            if (chart == null)
+            {
+                return null;
+            }
+            var dialog = new ModelessWindow(spread, new InsertChart(spread, chart, chart.ChartType));
+            if (neededRepoly)
+            {
+                dialog.Closed += (s, e) => spread.InvalidateLayout();
+            }
+            DialogOwner.Assign(dialog, spread);
+            return dialog;
         }
 
         /// <summary>
