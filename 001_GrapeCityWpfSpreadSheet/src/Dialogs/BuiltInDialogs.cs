@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Charts;
 using GrapeCity.Wpf.SpreadSheet.Services;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
@@ -121,6 +125,68 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     return null;
             }
             return Create(spread, control);
+        }
+
+        /// <summary>
+        /// The spread's cell context menu: Cut, Copy, Paste, Clear Contents and Format Cells (on the
+        /// tab last used),
+        /// then <paramref name="additionalItems"/> (none when null). After an item changed the
+        /// workbook, <paramref name="afterChange"/> is executed.
+        /// </summary>
+        public static System.Windows.Controls.ContextMenu ContextMenu(BelnoRex spread, IList<Control> additionalItems, ICommand afterChange)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            var rm = UI.ResourceManagers.SpreadContextMenu;
+            var menu = new System.Windows.Controls.ContextMenu();
+            menu.Items.Add(CreateMenuItem(rm.GetString("Cut"), BuiltInCommands.CutSelectedCells, null, spread, afterChange));
+            menu.Items.Add(CreateMenuItem(rm.GetString("Copy"), BuiltInCommands.CopySelectedCells, null, null, null));
+            menu.Items.Add(CreateMenuItem(rm.GetString("Paste"), BuiltInCommands.PasteContentFromClipboard, ManipulationOptions.All, spread, afterChange));
+            menu.Items.Add(new Separator());
+            menu.Items.Add(CreateMenuItem(rm.GetString("ClearContents"), BuiltInCommands.Delete, null, spread, afterChange));
+            menu.Items.Add(new Separator());
+            menu.Items.Add(CreateMenuItem(rm.GetString("FormatCells"), BuiltInCommands.FormatCells, new Tuple<ICommand, object>(afterChange, null), null, null));
+            if (additionalItems != null)
+            {
+                foreach (Control item in additionalItems)
+                {
+                    menu.Items.Add(item);
+                }
+            }
+            // The menu belongs to the spread it is opened on; its items act on that spread.
+            menu.Opened += (s, e) =>
+            {
+                foreach (object item in menu.Items)
+                {
+                    var menuItem = item as MenuItem;
+                    var command = menuItem != null ? menuItem.Tag as SpreadCommand : null;
+                    if (command != null)
+                    {
+                        menuItem.IsEnabled = command.CanExecute(menuItem.CommandParameter, spread);
+                    }
+                }
+            };
+            return menu;
+
+            MenuItem CreateMenuItem(string header, SpreadCommand command, object parameter, BelnoRex changed, ICommand after)
+            {
+                var item = new MenuItem { Header = header, Tag = command, CommandParameter = parameter };
+                item.Click += (s, e) =>
+                {
+                    if (!command.CanExecute(item.CommandParameter, spread))
+                    {
+                        return;
+                    }
+                    command.Execute(item.CommandParameter, spread);
+                    if (changed != null && after != null && after.CanExecute(null))
+                    {
+                        after.Execute(null);
+                    }
+                };
+                return item;
+            }
         }
 
         /// <summary>
