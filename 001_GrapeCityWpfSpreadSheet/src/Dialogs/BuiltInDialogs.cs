@@ -60,6 +60,34 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
+        /// The Create Table dialog for the selection of the active sheet.
+        /// </summary>
+        public static IDialog CreateTable(BelnoRex spread)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new TableRangeControl(spread, null));
+        }
+
+        /// <summary>
+        /// The Resize Table dialog for <paramref name="table"/>.
+        /// </summary>
+        public static IDialog ResizeTable(BelnoRex spread, ITable table)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            if (table == null)
+            {
+                throw new ArgumentNullException("table");
+            }
+            return Create(spread, new TableRangeControl(spread, table));
+        }
+
+        /// <summary>
         /// The Insert Chart dialog for the selection of the active sheet, starting on
         /// <paramref name="chartType"/>.
         /// </summary>
