@@ -128,9 +128,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
-        /// A "format cells that ..." rule dialog for the selection of the active sheet. The
-        /// date-occurring and duplicate-values rules have their own controls; the other rule types
-        /// have none in this library, and null is returned for them.
+        /// A "format cells that ..." rule dialog for the selection of the active sheet: a
+        /// comparison (<paramref name="formatOperator"/>), a text, a date occurring, duplicate
+        /// values, the top or bottom values (<paramref name="topBottom"/>, a percentage with
+        /// <paramref name="isPercent"/>) or the values above or below the average
+        /// (<paramref name="isAbove"/>). Other rule types (data bars, colour scales, icon sets)
+        /// have no such dialog, and null is returned for them. A new rule
+        /// (<paramref name="isNewRule"/>) starts from the rule type given; the rule categories of
+        /// the designer's New Rule menu are not told apart.
         /// </summary>
         public static IDialog ConditionalFormatting(BelnoRex spread, bool isNewRule, FormatConditionType type, FormatConditionOperator formatOperator,
             bool isPercent = false, TopBottom topBottom = TopBottom.Top, bool isAbove = true, int category = 0, int subCategory = 0)
@@ -148,6 +153,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     break;
                 case FormatConditionType.DuplicateValues:
                     control = new DuplicateValuesFormatControl(spread, ranges);
+                    break;
+                case FormatConditionType.CellValue:
+                case FormatConditionType.SpecificText:
+                case FormatConditionType.TopBottom:
+                case FormatConditionType.Averages:
+                    control = new HighlightRuleFormatControl(spread, ranges, type, formatOperator, isPercent, topBottom, isAbove);
                     break;
                 default:
                     return null;

@@ -58,7 +58,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     }
 
     /// <summary>
-    /// A rule on the cells' own values; the date-occurring dialog makes one for a time period.
+    /// A rule on the cells' own values: a comparison with one or two values (CellValue), text
+    /// the cells contain (SpecificText), or a time period their dates fall in (TimePeriod).
     /// </summary>
     internal class CellValueRuleData : ICfRuleData
     {
@@ -77,22 +78,115 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         public StyleFormat Format { get; set; }
 
+        /// <summary>
+        /// The comparison of a CellValue rule.
+        /// </summary>
+        internal FormatConditionOperator Operator { get; set; }
+
+        /// <summary>
+        /// The value (or formula) compared with; for SpecificText, the text looked for.
+        /// </summary>
+        internal string Formula1 { get; set; }
+
+        /// <summary>
+        /// The upper value of a Between comparison.
+        /// </summary>
+        internal string Formula2 { get; set; }
+
         public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
         {
             return new CfRuleCommand(this, worksheet, ranges);
         }
 
-        /// <summary>
-        /// Only time-period rules are made by the dialogs of this library; any other type is
-        /// refused.
-        /// </summary>
         public void AddTo(IRange range)
         {
-            if (Type != FormatConditionType.TimePeriod)
+            IFormatCondition condition;
+            switch (Type)
             {
-                throw new NotSupportedException(Type.ToString());
+                case FormatConditionType.TimePeriod:
+                    condition = range.FormatConditions.AddTimePeriod(dateOperator);
+                    break;
+                case FormatConditionType.CellValue:
+                case FormatConditionType.SpecificText:
+                    condition = range.FormatConditions.Add(Type, Operator, Formula1, Formula2);
+                    break;
+                default:
+                    throw new NotSupportedException(Type.ToString());
             }
-            IFormatCondition condition = range.FormatConditions.AddTimePeriod(dateOperator);
+            condition.Format = Format;
+        }
+    }
+
+    /// <summary>
+    /// A rule on the highest or lowest values: a count, or a percentage of the cells.
+    /// </summary>
+    internal class TopBottomRuleData : ICfRuleData
+    {
+        internal TopBottomRuleData(TopBottom topBottom, int rank, bool percent)
+        {
+            TopBottom = topBottom;
+            Rank = rank;
+            Percent = percent;
+            Format = StyleFormat.Empty;
+        }
+
+        internal TopBottom TopBottom { get; private set; }
+
+        internal int Rank { get; private set; }
+
+        internal bool Percent { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.TopBottom; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            ITop10 condition = range.FormatConditions.AddTop10();
+            condition.TopBottom = TopBottom;
+            condition.Rank = Rank;
+            condition.Percent = Percent;
+            condition.Format = Format;
+        }
+    }
+
+    /// <summary>
+    /// A rule on the values above or below the average of the cells.
+    /// </summary>
+    internal class AverageRuleData : ICfRuleData
+    {
+        internal AverageRuleData(bool above)
+        {
+            Above = above;
+            Format = StyleFormat.Empty;
+        }
+
+        internal bool Above { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.Averages; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            IAboveAverage condition = range.FormatConditions.AddAboveAverage();
+            condition.AboveBelow = Above ? AboveBelow.AboveAverage : AboveBelow.BelowAverage;
             condition.Format = Format;
         }
     }
