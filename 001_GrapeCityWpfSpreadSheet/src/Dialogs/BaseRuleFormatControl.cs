@@ -21,10 +21,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private readonly Reference[] _ranges;
         private BuiltInRuleStylesComboBox _styleCombo;
 
-        protected BaseRuleFormatControl()
-        {
-        }
-
         protected BaseRuleFormatControl(BelnoRex spread, Reference[] ranges)
         {
             _spread = spread;

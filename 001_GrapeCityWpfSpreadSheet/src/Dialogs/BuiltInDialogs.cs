@@ -88,6 +88,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
+        /// The New Name dialog, naming <paramref name="range"/> (or <paramref name="name"/>, when
+        /// given, as the starting name). Its value is true once a name was added.
+        /// </summary>
+        public static IDialog DefinedName(BelnoRex spread, string name, CellReference baseCell, IRange range)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new DefineNameControl(spread, name, baseCell, range));
+        }
+
+        /// <summary>
         /// The Insert Chart dialog for the selection of the active sheet, starting on
         /// <paramref name="chartType"/>.
         /// </summary>
