@@ -252,11 +252,12 @@ namespace GrapeCity.Wpf.SpreadSheet
             (p, s) => Selection(s).NumberFormat = p is string ? (string)p : ((GrapeCity.Spreadsheet.NumberFormat)p).FormatCode);
 
         /// <summary>
-        /// Applies a built-in cell style (a <see cref="BuiltInStyle"/>, such as Percent or Comma).
+        /// Applies a built-in cell style (a <see cref="BuiltInStyle"/>, such as Percent or Comma), by
+        /// the style's name.
         /// </summary>
         public static readonly SpreadCommand ApplyBuiltInCellStyle = new DelegateSpreadCommand("ApplyBuiltInCellStyle",
             (p, s) => p is BuiltInStyle && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).ApplyStyle((BuiltInStyle)p));
+            (p, s) => Selection(s).ApplyStyle(((BuiltInStyle)p).ToString()));
 
         /// <summary>
         /// Opens Format Cells for the selection. The parameter is (command, tab): the tab as a

@@ -17,9 +17,30 @@ namespace GrapeCity.Wpf.SpreadSheet.Commands
             {
                 range.NumberFormat = format.NumberFormatCode;
             }
-            if (!format.Alignment.IsEmpty())
+            Alignment alignment = format.Alignment;
+            if (alignment.IsSet(AlignmentAttributes.HorizontalAlignment))
             {
-                range.ApplyAlignment(format.Alignment);
+                range.HorizontalAlignment = alignment.HAlignment;
+            }
+            if (alignment.IsSet(AlignmentAttributes.VerticalAlignment))
+            {
+                range.VerticalAlignment = alignment.VAlignment;
+            }
+            if (alignment.IsSet(AlignmentAttributes.Indent))
+            {
+                range.IndentLevel = alignment.Indent;
+            }
+            if (alignment.IsSet(AlignmentAttributes.Orientation))
+            {
+                range.Orientation = alignment.TextRotation;
+            }
+            if (alignment.IsSet(AlignmentAttributes.WrapText))
+            {
+                range.WrapText = alignment.WrapText;
+            }
+            if (alignment.IsSet(AlignmentAttributes.ShrinkToFit))
+            {
+                range.ShrinkToFit = alignment.ShrinkToFit;
             }
             if (!format.Font.IsEmpty())
             {

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Controls;
+using GcBorder = GrapeCity.Spreadsheet.Border;
 using GcColor = GrapeCity.Spreadsheet.Color;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
@@ -111,7 +112,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 return;
             }
-            Border border = _info.Border;
+            GcBorder border = _info.Border;
             foreach (KeyValuePair<BordersIndex, ToggleButton> pair in _edges)
             {
                 BorderLine line = border[pair.Key];
@@ -142,7 +143,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 return;
             }
-            Border border = _info.Border;
+            GcBorder border = _info.Border;
             border[index] = on ? CurrentLine : BorderLine.NoLine;
             _info.Border = border;
             _isChanged = true;
@@ -161,7 +162,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 return;
             }
-            Border border = _info.Border;
+            GcBorder border = _info.Border;
             foreach (BordersIndex index in outline ? OutlineEdges : new List<BordersIndex>(_edges.Keys).ToArray())
             {
                 border[index] = outline ? CurrentLine : BorderLine.NoLine;

@@ -9,15 +9,13 @@ using GrapeCity.Wpf.SpreadSheet.Controls;
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
     /// <summary>
-    /// The New Name dialog: a name, where it is known (the workbook or one sheet) and the
-    /// reference or formula it stands for, which starts as the selection. OK adds the name; the
-    /// dialog's value is then true.
+    /// The New Name dialog: a workbook name and the reference or formula it stands for, which
+    /// starts as the selection. OK adds the name; the dialog's value is then true.
     /// </summary>
     internal class DefineNameControl : UserControl, IDialogControl
     {
         private readonly BelnoRex _spread;
         private readonly TextBox _name;
-        private readonly ComboBox _scope;
         private readonly FormulaSelection _refersTo;
 
         private static ResourceManager Resources
@@ -29,13 +27,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         {
             _spread = spread;
             _name = new TextBox { Text = name ?? string.Empty, MinWidth = 240 };
-            _scope = new ComboBox();
-            _scope.Items.Add(new ComboBoxItem { Content = Resources.GetString("Scope.Workbook") });
-            foreach (IWorksheet sheet in spread.Workbook.Worksheets)
-            {
-                _scope.Items.Add(new ComboBoxItem { Content = sheet.Name, Tag = sheet });
-            }
-            _scope.SelectedIndex = 0;
             // Without a base cell the reference is absolute; with one it is written relative, as
             // a name made while editing a formula is.
             bool absolute = baseCell.Equals(CellReference.Empty);
@@ -46,8 +37,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             grid.ColumnDefinitions.Add(new ColumnDefinition());
             AddRow(grid, 0, "lblName.Text", _name);
-            AddRow(grid, 1, "lblScope.Text", _scope);
-            AddRow(grid, 2, "lblRefersTo.Text", _refersTo);
+            AddRow(grid, 1, "lblRefersTo.Text", _refersTo);
             Content = grid;
         }
 
@@ -68,19 +58,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         public object Value { get; set; }
 
         /// <summary>
-        /// The names of the chosen scope: the workbook's, or the chosen sheet's.
-        /// </summary>
-        private INames ScopeNames
-        {
-            get
-            {
-                var sheet = ((ComboBoxItem)_scope.SelectedItem).Tag as IWorksheet;
-                return sheet != null ? sheet.Names : _spread.Workbook.Names;
-            }
-        }
-
-        /// <summary>
-        /// A name must be given and not yet be used in its scope, and it must refer to something.
+        /// A name must be given and not yet be used in the workbook, and it must refer to something.
         /// </summary>
         public bool ValidateValue()
         {
@@ -90,7 +68,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 error = Resources.GetString("EmptyName");
             }
-            else if (ScopeNames[_name.Text.Trim()] != null)
+            else if (_spread.Workbook.Names[_name.Text.Trim()] != null)
             {
                 error = Resources.GetString("DuplicateName");
             }
@@ -112,7 +90,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         {
             try
             {
-                ScopeNames.Add(_name.Text.Trim(), _refersTo.Text.Trim());
+                _spread.Workbook.Names.Add(_name.Text.Trim(), _refersTo.Text.Trim());
             }
             catch (Exception ex)
             {

@@ -45,7 +45,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     if (type == FormatConditionType.CellValue && formatOperator == FormatConditionOperator.Between)
                     {
                         _value2 = new FormulaSelection { MinWidth = 140 };
-                        inputs.Children.Add(new TextBlock { Text = rm.GetString("HighlightRule_And"), Margin = new Thickness(6, 0, 6, 0), VerticalAlignment = VerticalAlignment.Center });
+                        inputs.Children.Add(new TextBlock { Text = rm.GetString("HighlightRule_And"), Margin = new Thickness(6, 0, 6, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center });
                         inputs.Children.Add(_value2);
                     }
                     break;
@@ -54,7 +54,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     inputs.Children.Add(_rank);
                     if (isPercent)
                     {
-                        inputs.Children.Add(new TextBlock { Text = "%", Margin = new Thickness(4, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
+                        inputs.Children.Add(new TextBlock { Text = "%", Margin = new Thickness(4, 0, 0, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center });
                     }
                     break;
                 case FormatConditionType.Averages:
@@ -63,7 +63,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     throw new NotSupportedException(type.ToString());
             }
             _styles = new BuiltInRuleStylesComboBox { MinWidth = 200, Margin = new Thickness(6, 0, 0, 0) };
-            inputs.Children.Add(new TextBlock { Text = rm.GetString("CellValueRuleFormatControl_With"), Margin = new Thickness(6, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
+            inputs.Children.Add(new TextBlock { Text = rm.GetString("CellValueRuleFormatControl_With"), Margin = new Thickness(6, 0, 0, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center });
             inputs.Children.Add(_styles);
 
             var root = new StackPanel { Margin = new Thickness(4) };

@@ -197,13 +197,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
                     if (rowHeight > 0 && columnWidth > 0)
                     {
                         string text = sheet.Cells[page.Row + r, page.Column + c].Text;
-                        var cell = new Border
+                        var cell = new System.Windows.Controls.Border
                         {
                             Width = columnWidth,
                             Height = rowHeight,
                             BorderBrush = gridlines ? pen.Brush : null,
                             BorderThickness = gridlines ? new Thickness(0.5) : new Thickness(0),
-                            Child = new TextBlock { Text = text, Margin = new Thickness(2, 0, 2, 0), VerticalAlignment = VerticalAlignment.Bottom, TextTrimming = TextTrimming.None, ClipToBounds = true },
+                            Child = new TextBlock { Text = text, Margin = new Thickness(2, 0, 2, 0), VerticalAlignment = System.Windows.VerticalAlignment.Bottom, TextTrimming = TextTrimming.None, ClipToBounds = true },
                             ClipToBounds = true,
                         };
                         Canvas.SetLeft(cell, x);
