@@ -101,6 +101,20 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
+        /// The Page Setup dialog for the active sheet, opened on <paramref name="activeTab"/>;
+        /// <paramref name="includePrintButtons"/> adds a Print button that applies the settings
+        /// and prints. Its value is true once the settings were applied.
+        /// </summary>
+        public static IDialog PageSetup(BelnoRex spread, PageSetupTab activeTab, bool includePrintButtons = false)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new PageSetupControl(spread, activeTab, includePrintButtons));
+        }
+
+        /// <summary>
         /// The Insert Chart dialog for the selection of the active sheet, starting on
         /// <paramref name="chartType"/>.
         /// </summary>

@@ -1,0 +1,234 @@
+using System;
+using System.Resources;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Printing;
+using GrapeCity.Wpf.SpreadSheet.Controls;
+
+namespace GrapeCity.Wpf.SpreadSheet.Dialogs
+{
+    /// <summary>
+    /// The tabs of the Page Setup dialog, in their order.
+    /// </summary>
+    public enum PageSetupTab
+    {
+        Page,
+        Margins,
+        HeaderFooter,
+        Sheet,
+    }
+
+    /// <summary>
+    /// The Page Setup dialog for the active sheet: orientation and scaling, the margins, the
+    /// header and footer distances, and what of the sheet is printed. OK writes them to the
+    /// sheet's page setup; the dialog's value is then true.
+    /// </summary>
+    internal class PageSetupControl : UserControl, IDialogControl
+    {
+        private readonly BelnoRex _spread;
+        private readonly Worksheet _sheet;
+        private readonly bool _includePrintButtons;
+        private readonly TabControl _tabs = new TabControl();
+        private readonly RadioButton _portrait;
+        private readonly RadioButton _landscape;
+        private readonly RadioButton _adjustTo;
+        private readonly RadioButton _fitTo;
+        private readonly Spinner _zoom;
+        private readonly Spinner _pagesWide;
+        private readonly Spinner _pagesTall;
+        private readonly Spinner _top, _bottom, _left, _right, _header, _footer;
+        private readonly TextBox _printArea;
+        private readonly CheckBox _gridlines, _headings, _blackAndWhite, _draft;
+        private readonly ComboBox _errors;
+
+        private static ResourceManager Resources
+        {
+            get { return UI.ResourceManagers.PageSetup; }
+        }
+
+        internal PageSetupControl(BelnoRex spread, PageSetupTab activeTab, bool includePrintButtons)
+        {
+            _spread = spread;
+            _sheet = spread.ActiveSheet;
+            _includePrintButtons = includePrintButtons;
+            IPageSetup setup = _sheet.PageSetup;
+
+            _portrait = new RadioButton { Content = Resources.GetString("Portrait"), GroupName = "Orientation", IsChecked = setup.Orientation != PageOrientation.Landscape };
+            _landscape = new RadioButton { Content = Resources.GetString("Landscape"), GroupName = "Orientation", IsChecked = setup.Orientation == PageOrientation.Landscape, Margin = new Thickness(12, 0, 0, 0) };
+            _adjustTo = new RadioButton { Content = Resources.GetString("AdjustTo"), GroupName = "Scaling", IsChecked = !setup.FitToPages };
+            _fitTo = new RadioButton { Content = Resources.GetString("FitTo"), GroupName = "Scaling", IsChecked = setup.FitToPages };
+            _zoom = new Spinner { Minimum = 10, Maximum = 400, Value = setup.Zoom, Width = 70 };
+            _pagesWide = new Spinner { Minimum = 1, Maximum = 32767, Value = Math.Max(1, setup.FitToPagesWide), Width = 70 };
+            _pagesTall = new Spinner { Minimum = 1, Maximum = 32767, Value = Math.Max(1, setup.FitToPagesTall), Width = 70 };
+            _top = Inches(setup.TopMargin);
+            _bottom = Inches(setup.BottomMargin);
+            _left = Inches(setup.LeftMargin);
+            _right = Inches(setup.RightMargin);
+            _header = Inches(setup.HeaderMargin);
+            _footer = Inches(setup.FooterMargin);
+            _printArea = new TextBox { Text = setup.PrintArea ?? string.Empty, MinWidth = 200 };
+            _gridlines = new CheckBox { Content = Resources.GetString("Gridlines"), IsChecked = setup.PrintGridlines };
+            _headings = new CheckBox { Content = Resources.GetString("Headings"), IsChecked = setup.PrintHeadings };
+            _blackAndWhite = new CheckBox { Content = Resources.GetString("BlackAndWhite"), IsChecked = setup.BlackAndWhite };
+            _draft = new CheckBox { Content = Resources.GetString("Draft"), IsChecked = setup.Draft };
+            _errors = new ComboBox { MinWidth = 120 };
+            foreach (PrintErrors value in Enum.GetValues(typeof(PrintErrors)))
+            {
+                _errors.Items.Add(new ComboBoxItem { Content = Resources.GetString("Errors." + value) ?? value.ToString(), Tag = value, IsSelected = value == setup.PrintErrors });
+            }
+
+            _tabs.Items.Add(Tab("Tab.Page", Stack(
+                Row(Resources.GetString("Orientation"), _portrait, _landscape),
+                Row(Resources.GetString("Scaling")),
+                Row(null, _adjustTo, _zoom, new TextBlock { Text = "%", Margin = new Thickness(4, 0, 0, 0) }),
+                Row(null, _fitTo, _pagesWide, Text("PagesWideBy"), _pagesTall, Text("PagesTall")))));
+            _tabs.Items.Add(Tab("Tab.Margins", Stack(
+                Row(Resources.GetString("Top"), _top), Row(Resources.GetString("Bottom"), _bottom),
+                Row(Resources.GetString("Left"), _left), Row(Resources.GetString("Right"), _right),
+                Row(Resources.GetString("InchesNote")))));
+            _tabs.Items.Add(Tab("Tab.HeaderFooter", Stack(
+                Row(Resources.GetString("Header"), _header), Row(Resources.GetString("Footer"), _footer),
+                Row(Resources.GetString("InchesNote")))));
+            _tabs.Items.Add(Tab("Tab.Sheet", Stack(
+                Row(Resources.GetString("PrintArea"), _printArea),
+                Row(null, _gridlines), Row(null, _headings), Row(null, _blackAndWhite), Row(null, _draft),
+                Row(Resources.GetString("CellErrorsAs"), _errors))));
+            _tabs.SelectedIndex = (int)activeTab;
+
+            var root = new DockPanel();
+            if (includePrintButtons)
+            {
+                var print = new Button { Content = Resources.GetString("Print"), Padding = new Thickness(8, 2, 8, 2), Margin = new Thickness(0, 6, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Right };
+                print.Click += Print_Click;
+                DockPanel.SetDock(print, Dock.Bottom);
+                root.Children.Add(print);
+            }
+            root.Children.Add(_tabs);
+            Content = root;
+        }
+
+        private static Spinner Inches(double value)
+        {
+            return new Spinner { Minimum = 0, Maximum = 20, Increment = 0.25, Value = value, Width = 70 };
+        }
+
+        private static TextBlock Text(string key)
+        {
+            return new TextBlock { Text = Resources.GetString(key), Margin = new Thickness(4, 0, 4, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center };
+        }
+
+        private static TabItem Tab(string key, UIElement content)
+        {
+            return new TabItem { Header = Resources.GetString(key), Content = content };
+        }
+
+        private static StackPanel Stack(params UIElement[] rows)
+        {
+            var panel = new StackPanel { Margin = new Thickness(8) };
+            foreach (UIElement row in rows)
+            {
+                panel.Children.Add(row);
+            }
+            return panel;
+        }
+
+        private static StackPanel Row(string label, params UIElement[] items)
+        {
+            var row = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 3, 0, 3) };
+            if (label != null)
+            {
+                row.Children.Add(new TextBlock { Text = label, MinWidth = 110, VerticalAlignment = System.Windows.VerticalAlignment.Center });
+            }
+            foreach (UIElement item in items)
+            {
+                var element = item as FrameworkElement;
+                if (element != null)
+                {
+                    element.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                }
+                row.Children.Add(item);
+            }
+            return row;
+        }
+
+        public ICommand Command { get; set; }
+
+        public object Value { get; set; }
+
+        /// <summary>
+        /// Margins must leave room on the page: top and bottom, and left and right, together
+        /// under the width of a Letter page's shorter side (8.5 inches).
+        /// </summary>
+        public bool ValidateValue()
+        {
+            if ((_top.Value ?? 0) + (_bottom.Value ?? 0) >= 8.5 || (_left.Value ?? 0) + (_right.Value ?? 0) >= 8.5)
+            {
+                MessageBox.Show(Resources.GetString("MarginsTooLarge"), UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                _tabs.SelectedIndex = (int)PageSetupTab.Margins;
+                return false;
+            }
+            return true;
+        }
+
+        public bool Execute()
+        {
+            IPageSetup setup = _sheet.PageSetup;
+            setup.Orientation = _landscape.IsChecked == true ? PageOrientation.Landscape : PageOrientation.Portrait;
+            setup.FitToPages = _fitTo.IsChecked == true;
+            setup.Zoom = (int)(_zoom.Value ?? 100);
+            setup.FitToPagesWide = (int)(_pagesWide.Value ?? 1);
+            setup.FitToPagesTall = (int)(_pagesTall.Value ?? 1);
+            setup.TopMargin = _top.Value ?? setup.TopMargin;
+            setup.BottomMargin = _bottom.Value ?? setup.BottomMargin;
+            setup.LeftMargin = _left.Value ?? setup.LeftMargin;
+            setup.RightMargin = _right.Value ?? setup.RightMargin;
+            setup.HeaderMargin = _header.Value ?? setup.HeaderMargin;
+            setup.FooterMargin = _footer.Value ?? setup.FooterMargin;
+            setup.PrintArea = string.IsNullOrWhiteSpace(_printArea.Text) ? null : _printArea.Text.Trim();
+            setup.PrintGridlines = _gridlines.IsChecked == true;
+            setup.PrintHeadings = _headings.IsChecked == true;
+            setup.BlackAndWhite = _blackAndWhite.IsChecked == true;
+            setup.Draft = _draft.IsChecked == true;
+            var error = _errors.SelectedItem as ComboBoxItem;
+            if (error != null)
+            {
+                setup.PrintErrors = (PrintErrors)error.Tag;
+            }
+            Value = true;
+            return true;
+        }
+
+        /// <summary>
+        /// Accepts the dialog as OK does (applying the settings) and then prints the sheet,
+        /// asking for the printer. Nothing is printed when the settings are refused.
+        /// </summary>
+        private void Print_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = Window.GetWindow(this) as DesignerDialogBase;
+            if (dialog == null)
+            {
+                return;
+            }
+            dialog.buttonOk_Click(sender, e);
+            if (true.Equals(dialog.Value))
+            {
+                _spread.Print(-1, null, true);
+            }
+        }
+
+        void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)
+        {
+            dialog.Title = Resources.GetString("Title");
+        }
+
+        void IDialogControl.OnClosing()
+        {
+        }
+
+        public void OnShown()
+        {
+        }
+    }
+}
