@@ -115,6 +115,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
+        /// The Name Manager for the spread's workbook. Its value is true when names were added or
+        /// deleted.
+        /// </summary>
+        public static IDialog NameManager(BelnoRex spread)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new NameManagerControl(spread));
+        }
+
+        /// <summary>
         /// The Insert Chart dialog for the selection of the active sheet, starting on
         /// <paramref name="chartType"/>.
         /// </summary>

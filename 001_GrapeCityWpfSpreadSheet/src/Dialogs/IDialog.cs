@@ -8,8 +8,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     public interface IDialog
     {
         /// <summary>
-        /// The value the dialog produced when it was accepted; null while it is open or after it
-        /// was cancelled.
+        /// The value the dialog produced: when accepted, its result; when closed otherwise, what
+        /// it changed on the way (null when nothing). Null while it is open.
         /// </summary>
         object Value { get; }
 
