@@ -140,11 +140,16 @@ namespace GrapeCity.Wpf.SpreadSheet
         #region Sort and filter
 
         /// <summary>
-        /// Sorts the selection by its first column in the <see cref="SortOrder"/> given.
+        /// Sorts the selection by the active cell's column in the <see cref="SortOrder"/> given.
         /// </summary>
         public static readonly SpreadCommand SortSelection = new DelegateSpreadCommand("SortSelection",
             (p, s) => p is SortOrder && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).Sort((SortOrder)p));
+            (p, s) =>
+            {
+                int row, column;
+                s.ActiveSheet.View.GetActiveCell(out row, out column);
+                Selection(s).Sort(new[] { new SortField(Math.Max(column, 0), (SortOrder)p) }, false, false);
+            });
 
         /// <summary>
         /// Whether the selection can take an auto filter (sort and filter need one area).

@@ -128,6 +128,26 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
+        /// The Sort dialog for the selection of the named sheet (the active one when it is the
+        /// active sheet's name); null when no sheet has that name.
+        /// </summary>
+        public static IDialog Sort(BelnoRex spread, string sheetName, bool hasHeaders, bool caseSensitive)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            IWorksheet sheet = spread.Workbook.Worksheets[sheetName];
+            if (sheet == null)
+            {
+                return null;
+            }
+            Reference selection = sheet == spread.ActiveSheet ? SelectedRanges(spread)[0] : ((WorksheetView)sheet.View).GetSelection(0);
+            IRange range = sheet.Range(selection.Row, selection.Column, selection.Row2, selection.Column2);
+            return Create(spread, new SortControl(range, hasHeaders, caseSensitive));
+        }
+
+        /// <summary>
         /// The Insert Chart dialog for the selection of the active sheet, starting on
         /// <paramref name="chartType"/>.
         /// </summary>
