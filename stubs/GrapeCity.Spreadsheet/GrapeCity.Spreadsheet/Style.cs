@@ -2,7 +2,7 @@
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>A named style: a format and which of its parts it carries.</summary>
-    public partial class Style : IStyle
+    internal sealed partial class Style : IStyle
     {
         private readonly Styles _styles;
 
@@ -18,6 +18,14 @@ namespace GrapeCity.Spreadsheet
         public string Name { get; }
 
         public bool BuiltIn { get; }
+
+        /// <summary>Kept out of style galleries.</summary>
+        public bool Hidden { get; set; }
+
+        internal void SetFormat(StyleFormat format)
+        {
+            Format = format;
+        }
 
         /// <summary>The format the style gives, limited to the parts it includes.</summary>
         public StyleFormat Format { get; private set; }

@@ -103,9 +103,52 @@ namespace GrapeCity.Spreadsheet
             get { return new CellRange(this, 0, 0, RowCount - 1, ColumnCount - 1); }
         }
 
+        /// <summary>All rows; index it by row.</summary>
+        public IRange Rows
+        {
+            get { return Cells.Rows; }
+        }
+
+        /// <summary>All columns; index it by column.</summary>
+        public IRange Columns
+        {
+            get { return Cells.Columns; }
+        }
+
+        /// <summary>The block from the first to the last cell holding anything, or A1 on an empty sheet.</summary>
+        public IRange UsedRange
+        {
+            get
+            {
+                var used = Xl.RangeUsed();
+                if (used == null)
+                {
+                    return Range(0, 0, 0, 0);
+                }
+                var address = used.RangeAddress;
+                return Range(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
+            }
+        }
+
         public IRange Range(string reference)
         {
             return Cells[reference];
+        }
+
+        /// <summary>A range of several blocks (-1 bounds: whole rows or columns).</summary>
+        public IRange Range(Reference[] references)
+        {
+            if (references == null || references.Length == 0)
+            {
+                throw new ArgumentException("No block was given.", nameof(references));
+            }
+            return new CellRange(this, references);
+        }
+
+        /// <summary>The block (-1 bounds: whole rows or columns).</summary>
+        public IRange Range(Reference reference)
+        {
+            return Range(new[] { reference });
         }
 
         public IRange Range(int row, int column, int row2, int column2)
@@ -424,7 +467,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     var source = Xl.Cell(fromRow + r + 1, fromColumn + c + 1);
                     var target = destination.Xl.Cell(toRow + r + 1, toColumn + c + 1);
-                    if ((options & ManipulationOptions.Values) != 0)
+                    if ((options & (ManipulationOptions.Value | ManipulationOptions.Formulas)) != 0)
                     {
                         if (source.HasFormula && (options & ManipulationOptions.Formulas) != 0)
                         {
@@ -435,13 +478,108 @@ namespace GrapeCity.Spreadsheet
                             target.Value = source.Value;
                         }
                     }
-                    if ((options & ManipulationOptions.Formats) != 0)
+                    if ((options & ManipulationOptions.Formatting) != 0)
                     {
                         target.Style = source.Style;
+                    }
+                    else if ((options & ManipulationOptions.NumberFormat) != 0)
+                    {
+                        target.Style.NumberFormat.Format = XlStyles.GetFormatCode(source.Style.NumberFormat);
+                    }
+                    if ((options & ManipulationOptions.CellType) != 0)
+                    {
+                        var cellType = GetCellType(fromRow + r, fromColumn + c);
+                        if (cellType != null)
+                        {
+                            destination.SetCellType(new Reference(toRow + r, toColumn + c, toRow + r, toColumn + c), cellType);
+                        }
                     }
                 }
             }
             destination.Workbook?.OnCellsChanged();
+        }
+
+        /// <summary>Recalculates the formulas (ClosedXML recalculates the whole workbook).</summary>
+        public void Calculate()
+        {
+            if (_workbook != null)
+            {
+                _workbook.Calculate();
+            }
+            else
+            {
+                Xl.Workbook.RecalculateAllFormulas();
+            }
+        }
+
+        /// <summary>Inserts empty rows before row, moving the rows below (and their formulas' references) down.</summary>
+        public void InsertRows(int row, int count)
+        {
+            if (Xl.IsProtected && !Xl.Protection.AllowedElements.HasFlag(XLSheetProtectionElements.InsertRows))
+            {
+                throw new InvalidOperationException("Rows cannot be inserted on the protected sheet '" + _name + "'.");
+            }
+            if (row < 0 || count <= 0)
+            {
+                return;
+            }
+            if (row == 0)
+            {
+                Xl.Row(1).InsertRowsAbove(count);
+            }
+            else
+            {
+                Xl.Row(row).InsertRowsBelow(count);
+            }
+            _workbook?.OnCellsChanged();
+        }
+
+        /// <summary>True when an array formula covers any cell of the block.</summary>
+        public bool ContainsArrayFormula(Reference reference)
+        {
+            var range = Xl.Range(Math.Max(0, reference.Row) + 1, Math.Max(0, reference.Column) + 1,
+                (reference.Row2 < 0 ? RowCount - 1 : reference.Row2) + 1, (reference.Column2 < 0 ? ColumnCount - 1 : reference.Column2) + 1);
+            return range.CellsUsed(c => c.HasArrayFormula).Any();
+        }
+
+        /// <summary>The format of a cell (with its cell type when includeCellType).</summary>
+        public StyleFormat GetStyleFormat(int row, int column, bool includeCellType)
+        {
+            var format = XlStyles.ToStyleFormat(Xl.Cell(row + 1, column + 1).Style);
+            format.StyleName = GetStyleName(row, column);
+            if (includeCellType)
+            {
+                format.NumberFormat = new NumberFormat(format.NumberFormat.FormatCode) { CellType = GetCellType(row, column) };
+            }
+            return format;
+        }
+
+        /// <summary>
+        /// Copies worksheets (cells, formats, merges, sizes) into a workbook, inserting them from
+        /// position index on; a name already there gets " (2)", " (3)", ... added.
+        /// </summary>
+        public static void Copy(int index, Workbook target, Worksheet[] worksheets)
+        {
+            target.CheckStructureEditable();
+            for (int i = 0; i < worksheets.Length; i++)
+            {
+                var source = worksheets[i];
+                var name = source.Name;
+                for (int n = 2; target.Worksheets[name] != null; n++)
+                {
+                    name = source.Name + " (" + n + ")";
+                }
+                var copy = target.Worksheets.Attach(source.Xl.CopyTo(target.Xl, name));
+                target.Worksheets.Move(copy, Math.Min(index + i, target.Worksheets.Count - 1));
+                copy.RowCount = source.RowCount;
+                copy.ColumnCount = source.ColumnCount;
+            }
+        }
+
+        /// <summary>Makes the sheet the active one.</summary>
+        public void Select()
+        {
+            Activate();
         }
 
         /// <summary>Removes the sheet from its workbook.</summary>
@@ -450,6 +588,21 @@ namespace GrapeCity.Spreadsheet
             _workbook?.Worksheets.Remove(this);
         }
         #endregion
+
+        private AutoFilter _autoFilter;
+
+        /// <summary>The sheet's filter, or null when it has none.</summary>
+        public AutoFilter AutoFilter
+        {
+            get
+            {
+                if (!Xl.AutoFilter.IsEnabled)
+                {
+                    return null;
+                }
+                return _autoFilter ?? (_autoFilter = new AutoFilter(this));
+            }
+        }
 
         private Outline _outline;
 
@@ -505,6 +658,19 @@ namespace GrapeCity.Spreadsheet
                 }
             }
             return "Normal";
+        }
+
+        /// <summary>Gives the cells that use a named style its (changed) format again.</summary>
+        internal void ReapplyStyle(Style style)
+        {
+            foreach (var entry in _styleNames)
+            {
+                if (entry.Name == style.Name)
+                {
+                    var r = entry.Range;
+                    XlStyles.Apply(style.Format, Xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1).Style);
+                }
+            }
         }
 
         internal void SetStyleName(Reference range, string name)
