@@ -140,11 +140,16 @@ namespace GrapeCity.Wpf.SpreadSheet
         #region Sort and filter
 
         /// <summary>
-        /// Sorts the selection by its first column in the <see cref="SortOrder"/> given.
+        /// Sorts the selection by the active cell's column in the <see cref="SortOrder"/> given.
         /// </summary>
         public static readonly SpreadCommand SortSelection = new DelegateSpreadCommand("SortSelection",
             (p, s) => p is SortOrder && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).Sort((SortOrder)p));
+            (p, s) =>
+            {
+                int row, column;
+                s.ActiveSheet.View.GetActiveCell(out row, out column);
+                Selection(s).Sort(new[] { new SortField(Math.Max(column, 0), (SortOrder)p) }, false, false);
+            });
 
         /// <summary>
         /// Whether the selection can take an auto filter (sort and filter need one area).
@@ -252,11 +257,12 @@ namespace GrapeCity.Wpf.SpreadSheet
             (p, s) => Selection(s).NumberFormat = p is string ? (string)p : ((GrapeCity.Spreadsheet.NumberFormat)p).FormatCode);
 
         /// <summary>
-        /// Applies a built-in cell style (a <see cref="BuiltInStyle"/>, such as Percent or Comma).
+        /// Applies a built-in cell style (a <see cref="BuiltInStyle"/>, such as Percent or Comma), by
+        /// the style's name.
         /// </summary>
         public static readonly SpreadCommand ApplyBuiltInCellStyle = new DelegateSpreadCommand("ApplyBuiltInCellStyle",
             (p, s) => p is BuiltInStyle && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).ApplyStyle((BuiltInStyle)p));
+            (p, s) => Selection(s).ApplyStyle(((BuiltInStyle)p).ToString()));
 
         /// <summary>
         /// Opens Format Cells for the selection. The parameter is (command, tab): the tab as a
