@@ -177,11 +177,11 @@ internal abstract class Calendar2
 
     /// <summary>
     /// Largest year that can be shown for the era of the date; the Gregorian bound outside
-    /// named eras.
+    /// named eras or without a date.
     /// </summary>
-    public int GetMaxYear(DateTime time)
+    public int GetMaxYear(DateTime? time)
     {
-        EraInfo eraInfo = GetEraInfo(time);
+        EraInfo eraInfo = time.HasValue ? GetEraInfo(time.Value) : null;
         if (eraInfo == null || eraInfo.EraId == 0)
         {
             return MaxSupportedDateTime.Year;
@@ -189,9 +189,9 @@ internal abstract class Calendar2
         return GetYearsInEra(eraInfo.EraId);
     }
 
-    public int GetMinYear(DateTime time)
+    public int GetMinYear(DateTime? time)
     {
-        EraInfo eraInfo = GetEraInfo(time);
+        EraInfo eraInfo = time.HasValue ? GetEraInfo(time.Value) : null;
         if (eraInfo == null || eraInfo.EraId == 0)
         {
             return MinSupportedDateTime.Year;

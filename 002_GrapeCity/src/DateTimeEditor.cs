@@ -267,11 +267,11 @@ internal class DateTimeEditor : ISnapable
         get
         {
             var allFocable = true;
-            foreach (var field in Fields.Values)
+            foreach (var @field in Fields.Values)
             {
-                if (!field.IsHidden)
+                if (!@field.IsHidden)
                 {
-                    var hour12Field = field as Hour12Editor;
+                    var hour12Field = @field as Hour12Editor;
                     // For a 12-hour field where 0 shows as 12, and for a 24-hour clock field, the
                     // top reached by spinning is MaxValue - 1, not MaxValue.
                     if (hour12Field != null && hour12Field.ValidationMode != ValidateMode.Disable && hour12Field.HourMode == Hour12Mode.Hour0As12)
@@ -285,7 +285,7 @@ internal class DateTimeEditor : ISnapable
                         break;
                     }
 
-                    var hour24Field = field as Hour24Editor;
+                    var hour24Field = @field as Hour24Editor;
                     if (hour24Field != null && hour24Field.ValidationMode != ValidateMode.Disable && hour24Field.Use24HourClock)
                     {
                         if (hour24Field.Value == hour24Field.MaxValue - 1)
@@ -297,7 +297,7 @@ internal class DateTimeEditor : ISnapable
                         break;
                     }
 
-                    var yearField = field as TwoDigitYearEditor;
+                    var yearField = @field as TwoDigitYearEditor;
                     if (yearField != null && yearField.ValidationMode != ValidateMode.Disable && yearField.DigitType == YearDigitType.TwoDigitYear)
                     {
                         // A two-digit year tops out at the last two digits of TwoDigitYearMax,
@@ -311,7 +311,7 @@ internal class DateTimeEditor : ISnapable
                         break;
                     }
 
-                    if (field.Value != field.MaxValue)
+                    if (@field.Value != @field.MaxValue)
                     {
                         allFocable = false;
                         break;
@@ -331,11 +331,11 @@ internal class DateTimeEditor : ISnapable
         get
         {
             var allFocable = true;
-            foreach (var field in Fields.Values)
+            foreach (var @field in Fields.Values)
             {
-                if (!field.IsHidden)
+                if (!@field.IsHidden)
                 {
-                    var hour12Field = field as Hour12Editor;
+                    var hour12Field = @field as Hour12Editor;
                     if (hour12Field != null && hour12Field.ValidationMode != ValidateMode.Disable && hour12Field.HourMode == Hour12Mode.Hour0As12)
                     {
                         // For the 0-as-12 and 24-hour fields the lowest spin position is MaxValue
@@ -349,7 +349,7 @@ internal class DateTimeEditor : ISnapable
                         break;
                     }
 
-                    var hour24Field = field as Hour24Editor;
+                    var hour24Field = @field as Hour24Editor;
                     if (hour24Field != null && hour24Field.ValidationMode != ValidateMode.Disable && hour24Field.Use24HourClock)
                     {
                         if (hour24Field.Value == hour24Field.MaxValue)
@@ -361,7 +361,7 @@ internal class DateTimeEditor : ISnapable
                         break;
                     }
 
-                    var yearField = field as TwoDigitYearEditor;
+                    var yearField = @field as TwoDigitYearEditor;
                     if (yearField != null && yearField.ValidationMode != ValidateMode.Disable && yearField.DigitType == YearDigitType.TwoDigitYear)
                     {
                         // The lowest two-digit year follows TwoDigitYearMax, e.g. 2029 gives (2029
@@ -375,7 +375,7 @@ internal class DateTimeEditor : ISnapable
                         break;
                     }
 
-                    if (field.Value != field.MinValue)
+                    if (@field.Value != @field.MinValue)
                     {
                         allFocable = false;
                         break;
@@ -396,11 +396,11 @@ internal class DateTimeEditor : ISnapable
         get
         {
             var allFocable = true;
-            foreach (var field in Fields.Values)
+            foreach (var @field in Fields.Values)
             {
-                if (!field.IsHidden)
+                if (!@field.IsHidden)
                 {
-                    if (field.Value != DateTimeEntity.UnsetValue)
+                    if (@field.Value != DateTimeEntity.UnsetValue)
                     {
                         allFocable = false;
                         break;
@@ -420,11 +420,11 @@ internal class DateTimeEditor : ISnapable
         get
         {
             var allFocable = true;
-            foreach (var field in Fields.Values)
+            foreach (var @field in Fields.Values)
             {
-                if (!field.IsHidden)
+                if (!@field.IsHidden)
                 {
-                    if (field.Value == DateTimeEntity.UnsetValue || field.Value == DateTimeEntity.InvalidValue)
+                    if (@field.Value == DateTimeEntity.UnsetValue || @field.Value == DateTimeEntity.InvalidValue)
                     {
                         allFocable = false;
                         break;
@@ -704,7 +704,7 @@ internal class DateTimeEditor : ISnapable
     #endregion
 
     #region ISnapable
-    object ISnapable.CreateSnapshot()
+    object ISnapable.SaveState()
     {
         return new Snapshot(this);
     }
@@ -713,7 +713,7 @@ internal class DateTimeEditor : ISnapable
     /// Anything other than a Snapshot is ignored; fields are restored before the model state so the
     /// model state is applied last.
     /// </summary>
-    void ISnapable.RestoreSnapshot(object state)
+    void ISnapable.RestoreState(object state)
     {
         var snapshot = state as Snapshot;
         if (snapshot != null)
@@ -727,7 +727,7 @@ internal class DateTimeEditor : ISnapable
             {
                 // Fields are restored by instance, so fields added since the snapshot keep their
                 // state and removed ones are still restored.
-                field.Key.RestoreSnapshot(field.Value);
+                field.Key.RestoreState(field.Value);
             }
 
             InnerModel.RestoreState(snapshot.InnerState);
@@ -754,7 +754,7 @@ internal class DateTimeEditor : ISnapable
         {
             foreach (var item in beingTaken.Fields.Values)
             {
-                FieldStates.Add(item, item.CreateSnapshot());
+                FieldStates.Add(item, item.SaveState());
             }
 
             InnerState = beingTaken.InnerModel.SaveState();

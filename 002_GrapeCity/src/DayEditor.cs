@@ -1,3 +1,4 @@
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 using System;
 using System.ComponentModel;
 

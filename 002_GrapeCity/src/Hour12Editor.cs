@@ -314,14 +314,14 @@ internal class Hour12Editor : DateEntityBase
         }
     }
 
-    public override object CreateSnapshot()
+    public override object SaveState()
     {
         return new Hour12State(this);
     }
 
-    public override void RestoreSnapshot(object snapshot)
+    public override void RestoreState(object snapshot)
     {
-        base.RestoreSnapshot(snapshot);
+        base.RestoreState(snapshot);
         if (snapshot is Hour12State state)
         {
             _hourMode = state.HourMode;

@@ -1,3 +1,4 @@
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 using System.ComponentModel;
 
 
@@ -59,14 +60,14 @@ internal class Hour24Editor : DateEntityBase
         }
     }
 
-    public override object CreateSnapshot()
+    public override object SaveState()
     {
         return new Hour24State(this);
     }
 
-    public override void RestoreSnapshot(object snapshot)
+    public override void RestoreState(object snapshot)
     {
-        base.RestoreSnapshot(snapshot);
+        base.RestoreState(snapshot);
         if (snapshot is Hour24State state)
         {
             _use24HourClock = state.Use24HourClock;

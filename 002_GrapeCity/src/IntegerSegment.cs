@@ -8,7 +8,7 @@ using System.Text;
 /// Fixed-width whole-number mask segment: CurrentValue holds the digits typed so far and
 /// FilledLength how many there are, so Value is only real once FilledLength equals Digits.
 /// </summary>
-internal class IntegerSegment : AbstractSegment, IDigitSegment {
+internal partial class IntegerSegment : AbstractSegment, IDigitSegment {
 
     /// <summary>
     /// Returned by Value when no digit has been entered.

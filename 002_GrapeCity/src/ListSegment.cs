@@ -7,7 +7,7 @@ using GrapeCity.Windows.Text;
 /// <summary>
 /// The list value segment.
 /// </summary>
-internal class ListSegment : AbstractSegment, IDigitSegment
+internal partial class ListSegment : AbstractSegment, IDigitSegment
 {
     /// <summary>
     /// Represent an item in ListSegment class.

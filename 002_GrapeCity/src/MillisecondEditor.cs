@@ -1,3 +1,4 @@
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 /// <summary>Provides specialized <see cref="DateTimeEntity" /> functionality used to edit milliseconds.</summary>
 internal class MillisecondEditor : DateEntityBase
 {

@@ -1,3 +1,4 @@
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 /// <summary>Provides specialized <see cref="DateTimeEntity" /> functionality used to edit the second-clock.</summary>
 internal class MinuteEditor : DateEntityBase
 {

@@ -329,7 +329,7 @@ internal class SegmentActionExecutor : ISnapable, IUndoableEditor
             _states = new Dictionary<ISnapable, object>();
             foreach (ISnapable snapable in segmentsActionExecutor._snapables)
             {
-                _states.Add(snapable, snapable.CaptureState());
+                _states.Add(snapable, snapable.SaveState());
             }
         }
 
@@ -1062,7 +1062,7 @@ internal class SegmentActionExecutor : ISnapable, IUndoableEditor
 
     #region ISnapable Members
 
-    public object CaptureState()
+    public object SaveState()
     {
         return new SegmentSnapshot(this);
     }
@@ -1096,7 +1096,7 @@ internal class SegmentActionExecutor : ISnapable, IUndoableEditor
         {
             // Each access captures a new snapshot. Reading it twice, as ClearUndo does, produces
             // two independent snapshots of the same state.
-            return new TextSnapshot2(((SegmentSnapshot)this.CaptureState()).Clone(), string.Empty);
+            return new TextSnapshot2(((SegmentSnapshot)this.SaveState()).Clone(), string.Empty);
         }
         set
         {

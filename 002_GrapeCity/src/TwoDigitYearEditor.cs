@@ -6,7 +6,7 @@ using System.ComponentModel;
 internal class TwoDigitYearEditor : IntegerEntityBase
 {
     /// <summary>
-    /// Snapshot of the digit mode and year bounds, so RestoreSnapshot can bring back the state that
+    /// Snapshot of the digit mode and year bounds, so RestoreState can bring back the state that
     /// the base snapshot does not hold.
     /// </summary>
     private class TwoDigitYearState : Snapshot
@@ -298,14 +298,14 @@ internal class TwoDigitYearEditor : IntegerEntityBase
         return true;
     }
 
-    public override object CreateSnapshot()
+    public override object SaveState()
     {
         return new TwoDigitYearState(this);
     }
 
-    public override void RestoreSnapshot(object snapshot)
+    public override void RestoreState(object snapshot)
     {
-        base.RestoreSnapshot(snapshot);
+        base.RestoreState(snapshot);
         if (snapshot is TwoDigitYearState state)
         {
             _maxYear = state.MaxYear;

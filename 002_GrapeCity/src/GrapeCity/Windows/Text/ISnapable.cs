@@ -5,5 +5,8 @@ namespace GrapeCity.Windows.Text
     /// </summary>
     internal interface ISnapable
     {
+        object SaveState();
+
+        void RestoreState(object state);
     }
 }

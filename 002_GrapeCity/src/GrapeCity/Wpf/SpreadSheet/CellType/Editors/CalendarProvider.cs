@@ -12,6 +12,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         private static readonly FiscalCalendarBase _defaultInstance = new FiscalCalendarBase();
         private static readonly JapaneseCalendar _japaneseInstance = new JapaneseCalendar();
         private static CalendarNames _japaneseNames;
+        private static readonly System.Globalization.Calendar _gregorianCalendar = new GregorianCalendar();
 
         /// <summary>
         /// Digits of a four-digit year.
@@ -87,9 +88,28 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             }
         }
 
+        /// <summary>
+        /// The framework Gregorian calendar the date model counts in.
+        /// </summary>
+        public static System.Globalization.Calendar _bku
+        {
+            get
+            {
+                return _gregorianCalendar;
+            }
+        }
+
         public static string FormatDateTime(DateTime value)
         {
             return value.ToString(CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// Same as FormatDateTime.
+        /// </summary>
+        public static string _bko(DateTime value)
+        {
+            return FormatDateTime(value);
         }
     }
 }

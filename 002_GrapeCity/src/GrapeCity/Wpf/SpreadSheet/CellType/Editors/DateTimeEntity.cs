@@ -705,7 +705,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			SetValueAndNotify(UnsetValue, notify);
 		}
 
-		public virtual object CreateSnapshot()
+		public virtual object SaveState()
 		{
 			return new Snapshot(this);
 		}
@@ -714,7 +714,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		/// Writes the fields directly, skipping clamping and field updates; anything else is
 		/// ignored.
 		/// </summary>
-		public virtual void RestoreSnapshot(object state)
+		public virtual void RestoreState(object state)
 		{
 			Snapshot item = state as Snapshot;
 			if (item != null)
