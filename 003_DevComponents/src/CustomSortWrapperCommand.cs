@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
 
 /// <summary>
@@ -10,7 +11,7 @@ using GrapeCity.Wpf.SpreadSheet.Dialogs;
 /// </summary>
 internal class CustomSortWrapperCommand : WrapperCommand
 {
-    public CustomSortWrapperCommand(RoutedCommand command)
+    public CustomSortWrapperCommand(SpreadCommand command)
         : base(command)
     {
     }

@@ -2,6 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 /// <summary>
 /// For a group of alignment toggle buttons: the parameter is a Tuple of the spread, the button,
@@ -10,9 +12,9 @@ using System.Windows.Input;
 /// </summary>
 internal class GroupToggleButtonCommand : ICommand
 {
-    private readonly RoutedCommand command;
+    private readonly SpreadCommand command;
 
-    public GroupToggleButtonCommand(RoutedCommand command)
+    public GroupToggleButtonCommand(SpreadCommand command)
     {
         this.command = command;
     }
@@ -26,15 +28,17 @@ internal class GroupToggleButtonCommand : ICommand
     public bool CanExecute(object parameter)
     {
         var args = parameter as Tuple<UIElement, UIElement, object, object>;
-        return args != null && args.Item1 != null && command.CanExecute(ValueOf(args), args.Item1);
+        var spread = args?.Item1 as BelnoRex;
+        return spread != null && command.CanExecute(ValueOf(args), spread);
     }
 
     public void Execute(object parameter)
     {
         var args = parameter as Tuple<UIElement, UIElement, object, object>;
-        if (args != null && args.Item1 != null)
+        var spread = args?.Item1 as BelnoRex;
+        if (spread != null)
         {
-            command.Execute(ValueOf(args), args.Item1);
+            command.Execute(ValueOf(args), spread);
         }
     }
 

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 /// <summary>
 /// A WrapperCommand for sorting and filtering: they work on one block of cells, so the command is
@@ -10,7 +11,7 @@ using GrapeCity.Wpf.SpreadSheet;
 /// </summary>
 internal class SingleSelectionCommand : WrapperCommand
 {
-    public SingleSelectionCommand(RoutedCommand command)
+    public SingleSelectionCommand(SpreadCommand command)
         : base(command)
     {
     }

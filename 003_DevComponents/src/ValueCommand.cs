@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 /// <summary>
 /// Raises a spread command with a value on one fixed target. A Tuple of element and argument is
@@ -9,11 +11,11 @@ using System.Windows.Input;
 /// </summary>
 internal class ValueCommand : ICommand
 {
-    private readonly RoutedCommand command;
-    private readonly UIElement target;
+    private readonly SpreadCommand command;
+    private readonly BelnoRex target;
     private readonly bool focusTarget;
 
-    public ValueCommand(RoutedCommand command, UIElement target, bool focusTarget)
+    public ValueCommand(SpreadCommand command, BelnoRex target, bool focusTarget)
     {
         this.command = command;
         this.target = target;

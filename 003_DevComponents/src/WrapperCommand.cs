@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 /// <summary>
 /// Lets a ribbon control raise a spread command on the spread: the control's parameter is a
@@ -9,10 +11,10 @@ using System.Windows.Input;
 /// </summary>
 internal class WrapperCommand : ICommand, IInvokableCanExecuteChanged
 {
-    protected readonly RoutedCommand command;
+    protected readonly SpreadCommand command;
     private EventHandler canExecuteChanged;
 
-    public WrapperCommand(RoutedCommand command)
+    public WrapperCommand(SpreadCommand command)
     {
         this.command = command;
     }
@@ -39,15 +41,17 @@ internal class WrapperCommand : ICommand, IInvokableCanExecuteChanged
     public virtual bool CanExecute(object parameter)
     {
         var args = parameter as Tuple<UIElement, object>;
-        return args != null && args.Item1 != null && command.CanExecute(args.Item2, args.Item1);
+        var spread = args?.Item1 as BelnoRex;
+        return spread != null && command.CanExecute(args.Item2, spread);
     }
 
     public virtual void Execute(object parameter)
     {
         var args = parameter as Tuple<UIElement, object>;
-        if (args != null && args.Item1 != null)
+        var spread = args?.Item1 as BelnoRex;
+        if (spread != null)
         {
-            command.Execute(args.Item2, args.Item1);
+            command.Execute(args.Item2, spread);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using GrapeCity.Wpf.SpreadSheet;
-using GrapeCity.Wpf.SpreadSheet.Dialogs;
-using GrapeCity.Wpf.SpreadSheet.UI;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 /// <summary>
 /// Handles one of the designer's commands by raising the spread's own built-in command on the
@@ -9,11 +8,11 @@ using GrapeCity.Wpf.SpreadSheet.UI;
 /// </summary>
 internal class SpreadBuiltInCommandBinding : SpreadSheetCommandBinding
 {
-    private readonly RoutedCommand builtInCommand;
+    private readonly SpreadCommand builtInCommand;
     private readonly object parameter;
     private readonly bool changesWorkbook;
 
-    public SpreadBuiltInCommandBinding(RoutedCommand designerCommand, RoutedCommand builtInCommand, object parameter, bool changesWorkbook)
+    public SpreadBuiltInCommandBinding(RoutedCommand designerCommand, SpreadCommand builtInCommand, object parameter, bool changesWorkbook)
     {
         this.Command = designerCommand;
         this.builtInCommand = builtInCommand;

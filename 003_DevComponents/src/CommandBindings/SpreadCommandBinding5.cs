@@ -1,7 +1,5 @@
 using GrapeCity.Wpf.SpreadSheet;
 using GrapeCity.Wpf.SpreadSheet.Design.Views;
-using GrapeCity.Wpf.SpreadSheet.Dialogs;
-using GrapeCity.Wpf.SpreadSheet.UI;
 
 /// <summary>
 /// Ctrl+C: copies the selected cells; the workbook is unchanged.

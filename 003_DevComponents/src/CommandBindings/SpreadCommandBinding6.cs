@@ -2,8 +2,6 @@ using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Commands;
 using GrapeCity.Wpf.SpreadSheet;
 using GrapeCity.Wpf.SpreadSheet.Design.Views;
-using GrapeCity.Wpf.SpreadSheet.Dialogs;
-using GrapeCity.Wpf.SpreadSheet.UI;
 
 /// <summary>
 /// Paste: pastes everything the clipboard holds into the selection.

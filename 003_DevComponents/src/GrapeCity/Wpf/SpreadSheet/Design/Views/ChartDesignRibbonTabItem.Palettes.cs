@@ -8,10 +8,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         private const int FirstMonochromaticStyle = 14;
         private const int MonochromaticGrayPalette = 6;
 
-        private static readonly SchemeColorValues[] Accents =
+        private static readonly ThemeColors[] Accents =
         {
-            SchemeColorValues.Accent1, SchemeColorValues.Accent2, SchemeColorValues.Accent3,
-            SchemeColorValues.Accent4, SchemeColorValues.Accent5, SchemeColorValues.Accent6,
+            ThemeColors.Accent1, ThemeColors.Accent2, ThemeColors.Accent3,
+            ThemeColors.Accent4, ThemeColors.Accent5, ThemeColors.Accent6,
         };
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// <summary>
         /// Luminance steps of a monochromatic palette, from dark to light.
         /// </summary>
-        private static readonly double[] MonochromaticSteps = { 50000, 65000, 80000, 100000 };
+        private static readonly double[] MonochromaticSteps = { 0.5, 0.65, 0.8, 1.0 };
 
         /// <summary>
         /// The colours of a palette of the Change Colors gallery and, in index, the chart colour
@@ -46,14 +46,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 var colors = new SchemeColor[accents.Length == 6 ? 6 : accents.Length * 2];
                 for (int i = 0; i < colors.Length; i++)
                 {
-                    colors[i] = CreateSchemeColor(Accents[accents[i % accents.Length]], i < accents.Length ? 100000 : 60000);
+                    colors[i] = CreateSchemeColor(Accents[accents[i % accents.Length]], i < accents.Length ? 1.0 : 0.6);
                 }
                 return colors;
             }
 
             index = FirstMonochromaticStyle + palette;
-            SchemeColorValues baseColor = palette == MonochromaticGrayPalette
-                ? SchemeColorValues.Text1
+            ThemeColors baseColor = palette == MonochromaticGrayPalette
+                ? ThemeColors.Text1
                 : Accents[palette < MonochromaticGrayPalette ? palette : palette - MonochromaticGrayPalette - 1];
             bool darkToLight = palette <= MonochromaticGrayPalette;
             var steps = new SchemeColor[MonochromaticSteps.Length];
@@ -66,14 +66,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         }
 
         /// <summary>
-        /// A theme colour with its luminance scaled (100000 is the colour itself) and no shade.
+        /// A theme colour with its luminance scaled (1 is the colour itself).
         /// </summary>
-        private static SchemeColor CreateSchemeColor(SchemeColorValues value, double lumMod)
+        private static SchemeColor CreateSchemeColor(ThemeColors value, double lumMod)
         {
-            var color = new SchemeColor(value);
-            color.SetColorTransform(ColorTransformType.LumMod, lumMod);
-            color.SetColorTransform(ColorTransformType.Shade, 0);
-            return color;
+            return new SchemeColor(value, ColorTransformType.LumMod, lumMod);
         }
     }
 }
