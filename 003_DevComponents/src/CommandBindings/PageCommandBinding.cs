@@ -3,8 +3,8 @@ using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Printing;
 
 /// <summary>
-/// Base of the page layout tab's bindings: they act on the active worksheet's page setup and are
-/// available whenever a worksheet is active. A change marks the designer window dirty.
+/// Base of the bindings that change the active worksheet's view or page setup; they are available
+/// whenever a worksheet is active. A change marks the designer window dirty.
 /// </summary>
 internal abstract class PageCommandBinding : SpreadSheetCommandBinding
 {

@@ -3,26 +3,24 @@ using GrapeCity.Spreadsheet.Printing;
 using GrapeCity.Wpf.SpreadSheet.Design.Views;
 
 /// <summary>
-/// Fit to pages: the parameter is { pages wide, pages tall }, where 0 means automatic for that
-/// direction. Both automatic turns fit-to-pages off.
+/// The view model's FreezePanes: freezes the rows above and the columns left of the active cell,
+/// or unfreezes the panes when they are frozen.
 /// </summary>
 internal class SpreadCommandBinding17 : PageCommandBinding
 {
     public SpreadCommandBinding17()
-        : base(DesignerCommands.SetPrintHeight)
+        : base(DesignerCommands.FreezePanes)
     {
     }
 
     protected override bool Apply(Worksheet worksheet, IPageSetup pageSetup, object parameter)
     {
-        int[] pages = parameter as int[];
-        if (pages == null || pages.Length != 2 || pages[0] < 0 || pages[1] < 0)
-        {
-            return false;
-        }
-        pageSetup.FitToPagesWide = pages[0];
-        pageSetup.FitToPagesTall = pages[1];
-        pageSetup.FitToPages = pages[0] > 0 || pages[1] > 0;
+        bool freeze = !worksheet.View.FreezePanes;
+        IRange cell = worksheet.ActiveCell;
+        worksheet.View.Split = false;
+        worksheet.View.SplitRow = freeze && cell != null ? cell.Row : 0;
+        worksheet.View.SplitColumn = freeze && cell != null ? cell.Column : 0;
+        worksheet.View.FreezePanes = freeze && (worksheet.View.SplitRow > 0 || worksheet.View.SplitColumn > 0);
         return true;
     }
 }
