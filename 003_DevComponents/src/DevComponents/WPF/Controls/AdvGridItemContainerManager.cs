@@ -129,7 +129,7 @@ namespace DevComponents.WPF.Controls
                 for (int i = 0; i < ItemCount; i++)
                     ContainerFromIndex(i, true);
 
-                OnChildrenChanged(0, ItemCount - 1);
+                SetVisibleRange(0, ItemCount - 1);
             }
 
             _isUpdatingLayout = false;
@@ -256,7 +256,7 @@ namespace DevComponents.WPF.Controls
                 }
             }
 
-            OnChildrenChanged(0, ItemCount - 1);
+            SetVisibleRange(0, ItemCount - 1);
 
             if (scrollByItem)
                 return desiredHeight;
@@ -363,7 +363,7 @@ namespace DevComponents.WPF.Controls
 
             // If the first index is past the last item, the loop never runs and the range ends one
             // before it.
-            OnChildrenChanged(firstRowIndex, rowIndex);
+            SetVisibleRange(firstRowIndex, rowIndex);
             return layoutHeight;
         }
         /// <summary>

@@ -967,7 +967,7 @@ namespace DevComponents.WPF.Controls
 				if (node.InheritsColumns == AdvTreeNodeInheritsColumnsMode.Always)
 					return true;
 				
-				if (node.InheritsColumns == AdvTreeNodeInheritsColumnsMode.Inherits && node._nx(ColumnDefinitions))
+				if (node.InheritsColumns == AdvTreeNodeInheritsColumnsMode.Inherits && node.InheritsColumnDefinitions(ColumnDefinitions))
 					return true;
 			}
 			
@@ -1125,7 +1125,7 @@ namespace DevComponents.WPF.Controls
 			// realized later take it up when they are created.
 			foreach (AdvRowControl row in ExistingRows)
 			{
-				((AdvTreeNode) row)._nw();
+				((AdvTreeNode) row).RefreshVisualStyle();
 			}
 		}
 		

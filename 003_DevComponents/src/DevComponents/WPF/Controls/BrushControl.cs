@@ -4,7 +4,6 @@ namespace DevComponents.WPF.Controls
     using System.Collections.ObjectModel;
     using System.Collections.Generic;
     using DevComponents.WPF.Controls.Primitives;
-    using DevComponents.WPF.Core;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media;

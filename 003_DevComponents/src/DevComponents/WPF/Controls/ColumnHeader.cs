@@ -301,7 +301,7 @@ namespace DevComponents.WPF.Controls
             ColumnDefinition def = this._owner.ColumnDefinition;
             // A drag extends the selection only under a multi-select collection, SelectColumn
             // behaviour and Press click mode.
-            bool consider = (def.ParentCollection.SelectionMode != global::System.Windows.Controls.SelectionMode.Single && def.HeaderClickBehavior == ColumnHeaderClickBehavior.SelectColumn && this.ClickMode == global::System.Windows.Controls.ClickMode.Press);
+            bool consider = (def.ParentCollection.SelectionPolicy != global::System.Windows.Controls.SelectionMode.Single && def.HeaderClickBehavior == ColumnHeaderClickBehavior.SelectColumn && this.ClickMode == global::System.Windows.Controls.ClickMode.Press);
             if (!consider)
             {
                 return false;

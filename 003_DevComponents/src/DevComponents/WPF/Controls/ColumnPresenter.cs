@@ -534,7 +534,7 @@ namespace DevComponents.WPF.Controls
 			if (this.IsSelectable == false)
 				return;
 
-			switch (this.ColumnDefinition.ParentCollection._selectionMode)
+			switch (this.ColumnDefinition.ParentCollection.SelectionPolicy)
 			{
 				case SelectionMode.Single:
 				{

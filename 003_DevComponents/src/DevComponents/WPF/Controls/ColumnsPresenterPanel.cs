@@ -174,7 +174,7 @@ namespace DevComponents.WPF.Controls
         {
             double value = 0.0;
 
-            var ctrl = this.GetVisualParent<AdvTabularControl>(traverseDataTemplates: true);
+            var ctrl = this.GetVisualParent<AdvTabularControl>(includeLogicals: true);
             if (ctrl != null)
             {
                 AdvTabularControlPanel panel = ctrl.ItemsHost as AdvTabularControlPanel;
@@ -198,7 +198,7 @@ namespace DevComponents.WPF.Controls
         {
             double value = 0.0;
 
-            var ctrl = this.GetVisualParent<AdvTabularControl>(traverseDataTemplates: true);
+            var ctrl = this.GetVisualParent<AdvTabularControl>(includeLogicals: true);
             if (ctrl != null)
             {
                 AdvTabularControlPanel panel = ctrl.ItemsHost as AdvTabularControlPanel;
@@ -465,7 +465,7 @@ namespace DevComponents.WPF.Controls
                 if (_separatorLeft == null || _separatorRight == null)
                 {
                     // No point searching the visual tree unless one/both are required ...
-                    var owningCtrl = _owner.GetVisualParent<AdvTabularControl>(traverseDataTemplates: true);
+                    var owningCtrl = _owner.GetVisualParent<AdvTabularControl>(includeLogicals: true);
                     if (owningCtrl != null)
                     {
                         var separators = owningCtrl.GetVisuals<PinnedColumnsSeparator>();

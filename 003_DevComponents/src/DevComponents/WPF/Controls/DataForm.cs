@@ -1,4 +1,3 @@
-using DevComponents.WPF.Controls.ExtendedEditors;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using DevComponents.WPF.Controls;
 using System.ComponentModel;
-using DevComponents.Dynamic;
 
 namespace DevComponents.WPF.Controls
 {

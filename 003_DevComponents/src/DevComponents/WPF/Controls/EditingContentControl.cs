@@ -1,5 +1,4 @@
 using System;
-using DevComponents.WPF.Core;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;

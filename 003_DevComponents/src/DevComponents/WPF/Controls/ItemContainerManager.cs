@@ -418,8 +418,8 @@ namespace DevComponents.WPF.Controls
             // stays false.
             if (_generatedContainers.ContainsKey(index))
             {
-                FrameworkElement container = _generatedContainers[index];
-                return container;
+                FrameworkElement existing = _generatedContainers[index];
+                return existing;
             }
 
             if (!create)

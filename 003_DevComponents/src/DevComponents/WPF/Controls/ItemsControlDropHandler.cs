@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DevComponents.WPF.Windows;
 
 namespace DevComponents.WPF.Controls
 {

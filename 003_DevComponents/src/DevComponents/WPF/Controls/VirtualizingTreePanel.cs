@@ -57,7 +57,7 @@ namespace DevComponents.WPF.Controls
                 return base.BringIntoView(column);
 
             // Pinned columns do not scroll, so nothing is moved.
-            if (column.Pin != eColumnPinState.None)
+            if (column.Pin != ColumnPin.NotPinned)
                 return 0;
 
             ScrollViewer host = ((AdvTabularControl) this.Host).ScrollViewer;

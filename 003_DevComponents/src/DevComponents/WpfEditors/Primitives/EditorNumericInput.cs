@@ -1,5 +1,4 @@
 using DevComponents.WpfEditors;
-using DevComponents.WpfEditors.Interop;
 using DevComponents.WpfEditors.Primitives;
 using System.Windows;
 

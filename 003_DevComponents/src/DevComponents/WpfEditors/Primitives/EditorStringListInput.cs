@@ -1,4 +1,3 @@
-using DevComponents.WpfEditors.Interop;
 using System;
 using System.Windows;
 using System.ComponentModel;
