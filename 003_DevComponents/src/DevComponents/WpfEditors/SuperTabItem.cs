@@ -21,6 +21,12 @@ namespace DevComponents.WpfEditors
         public static readonly RoutedEvent ClosedEvent =
             EventManager.RegisterRoutedEvent("Closed", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(SuperTabItem));
 
+        /// <summary>
+        /// Raised when the tab's header changes, since that can change the width of the tab strip.
+        /// </summary>
+        public static readonly RoutedEvent HeaderChangedEvent =
+            EventManager.RegisterRoutedEvent("HeaderChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(SuperTabItem));
+
         public static readonly DependencyProperty EffectiveCloseButtonVisibilityProperty =
             DependencyProperty.Register("EffectiveCloseButtonVisibility", typeof(eTabCloseButtonVisibility), typeof(SuperTabItem),
                 new FrameworkPropertyMetadata(eTabCloseButtonVisibility.Hidden, null,
@@ -149,6 +155,12 @@ namespace DevComponents.WpfEditors
         {
             RaiseEvent(new RoutedEventArgs(ClosedEvent, this));
             Visibility = Visibility.Collapsed;
+        }
+
+        protected override void OnHeaderChanged(object oldHeader, object newHeader)
+        {
+            base.OnHeaderChanged(oldHeader, newHeader);
+            RaiseEvent(new RoutedEventArgs(HeaderChangedEvent, this));
         }
 
         protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)

@@ -465,7 +465,7 @@ namespace DevComponents.WPF.Controls
             // Only realized rows are refreshed. Rows created later are expected to compute their
             // header content when they are prepared.
             foreach (AdvGridRow row in ItemContainerManager.RealizedContainers)
-                row.UpdateHeaderContent();
+                row.UpdateRowNumberHeader();
         }
 
         /// <summary>

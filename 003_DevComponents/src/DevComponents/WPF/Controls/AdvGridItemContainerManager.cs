@@ -164,7 +164,7 @@ namespace DevComponents.WPF.Controls
                 return 200;
             }
 
-            foreach (AdvRowControl row in _pinnedRows.Cast<AdvRowControl>().Where(a => a.Pin != RowPinLocation.None))
+            foreach (AdvRowControl row in RealizedContainers.Cast<AdvRowControl>().Where(a => a.Pin != RowPin.None))
             {
                 availableHeight -= row.ActualHeight;
                 items--;   // Reduce our virtualizing items.
@@ -219,7 +219,7 @@ namespace DevComponents.WPF.Controls
                 AdvGridRow row = GetGridRow(rowIndex, out rowHeight);
 
                 // Collapsed and pinned rows take no part in counting, alternation or height here.
-                if (row.Visibility == Visibility.Collapsed || row.Pin != RowPinLocation.None)
+                if (row.Visibility == Visibility.Collapsed || row.Pin != RowPin.None)
                     continue;
 
                 if (alternationCount > 1)
@@ -294,7 +294,7 @@ namespace DevComponents.WPF.Controls
                 // never below the old first index. Both branches run only while the viewport
                 // height is unchanged.
                 for (i = LastVisibleIndex; (i > (LastVisibleIndex - (FirstVisibleIndex - firstRowIndex))) && (i >= FirstVisibleIndex); i--)
-                    EnsureContainer(i, true);
+                    Virtualize(i, true);
             }
             // When scrolling down, the containers at the top of the previously
             // visible range are handled here.
@@ -303,7 +303,7 @@ namespace DevComponents.WPF.Controls
                 // Scrolling down from first 10 to 13 visits 10, 11 and 12, never past the old last
                 // index.
                 for (end = FirstVisibleIndex; (end < firstRowIndex) && (end <= LastVisibleIndex); end++)
-                    EnsureContainer(end, true);
+                    Virtualize(end, true);
             }
 
             hostHeight = 0;
@@ -331,7 +331,7 @@ namespace DevComponents.WPF.Controls
                 double rowHeight;
                 AdvGridRow row = GetGridRow(rowIndex, out rowHeight);
 
-                if (row.Pin != RowPinLocation.None)
+                if (row.Pin != RowPin.None)
                     continue;
 
                 if (row.Visibility != Visibility.Collapsed)
@@ -376,10 +376,10 @@ namespace DevComponents.WPF.Controls
         {
             bool _isNewItem;
             // Every container must be an AdvGridRow for this cast. When virtualizing finds no
-            // container, RealizeItem is tried, then ContainerFromIndex with true.
+            // container, a recycled one is tried, then ContainerFromIndex with true.
             AdvGridRow g = (AdvGridRow)ContainerFromIndex(index, !IsVirtualizing, out _isNewItem);
             if (IsVirtualizing && g == null)
-                g = (AdvGridRow)RealizeItem(index);
+                g = (AdvGridRow)GetRecycledContainer(index);
             if (g == null)
                 g = (AdvGridRow)ContainerFromIndex(index, true);
 

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace DevComponents.WPF.Controls
 {
     [DesignTimeVisible(false)]
-    public class AdvGridPanel : AdvTabularControlPanel
+    public partial class AdvGridPanel : AdvTabularControlPanel
     {
         /// <summary>
         /// Performs horizontal layout calculation but adjusts based on the

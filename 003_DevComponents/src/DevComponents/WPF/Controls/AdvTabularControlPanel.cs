@@ -12,7 +12,7 @@ namespace DevComponents.WPF.Controls
     /// Represents base arrange panel for the <see cref="T:DevComponents.WPF.Controls.AdvTabularControl"/>.
     /// </summary>
     [System.ComponentModel.DesignTimeVisible(false)]
-    public abstract class AdvTabularControlPanel : ItemsControlPanel, IScrollInfo
+    public abstract partial class AdvTabularControlPanel : ItemsControlPanel, IScrollInfo
     {
         #region Private Variables
         /// <summary>

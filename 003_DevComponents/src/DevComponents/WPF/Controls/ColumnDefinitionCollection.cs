@@ -16,7 +16,7 @@ namespace DevComponents.WPF.Controls
     /// Represent a collection of ColumnDefinition objects.
     ///</summary>
     [ContentProperty("Items")]
-    public class ColumnDefinitionCollection : FrameworkContentElement, INotifyCollectionChanged, IList<ColumnDefinition>
+    public partial class ColumnDefinitionCollection : FrameworkContentElement, INotifyCollectionChanged, IList<ColumnDefinition>
     {
         #region Public events
 

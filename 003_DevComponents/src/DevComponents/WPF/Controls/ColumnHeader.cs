@@ -8,7 +8,7 @@ namespace DevComponents.WPF.Controls
     /// selection state, and raises SelectionExtended while a drag widens a column selection.
     /// </summary>
     [global::System.ComponentModel.DesignTimeVisible(false)]
-    public class ColumnHeader : global::System.Windows.Controls.ContentControl
+    public partial class ColumnHeader : global::System.Windows.Controls.ContentControl
     {
         /// <summary>
         /// Click, ClickMode, Command and CommandParameter reuse ButtonBase's definitions through

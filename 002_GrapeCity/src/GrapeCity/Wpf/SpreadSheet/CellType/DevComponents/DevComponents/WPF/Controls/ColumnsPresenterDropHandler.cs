@@ -61,7 +61,7 @@ namespace DevComponents.WPF.Controls
         /// </summary>
         protected override bool DoScroll(Point mousePosition)
         { 
-            ScrollViewer scrollViewer = ColumnsPresenter.ColumnsOwner.ScrollViewer;
+            ScrollViewer scrollViewer = ColumnsPresenter.Owner.ScrollViewer;
             if (scrollViewer == null) return false;
 
             bool scrolled = false;
