@@ -7,7 +7,8 @@ namespace Fluent
     /// The properties the ribbon controls share; each control adds itself as an owner of those it
     /// shows. The templates read Size and LargeIcon through these, whether or not the control owns them.
     /// Registered as attached so their metadata (and the SizeDefinition callback) holds for every owner.
-    /// Setting SizeDefinition sets Size, as a group box at full width would.
+    /// Setting SizeDefinition sets Size, as a group box at full width would. Size is inherited, so a
+    /// tool bar can make the controls in it small.
     /// </summary>
     internal static class RibbonProperties
     {
@@ -22,7 +23,7 @@ namespace Fluent
 
         public static readonly DependencyProperty SizeProperty =
             DependencyProperty.RegisterAttached("Size", typeof(RibbonControlSize), typeof(RibbonProperties),
-                new FrameworkPropertyMetadata(RibbonControlSize.Large, FrameworkPropertyMetadataOptions.AffectsMeasure));
+                new FrameworkPropertyMetadata(RibbonControlSize.Large, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.Inherits));
 
         public static readonly DependencyProperty SizeDefinitionProperty =
             DependencyProperty.RegisterAttached("SizeDefinition", typeof(RibbonControlSize), typeof(RibbonProperties),

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace Fluent
 {
     /// <summary>
-    /// Lays out small ribbon controls side by side inside a group box.
+    /// Lays out ribbon controls side by side inside a group box, drawn small.
     /// </summary>
     public class RibbonToolBar : ItemsControl
     {
@@ -14,6 +14,12 @@ namespace Fluent
             var panel = new FrameworkElementFactory(typeof(StackPanel));
             panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
             ItemsPanelProperty.OverrideMetadata(typeof(RibbonToolBar), new FrameworkPropertyMetadata(new ItemsPanelTemplate(panel)));
+        }
+
+        public RibbonToolBar()
+        {
+            // The controls in a tool bar are drawn small (icon only) unless they set a size of their own.
+            SetValue(RibbonProperties.SizeProperty, RibbonControlSize.Small);
         }
     }
 }
