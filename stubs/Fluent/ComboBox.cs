@@ -9,7 +9,7 @@ namespace Fluent
     /// A ribbon combo box. Its Menu, when set, is shown under the items in the drop-down, and a click
     /// on one of the menu's items closes the drop-down.
     /// </summary>
-    public class ComboBox : System.Windows.Controls.ComboBox
+    public class ComboBox : System.Windows.Controls.ComboBox, IDropDownControl
     {
         public static readonly DependencyProperty MenuProperty =
             DependencyProperty.Register("Menu", typeof(RibbonMenu), typeof(ComboBox), new FrameworkPropertyMetadata(null, OnMenuChanged));

@@ -12,7 +12,7 @@ namespace Fluent
     /// it closes it.
     /// </summary>
     [TemplatePart(Name = "PART_ToggleButton", Type = typeof(UIElement))]
-    public class DropDownButton : ItemsControl
+    public class DropDownButton : ItemsControl, IDropDownControl
     {
         public static readonly DependencyProperty HeaderProperty = RibbonProperties.HeaderProperty.AddOwner(typeof(DropDownButton));
 

@@ -1,5 +1,6 @@
 // Stands in for the Fluent ribbon library, which can't be had here: only what the designer uses.
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,13 +12,14 @@ namespace Fluent
     /// <summary>
     /// The ribbon: the application menu (Menu, a backstage) and the quick access items above a strip
     /// of tabs. SelectedTabItem and SelectedTabIndex follow each other, and SelectedTabChanged is
-    /// raised whenever the selected tab changes.
+    /// raised whenever the selected tab changes. The menu, quick access items and tabs are the
+    /// ribbon's logical children.
     /// </summary>
     [ContentProperty("Tabs")]
     public class Ribbon : Control
     {
         public static readonly DependencyProperty MenuProperty =
-            DependencyProperty.Register("Menu", typeof(UIElement), typeof(Ribbon), new FrameworkPropertyMetadata(null));
+            DependencyProperty.Register("Menu", typeof(UIElement), typeof(Ribbon), new FrameworkPropertyMetadata(null, OnMenuChanged));
 
         public static readonly DependencyProperty SelectedTabItemProperty =
             DependencyProperty.Register("SelectedTabItem", typeof(RibbonTabItem), typeof(Ribbon),
@@ -31,6 +33,8 @@ namespace Fluent
 
         private readonly ObservableCollection<QuickAccessMenuItem> _quickAccessItems = new ObservableCollection<QuickAccessMenuItem>();
 
+        private readonly List<object> _logicalChildren = new List<object>();
+
         static Ribbon()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(Ribbon), new FrameworkPropertyMetadata(typeof(Ribbon)));
@@ -38,8 +42,10 @@ namespace Fluent
 
         public Ribbon()
         {
+            _quickAccessItems.CollectionChanged += (sender, e) => UpdateLogicalChildren();
             _tabs.CollectionChanged += (sender, e) =>
             {
+                UpdateLogicalChildren();
                 if (SelectedTabItem == null && _tabs.Count > 0)
                 {
                     SetCurrentValue(SelectedTabItemProperty, _tabs[0]);
@@ -89,6 +95,39 @@ namespace Fluent
         {
             get { return (int)GetValue(SelectedTabIndexProperty); }
             set { SetValue(SelectedTabIndexProperty, value); }
+        }
+
+        protected override IEnumerator LogicalChildren
+        {
+            get { return _logicalChildren.GetEnumerator(); }
+        }
+
+        private static void OnMenuChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((Ribbon)d).UpdateLogicalChildren();
+        }
+
+        private void UpdateLogicalChildren()
+        {
+            // The menu, the quick access items and the tabs are shown through the template but
+            // belong to the ribbon, so they are its logical children.
+            foreach (object child in _logicalChildren)
+            {
+                RemoveLogicalChild(child);
+            }
+
+            _logicalChildren.Clear();
+            if (Menu != null)
+            {
+                _logicalChildren.Add(Menu);
+            }
+
+            _logicalChildren.AddRange(_quickAccessItems);
+            _logicalChildren.AddRange(_tabs);
+            foreach (object child in _logicalChildren)
+            {
+                AddLogicalChild(child);
+            }
         }
 
         private static void OnSelectedTabItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
