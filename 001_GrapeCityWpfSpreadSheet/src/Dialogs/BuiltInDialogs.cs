@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Charts;
 using GrapeCity.Wpf.SpreadSheet.Services;
+using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
@@ -55,9 +60,142 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
-        /// A "format cells that ..." rule dialog for the selection of the active sheet. The
-        /// date-occurring and duplicate-values rules have their own controls; the other rule types
-        /// have none in this library, and null is returned for them.
+        /// The Create Table dialog for the selection of the active sheet.
+        /// </summary>
+        public static IDialog CreateTable(BelnoRex spread)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new TableRangeControl(spread, null));
+        }
+
+        /// <summary>
+        /// The Resize Table dialog for <paramref name="table"/>.
+        /// </summary>
+        public static IDialog ResizeTable(BelnoRex spread, ITable table)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            if (table == null)
+            {
+                throw new ArgumentNullException("table");
+            }
+            return Create(spread, new TableRangeControl(spread, table));
+        }
+
+        /// <summary>
+        /// The New Name dialog, naming <paramref name="range"/> (or <paramref name="name"/>, when
+        /// given, as the starting name). Its value is true once a name was added.
+        /// </summary>
+        public static IDialog DefinedName(BelnoRex spread, string name, CellReference baseCell, IRange range)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new DefineNameControl(spread, name, baseCell, range));
+        }
+
+        /// <summary>
+        /// The Page Setup dialog for the active sheet, opened on <paramref name="activeTab"/>;
+        /// <paramref name="includePrintButtons"/> adds a Print button that applies the settings
+        /// and prints. Its value is true once the settings were applied.
+        /// </summary>
+        public static IDialog PageSetup(BelnoRex spread, PageSetupTab activeTab, bool includePrintButtons = false)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new PageSetupControl(spread, activeTab, includePrintButtons));
+        }
+
+        /// <summary>
+        /// The Name Manager for the spread's workbook. Its value is true when names were added or
+        /// deleted.
+        /// </summary>
+        public static IDialog NameManager(BelnoRex spread)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new NameManagerControl(spread));
+        }
+
+        /// <summary>
+        /// The Sort dialog for the selection of the named sheet (the active one when it is the
+        /// active sheet's name); null when no sheet has that name.
+        /// </summary>
+        public static IDialog Sort(BelnoRex spread, string sheetName, bool hasHeaders, bool caseSensitive)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            IWorksheet sheet = spread.Workbook.Worksheets[sheetName];
+            if (sheet == null)
+            {
+                return null;
+            }
+            Reference selection = sheet == spread.ActiveSheet ? SelectedRanges(spread)[0] : ((WorksheetView)sheet.View).GetSelection(0);
+            IRange range = sheet.Range(selection.Row, selection.Column, selection.Row2, selection.Column2);
+            return Create(spread, new SortControl(range, hasHeaders, caseSensitive));
+        }
+
+        /// <summary>
+        /// The Insert Chart dialog for the selection of the active sheet, starting on
+        /// <paramref name="chartType"/>.
+        /// </summary>
+        public static IDialog InsertChart(BelnoRex spread, ChartType chartType)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            var dialog = new ModelessWindow(spread, new InsertChart(spread, null, chartType));
+            DialogOwner.Assign(dialog, spread);
+            return dialog;
+        }
+
+        /// <summary>
+        /// The Change Chart Type dialog for the workbook's active chart; null when no chart is
+        /// active. With <paramref name="neededRepoly"/> the sheet is laid out again when the
+        /// dialog closes, so the changed chart is drawn anew.
+        /// </summary>
+        public static IDialog ChangeChartType(BelnoRex spread, bool neededRepoly = true)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            IChart chart = spread.Workbook.ActiveChart;
+            if (chart == null)
+            {
+                return null;
+            }
+            var dialog = new ModelessWindow(spread, new InsertChart(spread, chart, chart.ChartType));
+            if (neededRepoly)
+            {
+                dialog.Closed += (s, e) => spread.InvalidateLayout();
+            }
+            DialogOwner.Assign(dialog, spread);
+            return dialog;
+        }
+
+        /// <summary>
+        /// A "format cells that ..." rule dialog for the selection of the active sheet: a
+        /// comparison (<paramref name="formatOperator"/>), a text, a date occurring, duplicate
+        /// values, the top or bottom values (<paramref name="topBottom"/>, a percentage with
+        /// <paramref name="isPercent"/>) or the values above or below the average
+        /// (<paramref name="isAbove"/>). Other rule types (data bars, colour scales, icon sets)
+        /// have no such dialog, and null is returned for them. A new rule
+        /// (<paramref name="isNewRule"/>) starts from the rule type given; the rule categories of
+        /// the designer's New Rule menu are not told apart.
         /// </summary>
         public static IDialog ConditionalFormatting(BelnoRex spread, bool isNewRule, FormatConditionType type, FormatConditionOperator formatOperator,
             bool isPercent = false, TopBottom topBottom = TopBottom.Top, bool isAbove = true, int category = 0, int subCategory = 0)
@@ -76,10 +214,78 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 case FormatConditionType.DuplicateValues:
                     control = new DuplicateValuesFormatControl(spread, ranges);
                     break;
+                case FormatConditionType.CellValue:
+                case FormatConditionType.SpecificText:
+                case FormatConditionType.TopBottom:
+                case FormatConditionType.Averages:
+                    control = new HighlightRuleFormatControl(spread, ranges, type, formatOperator, isPercent, topBottom, isAbove);
+                    break;
                 default:
                     return null;
             }
             return Create(spread, control);
+        }
+
+        /// <summary>
+        /// The spread's cell context menu: Cut, Copy, Paste, Clear Contents and Format Cells (on the
+        /// tab last used),
+        /// then <paramref name="additionalItems"/> (none when null). After an item changed the
+        /// workbook, <paramref name="afterChange"/> is executed.
+        /// </summary>
+        public static System.Windows.Controls.ContextMenu ContextMenu(BelnoRex spread, IList<Control> additionalItems, ICommand afterChange)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            var rm = UI.ResourceManagers.SpreadContextMenu;
+            var menu = new System.Windows.Controls.ContextMenu();
+            menu.Items.Add(CreateMenuItem(rm.GetString("Cut"), BuiltInCommands.CutSelectedCells, null, spread, afterChange));
+            menu.Items.Add(CreateMenuItem(rm.GetString("Copy"), BuiltInCommands.CopySelectedCells, null, null, null));
+            menu.Items.Add(CreateMenuItem(rm.GetString("Paste"), BuiltInCommands.PasteContentFromClipboard, ManipulationOptions.All, spread, afterChange));
+            menu.Items.Add(new Separator());
+            menu.Items.Add(CreateMenuItem(rm.GetString("ClearContents"), BuiltInCommands.Delete, null, spread, afterChange));
+            menu.Items.Add(new Separator());
+            menu.Items.Add(CreateMenuItem(rm.GetString("FormatCells"), BuiltInCommands.FormatCells, new Tuple<ICommand, object>(afterChange, null), null, null));
+            if (additionalItems != null)
+            {
+                foreach (Control item in additionalItems)
+                {
+                    menu.Items.Add(item);
+                }
+            }
+            // The menu belongs to the spread it is opened on; its items act on that spread.
+            menu.Opened += (s, e) =>
+            {
+                foreach (object item in menu.Items)
+                {
+                    var menuItem = item as MenuItem;
+                    var command = menuItem != null ? menuItem.Tag as SpreadCommand : null;
+                    if (command != null)
+                    {
+                        menuItem.IsEnabled = command.CanExecute(menuItem.CommandParameter, spread);
+                    }
+                }
+            };
+            return menu;
+
+            MenuItem CreateMenuItem(string header, SpreadCommand command, object parameter, BelnoRex changed, ICommand after)
+            {
+                var item = new MenuItem { Header = header, Tag = command, CommandParameter = parameter };
+                item.Click += (s, e) =>
+                {
+                    if (!command.CanExecute(item.CommandParameter, spread))
+                    {
+                        return;
+                    }
+                    command.Execute(item.CommandParameter, spread);
+                    if (changed != null && after != null && after.CanExecute(null))
+                    {
+                        after.Execute(null);
+                    }
+                };
+                return item;
+            }
         }
 
         /// <summary>

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 
 namespace GrapeCity.Spreadsheet.IO.Exchangeable
 {
@@ -24,6 +25,19 @@ namespace GrapeCity.Spreadsheet.IO.Exchangeable
         public IExtension<T> this[Guid key]
         {
             get { return _items.Find(e => e.Key == key); }
+        }
+
+        /// <summary>The first attached extension of a given kind, or null.</summary>
+        public TExtension Find<TExtension>() where TExtension : class, IExtension<T>
+        {
+            foreach (var extension in _items)
+            {
+                if (extension is TExtension found)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         public void Add(IExtension<T> extension)

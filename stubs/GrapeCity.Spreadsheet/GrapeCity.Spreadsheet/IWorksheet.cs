@@ -9,9 +9,9 @@ namespace GrapeCity.Spreadsheet
 
         WorkbookSet WorkbookSet { get; }
 
-        int RowCount { get; }
+        int RowCount { get; set; }
 
-        int ColumnCount { get; }
+        int ColumnCount { get; set; }
 
         /// <summary>All cells of the sheet; index it with "A1:B2", [row, column] or [row, column, row2, column2].</summary>
         IRange Cells { get; }
@@ -19,6 +19,10 @@ namespace GrapeCity.Spreadsheet
         IRange Range(string reference);
 
         IRange Range(int row, int column, int row2, int column2);
+
+        IRange Range(Reference[] references);
+
+        IRange Range(Reference reference);
 
         object GetValue(int row, int column);
 
@@ -35,5 +39,23 @@ namespace GrapeCity.Spreadsheet
         IRange ActiveCell { get; }
 
         void Activate();
+
+        int Index { get; }
+
+        AutoFilter AutoFilter { get; }
+
+        Outline Outline { get; }
+
+        SubWorksheet RowHeader { get; }
+
+        SubWorksheet ColumnHeader { get; }
+
+        IRange Rows { get; }
+
+        IRange Columns { get; }
+
+        void Calculate();
+
+        void InsertRows(int row, int count);
     }
 }

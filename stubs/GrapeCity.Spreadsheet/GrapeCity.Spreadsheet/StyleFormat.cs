@@ -21,6 +21,12 @@ namespace GrapeCity.Spreadsheet
 
         public NumberFormat NumberFormat { get; set; }
 
+        public string NumberFormatCode
+        {
+            get { return NumberFormat.FormatCode; }
+            set { NumberFormat = new NumberFormat(value) { CellType = NumberFormat.CellType }; }
+        }
+
         public Font Font { get; set; }
 
         public Fill Fill { get; set; }
@@ -30,6 +36,9 @@ namespace GrapeCity.Spreadsheet
         public Alignment Alignment { get; set; }
 
         public Protection Protection { get; set; }
+
+        /// <summary>Which parts a named style built from this format applies.</summary>
+        public StyleFormatApplyment Applyment { get; set; } = StyleFormatApplyment.All;
 
         /// <summary>The name of the named style it is based on, if any.</summary>
         public string StyleName { get; set; }
@@ -52,8 +61,13 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        public IFormatter GetFormatter(Workbook workbook, System.Globalization.CultureInfo culture)
+        {
+            return NumberFormat.GetFormatter(culture ?? workbook?.WorkbookSet.Culture);
+        }
+
         /// <summary>True when no part is set.</summary>
-        public bool IsClear()
+        public bool IsEmpty()
         {
             return NumberFormat.IsEmpty() && Font.IsEmpty() && Fill.IsEmpty() && Border.IsEmpty() && Alignment.IsEmpty() && Protection.IsEmpty();
         }
