@@ -1,13 +1,12 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
-using System;
+using GrapeCity.Spreadsheet.UI;
 
 namespace GrapeCity.Spreadsheet.Commands
 {
-    /// <summary>Which part of the model a command changed; Content means cell values or formulas.</summary>
-    [Flags]
-    public enum CommandCategory
+    /// <summary>The kinds of change a command reports in its result's ActionCategory, as combinations of view categories.</summary>
+    public static partial class CommandCategory
     {
-        None = 0,
-        Content = 1
+        /// <summary>Cell values or formulas changed.</summary>
+        public const ActionCategory Content = ActionCategory.Data;
     }
 }

@@ -1,5 +1,6 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.UI;
 
 namespace GrapeCity.Spreadsheet.Commands
 {
@@ -27,7 +28,7 @@ namespace GrapeCity.Spreadsheet.Commands
             Worksheet = worksheet;
             _selections = selections;
             ActiveCell = activeCell;
-            ActionCategory = CommandCategory.None;
+            ActionCategory = ActionCategory.None;
             TriggerVolatileCells = false;
             _copyingRanges = null;
             IsCutting = false;
@@ -56,7 +57,8 @@ namespace GrapeCity.Spreadsheet.Commands
         /// <summary>The cell to make active; empty means the top-left cell of the last selection.</summary>
         public CellReference ActiveCell { get; set; }
 
-        public CommandCategory ActionCategory { get; set; }
+        /// <summary>What the command changed, so the view knows what to redraw.</summary>
+        public ActionCategory ActionCategory { get; set; }
 
         /// <summary>Whether volatile cells (NOW, RAND, ...) are to be recalculated after the command.</summary>
         public bool TriggerVolatileCells { get; set; }

@@ -2,7 +2,7 @@
 namespace GrapeCity.Spreadsheet.Drawing
 {
     /// <summary>A frame on the sheet that holds a graphic object such as a chart.</summary>
-    public partial class GraphicFrame : DrawingObject, IShape
+    public partial class GraphicFrame : DrawingObject
     {
         public GraphicFrame(object graphicObject)
         {
@@ -16,12 +16,5 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         public object GraphicObject { get; }
 
-        public void Delete()
-        {
-            if (WorksheetDrawing != null)
-            {
-                WorksheetDrawing.Remove(this);
-            }
-        }
     }
 }

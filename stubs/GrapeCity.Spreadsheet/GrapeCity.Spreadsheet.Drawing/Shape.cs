@@ -2,7 +2,7 @@
 namespace GrapeCity.Spreadsheet.Drawing
 {
     /// <summary>A shape: a drawn figure with optional text, which can be selected, moved and sized.</summary>
-    public partial class Shape : DrawingObject, IShape, IThreeDFormat
+    public partial class Shape : DrawingObject, IThreeDFormat
     {
         public Shape()
         {
@@ -67,13 +67,6 @@ namespace GrapeCity.Spreadsheet.Drawing
             return !string.IsNullOrEmpty(Action);
         }
 
-        public void Delete()
-        {
-            if (WorksheetDrawing != null)
-            {
-                WorksheetDrawing.Remove(this);
-            }
-        }
 
         // A shape is its own 3-D format: these read and write its ThreeD settings.
 
