@@ -5,7 +5,11 @@ using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet.Commands
 {
-    /// <summary>Gives cells a named cell style; undo puts back what the cells looked like.</summary>
+    /// <summary>
+    /// Gives cells a named cell style, or changes a named style (its format and which parts of
+    /// it cells take) so that the cells using it change too. Undo puts back the cells, or the
+    /// style as it was.
+    /// </summary>
     public sealed partial class CellStyleCommand : Command
     {
         /// <summary>Which parts of a cell style a style takes from its format.</summary>
@@ -24,12 +28,34 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly Reference[] _ranges;
         private readonly string _styleName;
         private readonly List<CellSnapshot> _saved = new List<CellSnapshot>();
+        private readonly Workbook _workbook;
+        private readonly string _originalName;
+        private readonly StyleFormat _format;
+        private readonly IncludeStyle _include;
+        private StyleFormat _oldFormat;
+        private IncludeStyle _oldInclude;
+        private bool _created;
 
         private CellStyleCommand(Worksheet worksheet, Reference[] ranges, string styleName)
             : base(worksheet)
         {
             _ranges = ranges;
             _styleName = styleName;
+        }
+
+        /// <summary>
+        /// Changes the style called originalName to the format and the included parts, under
+        /// newName; a style of that name is added when there is none. When the names differ
+        /// and the old style is not built in, the old style goes.
+        /// </summary>
+        public CellStyleCommand(IWorkbook workbook, string originalName, StyleFormat format, string newName, IncludeStyle include)
+            : base(((Workbook)workbook).ActiveSheet)
+        {
+            _workbook = (Workbook)workbook;
+            _originalName = originalName;
+            _format = format;
+            _styleName = newName;
+            _include = include;
         }
 
         /// <summary>A command that gives the ranges the named style.</summary>
@@ -40,6 +66,12 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override CommandResult CanExecuteCore()
         {
+            if (_workbook != null)
+            {
+                return string.IsNullOrEmpty(_styleName)
+                    ? new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "A cell style needs a name." }
+                    : base.CanExecuteCore();
+            }
             if (Worksheet.Workbook.Styles[_styleName] == null)
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "There is no cell style named " + _styleName + "." };
@@ -57,6 +89,14 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override void SaveUndoStateCore()
         {
+            if (_workbook != null)
+            {
+                Style old = _workbook.Styles[_originalName] as Style;
+                _oldFormat = old == null ? null : old.Format.Clone();
+                _oldInclude = old == null ? IncludeStyle.None : Included(old);
+                _created = _workbook.Styles[_styleName] == null;
+                return;
+            }
             _saved.Clear();
             foreach (Reference r in _ranges)
             {
@@ -66,6 +106,19 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
         {
+            if (_workbook != null)
+            {
+                Styles styles = _workbook.Styles;
+                styles.Modify(_styleName, _format, false);
+                Include((Style)styles[_styleName], _include);
+                Style old = styles[_originalName] as Style;
+                if (old != null && _originalName != _styleName && !old.BuiltIn)
+                {
+                    old.Delete();
+                }
+                commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
+                return;
+            }
             foreach (Reference r in _ranges)
             {
                 Worksheet.Range(r.Row, r.Column, r.Row2, r.Column2).ApplyStyle(_styleName);
@@ -75,11 +128,48 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
+            if (_workbook != null)
+            {
+                Styles styles = _workbook.Styles;
+                if (_oldFormat != null)
+                {
+                    styles.Modify(_originalName, _oldFormat, false);
+                    Include((Style)styles[_originalName], _oldInclude);
+                }
+                Style added = styles[_styleName] as Style;
+                if (_created && added != null && _styleName != _originalName)
+                {
+                    added.Delete();
+                }
+                return new CommandResult(true, CommandActions.None, Worksheet, null);
+            }
             foreach (CellSnapshot s in _saved)
             {
                 s.Restore();
             }
             return new CommandResult(true, CommandActions.Select, Worksheet, _ranges);
+        }
+
+        private static IncludeStyle Included(Style style)
+        {
+            IncludeStyle include = IncludeStyle.None;
+            if (style.IncludeNumber) include |= IncludeStyle.Number;
+            if (style.IncludeFont) include |= IncludeStyle.Font;
+            if (style.IncludeAlignment) include |= IncludeStyle.Alignment;
+            if (style.IncludeBorder) include |= IncludeStyle.Border;
+            if (style.IncludePatterns) include |= IncludeStyle.Patterns;
+            if (style.IncludeProtection) include |= IncludeStyle.Protection;
+            return include;
+        }
+
+        private static void Include(Style style, IncludeStyle include)
+        {
+            style.IncludeNumber = (include & IncludeStyle.Number) != 0;
+            style.IncludeFont = (include & IncludeStyle.Font) != 0;
+            style.IncludeAlignment = (include & IncludeStyle.Alignment) != 0;
+            style.IncludeBorder = (include & IncludeStyle.Border) != 0;
+            style.IncludePatterns = (include & IncludeStyle.Patterns) != 0;
+            style.IncludeProtection = (include & IncludeStyle.Protection) != 0;
         }
     }
 }
