@@ -18,6 +18,6 @@ namespace GrapeCity.Spreadsheet.Charts
 
         public bool HasMinorGridlines { get; set; }
 
-        internal bool HasTitle { get; set; }
+        public bool HasTitle { get; set; }
     }
 }
