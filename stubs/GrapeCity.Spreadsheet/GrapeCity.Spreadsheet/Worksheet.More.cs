@@ -25,6 +25,9 @@ namespace GrapeCity.Spreadsheet
             get { return Drawing; }
         }
 
+        /// <summary>The picture shown behind the cells; null when there is none.</summary>
+        public GrapeCity.Drawing.Image BackgroundImage { get; set; }
+
         public IPageSetup PageSetup
         {
             get { return _pageSetup ?? (_pageSetup = new PageSetup(Xl.PageSetup)); }

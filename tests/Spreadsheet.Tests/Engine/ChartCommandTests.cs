@@ -20,6 +20,9 @@ namespace Spreadsheet.Tests.Engine
             Assert.Equal(ChartType.Pie, chart.ChartType);
             Assert.True(chart.Series.Count > 0);
             Assert.Equal(0, chart.Axes.Count);
+            Assert.Null(book.ActiveChart);
+            ((GrapeCity.Spreadsheet.Drawing.DrawingObject)sheet.Shapes[0]).Selected = true;
+            Assert.Same(chart, book.ActiveChart);
 
             manager.Execute(ChartCommand.ChangeChartType(chart, ChartType.ColumnClustered), book);
             Assert.Equal(ChartType.ColumnClustered, chart.ChartType);
