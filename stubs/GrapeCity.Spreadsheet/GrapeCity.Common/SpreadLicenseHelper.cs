@@ -1,13 +1,12 @@
-// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+// Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
 using System.ComponentModel;
 
 namespace GrapeCity.Common
 {
     /// <summary>
-    /// The licence check of licensed controls. It hands on to the .NET licence manager: a type that
-    /// declares a licence provider must find a valid licence, or a LicenseException is thrown. This
-    /// stand-in brings no licence and no key.
+    /// The licence check of licensed controls. The licence service can't be had, so this stand-in
+    /// holds no licence and no key: every check is refused with a LicenseException.
     /// </summary>
     public static partial class SpreadLicenseHelper
     {
@@ -17,8 +16,7 @@ namespace GrapeCity.Common
             {
                 throw new ArgumentNullException(nameof(type));
             }
-            var license = LicenseManager.Validate(type, instance);
-            license?.Dispose();
+            throw new LicenseException(type, instance, "No licence is available for " + type.Name + ".");
         }
     }
 }
