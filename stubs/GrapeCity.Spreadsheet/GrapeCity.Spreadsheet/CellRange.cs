@@ -618,6 +618,8 @@ namespace GrapeCity.Spreadsheet
                     return value.GetDateTime();
                 case XLDataType.TimeSpan:
                     return value.GetTimeSpan();
+                case XLDataType.Error:
+                    return (object)GrapeCity.CalcEngine.CalcError.Parse(value.ToString()) ?? value.ToString();
                 default:
                     return value.ToString();
             }
@@ -631,6 +633,8 @@ namespace GrapeCity.Spreadsheet
                     return Blank.Value;
                 case XLCellValue cellValue:
                     return cellValue;
+                case GrapeCity.CalcEngine.CalcError error:
+                    return error.ToXLError();
                 case string text:
                     return text;
                 case bool flag:

@@ -6,7 +6,7 @@ namespace GrapeCity.Spreadsheet
     {
         TableStyleElementType ElementType { get; }
 
-        StyleFormat Formatting { get; }
+        DifferentialFormat Formatting { get; }
 
         IFont Font { get; }
 

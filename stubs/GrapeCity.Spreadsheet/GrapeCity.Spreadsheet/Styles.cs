@@ -14,7 +14,7 @@ namespace GrapeCity.Spreadsheet
     /// The named cell styles of a workbook and the formats cells are drawn with. The Normal style
     /// is the ClosedXML workbook's default style.
     /// </summary>
-    public partial class Styles : IEnumerable<IStyle>, IExtensibleObject<Styles>
+    public partial class Styles : IStyles, IExtensibleObject<Styles>
     {
         private readonly Workbook _workbook;
         private readonly List<Style> _items = new List<Style>();

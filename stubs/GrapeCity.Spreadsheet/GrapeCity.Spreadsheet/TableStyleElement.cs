@@ -8,12 +8,12 @@ namespace GrapeCity.Spreadsheet
         internal TableStyleElement(TableStyleElementType elementType)
         {
             ElementType = elementType;
-            Formatting = new StyleFormat();
+            Formatting = new DifferentialFormat();
         }
 
         public TableStyleElementType ElementType { get; }
 
-        public StyleFormat Formatting { get; private set; }
+        public DifferentialFormat Formatting { get; private set; }
 
         public bool HasFormat
         {
@@ -43,7 +43,7 @@ namespace GrapeCity.Spreadsheet
 
         internal TableStyleElement Clone()
         {
-            return new TableStyleElement(ElementType) { Formatting = Formatting.Clone(), _stripeSize = _stripeSize };
+            return new TableStyleElement(ElementType) { Formatting = (DifferentialFormat)Formatting.Clone(), _stripeSize = _stripeSize };
         }
     }
 }

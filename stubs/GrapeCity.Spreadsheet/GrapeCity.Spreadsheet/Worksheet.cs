@@ -9,7 +9,7 @@ namespace GrapeCity.Spreadsheet
     /// A worksheet. Cells are kept in the ClosedXML worksheet it is bound to. When the sheet is
     /// protected, cells whose locked flag is set refuse changes; unlocked cells accept them.
     /// </summary>
-    public partial class Worksheet : IWorksheet, ISheet
+    public partial class Worksheet : WorksheetBase, IWorksheet, ISheet
     {
         public const int MaxRowCount = 1048576;
         public const int MaxColumnCount = 16384;
@@ -93,10 +93,6 @@ namespace GrapeCity.Spreadsheet
         {
             get { return _workbook == null ? -1 : _workbook.Worksheets.IndexOf(this); }
         }
-
-        public int RowCount { get; set; }
-
-        public int ColumnCount { get; set; }
 
         public IRange Cells
         {

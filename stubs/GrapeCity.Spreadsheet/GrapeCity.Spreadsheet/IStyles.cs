@@ -1,0 +1,15 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>The named cell styles of a workbook.</summary>
+    public partial interface IStyles : System.Collections.Generic.IEnumerable<IStyle>
+    {
+        int Count { get; }
+
+        IStyle this[int index] { get; }
+
+        IStyle this[string name] { get; }
+
+        IStyle Add(string name, StyleFormat format = null);
+    }
+}
