@@ -8,7 +8,7 @@ namespace DevComponents.WPF.Controls
     /// selection state, and raises SelectionExtended while a drag widens a column selection.
     /// </summary>
     [global::System.ComponentModel.DesignTimeVisible(false)]
-    public class ColumnHeader : global::System.Windows.Controls.ContentControl
+    public partial class ColumnHeader : global::System.Windows.Controls.ContentControl
     {
         /// <summary>
         /// Click, ClickMode, Command and CommandParameter reuse ButtonBase's definitions through
@@ -301,7 +301,7 @@ namespace DevComponents.WPF.Controls
             ColumnDefinition def = this._owner.ColumnDefinition;
             // A drag extends the selection only under a multi-select collection, SelectColumn
             // behaviour and Press click mode.
-            bool consider = (def.ParentCollection.SelectionMode != global::System.Windows.Controls.SelectionMode.Single && def.HeaderClickBehavior == ColumnHeaderClickBehavior.SelectColumn && this.ClickMode == global::System.Windows.Controls.ClickMode.Press);
+            bool consider = (def.ParentCollection.SelectionPolicy != global::System.Windows.Controls.SelectionMode.Single && def.HeaderClickBehavior == ColumnHeaderClickBehavior.SelectColumn && this.ClickMode == global::System.Windows.Controls.ClickMode.Press);
             if (!consider)
             {
                 return false;
