@@ -1,7 +1,66 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using ClosedXML.Excel;
+
 namespace GrapeCity.Spreadsheet
 {
+    /// <summary>The filter of a worksheet, kept as the ClosedXML sheet's auto filter.</summary>
     public partial class AutoFilter
     {
+        private readonly Worksheet _sheet;
+        private readonly IXLAutoFilter _xl;
+
+        internal AutoFilter(Worksheet sheet, IXLAutoFilter xl = null)
+        {
+            _sheet = sheet;
+            _xl = xl;
+        }
+
+        private IXLAutoFilter Xl
+        {
+            get { return _xl ?? _sheet.Xl.AutoFilter; }
+        }
+
+        /// <summary>The sort the filter keeps, or null when it is not sorted.</summary>
+        public Sort Sort
+        {
+            get
+            {
+                if (!Xl.Sorted)
+                {
+                    return null;
+                }
+                int column = Xl.Range.RangeAddress.FirstAddress.ColumnNumber - 1 + Xl.SortColumn - 1;
+                return new Sort(new[] { new SortField(column, Xl.SortOrder == XLSortOrder.Descending ? SortOrder.Descending : SortOrder.Ascending) });
+            }
+        }
+
+        public Worksheet Worksheet
+        {
+            get { return _sheet; }
+        }
+
+        /// <summary>The filtered block, header row included.</summary>
+        public Reference Range
+        {
+            get
+            {
+                var address = Xl.Range.RangeAddress;
+                return new Reference(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
+            }
+        }
+
+        /// <summary>Filters the rows again by the current criteria (after the data changed).</summary>
+        public void ApplyFilter()
+        {
+            Xl.Reapply();
+        }
+
+        /// <summary>Drops every criterion and shows all rows, keeping the filter buttons.</summary>
+        public void ShowAllData()
+        {
+            var range = Xl.Range;
+            Xl.Clear();
+            range.SetAutoFilter();
+        }
     }
 }

@@ -17,7 +17,22 @@ namespace GrapeCity.Spreadsheet
 
         public bool HasFormat
         {
-            get { return !Formatting.IsClear(); }
+            get { return !Formatting.IsEmpty(); }
+        }
+
+        public IFont Font
+        {
+            get { return new FormatParts(Formatting); }
+        }
+
+        public IBorders Borders
+        {
+            get { return new FormatParts(Formatting); }
+        }
+
+        public IInterior Interior
+        {
+            get { return new FormatParts(Formatting); }
         }
 
         public int StripeSize

@@ -46,7 +46,7 @@ namespace GrapeCity.Spreadsheet
             get { return _selections.Count; }
         }
 
-        public void AddSelection(int row, int column, int row2, int column2, bool notify)
+        public void AddSelection(int row, int column, int row2, int column2, bool notify = true)
         {
             _selections.Add(new Reference(Math.Min(row, row2), Math.Min(column, column2), Math.Max(row, row2), Math.Max(column, column2)));
         }
@@ -55,6 +55,14 @@ namespace GrapeCity.Spreadsheet
         {
             _selections.Clear();
             ActiveCellIndex = 0;
+        }
+
+        /// <summary>Makes the block the only selection, its first cell active.</summary>
+        public void SetSelection(Reference reference)
+        {
+            ClearSelections(false);
+            AddSelection(reference.Row, reference.Column, reference.Row2, reference.Column2, false);
+            SetActiveCell(Math.Max(0, reference.Row), Math.Max(0, reference.Column), false, false);
         }
 
         public Reference GetSelection(int index)
