@@ -109,7 +109,10 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         private LayoutData _spreadLayout;
 
-        internal Exception editErrorException;
+        /// <summary>
+        /// Message of the last failed edit, shown by the data-validation layer; null when none.
+        /// </summary>
+        internal string editErrorException;
         internal bool isEditingError;
 
         #endregion
@@ -781,6 +784,11 @@ namespace GrapeCity.Wpf.SpreadSheet
             return StopCellEditing(moveActiveCell: false, cancel: isCanceled, changeSelections: false, arrayFormula: false,
                 takeFocus: !releaseFocus, stopWithoutEditing: forceExitEditingMode && !IsEditing, triggerVolatileCells: true);
         }
+
+        /// <summary>
+        /// Gets whether a sheet tab is being renamed.
+        /// </summary>
+        internal bool IsSheetTabEditing => _tabStrip != null && _tabStrip.IsEditing;
 
         #endregion
 

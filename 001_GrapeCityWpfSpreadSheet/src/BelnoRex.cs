@@ -27,6 +27,7 @@ using GrapeCity.Wpf.SpreadSheet.UI;
 using GrapeCity.Wpf.SpreadSheet.Utilities;
 using GrapeCity.Wpf.SpreadSheet.Views;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
+using Reference = GrapeCity.Spreadsheet.Reference;
 using WpfBinding = System.Windows.Data.Binding;
 using WpfControl = System.Windows.Controls.Control;
 using WpfDataFormats = System.Windows.DataFormats;
@@ -158,7 +159,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         {
                             if (isFormula)
                             {
-                                return Reference.Empty;
+                                return RangeReference.Empty;
                             }
                             else
                             {
@@ -174,7 +175,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         }
                         else
                         {
-                            return Reference.Empty;
+                            return RangeReference.Empty;
                         }
                         break;
                     // Key Shift + Enter
@@ -234,7 +235,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         }
                         else
                         {
-                            return Reference.Empty;
+                            return RangeReference.Empty;
                         }
                         break;
                     // Key Shift + Tab
@@ -243,7 +244,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         // reference is being built, so no reference is produced.
                         if (isFormula && baseRow == 2147483646)
                         {
-                            return Reference.Empty;
+                            return RangeReference.Empty;
                         }
 
                         index = layoutModelColumn.GetViewIndex(baseCol);
@@ -285,14 +286,14 @@ namespace GrapeCity.Wpf.SpreadSheet
                         }
                         else
                         {
-                            return Reference.Empty;
+                            return RangeReference.Empty;
                         }
                         break;
                     // Key Tab
                     case Direction.Right:
                         if (isFormula && baseRow == 2147483646)
                         {
-                            return Reference.Empty;
+                            return RangeReference.Empty;
                         }
 
                         if (viewSource.LayoutManager.FindMergedCell(baseRow, baseCol,
@@ -340,7 +341,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         }
                         else
                         {
-                            return Reference.Empty;
+                            return RangeReference.Empty;
                         }
                         break;
                     default:
@@ -1189,7 +1190,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
                     this.ClearEditingVariables();
 
-                    InvalidateFormulaSelectionLayer(forceClearCache: true);
+                    InvalidateFormulaSelectionLayer(includeMeasure: true);
                     return result;
                 }
                 else
@@ -1206,7 +1207,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                             this.EditingControl.Focus();
                         }
                     }
-                    InvalidateFormulaSelectionLayer(forceClearCache: true);
+                    InvalidateFormulaSelectionLayer(includeMeasure: true);
                     return StopEditingResult.Cancel;
                 }
 

@@ -91,9 +91,9 @@ namespace GrapeCity.Wpf.SpreadSheet
                 case BordersIndex.EdgeBottom:
                     return border.Bottom;
                 case BordersIndex.DiagonalDown:
-                    return border.DiagonalDown;
+                    return border.DiagonalDown ? border.Diagonal : BorderLine.NoLine;
                 case BordersIndex.DiagonalUp:
-                    return border.DiagonalUp;
+                    return border.DiagonalUp ? border.Diagonal : BorderLine.NoLine;
                 default:
                     return BorderLine.NoLine;
             }

@@ -406,7 +406,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
                                 && changedWorksheet != spread.WorkingWorksheet
                                 && !spread.FormulaSelectionFeauture.InputableRange)
                             {
-                                spread.StopCellEditing(isClosing: false, checkDataValidation: false, doSelect: false, needUpdateMode: false, isCancel: true, isReadOnlyCheck: false, runAction: true);
+                                spread.StopCellEditing(cancel: true, takeFocus: false);
                             }
                         }
 

@@ -11,6 +11,7 @@ using GrapeCity.Drawing;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.UI;
 using Brush = System.Windows.Media.Brush;
+using Expression = GrapeCity.CalcEngine.Expression;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views
 {
@@ -272,7 +273,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views
             return data;
         }
 
-        internal static CellData CreateCellDataFromModelIndexes(Worksheet worksheet, int row, int column, bool? requireFormulaText)
+        internal static CellData CreateCellDataFromModelIndexes(Worksheet worksheet, int row, int column, bool? requireFormulaText = null)
         {
             var data = new CellData();
             var workbook = worksheet.Workbook;

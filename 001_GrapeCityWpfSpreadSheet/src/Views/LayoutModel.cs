@@ -19,9 +19,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views
         /// <param name="sheet">Specifies Worksheet which are being visualized.</param>
         /// <param name="defaultSize">Specifies the default size of the column or row.</param>
         /// <param name="zoom">Specifies the zoom factor of the UI rendering.</param>
-        /// <param name="isRowModel">Specifies whether this model works for rows or for columns.</param>
+        /// <param name="isRow">Specifies whether this model works for rows or for columns.</param>
         /// <param name="maxSize">Specifies the maximum size of any column or row.</param>
-        public LayoutModel(Worksheet sheet, int defaultSize, double zoom, bool isRowModel, double maxSize)
+        public LayoutModel(Worksheet sheet, int defaultSize, double zoom, bool isRow, double maxSize)
         {
             // NaN marks the total as not yet computed; TotalSize treats NaN as a request to derive
             // it from the last item.
@@ -39,7 +39,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views
                 DefaultSize = Math.Round(defaultSize * zoom, MidpointRounding.AwayFromZero);
                 _zoom = zoom;
             }
-            _isRowModel = isRowModel;
+            _isRowModel = isRow;
             LoadData(maxSize);
         }
 

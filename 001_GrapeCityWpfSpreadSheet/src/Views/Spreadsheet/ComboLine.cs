@@ -5,6 +5,8 @@ using GrapeCity.Spreadsheet;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System.Windows.Shapes;
 using Brush = System.Windows.Media.Brush;
 

@@ -3,6 +3,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Media;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using GrapeCity.Wpf.SpreadSheet.Controls;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;

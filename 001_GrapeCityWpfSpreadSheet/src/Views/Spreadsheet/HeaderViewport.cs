@@ -1,3 +1,4 @@
+using UIElement = System.Windows.UIElement;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
 using Size = System.Windows.Size;
@@ -100,7 +101,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// </summary>
         private protected override void MeasureLayers(Size layerSize)
         {
-            foreach (var layer in Children)
+            foreach (UIElement layer in Children)
             {
                 if (layer is HeaderSelectionLayer || layer is MergedCellsContentLayer)
                 {
@@ -122,7 +123,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// </summary>
         private protected override void ArrangeLayers(System.Windows.Rect finalRect)
         {
-            foreach (var layer in Children)
+            foreach (UIElement layer in Children)
             {
                 if (layer is HeaderSelectionLayer || layer is MergedCellsContentLayer)
                 {
@@ -192,7 +193,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// </summary>
         private protected override void MeasureLayers(Size layerSize)
         {
-            foreach (var layer in Children)
+            foreach (UIElement layer in Children)
             {
                 if (layer is HeaderSelectionLayer || layer is MergedCellsContentLayer)
                 {
@@ -209,7 +210,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         private protected override void ArrangeLayers(System.Windows.Rect finalRect)
         {
-            foreach (var layer in Children)
+            foreach (UIElement layer in Children)
             {
                 if (layer is HeaderSelectionLayer || layer is MergedCellsContentLayer)
                 {

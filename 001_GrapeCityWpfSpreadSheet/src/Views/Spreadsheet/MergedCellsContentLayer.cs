@@ -274,10 +274,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 // skipped when neither a normal-style brush nor a hover brush exists.
                 if (cellData == null)
                 {
-                    UIElement background = DrawDefaultCellBackground(context, row, column , mergeIndex);
-                    if (background != null)
+                    UIElement defaultBackground = DrawDefaultCellBackground(context, row, column , mergeIndex);
+                    if (defaultBackground != null)
                     {
-                        children.Add(background);
+                        children.Add(defaultBackground);
                         childrenBackgroundIndexes.Add(childIndex);
                         childIndex++;
                     }

@@ -22,6 +22,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         internal BelnoRex Spread => _viewport.Spread;
 
         /// <summary>
+        /// Gets the worksheet the layer's viewport shows.
+        /// </summary>
+        internal GrapeCity.Spreadsheet.Worksheet Worksheet => _viewport.Worksheet;
+
+        /// <summary>
         /// Removes what the layer shows for the view cells row..row2, column..column2.
         /// </summary>
         public abstract void Clear(int row, int column, int row2, int column2);
