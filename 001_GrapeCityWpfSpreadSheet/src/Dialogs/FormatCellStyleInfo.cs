@@ -180,7 +180,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         internal VerticalTextAlignment? VerticalAlign
         {
-            get { return _styleFormat.Font.IsSet(FontAttributes.VerticalTextAlignment) ? (VerticalTextAlignment?)_styleFormat.Font.VerticalAlign : null; }
+            get { return _styleFormat.Font.IsSet(FontAttributes.VerticalAlign) ? (VerticalTextAlignment?)_styleFormat.Font.VerticalAlign : null; }
             set
             {
                 if (value.HasValue)
@@ -191,7 +191,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 }
                 else
                 {
-                    _styleFormat.Font = Without(_styleFormat.Font, FontAttributes.VerticalTextAlignment);
+                    _styleFormat.Font = Without(_styleFormat.Font, FontAttributes.VerticalAlign);
                 }
             }
         }
@@ -228,7 +228,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             if (removed != FontAttributes.Underline && font.IsSet(FontAttributes.Underline)) result.Underline = font.Underline;
             if (removed != FontAttributes.Color && font.IsSet(FontAttributes.Color)) result.Color = font.Color;
             if (removed != FontAttributes.Strikethrough && font.IsSet(FontAttributes.Strikethrough)) result.Strikethrough = font.Strikethrough;
-            if (removed != FontAttributes.VerticalTextAlignment && font.IsSet(FontAttributes.VerticalTextAlignment)) result.VerticalAlign = font.VerticalAlign;
+            if (removed != FontAttributes.VerticalAlign && font.IsSet(FontAttributes.VerticalAlign)) result.VerticalAlign = font.VerticalAlign;
             return result;
         }
 
