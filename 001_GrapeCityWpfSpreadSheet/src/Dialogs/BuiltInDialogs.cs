@@ -289,6 +289,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
+        /// The conditional formatting rules manager for the active sheet.
+        /// </summary>
+        public static IDialog FormatConditinalManager(BelnoRex spread)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new ConditionalFormatManagerControl(spread));
+        }
+
+        /// <summary>
         /// The selected ranges of the active sheet in selection order, or its active cell when
         /// nothing is selected (a missing row or column counts as 0).
         /// </summary>

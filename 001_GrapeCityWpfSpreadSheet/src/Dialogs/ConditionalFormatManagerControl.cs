@@ -1,0 +1,131 @@
+using System.Resources;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using GrapeCity.Spreadsheet;
+
+namespace GrapeCity.Wpf.SpreadSheet.Dialogs
+{
+    /// <summary>
+    /// The conditional formatting rules manager: the rules of the selection or of the whole
+    /// active sheet, each with its kind and the cells it applies to; Delete Rule removes the
+    /// chosen one at once. The dialog's value is true when a rule was deleted.
+    /// </summary>
+    internal class ConditionalFormatManagerControl : UserControl, IDialogControl
+    {
+        /// <summary>
+        /// A rule as the list shows it.
+        /// </summary>
+        private sealed class RuleRow
+        {
+            public IFormatCondition Condition { get; set; }
+
+            public string Rule { get; set; }
+
+            public string AppliesTo { get; set; }
+        }
+
+        private readonly BelnoRex _spread;
+        private readonly ComboBox _scope;
+        private readonly ListView _rules;
+        private readonly Button _delete;
+        private bool _changed;
+
+        private static ResourceManager Resources
+        {
+            get { return UI.ResourceManagers.ConditionalFormatting; }
+        }
+
+        internal ConditionalFormatManagerControl(BelnoRex spread)
+        {
+            _spread = spread;
+            _scope = new ComboBox { MinWidth = 180 };
+            _scope.Items.Add(Resources.GetString("Manager_CurrentSelection"));
+            _scope.Items.Add(Resources.GetString("Manager_ThisWorksheet"));
+            _scope.SelectedIndex = 0;
+            _scope.SelectionChanged += (s, e) => Reload();
+
+            var view = new GridView();
+            view.Columns.Add(new GridViewColumn { Header = Resources.GetString("Manager_Rule"), DisplayMemberBinding = new Binding("Rule"), Width = 200 });
+            view.Columns.Add(new GridViewColumn { Header = Resources.GetString("Manager_AppliesTo"), DisplayMemberBinding = new Binding("AppliesTo"), Width = 180 });
+            _rules = new ListView { View = view, Height = 200 };
+            _delete = new Button { Content = Resources.GetString("Manager_DeleteRule"), Padding = new Thickness(8, 2, 8, 2), IsEnabled = false, HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
+            _delete.Click += Delete_Click;
+            _rules.SelectionChanged += (s, e) => _delete.IsEnabled = _rules.SelectedItem != null;
+
+            var top = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 6) };
+            top.Children.Add(new TextBlock { Text = Resources.GetString("Manager_ShowRulesFor"), VerticalAlignment = System.Windows.VerticalAlignment.Center, Margin = new Thickness(0, 0, 6, 0) });
+            top.Children.Add(_scope);
+            var root = new StackPanel();
+            root.Children.Add(top);
+            root.Children.Add(_delete);
+            root.Children.Add(_rules);
+            _rules.Margin = new Thickness(0, 6, 0, 0);
+            Content = root;
+            Reload();
+        }
+
+        private void Reload()
+        {
+            _rules.Items.Clear();
+            Worksheet sheet = _spread.ActiveSheet;
+            IRange range = _scope.SelectedIndex == 0 ? sheet.Range(BuiltInDialogs.SelectedRanges(_spread)) : sheet.Cells;
+            ReferenceStyle style = _spread.Workbook.WorkbookSet.CalculationEngine.ReferenceStyle;
+            foreach (IFormatCondition condition in range.FormatConditions)
+            {
+                _rules.Items.Add(new RuleRow
+                {
+                    Condition = condition,
+                    Rule = Resources.GetString("Manager_Type_" + condition.Type) ?? condition.Type.ToString(),
+                    AppliesTo = "=" + condition.AppliesTo.Address(true, true, style, false, null),
+                });
+            }
+        }
+
+        private void Delete_Click(object sender, RoutedEventArgs e)
+        {
+            var row = _rules.SelectedItem as RuleRow;
+            if (row == null)
+            {
+                return;
+            }
+            row.Condition.Delete();
+            _changed = true;
+            _spread.InvalidateLayout();
+            Reload();
+        }
+
+        public ICommand Command { get; set; }
+
+        public object Value { get; set; }
+
+        public bool ValidateValue()
+        {
+            return true;
+        }
+
+        public bool Execute()
+        {
+            Value = _changed;
+            return true;
+        }
+
+        void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)
+        {
+            dialog.Title = Resources.GetString("Manager_Title");
+        }
+
+        /// <summary>
+        /// Deleted rules stay deleted however the window is closed.
+        /// </summary>
+        void IDialogControl.OnClosing()
+        {
+            Value = _changed;
+        }
+
+        public void OnShown()
+        {
+        }
+    }
+}
