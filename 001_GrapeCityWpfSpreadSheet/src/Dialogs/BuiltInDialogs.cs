@@ -301,6 +301,20 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
+        /// The Select Data Source dialog for the workbook's active chart; null when no chart is
+        /// active.
+        /// </summary>
+        public static IDialog ChartSelectDataSource(BelnoRex spread)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            IChart chart = spread.Workbook.ActiveChart;
+            return chart == null ? null : Create(spread, new ChartSelectDataSource(spread, chart));
+        }
+
+        /// <summary>
         /// The selected ranges of the active sheet in selection order, or its active cell when
         /// nothing is selected (a missing row or column counts as 0).
         /// </summary>

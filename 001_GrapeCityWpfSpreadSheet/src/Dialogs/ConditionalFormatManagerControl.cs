@@ -71,7 +71,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _rules.Items.Clear();
             Worksheet sheet = _spread.ActiveSheet;
             IRange range = _scope.SelectedIndex == 0 ? sheet.Range(BuiltInDialogs.SelectedRanges(_spread)) : sheet.Cells;
-            ReferenceStyle style = _spread.Workbook.WorkbookSet.CalculationEngine.ReferenceStyle;
+            var style = _spread.Workbook.WorkbookSet.CalculationEngine.ReferenceStyle;
             foreach (IFormatCondition condition in range.FormatConditions)
             {
                 _rules.Items.Add(new RuleRow

@@ -54,31 +54,4 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         /// </summary>
         public ComboChartInsertGallery ComboChartGallery { get; set; }
     }
-
-    /// <summary>
-    /// The Select Data Source dialog's knowledge of chart kinds.
-    /// </summary>
-    internal static class ChartSelectDataSource
-    {
-        /// <summary>
-        /// Whether the chart is one of the newer chart kinds (treemap, sunburst, histogram,
-        /// Pareto, box and whisker, waterfall, funnel), which cannot be combined with others.
-        /// </summary>
-        internal static bool IsChartEx(IChart chart)
-        {
-            switch (chart.ChartType)
-            {
-                case ChartType.Treemap:
-                case ChartType.Sunburst:
-                case ChartType.Histogram:
-                case ChartType.Pareto:
-                case ChartType.BoxAndWhisker:
-                case ChartType.Waterfall:
-                case ChartType.Funnel:
-                    return true;
-                default:
-                    return false;
-            }
-        }
-    }
 }
