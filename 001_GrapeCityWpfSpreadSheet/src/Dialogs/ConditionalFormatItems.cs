@@ -74,4 +74,21 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         public bool IsGreaterThan { get; private set; }
     }
+
+    /// <summary>
+    /// One icon of an icon-set rule as the rule's rows start from: the set it belongs to and the
+    /// icon (its id is the row's position in the set).
+    /// </summary>
+    internal class IconSetConditionalFormattingItem
+    {
+        public IconSetConditionalFormattingItem(IconSetType iconSetType, CfIcon icon)
+        {
+            IconSetType = iconSetType;
+            Icon = icon;
+        }
+
+        public IconSetType IconSetType { get; private set; }
+
+        public CfIcon Icon { get; private set; }
+    }
 }
