@@ -193,9 +193,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         /// values, the top or bottom values (<paramref name="topBottom"/>, a percentage with
         /// <paramref name="isPercent"/>) or the values above or below the average
         /// (<paramref name="isAbove"/>). Other rule types (data bars, colour scales, icon sets)
-        /// have no such dialog, and null is returned for them. A new rule
-        /// (<paramref name="isNewRule"/>) starts from the rule type given; the rule categories of
-        /// the designer's New Rule menu are not told apart.
+        /// have no such dialog, and null is returned for them. <paramref name="isNewRule"/> opens
+        /// the New Formatting Rule dialog instead, on rule category <paramref name="category"/>
+        /// (<paramref name="subCategory"/>, the kind of scale rule, has no dialog here).
         /// </summary>
         public static IDialog ConditionalFormatting(BelnoRex spread, bool isNewRule, FormatConditionType type, FormatConditionOperator formatOperator,
             bool isPercent = false, TopBottom topBottom = TopBottom.Top, bool isAbove = true, int category = 0, int subCategory = 0)
@@ -205,6 +205,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 throw new ArgumentNullException("spread");
             }
             Reference[] ranges = SelectedRanges(spread);
+            if (isNewRule)
+            {
+                return Create(spread, new NewFormattingRuleControl(spread, ranges, category));
+            }
             BaseRuleFormatControl control;
             switch (type)
             {

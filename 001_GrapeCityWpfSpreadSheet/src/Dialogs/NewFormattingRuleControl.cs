@@ -1,0 +1,154 @@
+using System;
+using System.Resources;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.UI;
+
+namespace GrapeCity.Wpf.SpreadSheet.Dialogs
+{
+    /// <summary>
+    /// The New Formatting Rule dialog: a rule type (cell values compared, top or bottom values,
+    /// values above or below average, duplicate or unique values), its choices, and below them
+    /// the rule's own control, made anew whenever a choice changes. OK adds the rule through
+    /// that control.
+    /// </summary>
+    internal class NewFormattingRuleControl : UserControl, IDialogControl
+    {
+        /// <summary>
+        /// The rule types offered, by their number in the designer's rule categories (0 rules on
+        /// cell values by scale and 5 formula rules are not offered).
+        /// </summary>
+        internal static readonly int[] Categories = { 1, 2, 3, 4 };
+
+        private readonly BelnoRex _spread;
+        private readonly Reference[] _ranges;
+        private readonly ListBox _types = new ListBox { Height = 90 };
+        private readonly ComboBox _operator = new ComboBox { MinWidth = 200 };
+        private readonly ComboBox _topBottom = new ComboBox { MinWidth = 100 };
+        private readonly CheckBox _percent;
+        private readonly ComboBox _aboveBelow = new ComboBox { MinWidth = 100 };
+        private readonly StackPanel _options = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 8, 0, 8) };
+        private readonly ContentControl _ruleHost = new ContentControl();
+
+        private static ResourceManager Resources
+        {
+            get { return ResourceManagers.ConditionalFormatting; }
+        }
+
+        /// <summary>
+        /// Starts on rule category <paramref name="category"/> when it is offered, else on the
+        /// first.
+        /// </summary>
+        internal NewFormattingRuleControl(BelnoRex spread, Reference[] ranges, int category)
+        {
+            _spread = spread;
+            _ranges = ranges;
+            foreach (int offered in Categories)
+            {
+                _types.Items.Add(new ListBoxItem { Content = Resources.GetString("NewRule_Category" + offered), Tag = offered });
+            }
+            foreach (FormatConditionOperator value in Enum.GetValues(typeof(FormatConditionOperator)))
+            {
+                _operator.Items.Add(new ComboBoxItem { Content = Resources.GetString("HighlightRule_" + value) ?? value.ToString(), Tag = value });
+            }
+            _operator.SelectedIndex = 0;
+            _topBottom.Items.Add(new ComboBoxItem { Content = Resources.GetString("NewRule_Top"), Tag = TopBottom.Top });
+            _topBottom.Items.Add(new ComboBoxItem { Content = Resources.GetString("NewRule_Bottom"), Tag = TopBottom.Bottom });
+            _topBottom.SelectedIndex = 0;
+            _percent = new CheckBox { Content = Resources.GetString("NewRule_Percent"), Margin = new Thickness(6, 0, 0, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center };
+            _aboveBelow.Items.Add(new ComboBoxItem { Content = Resources.GetString("NewRule_Above"), Tag = true });
+            _aboveBelow.Items.Add(new ComboBoxItem { Content = Resources.GetString("NewRule_Below"), Tag = false });
+            _aboveBelow.SelectedIndex = 0;
+
+            var root = new StackPanel { MinWidth = 460 };
+            root.Children.Add(new TextBlock { Text = Resources.GetString("NewRule_SelectType"), Margin = new Thickness(0, 0, 0, 4) });
+            root.Children.Add(_types);
+            root.Children.Add(_options);
+            root.Children.Add(_ruleHost);
+            Content = root;
+
+            int index = Array.IndexOf(Categories, category);
+            _types.SelectedIndex = index >= 0 ? index : 0;
+            Rebuild();
+            _types.SelectionChanged += (s, e) => Rebuild();
+            _operator.SelectionChanged += (s, e) => Rebuild();
+            _topBottom.SelectionChanged += (s, e) => Rebuild();
+            _percent.Click += (s, e) => Rebuild();
+            _aboveBelow.SelectionChanged += (s, e) => Rebuild();
+        }
+
+        private static object TagOf(Selector selector)
+        {
+            return ((FrameworkElement)selector.SelectedItem).Tag;
+        }
+
+        /// <summary>
+        /// Shows the choices of the chosen rule type and makes its rule control.
+        /// </summary>
+        private void Rebuild()
+        {
+            _options.Children.Clear();
+            BaseRuleFormatControl rule;
+            switch ((int)TagOf(_types))
+            {
+                case 1:
+                    _options.Children.Add(_operator);
+                    rule = new HighlightRuleFormatControl(_spread, _ranges, FormatConditionType.CellValue, (FormatConditionOperator)TagOf(_operator), false, TopBottom.Top, true);
+                    break;
+                case 2:
+                    _options.Children.Add(_topBottom);
+                    _options.Children.Add(_percent);
+                    rule = new HighlightRuleFormatControl(_spread, _ranges, FormatConditionType.TopBottom, default(FormatConditionOperator), _percent.IsChecked == true, (TopBottom)TagOf(_topBottom), true);
+                    break;
+                case 3:
+                    _options.Children.Add(_aboveBelow);
+                    rule = new HighlightRuleFormatControl(_spread, _ranges, FormatConditionType.Averages, default(FormatConditionOperator), false, TopBottom.Top, (bool)TagOf(_aboveBelow));
+                    break;
+                default:
+                    rule = new DuplicateValuesFormatControl(_spread, _ranges);
+                    break;
+            }
+            _ruleHost.Content = rule;
+        }
+
+        private IDialogControl Rule
+        {
+            get { return (IDialogControl)_ruleHost.Content; }
+        }
+
+        public ICommand Command { get; set; }
+
+        public object Value { get; set; }
+
+        public bool ValidateValue()
+        {
+            return Rule.ValidateValue();
+        }
+
+        public bool Execute()
+        {
+            if (!Rule.Execute())
+            {
+                return false;
+            }
+            Value = Rule.Value;
+            return true;
+        }
+
+        void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)
+        {
+            dialog.Title = Resources.GetString("NewRule_Title");
+        }
+
+        void IDialogControl.OnClosing()
+        {
+        }
+
+        public void OnShown()
+        {
+        }
+    }
+}
