@@ -192,6 +192,60 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     }
 
     /// <summary>
+    /// An icon-set rule with its own thresholds: the icon set, and for each icon from the second
+    /// on the value it starts at (the first icon takes what is left below).
+    /// </summary>
+    internal class IconSetThresholdRuleData : ICfRuleData
+    {
+        internal IconSetThresholdRuleData(IconSetType iconSet, IconItem[] items, bool showIconOnly)
+        {
+            IconSet = iconSet;
+            Items = items;
+            ShowIconOnly = showIconOnly;
+            Format = StyleFormat.Empty;
+        }
+
+        internal IconSetType IconSet { get; private set; }
+
+        /// <summary>
+        /// The icons from the lowest values up.
+        /// </summary>
+        internal IconItem[] Items { get; private set; }
+
+        internal bool ShowIconOnly { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.IconSet; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            IIconSetCondition condition = range.FormatConditions.AddIconSetCondition();
+            condition.IconSet = IconSet;
+            condition.ShowIconOnly = ShowIconOnly;
+            for (int i = 0; i < Items.Length; i++)
+            {
+                IconCriterion criterion = condition.IconCriteria[i];
+                criterion.Icon = Items[i].Icon;
+                if (i > 0)
+                {
+                    criterion.Type = Items[i].ValueType;
+                    criterion.Value = Items[i].Value;
+                    criterion.Operator = Items[i].IsGreaterThan ? FormatConditionOperator.GreaterThan : FormatConditionOperator.GreaterThanOrEqualTo;
+                }
+            }
+        }
+    }
+
+    /// <summary>
     /// A rule that marks duplicate or unique values.
     /// </summary>
     internal class DuplicateRuleData : ICfRuleData

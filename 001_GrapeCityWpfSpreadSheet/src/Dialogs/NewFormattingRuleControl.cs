@@ -10,18 +10,18 @@ using GrapeCity.Wpf.SpreadSheet.UI;
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
     /// <summary>
-    /// The New Formatting Rule dialog: a rule type (cell values compared, top or bottom values,
-    /// values above or below average, duplicate or unique values), its choices, and below them
-    /// the rule's own control, made anew whenever a choice changes. OK adds the rule through
-    /// that control.
+    /// The New Formatting Rule dialog: a rule type (icon sets on the cell values, cell values
+    /// compared, top or bottom values, values above or below average, duplicate or unique
+    /// values), its choices, and below them the rule's own control, made anew whenever a choice
+    /// changes. OK adds the rule through that control.
     /// </summary>
     internal class NewFormattingRuleControl : UserControl, IDialogControl
     {
         /// <summary>
-        /// The rule types offered, by their number in the designer's rule categories (0 rules on
-        /// cell values by scale and 5 formula rules are not offered).
+        /// The rule types offered, by their number in the designer's rule categories (0 is
+        /// offered as icon sets; 5, formula rules, is not offered).
         /// </summary>
-        internal static readonly int[] Categories = { 1, 2, 3, 4 };
+        internal static readonly int[] Categories = { 0, 1, 2, 3, 4 };
 
         private readonly BelnoRex _spread;
         private readonly Reference[] _ranges;
@@ -91,9 +91,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private void Rebuild()
         {
             _options.Children.Clear();
-            BaseRuleFormatControl rule;
+            UserControl rule;
             switch ((int)TagOf(_types))
             {
+                case 0:
+                    rule = new IconSetRuleControl(_spread, _ranges);
+                    break;
                 case 1:
                     _options.Children.Add(_operator);
                     rule = new HighlightRuleFormatControl(_spread, _ranges, FormatConditionType.CellValue, (FormatConditionOperator)TagOf(_operator), false, TopBottom.Top, true);
