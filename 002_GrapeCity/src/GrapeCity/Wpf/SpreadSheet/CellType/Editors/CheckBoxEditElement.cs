@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Border = System.Windows.Controls.Border;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
