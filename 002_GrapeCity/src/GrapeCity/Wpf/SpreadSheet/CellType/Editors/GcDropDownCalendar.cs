@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
@@ -10,6 +11,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     public class GcDropDownCalendar : Control
     {
+        /// <summary>
+        /// Text brush of the parts of a disabled calendar.
+        /// </summary>
+        internal static readonly Brush DisabledForeground = SystemColors.GrayTextBrush;
+
         public static readonly DependencyProperty MinDateProperty = DependencyProperty.Register(
             "MinDate", typeof(DateTime), typeof(GcDropDownCalendar),
             new FrameworkPropertyMetadata(DateTime.MinValue, OnMinDateChanged));
