@@ -51,6 +51,25 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
+        /// Number of calendar days the range covers, both ends included.
+        /// </summary>
+        public int DayCount
+        {
+            get
+            {
+                return (_end.Date - _start.Date).Days + 1;
+            }
+        }
+
+        /// <summary>
+        /// True when the date's day lies within the range's days.
+        /// </summary>
+        public bool Contains(DateTime date)
+        {
+            return _start.Date <= date.Date && date.Date <= _end.Date;
+        }
+
+        /// <summary>
         /// True when the ranges share at least one instant; ranges that only touch end to start
         /// a day apart do not overlap.
         /// </summary>
