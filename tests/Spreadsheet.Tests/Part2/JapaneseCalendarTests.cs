@@ -25,6 +25,15 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
+        public void YearPastTheEraEndPassesOnlyUnchecked()
+        {
+            JapaneseCalendar calendar = new JapaneseCalendar();
+            Assert.Throws<ArgumentOutOfRangeException>(() => calendar.ToGregorianYear(32, 4));
+            Assert.Equal(2020, calendar.ToGregorianYear(32, 4, false));
+            Assert.Throws<ArgumentOutOfRangeException>(() => calendar.ToGregorianYear(0, 4, false));
+        }
+
+        [Fact]
         public void FiscalYearBeforeTheFirstMonthBelongsToTheOldEra()
         {
             JapaneseFiscalCalendar calendar = new JapaneseFiscalCalendar();

@@ -37,6 +37,17 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
+        public void AutoConvertTurnsKanaIntoFullWidthKatakana()
+        {
+            TextFilter filter = new TextFilter { Format = "\uFF2B", AutoConvert = true };
+            int index = 0;
+            Assert.Equal("\u30AC", filter.Check("\uFF76\uFF9Ex", ref index));
+            Assert.Equal(2, index);
+            Assert.Equal("\u30AC", Check(filter, "\u304C"));
+            Assert.Equal("", Check(new TextFilter { Format = "\uFF2B" }, "\u304C"));
+        }
+
+        [Fact]
         public void BadFormatThrowsAndKeepsTheOldOne()
         {
             TextFilter filter = new TextFilter { Format = "9" };
