@@ -252,13 +252,14 @@ namespace GrapeCity.Spreadsheet
                 ToBorderLine(border.TopBorder, border.TopBorderColor),
                 ToBorderLine(border.RightBorder, border.RightBorderColor),
                 ToBorderLine(border.BottomBorder, border.BottomBorderColor),
-                border.DiagonalUp ? ToBorderLine(border.DiagonalBorder, border.DiagonalBorderColor) : BorderLine.NoLine,
-                border.DiagonalDown ? ToBorderLine(border.DiagonalBorder, border.DiagonalBorderColor) : BorderLine.NoLine);
+                ToBorderLine(border.DiagonalBorder, border.DiagonalBorderColor),
+                border.DiagonalUp,
+                border.DiagonalDown);
         }
 
         private static XLBorderStyleValues ToXLBorderStyle(BorderLineStyle style)
         {
-            return style < 0 ? XLBorderStyleValues.None : (XLBorderStyleValues)(int)style;
+            return style == BorderLineStyle.Empty ? XLBorderStyleValues.None : (XLBorderStyleValues)(int)style;
         }
 
         public static void Apply(BordersIndex index, BorderLine line, IXLBorder target)
@@ -275,8 +276,22 @@ namespace GrapeCity.Spreadsheet
                 case BordersIndex.EdgeTop: target.TopBorder = style; target.TopBorderColor = color; break;
                 case BordersIndex.EdgeRight: target.RightBorder = style; target.RightBorderColor = color; break;
                 case BordersIndex.EdgeBottom: target.BottomBorder = style; target.BottomBorderColor = color; break;
-                case BordersIndex.DiagonalUp: target.DiagonalUp = !line.IsNoLine; target.DiagonalBorder = style; target.DiagonalBorderColor = color; break;
-                case BordersIndex.DiagonalDown: target.DiagonalDown = !line.IsNoLine; target.DiagonalBorder = style; target.DiagonalBorderColor = color; break;
+                case BordersIndex.DiagonalUp:
+                    target.DiagonalUp = !line.IsNoLine();
+                    if (target.DiagonalUp)
+                    {
+                        target.DiagonalBorder = style;
+                        target.DiagonalBorderColor = color;
+                    }
+                    break;
+                case BordersIndex.DiagonalDown:
+                    target.DiagonalDown = !line.IsNoLine();
+                    if (target.DiagonalDown)
+                    {
+                        target.DiagonalBorder = style;
+                        target.DiagonalBorderColor = color;
+                    }
+                    break;
             }
         }
 
@@ -286,8 +301,11 @@ namespace GrapeCity.Spreadsheet
             Apply(BordersIndex.EdgeTop, border.Top, target);
             Apply(BordersIndex.EdgeRight, border.Right, target);
             Apply(BordersIndex.EdgeBottom, border.Bottom, target);
-            Apply(BordersIndex.DiagonalUp, border.DiagonalUp, target);
-            Apply(BordersIndex.DiagonalDown, border.DiagonalDown, target);
+            if (!border.Diagonal.IsEmpty())
+            {
+                Apply(BordersIndex.DiagonalUp, border.DiagonalUp ? border.Diagonal : BorderLine.NoLine, target);
+                Apply(BordersIndex.DiagonalDown, border.DiagonalDown ? border.Diagonal : BorderLine.NoLine, target);
+            }
         }
 
         public static Alignment ToAlignment(IXLAlignment alignment)
@@ -303,14 +321,15 @@ namespace GrapeCity.Spreadsheet
             };
         }
 
+        /// <summary>Writes the attributes the alignment has set.</summary>
         public static void Apply(Alignment alignment, IXLAlignment target)
         {
-            target.Horizontal = (XLAlignmentHorizontalValues)(int)alignment.HAlignment;
-            target.Vertical = (XLAlignmentVerticalValues)(int)alignment.VAlignment;
-            target.TextRotation = alignment.TextRotation;
-            target.WrapText = alignment.WrapText;
-            target.ShrinkToFit = alignment.ShrinkToFit;
-            target.Indent = alignment.Indent;
+            if (alignment.IsSet(AlignmentAttributes.HorizontalAlignment)) target.Horizontal = (XLAlignmentHorizontalValues)(int)alignment.HAlignment;
+            if (alignment.IsSet(AlignmentAttributes.VerticalAlignment)) target.Vertical = (XLAlignmentVerticalValues)(int)alignment.VAlignment;
+            if (alignment.IsSet(AlignmentAttributes.Orientation)) target.TextRotation = alignment.TextRotation;
+            if (alignment.IsSet(AlignmentAttributes.WrapText)) target.WrapText = alignment.WrapText;
+            if (alignment.IsSet(AlignmentAttributes.ShrinkToFit)) target.ShrinkToFit = alignment.ShrinkToFit;
+            if (alignment.IsSet(AlignmentAttributes.Indent)) target.Indent = alignment.Indent;
         }
 
         public static StyleFormat ToStyleFormat(IXLStyle style)
@@ -336,10 +355,7 @@ namespace GrapeCity.Spreadsheet
             Apply(format.Font, target.Font);
             Apply(format.Fill, target.Fill);
             Apply(format.Border, target.Border);
-            if (format.Alignment.IsSet)
-            {
-                Apply(format.Alignment, target.Alignment);
-            }
+            Apply(format.Alignment, target.Alignment);
             if (!format.Protection.IsEmpty())
             {
                 target.Protection.Locked = format.Protection.Locked;
