@@ -255,9 +255,9 @@ namespace DevComponents.WPF.Controls
          var it = DataContext as PropertyGridProperty;
          if (it != null)
          {
-            var itemContainer = it.ParentCollection._owner.FindContainer(it, false);
+            var itemContainer = it.ParentCollection.OwnerGrid.FindContainer(it, false);
             if (itemContainer != null)
-               itemContainer.Editor.UpdateValue();
+               itemContainer.Editor.UpdateValueString();
          }
       }
 
@@ -457,7 +457,7 @@ namespace DevComponents.WPF.Controls
 
            if (_widthDelta != 0)
            {
-               _popup = this.GetVisualParent<Popup>(checkIfSelf: true);
+               _popup = this.GetVisualParent<Popup>(includeLogicals: true);
                if (_popup != null)
                    _minWidth = Math.Max(_minWidth, _popup.MinWidth);
 

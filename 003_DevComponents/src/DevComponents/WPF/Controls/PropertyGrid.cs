@@ -15,7 +15,7 @@ using DevComponents.WPF.Controls;
 namespace DevComponents.WPF.Controls
 {
     [DesignTimeVisible(false)]
-    public class PropertyGrid : Control
+    public partial class PropertyGrid : Control
     {
         public static readonly ComponentResourceKey SearchStringKey;
         public static readonly ComponentResourceKey ClearSearchStringKey;
@@ -1418,7 +1418,7 @@ namespace DevComponents.WPF.Controls
 
                 if (propertyGridDict == null)
                 {
-                    propertyGridDict = new PropertyGridOffice2010Style(skin);
+                    propertyGridDict = new PropertyGridOffice2010Style(skin, false);
                     stylesDictionary.MergedDictionaries.Add(propertyGridDict);
                 }
                 else
@@ -1439,7 +1439,7 @@ namespace DevComponents.WPF.Controls
 
                 if (propertyGridDict == null)
                 {
-                    propertyGridDict = new PropertyGridVS2010Style();
+                    propertyGridDict = new PropertyGridVS2010Style(false);
                     stylesDictionary.MergedDictionaries.Add(propertyGridDict);
                 }
             }

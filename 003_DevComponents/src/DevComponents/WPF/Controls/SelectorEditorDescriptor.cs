@@ -45,7 +45,7 @@ namespace DevComponents.WPF.Controls
 
       protected internal override void PrepareEditor(PropertyGridEditor editor)
       {
-         if (AutoComplete != CellEditorAutoCompleteType.None)
+         if (AutoComplete != AutoCompleteOptions.None)
          {
             // Auto-complete needs typed input, so it forces in-cell editing and falls back to the
             // possible values for suggestions.
