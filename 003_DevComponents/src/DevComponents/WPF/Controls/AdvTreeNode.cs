@@ -477,8 +477,9 @@ namespace DevComponents.WPF.Controls
         private void Items_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             SetValue(HasItemsPropertyKey, _items.HasItems);
+            // Bubbles from the node to its tree, whose container manager tracks expanded child items.
             if (ParentTree != null)
-                ParentTree.RaiseEvent(new ItemsChangedRoutedEventArgs(AdvTabularControl.ItemsChangedEvent, e, this));
+                RaiseEvent(new ItemsChangedRoutedEventArgs(AdvTabularControl.ItemsChangedEvent, e, this));
         }
 
         /// <summary>
