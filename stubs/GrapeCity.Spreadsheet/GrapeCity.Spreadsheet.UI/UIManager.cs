@@ -13,12 +13,15 @@ namespace GrapeCity.Spreadsheet.UI
     /// <summary>
     /// The view side of a workbook set: the engine tells it what changed (data, visibility, shapes,
     /// the active sheet, executed commands) and the view overrides what it needs. Data changes
-    /// made while the set is updating are held back and handed on, one by one, when it ends;
-    /// RemainedDataChangedCount says how many are still to come.
+    /// made while the set is updating are held back; when they are handed on, OnDataChanged gets
+    /// the first and reads the others with GetRemainedDataChanged (RemainedDataChangedCount of
+    /// them), so it can redraw them together.
     /// </summary>
     public abstract partial class UIManager
     {
         private readonly List<Tuple<IWorksheet, Reference, ActionCategory>> _pendingDataChanges =
+            new List<Tuple<IWorksheet, Reference, ActionCategory>>();
+        private List<Tuple<IWorksheet, Reference, ActionCategory>> _remainedDataChanges =
             new List<Tuple<IWorksheet, Reference, ActionCategory>>();
 
         protected UIManager()
@@ -27,8 +30,23 @@ namespace GrapeCity.Spreadsheet.UI
 
         public WorkbookSet WorkbookSet { get; internal set; }
 
-        /// <summary>How many held-back data changes are still to be handed on after the current one.</summary>
-        protected int RemainedDataChangedCount { get; private set; }
+        /// <summary>How many held-back data changes come with the one OnDataChanged is handling.</summary>
+        protected int RemainedDataChangedCount
+        {
+            get { return _remainedDataChanges.Count; }
+        }
+
+        /// <summary>One of the held-back data changes that come with the one OnDataChanged is handling.</summary>
+        protected void GetRemainedDataChanged(int index, out IWorksheet worksheet, out int row, out int column, out int row2, out int column2, out ActionCategory category)
+        {
+            Tuple<IWorksheet, Reference, ActionCategory> change = _remainedDataChanges[index];
+            worksheet = change.Item1;
+            row = change.Item2.Row;
+            column = change.Item2.Column;
+            row2 = change.Item2.Row2;
+            column2 = change.Item2.Column2;
+            category = change.Item3;
+        }
 
         /// <summary>Tells the view that the active sheet changed, so it redraws everything.</summary>
         public void SheetActivateChanged()
@@ -44,23 +62,28 @@ namespace GrapeCity.Spreadsheet.UI
                 _pendingDataChanges.Add(Tuple.Create(worksheet, new Reference(row, column, row2, column2), category));
                 return;
             }
-            RemainedDataChangedCount = 0;
             OnDataChanged(worksheet, row, column, row2, column2, category);
         }
 
-        /// <summary>Hands on the data changes held back while the set was updating.</summary>
+        /// <summary>Hands on the data changes held back while the set was updating, all in one OnDataChanged.</summary>
         internal void FlushDataChanges()
         {
-            List<Tuple<IWorksheet, Reference, ActionCategory>> pending =
-                new List<Tuple<IWorksheet, Reference, ActionCategory>>(_pendingDataChanges);
-            _pendingDataChanges.Clear();
-            for (int i = 0; i < pending.Count; i++)
+            if (_pendingDataChanges.Count == 0)
             {
-                RemainedDataChangedCount = pending.Count - i - 1;
-                Reference r = pending[i].Item2;
-                OnDataChanged(pending[i].Item1, r.Row, r.Column, r.Row2, r.Column2, pending[i].Item3);
+                return;
             }
-            RemainedDataChangedCount = 0;
+            Tuple<IWorksheet, Reference, ActionCategory> first = _pendingDataChanges[0];
+            _remainedDataChanges = _pendingDataChanges.GetRange(1, _pendingDataChanges.Count - 1);
+            _pendingDataChanges.Clear();
+            try
+            {
+                Reference r = first.Item2;
+                OnDataChanged(first.Item1, r.Row, r.Column, r.Row2, r.Column2, first.Item3);
+            }
+            finally
+            {
+                _remainedDataChanges = new List<Tuple<IWorksheet, Reference, ActionCategory>>();
+            }
         }
 
         internal void ExecutedCommand(ref CommandResult result)
@@ -105,9 +128,15 @@ namespace GrapeCity.Spreadsheet.UI
             OnDataChanged(worksheet, row, column, row, column, ActionCategory.Data);
         }
 
+        /// <summary>Redraws the changed cells, and those of the held-back changes that come with them.</summary>
         protected virtual void OnDataChanged(IWorksheet worksheet, int row, int column, int row2, int column2, ActionCategory invalidateCategory = ActionCategory.None)
         {
             Invalidate(worksheet, row, column, row2, column2, invalidateCategory);
+            for (int i = 0; i < RemainedDataChangedCount; i++)
+            {
+                GetRemainedDataChanged(i, out worksheet, out row, out column, out row2, out column2, out invalidateCategory);
+                Invalidate(worksheet, row, column, row2, column2, invalidateCategory);
+            }
         }
 
         protected virtual void OnColumnVisibilityChanged(IWorksheet worksheet, int column, int column2)
