@@ -71,7 +71,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 cell.Value = _value;
             }
-            commandResult = new CommandResult(true, CommandActions.None, Worksheet, new[] { new Reference(_row, _column, _row, _column) });
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, new[] { new Reference(_row, _column, _row, _column) }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.InvalidateFormula };
         }
 
         public override CommandResult Undo(bool fireEvent = true)

@@ -123,7 +123,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 Worksheet.Range(r.Row, r.Column, r.Row2, r.Column2).ApplyStyle(_styleName);
             }
-            commandResult = new CommandResult(true, CommandActions.None, Worksheet, _ranges);
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, _ranges) { ActionCategory = UI.ActionCategory.Layout };
         }
 
         public override CommandResult Undo(bool fireEvent = true)

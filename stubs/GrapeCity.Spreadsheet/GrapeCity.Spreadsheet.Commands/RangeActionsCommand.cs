@@ -113,7 +113,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 selection = _ranges.Length > 0 ? _ranges[0] : Reference.Empty;
             }
             Worksheet.Workbook?.OnCellsChanged();
-            commandResult = new CommandResult(true, CommandActions.Select, Worksheet, selection.IsEmpty() ? null : new[] { selection });
+            commandResult = new CommandResult(true, CommandActions.Select, Worksheet, selection.IsEmpty() ? null : new[] { selection }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.Layout };
         }
 
         public override CommandResult Undo(bool fireEvent = true)

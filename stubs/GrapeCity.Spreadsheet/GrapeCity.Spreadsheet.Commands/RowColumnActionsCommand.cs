@@ -153,7 +153,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
             }
             Worksheet.Workbook?.OnCellsChanged();
-            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout | UI.ActionCategory.InvalidateLayout };
         }
 
         public override CommandResult Undo(bool fireEvent = true)

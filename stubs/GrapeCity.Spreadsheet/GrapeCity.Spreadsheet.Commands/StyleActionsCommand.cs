@@ -64,7 +64,7 @@ namespace GrapeCity.Spreadsheet.Commands
                         break;
                 }
             }
-            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout };
         }
 
         public override CommandResult Undo(bool fireEvent = true)

@@ -87,7 +87,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
                 table.TableStyle = style;
             }
-            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout };
         }
 
         public override CommandResult Undo(bool fireEvent = true)

@@ -23,7 +23,7 @@ namespace GrapeCity.Spreadsheet.Commands
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
         {
             Worksheet.View.ZoomScale = _zoom;
-            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
+            commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.InvalidateLayout };
         }
 
         public override CommandResult Undo(bool fireEvent = true)
