@@ -15,6 +15,12 @@ namespace GrapeCity.Spreadsheet.Drawing
             Brush = new GrapeCity.Drawing.Brush(0xFF4472C4);
         }
 
+        /// <summary>The colour of text that has none of its own: white on a filled shape, black on one without fill.</summary>
+        public GrapeCity.Drawing.Brush GetDefaultTextFill()
+        {
+            return new GrapeCity.Drawing.Brush(Brush != null && Brush.Visible ? 0xFFFFFFFF : 0xFF000000);
+        }
+
         /// <summary>The shape's fill; a new shape is filled with the first accent colour of the default theme.</summary>
         public GrapeCity.Drawing.Brush Brush { get; set; }
 
