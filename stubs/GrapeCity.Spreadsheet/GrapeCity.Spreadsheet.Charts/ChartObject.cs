@@ -181,11 +181,18 @@ namespace GrapeCity.Spreadsheet.Charts
             get { return _series; }
         }
 
-        /// <summary>Reads the series again from the source; Undefined plots by column when there are at least as many data rows as data columns.</summary>
+        /// <summary>Reads the series again from the source (none when the source is empty); Undefined plots by column when there are at least as many data rows as data columns.</summary>
         internal void ReadSeries(RowCol plotBy, ChartType type)
         {
             Worksheet sheet = WorksheetDrawing.Worksheet;
             Reference src = Source;
+            if (src.IsEmpty())
+            {
+                _plotBy = plotBy;
+                EmptyType = type;
+                _series = new List<Series>();
+                return;
+            }
             bool headerRow = false;
             bool headerColumn = false;
             for (int c = src.Column + 1; c <= src.Column2 && src.Row < src.Row2; c++)
