@@ -93,6 +93,14 @@ namespace GrapeCity.Spreadsheet.Charts
             }
         }
 
+        /// <summary>The series keep the type of the first series (the chart's type when it has none).</summary>
+        public void SetSourceData(IRange source, RowCol plotBy)
+        {
+            ChartType type = _series.Count > 0 ? _series[0].ChartType : EmptyType;
+            Source = new Reference(source.Row, source.Column, source.Row2, source.Column2);
+            ReadSeries(plotBy, type);
+        }
+
         public ISeriesCollection Series
         {
             get { return new SeriesCollection(_series); }

@@ -12,6 +12,9 @@ namespace GrapeCity.Spreadsheet.Charts
 
         ISeriesCollection Series { get; }
 
+        /// <summary>Reads the series from another block of cells, by rows or by columns.</summary>
+        void SetSourceData(IRange source, RowCol plotBy);
+
         /// <summary>The series grouped by chart type and axis group, in plot order.</summary>
         IChartGroups ChartGroups { get; }
 

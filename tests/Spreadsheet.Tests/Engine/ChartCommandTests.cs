@@ -52,6 +52,10 @@ namespace Spreadsheet.Tests.Engine
             Assert.Equal(AxisGroup.Secondary, chart.Series[1].AxisGroup);
             Assert.NotNull(chart.Axes[AxisType.Value, AxisGroup.Secondary]);
             Assert.Equal(2, chart.ChartGroups.Count);
+
+            chart.SetSourceData(book.ActiveSheet.Cells["A4:B6"], RowCol.Column);
+            Assert.Equal(1, chart.Series.Count);
+            Assert.Equal(3, chart.Series[0].Points.Count);
         }
     }
 }
