@@ -1,0 +1,9 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.CalcEngine
+{
+    /// <summary>An object that makes a typed copy of itself.</summary>
+    public partial interface ICloneable<T>
+    {
+        T Clone();
+    }
+}
