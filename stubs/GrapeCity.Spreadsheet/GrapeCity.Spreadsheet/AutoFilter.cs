@@ -1,4 +1,5 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
 using ClosedXML.Excel;
 
 namespace GrapeCity.Spreadsheet
@@ -18,6 +19,20 @@ namespace GrapeCity.Spreadsheet
         private IXLAutoFilter Xl
         {
             get { return _xl ?? _sheet.Xl.AutoFilter; }
+        }
+
+        /// <summary>A column of the filter, counted from its first column.</summary>
+        public AutoFilterColumn this[int index]
+        {
+            get
+            {
+                var range = Range;
+                if (index < 0 || index > range.Column2 - range.Column)
+                {
+                    throw new ArgumentOutOfRangeException(nameof(index));
+                }
+                return new AutoFilterColumn(this, index);
+            }
         }
 
         /// <summary>The sort the filter keeps, or null when it is not sorted.</summary>

@@ -345,6 +345,31 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        public void Sort(SortField[] sortFields, bool hasHeaders, bool caseSensitive)
+        {
+            if (ForAreas(a => a.Sort(sortFields, hasHeaders, caseSensitive)))
+            {
+                return;
+            }
+            int first = hasHeaders ? _row + 1 : _row;
+            if (first > _row2 || sortFields == null || sortFields.Length == 0)
+            {
+                return;
+            }
+            _sheet.CheckCellsEditable(first, _column, _row2, _column2);
+            var range = _sheet.Xl.Range(first + 1, _column + 1, _row2 + 1, _column2 + 1);
+            range.SortColumns.Clear();
+            foreach (var field in sortFields)
+            {
+                if (field.Column >= _column && field.Column <= _column2)
+                {
+                    range.SortColumns.Add(field.Column - _column + 1, field.Order == SortOrder.Descending ? XLSortOrder.Descending : XLSortOrder.Ascending, true, caseSensitive);
+                }
+            }
+            range.Sort();
+            _sheet.Workbook?.OnCellsChanged();
+        }
+
         public void AutoFilter()
         {
             _sheet.CheckFormatEditable();

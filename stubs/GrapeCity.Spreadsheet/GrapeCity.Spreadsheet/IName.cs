@@ -8,5 +8,7 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>What the name stands for, as a formula ("=Sheet1!$A$1:$B$4").</summary>
         string RefersTo { get; }
+
+        void Delete();
     }
 }

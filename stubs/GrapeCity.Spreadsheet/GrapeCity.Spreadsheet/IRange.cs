@@ -120,6 +120,9 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Pastes the clipboard range at the range's first cell.</summary>
         void Paste(ManipulationOptions options = ManipulationOptions.All);
 
+        /// <summary>Sorts the rows of the range by the keys (sheet columns), leaving a header row in place when hasHeaders.</summary>
+        void Sort(SortField[] sortFields, bool hasHeaders, bool caseSensitive);
+
         /// <summary>Turns the sheet's filter on over the range, or off when it is on.</summary>
         void AutoFilter();
 

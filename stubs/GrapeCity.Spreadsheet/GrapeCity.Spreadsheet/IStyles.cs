@@ -10,6 +10,8 @@ namespace GrapeCity.Spreadsheet
 
         IStyle this[string name] { get; }
 
+        IStyle this[BuiltInStyle builtInStyle] { get; }
+
         IStyle Add(string name, StyleFormat format = null);
     }
 }

@@ -32,6 +32,9 @@ namespace GrapeCity.Spreadsheet
 
         ITableStyle TableStyle { get; set; }
 
+        /// <summary>Makes the table cover another block with the same first row.</summary>
+        void Resize(IRange range);
+
         void Delete();
     }
 }

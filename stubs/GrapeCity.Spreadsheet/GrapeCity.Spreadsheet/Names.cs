@@ -64,6 +64,11 @@ namespace GrapeCity.Spreadsheet
             {
                 get { return "=" + _defined.RefersTo; }
             }
+
+            void IName.Delete()
+            {
+                _defined.Delete();
+            }
         }
     }
 }

@@ -1,0 +1,107 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ClosedXML.Excel;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>One column of a filter, counted from the filter's first column.</summary>
+    public partial class AutoFilterColumn
+    {
+        private readonly AutoFilter _filter;
+        private readonly int _index;
+
+        internal AutoFilterColumn(AutoFilter filter, int index)
+        {
+            _filter = filter;
+            _index = index;
+        }
+
+        /// <summary>The values still shown in the column while the filter hides rows, or null when it hides none.</summary>
+        public ColumnFilter ActiveFilter
+        {
+            get
+            {
+                var shown = new List<string>();
+                bool hides = false;
+                var range = _filter.Range;
+                var sheet = _filter.Worksheet;
+                for (int row = range.Row + 1; row <= range.Row2; row++)
+                {
+                    if (sheet.Xl.Row(row + 1).IsHidden)
+                    {
+                        hides = true;
+                    }
+                    else
+                    {
+                        shown.Add(sheet.Xl.Cell(row + 1, range.Column + _index + 1).GetFormattedString());
+                    }
+                }
+                return hides ? new ColumnFilter(shown.Distinct().ToArray()) : null;
+            }
+        }
+
+        /// <summary>
+        /// The distinct contents of the column's data rows (hidden rows too when includeHidden), at
+        /// most maximum values.
+        /// </summary>
+        public FilterData GetFilterData(bool includeHidden, int maximum)
+        {
+            var range = _filter.Range;
+            var sheet = _filter.Worksheet;
+            var texts = new List<string>();
+            var dates = new List<DateTime>();
+            var fills = new List<Fill>();
+            var colors = new List<Color>();
+            int numbers = 0, dateCount = 0, textCount = 0;
+            bool noFill = false, autoColor = false;
+            for (int row = range.Row + 1; row <= range.Row2; row++)
+            {
+                if (!includeHidden && sheet.Xl.Row(row + 1).IsHidden)
+                {
+                    continue;
+                }
+                var cell = sheet.Xl.Cell(row + 1, range.Column + _index + 1);
+                var value = cell.Value;
+                if (value.IsDateTime)
+                {
+                    dateCount++;
+                    if (!dates.Contains(value.GetDateTime().Date)) dates.Add(value.GetDateTime().Date);
+                }
+                else if (value.IsNumber)
+                {
+                    numbers++;
+                }
+                else if (!value.IsBlank)
+                {
+                    textCount++;
+                }
+                var text = cell.GetFormattedString();
+                if (texts.Count < maximum && !texts.Contains(text))
+                {
+                    texts.Add(text);
+                }
+                var fill = XlStyles.ToFill(cell.Style.Fill);
+                if (fill.IsNoFill()) noFill = true;
+                else if (!fills.Contains(fill)) fills.Add(fill);
+                var color = XlStyles.ToColor(cell.Style.Font.FontColor);
+                if (color.IsNoDefinedColor() || (color.Type == ColorType.Theme && color.Index == (int)GrapeCity.Core.ThemeColors.Dark1 && color.Tint == 0)) autoColor = true;
+                else if (!colors.Contains(color)) colors.Add(color);
+            }
+            if (noFill) fills.Add(Fill.NoFill);
+            if (autoColor) colors.Add(Color.Auto);
+            var type = dateCount >= numbers && dateCount >= textCount && dateCount > 0 ? FilterDataType.DateTime
+                : numbers >= textCount && numbers > 0 ? FilterDataType.Number : FilterDataType.Text;
+            return new FilterData
+            {
+                Type = type,
+                Values = texts.OrderBy(t => t.Length == 0).ThenBy(t => t, StringComparer.CurrentCulture).ToArray(),
+                DateValues = dates.OrderBy(d => d).ToArray(),
+                Fills = fills.ToArray(),
+                FontColors = colors.ToArray(),
+                Icons = new CfIcon[0],
+            };
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>What most values of a filter column are, which decides the filter menu offered.</summary>
+    public enum FilterDataType
+    {
+        Text,
+        Number,
+        DateTime,
+    }
+}
