@@ -43,6 +43,32 @@ namespace Spreadsheet.Tests.Engine
         }
 
         [Fact]
+        public void SortingKeepsTheHeaderRowInPlace()
+        {
+            var sheet = NewSheet();
+            sheet.Cells["A1:B4"].Value = new object[,] { { "Item", "Cost" }, { "Venue", 30.0 }, { "Food", 10.0 }, { "Band", 20.0 } };
+
+            sheet.Cells["A1:B4"].Sort(new[] { new SortField(1, SortOrder.Descending) }, true, false);
+
+            Assert.Equal("Item", sheet.Cells["A1"].Value);
+            Assert.Equal(new object[] { "Venue", "Band", "Food" }, new[] { sheet.Cells["A2"].Value, sheet.Cells["A3"].Value, sheet.Cells["A4"].Value });
+        }
+
+        [Fact]
+        public void FilterColumnGathersDistinctValuesAndTheirKind()
+        {
+            var sheet = NewSheet();
+            sheet.Cells["A1:A5"].Value = new object[,] { { "Cost" }, { 3.0 }, { 1.0 }, { 3.0 }, { "n/a" } };
+            sheet.Cells["A1:A5"].AutoFilter();
+
+            var data = sheet.AutoFilter[0].GetFilterData(false, 100);
+
+            Assert.Equal(FilterDataType.Number, data.Type);
+            Assert.Equal(new[] { "1", "3", "n/a" }, data.Values);
+            Assert.Null(sheet.AutoFilter[0].ActiveFilter);
+        }
+
+        [Fact]
         public void SeveralBlocksAreFormattedTogether()
         {
             var sheet = NewSheet();
