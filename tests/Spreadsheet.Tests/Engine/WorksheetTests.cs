@@ -9,9 +9,11 @@ namespace Spreadsheet.Tests.Engine
         [Fact]
         public void ProtectedSheetRefusesLockedCellsAndRecalculatesOnUnlockedInput()
         {
-            var sheet = EngineFiles.Open(EngineFiles.EventBudgetPath).ActiveSheet;
+            // The viewer's own steps: the active sheet through IWorkbook, B4:B10 unlocked, ISheet.Protect(null).
+            IWorkbook workbook = EngineFiles.Open(EngineFiles.EventBudgetPath);
+            var sheet = workbook.ActiveSheet;
             sheet.Cells["B4:B10"].Locked = false;
-            ((ISheet)sheet).Protect(null);
+            (sheet as ISheet).Protect(null);
 
             Assert.True(sheet.ProtectContents);
             Assert.Throws<InvalidOperationException>(() => sheet.Cells["A4"].Value = "Hall");
