@@ -245,6 +245,14 @@ namespace GrapeCity.Spreadsheet
             return (style as Style)?.Format.Clone() ?? new StyleFormat();
         }
 
+        /// <summary>Fills the parts a format leaves unset from the Normal style.</summary>
+        public void Normalize(ref StyleFormat format)
+        {
+            var result = new CfExecutedResult { Format = format };
+            Normalize(ref result);
+            format = result.Format;
+        }
+
         /// <summary>Fills the parts a render result leaves unset from the Normal style.</summary>
         public void Normalize(ref CfExecutedResult result)
         {

@@ -41,7 +41,13 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        public IRange Range
+        /// <summary>The block the table covers, header and totals rows included.</summary>
+        public Reference Range
+        {
+            get { return Reference; }
+        }
+
+        IRange ITable.Range
         {
             get
             {

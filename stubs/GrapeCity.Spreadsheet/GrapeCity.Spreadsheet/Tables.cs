@@ -75,7 +75,13 @@ namespace GrapeCity.Spreadsheet
             }
             _sheet.CheckFormatEditable();
             var range = _sheet.Xl.Range(row + 1, column + 1, row2 + 1, column2 + 1);
-            var xl = hasHeaders ? range.CreateTable() : range.InsertRowsAbove(1).First().AsRange().Worksheet.Range(row + 1, column + 1, row2 + 2, column2 + 1).CreateTable();
+            if (!hasHeaders)
+            {
+                // A header row is put above the data, which moves down one row.
+                range.InsertRowsAbove(1);
+                range = _sheet.Xl.Range(row + 1, column + 1, row2 + 2, column2 + 1);
+            }
+            var xl = range.CreateTable();
             var table = new Table(_sheet, xl);
             _wrappers[xl] = table;
             return table;
