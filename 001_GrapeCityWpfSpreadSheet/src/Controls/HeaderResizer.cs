@@ -1,5 +1,4 @@
 using GrapeCity.Spreadsheet;
-using GrapeCity.Wpf.SpreadSheet.Controls.Utils;
 using GrapeCity.Wpf.SpreadSheet.Views;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
 using System;

@@ -1,6 +1,5 @@
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Commands;
-using GrapeCity.Wpf.SpreadSheet.Controls.Utils;
 using GrapeCity.Wpf.SpreadSheet.Views;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
 using System;

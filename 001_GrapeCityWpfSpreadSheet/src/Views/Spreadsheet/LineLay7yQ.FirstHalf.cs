@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
-using GrapeCity.Wpf.SpreadSheet.Extensions;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {

@@ -1,7 +1,7 @@
 using System.Windows.Media;
 using GrapeCity.Drawing;
 
-namespace GrapeCity.Wpf.SpreadSheet.UI
+namespace GrapeCity.Wpf.SpreadSheet.Shapes
 {
 	/// <summary>
 	/// The WPF visual the engine renders a shape into when it copies the shape as a picture.
