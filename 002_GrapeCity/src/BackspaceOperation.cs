@@ -10,7 +10,7 @@ internal class BackspaceOperation : CommandBase
     public BackspaceOperation() : base()
     {
     }
-    public void Execute(ActionTarget target, OperationContext context)
+    public override void Execute(ActionTarget target, OperationContext context)
     {
         // With a real selection, the selection itself is removed and no caret adjustment is made.
         if (target.SelectionStart == target.SelectionEnd)
@@ -50,7 +50,7 @@ internal class BackspaceOperation : CommandBase
                         charPosition = new CharPosition(1, editor.IntegerPart.Length);
                     }
                 }
-                else if (charPosition.SegmentIndex == 1 && charPosition.Offset > 0 && editor.IntegerPart.Text[charPosition.Offset - 1] == editor.IntegerPart.SeparatorChar)
+                else if (charPosition.SegmentIndex == 1 && charPosition.Offset > 0 && editor.IntegerPart.Text[charPosition.Offset - 1] == editor.IntegerPart.GroupSeparator)
                 {
                     charPosition.Offset = charPosition.Offset - 1;
                 }

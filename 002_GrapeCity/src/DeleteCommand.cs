@@ -6,7 +6,7 @@ internal class DeleteCommand : CommandBase
     {
     }
 
-    public void ApplyDelete(ActionTarget t, OperationContext c)
+    public override void Execute(ActionTarget t, OperationContext c)
     {
         if (t.SelectionStart == t.SelectionEnd)
         {
@@ -35,7 +35,7 @@ internal class DeleteCommand : CommandBase
             }
             // A collapsed caret is widened one step backward and that one-character selection is
             // removed.
-            CharPosition first = CursorNavigator.Backward(t, selectionEnd);
+            CharPosition first = CursorNavigator.GetPreviousPosition(t, selectionEnd);
             t.SetSelection(t.SelectionStart, first);
             c.OperationResult |= t.Remove();
         }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 internal class DeleteForwardOperation : CommandBase
 {
     public DeleteForwardOperation():base() { }
-    public void Execute(ActionTarget target, OperationContext context)
+    public override void Execute(ActionTarget target, OperationContext context)
     {
         if (target.SelectionStart == target.SelectionEnd)
         {
@@ -42,7 +42,7 @@ internal class DeleteForwardOperation : CommandBase
                 }
                 // When the next character is a group separator, step past it so the digit after it
                 // is deleted.
-                if (charPosition.SegmentIndex == 1 && charPosition.Offset < editor.IntegerPart.Length && editor.IntegerPart.Text[charPosition.Offset] == editor.IntegerPart.SeparatorChar)
+                if (charPosition.SegmentIndex == 1 && charPosition.Offset < editor.IntegerPart.Length && editor.IntegerPart.Text[charPosition.Offset] == editor.IntegerPart.GroupSeparator)
                 {
                     charPosition.Offset = charPosition.Offset + 1;
                 }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 internal class DeleteToSegmentEndOperation : CommandBase
 {
     public DeleteToSegmentEndOperation() : base() { }
-    public void Execute(ActionTarget target, OperationContext context)
+    public override void Execute(ActionTarget target, OperationContext context)
     {
         if (target.SelectionStart == target.SelectionEnd)
         {
@@ -34,7 +34,7 @@ internal class DeleteToSegmentEndOperation : CommandBase
                 }
                 charPosition = CursorNavigator.GetNextPosition(target, charPosition);
                 // Moves the end to the full length of the segment that the next position lands in.
-                charPosition = new CharPosition(charPosition.SegmentIndex, target.Segments[charPosition.SegmentIndex].Length);
+                charPosition = new CharPosition(charPosition.SegmentIndex, target.Fields[charPosition.SegmentIndex].Length);
 
                 target.SetSelection(charPosition, target.SelectionEnd);
             }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 internal class RemoveToSegmentStartOperation : CommandBase
 {
     public RemoveToSegmentStartOperation(): base() { }
-    public void Execute(ActionTarget target, OperationContext context)
+    public override void Execute(ActionTarget target, OperationContext context)
     {
         if (target.SelectionStart == target.SelectionEnd)
         {

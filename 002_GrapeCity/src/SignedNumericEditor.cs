@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.Text;
 using System.Threading;
-internal class SignedNumericEditor : FieldEditHost
+internal partial class SignedNumericEditor : FieldEditHost
 {
     #region consts
     public static readonly int MaxTotalDigits = 28;
@@ -287,8 +287,8 @@ internal class SignedNumericEditor : FieldEditHost
 
       if (!string.IsNullOrEmpty(text))
       {
-        object obj1 = this.CreateState();
-        result |= this.ApplyInput(ref text, false, false);
+        object obj1 = this.SaveState();
+        result |= this.ApplyInsert(ref text, false, false);
         // A sign-only change must not be lost to a digit failure. The digit changes are rolled
         // back and Fail is cleared, so the sign change still counts.
         if (signChanged && (result & OperationResult.Fail) == OperationResult.Fail)
@@ -344,8 +344,8 @@ internal class SignedNumericEditor : FieldEditHost
 
       if (!string.IsNullOrEmpty(a))
       {
-        object obj1 = this.CreateState();
-        result |= this.ApplyInput(ref a, true, false);
+        object obj1 = this.SaveState();
+        result |= this.ApplyInsert(ref a, true, false);
         if (signChanged && (result & OperationResult.Fail) == OperationResult.Fail)
         {
           this.RestoreState(obj1);
@@ -547,7 +547,7 @@ internal class SignedNumericEditor : FieldEditHost
     /// </summary>
     /// <remarks>The text may be rejected if it does not pass the validation rules.
     /// If accepted, the insertion point is moved behind the inserted text.</remarks>
-    protected override OperationResult ApplyInput(ref string value, bool isDeleting, bool isCompleting)
+    protected override OperationResult ApplyInsert(ref string value, bool isDeleting, bool isCompleting)
     {
       if (string.IsNullOrEmpty(value))
         return OperationResult.Success;
@@ -1012,7 +1012,7 @@ internal class SignedNumericEditor : FieldEditHost
           sb.Append(this.LeadingSign.NegativePattern);
           break;
       }
-      sb.Append(this.InsertGroupSeparators(new string(chr, this.IntegerPart.MaxDigits), this.IntegerPart.GroupSizes, this.IntegerPart.GroupSeparator)); 
+      sb.Append(InsertGroupSeparators(new string(chr, this.IntegerPart.MaxDigits), this.IntegerPart.GroupSizes, this.IntegerPart.GroupSeparator)); 
       // Uses the same 28-digit cap as MaxValue. Without fraction digits no separator is written.
       var dii = Math.Min(this.FractionPart.MaxDigits, MaxTotalDigits - this.IntegerPart.MaxDigits);
       if (dii > 0)
@@ -1126,7 +1126,7 @@ internal class SignedNumericEditor : FieldEditHost
     #endregion
 
     #region override
-    public override object CreateState()
+    public override object SaveState()
     {
       return new SignedNumericEditor.SavedState(this);
     }

@@ -81,6 +81,56 @@ namespace GrapeCity.Windows.Text
             return _segmentIndex + ":" + _offset;
         }
 
+        /// <summary>
+        /// The offset of the position in the whole text: the lengths of the visible segments
+        /// before it, plus its offset. A negative segment index stands for the offset itself.
+        /// </summary>
+        public static int GetAbsoluteOffset(CharPosition position, ActionTarget target)
+        {
+            if (position.SegmentIndex < 0)
+            {
+                return Math.Max(0, Math.Min(position.Offset, target.Length));
+            }
+
+            int offset = 0;
+            for (int i = 0; i < position.SegmentIndex && i < target.Fields.Count; i++)
+            {
+                if (target.Fields[i].Visible)
+                {
+                    offset += target.Fields[i].Length;
+                }
+            }
+
+            return offset + position.Offset;
+        }
+
+        /// <summary>
+        /// The position of an offset into the whole text; an offset at a boundary stays at the end
+        /// of the segment before it.
+        /// </summary>
+        public static CharPosition FromAbsoluteOffset(int offset, ActionTarget target)
+        {
+            int last = -1;
+            for (int i = 0; i < target.Fields.Count; i++)
+            {
+                if (!target.Fields[i].Visible)
+                {
+                    continue;
+                }
+
+                int length = target.Fields[i].Length;
+                if (offset <= length)
+                {
+                    return new CharPosition(i, Math.Max(0, offset));
+                }
+
+                offset -= length;
+                last = i;
+            }
+
+            return last == -1 ? new CharPosition(0, 0) : new CharPosition(last, target.Fields[last].Length);
+        }
+
         public static bool operator ==(CharPosition left, CharPosition right)
         {
             return left.Equals(right);
