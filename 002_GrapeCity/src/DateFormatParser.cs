@@ -34,7 +34,7 @@ internal abstract class DateFormatParser
             // Consecutive literal tokens are merged here so the result holds one literal field per
             // run, not one per token.
             StringBuilder literal = new StringBuilder();
-            PatternTokenizer.TokenList tokens = DateFormatInfo.Grammar.Tokenize(format);
+            PatternTokenizer.TokenList tokens = DateFormatInfo.Grammar.Parse(format);
             for (int i = 0; i < tokens.Count; i++)
             {
                 // Literal tokens are only buffered. They become a field once a non-literal token

@@ -33,7 +33,7 @@ internal class DatePatternFormatter
         PatternTokenizer.FormatToken fillingResult = null;
         for (int i = 0; i < results.Count; i++)
         {
-            if (results[i].Key == DateTokens.FillingKey)
+            if (results[i].Kind == DateTokens.FillingKey)
             {
                 if (fillingResult == null)
                 {
@@ -62,7 +62,7 @@ internal class DatePatternFormatter
             bool found = false;
             for (int i = 0; i < results.Count; i++)
             {
-                if (results[i].Key == DateTokens.FieldsKey)
+                if (results[i].Kind == DateTokens.FieldsKey)
                 {
                     if (found)
                     {
@@ -77,7 +77,7 @@ internal class DatePatternFormatter
             {
                 // Fields mode only when the bracket section comes first; otherwise the first
                 // token's text becomes filler text.
-                if (results[0].Key == DateTokens.FieldsKey)
+                if (results[0].Kind == DateTokens.FieldsKey)
                 {
                     return new DatePatternFormatter(DateContentMode.Fields, results[0].Text, owner);
                 }

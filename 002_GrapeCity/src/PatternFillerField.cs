@@ -17,7 +17,7 @@ internal class PatternFillerField : PatternFormatter
         {
             return null;
         }
-        PatternTokenizer.TokenList tokens = PatternFormatter.PatternTokens.Grammar.Tokenize(pattern);
+        PatternTokenizer.TokenList tokens = PatternFormatter.PatternTokens.Grammar.Parse(pattern);
         PatternTokenizer.FormatToken filling = null;
         // The whole token list is scanned so that a second filling token is rejected even after
         // the first is found.

@@ -20,7 +20,7 @@ internal class PatternFormatter
         PatternTokenizer.FormatToken fillingResult = null;
         for (int i = 0; i < results.Count; i++)
         {
-            if (results[i].Key == PatternTokens.FillingKey)
+            if (results[i].Kind == PatternTokens.FillingKey)
             {
                 if (fillingResult == null)
                 {
