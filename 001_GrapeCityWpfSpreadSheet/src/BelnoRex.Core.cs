@@ -109,7 +109,10 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         private LayoutData _spreadLayout;
 
-        internal Exception editErrorException;
+        /// <summary>
+        /// Message of the last failed edit, shown by the data-validation layer; null when none.
+        /// </summary>
+        internal string editErrorException;
         internal bool isEditingError;
 
         #endregion
@@ -127,12 +130,12 @@ namespace GrapeCity.Wpf.SpreadSheet
         {
             _children = new UIElementCollection(this, this);
             _sharedObjects = new SharedObjects(this);
-            _spreadCommandManager = new SpreadCommandManager();
+            _spreadCommandManager = new SpreadCommandManager(this);
             _formulaSelectionFeature = new FormulaSelectionFeature(this);
             ClipToBounds = true;
             InitializeWorkbook();
-            BuiltInCommands.RegisterNavigationShortcuts(this);
-            BuiltInCommands.RegisterCellEditModeShortcuts(this);
+            BuiltInCommands.RegisterNavigationShortcuts(_spreadCommandManager);
+            BuiltInCommands.RegisterCellEditModeShortcuts(_spreadCommandManager);
         }
 
         /// <summary>
@@ -237,6 +240,13 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         internal ViewEngine ViewEngine { get; } = new SpreadsheetViewEngine();
 
+        /// <summary>
+        /// Scrolls panes while a drag holds the mouse beyond their edges.
+        /// </summary>
+        internal AutoScrollManager AutoScrollManager => _autoScrollManager ?? (_autoScrollManager = new AutoScrollManager(this));
+
+        private AutoScrollManager _autoScrollManager;
+
         internal LayoutData LayoutData
         {
             get
@@ -323,7 +333,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         public static readonly DependencyProperty SelectionBackground_Property = DependencyProperty.Register(
             nameof(SelectionBackground), typeof(Brush), typeof(BelnoRex),
-            new PropertyMetadata(new SolidColorBrush(Color.FromArgb(0x33, 0x21, 0x73, 0x46)), OnViewPropertyChanged));
+            new PropertyMetadata(new SolidColorBrush(System.Windows.Media.Color.FromArgb(0x33, 0x21, 0x73, 0x46)), OnViewPropertyChanged));
 
         public static readonly DependencyProperty HoverCellBackground_Property = DependencyProperty.Register(
             nameof(HoverCellBackground), typeof(Brush), typeof(BelnoRex), new PropertyMetadata(null, OnViewPropertyChanged));
@@ -336,7 +346,7 @@ namespace GrapeCity.Wpf.SpreadSheet
             nameof(DataValidationTemplate), typeof(ControlTemplate), typeof(BelnoRex), new PropertyMetadata(null, OnViewPropertyChanged));
 
         public static readonly DependencyProperty DataValidationStyle_Property = DependencyProperty.Register(
-            nameof(DataValidationStyle), typeof(Style), typeof(BelnoRex), new PropertyMetadata(null, OnViewPropertyChanged));
+            nameof(DataValidationStyle), typeof(System.Windows.Style), typeof(BelnoRex), new PropertyMetadata(null, OnViewPropertyChanged));
 
         private static void OnLayoutPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -446,9 +456,9 @@ namespace GrapeCity.Wpf.SpreadSheet
             set => SetValue(DataValidationTemplate_Property, value);
         }
 
-        public Style DataValidationStyle
+        public System.Windows.Style DataValidationStyle
         {
-            get => (Style)GetValue(DataValidationStyle_Property);
+            get => (System.Windows.Style)GetValue(DataValidationStyle_Property);
             set => SetValue(DataValidationStyle_Property, value);
         }
 
@@ -650,6 +660,25 @@ namespace GrapeCity.Wpf.SpreadSheet
         }
 
         /// <summary>
+        /// Repaints where dragged columns (isColumn) or rows would be dropped: the headers' drop
+        /// marks and the selection layers that draw the drop line.
+        /// </summary>
+        internal void InvalidateDragDropIndicator(bool isColumn)
+        {
+            if (!ControlsCreated)
+            {
+                return;
+            }
+            ForEachPane(pane =>
+            {
+                HeaderViewport header = isColumn ? pane._columnHeader : pane._rowHeader;
+                header?.DragDropRowColumnLayer?.InvalidateMeasure();
+                header?.DragDropRowColumnLayer?.InvalidateVisual();
+                pane.Viewport.SelectionLayer?.InvalidateMeasure();
+            });
+        }
+
+        /// <summary>
         /// Ends postponing: does the invalidation that was recorded meanwhile.
         /// </summary>
         internal void UpdateView(bool force)
@@ -740,6 +769,26 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             InvalidateSelections(false);
         }
+
+        #endregion
+
+        #region editing
+
+        /// <summary>
+        /// Stops editing as the range-dragging code asks: isCanceled drops the edit, releaseFocus
+        /// leaves the keyboard focus where it is. forceExitEditingMode and addHistory are taken as
+        /// given by the edit command, which always records the change.
+        /// </summary>
+        internal StopEditingResult StopCellEditing(bool forceExitEditingMode, bool releaseFocus, bool isCanceled, bool addHistory)
+        {
+            return StopCellEditing(moveActiveCell: false, cancel: isCanceled, changeSelections: false, arrayFormula: false,
+                takeFocus: !releaseFocus, stopWithoutEditing: forceExitEditingMode && !IsEditing, triggerVolatileCells: true);
+        }
+
+        /// <summary>
+        /// Gets whether a sheet tab is being renamed.
+        /// </summary>
+        internal bool IsSheetTabEditing => _tabStrip != null && _tabStrip.IsEditing;
 
         #endregion
 

@@ -58,7 +58,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     }
 
     /// <summary>
-    /// A rule on the cells' own values; the date-occurring dialog makes one for a time period.
+    /// A rule on the cells' own values: a comparison with one or two values (CellValue), text
+    /// the cells contain (SpecificText), or a time period their dates fall in (TimePeriod).
     /// </summary>
     internal class CellValueRuleData : ICfRuleData
     {
@@ -77,23 +78,170 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         public StyleFormat Format { get; set; }
 
+        /// <summary>
+        /// The comparison of a CellValue rule.
+        /// </summary>
+        internal FormatConditionOperator Operator { get; set; }
+
+        /// <summary>
+        /// The value (or formula) compared with; for SpecificText, the text looked for.
+        /// </summary>
+        internal string Formula1 { get; set; }
+
+        /// <summary>
+        /// The upper value of a Between comparison.
+        /// </summary>
+        internal string Formula2 { get; set; }
+
         public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
         {
             return new CfRuleCommand(this, worksheet, ranges);
         }
 
-        /// <summary>
-        /// Only time-period rules are made by the dialogs of this library; any other type is
-        /// refused.
-        /// </summary>
         public void AddTo(IRange range)
         {
-            if (Type != FormatConditionType.TimePeriod)
+            IFormatCondition condition;
+            switch (Type)
             {
-                throw new NotSupportedException(Type.ToString());
+                case FormatConditionType.TimePeriod:
+                    condition = range.FormatConditions.AddTimePeriod(dateOperator);
+                    break;
+                case FormatConditionType.CellValue:
+                case FormatConditionType.SpecificText:
+                    condition = range.FormatConditions.Add(Type, Operator, Formula1, Formula2);
+                    break;
+                default:
+                    throw new NotSupportedException(Type.ToString());
             }
-            IFormatCondition condition = range.FormatConditions.AddTimePeriod(dateOperator);
             condition.Format = Format;
+        }
+    }
+
+    /// <summary>
+    /// A rule on the highest or lowest values: a count, or a percentage of the cells.
+    /// </summary>
+    internal class TopBottomRuleData : ICfRuleData
+    {
+        internal TopBottomRuleData(TopBottom topBottom, int rank, bool percent)
+        {
+            TopBottom = topBottom;
+            Rank = rank;
+            Percent = percent;
+            Format = StyleFormat.Empty;
+        }
+
+        internal TopBottom TopBottom { get; private set; }
+
+        internal int Rank { get; private set; }
+
+        internal bool Percent { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.TopBottom; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            ITop10 condition = range.FormatConditions.AddTop10();
+            condition.TopBottom = TopBottom;
+            condition.Rank = Rank;
+            condition.Percent = Percent;
+            condition.Format = Format;
+        }
+    }
+
+    /// <summary>
+    /// A rule on the values above or below the average of the cells.
+    /// </summary>
+    internal class AverageRuleData : ICfRuleData
+    {
+        internal AverageRuleData(bool above)
+        {
+            Above = above;
+            Format = StyleFormat.Empty;
+        }
+
+        internal bool Above { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.Averages; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            IAboveAverage condition = range.FormatConditions.AddAboveAverage();
+            condition.AboveBelow = Above ? AboveBelow.AboveAverage : AboveBelow.BelowAverage;
+            condition.Format = Format;
+        }
+    }
+
+    /// <summary>
+    /// An icon-set rule with its own thresholds: the icon set, and for each icon from the second
+    /// on the value it starts at (the first icon takes what is left below).
+    /// </summary>
+    internal class IconSetThresholdRuleData : ICfRuleData
+    {
+        internal IconSetThresholdRuleData(IconSetType iconSet, IconItem[] items, bool showIconOnly)
+        {
+            IconSet = iconSet;
+            Items = items;
+            ShowIconOnly = showIconOnly;
+            Format = StyleFormat.Empty;
+        }
+
+        internal IconSetType IconSet { get; private set; }
+
+        /// <summary>
+        /// The icons from the lowest values up.
+        /// </summary>
+        internal IconItem[] Items { get; private set; }
+
+        internal bool ShowIconOnly { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.IconSet; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            IIconSetCondition condition = range.FormatConditions.AddIconSetCondition();
+            condition.IconSet = IconSet;
+            condition.ShowIconOnly = ShowIconOnly;
+            for (int i = 0; i < Items.Length; i++)
+            {
+                IconCriterion criterion = condition.IconCriteria[i];
+                criterion.Icon = Items[i].Icon;
+                if (i > 0)
+                {
+                    criterion.Type = Items[i].ValueType;
+                    criterion.Value = Items[i].Value;
+                    criterion.Operator = Items[i].IsGreaterThan ? FormatConditionOperator.GreaterThan : FormatConditionOperator.GreaterThanOrEqualTo;
+                }
+            }
         }
     }
 

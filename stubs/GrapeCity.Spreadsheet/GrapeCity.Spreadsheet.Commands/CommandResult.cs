@@ -1,5 +1,6 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.UI;
 
 namespace GrapeCity.Spreadsheet.Commands
 {
@@ -13,6 +14,7 @@ namespace GrapeCity.Spreadsheet.Commands
         public static readonly CommandResult Succeed = new CommandResult(true, CommandActions.None, null, null);
 
         private readonly Reference[] _selections;
+        private WorksheetReference[] _copyingRanges;
 
         public CommandResult(bool success, CommandActions commandAction, IWorksheet worksheet, Reference[] selections)
             : this(success, commandAction, worksheet, selections, CellReference.Empty)
@@ -26,11 +28,24 @@ namespace GrapeCity.Spreadsheet.Commands
             Worksheet = worksheet;
             _selections = selections;
             ActiveCell = activeCell;
-            ActionCategory = CommandCategory.None;
+            ActionCategory = ActionCategory.None;
             TriggerVolatileCells = false;
+            _copyingRanges = null;
+            IsCutting = false;
+            CustomData = null;
         }
 
         public bool Success { get; }
+
+        /// <summary>The ranges a copy or cut command marked for pasting; empty when it marked none.</summary>
+        public WorksheetReference[] CopyingRanges
+        {
+            get { return _copyingRanges ?? new WorksheetReference[0]; }
+            set { _copyingRanges = value; }
+        }
+
+        /// <summary>Whether the marked ranges are cut (moved on paste) rather than copied.</summary>
+        public bool IsCutting { get; set; }
 
         /// <summary>Anything more the command reports, such as the message of a refusal.</summary>
         public object CustomData { get; set; }
@@ -42,7 +57,8 @@ namespace GrapeCity.Spreadsheet.Commands
         /// <summary>The cell to make active; empty means the top-left cell of the last selection.</summary>
         public CellReference ActiveCell { get; set; }
 
-        public CommandCategory ActionCategory { get; set; }
+        /// <summary>What the command changed, so the view knows what to redraw.</summary>
+        public ActionCategory ActionCategory { get; set; }
 
         /// <summary>Whether volatile cells (NOW, RAND, ...) are to be recalculated after the command.</summary>
         public bool TriggerVolatileCells { get; set; }

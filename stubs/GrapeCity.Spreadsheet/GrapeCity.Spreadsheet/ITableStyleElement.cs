@@ -6,7 +6,13 @@ namespace GrapeCity.Spreadsheet
     {
         TableStyleElementType ElementType { get; }
 
-        StyleFormat Formatting { get; }
+        DifferentialFormat Formatting { get; }
+
+        IFont Font { get; }
+
+        IBorders Borders { get; }
+
+        IInterior Interior { get; }
 
         /// <summary>True once the element's format has anything set.</summary>
         bool HasFormat { get; }

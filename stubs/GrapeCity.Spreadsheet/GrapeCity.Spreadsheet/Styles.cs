@@ -14,7 +14,7 @@ namespace GrapeCity.Spreadsheet
     /// The named cell styles of a workbook and the formats cells are drawn with. The Normal style
     /// is the ClosedXML workbook's default style.
     /// </summary>
-    public partial class Styles : IEnumerable<IStyle>, IExtensibleObject<Styles>
+    public partial class Styles : IStyles, IExtensibleObject<Styles>
     {
         private readonly Workbook _workbook;
         private readonly List<Style> _items = new List<Style>();
@@ -23,7 +23,15 @@ namespace GrapeCity.Spreadsheet
         public Styles(Workbook workbook)
         {
             _workbook = workbook;
-            _items.Add(new Style(this, "Normal", true, null));
+            foreach (BuiltInStyle builtIn in System.Enum.GetValues(typeof(BuiltInStyle)))
+            {
+                _items.Add(new Style(this, BuiltInStyles.NameOf(builtIn), true, builtIn == BuiltInStyle.Normal ? null : BuiltInStyles.FormatOf(builtIn)));
+            }
+        }
+
+        public IStyle this[BuiltInStyle builtIn]
+        {
+            get { return this[BuiltInStyles.NameOf(builtIn)]; }
         }
 
         public Workbook Workbook
@@ -58,7 +66,7 @@ namespace GrapeCity.Spreadsheet
             {
                 throw new ArgumentException("A style named '" + name + "' already exists.", nameof(name));
             }
-            var style = new Style(this, name, false, format?.Clone() ?? NormalStyle);
+            var style = new Style(this, name, false, format?.Clone() ?? new StyleFormat());
             _items.Add(style);
             return style;
         }
@@ -70,6 +78,73 @@ namespace GrapeCity.Spreadsheet
                 throw new InvalidOperationException("The Normal style cannot be deleted.");
             }
             _items.Remove(style);
+        }
+
+        /// <summary>How many built-in styles lead the collection; user styles follow.</summary>
+        public int BuiltInVisibleCount
+        {
+            get { return _items.Count(s => s.BuiltIn); }
+        }
+
+        /// <summary>True for a style kept out of style galleries.</summary>
+        public static bool IsHidden(IStyle style)
+        {
+            return style is Style own && own.Hidden;
+        }
+
+        /// <summary>Lays the parts set in source (those its Applyment names) over target.</summary>
+        public static void Composite(ref StyleFormat target, ref StyleFormat source)
+        {
+            var result = target?.Clone() ?? new StyleFormat();
+            if (source == null)
+            {
+                target = result;
+                return;
+            }
+            var parts = source.Applyment;
+            if ((parts & StyleFormatApplyment.NumberFormat) != 0 && !source.NumberFormat.IsEmpty()) result.NumberFormat = source.NumberFormat;
+            if ((parts & StyleFormatApplyment.Alignment) != 0 && !source.Alignment.IsEmpty()) result.Alignment = source.Alignment;
+            if ((parts & StyleFormatApplyment.Font) != 0 && !source.Font.IsEmpty()) result.Font = result.Font.Merge(source.Font);
+            if ((parts & StyleFormatApplyment.Border) != 0 && !source.Border.IsEmpty()) result.Border = source.Border;
+            if ((parts & StyleFormatApplyment.Interior) != 0 && !source.Fill.IsEmpty()) result.Fill = source.Fill;
+            if ((parts & StyleFormatApplyment.Protection) != 0 && !source.Protection.IsEmpty()) result.Protection = source.Protection;
+            target = result;
+        }
+
+        /// <summary>Lays a conditional format's fill over a cell fill: only the colors it sets replace.</summary>
+        public static void CompositeCfFill(ref Fill target, Fill source)
+        {
+            if (source.IsEmpty())
+            {
+                return;
+            }
+            if (source.HasGradientEffect || target.IsEmpty() || source.PatternType != PatternType.None)
+            {
+                target = source;
+                return;
+            }
+            var result = target;
+            if (!source.BackgroundColor.IsEmpty()) result.BackgroundColor = source.BackgroundColor;
+            if (!source.PatternColor.IsEmpty()) result.PatternColor = source.PatternColor;
+            target = result;
+        }
+
+        /// <summary>Changes a named style's format (adding the style when it is new) and gives it to the cells that use it.</summary>
+        public void Modify(string name, StyleFormat format, bool builtIn)
+        {
+            var style = this[name] as Style;
+            if (style == null)
+            {
+                style = (Style)Add(name, format);
+            }
+            else
+            {
+                style.SetFormat(format.Clone());
+            }
+            foreach (var sheet in _workbook.Worksheets)
+            {
+                ((Worksheet)sheet).ReapplyStyle(style);
+            }
         }
 
         /// <summary>The workbook's default format, which unformatted cells show.</summary>
@@ -154,6 +229,34 @@ namespace GrapeCity.Spreadsheet
                 first.NumberFormat = new NumberFormat(first.NumberFormat.FormatCode) { CellType = worksheet.GetCellType(row, column) };
             }
             return first;
+        }
+
+        /// <summary>The format of a range's first cell, with its cell type.</summary>
+        public StyleFormat GetStyleFormat(IRange range)
+        {
+            var sheet = (Worksheet)range.Worksheet;
+            GetRenderStyle(sheet, range.Row, range.Column, CellRenderOptions.None, out CfExecutedResult result);
+            return result.Format;
+        }
+
+        /// <summary>The format a named style gives.</summary>
+        public StyleFormat GetStyleFormat(IStyle style)
+        {
+            return (style as Style)?.Format.Clone() ?? new StyleFormat();
+        }
+
+        /// <summary>Fills the parts a render result leaves unset from the Normal style.</summary>
+        public void Normalize(ref CfExecutedResult result)
+        {
+            var normal = NormalStyle;
+            var format = result.Format?.Clone() ?? new StyleFormat();
+            if (format.Font.IsEmpty()) format.Font = normal.Font;
+            else format.Font = normal.Font.Merge(format.Font);
+            if (format.Fill.IsEmpty()) format.Fill = normal.Fill;
+            if (format.Border.IsEmpty()) format.Border = normal.Border;
+            if (format.NumberFormat.IsEmpty()) format.NumberFormat = normal.NumberFormat;
+            if (format.Protection.IsEmpty()) format.Protection = normal.Protection;
+            result.Format = format;
         }
 
         /// <summary>True when the fill draws like the Normal style's (nothing or the same pattern).</summary>

@@ -8,16 +8,31 @@ namespace GrapeCity.Spreadsheet
         internal TableStyleElement(TableStyleElementType elementType)
         {
             ElementType = elementType;
-            Formatting = new StyleFormat();
+            Formatting = new DifferentialFormat();
         }
 
         public TableStyleElementType ElementType { get; }
 
-        public StyleFormat Formatting { get; private set; }
+        public DifferentialFormat Formatting { get; private set; }
 
         public bool HasFormat
         {
-            get { return !Formatting.IsClear(); }
+            get { return !Formatting.IsEmpty(); }
+        }
+
+        public IFont Font
+        {
+            get { return new FormatParts(Formatting); }
+        }
+
+        public IBorders Borders
+        {
+            get { return new FormatParts(Formatting); }
+        }
+
+        public IInterior Interior
+        {
+            get { return new FormatParts(Formatting); }
         }
 
         public int StripeSize
@@ -28,7 +43,7 @@ namespace GrapeCity.Spreadsheet
 
         internal TableStyleElement Clone()
         {
-            return new TableStyleElement(ElementType) { Formatting = Formatting.Clone(), _stripeSize = _stripeSize };
+            return new TableStyleElement(ElementType) { Formatting = (DifferentialFormat)Formatting.Clone(), _stripeSize = _stripeSize };
         }
     }
 }

@@ -1,9 +1,9 @@
 // Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
 using System;
 using System.Xml;
-using GrapeCity.Spreadsheet.IO.OpenXml;
+using GrapeCity.Spreadsheet.IO.Exchangeable;
 
-namespace GrapeCity.Spreadsheet.IO.Exchangeable
+namespace GrapeCity.Spreadsheet.IO.OpenXml
 {
     /// <summary>Host data carried by an engine object (a workbook, its styles) through save and load.</summary>
     public partial interface IExtension<T>
@@ -17,5 +17,7 @@ namespace GrapeCity.Spreadsheet.IO.Exchangeable
         bool IsRequiredExport(ExportContext context, Guid key);
 
         void ExportExtensionData(XmlWriter writer, ExportContext context, IExtensibleObject<T> extensibleObject, Guid key);
+
+        void ImportExtensionData(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, IExtensibleObject<T> extensibleObject, Guid key);
     }
 }
