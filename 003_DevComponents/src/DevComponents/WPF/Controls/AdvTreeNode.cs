@@ -469,7 +469,11 @@ namespace DevComponents.WPF.Controls
 
         private void OnIsExpandedChanged(bool isExpanded)
         {
-            RaiseEvent(new RoutedEventArgs(isExpanded ? ExpandedEvent : CollapsedEvent, this));
+            // Only a connected node reports the change: the tree's container manager records
+            // expansion per item, and a node being recycled or reconnected must not overwrite
+            // that record.
+            if (IsConnected)
+                RaiseEvent(new RoutedEventArgs(isExpanded ? ExpandedEvent : CollapsedEvent, this));
             if (_rootLineAdorner != null)
                 _rootLineAdorner.Refresh();
         }
