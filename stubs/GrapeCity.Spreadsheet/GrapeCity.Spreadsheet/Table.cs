@@ -41,7 +41,13 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        public IRange Range
+        /// <summary>The block the table covers, header and totals rows included.</summary>
+        public Reference Range
+        {
+            get { return Reference; }
+        }
+
+        IRange ITable.Range
         {
             get
             {
@@ -129,6 +135,12 @@ namespace GrapeCity.Spreadsheet
                     _xl.Theme = XLTableTheme.FromName(value.Name);
                 }
             }
+        }
+
+        public void Resize(IRange range)
+        {
+            _sheet.CheckFormatEditable();
+            _xl.Resize(_sheet.Xl.Range(range.Row + 1, range.Column + 1, range.Row2 + 1, range.Column2 + 1));
         }
 
         public void Delete()
