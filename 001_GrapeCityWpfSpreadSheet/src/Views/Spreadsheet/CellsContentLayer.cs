@@ -234,32 +234,88 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// The span text may use: the cell widened over the empty cells beside it on the side(s)
-        /// its alignment writes to.
+        /// The span text may use: the cell widened over the empty cells beside it, on the side(s)
+        /// its alignment writes to, as far as the text needs.
         /// </summary>
         private Rect GetOverflowSpan(int row, int column, Rect cell, ICellOverflow text)
         {
+            GetOverflowColumns(row, column, cell, text, out int first, out int last);
             Viewport viewport = Viewport;
             double left = cell.Left, right = cell.Right;
-            bool toRight = text.TextAlignment != TextAlignment.Right;
-            bool toLeft = text.TextAlignment != TextAlignment.Left;
-            if (toRight)
+            if (first < column)
             {
-                for (int c = column + 1; c <= viewport.Column2 && !HasContent(row, c); c++)
-                {
-                    viewport.GetLayoutInfo(row, c, out double x, out _, out double w, out _);
-                    right = x + w;
-                }
+                viewport.GetLayoutInfo(row, first, out double x, out _, out _, out _);
+                left = x;
             }
-            if (toLeft)
+            if (last > column)
             {
-                for (int c = column - 1; c >= viewport.Column && !HasContent(row, c); c--)
-                {
-                    viewport.GetLayoutInfo(row, c, out double x, out _, out _, out _);
-                    left = x;
-                }
+                viewport.GetLayoutInfo(row, last, out double x, out _, out double w, out _);
+                right = x + w;
             }
             return new Rect(left, cell.Top, right - left, cell.Height);
+        }
+
+        /// <summary>
+        /// The columns text in (row, column) runs over: left-aligned text grows to the right,
+        /// right-aligned text to the left, centred text half each way; growth stops at a cell
+        /// with content of its own or the edge of the viewport.
+        /// </summary>
+        private void GetOverflowColumns(int row, int column, Rect cell, ICellOverflow text, out int first, out int last)
+        {
+            Viewport viewport = Viewport;
+            first = last = column;
+            double need = text.DesiredSize.Width - cell.Width;
+            if (need <= 0)
+            {
+                return;
+            }
+            bool toRight = text.TextAlignment != TextAlignment.Right;
+            bool toLeft = text.TextAlignment != TextAlignment.Left;
+            double needRight = toRight && toLeft ? need / 2 : toRight ? need : 0;
+            double needLeft = toRight && toLeft ? need / 2 : toLeft ? need : 0;
+            for (int c = column + 1; needRight > 0 && c <= viewport.Column2 && !HasContent(row, c); c++)
+            {
+                viewport.GetLayoutInfo(row, c, out _, out _, out double w, out _);
+                needRight -= w;
+                last = c;
+            }
+            for (int c = column - 1; needLeft > 0 && c >= viewport.Column && !HasContent(row, c); c--)
+            {
+                viewport.GetLayoutInfo(row, c, out _, out _, out double w, out _);
+                needLeft -= w;
+                first = c;
+            }
+        }
+
+        /// <summary>
+        /// Where text of the given view row runs over its neighbours, as column ranges whose inner
+        /// cell edges the border layers leave undrawn. Null when cells of this viewport do not
+        /// overflow.
+        /// </summary>
+        internal OverflowData GetOverflowData(int row)
+        {
+            if (!IsSupportedCellOverflow())
+            {
+                return null;
+            }
+            Viewport viewport = Viewport;
+            var data = new OverflowData();
+            foreach (var pair in _cells)
+            {
+                if (pair.Key.Row != row || !(pair.Value.Content is ICellOverflow text) || text.Overflow == CellOverflow.Clip)
+                {
+                    continue;
+                }
+                int column = pair.Key.Column;
+                viewport.GetLayoutInfo(row, column, out double x, out double y, out double width, out double height);
+                GetOverflowColumns(row, column, new Rect(x, y, Math.Max(0, width), Math.Max(0, height)), text, out int first, out int last);
+                if (last > first)
+                {
+                    data.Add(first, last);
+                }
+            }
+            data.Sort((a, b) => a.Column.CompareTo(b.Column));
+            return data;
         }
 
         private bool HasContent(int row, int column)

@@ -30,15 +30,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             SetData(sourceRange, currentRange, tableSelection, mousePositionOnCell, startCellSelectingRow, startCellSelectingColumn, consumerObject, tooltipDirection, dragDropMode);
         }
 
-        public void SetData(GrapeCity.Spreadsheet.Reference sourceRange, GrapeCity.Spreadsheet.Reference range, TableSelection tableSelection, MousePositionOnCellPart mousePositionOnCellPart,
-            int currentRow, int currentColumn, object consumerObject, ExpandDirection tooltipDirection, DragDropMode dragDropMode)
+        public void SetData(GrapeCity.Spreadsheet.Reference sourceRange, GrapeCity.Spreadsheet.Reference currentRange, TableSelection tableSelection, MousePositionOnCellPart mousePositionOnCell,
+            int startCellSelectingRow, int startCellSelectingColumn, object consumerObject, ExpandDirection tooltipDirection, DragDropMode dragDropMode)
         {
             SourceRange = sourceRange;
-            ModelRange = range;
+            ModelRange = currentRange;
             TableSelection = tableSelection;
-            MousePositionOnCellPart = mousePositionOnCellPart;
-            CurrentModelRow = currentRow;
-            CurrentModelColumn = currentColumn;
+            MousePositionOnCellPart = mousePositionOnCell;
+            CurrentModelRow = startCellSelectingRow;
+            CurrentModelColumn = startCellSelectingColumn;
             ConsumerObject = consumerObject;
             TooltipDirection = tooltipDirection;
             _dragDropMode = dragDropMode;

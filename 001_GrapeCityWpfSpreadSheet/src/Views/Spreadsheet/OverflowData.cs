@@ -78,7 +78,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 for (int j = i + 1; j < count; j++)
                 {
                     cell = this[j];
-                    if (cell.Column > column2) return new OverflowRange(column, cell.Column2);
+                    if (cell.Column > column2) return new OverflowRange(column, this[j - 1].Column2);
                 }
 
                 // No later range starts past column2, so the span extends to the end of the last

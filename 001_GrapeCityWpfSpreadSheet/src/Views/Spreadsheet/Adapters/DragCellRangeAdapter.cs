@@ -448,7 +448,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
             worksheet.LayoutManager.GetActivePane(out var endPaneIndexY2, out var endPaneIndexX2);
             // Validation marks are refreshed only when the drag changed the active pane.
             if (endPaneIndexY != endPaneIndexY2 || endPaneIndexX != endPaneIndexX2)
-                spread.RefreshDataValidationLayer(force: true);
+                spread.RefreshDataValidationLayer(tooltipOnly: false);
 
             spread.InvalidateSelections(false);
             if (dragging)
@@ -457,7 +457,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                 spread.RefreshVolatileCells(endPaneIndexY2, endPaneIndexX2);
 
             spread.ProcessingAction = ProcessingAction.None;
-            spread.UpdateStructureStatus(scrollToSelection: true, activateSelection: true);
+            spread.UpdateStructureStatus(!spread.IsEditing, true);
             spread.HideDraggingTooltip();
         }
 

@@ -135,8 +135,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
             var oldRange = selectionItem.Range;
             // Absolute or relative markers of the old reference are kept so the formula text keeps
             // its style.
-            range = new RangeReference(row, column, oldRange.TopLeft.Relation, row2, column2, oldRange.BottomRight.Relation);
-            selectionItem.Range = range;
+            var newRange = new RangeReference(row, column, oldRange.TopLeft.Relation, row2, column2, oldRange.BottomRight.Relation);
+            selectionItem.Range = newRange;
             formulaSelectionFeauture.FormulaEditorConnector.UpdateText(selectionItem);
         }
 
