@@ -9,7 +9,7 @@ internal static class CursorNavigator
 
     /// <summary>
     /// One character after the position; at the end of a segment, one character into the next
-    /// visible segment that has text. The position itself when there is nothing after it.
+    /// focusable segment that has text, so literals are stepped over. The position itself when there is nothing after it.
     /// </summary>
     public static CharPosition GetNextPosition(ActionTarget target, CharPosition position)
     {
@@ -26,7 +26,7 @@ internal static class CursorNavigator
 
         for (int i = position.SegmentIndex + 1; i < fields.Count; i++)
         {
-            if (fields[i].Visible && fields[i].Length > 0)
+            if (FieldEditHost.FocusableSegmentCondition.Matches(fields[i]) && fields[i].Length > 0)
             {
                 return new CharPosition(i, 1);
             }
@@ -37,7 +37,7 @@ internal static class CursorNavigator
 
     /// <summary>
     /// One character before the position; at the start of a segment, one character back from the
-    /// end of the previous visible segment that has text.
+    /// end of the previous focusable segment that has text.
     /// </summary>
     public static CharPosition GetPreviousPosition(ActionTarget target, CharPosition position)
     {
@@ -54,7 +54,7 @@ internal static class CursorNavigator
 
         for (int i = position.SegmentIndex - 1; i >= 0; i--)
         {
-            if (fields[i].Visible && fields[i].Length > 0)
+            if (FieldEditHost.FocusableSegmentCondition.Matches(fields[i]) && fields[i].Length > 0)
             {
                 return new CharPosition(i, fields[i].Length - 1);
             }

@@ -11,9 +11,11 @@ using GrapeCity.Windows.Text;
 internal class FieldEditHost : ActionTarget, ISnapable
 {
     /// <summary>
-    /// The segments a caret may stop in: visible ones that are not read-only.
+    /// The segments a caret may stop in: visible ones that are not read-only and not literals.
     /// </summary>
-    public static readonly ISegmentFilter FocusableSegmentCondition = new VisibleEditableFilter();
+    public static readonly ISegmentFilter FocusableSegmentCondition = new CompositeFilter(new VisibleEditableFilter(), new TypeFilterComparer(typeof(LiteralSegment), false), true);
+
+    private static readonly ISegmentFilter VisibleSegmentCondition = new VisibleFilter();
 
     internal SegmentCollection _segments;
 
@@ -227,8 +229,9 @@ internal class FieldEditHost : ActionTarget, ISnapable
     }
 
     /// <summary>
-    /// Removes the selection, then gives the text to the segment at the caret and to the focusable
-    /// segments after it, each taking what it can. What is taken is removed from text.
+    /// Removes the selection, then gives the text to the segment at the caret and to the visible
+    /// segments after it, each taking what it can (a literal takes only its own characters). What
+    /// is taken is removed from text.
     /// </summary>
     protected virtual OperationResult ApplyInsert(ref string text, bool overtype, bool skipValidation)
     {
@@ -281,7 +284,7 @@ internal class FieldEditHost : ActionTarget, ISnapable
                 break;
             }
 
-            index = _segments.FindIndexOfSegment<ISegment>(index + 1, FocusableSegmentCondition);
+            index = _segments.FindIndexOfSegment<ISegment>(index + 1, VisibleSegmentCondition);
             if (index != -1)
             {
                 _segments[index].SetSelection(0, overtype ? 1 : 0);
