@@ -710,7 +710,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		}
 	}
 
-	void ISpinTarget.SpinFromInterface(int increment, bool wrap)
+	void ISpinTarget.OnSpinned(int increment, bool wrap)
 	{
 		if (base.Editor != null)
 		{
