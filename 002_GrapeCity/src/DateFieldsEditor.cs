@@ -1396,7 +1396,7 @@ internal class DateFieldsEditor : FieldsEditor
 	{
 		var result = new SegmentActionExecutor(new SelectionAwareDocument());
 		result.Snapables.Add(ValueHolder);
-		result.ActionTypes[ActionTypeRegistry._ale] = typeof(DeleteCommand);
+		result.ActionTypes[ActionTypeRegistry.DeleteLeftActionActionName] = typeof(DeleteCommand);
 		return result;
 	}
 

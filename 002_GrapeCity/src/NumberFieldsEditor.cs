@@ -282,10 +282,10 @@ internal class NumberFieldsEditor : FieldsEditor
 
     protected override SegmentActionExecutor CreateSegmentsActionExecutor()
     {
-        this.actionExecutor.ActionTypes[ActionTypeRegistry.Backspace] = typeof(BackspaceOperation);
-        this.actionExecutor.ActionTypes[ActionTypeRegistry.DeleteForward] = typeof(DeleteForwardOperation);
-        this.actionExecutor.ActionTypes[ActionTypeRegistry.RemoveToSegmentStart] = typeof(RemoveToSegmentStartOperation);
-        this.actionExecutor.ActionTypes[ActionTypeRegistry.DeleteToSegmentEnd] = typeof(DeleteToSegmentEndOperation);
+        this.actionExecutor.ActionTypes[ActionTypeRegistry.DeleteLeftActionActionName] = typeof(BackspaceOperation);
+        this.actionExecutor.ActionTypes[ActionTypeRegistry.DeleteRightActionActionName] = typeof(DeleteForwardOperation);
+        this.actionExecutor.ActionTypes[ActionTypeRegistry.DeleteLeftWordActionActionName] = typeof(RemoveToSegmentStartOperation);
+        this.actionExecutor.ActionTypes[ActionTypeRegistry.DeleteRightWordActionActionName] = typeof(DeleteToSegmentEndOperation);
         return this.actionExecutor;
     }
 
