@@ -23,7 +23,7 @@ internal class AlternateTextManager2
         _owner = owner;
         _alternateTextHolder = alternateTextHolder;
         // Subscribes for the owner's lifetime; no unsubscribe is shown.
-        _owner.SegmentsActionExecutor.ResultChanged += HandleSegmentsActionResultChanged;
+        _owner.SegmentsActionExecutor.OperationEnded += HandleSegmentsActionResultChanged;
     }
     public FieldsEditor Owner { get { return _owner; } }
 
@@ -75,9 +75,9 @@ internal class AlternateTextManager2
     {
         // Reacts only to successful, uncanceled edits that changed the text or asked for change
         // notification.
-        if (!e.Result.Canceled
-            && (e.Result.OperationResult & OperationResult.Fail) != OperationResult.Fail
-            && (e.Result.NotifyTextChanging || e.Result.OriginalText != Owner.Segments.Text))
+        if (!e.OperationContext.Canceled
+            && (e.OperationContext.OperationResult & OperationResult.Fail) != OperationResult.Fail
+            && (e.OperationContext.NotifyTextChanging || e.OperationContext.OriginalText != Owner.Segments.Text))
         {
             if (Owner.UiScope.IsActive)
             {

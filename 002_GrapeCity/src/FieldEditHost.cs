@@ -422,6 +422,16 @@ internal class FieldEditHost : ActionTarget, ISnapable
     }
 
     /// <summary>
+    /// Called after a segment's shape changed (such as its length): the selection is brought back
+    /// into the segments and the text is published again.
+    /// </summary>
+    internal void UpdateDisplayedText()
+    {
+        SetSelection(SelectionStart, SelectionEnd);
+        RaiseTextChanged();
+    }
+
+    /// <summary>
     /// Called after the segments were put back from a snapshot.
     /// </summary>
     internal void OnSegmentsChanged()

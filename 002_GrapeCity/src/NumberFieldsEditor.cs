@@ -802,9 +802,9 @@ internal class NumberFieldsEditor : FieldsEditor
 
     protected override void SegmentsActionExecutor_AfterExecuteAction(object sender, OperationEventArgs e)
     {
-        if (!e.Context.Canceled && (e.Context.OperationResult & OperationResult.Fail) != OperationResult.Fail)
+        if (!e.OperationContext.Canceled && (e.OperationContext.OperationResult & OperationResult.Fail) != OperationResult.Fail)
         {
-            if (e.Context.NotifyTextChanging || e.Context.OriginalText != this.NumberSegments.Text)
+            if (e.OperationContext.NotifyTextChanging || e.OperationContext.OriginalText != this.NumberSegments.Text)
             {
                 if (DisplayAlternateTextManager != null)
                 {
@@ -829,7 +829,7 @@ internal class NumberFieldsEditor : FieldsEditor
         {
             base.SegmentsActionExecutor_AfterExecuteAction(sender, e);
         }
-        if (e.Context.NotifyTextChanging || e.Context.OriginalText != this.NumberSegments.Text)
+        if (e.OperationContext.NotifyTextChanging || e.OperationContext.OriginalText != this.NumberSegments.Text)
         {
             decimal? value = Value;
             // ValueChanged is raised only when the executor is idle, so nested operations do not
@@ -854,7 +854,7 @@ internal class NumberFieldsEditor : FieldsEditor
 
     protected override void SegmentsActionExecutor_ActionExecuted(object sender, OperationEventArgs e)
     {
-        if (e.Context.NotifyTextChanging && !e.Context.Canceled && (e.Context.OperationResult & OperationResult.Fail) != OperationResult.Fail && UiScope != null && (UiScope as GcNumber).FieldSet != null)
+        if (e.OperationContext.NotifyTextChanging && !e.OperationContext.Canceled && (e.OperationContext.OperationResult & OperationResult.Fail) != OperationResult.Fail && UiScope != null && (UiScope as GcNumber).FieldSet != null)
         {
             UpdateInputStatus();
         }
