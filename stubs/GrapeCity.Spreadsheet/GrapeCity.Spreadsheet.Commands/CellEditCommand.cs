@@ -74,6 +74,59 @@ namespace GrapeCity.Spreadsheet.Commands
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, new[] { new Reference(_row, _column, _row, _column) }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.InvalidateFormula };
         }
 
+        /// <summary>
+        /// The value an edit puts into a column bound to data of the given type: numbers, TRUE/FALSE
+        /// and dates are turned into that type (text read as typed by the workbook set's culture;
+        /// a date column also takes a serial number), a text column takes the text as typed. A
+        /// value that does not turn is given back as it was, for validation to refuse.
+        /// </summary>
+        public static object TryCorrectValueByColumnType(Worksheet worksheet, CalcEngine.CellValue value, Type columnType, string originalText, int numberFormatId)
+        {
+            object v = value.Value;
+            if (columnType == null || v == null)
+            {
+                return v;
+            }
+            Type type = Nullable.GetUnderlyingType(columnType) ?? columnType;
+            var culture = worksheet?.WorkbookSet?.Culture ?? System.Globalization.CultureInfo.CurrentCulture;
+            if (type.IsInstanceOfType(v))
+            {
+                return v;
+            }
+            try
+            {
+                if (type == typeof(string))
+                {
+                    return originalText ?? Convert.ToString(v, culture);
+                }
+                if (type == typeof(DateTime))
+                {
+                    if (v is double)
+                    {
+                        return DateTime.FromOADate((double)v);
+                    }
+                    return DateTime.Parse(Convert.ToString(v, culture), culture);
+                }
+                if (type == typeof(bool) && v is string)
+                {
+                    return bool.Parse((string)v);
+                }
+                if (type.IsEnum)
+                {
+                    return v is string ? Enum.Parse(type, (string)v, true) : Enum.ToObject(type, Convert.ToInt64(v, culture));
+                }
+                if (v is DateTime && type != typeof(DateTime))
+                {
+                    v = ((DateTime)v).ToOADate();
+                }
+                return Convert.ChangeType(v, type, culture);
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
+            {
+                return value.Value;
+            }
+        }
+
         public override CommandResult Undo(bool fireEvent = true)
         {
             IRange cell = Worksheet.Range(_row, _column, _row, _column);

@@ -7,7 +7,7 @@ using GrapeCity.Spreadsheet;
 namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
-    /// Moves, copies or merges cells. Before it runs it keeps a copy of every cell it may
+    /// Moves, copies, merges or clears cells (clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
     /// change (values, formulas, formats and merges) and undo puts that copy back. On a
     /// protected sheet it refuses to change locked cells and says why in CustomData.
     /// </summary>
@@ -40,7 +40,9 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly bool _copyStyle;
         private readonly Reference[] _ranges;
         private readonly MergeOption _merge;
+        private readonly ManipulationOptions _clear;
         private CellSnapshot _saved;
+        private List<(Reference Range, ICellType CellType)> _savedCellTypes;
 
         public RangeActionsCommand(Worksheet sourceWorksheet, int sourceRow, int sourceColumn, int rowCount, int columnCount,
             Worksheet targetWorksheet, int targetRow, int targetColumn, ManipulationOptions options, Actions actions, bool copyStyle)
@@ -68,6 +70,18 @@ namespace GrapeCity.Spreadsheet.Commands
             _merge = option;
         }
 
+        /// <summary>
+        /// Clears from the ranges what the options name: Value the values, Formulas the formulas,
+        /// Formatting the formats (number formats kept unless NumberFormat is named too),
+        /// NumberFormat the number formats, CellType the cell types.
+        /// </summary>
+        public RangeActionsCommand(Worksheet worksheet, Reference[] ranges, ManipulationOptions clear)
+            : base(worksheet)
+        {
+            _ranges = ranges;
+            _clear = clear;
+        }
+
         /// <summary>Whether the user started the command with the mouse or keyboard, rather than code.</summary>
         public bool IsUIAction { get; set; }
 
@@ -93,7 +107,8 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override void SaveUndoStateCore()
         {
-            _saved = new CellSnapshot(Worksheet, Area());
+            _saved = _ranges != null && _ranges.Length == 0 ? null : new CellSnapshot(Worksheet, Area());
+            _savedCellTypes = Worksheet.CopyCellTypes();
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -103,6 +118,14 @@ namespace GrapeCity.Spreadsheet.Commands
             if (_action.HasValue)
             {
                 selection = Relocate(xl);
+            }
+            else if (_clear != ManipulationOptions.None)
+            {
+                foreach (Reference r in _ranges)
+                {
+                    Clear(r);
+                }
+                selection = _ranges.Length > 0 ? _ranges[0] : Reference.Empty;
             }
             else
             {
@@ -118,7 +141,11 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
-            _saved.Restore();
+            _saved?.Restore();
+            if (_savedCellTypes != null)
+            {
+                Worksheet.RestoreCellTypes(_savedCellTypes);
+            }
             return new CommandResult(true, CommandActions.Select, Worksheet, new[] { _action.HasValue ? _sourceRange : _ranges[0] });
         }
 
@@ -178,6 +205,43 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
             }
             return new Reference(targetRow, targetColumn, targetRow + rows - 1, targetColumn + columns - 1);
+        }
+
+        private void Clear(Reference r)
+        {
+            IXLRange range = Worksheet.Xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1);
+            foreach (IXLCell cell in range.CellsUsed(XLCellsUsedOptions.All))
+            {
+                if (cell.HasFormula ? (_clear & ManipulationOptions.Formulas) != 0 : (_clear & ManipulationOptions.Value) != 0)
+                {
+                    cell.Clear(XLClearOptions.Contents);
+                }
+                if ((_clear & ManipulationOptions.Formatting) != 0)
+                {
+                    string numberFormat = cell.Style.NumberFormat.Format;
+                    int numberFormatId = cell.Style.NumberFormat.NumberFormatId;
+                    cell.Clear(XLClearOptions.NormalFormats);
+                    if ((_clear & ManipulationOptions.NumberFormat) == 0)
+                    {
+                        if (string.IsNullOrEmpty(numberFormat))
+                        {
+                            cell.Style.NumberFormat.NumberFormatId = numberFormatId;
+                        }
+                        else
+                        {
+                            cell.Style.NumberFormat.Format = numberFormat;
+                        }
+                    }
+                }
+                else if ((_clear & ManipulationOptions.NumberFormat) != 0)
+                {
+                    cell.Style.NumberFormat.NumberFormatId = 0;
+                }
+            }
+            if ((_clear & ManipulationOptions.CellType) != 0)
+            {
+                Worksheet.SetCellType(r, null);
+            }
         }
 
         private void Merge(IXLRange range)

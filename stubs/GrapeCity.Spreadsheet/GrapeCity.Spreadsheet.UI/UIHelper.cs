@@ -1,11 +1,13 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
+using System.Globalization;
+using GrapeCity.CalcEngine;
 using GrapeCity.Drawing;
 using GrapeCity.Spreadsheet.Charts;
 
 namespace GrapeCity.Spreadsheet.UI
 {
-    /// <summary>Helpers the chart dialogs use.</summary>
+    /// <summary>Helpers the chart dialogs and cell editing use.</summary>
     public static partial class UIHelper
     {
         /// <summary>The six accent colours of the default Office theme, in order.</summary>
@@ -89,6 +91,70 @@ namespace GrapeCity.Spreadsheet.UI
                 }
             }
             return best;
+        }
+
+        /// <summary>
+        /// Reads typed text as a cell would take it: "=..." is a formula (expression, relative to
+        /// the base cell), otherwise a number (with thousands separators, or a percent), TRUE or
+        /// FALSE, a date, or else text (a leading apostrophe dropped). SystemInput reads numbers
+        /// and dates by the system's culture, Auto by the given one or the workbook set's. False,
+        /// with error 1, for a bare "=".
+        /// </summary>
+        public static bool ParseInput(Worksheet worksheet, string text, CultureInfo culture, int baseRow, int baseColumn, out IPrimitiveValue value, out Expression expression, out int error, ParseInputMode mode)
+        {
+            value = null;
+            expression = null;
+            error = 0;
+            if (text != null && text.StartsWith("=", StringComparison.Ordinal))
+            {
+                if (text.Trim().Length == 1)
+                {
+                    error = 1;
+                    return false;
+                }
+                expression = new Expression(text, baseRow, baseColumn);
+                return true;
+            }
+            if (mode == ParseInputMode.SystemInput)
+            {
+                culture = CultureInfo.CurrentCulture;
+            }
+            else if (culture == null)
+            {
+                culture = worksheet?.WorkbookSet?.Culture ?? CultureInfo.CurrentCulture;
+            }
+            var result = new CellValue();
+            value = result;
+            if (string.IsNullOrEmpty(text))
+            {
+                return true;
+            }
+            string trimmed = text.Trim();
+            NumberStyles styles = NumberStyles.Float | NumberStyles.AllowThousands;
+            double number;
+            bool flag;
+            DateTime date;
+            if (double.TryParse(trimmed, styles, culture, out number))
+            {
+                result.SetValue(number);
+            }
+            else if (trimmed.EndsWith("%", StringComparison.Ordinal) && double.TryParse(trimmed.TrimEnd('%'), styles, culture, out number))
+            {
+                result.SetValue(number / 100);
+            }
+            else if (bool.TryParse(trimmed, out flag))
+            {
+                result.SetValue(flag);
+            }
+            else if (DateTime.TryParse(trimmed, culture, DateTimeStyles.None, out date))
+            {
+                result.SetValue(date);
+            }
+            else
+            {
+                result.SetValue(text.StartsWith("'", StringComparison.Ordinal) ? text.Substring(1) : text);
+            }
+            return true;
         }
 
         private static bool IsLine(ChartType type)

@@ -554,6 +554,11 @@ namespace GrapeCity.Spreadsheet
             get { return (long)RowCount * ColumnCount; }
         }
 
+        public IFormatConditions FormatConditions
+        {
+            get { return new RangeFormatConditions(_sheet, AreaRanges.Select(a => new Reference(a._row, a._column, a._row2, a._column2)).ToArray()); }
+        }
+
         public IAreas Areas
         {
             get { return new RangeAreas(AreaRanges); }

@@ -4,11 +4,30 @@ namespace GrapeCity.Spreadsheet
     /// <summary>What conditional formats give a cell: the format to show it with and an icon.</summary>
     public partial struct CfExecutedResult
     {
-        public static readonly CfExecutedResult Empty = new CfExecutedResult();
+        public static readonly CfExecutedResult Empty = new CfExecutedResult { Icon = CfIcon.NoIcon };
 
         /// <summary>A field, so that callers can pass it by reference.</summary>
         public StyleFormat Format;
 
         public CfIcon Icon;
+
+        /// <summary>The icon-set rule that gave the icon, or null.</summary>
+        public IconSetCfRule IconSetRule;
+
+        /// <summary>The data-bar rule that gave a bar, or null.</summary>
+        public DatabarCfRule DatabarRule;
+
+        /// <summary>
+        /// Drops the icon and the data bar, which are not printed in black and white; true when
+        /// one of them showed without the value (so the value is not to be printed either).
+        /// </summary>
+        public bool ClearPrintingCFs()
+        {
+            bool valueHidden = (IconSetRule != null && IconSetRule.ShowIconOnly) || (DatabarRule != null && !DatabarRule.ShowValue);
+            IconSetRule = null;
+            DatabarRule = null;
+            Icon = CfIcon.NoIcon;
+            return valueHidden;
+        }
     }
 }

@@ -15,6 +15,8 @@ namespace GrapeCity.Spreadsheet
         Color = 32,
         Underline = 64,
         VerticalAlign = 128,
+        /// <summary>The same as VerticalAlign.</summary>
+        VerticalTextAlignment = VerticalAlign,
         ThemeFont = 256,
         All = 511,
     }

@@ -9,8 +9,12 @@ namespace GrapeCity.Spreadsheet
         Expression,
         ColorScale,
         DataBar,
+        /// <summary>The same as DataBar.</summary>
+        Databar = DataBar,
         TopBottom,
         IconSet,
+        /// <summary>The same as IconSet.</summary>
+        IconSets = IconSet,
         UniqueValues,
         DuplicateValues,
         SpecificText,

@@ -140,5 +140,8 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>Makes the range the sheet's selection, its first cell active.</summary>
         void Select();
+
+        /// <summary>The sheet's conditional-format rules touching the range; rules added are for the range.</summary>
+        IFormatConditions FormatConditions { get; }
     }
 }

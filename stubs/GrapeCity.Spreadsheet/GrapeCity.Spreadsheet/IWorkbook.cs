@@ -32,6 +32,9 @@ namespace GrapeCity.Spreadsheet
 
         GrapeCity.Core.Theme Theme { get; set; }
 
+        /// <summary>Takes over a copy of another theme.</summary>
+        void ApplyTheme(GrapeCity.Core.Theme theme);
+
         IColorPalette Colors { get; set; }
 
         TableStyles TableStyles { get; }

@@ -94,6 +94,32 @@ namespace GrapeCity.Spreadsheet
             return -1;
         }
 
+        /// <summary>
+        /// The number of the interval covering the index; when none does, the complement (~) of
+        /// the number of the first interval after it.
+        /// </summary>
+        protected int GetQuickAccessKey(int index)
+        {
+            int i = Find(index);
+            if (i >= 0)
+            {
+                return i;
+            }
+            int at = _starts.BinarySearch(index);
+            return ~(at < 0 ? ~at : at);
+        }
+
+        /// <summary>Copies the values of indexes index .. index + count - 1 into the array from arrayIndex (default where no interval covers).</summary>
+        public void CopyTo(T[] array, int arrayIndex, int index, int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                T value;
+                TryGet(index + i, out value);
+                array[arrayIndex + i] = value;
+            }
+        }
+
         public bool TryGet(int index, out T value)
         {
             int i = Find(index);

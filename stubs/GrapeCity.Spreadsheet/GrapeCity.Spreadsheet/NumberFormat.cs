@@ -27,6 +27,12 @@ namespace GrapeCity.Spreadsheet
             return CellType as IFormatter ?? new NumberFormatter(FormatCode == null || FormatCode.Length == 0 ? "General" : FormatCode, culture);
         }
 
+        /// <summary>As GetFormatter(culture), the culture defaulting to the workbook set's.</summary>
+        public IFormatter GetFormatter(Workbook workbook, System.Globalization.CultureInfo culture)
+        {
+            return GetFormatter(culture ?? workbook?.WorkbookSet.Culture);
+        }
+
         public bool IsEmpty()
         {
             return string.IsNullOrEmpty(FormatCode) && CellType == null;

@@ -80,6 +80,12 @@ namespace GrapeCity.Spreadsheet
             return !IsEmpty() && rows && columns;
         }
 
+        /// <summary>The same as IsIntersected.</summary>
+        public bool Overlaps(int row, int column, int row2, int column2)
+        {
+            return IsIntersected(row, column, row2, column2);
+        }
+
         public bool IsIntersected(Reference other)
         {
             return IsIntersected(other.Row, other.Column, other.Row2, other.Column2);

@@ -194,7 +194,49 @@ namespace GrapeCity.Spreadsheet
                 format.StyleName = worksheet.GetStyleName(row, column);
             }
             result = new CfExecutedResult { Format = format, Icon = CfIcon.NoIcon };
-            return !SameAsNormal(format);
+            if (row >= 0 && column >= 0 && (options & CellRenderOptions.IgnoreConditionalFormats) == 0)
+            {
+                ApplyConditions(worksheet, row, column, ref result);
+            }
+            return !SameAsNormal(result.Format);
+        }
+
+        /// <summary>
+        /// Lays the formats of the sheet's matching conditional-format rules over the cell's, the
+        /// first-added rule last so that it wins; an icon-set rule gives its icon.
+        /// </summary>
+        private static void ApplyConditions(Worksheet worksheet, int row, int column, ref CfExecutedResult result)
+        {
+            var conditions = worksheet.FormatConditionList;
+            for (int i = conditions.Count - 1; i >= 0; i--)
+            {
+                FormatCondition condition = conditions[i];
+                if (!condition.AppliesToCell(row, column))
+                {
+                    continue;
+                }
+                if (condition.Type == FormatConditionType.IconSet)
+                {
+                    CfIcon icon = condition.GetIcon(row, column);
+                    if (icon != CfIcon.NoIcon)
+                    {
+                        result.Icon = icon;
+                        result.IconSetRule = new IconSetCfRule { ShowIconOnly = condition.ShowIconOnly };
+                    }
+                }
+                else if (condition.Matches(row, column))
+                {
+                    StyleFormat format = result.Format.Clone();
+                    StyleFormat cf = condition.Format ?? StyleFormat.Empty;
+                    if (!cf.Font.IsEmpty()) format.Font = format.Font.Merge(cf.Font);
+                    if (!cf.NumberFormat.IsEmpty()) format.NumberFormat = cf.NumberFormat;
+                    if (!cf.Border.IsEmpty()) format.Border = cf.Border;
+                    Fill fill = format.Fill;
+                    CompositeCfFill(ref fill, cf.Fill);
+                    format.Fill = fill;
+                    result.Format = format;
+                }
+            }
         }
 
         private bool SameAsNormal(StyleFormat format)

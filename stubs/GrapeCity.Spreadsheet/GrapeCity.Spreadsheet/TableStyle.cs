@@ -15,7 +15,7 @@ namespace GrapeCity.Spreadsheet
             TableStyleElements = elements ?? new TableStyleElements();
         }
 
-        public string Name { get; }
+        public string Name { get; internal set; }
 
         public string NameLocal
         {

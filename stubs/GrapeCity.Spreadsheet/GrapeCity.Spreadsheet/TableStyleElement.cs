@@ -13,7 +13,7 @@ namespace GrapeCity.Spreadsheet
 
         public TableStyleElementType ElementType { get; }
 
-        public DifferentialFormat Formatting { get; private set; }
+        public DifferentialFormat Formatting { get; internal set; }
 
         public bool HasFormat
         {

@@ -52,7 +52,17 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        private WorksheetDrawing Drawing
+        /// <summary>The sheet's conditional-format rules, in the order they were added.</summary>
+        internal System.Collections.Generic.List<FormatCondition> FormatConditionList { get; } = new System.Collections.Generic.List<FormatCondition>();
+
+        /// <summary>True when the sheet is bound to a data source.</summary>
+        public bool IsBindingData()
+        {
+            return _dataManager != null && _dataManager.DataSource != null;
+        }
+
+        /// <summary>The sheet's drawing layer; the factory makes it the first time it is asked for.</summary>
+        public WorksheetDrawing Drawing
         {
             get { return _drawing ?? (_drawing = (Factory ?? Factory.Default).CreateWorksheetDrawing(this)); }
         }

@@ -643,6 +643,18 @@ namespace GrapeCity.Spreadsheet
             _cellTypes.Add((range, cellType));
         }
 
+        /// <summary>A copy of the cell types given so far, for RestoreCellTypes.</summary>
+        internal System.Collections.Generic.List<(Reference Range, ICellType CellType)> CopyCellTypes()
+        {
+            return new System.Collections.Generic.List<(Reference, ICellType)>(_cellTypes);
+        }
+
+        internal void RestoreCellTypes(System.Collections.Generic.List<(Reference Range, ICellType CellType)> cellTypes)
+        {
+            _cellTypes.Clear();
+            _cellTypes.AddRange(cellTypes);
+        }
+
         /// <summary>The named style last applied to a block holding the cell; "Normal" when none was.</summary>
         internal string GetStyleName(int row, int column)
         {

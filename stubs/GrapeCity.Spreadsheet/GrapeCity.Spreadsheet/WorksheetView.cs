@@ -87,7 +87,7 @@ namespace GrapeCity.Spreadsheet
             column = _activeColumn;
         }
 
-        public void SetActiveCell(int row, int column, bool notify, bool scroll)
+        public void SetActiveCell(int row, int column, bool moveViewport, bool notify)
         {
             _activeRow = row;
             _activeColumn = column;

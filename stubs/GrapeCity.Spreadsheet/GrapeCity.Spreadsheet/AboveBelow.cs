@@ -1,0 +1,9 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    public enum AboveBelow
+    {
+        AboveAverage,
+        BelowAverage,
+    }
+}

@@ -1,0 +1,10 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>The data-bar rule that gave a cell its bar.</summary>
+    public partial class DatabarCfRule
+    {
+        /// <summary>False when the bar is drawn without the value.</summary>
+        public bool ShowValue { get; set; }
+    }
+}

@@ -1,0 +1,257 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using ClosedXML.Excel;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>
+    /// A conditional-format rule kept by its worksheet: the blocks it is for and what it tests.
+    /// It tests the values of its own cells: numbers for comparisons, ranks, averages, icons;
+    /// text for SpecificText; shown values for duplicates; dates for time periods.
+    /// </summary>
+    public partial class FormatCondition : ITop10, IAboveAverage, IUniqueValues, IIconSetCondition, IColorScale, IDatabar
+    {
+        private readonly Worksheet _sheet;
+        private readonly Reference[] _ranges;
+        private IconSetType _iconSet;
+
+        internal FormatCondition(Worksheet sheet, Reference[] ranges, FormatConditionType type)
+        {
+            _sheet = sheet;
+            _ranges = ranges;
+            Type = type;
+            Format = StyleFormat.Empty;
+            Rank = 10;
+            IconCriteria = new IconCriterion[0];
+            ColorScaleCriteria = new ColorScaleCriterion[0];
+        }
+
+        public FormatConditionType Type { get; private set; }
+
+        public IRange AppliesTo
+        {
+            get { return _sheet.Range(_ranges); }
+        }
+
+        internal Reference[] Ranges
+        {
+            get { return _ranges; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        internal FormatConditionOperator Operator { get; set; }
+
+        internal string Formula1 { get; set; }
+
+        internal string Formula2 { get; set; }
+
+        internal TimePeriods TimePeriod { get; set; }
+
+        public TopBottom TopBottom { get; set; }
+
+        public int Rank { get; set; }
+
+        public bool Percent { get; set; }
+
+        public AboveBelow AboveBelow { get; set; }
+
+        public DupeUnique DupeUnique { get; set; }
+
+        public IconSetType IconSet
+        {
+            get { return _iconSet; }
+            set
+            {
+                _iconSet = value;
+                int count = CfIcon.Count(value);
+                IconCriteria = new IconCriterion[count];
+                for (int i = 0; i < count; i++)
+                {
+                    IconCriteria[i] = new IconCriterion
+                    {
+                        Icon = new CfIcon(value, i),
+                        Type = CfValueType.Percent,
+                        Value = (i * 100 / count).ToString(CultureInfo.InvariantCulture),
+                        Operator = FormatConditionOperator.GreaterThanOrEqualTo,
+                    };
+                }
+            }
+        }
+
+        public bool ReverseOrder { get; set; }
+
+        public bool ShowIconOnly { get; set; }
+
+        public IconCriterion[] IconCriteria { get; private set; }
+
+        public ColorScaleCriterion[] ColorScaleCriteria { get; internal set; }
+
+        public FormatColor BarColor { get; } = new FormatColor();
+
+        public DataBarFillType BarFillType { get; set; }
+
+        public void Delete()
+        {
+            _sheet.FormatConditionList.Remove(this);
+        }
+
+        internal bool AppliesToCell(int row, int column)
+        {
+            return _ranges.Any(r => r.IsIntersected(row, column, row, column));
+        }
+
+        /// <summary>The values of the rule's cells (numbers only when numbers is set).</summary>
+        private List<XLCellValue> Values(bool numbers)
+        {
+            var values = new List<XLCellValue>();
+            foreach (Reference r in _ranges)
+            {
+                int row2 = Math.Min(r.Row2 < 0 ? _sheet.RowCount - 1 : r.Row2, _sheet.Xl.LastRowUsed()?.RowNumber() - 1 ?? -1);
+                int column2 = Math.Min(r.Column2 < 0 ? _sheet.ColumnCount - 1 : r.Column2, _sheet.Xl.LastColumnUsed()?.ColumnNumber() - 1 ?? -1);
+                for (int i = Math.Max(0, r.Row); i <= row2; i++)
+                {
+                    for (int j = Math.Max(0, r.Column); j <= column2; j++)
+                    {
+                        XLCellValue v = _sheet.Xl.Cell(i + 1, j + 1).Value;
+                        if (!numbers || v.IsUnifiedNumber)
+                        {
+                            values.Add(v);
+                        }
+                    }
+                }
+            }
+            return values;
+        }
+
+        private static double? Number(string text)
+        {
+            double d;
+            if (text != null && double.TryParse(text.TrimStart('='), NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+            {
+                return d;
+            }
+            return null;
+        }
+
+        /// <summary>Whether the rule gives its format to the cell (false for icon sets, colour scales and data bars).</summary>
+        internal bool Matches(int row, int column)
+        {
+            XLCellValue v = _sheet.Xl.Cell(row + 1, column + 1).Value;
+            double x = v.IsUnifiedNumber ? v.GetUnifiedNumber() : double.NaN;
+            switch (Type)
+            {
+                case FormatConditionType.CellValue:
+                {
+                    double? a = Number(Formula1);
+                    double? b = Number(Formula2);
+                    if (!v.IsUnifiedNumber || a == null)
+                    {
+                        return Operator == FormatConditionOperator.EqualTo && !v.IsBlank && string.Equals(v.ToString(), (Formula1 ?? "").Trim('=', '"'), StringComparison.OrdinalIgnoreCase);
+                    }
+                    switch (Operator)
+                    {
+                        case FormatConditionOperator.Between: return b != null && x >= Math.Min(a.Value, b.Value) && x <= Math.Max(a.Value, b.Value);
+                        case FormatConditionOperator.EqualTo: return x == a;
+                        case FormatConditionOperator.GreaterThan: return x > a;
+                        case FormatConditionOperator.GreaterThanOrEqualTo: return x >= a;
+                        case FormatConditionOperator.LessThan: return x < a;
+                    }
+                    return false;
+                }
+                case FormatConditionType.SpecificText:
+                    return !v.IsBlank && v.ToString().IndexOf((Formula1 ?? "").Trim('"'), StringComparison.OrdinalIgnoreCase) >= 0;
+                case FormatConditionType.TimePeriod:
+                    return v.IsDateTime && InPeriod(v.GetDateTime().Date, DateTime.Today);
+                case FormatConditionType.TopBottom:
+                {
+                    if (!v.IsUnifiedNumber)
+                    {
+                        return false;
+                    }
+                    List<double> numbers = Values(true).Select(n => n.GetUnifiedNumber()).ToList();
+                    int rank = Percent ? Math.Max(1, numbers.Count * Rank / 100) : Rank;
+                    int beyond = TopBottom == TopBottom.Top ? numbers.Count(n => n > x) : numbers.Count(n => n < x);
+                    return beyond < rank;
+                }
+                case FormatConditionType.Averages:
+                {
+                    if (!v.IsUnifiedNumber)
+                    {
+                        return false;
+                    }
+                    double average = Values(true).Average(n => n.GetUnifiedNumber());
+                    return AboveBelow == AboveBelow.AboveAverage ? x > average : x < average;
+                }
+                case FormatConditionType.DuplicateValues:
+                case FormatConditionType.UniqueValues:
+                {
+                    if (v.IsBlank)
+                    {
+                        return false;
+                    }
+                    string text = v.ToString();
+                    int count = Values(false).Count(n => string.Equals(n.ToString(), text, StringComparison.OrdinalIgnoreCase));
+                    return DupeUnique == DupeUnique.Duplicate ? count > 1 : count == 1;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The icon an icon-set rule gives the cell: the last icon whose threshold the value
+        /// reaches (percent and percentile thresholds taken between the lowest and highest value).
+        /// </summary>
+        internal CfIcon GetIcon(int row, int column)
+        {
+            XLCellValue v = _sheet.Xl.Cell(row + 1, column + 1).Value;
+            if (Type != FormatConditionType.IconSet || !v.IsUnifiedNumber || IconCriteria.Length == 0)
+            {
+                return CfIcon.NoIcon;
+            }
+            double x = v.GetUnifiedNumber();
+            List<double> numbers = Values(true).Select(n => n.GetUnifiedNumber()).ToList();
+            double min = numbers.Min();
+            double max = numbers.Max();
+            int index = 0;
+            for (int i = 1; i < IconCriteria.Length; i++)
+            {
+                IconCriterion c = IconCriteria[i];
+                double? t = Number(c.Value);
+                if (t == null)
+                {
+                    continue;
+                }
+                double threshold = c.Type == CfValueType.Percent || c.Type == CfValueType.Percentile ? min + ((max - min) * t.Value / 100) : t.Value;
+                if (c.Operator == FormatConditionOperator.GreaterThan ? x > threshold : x >= threshold)
+                {
+                    index = i;
+                }
+            }
+            return IconCriteria[ReverseOrder ? IconCriteria.Length - 1 - index : index].Icon;
+        }
+
+        private bool InPeriod(DateTime date, DateTime today)
+        {
+            DateTime weekStart = today.AddDays(-(int)today.DayOfWeek);
+            DateTime monthStart = new DateTime(today.Year, today.Month, 1);
+            switch (TimePeriod)
+            {
+                case TimePeriods.Today: return date == today;
+                case TimePeriods.Yesterday: return date == today.AddDays(-1);
+                case TimePeriods.Tomorrow: return date == today.AddDays(1);
+                case TimePeriods.Last7Days: return date <= today && date > today.AddDays(-7);
+                case TimePeriods.ThisWeek: return date >= weekStart && date < weekStart.AddDays(7);
+                case TimePeriods.LastWeek: return date >= weekStart.AddDays(-7) && date < weekStart;
+                case TimePeriods.NextWeek: return date >= weekStart.AddDays(7) && date < weekStart.AddDays(14);
+                case TimePeriods.ThisMonth: return date >= monthStart && date < monthStart.AddMonths(1);
+                case TimePeriods.LastMonth: return date >= monthStart.AddMonths(-1) && date < monthStart;
+                case TimePeriods.NextMonth: return date >= monthStart.AddMonths(1) && date < monthStart.AddMonths(2);
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>A rule on values that appear more than once, or only once, among the cells.</summary>
+    public partial interface IUniqueValues : IFormatCondition
+    {
+        DupeUnique DupeUnique { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>Icon sets by their file-format names.</summary>
+    public static partial class IconSetStyles
+    {
+        public const IconSet Three_TrafficLights1 = IconSet.Three_TrafficLights1;
+    }
+}
