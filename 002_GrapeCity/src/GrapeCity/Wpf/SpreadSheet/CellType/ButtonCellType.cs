@@ -1,0 +1,71 @@
+using System;
+using System.Windows;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
+
+namespace GrapeCity.Wpf.SpreadSheet.CellType
+{
+    /// <summary>
+    /// Shows a button in the cell. The button shows <see cref="Content"/>, or the cell's value
+    /// when no content is set; pressing it makes its cell the active cell.
+    /// </summary>
+    public class ButtonCellType : CellTypeBase
+    {
+        private static readonly Guid ButtonCellTypeKey = new Guid("a53477a5-4a63-4c97-b287-ade93b61e5d0");
+
+        private object content;
+
+        public ButtonCellType()
+        {
+        }
+
+        private ButtonCellType(ButtonCellType source)
+        {
+            this.content = source.content;
+        }
+
+        /// <summary>
+        /// What the button shows; null shows the cell's value.
+        /// </summary>
+        public object Content
+        {
+            get
+            {
+                return this.content;
+            }
+            set
+            {
+                this.content = value;
+            }
+        }
+
+        protected override Guid UniqueKey
+        {
+            get
+            {
+                return ButtonCellTypeKey;
+            }
+        }
+
+        protected override ICellType Clone()
+        {
+            return new ButtonCellType(this);
+        }
+
+        public override UIElement PaintContent(PaintingContext paintingContext, int row, int column, CellData cellData)
+        {
+            ButtonEditElement button = new ButtonEditElement();
+            button.Content = this.content ?? ((cellData == null) ? null : cellData.Value);
+            return button;
+        }
+
+        /// <summary>
+        /// The button is painted in the cell and pressed there, so it is no editor: the cell is
+        /// edited as text.
+        /// </summary>
+        public override FrameworkElement GetEditingElement(PaintingContext paintingContext, int row, int column, CellData paintingData, EventArgs triggerArgs)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,471 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
+
+namespace GrapeCity.Wpf.SpreadSheet.CellType
+{
+    /// <summary>
+    /// Edits the cell's text in a text editor that filters what may be typed, limits its length
+    /// and sets the input method; the value stays text.
+    /// </summary>
+    public class TextCellType : CellTypeBase
+    {
+        private static readonly Guid TextCellTypeKey = new Guid("a5a6186d-41ae-46df-8b8e-b34d1f3f790e");
+
+        private string format = null;
+
+        private int maxLength = 0;
+
+        private LengthUnit maxLengthUnit = default(LengthUnit);
+
+        private bool showRecommendedValue = false;
+
+        private string recommendedValue = null;
+
+        private bool exitOnLastChar = false;
+
+        private bool multiline = false;
+
+        private bool autoWordSelection = false;
+
+        private bool isReadOnly = false;
+
+        private bool autoConvert = true;
+
+        private bool acceptsReturn = false;
+
+        private TextWrapping textWrapping = TextWrapping.NoWrap;
+
+        private CrLfMode acceptsCrLf = CrLfMode.NoControl;
+
+        private EditMode editMode = EditMode.Insert;
+
+        private double selectionOpacity = double.NaN;
+
+        private TextTrimming textTrimming = TextTrimming.None;
+
+        private string watermarkNull = null;
+
+        private string watermarkDisplayNull = null;
+
+        private bool isInputMethodEnabled = true;
+
+        private InputMethodState imeState = InputMethodState.DoNotCare;
+
+        private InputScope inputScope = null;
+
+        private ImeConversionModeValues imeConversionMode = ImeConversionModeValues.DoNotCare;
+
+        private ImeSentenceModeValues imeSentenceMode = ImeSentenceModeValues.DoNotCare;
+
+        public TextCellType()
+        {
+        }
+
+        private TextCellType(TextCellType source)
+        {
+            this.format = source.format;
+            this.maxLength = source.maxLength;
+            this.maxLengthUnit = source.maxLengthUnit;
+            this.showRecommendedValue = source.showRecommendedValue;
+            this.recommendedValue = source.recommendedValue;
+            this.exitOnLastChar = source.exitOnLastChar;
+            this.multiline = source.multiline;
+            this.autoWordSelection = source.autoWordSelection;
+            this.isReadOnly = source.isReadOnly;
+            this.autoConvert = source.autoConvert;
+            this.acceptsReturn = source.acceptsReturn;
+            this.textWrapping = source.textWrapping;
+            this.acceptsCrLf = source.acceptsCrLf;
+            this.editMode = source.editMode;
+            this.selectionOpacity = source.selectionOpacity;
+            this.textTrimming = source.textTrimming;
+            this.watermarkNull = source.watermarkNull;
+            this.watermarkDisplayNull = source.watermarkDisplayNull;
+            this.isInputMethodEnabled = source.isInputMethodEnabled;
+            this.imeState = source.imeState;
+            this.inputScope = source.inputScope;
+            this.imeConversionMode = source.imeConversionMode;
+            this.imeSentenceMode = source.imeSentenceMode;
+        }
+
+        /// <summary>
+        /// The characters the editor accepts (the editor's format string); null or empty accepts any.
+        /// </summary>
+        public string Format
+        {
+            get
+            {
+                return this.format;
+            }
+            set
+            {
+                this.format = value;
+            }
+        }
+
+        /// <summary>
+        /// The longest text the editor accepts, counted in MaxLengthUnit; 0 for no limit.
+        /// </summary>
+        public int MaxLength
+        {
+            get
+            {
+                return this.maxLength;
+            }
+            set
+            {
+                this.maxLength = value;
+            }
+        }
+
+        public LengthUnit MaxLengthUnit
+        {
+            get
+            {
+                return this.maxLengthUnit;
+            }
+            set
+            {
+                this.maxLengthUnit = value;
+            }
+        }
+
+        public bool ShowRecommendedValue
+        {
+            get
+            {
+                return this.showRecommendedValue;
+            }
+            set
+            {
+                this.showRecommendedValue = value;
+            }
+        }
+
+        public string RecommendedValue
+        {
+            get
+            {
+                return this.recommendedValue;
+            }
+            set
+            {
+                this.recommendedValue = value;
+            }
+        }
+
+        public bool ExitOnLastChar
+        {
+            get
+            {
+                return this.exitOnLastChar;
+            }
+            set
+            {
+                this.exitOnLastChar = value;
+            }
+        }
+
+        public bool Multiline
+        {
+            get
+            {
+                return this.multiline;
+            }
+            set
+            {
+                this.multiline = value;
+            }
+        }
+
+        public bool AutoWordSelection
+        {
+            get
+            {
+                return this.autoWordSelection;
+            }
+            set
+            {
+                this.autoWordSelection = value;
+            }
+        }
+
+        public bool IsReadOnly
+        {
+            get
+            {
+                return this.isReadOnly;
+            }
+            set
+            {
+                this.isReadOnly = value;
+            }
+        }
+
+        public bool AutoConvert
+        {
+            get
+            {
+                return this.autoConvert;
+            }
+            set
+            {
+                this.autoConvert = value;
+            }
+        }
+
+        public bool AcceptsReturn
+        {
+            get
+            {
+                return this.acceptsReturn;
+            }
+            set
+            {
+                this.acceptsReturn = value;
+            }
+        }
+
+        public TextWrapping TextWrapping
+        {
+            get
+            {
+                return this.textWrapping;
+            }
+            set
+            {
+                this.textWrapping = value;
+            }
+        }
+
+        public CrLfMode AcceptsCrLf
+        {
+            get
+            {
+                return this.acceptsCrLf;
+            }
+            set
+            {
+                this.acceptsCrLf = value;
+            }
+        }
+
+        public EditMode EditMode
+        {
+            get
+            {
+                return this.editMode;
+            }
+            set
+            {
+                this.editMode = value;
+            }
+        }
+
+        /// <summary>
+        /// The opacity of the selection highlight; NaN leaves the editor's own.
+        /// </summary>
+        public double SelectionOpacity
+        {
+            get
+            {
+                return this.selectionOpacity;
+            }
+            set
+            {
+                this.selectionOpacity = value;
+            }
+        }
+
+        public TextTrimming TextTrimming
+        {
+            get
+            {
+                return this.textTrimming;
+            }
+            set
+            {
+                this.textTrimming = value;
+            }
+        }
+
+        /// <summary>
+        /// Shown while the editor is empty and focused; null for none.
+        /// </summary>
+        public string WatermarkNull
+        {
+            get
+            {
+                return this.watermarkNull;
+            }
+            set
+            {
+                this.watermarkNull = value;
+            }
+        }
+
+        /// <summary>
+        /// Shown in an empty cell and in the empty editor without focus; null for none.
+        /// </summary>
+        public string WatermarkDisplayNull
+        {
+            get
+            {
+                return this.watermarkDisplayNull;
+            }
+            set
+            {
+                this.watermarkDisplayNull = value;
+            }
+        }
+
+        public bool IsInputMethodEnabled
+        {
+            get
+            {
+                return this.isInputMethodEnabled;
+            }
+            set
+            {
+                this.isInputMethodEnabled = value;
+            }
+        }
+
+        public InputMethodState ImeState
+        {
+            get
+            {
+                return this.imeState;
+            }
+            set
+            {
+                this.imeState = value;
+            }
+        }
+
+        public InputScope InputScope
+        {
+            get
+            {
+                return this.inputScope;
+            }
+            set
+            {
+                this.inputScope = value;
+            }
+        }
+
+        public ImeConversionModeValues ImeConversionMode
+        {
+            get
+            {
+                return this.imeConversionMode;
+            }
+            set
+            {
+                this.imeConversionMode = value;
+            }
+        }
+
+        public ImeSentenceModeValues ImeSentenceMode
+        {
+            get
+            {
+                return this.imeSentenceMode;
+            }
+            set
+            {
+                this.imeSentenceMode = value;
+            }
+        }
+
+        protected override Guid UniqueKey
+        {
+            get
+            {
+                return TextCellTypeKey;
+            }
+        }
+
+        protected override ICellType Clone()
+        {
+            return new TextCellType(this);
+        }
+
+        /// <summary>
+        /// Typed text and Backspace start the editor empty, so the key replaces the cell content;
+        /// other triggers, and every trigger on a read-only cell, load the cell's text.
+        /// </summary>
+        public override FrameworkElement GetEditingElement(PaintingContext paintingContext, int row, int column, CellData paintingData, EventArgs triggerArgs)
+        {
+            GcTextBox editor = new GcTextBox();
+            editor.Format = this.format;
+            editor.MaxLength = this.maxLength;
+            editor.MaxLengthUnit = this.maxLengthUnit;
+            editor.ShowRecommendedValue = this.showRecommendedValue;
+            editor.RecommendedValue = this.recommendedValue;
+            editor.ExitOnLastChar = this.exitOnLastChar;
+            editor.Multiline = this.multiline;
+            editor.AutoWordSelection = this.autoWordSelection;
+            editor.IsReadOnly = this.isReadOnly;
+            editor.AutoConvert = this.autoConvert;
+            editor.AcceptsReturn = this.acceptsReturn;
+            editor.TextWrapping = this.textWrapping;
+            editor.AcceptsCrLf = this.acceptsCrLf;
+            editor.EditMode = this.editMode;
+            editor.TextTrimming = this.textTrimming;
+            editor.WatermarkNull = this.watermarkNull;
+            editor.WatermarkDisplayNull = this.watermarkDisplayNull;
+            if (!double.IsNaN(this.selectionOpacity))
+            {
+                editor.SelectionOpacity = this.selectionOpacity;
+            }
+            InputMethod.SetIsInputMethodEnabled(editor, this.isInputMethodEnabled);
+            InputMethod.SetPreferredImeState(editor, this.imeState);
+            InputMethod.SetPreferredImeConversionMode(editor, this.imeConversionMode);
+            InputMethod.SetPreferredImeSentenceMode(editor, this.imeSentenceMode);
+            if (this.inputScope != null)
+            {
+                editor.InputScope = this.inputScope;
+            }
+            bool keepValue = !(triggerArgs is TextCompositionEventArgs);
+            KeyEventArgs keyArgs = triggerArgs as KeyEventArgs;
+            if (keyArgs != null && keyArgs.Key == Key.Back)
+            {
+                keepValue = false;
+            }
+            object value = (paintingData == null) ? null : paintingData.Value;
+            editor.Text = ((keepValue || this.isReadOnly) && value != null) ? value.ToString() : string.Empty;
+            return editor;
+        }
+
+        /// <summary>
+        /// The editor's text, kept as text; empty text empties the cell.
+        /// </summary>
+        public override EditingData GetEditingValue(Worksheet worksheet, int row, int column, FrameworkElement editor)
+        {
+            GcTextBox textBox = editor as GcTextBox;
+            if (textBox == null)
+            {
+                return base.GetEditingValue(worksheet, row, column, editor);
+            }
+            string text = textBox.Text;
+            if (string.IsNullOrEmpty(text))
+            {
+                return EditingData.Empty;
+            }
+            return EditingData.FromValue(text);
+        }
+
+        /// <summary>
+        /// Typed or pasted text stays text.
+        /// </summary>
+        public override object Parse(string s)
+        {
+            return string.IsNullOrEmpty(s) ? null : s;
+        }
+    }
+}
