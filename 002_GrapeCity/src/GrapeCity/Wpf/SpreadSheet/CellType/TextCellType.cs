@@ -14,27 +14,27 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     {
         private static readonly Guid TextCellTypeKey = new Guid("a5a6186d-41ae-46df-8b8e-b34d1f3f790e");
 
-        private string format = null;
+        private string format;
 
-        private int maxLength = 0;
+        private int maxLength;
 
-        private LengthUnit maxLengthUnit = default(LengthUnit);
+        private LengthUnit maxLengthUnit;
 
-        private bool showRecommendedValue = false;
+        private bool showRecommendedValue;
 
-        private string recommendedValue = null;
+        private string recommendedValue;
 
-        private bool exitOnLastChar = false;
+        private bool exitOnLastChar;
 
-        private bool multiline = false;
+        private bool multiline;
 
-        private bool autoWordSelection = false;
+        private bool autoWordSelection;
 
-        private bool isReadOnly = false;
+        private bool isReadOnly;
 
         private bool autoConvert = true;
 
-        private bool acceptsReturn = false;
+        private bool acceptsReturn;
 
         private TextWrapping textWrapping = TextWrapping.NoWrap;
 
@@ -42,19 +42,19 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         private EditMode editMode = EditMode.Insert;
 
-        private double selectionOpacity = double.NaN;
+        private double selectionOpacity = 0.4;
 
         private TextTrimming textTrimming = TextTrimming.None;
 
-        private string watermarkNull = null;
+        private string watermarkNull;
 
-        private string watermarkDisplayNull = null;
+        private string watermarkDisplayNull;
 
         private bool isInputMethodEnabled = true;
 
         private InputMethodState imeState = InputMethodState.DoNotCare;
 
-        private InputScope inputScope = null;
+        private InputScope inputScope;
 
         private ImeConversionModeValues imeConversionMode = ImeConversionModeValues.DoNotCare;
 
@@ -266,7 +266,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         }
 
         /// <summary>
-        /// The opacity of the selection highlight; NaN leaves the editor's own.
+        /// The opacity of the selection highlight (0.4 like a text box); NaN leaves the editor's own.
         /// </summary>
         public double SelectionOpacity
         {
