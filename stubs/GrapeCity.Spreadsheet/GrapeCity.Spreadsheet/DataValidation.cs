@@ -2,7 +2,7 @@
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>A data validation rule of a worksheet.</summary>
-    public partial class DataValidation
+    public abstract partial class DataValidation
     {
         /// <summary>Stands for an empty cell value handed to a validator, which never gets null.</summary>
         public static readonly object Null = new object();

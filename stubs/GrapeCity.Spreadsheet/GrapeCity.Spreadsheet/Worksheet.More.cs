@@ -1,5 +1,6 @@
 // Stands in for the spreadsheet engine, which can't be had: the drawing, chart and printing
 // members of a worksheet that the parts call (the core of Worksheet is in Worksheet.cs).
+using System.Linq;
 using GrapeCity.Spreadsheet.Charts;
 using GrapeCity.Spreadsheet.Data;
 using GrapeCity.Spreadsheet.Drawing;
@@ -54,6 +55,12 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>The sheet's conditional-format rules, in the order they were added.</summary>
         internal System.Collections.Generic.List<FormatCondition> FormatConditionList { get; } = new System.Collections.Generic.List<FormatCondition>();
+
+        /// <summary>The sheet's validation rules; null when it has none.</summary>
+        public DataValidations DataValidations
+        {
+            get { return Xl.DataValidations.Any() ? new DataValidations(this) : null; }
+        }
 
         /// <summary>True when the sheet is bound to a data source.</summary>
         public bool IsBindingData()

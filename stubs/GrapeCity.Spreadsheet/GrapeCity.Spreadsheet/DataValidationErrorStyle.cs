@@ -1,0 +1,11 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>How a broken validation rule is reported: refusing the value, or asking, or telling.</summary>
+    public enum DataValidationErrorStyle
+    {
+        Stop,
+        Warning,
+        Information,
+    }
+}

@@ -1,0 +1,14 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>Whether a value keeps to the validation rule of its cell.</summary>
+    public partial struct DataValidationExecutedResult
+    {
+        public DataValidationExecutedResult(bool isValid)
+        {
+            IsValid = isValid;
+        }
+
+        public bool IsValid { get; }
+    }
+}

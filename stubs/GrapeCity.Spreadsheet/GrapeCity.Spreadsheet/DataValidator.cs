@@ -1,0 +1,154 @@
+// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+using System;
+using System.Globalization;
+using System.Linq;
+using ClosedXML.Excel;
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>
+    /// Checks a value against a validation rule: whole numbers, decimals, dates and times
+    /// compared by the rule's operator with its values (formulas among them evaluated), text by
+    /// its length, a list by its items (or the cells it names), a custom rule by its formula's
+    /// result. An empty value (DataValidation.Null) passes when blanks are ignored.
+    /// </summary>
+    public partial class DataValidator
+    {
+        private readonly BuiltInDataValidation _validation;
+
+        public DataValidator(BuiltInDataValidation validation)
+        {
+            _validation = validation;
+        }
+
+        public bool IsValid(object value)
+        {
+            IXLDataValidation rule = _validation.Rule;
+            bool blank = value == null || value == DataValidation.Null || (value is string && ((string)value).Length == 0);
+            if (blank)
+            {
+                return rule.IgnoreBlanks || rule.AllowedValues == XLAllowedValues.AnyValue;
+            }
+            switch (rule.AllowedValues)
+            {
+                case XLAllowedValues.AnyValue:
+                    return true;
+                case XLAllowedValues.WholeNumber:
+                {
+                    double? n = Number(value);
+                    return n != null && Math.Floor(n.Value) == n.Value && Compare(n.Value, rule);
+                }
+                case XLAllowedValues.Decimal:
+                case XLAllowedValues.Date:
+                case XLAllowedValues.Time:
+                {
+                    double? n = Number(value);
+                    return n != null && Compare(n.Value, rule);
+                }
+                case XLAllowedValues.TextLength:
+                    return Compare(Convert.ToString(value, CultureInfo.CurrentCulture).Length, rule);
+                case XLAllowedValues.List:
+                    return ListItems(rule.Value).Any(item => string.Equals(item, Convert.ToString(value, CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase));
+                case XLAllowedValues.Custom:
+                {
+                    object result = Evaluate(rule.Value);
+                    return result is bool ? (bool)result : Number(result).GetValueOrDefault() != 0;
+                }
+            }
+            return true;
+        }
+
+        private bool Compare(double x, IXLDataValidation rule)
+        {
+            double min = Number(Evaluate(rule.MinValue)).GetValueOrDefault();
+            double max = Number(Evaluate(rule.MaxValue)).GetValueOrDefault();
+            switch (rule.Operator)
+            {
+                case XLOperator.Between: return x >= min && x <= max;
+                case XLOperator.NotBetween: return x < min || x > max;
+                case XLOperator.EqualTo: return x == min;
+                case XLOperator.NotEqualTo: return x != min;
+                case XLOperator.GreaterThan: return x > min;
+                case XLOperator.LessThan: return x < min;
+                case XLOperator.EqualOrGreaterThan: return x >= min;
+                case XLOperator.EqualOrLessThan: return x <= min;
+            }
+            return true;
+        }
+
+        /// <summary>A rule value: a formula ("=...") evaluated on the sheet, else the text itself.</summary>
+        private object Evaluate(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return null;
+            }
+            if (!text.StartsWith("=", StringComparison.Ordinal))
+            {
+                return text;
+            }
+            try
+            {
+                return CellRange.ToObject(_validation.Worksheet.Xl.Evaluate(text.Substring(1)));
+            }
+            catch (Exception e) when (!(e is OutOfMemoryException))
+            {
+                return null;
+            }
+        }
+
+        /// <summary>The items of a list rule: its comma-separated text, or the values of the cells its formula names.</summary>
+        private string[] ListItems(string source)
+        {
+            if (string.IsNullOrEmpty(source))
+            {
+                return new string[0];
+            }
+            string text = source.Trim('"');
+            if (text.StartsWith("=", StringComparison.Ordinal))
+            {
+                try
+                {
+                    return _validation.Worksheet.Xl.Range(text.Substring(1).Replace("$", string.Empty)).Cells()
+                        .Select(c => c.GetFormattedString()).ToArray();
+                }
+                catch (ArgumentException)
+                {
+                    return new string[0];
+                }
+            }
+            return text.Split(',').Select(s => s.Trim()).ToArray();
+        }
+
+        private static double? Number(object value)
+        {
+            double d;
+            if (value is DateTime)
+            {
+                return ((DateTime)value).ToOADate();
+            }
+            if (value is TimeSpan)
+            {
+                return ((TimeSpan)value).TotalDays;
+            }
+            if (value is string)
+            {
+                DateTime date;
+                if (double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) || double.TryParse((string)value, NumberStyles.Float, CultureInfo.CurrentCulture, out d))
+                {
+                    return d;
+                }
+                if (DateTime.TryParse((string)value, CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
+                {
+                    return date.ToOADate();
+                }
+                return null;
+            }
+            if (value is IConvertible && !(value is bool))
+            {
+                return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            }
+            return null;
+        }
+    }
+}
