@@ -188,7 +188,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     XlRange.Value = ToCellValue(value);
                 }
-                _sheet.Workbook?.OnCellsChanged();
+                CellsChanged();
             }
         }
 
@@ -214,7 +214,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     XlRange.Value = string.IsNullOrEmpty(value) ? Blank.Value : ParseInput(value);
                 }
-                _sheet.Workbook?.OnCellsChanged();
+                CellsChanged();
             }
         }
 
@@ -367,7 +367,14 @@ namespace GrapeCity.Spreadsheet
                 }
             }
             range.Sort();
+            CellsChanged();
+        }
+
+        /// <summary>Recalculates and tells the view that the range's cells changed (held back while the set updates).</summary>
+        private void CellsChanged()
+        {
             _sheet.Workbook?.OnCellsChanged();
+            _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, _row, _column, _row2, _column2, UI.ActionCategory.Data);
         }
 
         public void AutoFilter()
@@ -393,7 +400,7 @@ namespace GrapeCity.Spreadsheet
             }
             _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
             XlRange.Clear(XLClearOptions.Contents);
-            _sheet.Workbook?.OnCellsChanged();
+            CellsChanged();
         }
 
         /// <summary>Typed input: a number or TRUE/FALSE is kept as such, anything else as text.</summary>

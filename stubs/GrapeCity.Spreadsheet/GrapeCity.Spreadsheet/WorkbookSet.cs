@@ -107,6 +107,10 @@ namespace GrapeCity.Spreadsheet
             if (_updateCount > 0)
             {
                 _updateCount--;
+                if (_updateCount == 0)
+                {
+                    UIManager?.FlushDataChanges();
+                }
             }
         }
 
