@@ -10,10 +10,24 @@ namespace GrapeCity.Spreadsheet
         private readonly Worksheet _sheet;
         private readonly IXLAutoFilter _xl;
 
-        internal AutoFilter(Worksheet sheet, IXLAutoFilter xl = null)
+        private readonly object _container;
+
+        internal AutoFilter(Worksheet sheet, IXLAutoFilter xl = null, object container = null)
         {
             _sheet = sheet;
             _xl = xl;
+            _container = container;
+        }
+
+        /// <summary>What the filter belongs to: the table (ITable) whose filter it is, or else the worksheet.</summary>
+        public object Container
+        {
+            get { return _container ?? _sheet; }
+        }
+
+        internal IXLAutoFilter XlFilter
+        {
+            get { return Xl; }
         }
 
         private IXLAutoFilter Xl

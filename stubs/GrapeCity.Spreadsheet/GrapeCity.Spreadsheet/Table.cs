@@ -120,7 +120,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The table's filter, or null when its buttons are off.</summary>
         public AutoFilter AutoFilter
         {
-            get { return _xl.ShowAutoFilter ? new AutoFilter(_sheet, _xl.AutoFilter) : null; }
+            get { return _xl.ShowAutoFilter ? new AutoFilter(_sheet, _xl.AutoFilter, this) : null; }
         }
 
         /// <summary>The table's style; a built-in style is also written to the package.</summary>
