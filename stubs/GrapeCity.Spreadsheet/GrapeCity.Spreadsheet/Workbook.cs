@@ -288,7 +288,7 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        public bool SaveAs(Stream stream, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null)
+        public bool SaveAs(Stream stream, FileFormat fileFormat, Encoding encoding = null, ExportContext exportContext = null)
         {
             if (fileFormat == FileFormat.Csv)
             {
@@ -299,11 +299,11 @@ namespace GrapeCity.Spreadsheet
             return true;
         }
 
-        public bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null)
+        public bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext exportContext = null)
         {
             using (var stream = File.Create(filename))
             {
-                var saved = SaveAs(stream, fileFormat, encoding, context);
+                var saved = SaveAs(stream, fileFormat, encoding, exportContext);
                 if (saved)
                 {
                     Name = Path.GetFileName(filename);

@@ -1,6 +1,5 @@
 using System.Globalization;
 using GrapeCity.Spreadsheet;
-using GrapeCity.Spreadsheet.Commands;
 using Xunit;
 
 namespace Spreadsheet.Tests.Engine

@@ -2,9 +2,9 @@
 using System;
 using System.Linq;
 using ClosedXML.Excel;
-using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
 
-namespace GrapeCity.Spreadsheet.Commands
+namespace GrapeCity.Spreadsheet
 {
     /// <summary>
     /// Filters one column of a filter (counted from its first column) to the values set in
