@@ -76,5 +76,76 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             return formattedText;
         }
+        /// <summary>
+        /// The font of the workbook's Normal style, which shape text is drawn in; Calibri 11 when
+        /// the style sets no font.
+        /// </summary>
+        internal static Font GetNormalFont(GrapeCity.Wpf.SpreadSheet.UI.WpfWorkbook workbook)
+        {
+            Font font = workbook != null ? workbook.Styles.NormalStyle.Font : Font.Empty;
+            if (string.IsNullOrEmpty(font.Name))
+            {
+                font.Name = "Calibri";
+            }
+            if (font.Size <= 0)
+            {
+                font.Size = 11;
+            }
+            return font;
+        }
+
+        /// <summary>
+        /// The size in pixels of a shape's text, from which its formatting mode is chosen: the
+        /// size of the font its runs are drawn in.
+        /// </summary>
+        internal static double GetFontSize(GrapeCity.Wpf.SpreadSheet.UI.WpfWorkbook workbook, GrapeCity.Drawing.TextDocument txDoc)
+        {
+            return PointsToPixels(GetNormalFont(workbook).Size);
+        }
+
+        /// <summary>
+        /// How the lines of a shape's text are aligned. The engine's paragraphs carry no
+        /// alignment of their own, so text starts at the left as a new shape's text does.
+        /// </summary>
+        internal static TextAlignment GetLayoutTextAlignment(GrapeCity.Drawing.TextDocument txDoc)
+        {
+            return TextAlignment.Left;
+        }
+        /// <summary>
+        /// A shape's whole text as one FormattedText in the workbook's normal font scaled by zoom,
+        /// each run coloured by its own fill, or by defaultFormat's where it has none.
+        /// </summary>
+        internal static FormattedText ToFormattedText(BelnoRex spread, GrapeCity.Drawing.TextDocument txDoc, GrapeCity.Drawing.TextFormat defaultFormat, double zoom)
+        {
+            Font font = GetNormalFont(spread?.WorkbookInternal);
+            Typeface typeface;
+            FormattedText formattedText = ToFormattedText(spread, txDoc.Text, ref font, out typeface, zoom);
+            Brush defaultBrush = defaultFormat != null
+                ? GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.ShapesLayer.GetBrush(spread, null, defaultFormat.Fill)
+                : null;
+            if (defaultBrush != null)
+            {
+                formattedText.SetForegroundBrush(defaultBrush);
+            }
+            int paragraphStart = 0;
+            for (int p = 0; p < txDoc.ParagraphCount; p++)
+            {
+                GrapeCity.Drawing.TextParagraph paragraph = txDoc[p];
+                for (int r = 0; r < paragraph.TextRunCount; r++)
+                {
+                    int start, length;
+                    GrapeCity.Drawing.TextFormat format = paragraph.GetRun(r, out start, out length) ?? paragraph.DefaultFormat;
+                    Brush brush = format != null
+                        ? GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.ShapesLayer.GetBrush(spread, null, format.Fill)
+                        : null;
+                    if (brush != null && length > 0)
+                    {
+                        formattedText.SetForegroundBrush(brush, paragraphStart + start, length);
+                    }
+                }
+                paragraphStart += paragraph.Text.Length + 1;
+            }
+            return formattedText;
+        }
     }
 }

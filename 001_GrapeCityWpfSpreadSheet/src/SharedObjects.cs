@@ -47,6 +47,15 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// The WPF colour of a sheet colour; theme and indexed colours are resolved through the
         /// workbook first.
         /// </summary>
+        internal WpfColor GetColor(Color color)
+        {
+            return GetColor(ref color);
+        }
+
+        /// <summary>
+        /// The WPF colour of a sheet colour; theme and indexed colours are resolved through the
+        /// workbook first.
+        /// </summary>
         internal WpfColor GetColor(ref Color color)
         {
             Color argb = color;
@@ -164,10 +173,10 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// The width in pixels a conditional-format icon takes before cell text: a square as high
         /// as the font's line plus a pixel of space on each side. isInLinearWidth gives it at 100%.
         /// </summary>
-        internal double GetCfIconWidth(PaintingContext context, double fontSize, bool isInLinearWidth)
+        internal int GetCfIconWidth(PaintingContext context, double fontSize, bool isInLinearWidth)
         {
             double zoom = isInLinearWidth ? 1d : context.ZoomScale;
-            return Math.Round(DrawingHelper.PointsToPixels(fontSize) * zoom, MidpointRounding.AwayFromZero) + 2;
+            return (int)Math.Round(DrawingHelper.PointsToPixels(fontSize) * zoom, MidpointRounding.AwayFromZero) + 2;
         }
 
         /// <summary>

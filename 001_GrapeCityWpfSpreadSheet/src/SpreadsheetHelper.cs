@@ -13,7 +13,10 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Threading;
-using GrapeCity.Wpf.SpreadSheet.UI.ResourceManagers;
+using static GrapeCity.Wpf.SpreadSheet.UI.ResourceManagers;
+using Expression = GrapeCity.CalcEngine.Expression;
+using DataValidation = GrapeCity.Spreadsheet.DataValidation;
+using Constants = GrapeCity.Wpf.SpreadSheet.UI.ResourceManagers.Constants;
 using System.Globalization;
 using System.Linq;
 
@@ -85,7 +88,7 @@ namespace GrapeCity.Wpf.SpreadSheet
             // handled in the branches below.
             if (string.IsNullOrEmpty(textValue) && type == CfValueType.Percentile)
             {
-                throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormattingValue.UnaryOrBetween.EnterValueInvalid"));
+                throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormattingValue.UnaryOrBetween.EnterValueInvalid"));
             }
             // Color scale and data bar values: a formula is refused for ColorScaleDataBar but
             // falls through to formula parsing for ColorScale. A plain entry must be a number from
@@ -98,7 +101,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                 {
                     if (type == CfValueType.ColorScaleDataBar)
                     {
-                        throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormattingValue.ColorScaleDataBar.CannotAddConditionalFormatting"));
+                        throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormattingValue.ColorScaleDataBar.CannotAddConditionalFormatting"));
                     }
                 }
                 else
@@ -111,7 +114,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 #pragma warning disable CS0618 // 类型或成员已过时
                         if (value.GetNumber(null, true) < 0 || value.GetNumber(null, true) > 100)
                         {
-                            throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormattingValue.PercentileType.Exception"));
+                            throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormattingValue.PercentileType.Exception"));
                         }
 #pragma warning restore CS0618 // 类型或成员已过时
                         return;
@@ -123,7 +126,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         // first character.
                         if (type == CfValueType.ColorScaleDataBar)
                         {
-                            throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormattingValue.ColorScaleDataBar.CannotAddConditionalFormatting"));
+                            throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormattingValue.ColorScaleDataBar.CannotAddConditionalFormatting"));
                         }
                     }
                 }
@@ -136,9 +139,9 @@ namespace GrapeCity.Wpf.SpreadSheet
                 {
                     if (ignoreRelative && cfType != FormatConditionType.DataBar)
                     {
-                        throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormattingValue.UnaryOrBetween.EnterValueInvalid"));
+                        throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormattingValue.UnaryOrBetween.EnterValueInvalid"));
                     }
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormattingValue.ValueEmpty"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormattingValue.ValueEmpty"));
                 }
                 // A lone "=" is accepted as is and never parsed.
                 if (textValue.StartsWith("=") && textValue.Length == 1)
@@ -160,7 +163,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
             if (scExpression == null)
             {
-                throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormattingValue.EnterFormulaInvalid"));
+                throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormattingValue.EnterFormulaInvalid"));
             }
             // A formula that parses can still be refused for the kinds of reference it uses.
             ThrowInvalidExpression(worksheet, scExpression, cfType);
@@ -208,23 +211,23 @@ namespace GrapeCity.Wpf.SpreadSheet
             switch (res)
             {
                 case DataRestrictions.RelativeReference:
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormatting.RelativeReference"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormatting.RelativeReference"));
                 case DataRestrictions.ExternalReference:
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormatting.ExternalReference"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormatting.ExternalReference"));
                 case DataRestrictions.ArrayOrUnion:
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormatting.ReferenceOperatorsOrArrayConstants"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormatting.ReferenceOperatorsOrArrayConstants"));
                 case DataRestrictions.MultiReference:
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormatting.InvalidMultiReference"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormatting.InvalidMultiReference"));
                 case DataRestrictions.ConstantError:
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormatting.InvalidReference"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormatting.InvalidReference"));
                 case DataRestrictions.UndefiendName:
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormatting.NotFoundNamedRange"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormatting.NotFoundNamedRange"));
                 case DataRestrictions.Invalid:
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormatting.InvalidFormula"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormatting.InvalidFormula"));
                 case DataRestrictions.None:
                     return;
                 default:
-                    throw new ArgumentException(ConditionalFormatting.GetString("ConditionalFormatting.InvalidFormula"));
+                    throw new ArgumentException(ResourceManagers.ConditionalFormatting.GetString("ConditionalFormatting.InvalidFormula"));
             }
         }
 

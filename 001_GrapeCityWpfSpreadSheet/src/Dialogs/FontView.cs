@@ -222,7 +222,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 // underline, vertical alignment and theme font are cast from 255, a value set
                 // apart from the named enum members, so that the cell applies only what the dialog
                 // edits over this base.
-                var f = new Font("Calibri", 11, FontStyle.Regular, Color.FromArgb(0, 0, 0), (UnderlineStyle)255, (VerticalTextAlignment)255, (ThemeFont)255);
+                var f = new Font("Calibri", 11, GrapeCity.Spreadsheet.FontStyle.Regular, Color.FromArgb(0, 0, 0), (UnderlineStyle)255, (VerticalTextAlignment)255, (ThemeFont)255);
                 spreadSample.ActiveSheet.Cells[0, 0, spreadSample.ActiveSheet.RowCount - 1, spreadSample.ActiveSheet.ColumnCount - 1].Font.ApplyFont(f);
             }
             spreadSample.ActiveSheet.Cells[0, 0, spreadSample.ActiveSheet.RowCount - 1, spreadSample.ActiveSheet.ColumnCount - 1].Orientation = 0;

@@ -6,7 +6,6 @@ using GrapeCity.Native;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.IO.Exchangeable;
 using GrapeCity.Spreadsheet.IO.OpenXml;
-using GrapeCity.UI.TextCore;
 using GrapeCity.Wpf.SpreadSheet.CellType;
 using GrapeCity.Wpf.SpreadSheet.Controls.Sheet;
 using ImportContext = GrapeCity.Spreadsheet.IO.OpenXml.ImportContext;

@@ -7,6 +7,7 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using GrapeCity.Spreadsheet.Drawing;
 using GrapeCity.Wpf.SpreadSheet.Media3D;
+using Point3D = System.Windows.Media.Media3D.Point3D;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
 {

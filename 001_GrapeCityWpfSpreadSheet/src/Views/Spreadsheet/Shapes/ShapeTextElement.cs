@@ -6,6 +6,7 @@ using GrapeCity.Drawing;
 using GrapeCity.Spreadsheet.Drawing;
 using GrapeCity.Windows.Media.TextFormatting;
 using Point = System.Windows.Point;
+using Brush = System.Windows.Media.Brush;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
 {
@@ -461,7 +462,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
 
                     for (int j = 0, jCount = paragraph.TextRunCount; j < jCount; j++)
                     {
-                        GrapeCity.Drawing.TextFormat txFormat0 = paragraph.GetRun(j, out int startIndex, out int length).Stroke;
+                        var txFormat0 = paragraph.GetRun(j, out int startIndex, out int length).Stroke;
                         if (txFormat0 != null)
                         {
                             return true;

@@ -744,8 +744,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
             Rect rect = _owner.GetShapeRect(Shape, false);
             if (((DrawingObject)Shape).Parent != null)
             {
-                Rect parent = _owner.GetShapeRect(((DrawingObject)Shape).Parent, false);
-                rect.Offset(-parent.X, -parent.Y);
+                Rect parentRect = _owner.GetShapeRect(((DrawingObject)Shape).Parent, false);
+                rect.Offset(-parentRect.X, -parentRect.Y);
             }
 
             // 尤其是 flipv 或者 fliph , 最后会重置转换矩阵.
