@@ -147,5 +147,24 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             return formattedText;
         }
+        /// <summary>
+        /// The WPF pen of a shape or chart outline, in the outline's paint and width; null when
+        /// the outline paints nothing or has no width.
+        /// </summary>
+        internal static Pen GetPen(BelnoRex spread, GrapeCity.Drawing.Pen pen)
+        {
+            if (pen == null || pen.Width <= 0)
+            {
+                return null;
+            }
+            Brush brush = spread.SharedObjects.ShapeBrushConverter.ConvertCore(pen.Brush);
+            if (brush == null)
+            {
+                return null;
+            }
+            var result = new Pen(brush, pen.Width);
+            result.Freeze();
+            return result;
+        }
     }
 }

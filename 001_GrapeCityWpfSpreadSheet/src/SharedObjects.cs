@@ -32,6 +32,13 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         private Workbook Workbook => _spread.WorkbookInternal;
 
+        private readonly ShapeBrushConverter _shapeBrushConverter = new ShapeBrushConverter();
+
+        /// <summary>
+        /// Turns shape and chart paints into WPF brushes.
+        /// </summary>
+        internal ShapeBrushConverter ShapeBrushConverter => _shapeBrushConverter;
+
         internal BorderLineLayoutEngine BorderLineLayoutEngine => _borderLineLayoutEngine ?? (_borderLineLayoutEngine = new BorderLineLayoutEngine(_spread));
 
         /// <summary>

@@ -357,8 +357,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 spreadPreview.ActiveSheet.View.TopLeftCell = new CellReference(0, 0);
                 spreadPreview.Height = 196;
                 spreadPreview.Width = 220;
-                spreadPreview.VerticalAlignment = VerticalAlignment.Stretch;
-                spreadPreview.HorizontalAlignment = HorizontalAlignment.Stretch;
+                spreadPreview.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
+                spreadPreview.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                 spreadPreview.ViewMode = ViewMode.Print;
                 spreadPreview.Workbook.ActiveSheet.View.ZoomScale = 100;
                 spreadPreview.Workbook.ActiveSheet.View.FreezePanes = false;
