@@ -32,6 +32,13 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         private Workbook Workbook => _spread.WorkbookInternal;
 
+        private readonly ShapeBrushConverter _shapeBrushConverter = new ShapeBrushConverter();
+
+        /// <summary>
+        /// Turns shape and chart paints into WPF brushes.
+        /// </summary>
+        internal ShapeBrushConverter ShapeBrushConverter => _shapeBrushConverter;
+
         internal BorderLineLayoutEngine BorderLineLayoutEngine => _borderLineLayoutEngine ?? (_borderLineLayoutEngine = new BorderLineLayoutEngine(_spread));
 
         /// <summary>
@@ -41,6 +48,15 @@ namespace GrapeCity.Wpf.SpreadSheet
         {
             _colorBrushes.Clear();
             _fillBrushes.Clear();
+        }
+
+        /// <summary>
+        /// The WPF colour of a sheet colour; theme and indexed colours are resolved through the
+        /// workbook first.
+        /// </summary>
+        internal WpfColor GetColor(Color color)
+        {
+            return GetColor(ref color);
         }
 
         /// <summary>
@@ -164,10 +180,10 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// The width in pixels a conditional-format icon takes before cell text: a square as high
         /// as the font's line plus a pixel of space on each side. isInLinearWidth gives it at 100%.
         /// </summary>
-        internal double GetCfIconWidth(PaintingContext context, double fontSize, bool isInLinearWidth)
+        internal int GetCfIconWidth(PaintingContext context, double fontSize, bool isInLinearWidth)
         {
             double zoom = isInLinearWidth ? 1d : context.ZoomScale;
-            return Math.Round(DrawingHelper.PointsToPixels(fontSize) * zoom, MidpointRounding.AwayFromZero) + 2;
+            return (int)Math.Round(DrawingHelper.PointsToPixels(fontSize) * zoom, MidpointRounding.AwayFromZero) + 2;
         }
 
         /// <summary>
