@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
-using GrapeCity.Wpf.SpreadSheet.CellType.Editors.Converters;
 
 namespace GrapeCity.Windows.Views
 {
