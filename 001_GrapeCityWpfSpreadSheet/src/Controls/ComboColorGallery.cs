@@ -57,16 +57,27 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
         {
             _spread = spread;
             _updating = true;
-            Items.Clear();
+            FillColorItems(Items, spread, showAutomatic, !showAutomatic);
+            _updating = false;
+        }
+
+        /// <summary>
+        /// Puts the gallery's colours into <paramref name="items"/>: Automatic and No Color when
+        /// asked for, then the theme colours in their shades and the standard colours, each group
+        /// under its header. <see cref="ComboxColorControl"/> fills its palette the same way.
+        /// </summary>
+        internal static void FillColorItems(ItemCollection items, BelnoRex spread, bool showAutomatic, bool showNoColor)
+        {
+            items.Clear();
             if (showAutomatic)
             {
-                Items.Add(new ColorGalleryItem(GcColor.Auto, ColorPickerDropDown.ColorPickerDropDown_Automatic, Colors.Black));
+                items.Add(new ColorGalleryItem(GcColor.Auto, ColorPickerDropDown.ColorPickerDropDown_Automatic, Colors.Black));
             }
-            else
+            if (showNoColor)
             {
-                Items.Add(new ColorGalleryItem(GcColor.Empty, CustomColorPicker.CustomColorPicker_NoColor, Colors.Transparent));
+                items.Add(new ColorGalleryItem(GcColor.Empty, CustomColorPicker.CustomColorPicker_NoColor, Colors.Transparent));
             }
-            Items.Add(new ColorGalleryHeader(ColorPickerDropDown.ColorPickerDropDown_ThemeColors));
+            items.Add(new ColorGalleryHeader(ColorPickerDropDown.ColorPickerDropDown_ThemeColors));
             // Each theme colour once (some have two names), hyperlink colours left out as the
             // theme palette shows them.
             var themes = new List<GrapeCity.Core.ThemeColors>();
@@ -81,24 +92,32 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             {
                 foreach (GrapeCity.Core.ThemeColors theme in themes)
                 {
-                    AddColor(GcColor.FromThemeColor(theme, tint), theme + (tint == 0 ? "" : (tint > 0 ? ", lighter " : ", darker ") + Math.Abs(tint * 100) + "%"));
+                    items.Add(CreateColorItem(spread, GcColor.FromThemeColor(theme, tint), theme + (tint == 0 ? "" : (tint > 0 ? ", lighter " : ", darker ") + Math.Abs(tint * 100) + "%")));
                 }
             }
-            Items.Add(new ColorGalleryHeader(ColorPickerDropDown.ColorPickerDropDown_StandardColors));
+            items.Add(new ColorGalleryHeader(ColorPickerDropDown.ColorPickerDropDown_StandardColors));
             foreach (GcColor color in StandardColors)
             {
-                AddColor(color, null);
+                items.Add(CreateColorItem(spread, color, null));
             }
-            _updating = false;
         }
 
         private ColorGalleryItem AddColor(GcColor color, string name)
         {
-            Workbook workbook = _spread != null ? (Workbook)_spread.Workbook : null;
-            System.Windows.Media.Color shown = SpreadsheetHelper.ToPlatformColor(color, workbook);
-            var item = new ColorGalleryItem(color, name ?? string.Format("RGB({0}, {1}, {2})", shown.R, shown.G, shown.B), shown);
+            ColorGalleryItem item = CreateColorItem(_spread, color, name);
             Items.Add(item);
             return item;
+        }
+
+        /// <summary>
+        /// One colour entry, shown as the spread's workbook resolves it; unnamed colours are
+        /// named by their RGB values.
+        /// </summary>
+        internal static ColorGalleryItem CreateColorItem(BelnoRex spread, GcColor color, string name)
+        {
+            Workbook workbook = spread != null ? (Workbook)spread.Workbook : null;
+            System.Windows.Media.Color shown = SpreadsheetHelper.ToPlatformColor(color, workbook);
+            return new ColorGalleryItem(color, name ?? string.Format("RGB({0}, {1}, {2})", shown.R, shown.G, shown.B), shown);
         }
 
         /// <summary>
@@ -154,7 +173,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             }
         }
 
-        private static DataTemplate CreateItemTemplate()
+        internal static DataTemplate CreateItemTemplate()
         {
             var panel = new FrameworkElementFactory(typeof(StackPanel));
             panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
