@@ -1,4 +1,4 @@
-// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+// Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>A point of a colour scale: the lowest, the midpoint or the highest value and its colour.</summary>

@@ -1,4 +1,4 @@
-// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+// Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>The criterion a filter column applies: the values it shows.</summary>

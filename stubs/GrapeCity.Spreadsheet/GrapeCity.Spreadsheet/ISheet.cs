@@ -1,4 +1,4 @@
-// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+// Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 namespace GrapeCity.Spreadsheet
 {
     public partial interface ISheet

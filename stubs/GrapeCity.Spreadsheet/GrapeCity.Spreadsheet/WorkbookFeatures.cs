@@ -1,4 +1,4 @@
-// Stands in for the spreadsheet engine (GrapeCity.Spreadsheet), which cannot be had: only what the parts call.
+// Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>Behaviours a workbook switches on: automatic number formats from typed input, modern control rendering, automatic row heights.</summary>
