@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Converters;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
 using Color = GrapeCity.Spreadsheet.Color;
 using WpfColor = System.Windows.Media.Color;
