@@ -143,7 +143,7 @@ namespace GrapeCity.Wpf.SpreadSheet.FormulaControl
             string prefix = text.Substring(item.Start, item.Length);
             int bang = prefix.LastIndexOf('!');
             string sheetPart = bang >= 0 ? prefix.Substring(0, bang + 1) : string.Empty;
-            string referenceText = sheetPart + _owner.Spread.WorkbookInternal.FormulaEngine.UnparseA1Reference(item.Range);
+            string referenceText = sheetPart + FormulaEngine.UnparseA1Reference(item.Range);
             editor.Text = text.Substring(0, item.Start) + referenceText + text.Substring(item.Start + item.Length);
             item.Length = referenceText.Length;
             editor.SelectionStart = item.Start + item.Length;
@@ -187,7 +187,7 @@ namespace GrapeCity.Wpf.SpreadSheet.FormulaControl
 
         private string FormatReference(RangeReference reference, Worksheet source)
         {
-            string text = _owner.Spread.WorkbookInternal.FormulaEngine.UnparseA1Reference(reference);
+            string text = FormulaEngine.UnparseA1Reference(reference);
             Worksheet working = _owner.Spread.WorkingWorksheet;
             if (source != null && working != null && !ReferenceEquals(source, working))
             {

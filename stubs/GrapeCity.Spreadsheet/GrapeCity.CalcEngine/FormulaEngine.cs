@@ -105,7 +105,7 @@ namespace GrapeCity.CalcEngine
         }
 
         /// <summary>The reference in A1 form, "$" marking absolute parts.</summary>
-        public string UnparseA1Reference(RangeReference reference)
+        public static string UnparseA1Reference(RangeReference reference)
         {
             return ToA1(reference);
         }
@@ -140,7 +140,7 @@ namespace GrapeCity.CalcEngine
         }
 
         /// <summary>The reference in R1C1 form; relative parts are offsets in brackets.</summary>
-        public string UnparseR1C1Reference(RangeReference reference)
+        public static string UnparseR1C1Reference(RangeReference reference)
         {
             return ToR1C1(reference);
         }

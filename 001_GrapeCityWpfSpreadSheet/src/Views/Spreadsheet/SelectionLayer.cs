@@ -755,7 +755,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
                         // A spilled array result around the active cell gets a thin outline; a
                         // negative column marks it with the skin's dash pattern.
-                        if (worksheet.WorkbookSet.CalculationEngine.CalcFeatures.HasFlag(GrapeCity.Spreadsheet.Calc.CalcFeatures.DynamicArray))
+                        if (worksheet.WorkbookSet.CalculationEngine.CalcFeatures.HasFlag(GrapeCity.Spreadsheet.CalcFeatures.DynamicArray))
                         {
                             var dynamicArrayRange = ((WpfUIManager)worksheet.WorkbookSet.UIManager).GetDynamicArrayRange(worksheet, anchorRow, anchorColumn, false);
                             if (!dynamicArrayRange.IsEmpty())

@@ -66,6 +66,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             return rect.IsEmpty ? Rectangle.Empty : new Rectangle(rect.Left, rect.Top, rect.Right, rect.Bottom);
         }
 
+        IVisualShape IDrawingContext.CreateVisualShape(GrapeCity.Spreadsheet.Drawing.Shape shape)
+        {
+            return new WpfVisualShape(this, shape, Spread.DpiX);
+        }
+
         #endregion
 
         #region drawing
@@ -256,6 +261,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             var brush = new SolidColorBrush(System.Windows.Media.Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb));
             brush.Freeze();
             return brush;
+        }
+
+        /// <summary>The WPF brushes of a combined fill, bottom layer first.</summary>
+        internal static Brush[] GetBrush(BelnoRex spread, WpfVisualShape visualShape, GrapeCity.Drawing.CombinedBrush fill)
+        {
+            var brushes = new Brush[fill.Brushes.Count];
+            for (int i = 0; i < brushes.Length; i++)
+            {
+                brushes[i] = GetBrush(spread, visualShape, fill.Brushes[i]);
+            }
+            return brushes;
         }
 
         /// <summary>

@@ -1,0 +1,34 @@
+// Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
+using GrapeCity.Drawing;
+
+namespace GrapeCity.Spreadsheet.Drawing
+{
+    public partial class Shape
+    {
+        public ShapeProperties ShapeProperties { get; } = new ShapeProperties();
+
+        /// <summary>Has the view make the shape's visual and gives it the painting size.</summary>
+        public IVisualShape DrawShape(IWorkbook workbook, IDrawingContext context, Size size)
+        {
+            IVisualShape visual = context.CreateVisualShape(this);
+            visual.Bounds = new Rectangle(new Point(), size);
+            return visual;
+        }
+
+        /// <summary>The shapes a selection of this shape marks: the shape itself.</summary>
+        public Shape[] GetSelectionShapes()
+        {
+            return new[] { this };
+        }
+
+        /// <summary>
+        /// The outlines that mark a selected part of a chart; the stand-in keeps no chart element
+        /// geometry, so there are none and the view draws its plain frame.
+        /// </summary>
+        public IGeometry[] GetSelectionGeometries(IDrawingContext context, Rectangle bounds, out double sizeMin)
+        {
+            sizeMin = 0;
+            return null;
+        }
+    }
+}
