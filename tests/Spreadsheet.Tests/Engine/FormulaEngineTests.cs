@@ -28,8 +28,8 @@ namespace Spreadsheet.Tests.Engine
             var engine = ((Workbook)new WorkbookSet(null, CultureInfo.InvariantCulture).Workbooks.Add()).FormulaEngine;
             var reference = new RangeReference(1, 0, CellRelation.Row, 3, 2, CellRelation.None);
 
-            Assert.Equal("$A2:$C$4", engine.UnparseA1Reference(reference));
-            Assert.Equal("R[-1]C1:R4C3", engine.UnparseR1C1Reference(reference.ToContextWithoutReorder(-2, -1)));
+            Assert.Equal("$A2:$C$4", FormulaEngine.UnparseA1Reference(reference));
+            Assert.Equal("R[-1]C1:R4C3", FormulaEngine.UnparseR1C1Reference(reference.ToContextWithoutReorder(-2, -1)));
         }
     }
 }
