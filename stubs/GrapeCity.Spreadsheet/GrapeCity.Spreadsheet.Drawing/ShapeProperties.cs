@@ -7,13 +7,13 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>The fill, outline and text defaults of a shape.</summary>
     public partial class ShapeProperties
     {
-        /// <summary>The text fill of the shape's text when a run sets none; null takes the shape's default.</summary>
-        public Brush TextFill { get; set; }
-
-        /// <summary>The format a shape's text starts from: the shape's text fill, if it has one.</summary>
+        /// <summary>
+        /// The format a shape's text starts from. The stand-in keeps no text defaults per shape,
+        /// so it sets nothing and the view takes the shape's default text fill.
+        /// </summary>
         public static TextFormat GetDefaultFont(IWorkbook workbook, ShapeProperties properties)
         {
-            return new TextFormat { Fill = properties?.TextFill };
+            return new TextFormat();
         }
     }
 }
