@@ -1,0 +1,38 @@
+using System;
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
+
+/// <summary>
+/// How the date editor spins: field by field (the active field changes by the increment), or the
+/// whole value by a fixed span of time.
+/// </summary>
+internal class DateSpinState : SpinBase
+{
+    private DateSpinMode _spinMode = DateSpinMode.Field;
+    private TimeSpan _spinInterval = TimeSpan.FromDays(1);
+
+    public DateSpinMode SpinMode
+    {
+        get { return _spinMode; }
+        set { _spinMode = value; }
+    }
+
+    /// <summary>
+    /// The span one spin adds or takes away in Value mode.
+    /// </summary>
+    public TimeSpan SpinInterval
+    {
+        get { return _spinInterval; }
+        set { _spinInterval = value; }
+    }
+
+    // Short names the date editor reads.
+    internal DateSpinMode _ayc
+    {
+        get { return _spinMode; }
+    }
+
+    internal TimeSpan _ayd
+    {
+        get { return _spinInterval; }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+
+namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
+{
+    /// <summary>
+    /// The Japanese era of the date: its letter, one-character name or full name. A date before
+    /// the first era shows nothing.
+    /// </summary>
+    public class DateEraDisplayField : DateInputDisplayField
+    {
+        private readonly EraPattern _pattern;
+
+        public DateEraDisplayField(EraPattern pattern)
+            : base(false)
+        {
+            _pattern = pattern;
+        }
+
+        public EraPattern Pattern
+        {
+            get { return _pattern; }
+        }
+
+        internal override string FormatPart(DateTime date)
+        {
+            EraInfo era = CalendarProvider.EraCalendar._gye(date);
+            if (era == null)
+            {
+                return string.Empty;
+            }
+            switch (_pattern)
+            {
+                case EraPattern.Symbol:
+                    return era.RomanName;
+                case EraPattern.AbbreviatedEraName:
+                    return era.ShortName;
+                default:
+                    return era.EraName;
+            }
+        }
+    }
+}

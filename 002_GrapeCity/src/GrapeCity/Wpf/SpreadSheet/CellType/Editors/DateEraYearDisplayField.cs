@@ -1,0 +1,41 @@
+using System;
+
+namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
+{
+    /// <summary>
+    /// The year within the Japanese era; with the first-year form, the era's first year shows as
+    /// the first-year character instead of 1. A date before the first era shows nothing.
+    /// </summary>
+    public class DateEraYearDisplayField : DateInputDisplayField
+    {
+        internal const string FirstYearText = "\u5143";
+
+        private readonly bool _showsFirstYear;
+
+        public DateEraYearDisplayField(bool padded, bool showsFirstYear)
+            : base(padded)
+        {
+            _showsFirstYear = showsFirstYear;
+        }
+
+        public bool ShowsFirstYear
+        {
+            get { return _showsFirstYear; }
+        }
+
+        internal override string FormatPart(DateTime date)
+        {
+            Calendar2 calendar = CalendarProvider.EraCalendar;
+            if (calendar._gye(date) == null)
+            {
+                return string.Empty;
+            }
+            int year = calendar.GetYear(date);
+            if (year == 1 && _showsFirstYear)
+            {
+                return FirstYearText;
+            }
+            return FormatNumber(year, Padded, 2);
+        }
+    }
+}

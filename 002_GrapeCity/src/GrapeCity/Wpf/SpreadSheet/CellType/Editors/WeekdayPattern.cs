@@ -1,0 +1,8 @@
+namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
+{
+    public enum WeekdayPattern
+    {
+        AbbreviatedWeekdayName,
+        WeekdayName,
+    }
+}
