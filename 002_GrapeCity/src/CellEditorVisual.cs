@@ -6,7 +6,7 @@ using System.Windows.Media;
 /// Base element for the cell editor. It caches background and overlay drawings and rebuilds them
 /// lazily in OnRender after a reset.
 /// </summary>
-internal abstract class CellEditorVisual : FrameworkElement
+internal abstract partial class CellEditorVisual : FrameworkElement
 {
   private Field owner;
   private Drawing backgroundDrawing;

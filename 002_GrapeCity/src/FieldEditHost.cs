@@ -8,7 +8,7 @@ using GrapeCity.Windows.Text;
 /// Segmented text: the visible segments' texts, in order, make the text, and the selection runs
 /// from one CharPosition to another across them. Edits go to the segments the selection touches.
 /// </summary>
-internal class FieldEditHost : ActionTarget, ISnapable
+internal partial class FieldEditHost : ActionTarget, ISnapable
 {
     /// <summary>
     /// The segments a caret may stop in: visible ones that are not read-only and not literals.

@@ -120,7 +120,7 @@ internal class PatternFormatter
                 {
                     // Each input field gets at least its minimum length in fillers, e.g. minimum 2
                     // and current 3 gives 3.
-                    builder.Append(new string(filler, Math.Max(field.Segment.MinimumLength, field.Segment.CurrentLength)));
+                    builder.Append(new string(filler, Math.Max(((GrapeCity.Windows.Text.AbstractSegment)field.Segment).MinimumLength, field.Segment.CurrentLength)));
                 }
                 else
                 {

@@ -11,7 +11,7 @@ using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 /// Snapables so it can be rolled back, and it raises change, selection and validation events. A
 /// one-step undo/redo pair is kept, plus a base snapshot for RevertToBase.
 /// </summary>
-internal class SegmentActionExecutor : ISnapable, IUndoableEditor
+internal partial class SegmentActionExecutor : ISnapable, IUndoableEditor
 {
     #region Delegates and Events
 

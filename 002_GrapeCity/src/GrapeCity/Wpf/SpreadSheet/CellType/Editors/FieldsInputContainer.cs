@@ -241,7 +241,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 // A start that sits at the very end of its segment belongs to the field where the
                 // selection ends. With no selection, start and end are equal, so the same field is
                 // used.
-                if (selectionStart.Offset == FieldsEditor.Segments.Items[selectionStart.SegmentIndex].Length)
+                if (selectionStart.Offset == FieldsEditor.Segments.Fields[selectionStart.SegmentIndex].Length)
                 {
                     field = FieldsEditor.GetField(selectionEnd.SegmentIndex);
                 }

@@ -9,8 +9,16 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     internal static class SR
     {
-        private static readonly ResourceManager _resourceManager =
-            new ResourceManager("GrapeCity.Wpf.SpreadSheet.CellType.Editors.SR", typeof(SR).Assembly);
+        // Read straight from the embedded resources: a ResourceManager first looks for the
+        // assembly's neutral-language attribute, which loads the type of every assembly attribute,
+        // the WPF theme attribute among them.
+        private static readonly ResourceSet _resources = LoadResources();
+
+        private static ResourceSet LoadResources()
+        {
+            System.IO.Stream stream = typeof(SR).Assembly.GetManifestResourceStream("GrapeCity.Wpf.SpreadSheet.CellType.Editors.SR.resources");
+            return stream == null ? null : new ResourceSet(stream);
+        }
 
         public static string GetString(string name)
         {
@@ -24,7 +32,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public static string GetString(CultureInfo culture, string name)
         {
-            string value = _resourceManager.GetString(name, culture);
+            string value = _resources == null ? null : _resources.GetString(name);
             return value ?? name;
         }
 

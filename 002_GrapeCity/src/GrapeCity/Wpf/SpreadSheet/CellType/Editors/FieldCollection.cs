@@ -1,0 +1,56 @@
+using System.Collections.ObjectModel;
+using System.Windows.Controls;
+
+namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
+{
+    /// <summary>
+    /// The fields of a field set (input fields or display fields), in the order they show.
+    /// </summary>
+    public class FieldCollection : ObservableCollection<Control>
+    {
+        private readonly object _owner;
+
+        public FieldCollection()
+        {
+        }
+
+        internal FieldCollection(object owner)
+        {
+            _owner = owner;
+        }
+
+        /// <summary>
+        /// The field set that holds the collection.
+        /// </summary>
+        internal object Owner
+        {
+            get { return _owner; }
+        }
+
+        /// <summary>
+        /// The first field of the given type, or null.
+        /// </summary>
+        public T GetField<T>() where T : Control
+        {
+            foreach (Control field in this)
+            {
+                T result = field as T;
+                if (result != null)
+                {
+                    return result;
+                }
+            }
+            return null;
+        }
+
+        public T FindField<T>() where T : Control
+        {
+            return GetField<T>();
+        }
+
+        public bool ContainsField<T>() where T : Control
+        {
+            return GetField<T>() != null;
+        }
+    }
+}
