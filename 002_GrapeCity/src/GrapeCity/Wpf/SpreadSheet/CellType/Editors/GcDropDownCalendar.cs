@@ -245,13 +245,15 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 DateTime date = value.Date;
                 CalendarHelper.ClampDate(this, ref date);
+                bool changed = _activeDate != date;
+                // Set before the page turns, so the new page focuses the new active date.
+                _activeDate = date;
                 if (CalendarHelper.GetDifference(date, DisplayedDate, DisplayMode, GetDisplayStep()) != 0)
                 {
                     DisplayedDate = date;
                 }
-                if (_activeDate != date)
+                if (changed)
                 {
-                    _activeDate = date;
                     Raise(FocusChanged);
                 }
             }
@@ -506,10 +508,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Arrow keys move the active date by one cell of the page, PageUp and PageDown by one
         /// page; Enter and Space pick the active day (month page) or open the active month or year.
+        /// The keys are taken before the focused day button sees them, so Enter and Space do not
+        /// click it.
         /// </summary>
-        protected override void OnKeyDown(KeyEventArgs e)
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
-            base.OnKeyDown(e);
+            base.OnPreviewKeyDown(e);
             if (e.Handled)
             {
                 return;
