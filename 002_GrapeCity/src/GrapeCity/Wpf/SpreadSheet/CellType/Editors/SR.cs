@@ -6,11 +6,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
     /// Looks up the strings of the cell type assembly (SR.resx); a missing key gives the key itself.
+    /// The neutral resources are read directly: a resource manager would first read the assembly's
+    /// attributes, and its theme attribute is a WPF type.
     /// </summary>
     internal static class SR
     {
-        private static readonly ResourceManager _resourceManager =
-            new ResourceManager("GrapeCity.Wpf.SpreadSheet.CellType.Editors.SR", typeof(SR).Assembly);
+        private static readonly ResourceSet _resources =
+            new ResourceSet(typeof(SR).Assembly.GetManifestResourceStream("GrapeCity.Wpf.SpreadSheet.CellType.Editors.SR.resources"));
 
         public static string GetString(string name)
         {
@@ -24,7 +26,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public static string GetString(CultureInfo culture, string name)
         {
-            string value = _resourceManager.GetString(name, culture);
+            string value = _resources.GetString(name);
             return value ?? name;
         }
 
