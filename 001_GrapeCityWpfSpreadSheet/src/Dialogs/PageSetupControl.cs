@@ -68,7 +68,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _right = Inches(setup.RightMargin);
             _header = Inches(setup.HeaderMargin);
             _footer = Inches(setup.FooterMargin);
-            _printArea = new TextBox { Text = setup.PrintArea ?? string.Empty, MinWidth = 200 };
+            _printArea = new TextBox { Text = setup.PrintArea.IsEmpty() ? string.Empty : _sheet.Range(setup.PrintArea).Address(true, true, GrapeCity.CalcEngine.ReferenceStyle.A1, false, null), MinWidth = 200 };
             _gridlines = new CheckBox { Content = Resources.GetString("Gridlines"), IsChecked = setup.PrintGridlines };
             _headings = new CheckBox { Content = Resources.GetString("Headings"), IsChecked = setup.PrintHeadings };
             _blackAndWhite = new CheckBox { Content = Resources.GetString("BlackAndWhite"), IsChecked = setup.BlackAndWhite };
@@ -186,7 +186,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             setup.RightMargin = _right.Value ?? setup.RightMargin;
             setup.HeaderMargin = _header.Value ?? setup.HeaderMargin;
             setup.FooterMargin = _footer.Value ?? setup.FooterMargin;
-            setup.PrintArea = string.IsNullOrWhiteSpace(_printArea.Text) ? null : _printArea.Text.Trim();
+            IRange area = string.IsNullOrWhiteSpace(_printArea.Text) ? null : _sheet.Range(_printArea.Text.Trim());
+            setup.PrintArea = area == null ? Reference.Empty : new Reference(area.Row, area.Column, area.Row2, area.Column2);
             setup.PrintGridlines = _gridlines.IsChecked == true;
             setup.PrintHeadings = _headings.IsChecked == true;
             setup.BlackAndWhite = _blackAndWhite.IsChecked == true;

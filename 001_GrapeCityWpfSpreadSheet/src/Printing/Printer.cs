@@ -173,7 +173,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             {
                 return settings.PrintArea;
             }
-            IRange range = !string.IsNullOrEmpty(sheet.PageSetup.PrintArea) ? sheet.Range(sheet.PageSetup.PrintArea) : sheet.UsedRange;
+            IRange range = !sheet.PageSetup.PrintArea.IsEmpty() ? sheet.Range(sheet.PageSetup.PrintArea) : sheet.UsedRange;
             if (range == null)
             {
                 return Reference.Empty;

@@ -18,7 +18,7 @@ namespace GrapeCity.Spreadsheet.Charts
         public enum ComboChartType
         {
             ClusteredColumnLine,
-            ClusteredColumnLineOnSecondaryAxis,
+            ClusteredColumnLine2ndAxis,
             StackedAreaClusteredColumn
         }
 
@@ -93,7 +93,7 @@ namespace GrapeCity.Spreadsheet.Charts
                     {
                         bool column = i < (n + 1) / 2;
                         s.ChartType = column ? ChartType.ColumnClustered : ChartType.Line;
-                        s.AxisGroup = !column && type == ComboChartType.ClusteredColumnLineOnSecondaryAxis ? AxisGroup.Secondary : AxisGroup.Primary;
+                        s.AxisGroup = !column && type == ComboChartType.ClusteredColumnLine2ndAxis ? AxisGroup.Secondary : AxisGroup.Primary;
                     }
                 }
             });

@@ -18,5 +18,17 @@ namespace GrapeCity.Spreadsheet.IO.OpenXml
         {
             return pixels / dpi * 2.54;
         }
+
+        /// <summary>Device-independent pixels (96 an inch) to inches.</summary>
+        public static double PixelsToInches(double pixels)
+        {
+            return PixelsToInches(pixels, 96);
+        }
+
+        /// <summary>Device-independent pixels (96 an inch) to centimetres.</summary>
+        public static double PixelsToCentimeters(double pixels)
+        {
+            return PixelsToCentimeters(pixels, 96);
+        }
     }
 }

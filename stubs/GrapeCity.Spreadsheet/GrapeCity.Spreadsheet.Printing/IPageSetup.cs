@@ -30,8 +30,8 @@ namespace GrapeCity.Spreadsheet.Printing
 
         int FitToPagesTall { get; set; }
 
-        /// <summary>The range printed, as a reference text; null or empty prints the used range.</summary>
-        string PrintArea { get; set; }
+        /// <summary>The block printed; Empty prints the used range.</summary>
+        Reference PrintArea { get; set; }
 
         bool PrintGridlines { get; set; }
 

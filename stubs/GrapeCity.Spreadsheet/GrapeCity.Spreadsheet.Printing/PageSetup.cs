@@ -114,23 +114,25 @@ namespace GrapeCity.Spreadsheet.Printing
             }
         }
 
-        /// <summary>The print areas as A1 references joined by commas; null or empty prints the used range.</summary>
-        public string PrintArea
+        /// <summary>The block printed (the file's first print area); Empty prints the used range.</summary>
+        public Reference PrintArea
         {
             get
             {
-                string areas = string.Join(",", _xl.PrintAreas.Select(r => r.RangeAddress.ToStringRelative()));
-                return areas.Length == 0 ? null : areas;
+                IXLRange area = _xl.PrintAreas.FirstOrDefault();
+                if (area == null)
+                {
+                    return Reference.Empty;
+                }
+                IXLRangeAddress address = area.RangeAddress;
+                return new Reference(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
             }
             set
             {
                 _xl.PrintAreas.Clear();
-                if (!string.IsNullOrEmpty(value))
+                if (!value.IsEmpty())
                 {
-                    foreach (string area in value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-                    {
-                        _xl.PrintAreas.Add(area.Trim());
-                    }
+                    _xl.PrintAreas.Add(value.Row + 1, value.Column + 1, value.Row2 + 1, value.Column2 + 1);
                 }
             }
         }

@@ -686,5 +686,24 @@ namespace GrapeCity.Spreadsheet
                     return value.ToString();
             }
         }
+
+        public void Merge(bool across, bool replaceOverlapping, bool center)
+        {
+            if (ForAreas(a => a.Merge(across, replaceOverlapping, center)))
+            {
+                return;
+            }
+            _sheet.CheckFormatEditable();
+            IXLRange range = XlRange;
+            System.Collections.Generic.IEnumerable<IXLRange> blocks = across ? range.Rows().Select(r => r.AsRange()) : new[] { range };
+            foreach (IXLRange block in blocks)
+            {
+                block.Merge(replaceOverlapping);
+            }
+            if (center)
+            {
+                range.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+            }
+        }
     }
 }

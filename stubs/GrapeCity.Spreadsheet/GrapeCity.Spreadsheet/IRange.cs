@@ -143,5 +143,11 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>The sheet's conditional-format rules touching the range; rules added are for the range.</summary>
         IFormatConditions FormatConditions { get; }
+
+        /// <summary>
+        /// Merges the range (each row apart when across), first taking apart merges it overlaps
+        /// when replaceOverlapping, and centres the merged text when center.
+        /// </summary>
+        void Merge(bool across, bool replaceOverlapping, bool center);
     }
 }

@@ -28,7 +28,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>As GetFormatter(culture), the culture defaulting to the workbook set's.</summary>
-        public IFormatter GetFormatter(Workbook workbook, System.Globalization.CultureInfo culture)
+        public IFormatter GetFormatter(IWorkbook workbook, System.Globalization.CultureInfo culture)
         {
             return GetFormatter(culture ?? workbook?.WorkbookSet.Culture);
         }

@@ -16,7 +16,11 @@ namespace GrapeCity.Spreadsheet
         Fraction,
         Scientific,
         Text,
-        Special2,
-        Standard,
+
+        /// <summary>The first of the categories a number format list shows (Number).</summary>
+        Standard = Number,
+
+        /// <summary>The last of the categories a number format list shows (Text).</summary>
+        Special2 = Text,
     }
 }

@@ -392,5 +392,36 @@ namespace GrapeCity.Spreadsheet
         {
             return GetEnumerator();
         }
+
+        /// <summary>
+        /// Brings in the styles of another workbook. A style this workbook lacks is added; one of
+        /// the same name is replaced (Yes), kept (No), or the merge stops there (Cancel).
+        /// </summary>
+        public void Merge(IWorkbook source, YesNoCancel whenSameName)
+        {
+            foreach (Style style in source.Styles._items.ToList())
+            {
+                if (this[style.Name] != null)
+                {
+                    if (whenSameName == YesNoCancel.Cancel)
+                    {
+                        return;
+                    }
+                    if (whenSameName == YesNoCancel.No)
+                    {
+                        continue;
+                    }
+                }
+                Modify(style.Name, style.Format, style.BuiltIn);
+                var own = (Style)this[style.Name];
+                own.Hidden = style.Hidden;
+                own.IncludeNumber = style.IncludeNumber;
+                own.IncludeFont = style.IncludeFont;
+                own.IncludeAlignment = style.IncludeAlignment;
+                own.IncludeBorder = style.IncludeBorder;
+                own.IncludePatterns = style.IncludePatterns;
+                own.IncludeProtection = style.IncludeProtection;
+            }
+        }
     }
 }

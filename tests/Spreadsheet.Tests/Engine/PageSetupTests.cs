@@ -1,4 +1,5 @@
 using System.IO;
+using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.IO;
 using GrapeCity.Spreadsheet.Printing;
 using Xunit;
@@ -18,7 +19,7 @@ namespace Spreadsheet.Tests.Engine
             setup.FitToPagesTall = 0;
             setup.FitToPages = true;
             setup.PrintErrors = PrintErrors.Dash;
-            setup.PrintArea = "A1:C12";
+            setup.PrintArea = new Reference(0, 0, 11, 2);
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
             try
             {
@@ -30,7 +31,7 @@ namespace Spreadsheet.Tests.Engine
                 Assert.True(reopened.FitToPages);
                 Assert.Equal(2, reopened.FitToPagesWide);
                 Assert.Equal(PrintErrors.Dash, reopened.PrintErrors);
-                Assert.Equal("A1:C12", reopened.PrintArea);
+                Assert.Equal(new Reference(0, 0, 11, 2), reopened.PrintArea);
                 Assert.Equal(setup.PaperSize, reopened.PaperSize);
             }
             finally
