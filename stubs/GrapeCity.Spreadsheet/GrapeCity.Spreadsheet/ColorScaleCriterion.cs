@@ -7,5 +7,8 @@ namespace GrapeCity.Spreadsheet
         public CfValueType Type { get; set; }
 
         public FormatColor FormatColor { get; } = new FormatColor();
+
+        /// <summary>The number, percent or percentile the point stands at, for those types (as written in the file).</summary>
+        internal string Value { get; set; }
     }
 }

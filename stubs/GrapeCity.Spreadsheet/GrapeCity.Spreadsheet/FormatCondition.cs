@@ -253,5 +253,79 @@ namespace GrapeCity.Spreadsheet
             }
             return false;
         }
+
+        /// <summary>For a data bar: whether the bar is drawn without the cell's value.</summary>
+        internal bool ShowBarOnly { get; set; }
+
+        /// <summary>
+        /// The colour a colour-scale rule gives the cell, or null when the rule gives none (not a
+        /// colour scale, or no number in the cell). Between two points the colour is graded
+        /// channel by channel; below the first point and above the last it is their colour.
+        /// </summary>
+        internal Color? GetColorScaleColor(int row, int column)
+        {
+            XLCellValue v = _sheet.Xl.Cell(row + 1, column + 1).Value;
+            if (Type != FormatConditionType.ColorScale || !v.IsUnifiedNumber || ColorScaleCriteria.Length < 2)
+            {
+                return null;
+            }
+            double x = v.GetUnifiedNumber();
+            List<double> numbers = Values(true).Select(n => n.GetUnifiedNumber()).OrderBy(n => n).ToList();
+            var points = new double[ColorScaleCriteria.Length];
+            for (int i = 0; i < points.Length; i++)
+            {
+                points[i] = PointOf(ColorScaleCriteria[i], i, points.Length, numbers);
+            }
+            if (x <= points[0])
+            {
+                return ColorScaleCriteria[0].FormatColor.Color;
+            }
+            for (int i = 1; i < points.Length; i++)
+            {
+                if (x <= points[i])
+                {
+                    double t = points[i] > points[i - 1] ? (x - points[i - 1]) / (points[i] - points[i - 1]) : 1;
+                    int from = ColorScaleCriteria[i - 1].FormatColor.Color.ToArgb();
+                    int to = ColorScaleCriteria[i].FormatColor.Color.ToArgb();
+                    return Color.FromArgb(255, Grade(from >> 16, to >> 16, t), Grade(from >> 8, to >> 8, t), Grade(from, to, t));
+                }
+            }
+            return ColorScaleCriteria[points.Length - 1].FormatColor.Color;
+        }
+
+        /// <summary>
+        /// The value a colour-scale point stands at: the lowest or highest value, a number, a
+        /// percent of the way from lowest to highest, or a percentile (the middle point's value
+        /// defaults to the 50th percentile).
+        /// </summary>
+        private static double PointOf(ColorScaleCriterion criterion, int index, int count, List<double> sorted)
+        {
+            double min = sorted[0];
+            double max = sorted[sorted.Count - 1];
+            double? value = Number(criterion.Value);
+            switch (criterion.Type)
+            {
+                case CfValueType.Lowest:
+                    return min;
+                case CfValueType.Highest:
+                    return max;
+                case CfValueType.Number:
+                    return value ?? min;
+                case CfValueType.Percent:
+                    return min + ((max - min) * (value ?? 50) / 100);
+                default:
+                    double rank = (value ?? (index == 0 ? 0 : index == count - 1 ? 100 : 50)) / 100 * (sorted.Count - 1);
+                    int below = (int)Math.Floor(rank);
+                    int above = Math.Min(sorted.Count - 1, below + 1);
+                    return sorted[below] + ((sorted[above] - sorted[below]) * (rank - below));
+            }
+        }
+
+        private static int Grade(int from, int to, double t)
+        {
+            from &= 0xFF;
+            to &= 0xFF;
+            return (int)Math.Round(from + ((to - from) * t));
+        }
     }
 }

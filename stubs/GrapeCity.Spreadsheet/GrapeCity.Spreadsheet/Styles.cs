@@ -224,6 +224,23 @@ namespace GrapeCity.Spreadsheet
                         result.IconSetRule = new IconSetCfRule { ShowIconOnly = condition.ShowIconOnly };
                     }
                 }
+                else if (condition.Type == FormatConditionType.ColorScale)
+                {
+                    Color? color = condition.GetColorScaleColor(row, column);
+                    if (color.HasValue)
+                    {
+                        StyleFormat format = result.Format.Clone();
+                        format.Fill = new Fill(PatternType.Solid, Color.Empty, color.Value);
+                        result.Format = format;
+                    }
+                }
+                else if (condition.Type == FormatConditionType.DataBar)
+                {
+                    if (worksheet.Xl.Cell(row + 1, column + 1).Value.IsUnifiedNumber)
+                    {
+                        result.DatabarRule = new DatabarCfRule { ShowValue = !condition.ShowBarOnly };
+                    }
+                }
                 else if (condition.Matches(row, column))
                 {
                     StyleFormat format = result.Format.Clone();

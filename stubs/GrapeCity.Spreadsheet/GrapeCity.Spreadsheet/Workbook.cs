@@ -295,7 +295,16 @@ namespace GrapeCity.Spreadsheet
                 WriteCsv(stream, encoding ?? Encoding.UTF8);
                 return true;
             }
-            _xl.SaveAs(stream, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+            var sheets = _worksheets.Cast<Worksheet>().ToList();
+            try
+            {
+                sheets.ForEach(XlConditionalFormats.Write);
+                _xl.SaveAs(stream, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+            }
+            finally
+            {
+                sheets.ForEach(XlConditionalFormats.Clear);
+            }
             return true;
         }
 
@@ -357,6 +366,7 @@ namespace GrapeCity.Spreadsheet
             foreach (var xlSheet in xl.Worksheets)
             {
                 var sheet = _worksheets.Attach(xlSheet);
+                XlConditionalFormats.Read(sheet);
                 if (xlSheet.TabActive && active == null)
                 {
                     active = sheet;

@@ -51,5 +51,24 @@ namespace Spreadsheet.Tests.Engine
             Assert.Equal(new CfIcon(IconSetType.ThreeFlags, 2), Render(sheet, 2).Icon);
             Assert.NotNull(Render(sheet, 2).IconSetRule);
         }
+
+        [Fact]
+        public void ColorScaleGradesTheFillBetweenItsPoints()
+        {
+            var sheet = (Worksheet)((Workbook)new WorkbookSet(null, CultureInfo.InvariantCulture).Workbooks.Add()).ActiveSheet;
+            for (int i = 0; i < 5; i++)
+            {
+                sheet.Cells[i, 0].Value = i * 10.0;
+            }
+            IColorScale scale = sheet.Range(0, 0, 4, 0).FormatConditions.AddColorScale(3);
+            scale.ColorScaleCriteria[0].FormatColor.Color = Color.FromRgb(0, 0, 0);
+            scale.ColorScaleCriteria[1].FormatColor.Color = Color.FromRgb(200, 100, 0);
+            scale.ColorScaleCriteria[2].FormatColor.Color = Color.FromRgb(200, 100, 100);
+
+            Assert.Equal(Color.FromRgb(0, 0, 0).ToArgb(), Render(sheet, 0).Format.Fill.BackgroundColor.ToArgb());
+            Assert.Equal(Color.FromRgb(100, 50, 0).ToArgb(), Render(sheet, 1).Format.Fill.BackgroundColor.ToArgb());
+            Assert.Equal(Color.FromRgb(200, 100, 50).ToArgb(), Render(sheet, 3).Format.Fill.BackgroundColor.ToArgb());
+            Assert.Equal(Color.FromRgb(200, 100, 100).ToArgb(), Render(sheet, 4).Format.Fill.BackgroundColor.ToArgb());
+        }
     }
 }
