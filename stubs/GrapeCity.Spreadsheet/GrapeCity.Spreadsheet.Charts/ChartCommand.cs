@@ -211,6 +211,12 @@ namespace GrapeCity.Spreadsheet.Charts
             return new ChartCommand((ChartObject)chart, c => c.ChartColor = color);
         }
 
+        /// <summary>Gives the chart the elements of a quick layout of its chart family (numbered from 1).</summary>
+        public static ChartCommand ApplyLayout(IChart chart, int layout)
+        {
+            return new ChartCommand((ChartObject)chart, c => ChartLayouts.Apply(c, layout));
+        }
+
         public override Command Clone()
         {
             return this;

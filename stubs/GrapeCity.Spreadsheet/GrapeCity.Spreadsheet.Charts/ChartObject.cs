@@ -369,5 +369,18 @@ namespace GrapeCity.Spreadsheet.Charts
                     return false;
             }
         }
+
+        internal void SetAxisTitle(AxisType type, AxisGroup group, bool shown)
+        {
+            var key = new KeyValuePair<AxisType, AxisGroup>(type, group);
+            if (shown)
+            {
+                _axisTitles.Add(key);
+            }
+            else
+            {
+                _axisTitles.Remove(key);
+            }
+        }
     }
 }

@@ -41,6 +41,12 @@ namespace GrapeCity.Spreadsheet.Charts
             }
             return copy;
         }
+
+        /// <summary>Drops what single points set for themselves, so that they follow the series again.</summary>
+        internal void Reset()
+        {
+            _points.Clear();
+        }
     }
 
     /// <summary>The data label of one point.</summary>

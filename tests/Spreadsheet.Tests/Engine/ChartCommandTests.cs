@@ -57,5 +57,30 @@ namespace Spreadsheet.Tests.Engine
             Assert.Equal(1, chart.Series.Count);
             Assert.Equal(3, chart.Series[0].Points.Count);
         }
+
+        [Fact]
+        public void LayoutShowsItsElementsAndHidesTheOthers()
+        {
+            Workbook book = EngineFiles.Open(EngineFiles.EventBudgetPath);
+            var manager = book.WorkbookSet.CommandManager;
+            manager.Execute(ChartCommand.AddChart(-1, ChartType.BarClustered, new Rectangle(0, 0, 300, 200)), book);
+            IChart chart = book.ActiveSheet.ChartObjects[0].Chart;
+
+            // Bar layout 6: title, the title of the horizontal (value) axis, labels on the last
+            // category, value-axis major gridlines; no legend.
+            manager.Execute(ChartCommand.ApplyLayout(chart, 6), book);
+            Assert.NotNull(chart.ChartTitle);
+            Assert.Null(chart.Legend);
+            Assert.True(chart.Axes[AxisType.Value].HasTitle);
+            Assert.False(chart.Axes[AxisType.Category].HasTitle);
+            Assert.True(chart.Axes[AxisType.Value].HasMajorGridlines);
+            Assert.False(chart.Series[0].ShowDataLabels);
+            ISeries series = chart.Series[0];
+            Assert.Equal(DataLabelPosition.OutsideEnd, series.DataLabels[series.Points.Count - 1].Position);
+
+            manager.Undo();
+            Assert.NotNull(chart.Legend);
+            Assert.False(chart.Axes[AxisType.Value].HasTitle);
+        }
     }
 }
