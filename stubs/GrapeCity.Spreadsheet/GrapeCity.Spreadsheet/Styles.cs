@@ -224,6 +224,23 @@ namespace GrapeCity.Spreadsheet
                         result.IconSetRule = new IconSetCfRule { ShowIconOnly = condition.ShowIconOnly };
                     }
                 }
+                else if (condition.Type == FormatConditionType.ColorScale)
+                {
+                    Color? color = condition.GetColorScaleColor(row, column);
+                    if (color.HasValue)
+                    {
+                        StyleFormat format = result.Format.Clone();
+                        format.Fill = new Fill(PatternType.Solid, Color.Empty, color.Value);
+                        result.Format = format;
+                    }
+                }
+                else if (condition.Type == FormatConditionType.DataBar)
+                {
+                    if (worksheet.Xl.Cell(row + 1, column + 1).Value.IsUnifiedNumber)
+                    {
+                        result.DatabarRule = new DatabarCfRule { ShowValue = !condition.ShowBarOnly };
+                    }
+                }
                 else if (condition.Matches(row, column))
                 {
                     StyleFormat format = result.Format.Clone();
@@ -391,6 +408,37 @@ namespace GrapeCity.Spreadsheet
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+
+        /// <summary>
+        /// Brings in the styles of another workbook. A style this workbook lacks is added; one of
+        /// the same name is replaced (Yes), kept (No), or the merge stops there (Cancel).
+        /// </summary>
+        public void Merge(IWorkbook source, YesNoCancel whenSameName)
+        {
+            foreach (Style style in source.Styles._items.ToList())
+            {
+                if (this[style.Name] != null)
+                {
+                    if (whenSameName == YesNoCancel.Cancel)
+                    {
+                        return;
+                    }
+                    if (whenSameName == YesNoCancel.No)
+                    {
+                        continue;
+                    }
+                }
+                Modify(style.Name, style.Format, style.BuiltIn);
+                var own = (Style)this[style.Name];
+                own.Hidden = style.Hidden;
+                own.IncludeNumber = style.IncludeNumber;
+                own.IncludeFont = style.IncludeFont;
+                own.IncludeAlignment = style.IncludeAlignment;
+                own.IncludeBorder = style.IncludeBorder;
+                own.IncludePatterns = style.IncludePatterns;
+                own.IncludeProtection = style.IncludeProtection;
+            }
         }
     }
 }
