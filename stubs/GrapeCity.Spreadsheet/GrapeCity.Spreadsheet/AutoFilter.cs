@@ -1,5 +1,8 @@
 // Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using ClosedXML.Excel;
 
 namespace GrapeCity.Spreadsheet
@@ -54,6 +57,11 @@ namespace GrapeCity.Spreadsheet
         {
             get
             {
+                State state = GetState();
+                if (state.SortSet)
+                {
+                    return state.SortField == null ? null : new Sort(new[] { state.SortField });
+                }
                 if (!Xl.Sorted)
                 {
                     return null;
@@ -81,15 +89,165 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Filters the rows again by the current criteria (after the data changed).</summary>
         public void ApplyFilter()
         {
-            Xl.Reapply();
+            Evaluate();
         }
 
         /// <summary>Drops every criterion and shows all rows, keeping the filter buttons.</summary>
         public void ShowAllData()
         {
             var range = Xl.Range;
+            GetState().Columns.Clear();
             Xl.Clear();
             range.SetAutoFilter();
+        }
+    
+        /// <summary>What the engine set on a filter: column criteria and the sort.</summary>
+        private sealed class State
+        {
+            internal string Address;
+            internal readonly Dictionary<int, ColumnFilter> Columns = new Dictionary<int, ColumnFilter>();
+            internal bool SortSet;
+            internal SortField SortField;
+        }
+
+        // Kept with the ClosedXML filter, since AutoFilter objects are made afresh (a table's on each get).
+        private static readonly ConditionalWeakTable<IXLAutoFilter, State> States = new ConditionalWeakTable<IXLAutoFilter, State>();
+
+        /// <summary>The state of the filter; a filter moved to another range starts with none.</summary>
+        private State GetState()
+        {
+            State state = States.GetValue(Xl, _ => new State());
+            string address = Xl.Range.RangeAddress.ToString();
+            if (state.Address != address)
+            {
+                state.Address = address;
+                state.Columns.Clear();
+                state.SortSet = false;
+                state.SortField = null;
+            }
+            return state;
+        }
+
+        internal ColumnFilter GetColumnFilter(int index)
+        {
+            return GetState().Columns.TryGetValue(index, out ColumnFilter filter) ? filter : null;
+        }
+
+        /// <summary>Sets (or with null drops) the criterion of a column and filters the rows again.</summary>
+        internal void SetColumnFilter(int index, ColumnFilter filter)
+        {
+            State state = GetState();
+            if (filter == null)
+            {
+                state.Columns.Remove(index);
+            }
+            else
+            {
+                state.Columns[index] = filter;
+            }
+            Evaluate();
+        }
+
+        /// <summary>The sort that Sort reports, e.g. after an undo, and whether one was recorded.</summary>
+        internal void GetSortState(out bool set, out SortField field)
+        {
+            State state = GetState();
+            set = state.SortSet;
+            field = state.SortField;
+        }
+
+        internal void SetSortState(bool set, SortField field)
+        {
+            State state = GetState();
+            state.SortSet = set;
+            state.SortField = field;
+        }
+
+        /// <summary>
+        /// Shows the rows that pass ClosedXML's own criteria (as read from a file) and every
+        /// criterion set through the engine; hides the others.
+        /// </summary>
+        private void Evaluate()
+        {
+            Xl.Reapply();
+            State state = GetState();
+            var range = Range;
+            IXLWorksheet xl = _sheet.Xl;
+            var rows = Enumerable.Range(range.Row + 1, Math.Max(0, range.Row2 - range.Row)).ToList();
+            foreach (var pair in state.Columns)
+            {
+                bool[] shown = pair.Value.Evaluate(rows.Select(r => xl.Cell(r + 1, range.Column + pair.Key + 1)).ToList());
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    if (!shown[i])
+                    {
+                        xl.Row(rows[i] + 1).Hide();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sorts the data rows by a column (counted from the filter's first column): by its values,
+        /// blanks last either way, or with a fill (CellColor) or font color (FontColor) given, the
+        /// rows of that color on top keeping their order. Then filters the rows again.
+        /// </summary>
+        internal void SortRows(int index, SortOrder order, bool caseSensitive, AutoFilterOperator byColor, object color)
+        {
+            var range = Range;
+            int first = range.Row + 1;
+            if (first > range.Row2)
+            {
+                return;
+            }
+            IXLWorksheet xl = _sheet.Xl;
+            int column = range.Column + index;
+            int width = range.Column2 - range.Column + 1;
+            var cells = Enumerable.Range(first, range.Row2 - first + 1).Select(r => xl.Cell(r + 1, column + 1)).ToList();
+            Comparison<int> compare;
+            if (byColor == AutoFilterOperator.CellColor || byColor == AutoFilterOperator.FontColor)
+            {
+                bool[] matches = new ColumnFilter(byColor, color, null).Evaluate(cells);
+                compare = (a, b) => matches[b].CompareTo(matches[a]);
+            }
+            else
+            {
+                var texts = caseSensitive ? StringComparer.CurrentCulture : StringComparer.CurrentCultureIgnoreCase;
+                XLCellValue[] values = cells.Select(c => c.Value).ToArray();
+                compare = (a, b) => CompareValues(values[a], values[b], texts, order);
+            }
+            int[] positions = Enumerable.Range(0, cells.Count).ToArray();
+            // A stable sort: equal keys keep their order.
+            Array.Sort(positions, (a, b) =>
+            {
+                int result = compare(a, b);
+                return result != 0 ? result : a.CompareTo(b);
+            });
+            var held = new XLWorkbook().AddWorksheet("held");
+            xl.Range(first + 1, range.Column + 1, range.Row2 + 1, range.Column2 + 1).CopyTo(held.Cell(1, 1));
+            for (int i = 0; i < positions.Length; i++)
+            {
+                held.Range(positions[i] + 1, 1, positions[i] + 1, width).CopyTo(xl.Cell(first + i + 1, range.Column + 1));
+            }
+            SetSortState(true, new SortField(column, order));
+            _sheet.Workbook?.OnCellsChanged();
+            Evaluate();
+        }
+
+        /// <summary>Numbers and dates before texts before the rest; blanks always last.</summary>
+        private static int CompareValues(XLCellValue a, XLCellValue b, StringComparer texts, SortOrder order)
+        {
+            if (a.IsBlank || b.IsBlank)
+            {
+                return a.IsBlank.CompareTo(b.IsBlank);
+            }
+            double x = ColumnFilter.Number(a), y = ColumnFilter.Number(b);
+            int kindA = !double.IsNaN(x) ? 0 : a.IsText ? 1 : 2;
+            int kindB = !double.IsNaN(y) ? 0 : b.IsText ? 1 : 2;
+            int result = kindA != kindB ? kindA.CompareTo(kindB)
+                : kindA == 0 ? x.CompareTo(y)
+                : texts.Compare(a.ToString(), b.ToString());
+            return order == SortOrder.Descending ? -result : result;
         }
     }
 }

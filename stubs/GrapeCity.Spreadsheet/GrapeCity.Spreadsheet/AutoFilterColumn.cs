@@ -18,28 +18,10 @@ namespace GrapeCity.Spreadsheet
             _index = index;
         }
 
-        /// <summary>The values still shown in the column while the filter hides rows, or null when it hides none.</summary>
+        /// <summary>The criterion set on the column, or null when it filters nothing.</summary>
         public ColumnFilter ActiveFilter
         {
-            get
-            {
-                var shown = new List<string>();
-                bool hides = false;
-                var range = _filter.Range;
-                var sheet = _filter.Worksheet;
-                for (int row = range.Row + 1; row <= range.Row2; row++)
-                {
-                    if (sheet.Xl.Row(row + 1).IsHidden)
-                    {
-                        hides = true;
-                    }
-                    else
-                    {
-                        shown.Add(sheet.Xl.Cell(row + 1, range.Column + _index + 1).GetFormattedString());
-                    }
-                }
-                return hides ? new ColumnFilter(shown.Distinct().ToArray()) : null;
-            }
+            get { return _filter.GetColumnFilter(_index); }
         }
 
         /// <summary>
@@ -85,8 +67,8 @@ namespace GrapeCity.Spreadsheet
                 var fill = XlStyles.ToFill(cell.Style.Fill);
                 if (fill.IsNoFill()) noFill = true;
                 else if (!fills.Contains(fill)) fills.Add(fill);
-                var color = XlStyles.ToColor(cell.Style.Font.FontColor);
-                if (color.IsNoDefinedColor() || (color.Type == ColorType.Theme && color.Index == (int)GrapeCity.Core.ThemeColors.Dark1 && color.Tint == 0)) autoColor = true;
+                var color = FontColorOf(cell);
+                if (color.IsAutoColor()) autoColor = true;
                 else if (!colors.Contains(color)) colors.Add(color);
             }
             if (noFill) fills.Add(Fill.NoFill);
@@ -102,6 +84,17 @@ namespace GrapeCity.Spreadsheet
                 FontColors = colors.ToArray(),
                 Icons = new CfIcon[0],
             };
+        }
+
+        /// <summary>The cell's font color; an undefined color or plain dark text counts as automatic.</summary>
+        internal static Color FontColorOf(IXLCell cell)
+        {
+            var color = XlStyles.ToColor(cell.Style.Font.FontColor);
+            if (color.IsNoDefinedColor() || (color.Type == ColorType.Theme && color.Index == (int)GrapeCity.Core.ThemeColors.Dark1 && color.Tint == 0))
+            {
+                return Color.Auto;
+            }
+            return color;
         }
     }
 }

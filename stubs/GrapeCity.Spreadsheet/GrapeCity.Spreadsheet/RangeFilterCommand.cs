@@ -1,22 +1,28 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
-using System.Linq;
-using ClosedXML.Excel;
 using GrapeCity.Spreadsheet.Commands;
 
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>
-    /// Filters one column of a filter (counted from its first column) to the values set in
-    /// Values, or, made with clear, shows the column's rows again. Undo puts back the values the
-    /// column showed before (or no criterion). Refused on a protected sheet.
+    /// What a filter drop-down does to one column of a filter (counted from its first column):
+    /// filters it to the values set in Values or, with another Operator, by Criteria1 and
+    /// Criteria2; made with clear, shows the column's rows again; made with a sort order, sorts
+    /// the filter's rows by the column (by a color when Operator is CellColor or FontColor and
+    /// Criteria1 the color). Undo puts back the column's criterion, or the cells and sort as they
+    /// were. Refused on a protected sheet.
     /// </summary>
     public partial class RangeFilterCommand : Command
     {
         private readonly AutoFilter _autoFilter;
         private readonly int _columnIndex;
         private readonly bool _clear;
-        private string[] _oldValues;
+        private readonly SortOrder? _sortOrder;
+        private readonly bool _caseSensitive;
+        private ColumnFilter _oldFilter;
+        private CellSnapshot _oldCells;
+        private bool _oldSortSet;
+        private SortField _oldSort;
 
         public RangeFilterCommand(AutoFilter autoFilter, int columnIndex, bool clear)
             : base(autoFilter.Worksheet)
@@ -26,8 +32,25 @@ namespace GrapeCity.Spreadsheet
             _clear = clear;
         }
 
+        /// <summary>Sorts the filter's data rows by the column; case-sensitive compares texts by case too.</summary>
+        public RangeFilterCommand(AutoFilter autoFilter, int columnIndex, SortOrder sortOrder, bool caseSensitive)
+            : this(autoFilter, columnIndex, false)
+        {
+            _sortOrder = sortOrder;
+            _caseSensitive = caseSensitive;
+        }
+
         /// <summary>The values the column is to show (as the cells show them).</summary>
         public string[] Values { get; set; }
+
+        /// <summary>How the column filters (or, for a sort, whether by a color); Values by default.</summary>
+        public AutoFilterOperator Operator { get; set; }
+
+        /// <summary>A criterion such as "&gt;=10" or "a*", the item count for Top10Items, or the color.</summary>
+        public object Criteria1 { get; set; }
+
+        /// <summary>The second criterion of And or Or, or null.</summary>
+        public object Criteria2 { get; set; }
 
         protected override CommandResult CanExecuteCore()
         {
@@ -44,35 +67,56 @@ namespace GrapeCity.Spreadsheet
 
         protected override void SaveUndoStateCore()
         {
-            _oldValues = _autoFilter[_columnIndex].ActiveFilter?.Values;
+            if (_sortOrder.HasValue)
+            {
+                Reference range = _autoFilter.Range;
+                _oldCells = range.Row < range.Row2 ? new CellSnapshot(Worksheet, new Reference(range.Row + 1, range.Column, range.Row2, range.Column2)) : null;
+                _autoFilter.GetSortState(out _oldSortSet, out _oldSort);
+            }
+            else
+            {
+                _oldFilter = _autoFilter[_columnIndex].ActiveFilter;
+            }
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
         {
-            Apply(_clear ? null : Values);
-            commandResult = new CommandResult(true, CommandActions.None, Worksheet, new[] { _autoFilter.Range }) { ActionCategory = UI.ActionCategory.Layout };
+            if (_sortOrder.HasValue)
+            {
+                _autoFilter.SortRows(_columnIndex, _sortOrder.Value, _caseSensitive, Operator, Criteria1);
+            }
+            else if (_clear || (Operator == AutoFilterOperator.Values && Values == null))
+            {
+                _autoFilter.SetColumnFilter(_columnIndex, null);
+            }
+            else
+            {
+                _autoFilter.SetColumnFilter(_columnIndex, Operator == AutoFilterOperator.Values ? new ColumnFilter(Values) : new ColumnFilter(Operator, Criteria1, Criteria2));
+            }
+            commandResult = Changed();
         }
 
         public override CommandResult Undo(bool fireEvent = true)
         {
-            Apply(_oldValues);
-            return new CommandResult(true, CommandActions.None, Worksheet, new[] { _autoFilter.Range }) { ActionCategory = UI.ActionCategory.Layout };
+            if (_sortOrder.HasValue)
+            {
+                _oldCells?.Restore();
+                _autoFilter.SetSortState(_oldSortSet, _oldSort);
+                _autoFilter.ApplyFilter();
+            }
+            else
+            {
+                _autoFilter.SetColumnFilter(_columnIndex, _oldFilter);
+            }
+            return Changed();
         }
 
-        /// <summary>Shows only the rows whose cell in the column shows one of the values; null shows every row.</summary>
-        private void Apply(string[] values)
+        /// <summary>Tells the view that rows were shown, hidden or moved, so it lays the sheet out again.</summary>
+        private CommandResult Changed()
         {
-            IXLAutoFilter xl = _autoFilter.XlFilter;
-            IXLFilterColumn column = xl.Column(_columnIndex + 1);
-            column.Clear();
-            if (values != null)
-            {
-                foreach (string value in values.Distinct())
-                {
-                    column.AddFilter(value);
-                }
-            }
-            xl.Reapply();
+            Reference range = _autoFilter.Range;
+            Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, range.Row, range.Column, range.Row2, range.Column2, UI.ActionCategory.Data | UI.ActionCategory.InvalidateLayout);
+            return new CommandResult(true, CommandActions.None, Worksheet, new[] { range }) { ActionCategory = UI.ActionCategory.Layout };
         }
     }
 }
