@@ -99,6 +99,7 @@ namespace GrapeCity.Spreadsheet
             GetState().Columns.Clear();
             Xl.Clear();
             range.SetAutoFilter();
+            Evaluate();
         }
     
         /// <summary>What the engine set on a filter: column criteria and the sort.</summary>
@@ -165,7 +166,8 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Shows the rows that pass ClosedXML's own criteria (as read from a file) and every
-        /// criterion set through the engine; hides the others.
+        /// criterion set through the engine, hides the others, and tells the view to lay the
+        /// rows out again.
         /// </summary>
         private void Evaluate()
         {
@@ -185,6 +187,7 @@ namespace GrapeCity.Spreadsheet
                     }
                 }
             }
+            _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, range.Row, range.Column, range.Row2, range.Column2, UI.ActionCategory.Data | UI.ActionCategory.InvalidateLayout);
         }
 
         /// <summary>

@@ -382,6 +382,8 @@ namespace GrapeCity.Spreadsheet
             _sheet.CheckFormatEditable();
             if (_sheet.Xl.AutoFilter.IsEnabled)
             {
+                // Drops the criteria, so the rows they hid show again.
+                _sheet.AutoFilter.ShowAllData();
                 _sheet.Xl.AutoFilter.Clear();
                 _sheet.Xl.AutoFilter.IsEnabled = false;
             }
@@ -390,6 +392,8 @@ namespace GrapeCity.Spreadsheet
                 var range = RowCount == 1 && ColumnCount == 1 ? _sheet.Xl.Cell(_row + 1, _column + 1).CurrentRegion : XlRange;
                 range.SetAutoFilter();
             }
+            // The filter buttons come or go.
+            _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateLayout);
         }
 
         public void Clear()

@@ -111,12 +111,9 @@ namespace GrapeCity.Spreadsheet
             return Changed();
         }
 
-        /// <summary>Tells the view that rows were shown, hidden or moved, so it lays the sheet out again.</summary>
         private CommandResult Changed()
         {
-            Reference range = _autoFilter.Range;
-            Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, range.Row, range.Column, range.Row2, range.Column2, UI.ActionCategory.Data | UI.ActionCategory.InvalidateLayout);
-            return new CommandResult(true, CommandActions.None, Worksheet, new[] { range }) { ActionCategory = UI.ActionCategory.Layout };
+            return new CommandResult(true, CommandActions.None, Worksheet, new[] { _autoFilter.Range }) { ActionCategory = UI.ActionCategory.Layout };
         }
     }
 }

@@ -10,6 +10,7 @@ using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
 using System.Windows.Threading;
 using System.Linq;
+using Helper = GrapeCity.Wpf.SpreadSheet;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {

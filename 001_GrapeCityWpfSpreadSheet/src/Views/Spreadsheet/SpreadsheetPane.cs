@@ -41,6 +41,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             Viewport.AddLayer(new TableLayer(Viewport));
             Viewport.AddLayer(new SelectionLayer(Viewport));
             Viewport.AddLayer(new FormulaSelectionLayer(Viewport));
+            Viewport.AddLayer(new FilterLayer(Viewport));
             Viewport.AddLayer(new ShapesLayer(Viewport));
             Viewport.AddLayer(new DataValidationLayer(Viewport));
             Viewport.AddLayer(new EditingLayer(Viewport));
