@@ -36,7 +36,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
         }
 
         /// <summary>
-        /// Closes the menu, and the menu of every submenu it has open.
+        /// Closes the menu with any submenu it has open.
         /// </summary>
         internal void Close()
         {

@@ -5,8 +5,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
 {
     /// <summary>
     /// The last item of a filter menu, holding the <see cref="AutoFilterEditor"/> as its header. It
-    /// stays open when clicked, is never highlighted as a command, and leaves the keys typed into
-    /// the editor's boxes and list to them.
+    /// stays open when clicked, never takes the focus from the editor, and leaves the keys typed
+    /// into the editor's boxes and list to them.
     /// </summary>
     internal class SearchMenuItem : MenuItem
     {
@@ -25,11 +25,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                 return;
             }
             base.OnKeyDown(e);
-        }
-
-        protected override void OnMouseEnter(MouseEventArgs e)
-        {
-            // No highlight: the item is a panel, not a command.
         }
     }
 }
