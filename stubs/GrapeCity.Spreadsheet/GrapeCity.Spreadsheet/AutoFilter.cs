@@ -101,7 +101,7 @@ namespace GrapeCity.Spreadsheet
             range.SetAutoFilter();
             Evaluate();
         }
-    
+
         /// <summary>What the engine set on a filter: column criteria and the sort.</summary>
         private sealed class State
         {
@@ -118,7 +118,7 @@ namespace GrapeCity.Spreadsheet
         private State GetState()
         {
             State state = States.GetValue(Xl, _ => new State());
-            string address = Xl.Range.RangeAddress.ToString();
+            string address = Xl.Range?.RangeAddress.ToString();
             if (state.Address != address)
             {
                 state.Address = address;
