@@ -10,6 +10,12 @@ internal abstract partial class CellEditorVisual
     /// <summary>
     /// Shows the visual (the IME composition) over this element; null removes it.
     /// </summary>
+    // Short name the date editor redraws a field's visual through.
+    internal void _wb()
+    {
+        Refresh();
+    }
+
     internal void SetAdorner(Visual visual)
     {
         if (visual == null)

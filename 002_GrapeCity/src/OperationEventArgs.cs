@@ -5,7 +5,7 @@ using GrapeCity.Windows.Text;
 /// Carries the context of the operation being run. It is passed to the Executing, Executed,
 /// OperationStarted and OperationEnded handlers.
 /// </summary>
-internal class OperationEventArgs : EventArgs
+internal partial class OperationEventArgs : EventArgs
 {
     private OperationContext _operationContext;
     public OperationEventArgs(OperationContext operationContext)

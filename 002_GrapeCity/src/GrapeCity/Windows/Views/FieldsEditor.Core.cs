@@ -21,9 +21,9 @@ namespace GrapeCity.Windows.Views
         private static readonly List<Type> registeredFieldsTypes = new List<Type>();
 
         private SegmentActionExecutor _segmentsActionExecutor;
-        private AlternateTextHolder _alternateTextHolder;
         private AlternateTextManager2 _alternateTextManager;
         private FieldsEditMode _fieldsEditMode = FieldsEditMode.Unfixed;
+        private ShowLiterals _showLiterals = ShowLiterals.Always;
         private Field _activeField;
         private Field _currentInputField;
         private Field _defaultActiveField;
@@ -39,7 +39,6 @@ namespace GrapeCity.Windows.Views
         protected FieldsEditor(EditBase owner)
             : base(owner)
         {
-            _alternateTextHolder = new AlternateTextHolder(this);
         }
 
         #region Executor and segments
@@ -658,15 +657,22 @@ namespace GrapeCity.Windows.Views
             {
                 if (_alternateTextManager == null)
                 {
-                    _alternateTextManager = new AlternateTextManager2(this, _alternateTextHolder);
+                    _alternateTextManager = new AlternateTextManager2(this, Segments);
                 }
                 return _alternateTextManager;
             }
         }
 
-        internal AlternateTextHolder AlternateTextHolder
+        /// <summary>
+        /// Hides the watermark layer, as typing starts.
+        /// </summary>
+        internal void HideWatermark()
         {
-            get { return _alternateTextHolder; }
+            FieldsInputContainer container = InputContainer as FieldsInputContainer;
+            if (container != null)
+            {
+                container.ShouldShowAlternateText = false;
+            }
         }
 
         #endregion
@@ -677,6 +683,22 @@ namespace GrapeCity.Windows.Views
         {
             get { return _fieldsEditMode; }
             set { _fieldsEditMode = value; }
+        }
+
+        /// <summary>
+        /// Whether the literal fields show while the editable fields are still empty.
+        /// </summary>
+        internal ShowLiterals ShowLiterals
+        {
+            get { return _showLiterals; }
+            set
+            {
+                if (_showLiterals != value)
+                {
+                    _showLiterals = value;
+                    Refresh();
+                }
+            }
         }
 
         /// <summary>
@@ -720,6 +742,37 @@ namespace GrapeCity.Windows.Views
 
         protected virtual void ProcessSpin(bool increasing)
         {
+        }
+
+        /// <summary>
+        /// The field a spin acts on: the active field when it spins, else the first field that
+        /// does.
+        /// </summary>
+        internal ISpinTarget GetSpinableField()
+        {
+            ISpinTarget target = ActiveField as ISpinTarget;
+            if (target != null || !HasFields)
+            {
+                return target;
+            }
+            foreach (Field field in Fields)
+            {
+                target = field as ISpinTarget;
+                if (target != null && field.IsInputable)
+                {
+                    return target;
+                }
+            }
+            return null;
+        }
+
+        protected void ProcessSpinByField(bool increasing)
+        {
+            ISpinTarget field = GetSpinableField();
+            if (field != null && Spin != null)
+            {
+                PerformSpinByField(field, Spin.Increment, increasing);
+            }
         }
 
         internal virtual void PerformSpinByField(ISpinTarget field, int spinIncrement, bool increasing)

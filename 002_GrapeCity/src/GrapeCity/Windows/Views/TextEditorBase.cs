@@ -26,6 +26,10 @@ namespace GrapeCity.Windows.Views
         private static readonly object KeyExitEventKey = new object();
         private static readonly object EnabledChangedEventKey = new object();
         private static readonly object HideSelectionChangedEventKey = new object();
+        private static readonly object InvalidInputEventKey = new object();
+        private static readonly object EditStatusChangedEventKey = new object();
+        private static readonly object ModifiedChangedEventKey = new object();
+        private static readonly object ReadOnlyChangedEventKey = new object();
 
         private readonly EditBase _uiScope;
         private EventHandlerList _events;
@@ -37,6 +41,8 @@ namespace GrapeCity.Windows.Views
         private bool _isInIMEProcessing;
         private bool _isTyping;
         private int _editingDepth;
+        private bool _exitOnLastChar;
+        private ExitOnLeftRightKey _exitOnLeftRightKey = ExitOnLeftRightKey.None;
 
         protected TextEditorBase(EditBase owner)
         {
@@ -156,6 +162,77 @@ namespace GrapeCity.Windows.Views
             UpdateSelectionVisual();
         }
 
+        public event EventHandler InvalidInput
+        {
+            add { Events.AddHandler(InvalidInputEventKey, value); }
+            remove { Events.RemoveHandler(InvalidInputEventKey, value); }
+        }
+
+        public event EventHandler<EditStatusArgs> EditStatusChanged
+        {
+            add { Events.AddHandler(EditStatusChangedEventKey, value); }
+            remove { Events.RemoveHandler(EditStatusChangedEventKey, value); }
+        }
+
+        public event EventHandler ModifiedChanged
+        {
+            add { Events.AddHandler(ModifiedChangedEventKey, value); }
+            remove { Events.RemoveHandler(ModifiedChangedEventKey, value); }
+        }
+
+        public event EventHandler ReadOnlyChanged
+        {
+            add { Events.AddHandler(ReadOnlyChangedEventKey, value); }
+            remove { Events.RemoveHandler(ReadOnlyChangedEventKey, value); }
+        }
+
+        /// <summary>
+        /// Input was refused (a character the field does not take, a value out of range).
+        /// </summary>
+        protected virtual void OnInvalidInput(EventArgs e)
+        {
+            EventHandler handler = (EventHandler)Events[InvalidInputEventKey];
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnEditStatusChanged(EditStatusArgs e)
+        {
+            EventHandler<EditStatusArgs> handler = (EventHandler<EditStatusArgs>)Events[EditStatusChangedEventKey];
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnModifiedChanged(EventArgs e)
+        {
+            EventHandler handler = (EventHandler)Events[ModifiedChangedEventKey];
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnReadOnlyChanged(EventArgs e)
+        {
+            EventHandler handler = (EventHandler)Events[ReadOnlyChangedEventKey];
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        /// <summary>
+        /// Reports the insert or overwrite state after it changed.
+        /// </summary>
+        protected void ChangeEditStatus(bool isInsertMode)
+        {
+            OnEditStatusChanged(new EditStatusArgs(isInsertMode));
+        }
+
         internal void RaiseEnabledChanged(EventArgs e)
         {
             OnEnabledChanged(e);
@@ -218,7 +295,32 @@ namespace GrapeCity.Windows.Views
         public bool Modified
         {
             get { return _modified; }
-            set { _modified = value; }
+            set
+            {
+                if (_modified != value)
+                {
+                    _modified = value;
+                    OnModifiedChanged(EventArgs.Empty);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether typing the last character moves the focus to the next control.
+        /// </summary>
+        public bool ExitOnLastChar
+        {
+            get { return _exitOnLastChar; }
+            set { _exitOnLastChar = value; }
+        }
+
+        /// <summary>
+        /// Which arrow key leaves the control when the caret stands at that end.
+        /// </summary>
+        public ExitOnLeftRightKey ExitOnLeftRightKey
+        {
+            get { return _exitOnLeftRightKey; }
+            set { _exitOnLeftRightKey = value; }
         }
 
         /// <summary>
@@ -499,7 +601,10 @@ namespace GrapeCity.Windows.Views
                 case EditMode.Overwrite:
                     EditMode = EditMode.Insert;
                     break;
+                default:
+                    return;
             }
+            ChangeEditStatus(!OverWrite);
         }
 
         protected internal virtual void ProcessTabKey()

@@ -32,6 +32,19 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public event EventHandler AdjustValueOnFocusChanged;
 
+        // Short names the date editor subscribes through.
+        internal event EventHandler _a
+        {
+            add { ValueProcessActionChanged += value; }
+            remove { ValueProcessActionChanged -= value; }
+        }
+
+        internal event EventHandler _b
+        {
+            add { AdjustValueOnFocusChanged += value; }
+            remove { AdjustValueOnFocusChanged -= value; }
+        }
+
         public ValueProcessAction ValueProcessAction
         {
             get { return _valueProcessAction; }

@@ -1,12 +1,11 @@
 using System.Collections.ObjectModel;
-using System.Windows.Controls;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
     /// The fields of a field set (input fields or display fields), in the order they show.
     /// </summary>
-    public class FieldCollection : ObservableCollection<Control>
+    public class FieldCollection : ObservableCollection<Field>
     {
         private readonly object _owner;
 
@@ -30,9 +29,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The first field of the given type, or null.
         /// </summary>
-        public T GetField<T>() where T : Control
+        public T GetField<T>() where T : Field
         {
-            foreach (Control field in this)
+            foreach (Field field in this)
             {
                 T result = field as T;
                 if (result != null)
@@ -43,12 +42,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             return null;
         }
 
-        public T FindField<T>() where T : Control
+        public T FindField<T>() where T : Field
         {
             return GetField<T>();
         }
 
-        public bool ContainsField<T>() where T : Control
+        public bool ContainsField<T>() where T : Field
         {
             return GetField<T>() != null;
         }

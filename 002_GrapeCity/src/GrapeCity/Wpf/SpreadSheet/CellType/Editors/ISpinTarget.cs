@@ -6,6 +6,18 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     internal interface ISpinTarget
     {
+        /// <summary>
+        /// The field's own step.
+        /// </summary>
+        int SpinIncrement { get; }
+
         void OnSpinned(int increment, bool actualSelection);
+
+        // Short name the date editor spins a field through; the second argument says whether the
+        // value wraps at the ends.
+        void _hdw(int increment, bool wrap)
+        {
+            OnSpinned(increment, wrap);
+        }
     }
 }

@@ -59,6 +59,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal int _axv
         {
             get { return Increment; }
+            set { Increment = value; }
         }
 
         internal bool _axx
