@@ -6,13 +6,19 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
     /// Looks up the strings of the cell type assembly (SR.resx); a missing key gives the key itself.
-    /// The neutral resources are read directly: a resource manager would first read the assembly's
-    /// attributes, and its theme attribute is a WPF type.
     /// </summary>
     internal static class SR
     {
-        private static readonly ResourceSet _resources =
-            new ResourceSet(typeof(SR).Assembly.GetManifestResourceStream("GrapeCity.Wpf.SpreadSheet.CellType.Editors.SR.resources"));
+        // Read straight from the embedded resources: a ResourceManager first looks for the
+        // assembly's neutral-language attribute, which loads the type of every assembly attribute,
+        // the WPF theme attribute among them.
+        private static readonly ResourceSet _resources = LoadResources();
+
+        private static ResourceSet LoadResources()
+        {
+            System.IO.Stream stream = typeof(SR).Assembly.GetManifestResourceStream("GrapeCity.Wpf.SpreadSheet.CellType.Editors.SR.resources");
+            return stream == null ? null : new ResourceSet(stream);
+        }
 
         public static string GetString(string name)
         {
@@ -26,7 +32,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public static string GetString(CultureInfo culture, string name)
         {
-            string value = _resources.GetString(name);
+            string value = _resources == null ? null : _resources.GetString(name);
             return value ?? name;
         }
 
