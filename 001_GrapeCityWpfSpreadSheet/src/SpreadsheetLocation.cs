@@ -32,5 +32,11 @@ namespace GrapeCity.Wpf.SpreadSheet
         public int Row { get; }
 
         public int Column { get; }
+
+        /// <summary>Whether the location names no cell (a header, the corner or outside).</summary>
+        public bool IsEmpty()
+        {
+            return Row < 0 || Column < 0;
+        }
     }
 }

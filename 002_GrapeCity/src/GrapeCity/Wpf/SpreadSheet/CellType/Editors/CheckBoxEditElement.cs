@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Border = System.Windows.Controls.Border;
+using CellLocation = GrapeCity.Wpf.SpreadSheet.SpreadsheetLocation;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
