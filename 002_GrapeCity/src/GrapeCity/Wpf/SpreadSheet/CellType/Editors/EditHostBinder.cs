@@ -1,12 +1,14 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
-    /// Ties a combo box's text part (its edit host) to the combo box: the drop-down keys typed in
-    /// the text part reach the combo box, and focus given to the combo box goes on to the text part.
+    /// Ties a cell editor to the part of it that takes the typing (its edit host): the drop-down
+    /// keys typed in a combo box's text part reach the combo box, and focus given to the editor
+    /// itself goes on to that part.
     /// </summary>
     internal static class EditHostBinder
     {
@@ -47,6 +49,49 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 editHost.Focus();
             }
+        }
+
+        /// <summary>
+        /// The element that holds the keyboard focus.
+        /// </summary>
+        public static DependencyObject GetFocusedElement()
+        {
+            return Keyboard.FocusedElement as DependencyObject;
+        }
+
+        /// <summary>
+        /// Focus given to an editor goes on to the first element inside it that takes the
+        /// keyboard (for a template editor, the first focusable control of its template); an
+        /// editor with none keeps the focus.
+        /// </summary>
+        public static void HandleFocus(Control editor)
+        {
+            UIElement target = FindFocusTarget(editor, editor);
+            if (target != null)
+            {
+                Keyboard.Focus(target);
+            }
+        }
+
+        static UIElement FindFocusTarget(DependencyObject parent, Control editor)
+        {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                UIElement element = child as UIElement;
+                if (element != null && element != editor && element.Focusable && element.IsEnabled && element.IsVisible
+                    && KeyboardNavigation.GetIsTabStop(element))
+                {
+                    return element;
+                }
+                UIElement inner = FindFocusTarget(child, editor);
+                if (inner != null)
+                {
+                    return inner;
+                }
+            }
+            return null;
         }
     }
 }
