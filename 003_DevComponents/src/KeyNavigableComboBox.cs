@@ -21,6 +21,27 @@ internal class KeyNavigableComboBox : Fluent.ComboBox
 
 	internal string CommittedText;
 
+	/// <summary>
+	/// Raised by the ribbon while a drop-down's closing applies the pick, so the focus loss that
+	/// follows does not apply it again.
+	/// </summary>
+	internal bool _isFormArrow;
+
+	/// <summary>
+	/// Raised by the ribbon while it rewrites the box's text itself.
+	/// </summary>
+	internal bool _isActiveChange;
+
+	/// <summary>
+	/// Raised by the ribbon while it writes the active cell's values into the box.
+	/// </summary>
+	internal bool IsProcessingProps;
+
+	/// <summary>
+	/// While raised, losing focus does not apply the typed value.
+	/// </summary>
+	internal bool _efo;
+
 	internal bool IsExecuting
 	{
 		get

@@ -1,3 +1,4 @@
+using GrapeCity.Wpf.SpreadSheet.Design.Common;
 using GrapeCity.Wpf.SpreadSheet.Design.Views;
 using PaperSize = GrapeCity.Spreadsheet.Printing.PaperSize;
 using GrapeCity.Spreadsheet;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows;
+using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet;
 using GrapeCity.Wpf.SpreadSheet.Design.Views;
 

@@ -72,7 +72,7 @@ internal class SplitButtonCommandHelper
         {
 
             CheckCommandParameter args = new CheckCommandParameter();
-            if (_splitButton.IsChecked)
+            if (_splitButton.IsChecked == true)
             {
                 args.IsChecked = true;
             }

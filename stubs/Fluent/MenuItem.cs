@@ -11,12 +11,16 @@ namespace Fluent
     /// A ribbon menu item. Icon may be an image source, an Image or a path or pack URI string;
     /// the item's template draws it as an image. Outside a menu bar, hovering opens its submenu.
     /// Checkable items with the same GroupName under one parent act as radio items. DropDownOpened
-    /// is raised when its submenu opens.
+    /// is raised when its submenu opens. IsSelected marks the item as the state in force (its
+    /// border is drawn).
     /// </summary>
     public class MenuItem : System.Windows.Controls.MenuItem
     {
         public static readonly DependencyProperty GroupNameProperty =
             DependencyProperty.Register("GroupName", typeof(string), typeof(MenuItem), new FrameworkPropertyMetadata(null));
+
+        public static readonly DependencyProperty IsSelectedProperty =
+            DependencyProperty.Register("IsSelected", typeof(bool), typeof(MenuItem), new FrameworkPropertyMetadata(false));
 
         static MenuItem()
         {
@@ -29,6 +33,12 @@ namespace Fluent
         {
             get { return (string)GetValue(GroupNameProperty); }
             set { SetValue(GroupNameProperty, value); }
+        }
+
+        public bool IsSelected
+        {
+            get { return (bool)GetValue(IsSelectedProperty); }
+            set { SetValue(IsSelectedProperty, value); }
         }
 
         protected override void OnClick()

@@ -15,7 +15,7 @@ namespace Fluent
             EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(SplitButton));
 
         public static readonly DependencyProperty IsCheckedProperty =
-            DependencyProperty.Register("IsChecked", typeof(bool), typeof(SplitButton),
+            DependencyProperty.Register("IsChecked", typeof(bool?), typeof(SplitButton),
                 new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         private ButtonBase _button;
@@ -31,9 +31,9 @@ namespace Fluent
             remove { RemoveHandler(ClickEvent, value); }
         }
 
-        public bool IsChecked
+        public bool? IsChecked
         {
-            get { return (bool)GetValue(IsCheckedProperty); }
+            get { return (bool?)GetValue(IsCheckedProperty); }
             set { SetValue(IsCheckedProperty, value); }
         }
 

@@ -211,6 +211,41 @@ namespace GrapeCity.Spreadsheet.Charts
             return new ChartCommand((ChartObject)chart, c => c.ChartColor = color);
         }
 
+        /// <summary>The quick layouts, in gallery order: title shown, legend side (null for none), value gridlines shown.</summary>
+        private static readonly (bool Title, LegendPosition? Legend, bool Gridlines)[] QuickLayouts =
+        {
+            (true, LegendPosition.Right, true),
+            (true, LegendPosition.Top, false),
+            (true, LegendPosition.Bottom, true),
+            (false, LegendPosition.Bottom, false),
+            (true, null, true),
+            (true, null, true),
+            (false, LegendPosition.Right, true),
+            (true, null, false),
+            (true, LegendPosition.Right, true),
+            (true, LegendPosition.Right, true),
+            (false, LegendPosition.Right, false),
+        };
+
+        /// <summary>
+        /// Applies quick layout 1 to 11: whether the chart has a title, where its legend stands and
+        /// whether the primary value axis shows major gridlines. Other numbers change nothing.
+        /// </summary>
+        public static ChartCommand ApplyLayout(IChart chart, int layout)
+        {
+            return new ChartCommand((ChartObject)chart, c =>
+            {
+                if (layout < 1 || layout > QuickLayouts.Length)
+                {
+                    return;
+                }
+                var preset = QuickLayouts[layout - 1];
+                c.ChartTitle = preset.Title ? new ChartTitle() : null;
+                c.Legend = preset.Legend.HasValue ? new Legend { Position = preset.Legend.Value } : null;
+                c.SetGridlines(AxisType.Value, AxisGroup.Primary, true, preset.Gridlines);
+            });
+        }
+
         public override Command Clone()
         {
             return this;

@@ -12,6 +12,6 @@ namespace GrapeCity.Spreadsheet
 
         IStyle this[BuiltInStyle builtInStyle] { get; }
 
-        IStyle Add(string name, StyleFormat format = null);
+        IStyle Add(string name, string basedOn = null);
     }
 }

@@ -59,8 +59,14 @@ namespace GrapeCity.Spreadsheet
             get { return _extensions ?? (_extensions = new ExtensionCollection<Styles>(this)); }
         }
 
-        /// <summary>Adds a named style, based on the format given (or the Normal format).</summary>
-        public IStyle Add(string name, StyleFormat format = null)
+        /// <summary>Adds a named style with the format of the style named basedOn (or the Normal format).</summary>
+        public IStyle Add(string name, string basedOn = null)
+        {
+            Style source = basedOn == null ? null : this[basedOn] as Style;
+            return Add(name, source?.Format);
+        }
+
+        private IStyle Add(string name, StyleFormat format)
         {
             if (this[name] != null)
             {

@@ -44,5 +44,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
             });
             button.Icon = panel;
         }
+
+        /// <summary>
+        /// The same, for a colour that may be missing: no colour shows a clear bar.
+        /// </summary>
+        public static void _chd(Fluent.SplitButton button, string iconUri, Color? color)
+        {
+            UpdateSplitButtonColor(button, iconUri, color ?? Colors.Transparent);
+        }
     }
 }

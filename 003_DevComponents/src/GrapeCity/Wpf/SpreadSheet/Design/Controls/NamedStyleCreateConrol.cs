@@ -7,11 +7,14 @@ using System.Windows.Input;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Design.Common;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using SpreadSheetDesigner;
 using Border = GrapeCity.Spreadsheet.Border;
 using Color = GrapeCity.Spreadsheet.Color;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
 {
+    using MessageBox = System.Windows.MessageBox;
+
     /// <summary>
     /// Interaction logic for NamedStyleCreateControl.xaml
     /// </summary>

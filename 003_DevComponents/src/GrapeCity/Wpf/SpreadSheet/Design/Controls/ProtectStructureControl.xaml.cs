@@ -8,6 +8,8 @@ using GrapeCity.Wpf.SpreadSheet.Design;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
 {
+    using MessageBox = System.Windows.MessageBox;
+
     /// <summary>
     /// ProtectStructureControl.xaml 的交互逻辑
     /// </summary>

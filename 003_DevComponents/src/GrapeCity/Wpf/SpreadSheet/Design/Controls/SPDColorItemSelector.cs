@@ -78,7 +78,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
         }
 
         public static readonly DependencyProperty NoColorButtonContentProperty =
-           DependencyProperty.Register("NoColorButtonContent", typeof(object), typeof(SPDColorItemSelector), new UIPropertyMetadata(Resources.Ribbon_Home_Font_ColorSelector_NoFill));
+           DependencyProperty.Register("NoColorButtonContent", typeof(object), typeof(SPDColorItemSelector), new UIPropertyMetadata(Properties.Resources.Ribbon_Home_Font_ColorSelector_NoFill));
 
 
         public object MoreColorsButtonContent
@@ -87,7 +87,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
             set { SetValue(MoreColorsButtonContentProperty, value); }
         }
         public static readonly DependencyProperty MoreColorsButtonContentProperty =
-            DependencyProperty.Register("MoreColorsButtonContent", typeof(object), typeof(SPDColorItemSelector), new UIPropertyMetadata(Resources.Ribbon_Home_Font_ColorSelector_MoreColors));
+            DependencyProperty.Register("MoreColorsButtonContent", typeof(object), typeof(SPDColorItemSelector), new UIPropertyMetadata(Properties.Resources.Ribbon_Home_Font_ColorSelector_MoreColors));
 
         #endregion
 
@@ -143,17 +143,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
             //刷新“自动”按钮文本
             if (_partAutomaticButton != null)
             {
-                this._partAutomaticButton.Content = Resources.Ribbon_Home_Font_ColorSelector_Automatic;
+                this._partAutomaticButton.Content = Properties.Resources.Ribbon_Home_Font_ColorSelector_Automatic;
             }
 
             if (_partLabelOfThemeColors != null)
             {
-                this._partLabelOfThemeColors.Content = Resources.Ribbon_Home_Font_ColorSelector_ThemeColors;
+                this._partLabelOfThemeColors.Content = Properties.Resources.Ribbon_Home_Font_ColorSelector_ThemeColors;
             }
 
             if (_partLabelOfStandardColors != null)
             {
-                this._partLabelOfStandardColors.Content = Resources.Ribbon_Home_Font_ColorSelector_StandardColors;
+                this._partLabelOfStandardColors.Content = Properties.Resources.Ribbon_Home_Font_ColorSelector_StandardColors;
             }
         }
 

@@ -9,6 +9,8 @@ using GrapeCity.Wpf.SpreadSheet.Dialogs;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 {
+    using MessageBox = System.Windows.MessageBox;
+
     [System.ComponentModel.DesignTimeVisible(false)]
 	internal partial class DataRibbonTabItem : RibbonTabItem
     {

@@ -1,6 +1,7 @@
 using System.Windows;
 using Fluent;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Design.Common;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 {

@@ -16,6 +16,8 @@ using GrapeCity.Wpf.SpreadSheet.Design.Common;
 using GrapeCity.Wpf.SpreadSheet.Design.Controls;
 using GrapeCity.Wpf.SpreadSheet.Design.Dialogs;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using SpreadSheetDesigner;
+using Reference = GrapeCity.Spreadsheet.Reference;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 {
@@ -1164,7 +1166,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
       {
         if (showMessageBox)
         {
-          MessageBox.Show(
+          System.Windows.MessageBox.Show(
                                 string.Format(ResourceHelper.GetString("Ribbon_Home_Font_Font_Size_Invalid"), MinFontSize, MaxFontSize),
                                 ResourceHelper.GetString("Message_Title"),
                                 MessageBoxButton.OK
@@ -1280,8 +1282,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
     {
       // The source is reloaded only while _loaded is true, and the flag is then cleared so later
       // openings reuse it. The current selection's style name, which may be null, is highlighted.
-      namedStyleViewControl.SetStyleSource(Spread, _loaded, "");
-      namedStyleViewControl.SetSelectedNamedStyle(Spread.Workbook.ActiveSheet.Selection.Style?.Name, true);
+      namedStyleViewControl.LoadStyles(Spread, _loaded, "");
+      namedStyleViewControl.SelectStyle(Spread.Workbook.ActiveSheet.Selection.Style?.Name, true);
       _loaded = false;
       namedStyleViewControl.StopAsyncCreateThumbnail();
     }
@@ -1505,7 +1507,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
               if (ret)
               {
                 Spread.Workbook.WorkbookSet.CommandManager.Clear();
-                namedStyleViewControl.SetStyleSource(Spread, false, name);
+                namedStyleViewControl.LoadStyles(Spread, false, name);
               }
             }
             break;
@@ -2052,7 +2054,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
     private void OnCellStyleNamedStylekeyDown(object sender, KeyEventArgs e)
     {
       Keyboard.Focus(namedStyleViewControl);
-      namedStyleViewControl.onUserOperatedViewWithKeyboard(sender, e);
+      namedStyleViewControl.HandleKeyDown(sender, e);
     }
 
     private void OnEditingClearAllClick(object sender, RoutedEventArgs e)

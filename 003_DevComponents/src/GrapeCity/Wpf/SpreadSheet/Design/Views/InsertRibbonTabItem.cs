@@ -21,6 +21,8 @@ using System.Windows.Shapes;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 {
+    using MessageBox = System.Windows.MessageBox;
+
     [DesignTimeVisible(false)]
     partial class InsertRibbonTabItem : RibbonTabItem, INotifyPropertyChanged
     {

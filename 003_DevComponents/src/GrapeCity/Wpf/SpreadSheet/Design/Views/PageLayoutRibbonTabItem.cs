@@ -575,7 +575,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                         GrapeCity.Spreadsheet.IRange range = Spread.Workbook.ActiveSheet.Selection;
                         // A non-null selection sets the print area. For a single-cell selection
                         // the user is asked first, and Cancel leaves the print area unchanged.
-                        if ((range != null) && !(range.RowCount == 1 && range.ColumnCount == 1 && MessageBox.Show(GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetStringValue("Ribbon_PageLayout_PageSetup_Confirm_PrintArea_SingleCell"), GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetStringValue("Message_Title"), MessageBoxButton.OKCancel, MessageBoxImage.Warning) == MessageBoxResult.Cancel))
+                        if ((range != null) && !(range.RowCount == 1 && range.ColumnCount == 1 && System.Windows.MessageBox.Show(GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetStringValue("Ribbon_PageLayout_PageSetup_Confirm_PrintArea_SingleCell"), GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetStringValue("Message_Title"), MessageBoxButton.OKCancel, MessageBoxImage.Warning) == MessageBoxResult.Cancel))
                             DesignerCommands._csh.Execute((object)(new object[] { "Set", new GrapeCity.Spreadsheet.Reference(range.Row, range.Column, range.Row2, range.Column2) }), sender as IInputElement);
                     }
                     break;

@@ -834,7 +834,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             this.formulasTabItem.btnbtnCalculationAuto.IsChecked = spread.Workbook.WorkbookSet.CalculationEngine.Calculation == Calculation.Automatic;
             this.formulasTabItem.btnCalculationManual.IsChecked = spread.Workbook.WorkbookSet.CalculationEngine.Calculation == Calculation.Manual;
 
-            this.formulasTabItem.btnDynamicArray.IsChecked = (spread.Workbook.WorkbookSet.CalculationEngine.CalcFeatures & Spreadsheet.CalculationEngine.CalcFeaturesType.DynamicArrayFunctions) != 0;
+            this.formulasTabItem.btnDynamicArray.IsChecked = (spread.Workbook.WorkbookSet.CalculationEngine.CalcFeatures & GrapeCity.Spreadsheet.CalcFeatures.DynamicArray) != 0;
         }
         /// <summary>
         /// PageLayout Tab Processing.

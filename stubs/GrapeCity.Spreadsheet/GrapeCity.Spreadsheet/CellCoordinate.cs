@@ -1,0 +1,20 @@
+// Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
+
+namespace GrapeCity.Spreadsheet
+{
+    /// <summary>
+    /// One cell's place on a sheet, zero-based.
+    /// </summary>
+    public struct CellCoordinate
+    {
+        public CellCoordinate(int row, int column)
+        {
+            Row = row;
+            Column = column;
+        }
+
+        public int Row { get; }
+
+        public int Column { get; }
+    }
+}
