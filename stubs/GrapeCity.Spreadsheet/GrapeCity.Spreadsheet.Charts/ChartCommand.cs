@@ -18,7 +18,7 @@ namespace GrapeCity.Spreadsheet.Charts
         public enum ComboChartType
         {
             ClusteredColumnLine,
-            ClusteredColumnLineOnSecondaryAxis,
+            ClusteredColumnLine2ndAxis,
             StackedAreaClusteredColumn
         }
 
@@ -93,7 +93,7 @@ namespace GrapeCity.Spreadsheet.Charts
                     {
                         bool column = i < (n + 1) / 2;
                         s.ChartType = column ? ChartType.ColumnClustered : ChartType.Line;
-                        s.AxisGroup = !column && type == ComboChartType.ClusteredColumnLineOnSecondaryAxis ? AxisGroup.Secondary : AxisGroup.Primary;
+                        s.AxisGroup = !column && type == ComboChartType.ClusteredColumnLine2ndAxis ? AxisGroup.Secondary : AxisGroup.Primary;
                     }
                 }
             });
@@ -209,6 +209,12 @@ namespace GrapeCity.Spreadsheet.Charts
         public static ChartCommand ColorStyle(IChart chart, int color)
         {
             return new ChartCommand((ChartObject)chart, c => c.ChartColor = color);
+        }
+
+        /// <summary>Gives the chart the elements of a quick layout of its chart family (numbered from 1).</summary>
+        public static ChartCommand ApplyLayout(IChart chart, int layout)
+        {
+            return new ChartCommand((ChartObject)chart, c => ChartLayouts.Apply(c, layout));
         }
 
         public override Command Clone()

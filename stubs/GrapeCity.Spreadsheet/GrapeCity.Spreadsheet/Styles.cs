@@ -59,8 +59,14 @@ namespace GrapeCity.Spreadsheet
             get { return _extensions ?? (_extensions = new ExtensionCollection<Styles>(this)); }
         }
 
-        /// <summary>Adds a named style, based on the format given (or the Normal format).</summary>
-        public IStyle Add(string name, StyleFormat format = null)
+        /// <summary>Adds a named style with the format of the style named basedOn (or the Normal format).</summary>
+        public IStyle Add(string name, string basedOn = null)
+        {
+            Style source = basedOn == null ? null : this[basedOn] as Style;
+            return Add(name, source?.Format);
+        }
+
+        private IStyle Add(string name, StyleFormat format)
         {
             if (this[name] != null)
             {
@@ -222,6 +228,23 @@ namespace GrapeCity.Spreadsheet
                     {
                         result.Icon = icon;
                         result.IconSetRule = new IconSetCfRule { ShowIconOnly = condition.ShowIconOnly };
+                    }
+                }
+                else if (condition.Type == FormatConditionType.ColorScale)
+                {
+                    Color? color = condition.GetColorScaleColor(row, column);
+                    if (color.HasValue)
+                    {
+                        StyleFormat format = result.Format.Clone();
+                        format.Fill = new Fill(PatternType.Solid, Color.Empty, color.Value);
+                        result.Format = format;
+                    }
+                }
+                else if (condition.Type == FormatConditionType.DataBar)
+                {
+                    if (worksheet.Xl.Cell(row + 1, column + 1).Value.IsUnifiedNumber)
+                    {
+                        result.DatabarRule = new DatabarCfRule { ShowValue = !condition.ShowBarOnly };
                     }
                 }
                 else if (condition.Matches(row, column))
@@ -391,6 +414,37 @@ namespace GrapeCity.Spreadsheet
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+
+        /// <summary>
+        /// Brings in the styles of another workbook. A style this workbook lacks is added; one of
+        /// the same name is replaced (Yes), kept (No), or the merge stops there (Cancel).
+        /// </summary>
+        public void Merge(IWorkbook source, YesNoCancel whenSameName)
+        {
+            foreach (Style style in source.Styles._items.ToList())
+            {
+                if (this[style.Name] != null)
+                {
+                    if (whenSameName == YesNoCancel.Cancel)
+                    {
+                        return;
+                    }
+                    if (whenSameName == YesNoCancel.No)
+                    {
+                        continue;
+                    }
+                }
+                Modify(style.Name, style.Format, style.BuiltIn);
+                var own = (Style)this[style.Name];
+                own.Hidden = style.Hidden;
+                own.IncludeNumber = style.IncludeNumber;
+                own.IncludeFont = style.IncludeFont;
+                own.IncludeAlignment = style.IncludeAlignment;
+                own.IncludeBorder = style.IncludeBorder;
+                own.IncludePatterns = style.IncludePatterns;
+                own.IncludeProtection = style.IncludeProtection;
+            }
         }
     }
 }
