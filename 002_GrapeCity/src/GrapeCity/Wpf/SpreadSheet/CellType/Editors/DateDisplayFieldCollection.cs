@@ -1,5 +1,3 @@
-using System.Windows.Controls;
-
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
@@ -19,12 +17,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             set { base[index] = value; }
         }
 
-        protected override void InsertItem(int index, Control item)
+        protected override void InsertItem(int index, Field item)
         {
             base.InsertItem(index, (DateDisplayField)item);
         }
 
-        protected override void SetItem(int index, Control item)
+        protected override void SetItem(int index, Field item)
         {
             base.SetItem(index, (DateDisplayField)item);
         }
