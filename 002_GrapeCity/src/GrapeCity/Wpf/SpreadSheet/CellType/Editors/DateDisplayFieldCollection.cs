@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
@@ -15,6 +17,17 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             get { return (DateDisplayField)base[index]; }
             set { base[index] = value; }
+        }
+
+        /// <summary>
+        /// Enumerates the fields as date display fields.
+        /// </summary>
+        public new IEnumerator<DateDisplayField> GetEnumerator()
+        {
+            foreach (Field field in Items)
+            {
+                yield return (DateDisplayField)field;
+            }
         }
 
         protected override void InsertItem(int index, Field item)

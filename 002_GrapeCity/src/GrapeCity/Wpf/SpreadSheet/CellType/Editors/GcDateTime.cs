@@ -275,7 +275,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The display fields in use, or null.
         /// </summary>
-        internal FieldCollection _ecd
+        internal DateDisplayFieldCollection _ecd
         {
             get { return DisplayFields; }
         }
