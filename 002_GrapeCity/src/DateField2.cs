@@ -6,7 +6,7 @@ using System;
 /// One date part of a DateTimeModel; UnsetValue (-1) and InvalidValue (-2) are sentinels outside
 /// every part range.
 /// </summary>
-abstract class DateField2
+abstract partial class DateField2
 {
     #region field
     private EventHandler internalChanged;

@@ -13,6 +13,8 @@ namespace GrapeCity.Windows.Text
 
         int CurrentLength { get; }
 
+        int MinimumLength { get; }
+
         int MaximumLength { get; }
 
         bool IsOver { get; }

@@ -18,6 +18,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     {
         private const string ContentHostPartName = "PART_ContentHost";
         private const string DropDownWindowPartName = "PART_DropDownWindow";
+        internal const string DefaultFieldSetPattern = "yyyy/MM/dd";
 
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             "Value", typeof(DateTime?), typeof(GcDateTime),
@@ -133,7 +134,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// The input fields the date is typed in; a control without one gets an empty set.
+        /// The input fields the date is typed in; a control without one gets the default
+        /// yyyy/MM/dd.
         /// </summary>
         public DateFieldSet FieldSet
         {
@@ -394,9 +396,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             return (DateTime)baseValue < min ? min : baseValue;
         }
 
+        /// <summary>
+        /// A control without a field set gets one in the default input format.
+        /// </summary>
         private static object CoerceFieldSet(DependencyObject d, object baseValue)
         {
-            return baseValue ?? new DateFieldSet();
+            return baseValue ?? new DateFieldSet(DefaultFieldSetPattern);
         }
 
         private static void OnFieldSetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
