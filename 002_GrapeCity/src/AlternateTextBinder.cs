@@ -23,8 +23,8 @@ internal class AlternateTextBinder
         // order is the order in which they are added to the manager's list.
         _calendarSelection = new ZeroSignField(owner);
         _calendarAlternateSelection = new PlainNumberField(owner);
-        owner.AlternateTextManager.Editors.Add(_calendarSelection);
-        owner.AlternateTextManager.Editors.Add(_calendarAlternateSelection);
+        owner.AlternateTextManager.Segments.Add(_calendarSelection);
+        owner.AlternateTextManager.Segments.Add(_calendarAlternateSelection);
 
         _displayCalendarSelection = new ZeroAwareNumberEditor(owner);
         _displayCalendarAlternateSelection = new NumberTextEditor(owner);

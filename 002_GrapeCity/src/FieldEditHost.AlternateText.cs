@@ -67,6 +67,14 @@ internal partial class FieldEditHost : AlternateTextHolder2
         UpdateDisplayedText();
     }
 
+    /// <summary>
+    /// After segment settings change the caret goes back to its default place.
+    /// </summary>
+    internal void ClearSegmentsActionFlags()
+    {
+        _aiq();
+    }
+
     internal SegmentCollection SegmentList
     {
         get { return _segments; }

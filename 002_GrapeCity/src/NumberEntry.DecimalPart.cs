@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using GrapeCity.Windows.Text;
 
-internal sealed class DecimalSeparatorSegment : AbstractSegment
+internal sealed partial class DecimalSeparatorSegment : AbstractSegment
 {
     private SignedNumericEditor _owner;
     private bool _showDecimalSeparator;

@@ -15,7 +15,7 @@ using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 /// <summary>
 /// Represents a field logic display for gcnumber.
 /// </summary>
-internal class NumberFieldsEditor : FieldsEditor
+internal partial class NumberFieldsEditor : FieldsEditor
 {
     private NumberSpinSettings spinSettings;
     private bool isUpdatingValue;
