@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
+{
+    /// <summary>
+    /// One character box of a character mask control: it shows one character (typed, prompt or
+    /// literal) in a cell of fixed size and takes its font, alignment and colours from the
+    /// control, which arranges the boxes in a row. Boxes are dependency objects so their
+    /// settings can be properties with change callbacks.
+    /// </summary>
+    internal abstract class CellEditorBase : DependencyObject
+    {
+        // Measured character sizes shared by all boxes, keyed by font.
+        internal static Dictionary<string, Size> _sizeCache;
+        internal static object _syncRoot = new object();
+
+        [ThreadStatic]
+        private static TextBox measureTextBox;
+
+        // The control the box belongs to.
+        internal GcCharMask _y;
+        // Alignment of the character in the box.
+        internal HorizontalAlignment _fjz = HorizontalAlignment.Stretch;
+        internal VerticalAlignment _fka = VerticalAlignment.Stretch;
+        // Fixed width and height of the box; NaN sizes the box from the font.
+        internal double _fjm = double.NaN;
+        internal double _fjn = double.NaN;
+        // Padding inside the box and the margin around the character.
+        internal Thickness _fke;
+        internal Thickness _fjr;
+        // The box size in characters and lines of the font.
+        internal double _fgr = 1.0;
+        internal double _fgs = 1.0;
+        // The colour of typed characters.
+        internal Brush _fjq;
+
+        // The box's selection state.
+        internal CharBoxState _fkc = CharBoxState.Normal;
+        private Rect _contentBounds = Rect.Empty;
+        private FrameworkElement[] _visuals;
+
+        /// <summary>
+        /// A text box (one for each thread) the boxes measure their font with.
+        /// </summary>
+        internal static TextBox MeasureTextBox
+        {
+            get
+            {
+                if (measureTextBox == null)
+                {
+                    measureTextBox = new TextBox();
+                }
+                return measureTextBox;
+            }
+        }
+
+        internal static Size GetCachedSize(string key)
+        {
+            lock (_syncRoot)
+            {
+                Size size;
+                if (_sizeCache != null && _sizeCache.TryGetValue(key, out size))
+                {
+                    return size;
+                }
+                return Size.Empty;
+            }
+        }
+
+        internal static void StoreCachedSize(string key, Size size)
+        {
+            lock (_syncRoot)
+            {
+                if (_sizeCache == null)
+                {
+                    _sizeCache = new Dictionary<string, Size>();
+                }
+                _sizeCache[key] = size;
+            }
+        }
+
+        /// <summary>
+        /// The area inside the box's margin and padding, set when the box is arranged.
+        /// </summary>
+        internal Rect ContentBounds
+        {
+            get { return _contentBounds; }
+        }
+
+        internal CharBoxState State
+        {
+            get { return _fkc; }
+        }
+
+        /// <summary>
+        /// The elements that draw the box, created on first use.
+        /// </summary>
+        internal FrameworkElement[] Visuals
+        {
+            get
+            {
+                if (_visuals == null)
+                {
+                    _visuals = CreateVisuals() ?? new FrameworkElement[0];
+                }
+                return _visuals;
+            }
+        }
+
+        /// <summary>
+        /// Whether typed characters go into this box.
+        /// </summary>
+        internal virtual bool SupportsTextInput
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Whether the box's character is part of the text the control edits.
+        /// </summary>
+        internal virtual bool SupportsEditing
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// The typed character, or empty while none is typed.
+        /// </summary>
+        internal virtual string CellDisplayText
+        {
+            get { return string.Empty; }
+        }
+
+        /// <summary>
+        /// The character the box shows.
+        /// </summary>
+        internal virtual string ShownText
+        {
+            get { return CellDisplayText; }
+        }
+
+        internal abstract CellEditorBase Clone();
+
+        /// <summary>
+        /// Copies the box's settings (not its character) to another box.
+        /// </summary>
+        internal virtual void CopyStateTo(CellEditorBase target)
+        {
+            target._y = _y;
+            target._fjz = _fjz;
+            target._fka = _fka;
+            target._fjm = _fjm;
+            target._fjn = _fjn;
+            target._fke = _fke;
+            target._fjr = _fjr;
+            target._fgr = _fgr;
+            target._fgs = _fgs;
+            target._fjq = _fjq;
+        }
+
+        internal abstract FrameworkElement[] CreateVisuals();
+
+        internal abstract Size ComputeDesiredSize(Size constraint);
+
+        /// <summary>
+        /// Places the box: its content bounds are the rectangle less the margin and padding.
+        /// </summary>
+        internal virtual void ArrangeVisuals(Rect rect)
+        {
+            double left = rect.X + _fjr.Left + _fke.Left;
+            double top = rect.Y + _fjr.Top + _fke.Top;
+            double width = Math.Max(0.0, rect.Width - _fjr.Left - _fjr.Right - _fke.Left - _fke.Right);
+            double height = Math.Max(0.0, rect.Height - _fjr.Top - _fjr.Bottom - _fke.Top - _fke.Bottom);
+            _contentBounds = new Rect(left, top, width, height);
+        }
+
+        internal virtual void InvalidateEditor()
+        {
+        }
+
+        internal virtual void OnSelectionChanged()
+        {
+        }
+
+        internal virtual void OnFocusChanged()
+        {
+        }
+
+        internal virtual void OnEditModeChanged()
+        {
+        }
+
+        internal virtual void OnThemeChanged()
+        {
+        }
+
+        internal virtual void UpdateForeground()
+        {
+        }
+
+        internal virtual void ApplyHorizontalAlignment()
+        {
+        }
+
+        internal virtual void ApplyVerticalAlignment()
+        {
+        }
+
+        /// <summary>
+        /// Takes the selection state the control gives the box.
+        /// </summary>
+        internal virtual void UpdateSelectionState(CharBoxState state)
+        {
+            _fkc = state;
+        }
+    }
+
+    /// <summary>
+    /// Measures the size of one character in a text box's font.
+    /// </summary>
+    internal static class TextMeasurer2
+    {
+        /// <summary>
+        /// The size of the widest common character ("W") in the control's font.
+        /// </summary>
+        internal static Size _fnc(Control control)
+        {
+            Typeface typeface = new Typeface(control.FontFamily, control.FontStyle, control.FontWeight, control.FontStretch);
+            FormattedText text = new FormattedText("W", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, control.FontSize, Brushes.Black, 1.0);
+            return new Size(text.WidthIncludingTrailingWhitespace, text.Height);
+        }
+    }
+}
