@@ -13,7 +13,7 @@ namespace GrapeCity.Spreadsheet
     /// live in the worksheet; the ClosedXML sheet holds them only while the file is read or
     /// written. Above/below-average rules, which ClosedXML does not write, go to the file as the
     /// formula rule that tests the same and are known again by that formula. Kinds a file holds
-    /// that the model has no place for are left out.
+    /// that the model has no place for, and icon sets ClosedXML does not know, are left out.
     /// </summary>
     internal static class XlConditionalFormats
     {
@@ -42,7 +42,7 @@ namespace GrapeCity.Spreadsheet
             sheet.Xl.ConditionalFormats.RemoveAll();
             foreach (FormatCondition condition in sheet.FormatConditionList)
             {
-                if (condition.Ranges.Length == 0 || (condition.Type == FormatConditionType.IconSet && (int)condition.IconSet > (int)XLIconSetStyle.FiveQuarters))
+                if (condition.Ranges.Length == 0 || !Writable(condition))
                 {
                     continue;
                 }
@@ -119,7 +119,30 @@ namespace GrapeCity.Spreadsheet
                     }
                     return null;
                 default:
-                    return xl.WhenIsTrue("FALSE");
+                    return null;
+            }
+        }
+
+        /// <summary>Whether ClosedXML can write the rule: the kinds the model keeps values for, and icon sets ClosedXML knows.</summary>
+        private static bool Writable(FormatCondition c)
+        {
+            switch (c.Type)
+            {
+                case FormatConditionType.IconSet:
+                    return (int)c.IconSet <= (int)XLIconSetStyle.FiveQuarters;
+                case FormatConditionType.CellValue:
+                case FormatConditionType.SpecificText:
+                case FormatConditionType.TimePeriod:
+                case FormatConditionType.TopBottom:
+                case FormatConditionType.Averages:
+                case FormatConditionType.DuplicateValues:
+                case FormatConditionType.UniqueValues:
+                case FormatConditionType.Expression:
+                case FormatConditionType.ColorScale:
+                case FormatConditionType.DataBar:
+                    return true;
+                default:
+                    return false;
             }
         }
 

@@ -19,7 +19,10 @@ namespace Spreadsheet.Tests.Engine
             var red = StyleFormat.Empty;
             red.Fill = new Fill(PatternType.Solid, Color.Empty, Color.FromRgb(255, 0, 0));
             range.FormatConditions.Add(FormatConditionType.CellValue, FormatConditionOperator.Between, "=2", "=5").Format = red;
-            range.FormatConditions.Add(FormatConditionType.SpecificText, FormatConditionOperator.EqualTo, "ab", null);
+            sheet.Cells[0, 0].Value = "xaby";
+            var big = StyleFormat.Empty;
+            big.Font = new Font { Size = 20 };
+            range.FormatConditions.Add(FormatConditionType.SpecificText, FormatConditionOperator.EqualTo, "ab", null).Format = big;
             ITop10 bottom = range.FormatConditions.AddTop10();
             bottom.TopBottom = TopBottom.Bottom;
             bottom.Rank = 3;
@@ -42,6 +45,8 @@ namespace Spreadsheet.Tests.Engine
                 rules.Select(r => r.Type).ToArray());
             Assert.Equal(Color.FromRgb(255, 0, 0).ToArgb(), rules[0].Format.Fill.BackgroundColor.ToArgb());
             Assert.Equal(9, rules[0].AppliesTo.Row2);
+            reopened.Workbook.Styles.GetRenderStyle(reopened, 0, 0, CellRenderOptions.None, out CfExecutedResult text);
+            Assert.Equal(20, text.Format.Font.Size);
             Assert.True(rules[2].TopBottom == TopBottom.Bottom && rules[2].Rank == 3 && rules[2].Percent);
             Assert.Equal(AboveBelow.BelowAverage, rules[3].AboveBelow);
             Assert.Equal(DupeUnique.Unique, rules[4].DupeUnique);
