@@ -265,10 +265,25 @@ namespace GrapeCity.Spreadsheet
             StyleFormat read = XlStyles.ToStyleFormat(style);
             var format = new StyleFormat();
             if (read.NumberFormat.FormatCode != blank.NumberFormat.FormatCode) format.NumberFormat = read.NumberFormat;
-            if (read.Font != blank.Font) format.Font = read.Font;
+            format.Font = DifferentialFont(read.Font, blank.Font);
             if (read.Fill != blank.Fill) format.Fill = read.Fill;
             if (read.Border != blank.Border) format.Border = read.Border;
             return format;
+        }
+
+        /// <summary>A font with only the attributes in which read differs from blank set.</summary>
+        private static Font DifferentialFont(Font read, Font blank)
+        {
+            var font = new Font();
+            if (read.Name != blank.Name) font.Name = read.Name;
+            if (read.Size != blank.Size) font.Size = read.Size;
+            if (read.Bold != blank.Bold) font.Bold = read.Bold;
+            if (read.Italic != blank.Italic) font.Italic = read.Italic;
+            if (read.Strikethrough != blank.Strikethrough) font.Strikethrough = read.Strikethrough;
+            if (read.Color != blank.Color) font.Color = read.Color;
+            if (read.Underline != blank.Underline) font.Underline = read.Underline;
+            if (read.VerticalAlign != blank.VerticalAlign) font.VerticalAlign = read.VerticalAlign;
+            return font;
         }
 
         private static string Value(IXLConditionalFormat xl, int key)

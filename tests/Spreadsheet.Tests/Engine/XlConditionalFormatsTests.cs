@@ -20,6 +20,7 @@ namespace Spreadsheet.Tests.Engine
             red.Fill = new Fill(PatternType.Solid, Color.Empty, Color.FromRgb(255, 0, 0));
             range.FormatConditions.Add(FormatConditionType.CellValue, FormatConditionOperator.Between, "=2", "=5").Format = red;
             sheet.Cells[0, 0].Value = "xaby";
+            sheet.Cells[0, 0].Font.Name = "Arial";
             var big = StyleFormat.Empty;
             big.Font = new Font { Size = 20 };
             range.FormatConditions.Add(FormatConditionType.SpecificText, FormatConditionOperator.EqualTo, "ab", null).Format = big;
@@ -47,6 +48,7 @@ namespace Spreadsheet.Tests.Engine
             Assert.Equal(9, rules[0].AppliesTo.Row2);
             reopened.Workbook.Styles.GetRenderStyle(reopened, 0, 0, CellRenderOptions.None, out CfExecutedResult text);
             Assert.Equal(20, text.Format.Font.Size);
+            Assert.Equal("Arial", text.Format.Font.Name);
             Assert.True(rules[2].TopBottom == TopBottom.Bottom && rules[2].Rank == 3 && rules[2].Percent);
             Assert.Equal(AboveBelow.BelowAverage, rules[3].AboveBelow);
             Assert.Equal(DupeUnique.Unique, rules[4].DupeUnique);
