@@ -8,6 +8,15 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     internal static partial class ControlBase
     {
         /// <summary>
+        /// Whether the value is one the enum defines; the validators of the display fields call
+        /// it by this name.
+        /// </summary>
+        public static bool IsValidEnumValue(Type enumType, object value)
+        {
+            return _emo(enumType, value);
+        }
+
+        /// <summary>
         /// Whether the value is one the enum defines (for a flags enum, any combination of its
         /// flags).
         /// </summary>
