@@ -15,6 +15,12 @@ namespace GrapeCity.Windows.Text
 
         int MaximumLength { get; }
 
+        int MinimumLength { get; }
+
+        char PromptChar { get; set; }
+
+        bool AutoConvert { get; set; }
+
         bool IsOver { get; }
 
         SegmentStatus Status { get; }

@@ -277,6 +277,40 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             ApplyTemplate();
         }
 
+        /// <summary>
+        /// Text was put into the combo box from outside (not typed): the choice follows the text.
+        /// </summary>
+        internal void _OnDirty()
+        {
+            if (_updatingText)
+            {
+                return;
+            }
+            _updatingText = true;
+            try
+            {
+                SelectedIndex = FindItem(Text);
+            }
+            finally
+            {
+                _updatingText = false;
+            }
+        }
+
+        /// <summary>
+        /// Shows the focused look and, when the combo box itself holds the focus, hands it on to
+        /// the text part.
+        /// </summary>
+        internal void ApplyFocusedState()
+        {
+            VisualStateManager.GoToState(this, IsKeyboardFocusWithin ? "Focused" : "Unfocused", false);
+            Control editHost = GetTemplateChild("PART_EditHost") as Control;
+            if (IsKeyboardFocused && editHost != null && editHost.Focusable)
+            {
+                editHost.Focus();
+            }
+        }
+
         void OnDropDownToggleClick(object sender, RoutedEventArgs e)
         {
             ToggleDropDownByUser();

@@ -20,7 +20,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 if (mask.EditHost != null)
                 {
-                    mask.EditHost.ApplyOperation(new OperationCallback((target, context) =>
+                    mask.EditHost.Execute(new OperationCallback((target, context) =>
                     {
                         // AutoConvertAllowed is opened only for the assignment, then left open
                         // only if the value is local.
@@ -46,9 +46,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 if (mask.EditHost != null)
                 {
-                    // When an edit host exists, the change goes through ApplyOperation so the
+                    // When an edit host exists, the change goes through Execute so the
                     // displayed text is updated in the same operation.
-                    mask.EditHost.ApplyOperation(new OperationCallback((target, context) =>
+                    mask.EditHost.Execute(new OperationCallback((target, context) =>
                     {
                         mask._segment.MaxLength = (int)e.NewValue;
                         ((FieldEditHost)target).UpdateDisplayedText();
@@ -70,7 +70,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 mask.CoerceValue(MaxLengthProperty);
                 if (mask.EditHost != null)
                 {
-                    mask.EditHost.ApplyOperation(new OperationCallback((target, context) =>
+                    mask.EditHost.Execute(new OperationCallback((target, context) =>
                     {
                         mask._segment.MinLength = (int)e.NewValue;
                         ((FieldEditHost)target).UpdateDisplayedText();
@@ -92,7 +92,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 CharacterFilter filter = mask.CreateFilter((string)e.NewValue);
                 if (mask.EditHost != null)
                 {
-                    mask.EditHost.ApplyOperation(new OperationCallback((target, context) =>
+                    mask.EditHost.Execute(new OperationCallback((target, context) =>
                     {
                         mask._segment.Filter = filter;
                         ((FieldEditHost)target).UpdateDisplayedText();
@@ -121,7 +121,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 // without a host set the segment directly.
                 if (mask.EditHost != null && !IsLocal(valueSource))
                 {
-                    mask.EditHost.ApplyOperation(new OperationCallback((target, context) =>
+                    mask.EditHost.Execute(new OperationCallback((target, context) =>
                     {
                         ((AbstractSegment)mask.Segment).InheritPromptChar = true;
                         mask.Segment.PromptChar = (char)e.NewValue;
