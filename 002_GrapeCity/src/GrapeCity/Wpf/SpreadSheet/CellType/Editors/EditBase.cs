@@ -12,7 +12,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// (its TextEditorBase), the shared look properties (selection, caret, disabled colours,
     /// read-only) and tells the editor when focus, enabled state or text change.
     /// </summary>
-    public abstract class EditBase : Control
+    public abstract partial class EditBase : Control
     {
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
             "IsReadOnly", typeof(bool), typeof(EditBase), new FrameworkPropertyMetadata(false, OnIsReadOnlyChanged));

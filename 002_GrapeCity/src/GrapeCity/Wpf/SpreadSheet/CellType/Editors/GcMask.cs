@@ -116,36 +116,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             set { SetValue(ExitOnLastCharProperty, value); }
         }
 
-        public int SelectionStart
-        {
-            get { return _editor.SelectionStart; }
-            set { _editor.Select(value, _editor.SelectionLength); }
-        }
-
-        public int SelectionLength
-        {
-            get { return _editor.SelectionLength; }
-            set { _editor.Select(_editor.SelectionStart, value); }
-        }
-
-        public string SelectedText
-        {
-            get { return _editor.SelectedText; }
-        }
-
         #endregion プロパティ
 
         #region メソッド
-
-        public void Select(int start, int length)
-        {
-            _editor.Select(start, length);
-        }
-
-        public void SelectAll()
-        {
-            _editor.SelectAll();
-        }
 
         /// <summary>
         /// The typing part (the input container) goes into the template's content host.
