@@ -1,4 +1,4 @@
-using System.Windows.Controls;
+using System.Collections.Generic;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
@@ -19,12 +19,23 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             set { base[index] = value; }
         }
 
-        protected override void InsertItem(int index, Control item)
+        /// <summary>
+        /// Enumerates the fields as date display fields.
+        /// </summary>
+        public new IEnumerator<DateDisplayField> GetEnumerator()
+        {
+            foreach (Field field in Items)
+            {
+                yield return (DateDisplayField)field;
+            }
+        }
+
+        protected override void InsertItem(int index, Field item)
         {
             base.InsertItem(index, (DateDisplayField)item);
         }
 
-        protected override void SetItem(int index, Control item)
+        protected override void SetItem(int index, Field item)
         {
             base.SetItem(index, (DateDisplayField)item);
         }
