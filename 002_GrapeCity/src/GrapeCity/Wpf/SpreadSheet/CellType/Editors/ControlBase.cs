@@ -33,5 +33,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             }
             return (bits & ~all) == 0;
         }
+
+        /// <summary>
+        /// True when the value is one of the enum's named values.
+        /// </summary>
+        public static bool IsValidEnumValue(Type enumType, object value)
+        {
+            return value != null && value.GetType() == enumType && Enum.IsDefined(enumType, value);
+        }
     }
 }
