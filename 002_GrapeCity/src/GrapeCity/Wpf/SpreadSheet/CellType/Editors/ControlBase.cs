@@ -3,10 +3,18 @@ using System;
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
-    /// Checks the editors' property values share.
+    /// Checks shared by the controls' property validators.
     /// </summary>
-    internal static partial class ControlBase
+    internal static class ControlBase
     {
+        /// <summary>
+        /// True when the value is one of the enum's named values.
+        /// </summary>
+        public static bool IsValidEnumValue(Type enumType, object value)
+        {
+            return value != null && value.GetType() == enumType && Enum.IsDefined(enumType, value);
+        }
+
         /// <summary>
         /// Whether the value is one the enum defines (for a flags enum, any combination of its
         /// flags).
@@ -32,14 +40,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 all |= Convert.ToInt64(flag);
             }
             return (bits & ~all) == 0;
-        }
-
-        /// <summary>
-        /// True when the value is one of the enum's named values.
-        /// </summary>
-        public static bool IsValidEnumValue(Type enumType, object value)
-        {
-            return value != null && value.GetType() == enumType && Enum.IsDefined(enumType, value);
         }
     }
 }
