@@ -13,8 +13,6 @@ namespace GrapeCity.Windows.Text
 
         int CurrentLength { get; }
 
-        int MinimumLength { get; }
-
         int MaximumLength { get; }
 
         int MinimumLength { get; }
