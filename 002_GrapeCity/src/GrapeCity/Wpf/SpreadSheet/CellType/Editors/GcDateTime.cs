@@ -103,10 +103,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public GcDateTime()
         {
             _editor = new DateFieldsEditor(this);
-            _editor.EditMode = FieldsEditMode;
             _inputContainer = new DateInputContainer(_editor);
             _calendar = new GcDropDownCalendar();
             _calendar.SelectedDateChanged += OnCalendarDatePicked;
+            _editor.EditMode = FieldsEditMode;
         }
 
         public DateTime? Value
