@@ -1929,7 +1929,7 @@ internal class DateFieldsEditor : FieldsEditor
 	{
 		if(Fields.Count == 0) {
 			DateTime p;
-			if(DateTime.TryParse(((SelectionAwareDocument)Segments)._aiu, out p)) {
+			if(DateTime.TryParse(((SelectionAwareDocument)Segments).Text, out p)) {
 				if(CheckRange( p, true ) != OperationResult.Success) {
 					return true;
 				}
@@ -2333,7 +2333,7 @@ internal class DateFieldsEditor : FieldsEditor
 				rest = rest - dateField.aouc.Length;
 				if(rest > 0)
 				{
-					var size = _kx._bxd(new string(dateField.PromptChar, rest), dateField);
+					var size = TextMeasurer._bxd(new string(dateField.PromptChar, rest), dateField);
 					p = new Point(p.X - size.Width, p.Y);
 				}
 			}
@@ -2406,7 +2406,7 @@ internal class DateFieldsEditor : FieldsEditor
 			list.AddRange(_owner._ecd);
 		}
 		if(list.Count == 0) {
-			return _jx._brt;
+			return EmptyEnumerator.Instance;
 		}
 		return list.GetEnumerator();
 	}
