@@ -15,8 +15,6 @@ namespace GrapeCity.Windows.Text
 
         int MaximumLength { get; }
 
-        int MinimumLength { get; }
-
         char PromptChar { get; set; }
 
         bool AutoConvert { get; set; }
