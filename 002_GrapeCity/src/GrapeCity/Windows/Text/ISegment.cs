@@ -15,6 +15,8 @@ namespace GrapeCity.Windows.Text
 
         int MaximumLength { get; }
 
+        int MinimumLength { get; }
+
         char PromptChar { get; set; }
 
         bool AutoConvert { get; set; }
