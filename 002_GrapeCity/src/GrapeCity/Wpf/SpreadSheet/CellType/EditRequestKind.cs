@@ -14,6 +14,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         PreviewMouseDown,
         DropDownButtonClick,
         TemplateApplied,
-        _byw,
+        /// <summary>
+        /// A spin of the editor's value (EditRequest.FromFlag makes it under the name
+        /// TemplateApplied; the mask cell type reads it under this one).
+        /// </summary>
+        _byw = TemplateApplied,
     }
 }

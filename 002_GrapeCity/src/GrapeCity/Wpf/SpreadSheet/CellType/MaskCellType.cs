@@ -13,6 +13,7 @@ using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 using System.Linq;
 using System.Windows.Markup;
 using System.Collections.ObjectModel;
+using OpenXmlHelper = GrapeCity.Spreadsheet.IO.OpenXml.OpenXmlHelper;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType
 {
@@ -787,12 +788,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             return this.displayElementHandle._chr;
         }
         
-        protected override int GetPreferredWidth(PaintingContext paintingContext, object cellValue, ref CfExecutedResult cellFormat, double height)
+        protected internal override int GetPreferredWidth(PaintingContext paintingContext, object cellValue, ref CfExecutedResult cellFormat, double height)
         {
             return this.MeasurePreferredSize(true, paintingContext, cellValue, ref cellFormat, height);
         }
         
-        protected override int GetPreferredHeight(PaintingContext paintingContext, object cellValue, ref CfExecutedResult cellFormat, double width)
+        protected internal override int GetPreferredHeight(PaintingContext paintingContext, object cellValue, ref CfExecutedResult cellFormat, double width)
         {
             return this.MeasurePreferredSize(false, paintingContext, cellValue, ref cellFormat, width);
         }
@@ -1172,7 +1173,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             return NumberFormat.General;
         }
         
-        protected override bool ContainsFocus(System.Windows.FrameworkElement editor, System.Windows.IInputElement element)
+        protected internal override bool ContainsFocus(System.Windows.FrameworkElement editor, System.Windows.IInputElement element)
         {
             return false;
         }
@@ -1397,7 +1398,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// These cases return the fixed command instead of base handling: Tab with TabAction.Field,
         /// Ctrl+Enter while the recommended value is shown, and any key while a drop-down is open.
         /// </summary>
-        protected override ICellTypeCommand ProcessReversedKey(System.Windows.Input.KeyEventArgs e, System.Windows.IInputElement inputElement)
+        protected internal override ICellTypeCommand ProcessReversedKey(System.Windows.Input.KeyEventArgs e, System.Windows.IInputElement inputElement)
         {
             if (((e.Key == System.Windows.Input.Key.Tab) 
                         && (this.TabAction == TabAction.Field)))

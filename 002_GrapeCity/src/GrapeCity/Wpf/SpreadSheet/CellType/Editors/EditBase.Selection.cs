@@ -23,6 +23,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public string SelectedText
         {
             get { return _editor == null ? string.Empty : _editor.SelectedText; }
+            set
+            {
+                if (_editor != null)
+                {
+                    _editor.SelectedText = value;
+                }
+            }
         }
 
         public void Select(int start, int length)

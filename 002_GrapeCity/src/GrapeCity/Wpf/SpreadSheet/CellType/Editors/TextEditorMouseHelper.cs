@@ -29,6 +29,48 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             return PlaceCaret(textBox, e.GetTouchPoint(textBox).Position);
         }
 
+        /// <summary>
+        /// For an editor whose typing part is a text box inside it (not named as the edit host,
+        /// as in the mask): the caret goes where the mouse that opened the editor lies.
+        /// </summary>
+        internal static bool _bzw(Control editor, MouseEventArgs e)
+        {
+            TextBox textBox = (FindEditHost(editor) as TextBox) ?? FindTextBox(editor);
+            if (textBox == null)
+            {
+                return false;
+            }
+            return PlaceCaret(textBox, e.GetPosition(textBox));
+        }
+
+        /// <summary>
+        /// As <see cref="_bzw"/>, for the touch that opened the editor.
+        /// </summary>
+        internal static bool _bzx(Control editor, TouchEventArgs e)
+        {
+            TextBox textBox = (FindEditHost(editor) as TextBox) ?? FindTextBox(editor);
+            if (textBox == null)
+            {
+                return false;
+            }
+            return PlaceCaret(textBox, e.GetTouchPoint(textBox).Position);
+        }
+
+        static TextBox FindTextBox(DependencyObject parent)
+        {
+            int count = System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
+                TextBox textBox = (child as TextBox) ?? FindTextBox(child);
+                if (textBox != null)
+                {
+                    return textBox;
+                }
+            }
+            return null;
+        }
+
         static FrameworkElement FindEditHost(Control editor)
         {
             if (editor.Template == null)
