@@ -13,9 +13,9 @@ namespace GrapeCity.Windows.Text
 
         int CurrentLength { get; }
 
-        int MaximumLength { get; }
-
         int MinimumLength { get; }
+
+        int MaximumLength { get; }
 
         char PromptChar { get; set; }
 
