@@ -45,7 +45,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             // property.
             formatPropertyMap.Add("PromptChar", GcMask.PromptCharProperty);
             formatPropertyMap.Add("ShowLiterals", GcMask.ShowLiteralsProperty);
-            formatPropertyMap.Add("MaxMask", GcMask.AutoConvertProperty);
+            formatPropertyMap.Add("AutoConvert", GcMask.AutoConvertProperty);
             editorPropertyMap.Add("AutoConvert", GcMask.AutoConvertProperty);
             editorPropertyMap.Add("RecommendedValue", GcMask.RecommendedValueProperty);
             editorPropertyMap.Add("ShowRecommendedValue", GcMask.ShowRecommendedValueProperty);
