@@ -129,10 +129,16 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         /// <summary>
         /// Reads the attribute the reader stands on when the cell type's own reading did not know
-        /// it: the base keeps it, so it is written back when the cell type is saved.
+        /// it: the base keeps it, so it is written back when the cell type is saved. Namespace
+        /// declarations are the writer's business and are not kept.
         /// </summary>
         internal virtual void _hbz(XmlReader reader)
         {
+            if (((reader.Prefix == "xmlns") 
+                        || (reader.Name == "xmlns")))
+            {
+                return;
+            }
             if (this.unknownAttributes == null)
             {
                 this.unknownAttributes = new Dictionary<string, string>();
