@@ -3,16 +3,17 @@ using System;
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
-    /// Checks shared by the controls' property validators.
+    /// Checks the editors' property values share.
     /// </summary>
-    internal static class ControlBase
+    internal static partial class ControlBase
     {
         /// <summary>
-        /// True when the value is one of the enum's named values.
+        /// Whether the value is one the enum defines; the validators of the display fields call
+        /// it by this name.
         /// </summary>
         public static bool IsValidEnumValue(Type enumType, object value)
         {
-            return value != null && value.GetType() == enumType && Enum.IsDefined(enumType, value);
+            return _emo(enumType, value);
         }
 
         /// <summary>
