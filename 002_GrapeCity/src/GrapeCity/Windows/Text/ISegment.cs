@@ -17,8 +17,6 @@ namespace GrapeCity.Windows.Text
 
         int MaximumLength { get; }
 
-        int MinimumLength { get; }
-
         char PromptChar { get; set; }
 
         bool AutoConvert { get; set; }

@@ -19,15 +19,4 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return _isInsertMode; }
         }
     }
-
-    /// <summary>
-    /// Which arrow keys move the focus out of a control when the caret stands at its end.
-    /// </summary>
-    public enum ExitOnLeftRightKey
-    {
-        None,
-        Left,
-        Right,
-        Both,
-    }
 }
