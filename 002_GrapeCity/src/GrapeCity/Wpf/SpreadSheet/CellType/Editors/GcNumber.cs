@@ -60,6 +60,15 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public static readonly DependencyProperty AutoOpenDropDownProperty = DependencyProperty.Register(
             "AutoOpenDropDown", typeof(bool), typeof(GcNumber), new FrameworkPropertyMetadata(false));
 
+        public static readonly RoutedEvent ValueChangedEvent = EventManager.RegisterRoutedEvent(
+            "ValueChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(GcNumber));
+
+        public static readonly RoutedEvent SpinUpEvent = EventManager.RegisterRoutedEvent(
+            "SpinUp", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(GcNumber));
+
+        public static readonly RoutedEvent SpinDownEvent = EventManager.RegisterRoutedEvent(
+            "SpinDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(GcNumber));
+
         private readonly NumberFieldsEditor _editor;
         private readonly RecommendedValueHolder _recommendedValueHolder = new RecommendedValueHolder();
         private int _valueSyncSuspendCount;
@@ -88,6 +97,35 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             _editor = new NumberFieldsEditor(this);
             CoerceValue(FieldSetProperty);
+            _editor.NumberSpin.SpinUp += delegate { RaiseEvent(new RoutedEventArgs(SpinUpEvent, this)); };
+            _editor.NumberSpin.SpinDown += delegate { RaiseEvent(new RoutedEventArgs(SpinDownEvent, this)); };
+        }
+
+        /// <summary>
+        /// Raised when Value changes, from the editor or from outside.
+        /// </summary>
+        public event RoutedEventHandler ValueChanged
+        {
+            add { AddHandler(ValueChangedEvent, value); }
+            remove { RemoveHandler(ValueChangedEvent, value); }
+        }
+
+        /// <summary>
+        /// Raised after the value is spun up.
+        /// </summary>
+        public event RoutedEventHandler SpinUp
+        {
+            add { AddHandler(SpinUpEvent, value); }
+            remove { RemoveHandler(SpinUpEvent, value); }
+        }
+
+        /// <summary>
+        /// Raised after the value is spun down.
+        /// </summary>
+        public event RoutedEventHandler SpinDown
+        {
+            add { AddHandler(SpinDownEvent, value); }
+            remove { RemoveHandler(SpinDownEvent, value); }
         }
 
         #region Value and range
@@ -330,6 +368,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             GcNumber number = (GcNumber)d;
             if (number._isSettingValueFromEditor)
             {
+                number.RaiseEvent(new RoutedEventArgs(ValueChangedEvent, number));
                 return;
             }
             number._valueSyncSuspendCount++;
@@ -341,6 +380,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 number._valueSyncSuspendCount--;
             }
+            number.RaiseEvent(new RoutedEventArgs(ValueChangedEvent, number));
         }
 
         private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
