@@ -41,4 +41,12 @@ internal partial class NumberFieldsEditor
     {
         Refresh();
     }
+
+    /// <summary>
+    /// The number document holds its own five segments (signs, integer part, separator,
+    /// fraction part) at fixed places, which the number fields show; the fields never replace them.
+    /// </summary>
+    internal override void SyncSegmentsWithFields()
+    {
+    }
 }
