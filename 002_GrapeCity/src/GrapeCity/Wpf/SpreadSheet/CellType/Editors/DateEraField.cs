@@ -8,7 +8,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// The Japanese era, picked by its letter, one-character name or full name; the letter and the
     /// names all pick it whatever the pattern shows.
     /// </summary>
-    public class DateEraField : DateInputField
+    public class DateEraField : DateInputField, IDropDown
     {
         /// <summary>
         /// Opens or closes the list of eras (Ctrl+Up, Ctrl+Down).
@@ -16,6 +16,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal static readonly RoutedCommand _dgq = new RoutedCommand("ToggleEraDropDown", typeof(DateEraField));
 
         private readonly EraPattern _pattern;
+        private ChoiceListDropDown _dropDown;
 
         public DateEraField()
             : this(EraPattern.EraName)
@@ -58,6 +59,27 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 items.Add(new ListSegment.ChoiceItem(text, era.EraId, new string[] { era.RomanName, era.ShortName, era.EraName }));
             }
             return new ListSegment(items.ToArray());
+        }
+
+        bool IDropDown.AllowDropDownOpen
+        {
+            get { return DropDown.AllowDropDownOpen; }
+        }
+
+        bool IDropDown.AutoOpenDropDown
+        {
+            get { return false; }
+        }
+
+        bool IDropDown.IsDropDownOpen
+        {
+            get { return DropDown.IsOpen; }
+            set { DropDown.IsOpen = value; }
+        }
+
+        private ChoiceListDropDown DropDown
+        {
+            get { return _dropDown ?? (_dropDown = new ChoiceListDropDown(this)); }
         }
     }
 }

@@ -7,7 +7,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// <summary>
     /// The month, typed as a number or picked by its abbreviated or full name.
     /// </summary>
-    public class DateMonthField : DateInputField
+    public class DateMonthField : DateInputField, IDropDown
     {
         /// <summary>
         /// Opens or closes the list of months (Ctrl+Up, Ctrl+Down).
@@ -15,6 +15,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal static readonly RoutedCommand _dgq = new RoutedCommand("ToggleMonthDropDown", typeof(DateMonthField));
 
         private readonly MonthPattern _pattern;
+        private ChoiceListDropDown _dropDown;
 
         public DateMonthField()
             : this(MonthPattern.Number)
@@ -50,6 +51,27 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 items[month - 1] = new ListSegment.ChoiceItem(name, month, null);
             }
             return new ListSegment(items);
+        }
+
+        bool IDropDown.AllowDropDownOpen
+        {
+            get { return DropDown.AllowDropDownOpen; }
+        }
+
+        bool IDropDown.AutoOpenDropDown
+        {
+            get { return false; }
+        }
+
+        bool IDropDown.IsDropDownOpen
+        {
+            get { return DropDown.IsOpen; }
+            set { DropDown.IsOpen = value; }
+        }
+
+        private ChoiceListDropDown DropDown
+        {
+            get { return _dropDown ?? (_dropDown = new ChoiceListDropDown(this)); }
         }
     }
 }
