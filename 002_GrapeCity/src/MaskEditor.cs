@@ -57,31 +57,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// The segment document follows the fields: one segment a field, in the fields' order.
+        /// The base editor puts the fields' segments into the segment document; the fields'
+        /// text follows.
         /// </summary>
         internal override void OnFieldsCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            SegmentCollection segments = Segments.Fields;
-            segments.BeginUpdate();
-            try
-            {
-                segments.Clear();
-                if (HasFields)
-                {
-                    foreach (Field field in Fields)
-                    {
-                        ISegment segment = field.Segment;
-                        if (segment != null)
-                        {
-                            segments.Add(segment);
-                        }
-                    }
-                }
-            }
-            finally
-            {
-                segments.EndUpdate();
-            }
             base.OnFieldsCollectionChanged(e);
             UpdateFieldText();
         }

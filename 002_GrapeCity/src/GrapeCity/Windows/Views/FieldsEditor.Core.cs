@@ -448,6 +448,7 @@ namespace GrapeCity.Windows.Views
                     }
                 }
             }
+            SyncSegmentsWithFields();
             FieldsInputContainer container = InputContainer as FieldsInputContainer;
             if (container != null)
             {
@@ -455,6 +456,35 @@ namespace GrapeCity.Windows.Views
             }
             SyncActiveFieldWithCaret();
             Refresh();
+        }
+
+        /// <summary>
+        /// The segment document follows the fields: one segment a field, in the fields' order,
+        /// taken once the fields are attached (a date field makes its segment on attaching).
+        /// </summary>
+        internal virtual void SyncSegmentsWithFields()
+        {
+            SegmentCollection segments = Segments.Fields;
+            segments.BeginUpdate();
+            try
+            {
+                segments.Clear();
+                if (HasFields)
+                {
+                    foreach (Field field in Fields)
+                    {
+                        ISegment segment = field.Segment;
+                        if (segment != null)
+                        {
+                            segments.Add(segment);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                segments.EndUpdate();
+            }
         }
 
         /// <summary>

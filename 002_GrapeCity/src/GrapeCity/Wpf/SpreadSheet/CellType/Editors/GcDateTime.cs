@@ -228,11 +228,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return _dropDownWindow; }
         }
 
-        public GcDropDownCalendar DropDownCalendar
-        {
-            get { return _calendar; }
-        }
-
         bool IDropDown.AllowDropDownOpen
         {
             get { return IsEnabled && !IsReadOnly && _dropDownWindow != null; }
