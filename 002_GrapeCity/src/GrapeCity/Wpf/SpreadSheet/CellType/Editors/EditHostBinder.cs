@@ -76,6 +76,29 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
+        /// For a mask made for a cell: keyboard focus given to the mask itself moves on to its
+        /// input container, where typing happens.
+        /// </summary>
+        public static void _ceu(Control owner, Control editHost)
+        {
+            if (editHost == null)
+            {
+                return;
+            }
+            owner.GotKeyboardFocus += (sender, e) =>
+            {
+                if (e.NewFocus == owner && editHost.Focusable && editHost.IsVisible)
+                {
+                    editHost.Focus();
+                }
+            };
+            if (owner.IsKeyboardFocused)
+            {
+                editHost.Focus();
+            }
+        }
+
+        /// <summary>
         /// The element that holds the keyboard focus.
         /// </summary>
         public static DependencyObject GetFocusedElement()

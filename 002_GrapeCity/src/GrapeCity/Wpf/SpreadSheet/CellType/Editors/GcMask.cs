@@ -11,7 +11,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// pattern fields that take only the characters their pattern allows.
     /// </summary>
     [ContentProperty("Fields")]
-    [TemplatePart(Name = "PART_ContentHost", Type = typeof(Decorator))]
+    [TemplatePart(Name = "PART_FieldsPresenter", Type = typeof(FieldsPresenter))]
     public class GcMask : FieldsEditorControl
     {
         #region 依存プロパティ
@@ -34,14 +34,26 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public static readonly DependencyProperty TabActionProperty = DependencyProperty.Register(
             "TabAction", typeof(TabAction), typeof(GcMask), new FrameworkPropertyMetadata(TabAction.Control));
 
+        public static readonly DependencyProperty SpinButtonVisibilityProperty = DependencyProperty.Register(
+            "SpinButtonVisibility", typeof(ButtonVisibility), typeof(GcMask), new FrameworkPropertyMetadata(ButtonVisibility.NotShown));
+
+        public static readonly DependencyProperty SpinButtonStyleProperty = DependencyProperty.Register(
+            "SpinButtonStyle", typeof(Style), typeof(GcMask), new FrameworkPropertyMetadata(null));
+
         public static readonly DependencyProperty ExitOnLastCharProperty = DependencyProperty.Register(
             "ExitOnLastChar", typeof(bool), typeof(GcMask), new FrameworkPropertyMetadata(false, OnEditorPropertyChanged));
 
         #endregion 依存プロパティ
 
+        /// <summary>
+        /// The name of the template part that shows the input container.
+        /// </summary>
+        internal const string _gak = "PART_FieldsPresenter";
+
         readonly FieldCollection _fields;
+        MaskFieldSet _fieldSet;
         readonly MaskEditor _editor;
-        MaskInputContainer _inputContainer;
+        InputContainer _inputContainer;
 
         static GcMask()
         {
@@ -54,6 +66,22 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             _fields = new FieldCollection(this);
             _editor = new MaskEditor(this);
             _fields.CollectionChanged += OnFieldsChanged;
+        }
+
+        /// <summary>
+        /// A mask made for a cell; the cell types pass no settings here, the cell type applies
+        /// them afterwards.
+        /// </summary>
+        internal GcMask(MaskFieldSet fieldSet)
+            : this()
+        {
+            if (fieldSet != null)
+            {
+                foreach (MaskField field in fieldSet.Fields)
+                {
+                    _fields.Add(field);
+                }
+            }
         }
 
         #region プロパティ
@@ -120,25 +148,201 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         #region メソッド
 
-        /// <summary>
-        /// The typing part (the input container) goes into the template's content host.
-        /// </summary>
-        public override void OnApplyTemplate()
+        public ButtonVisibility SpinButtonVisibility
         {
-            base.OnApplyTemplate();
+            get { return (ButtonVisibility)GetValue(SpinButtonVisibilityProperty); }
+            set { SetValue(SpinButtonVisibilityProperty, value); }
+        }
+
+        public Style SpinButtonStyle
+        {
+            get { return (Style)GetValue(SpinButtonStyleProperty); }
+            set { SetValue(SpinButtonStyleProperty, value); }
+        }
+
+        /// <summary>
+        /// The field set the mask shows; setting it replaces the fields by the set's fields.
+        /// </summary>
+        public MaskFieldSet FieldSet
+        {
+            get { return _fieldSet; }
+            set
+            {
+                _fieldSet = value;
+                _fields.Clear();
+                if (value != null)
+                {
+                    foreach (MaskField maskField in value.Fields)
+                    {
+                        _fields.Add(maskField);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// What was entered, without the literals: the texts of the fields that take input, in
+        /// order. Setting it fills those fields in order, each with as many characters as it takes.
+        /// </summary>
+        public string Value
+        {
+            get
+            {
+                System.Text.StringBuilder value = new System.Text.StringBuilder();
+                foreach (Field item in _fields)
+                {
+                    if (item.IsInputable && item.Segment != null)
+                    {
+                        value.Append(item.Segment.Text);
+                    }
+                }
+                return value.ToString();
+            }
+            set
+            {
+                string rest = value ?? string.Empty;
+                foreach (Field item in _fields)
+                {
+                    MaskField maskField = item as MaskField;
+                    if (maskField == null || !maskField.IsInputable || maskField.Segment == null)
+                    {
+                        continue;
+                    }
+                    int length = System.Math.Min(rest.Length, maskField.Segment.MaximumLength);
+                    maskField.SetText(rest.Substring(0, length));
+                    rest = rest.Substring(length);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The text the mask shows.
+        /// </summary>
+        public string DisplayText
+        {
+            get { return Text; }
+        }
+
+        /// <summary>
+        /// The field the caret stands in.
+        /// </summary>
+        public MaskField ActiveField
+        {
+            get { return _editor.ActiveField as MaskField; }
+            set
+            {
+                if (value != null && _fields.Contains(value))
+                {
+                    value.BeginEdit();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The input container the template shows.
+        /// </summary>
+        internal InputContainer _gse
+        {
+            get { return _inputContainer; }
+        }
+
+        public void Clear()
+        {
+            _editor.Clear();
+        }
+
+        /// <summary>
+        /// After a value was put in from outside: the fields show their segments' texts again.
+        /// </summary>
+        internal void _gtz()
+        {
+            _editor.UpdateFieldText();
+            _editor.Refresh();
+        }
+
+        /// <summary>
+        /// Where the caret stands in the text.
+        /// </summary>
+        public int CaretIndex
+        {
+            get
+            {
+                if (_editor.CaretPosition.IsEmpty)
+                {
+                    return 0;
+                }
+                return GrapeCity.Windows.Text.CharPosition.GetAbsoluteOffset(_editor.CaretPosition, _editor.Segments);
+            }
+        }
+
+        /// <summary>
+        /// Whether the mask shows a hover highlight; a display-only mask does not.
+        /// </summary>
+        internal virtual bool SupportsHoverHighlight
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// The input container the template shows; null for a mask that only displays.
+        /// </summary>
+        internal virtual InputContainer GetInputContainer()
+        {
             if (_inputContainer == null)
             {
                 _inputContainer = new MaskInputContainer(_editor);
             }
-            Decorator host = _inputContainer.Parent as Decorator;
-            if (host != null)
+            return _inputContainer;
+        }
+
+        /// <summary>
+        /// Forgets what was edited: the text counts as unchanged again.
+        /// </summary>
+        internal virtual void ResetEditState()
+        {
+            _editor.Modified = false;
+        }
+
+        /// <summary>
+        /// Takes the state a cell hands its editor when the edit ends; a mask outside a cell has
+        /// none to take.
+        /// </summary>
+        internal virtual void ApplyCellState(EditStateInfo state)
+        {
+        }
+
+        /// <summary>
+        /// Raised for each change of the text, as a text box raises it.
+        /// </summary>
+        protected virtual void OnTextChanged(TextChangedEventArgs e)
+        {
+        }
+
+        protected override void OnTextPropertyChanged(string oldText, string newText)
+        {
+            base.OnTextPropertyChanged(oldText, newText);
+            OnTextChanged(new TextChangedEventArgs(System.Windows.Controls.Primitives.TextBoxBase.TextChangedEvent, UndoAction.None));
+        }
+
+        /// <summary>
+        /// The typing part (the input container) goes into the template's fields presenter.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            InputContainer container = GetInputContainer();
+            if (container != null)
             {
-                host.Child = null;
+                ContentControl oldPresenter = container.Parent as ContentControl;
+                if (oldPresenter != null)
+                {
+                    oldPresenter.Content = null;
+                }
             }
-            host = GetTemplateChild("PART_ContentHost") as Decorator;
-            if (host != null)
+            FieldsPresenter presenter = GetTemplateChild(_gak) as FieldsPresenter;
+            if (presenter != null)
             {
-                host.Child = _inputContainer;
+                presenter.Content = container;
             }
             _editor.OnFieldsCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }

@@ -41,9 +41,31 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             DefaultStyleKeyProperty.OverrideMetadata(type, new FrameworkPropertyMetadata(type));
         }
 
+        /// <summary>
+        /// The texts the field was made with.
+        /// </summary>
+        internal string[] _fbw;
+
         public MaskEnumerationField()
         {
             Items = new ObservableCollection<StringItem>();
+        }
+
+        /// <summary>
+        /// A field offering the given texts.
+        /// </summary>
+        public MaskEnumerationField(string[] items)
+        {
+            _fbw = items;
+            ObservableCollection<StringItem> list = new ObservableCollection<StringItem>();
+            if (items != null)
+            {
+                foreach (string item in items)
+                {
+                    list.Add(new StringItem(item));
+                }
+            }
+            Items = list;
         }
 
         #region Properties
