@@ -87,7 +87,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The area inside the box's margin and padding, set when the box is arranged.
         /// </summary>
-        internal Rect ContentBounds
+        internal Rect Bounds
         {
             get { return _contentBounds; }
         }
@@ -214,7 +214,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Takes the selection state the control gives the box.
         /// </summary>
-        internal virtual void UpdateSelectionState(CharBoxState state)
+        internal virtual void SetState(CharBoxState state)
         {
             _fkc = state;
         }

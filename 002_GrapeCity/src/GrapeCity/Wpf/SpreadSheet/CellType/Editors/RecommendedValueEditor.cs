@@ -337,7 +337,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 _selectionRect.Fill = _y.SelectionBackground;
             }
 
-            // The highlight starts hidden. UpdateSelectionState and ShowSelection make it visible
+            // The highlight starts hidden. SetState and ShowSelection make it visible
             // only when the _eyy state bit is set.
             _selectionRect.Visibility = Visibility.Collapsed;
 
@@ -420,7 +420,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             base.ArrangeVisuals(a);
 
-            var res = ContentBounds;
+            var res = Bounds;
 
             _selectionRect.Arrange(res);
             _textBlock.Arrange(res);
@@ -519,9 +519,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             }
         }
 
-        internal override void UpdateSelectionState(CharBoxState a)
+        internal override void SetState(CharBoxState a)
         {
-            base.UpdateSelectionState(a);
+            base.SetState(a);
             // The flag is tested with a bitwise AND, so other state bits set together with _eyy do
             // not affect the result.
             if ((a & CharBoxState._eyy) == CharBoxState._eyy)
