@@ -48,6 +48,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         static GcCharMask()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(GcCharMask), new FrameworkPropertyMetadata(typeof(GcCharMask)));
+            MaskedTextEditor.RegisterEditorCommands(typeof(GcCharMask));
         }
 
         public GcCharMask()
