@@ -18,6 +18,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         private readonly List<Size> _boxSizes = new List<Size>();
         private GcCharMask _owner;
         private double _realLayoutOffset;
+        private Rect _caretRect = Rect.Empty;
+        private bool _isArranging;
 
         public CharBoxPresenter()
         {
@@ -91,14 +93,18 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             if (_owner == null || pos < 0 || pos >= _owner.CharBoxes.Count || !_owner.IsKeyboardFocusWithin)
             {
+                _caretRect = Rect.Empty;
                 _caret.Visibility = Visibility.Collapsed;
                 return;
             }
             Rect bounds = _owner.CharBoxes[pos].Bounds;
             double x = right ? bounds.Right : bounds.Left;
-            _caret.Height = Math.Max(0.0, bounds.Height);
-            _caret.Arrange(new Rect(x, bounds.Top, 1.0, _caret.Height));
+            _caretRect = new Rect(x, bounds.Top, 1.0, Math.Max(0.0, bounds.Height));
             _caret.Visibility = Visibility.Visible;
+            if (!_isArranging)
+            {
+                InvalidateArrange();
+            }
         }
 
         protected override Size MeasureOverride(Size availableSize)
@@ -126,6 +132,21 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         protected override Size ArrangeOverride(Size finalSize)
         {
+            _isArranging = true;
+            try
+            {
+                ArrangeBoxes(finalSize);
+            }
+            finally
+            {
+                _isArranging = false;
+            }
+            _caret.Arrange(_caretRect.IsEmpty ? new Rect(0.0, 0.0, 0.0, 0.0) : _caretRect);
+            return finalSize;
+        }
+
+        private void ArrangeBoxes(Size finalSize)
+        {
             _realLayoutOffset = 0.0;
             if (_owner != null && _owner.Editor != null)
             {
@@ -144,7 +165,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 }
                 _owner.Editor.UpdateCaretVisual();
             }
-            return finalSize;
         }
     }
 }
