@@ -1,8 +1,7 @@
-// Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 namespace GrapeCity.Wpf.SpreadSheet.Behaviors
 {
     /// <summary>
-    /// The designer imports this namespace but uses none of its names; a namespace exists only
+    /// The designer imports this namespace of the control but uses none of its names; a namespace exists only
     /// through a type, so this empty one lets the import resolve. It gives the parts nothing.
     /// </summary>
     internal static class NamespaceMarker
