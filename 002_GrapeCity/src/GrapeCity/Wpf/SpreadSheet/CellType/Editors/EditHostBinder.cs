@@ -52,30 +52,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// For a fields editor in a cell: keyboard focus given to the editor itself moves on to
-        /// its typing part (its input container), where typing happens. A missing part leaves
-        /// the focus with the editor.
-        /// </summary>
-        public static void _ceu(Control owner, UIElement editHost)
-        {
-            if (editHost == null)
-            {
-                return;
-            }
-            owner.GotKeyboardFocus += (sender, e) =>
-            {
-                if (e.NewFocus == owner && editHost.Focusable && editHost.IsVisible)
-                {
-                    editHost.Focus();
-                }
-            };
-            if (owner.IsKeyboardFocused)
-            {
-                editHost.Focus();
-            }
-        }
-
-        /// <summary>
         /// For a mask made for a cell: keyboard focus given to the mask itself moves on to its
         /// input container, where typing happens.
         /// </summary>
