@@ -295,8 +295,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 : LayoutData.CreateCellDataFromModelIndexes(worksheet, row, column, true);
             CellTypeBase cellType = data?.CellType ?? context.DefaultCellType;
             FrameworkElement editor = cellType.GetEditingElement(context, viewRow, viewColumn, data, parameter as EventArgs);
+            // A cell type's editor starts without the typed text; it is typed into it once focused.
+            TextCompositionEventArgs typedText = parameter as TextCompositionEventArgs;
             if (editor == null)
             {
+                typedText = null;
                 var textBox = new TextBox
                 {
                     BorderThickness = new Thickness(0),
@@ -317,7 +320,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             spread.SetEditingControl(viewRow, viewColumn, cellType, editor);
             if (!(parameter is GcFormulaBar))
             {
-                editor.Dispatcher.BeginInvoke(new Action(() => editor.Focus()), System.Windows.Threading.DispatcherPriority.Input);
+                editor.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    editor.Focus();
+                    if (typedText != null && Keyboard.FocusedElement != null)
+                    {
+                        TextCompositionManager.StartComposition(new TextComposition(InputManager.Current, Keyboard.FocusedElement, typedText.Text));
+                    }
+                }), System.Windows.Threading.DispatcherPriority.Input);
             }
             return true;
         }
