@@ -10,21 +10,6 @@ internal class DateSpinState : SpinBase
     private DateSpinMode _spinMode = DateSpinMode.Field;
     private TimeSpan _spinInterval = TimeSpan.FromDays(1);
 
-    public DateSpinMode SpinMode
-    {
-        get { return _spinMode; }
-        set { _spinMode = value; }
-    }
-
-    /// <summary>
-    /// The span one spin adds or takes away in Value mode.
-    /// </summary>
-    public TimeSpan SpinInterval
-    {
-        get { return _spinInterval; }
-        set { _spinInterval = value; }
-    }
-
     // Short names the date editor reads.
     internal DateSpinMode _ayc
     {

@@ -657,11 +657,6 @@ namespace GrapeCity.Windows.Views
             return field.GetCharIndexFromPoint(point);
         }
 
-        internal int GetCharPosition(Field field, Point point)
-        {
-            return GetCharPositionOffset(field, point);
-        }
-
         internal virtual IEnumerator GetLogicalChildren()
         {
             if (HasFields)

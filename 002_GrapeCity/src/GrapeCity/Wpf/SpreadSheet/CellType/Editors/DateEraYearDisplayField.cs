@@ -18,11 +18,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             _showsFirstYear = showsFirstYear;
         }
 
-        public bool ShowsFirstYear
-        {
-            get { return _showsFirstYear; }
-        }
-
         internal override string FormatPart(DateTime date)
         {
             Calendar2 calendar = CalendarProvider.EraCalendar;

@@ -20,11 +20,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             _is12Hour = is12Hour;
         }
 
-        public bool Is12Hour
-        {
-            get { return _is12Hour; }
-        }
-
         internal override DateTimeEntity CreateEntity(DateTimeEditor model)
         {
             if (_is12Hour)

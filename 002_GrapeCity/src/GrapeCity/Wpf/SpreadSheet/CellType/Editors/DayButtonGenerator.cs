@@ -25,7 +25,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             DateRange range = CalendarHelper.GetPeriodRange(date.Date, CalendarLevel._acn);
             string text = MonthHeaderStr.GetText(date.Year, date.Month, HeaderFormat);
-            return new HeaderInfo(text, range.Start, range.End, range.Start > _owner.MinDate.Date, range.End < _owner.MaxDate.Date);
+            return new HeaderInfo(text, range.Start, range.End);
         }
 
         /// <summary>

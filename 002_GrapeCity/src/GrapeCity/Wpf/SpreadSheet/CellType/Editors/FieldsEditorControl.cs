@@ -18,9 +18,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public static readonly DependencyProperty SpinIncrementProperty = DependencyProperty.Register(
             "SpinIncrement", typeof(int), typeof(FieldsEditorControl), new FrameworkPropertyMetadata(1));
 
-        public static readonly DependencyProperty AlternateTextForegroundProperty = DependencyProperty.Register(
-            "AlternateTextForeground", typeof(System.Windows.Media.Brush), typeof(FieldsEditorControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
-
         /// <summary>
         /// Coerces a value that was never set to null, so "not set" and "set to the default" stay
         /// apart.

@@ -190,14 +190,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             set { _listBox.AutoGenerateColumns = value; }
         }
 
-        /// <summary>
-        /// The list shown in the drop-down.
-        /// </summary>
-        internal GcListBox DropDownList
-        {
-            get { return _listBox; }
-        }
-
         #endregion プロパティ
 
         #region イベント

@@ -180,14 +180,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// Dates that cannot be picked.
-        /// </summary>
-        public BlackoutDatesCollection BlackoutDates
-        {
-            get { return _blackoutDates; }
-        }
-
-        /// <summary>
         /// The holidays and weekly holidays the month page marks.
         /// </summary>
         public HolidaySetting HolidaySetting
