@@ -248,11 +248,6 @@ namespace GrapeCity.Windows.Views
             OnTextChanging(e);
         }
 
-        internal void RaiseSelectionChanged(EventArgs e)
-        {
-            OnSelectionChanged(e);
-        }
-
         #endregion
 
         #region State

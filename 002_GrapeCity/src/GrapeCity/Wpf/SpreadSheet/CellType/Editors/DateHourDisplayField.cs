@@ -15,11 +15,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             _midnightAs24 = midnightAs24;
         }
 
-        public bool MidnightAs24
-        {
-            get { return _midnightAs24; }
-        }
-
         internal override string FormatPart(DateTime date)
         {
             int hour = date.Hour;

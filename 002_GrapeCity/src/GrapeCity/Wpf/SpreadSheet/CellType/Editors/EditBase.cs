@@ -129,19 +129,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return _initializingValue > 0; }
         }
 
-        internal void BeginInitValue()
-        {
-            _initializingValue++;
-        }
-
-        internal void EndInitValue()
-        {
-            if (_initializingValue > 0)
-            {
-                _initializingValue--;
-            }
-        }
-
         internal bool IsUpdatingLayout
         {
             get { return _dyb; }

@@ -138,11 +138,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return _sorter; }
         }
 
-        internal GcComboBox OwnerComboBox
-        {
-            get { return _ownerComboBox; }
-        }
-
         /// <summary>
         /// The presenter that shows the rows inside the scroll viewer.
         /// </summary>

@@ -610,28 +610,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         public static List<T> GetVisualElementsRecursive<T>(this DependencyObject element) where T : DependencyObject
         {
-            if (element == null)
-            {
-                return null;
-            }
-            List<T> result = new List<T>();
-            Collect(element, result);
-            return result;
-        }
-
-        private static void Collect<T>(DependencyObject element, List<T> result) where T : DependencyObject
-        {
-            int count = VisualTreeHelper.GetChildrenCount(element);
-            for (int i = 0; i < count; i++)
-            {
-                DependencyObject child = VisualTreeHelper.GetChild(element, i);
-                T match = child as T;
-                if (match != null)
-                {
-                    result.Add(match);
-                }
-                Collect(child, result);
-            }
+            return element == null ? null : TreeSearch.FindVisualChildren<T>(element);
         }
     }
 }

@@ -46,11 +46,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return _editor; }
         }
 
-        internal TextCompositionEventArgs LastStartCompositionArgs
-        {
-            get { return _lastStartComposition; }
-        }
-
         /// <summary>
         /// The composition that started the current IME input, or null when none is open.
         /// </summary>
