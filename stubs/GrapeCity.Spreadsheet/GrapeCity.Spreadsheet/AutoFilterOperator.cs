@@ -8,8 +8,6 @@ namespace GrapeCity.Spreadsheet
         Values,
         /// <summary>Rows meeting both criteria (or the one given).</summary>
         And,
-        /// <summary>Rows meeting either criterion.</summary>
-        Or,
         /// <summary>Rows holding one of the largest numbers; the first criterion is how many.</summary>
         Top10Items,
         /// <summary>Rows holding a number above the column's average.</summary>

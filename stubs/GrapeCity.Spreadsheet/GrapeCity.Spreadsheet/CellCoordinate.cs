@@ -7,14 +7,5 @@ namespace GrapeCity.Spreadsheet
     /// </summary>
     public struct CellCoordinate
     {
-        public CellCoordinate(int row, int column)
-        {
-            Row = row;
-            Column = column;
-        }
-
-        public int Row { get; }
-
-        public int Column { get; }
     }
 }

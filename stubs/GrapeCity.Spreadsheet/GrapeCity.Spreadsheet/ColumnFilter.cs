@@ -69,9 +69,6 @@ namespace GrapeCity.Spreadsheet
                     case AutoFilterOperator.And:
                         shown[i] = Test(Criteria1, cell, number) && (Criteria2 == null || Test(Criteria2, cell, number));
                         break;
-                    case AutoFilterOperator.Or:
-                        shown[i] = Test(Criteria1, cell, number) || (Criteria2 != null && Test(Criteria2, cell, number));
-                        break;
                     case AutoFilterOperator.Top10Items:
                     case AutoFilterOperator.AboveAverage:
                         shown[i] = !double.IsNaN(number) && (Operator == AutoFilterOperator.Top10Items ? number >= threshold : number > threshold);

@@ -49,7 +49,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>A criterion such as "&gt;=10" or "a*", the item count for Top10Items, or the color.</summary>
         public object Criteria1 { get; set; }
 
-        /// <summary>The second criterion of And or Or, or null.</summary>
+        /// <summary>The second criterion of And, or null.</summary>
         public object Criteria2 { get; set; }
 
         protected override CommandResult CanExecuteCore()

@@ -20,9 +20,9 @@ namespace Spreadsheet.Tests.Part1
         public void CriteriaFilterKeepsMatchingRowsAndUndoShowsThemAll()
         {
             var sheet = Sheet(out var set);
-            var command = new RangeFilterCommand(sheet.AutoFilter, 0, false) { Operator = AutoFilterOperator.Or, Criteria1 = "a*", Criteria2 = ">5" };
+            var command = new RangeFilterCommand(sheet.AutoFilter, 0, false) { Operator = AutoFilterOperator.And, Criteria1 = "a*", Criteria2 = "<>apple" };
             Assert.True(set.CommandManager.Execute(command).Success);
-            Assert.Equal(new[] { false, false, true, true, false }, new[] { 1, 2, 3, 4, 5 }.Select(r => sheet.LayoutManager.GetRowHeight(r) == 0));
+            Assert.Equal(new[] { true, true, true, true, false }, new[] { 1, 2, 3, 4, 5 }.Select(r => sheet.LayoutManager.GetRowHeight(r) == 0));
 
             set.CommandManager.Undo();
             Assert.DoesNotContain(true, new[] { 1, 2, 3, 4, 5 }.Select(r => sheet.LayoutManager.GetRowHeight(r) == 0));
