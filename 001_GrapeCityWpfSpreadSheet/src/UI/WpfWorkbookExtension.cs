@@ -151,7 +151,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
                 }
                 while (reader.MoveToNextAttribute());
             }
-            // Skips any child content so the reader ends past this element; an empty element has
+            // Skips any child content so the reader ends on this element's end tag; an empty element has
             // nothing to skip.
             if (!isEmptyElement)
             {

@@ -13,7 +13,10 @@ namespace GrapeCity.Spreadsheet.IO.OpenXml
             return XmlValues.ParseBoolean(reader.Value);
         }
 
-        /// <summary>Skips the rest of the current element, leaving the reader past its end.</summary>
+        /// <summary>
+        /// Skips the content of the current element, leaving the reader on its end tag (on the
+        /// element itself when it is empty), where the caller's next Read goes on.
+        /// </summary>
         public static void IgnoreReadingElement(XmlReader reader)
         {
             if (reader.NodeType == XmlNodeType.Attribute)
@@ -22,14 +25,12 @@ namespace GrapeCity.Spreadsheet.IO.OpenXml
             }
             if (reader.IsEmptyElement)
             {
-                reader.Read();
                 return;
             }
             int depth = reader.Depth;
             while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth))
             {
             }
-            reader.Read();
         }
     }
 }

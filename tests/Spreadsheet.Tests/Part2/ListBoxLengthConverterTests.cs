@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.IO;
+using System.Xml;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 using Xunit;
 
@@ -34,6 +36,20 @@ namespace Spreadsheet.Tests.Part2
             ListBoxLengthConverter converter = new ListBoxLengthConverter();
             Assert.Equal("*", converter.ConvertTo(null, CultureInfo.InvariantCulture, From("1*"), typeof(string)));
             Assert.Throws<NotSupportedException>(() => converter.ConvertTo(null, CultureInfo.InvariantCulture, From("1*"), typeof(int)));
+        }
+
+        [Fact]
+        public void ReadXmlSkipsUnknownContentAndStopsOnItsEndTag()
+        {
+            XmlReader reader = XmlReader.Create(new StringReader(
+                "<list><length unitValue=\"2\" unitType=\"2\"><extra><x/></extra></length><next/></list>"));
+            reader.ReadToDescendant("length");
+            ListBoxLength length = new ListBoxLength();
+            length.ReadXml(reader);
+            Assert.Equal(ListBoxLengthUnitType.Star, length.UnitType);
+            Assert.Equal(XmlNodeType.EndElement, reader.NodeType);
+            reader.Read();
+            Assert.Equal("next", reader.Name);
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls;
+using DevComponents.WPF.Controls;
 using GrapeCity.Wpf.SpreadSheet.CellType;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 
@@ -101,7 +101,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
                 {
                     this._collectionEditor = new CollectionEditor();
                     this._collectionEditor.Margin = new Thickness(0.0, 5.0, 0.0, 0.0);
-                    this.DialogControl = (UIElement)this._collectionEditor;
+                    this.DialogControl = this._collectionEditor;
                 }
 
                 return this._collectionEditor;

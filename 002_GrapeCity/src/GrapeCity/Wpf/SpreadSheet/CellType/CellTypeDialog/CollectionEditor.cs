@@ -1,4 +1,4 @@
-using GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Controls;
+using DevComponents.WPF.Controls;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 using GrapeCity.Wpf.SpreadSheet.CellType.Views;
 using System;

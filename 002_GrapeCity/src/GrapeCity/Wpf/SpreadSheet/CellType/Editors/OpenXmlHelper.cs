@@ -17,8 +17,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// Skips the current element with all its content, also when the reader sits on one of its
-        /// attributes.
+        /// Skips the content of the current element, also when the reader sits on one of its
+        /// attributes, and leaves the reader on the element's end tag (on the element itself when
+        /// it is empty), where the reading loops' next Read goes on to the following sibling.
         /// </summary>
         public static void IgnoreReadingElement(XmlReader reader)
         {
@@ -26,7 +27,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 reader.MoveToElement();
             }
-            reader.Skip();
+            if (reader.IsEmptyElement)
+            {
+                return;
+            }
+            int depth = reader.Depth;
+            while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth))
+            {
+            }
         }
     }
 }
