@@ -456,14 +456,14 @@ namespace GrapeCity.Spreadsheet
 
         public HorizontalAlignment HorizontalAlignment
         {
-            get { return (HorizontalAlignment)(int)FirstStyle.Alignment.Horizontal; }
-            set { SetStyle(style => style.Alignment.Horizontal = (XLAlignmentHorizontalValues)(int)value); }
+            get { return XlStyles.ToHorizontalAlignment(FirstStyle.Alignment.Horizontal); }
+            set { SetStyle(style => style.Alignment.Horizontal = XlStyles.ToXLHorizontalAlignment(value)); }
         }
 
         public VerticalAlignment VerticalAlignment
         {
-            get { return (VerticalAlignment)(int)FirstStyle.Alignment.Vertical; }
-            set { SetStyle(style => style.Alignment.Vertical = (XLAlignmentVerticalValues)(int)value); }
+            get { return XlStyles.ToVerticalAlignment(FirstStyle.Alignment.Vertical); }
+            set { SetStyle(style => style.Alignment.Vertical = XlStyles.ToXLVerticalAlignment(value)); }
         }
 
         public bool WrapText

@@ -52,17 +52,29 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Opens a workbook file. A missing or unreadable file throws, with the reason in the
-        /// exception's message.
+        /// Opens a workbook file. A missing or unreadable file gives null, which the control's open
+        /// takes for a failed load.
         /// </summary>
         public IWorkbook Open(string filename, ImportContext context = null)
         {
             context = context ?? new ImportContext();
-            using (var stream = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            FileStream stream;
+            try
+            {
+                stream = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            using (stream)
             {
                 var workbook = Load(stream, context);
-                workbook.Name = Path.GetFileName(filename);
-                workbook.FullName = Path.GetFullPath(filename);
+                if (workbook != null)
+                {
+                    workbook.Name = Path.GetFileName(filename);
+                    workbook.FullName = Path.GetFullPath(filename);
+                }
                 return workbook;
             }
         }
@@ -73,6 +85,10 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 var workbook = Load(stream, context);
+                if (workbook == null)
+                {
+                    return null;
+                }
                 if (stream is FileStream fileStream)
                 {
                     workbook.Name = Path.GetFileName(fileStream.Name);
@@ -97,12 +113,22 @@ namespace GrapeCity.Spreadsheet
         {
             // ClosedXML copies untouched parts from the source stream when saving, so it reads a
             // copy that lives as long as the workbook.
-            var copy = new MemoryStream();
-            stream.CopyTo(copy);
-            copy.Position = 0;
-            var xl = new XLWorkbook(copy);
-            var workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
-            workbook.Load(xl, context);
+            Workbook workbook;
+            try
+            {
+                var copy = new MemoryStream();
+                stream.CopyTo(copy);
+                copy.Position = 0;
+                var xl = new XLWorkbook(copy);
+                workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
+                workbook.Load(xl, context);
+            }
+            catch (Exception)
+            {
+                // Not a workbook ClosedXML can read: no workbook, and the control puts a blank one
+                // in its place.
+                return null;
+            }
             _items.Add(workbook);
             return workbook;
         }

@@ -178,6 +178,49 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        // ClosedXML numbers its alignments and border styles in another order than the engine;
+        // these list ClosedXML's value at the index of the engine's.
+        private static readonly XLAlignmentHorizontalValues[] XLHorizontalAlignments =
+        {
+            XLAlignmentHorizontalValues.General, XLAlignmentHorizontalValues.Left, XLAlignmentHorizontalValues.Center,
+            XLAlignmentHorizontalValues.Right, XLAlignmentHorizontalValues.Fill, XLAlignmentHorizontalValues.Justify,
+            XLAlignmentHorizontalValues.CenterContinuous, XLAlignmentHorizontalValues.Distributed,
+        };
+
+        private static readonly XLAlignmentVerticalValues[] XLVerticalAlignments =
+        {
+            XLAlignmentVerticalValues.Top, XLAlignmentVerticalValues.Center, XLAlignmentVerticalValues.Bottom,
+            XLAlignmentVerticalValues.Justify, XLAlignmentVerticalValues.Distributed,
+        };
+
+        private static readonly XLBorderStyleValues[] XLBorderStyles =
+        {
+            XLBorderStyleValues.None, XLBorderStyleValues.Thin, XLBorderStyleValues.Medium, XLBorderStyleValues.Dashed,
+            XLBorderStyleValues.Dotted, XLBorderStyleValues.Thick, XLBorderStyleValues.Double, XLBorderStyleValues.Hair,
+            XLBorderStyleValues.MediumDashed, XLBorderStyleValues.DashDot, XLBorderStyleValues.MediumDashDot,
+            XLBorderStyleValues.DashDotDot, XLBorderStyleValues.MediumDashDotDot, XLBorderStyleValues.SlantDashDot,
+        };
+
+        public static HorizontalAlignment ToHorizontalAlignment(XLAlignmentHorizontalValues alignment)
+        {
+            return (HorizontalAlignment)Array.IndexOf(XLHorizontalAlignments, alignment);
+        }
+
+        public static XLAlignmentHorizontalValues ToXLHorizontalAlignment(HorizontalAlignment alignment)
+        {
+            return XLHorizontalAlignments[(int)alignment];
+        }
+
+        public static VerticalAlignment ToVerticalAlignment(XLAlignmentVerticalValues alignment)
+        {
+            return (VerticalAlignment)Array.IndexOf(XLVerticalAlignments, alignment);
+        }
+
+        public static XLAlignmentVerticalValues ToXLVerticalAlignment(VerticalAlignment alignment)
+        {
+            return XLVerticalAlignments[(int)alignment];
+        }
+
         public static PatternType ToPatternType(XLFillPatternValues pattern)
         {
             switch (pattern)
@@ -242,7 +285,7 @@ namespace GrapeCity.Spreadsheet
 
         public static BorderLine ToBorderLine(XLBorderStyleValues style, XLColor color)
         {
-            return new BorderLine((BorderLineStyle)(int)style, style == XLBorderStyleValues.None ? Color.Empty : ToColor(color));
+            return new BorderLine((BorderLineStyle)Array.IndexOf(XLBorderStyles, style), style == XLBorderStyleValues.None ? Color.Empty : ToColor(color));
         }
 
         public static Border ToBorder(IXLBorder border)
@@ -259,7 +302,7 @@ namespace GrapeCity.Spreadsheet
 
         private static XLBorderStyleValues ToXLBorderStyle(BorderLineStyle style)
         {
-            return style == BorderLineStyle.Empty ? XLBorderStyleValues.None : (XLBorderStyleValues)(int)style;
+            return style == BorderLineStyle.Empty ? XLBorderStyleValues.None : XLBorderStyles[(int)style];
         }
 
         public static void Apply(BordersIndex index, BorderLine line, IXLBorder target)
@@ -312,8 +355,8 @@ namespace GrapeCity.Spreadsheet
         {
             return new Alignment
             {
-                HAlignment = (HorizontalAlignment)(int)alignment.Horizontal,
-                VAlignment = (VerticalAlignment)(int)alignment.Vertical,
+                HAlignment = ToHorizontalAlignment(alignment.Horizontal),
+                VAlignment = ToVerticalAlignment(alignment.Vertical),
                 TextRotation = alignment.TextRotation,
                 WrapText = alignment.WrapText,
                 ShrinkToFit = alignment.ShrinkToFit,
@@ -324,8 +367,8 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Writes the attributes the alignment has set.</summary>
         public static void Apply(Alignment alignment, IXLAlignment target)
         {
-            if (alignment.IsSet(AlignmentAttributes.HorizontalAlignment)) target.Horizontal = (XLAlignmentHorizontalValues)(int)alignment.HAlignment;
-            if (alignment.IsSet(AlignmentAttributes.VerticalAlignment)) target.Vertical = (XLAlignmentVerticalValues)(int)alignment.VAlignment;
+            if (alignment.IsSet(AlignmentAttributes.HorizontalAlignment)) target.Horizontal = ToXLHorizontalAlignment(alignment.HAlignment);
+            if (alignment.IsSet(AlignmentAttributes.VerticalAlignment)) target.Vertical = ToXLVerticalAlignment(alignment.VAlignment);
             if (alignment.IsSet(AlignmentAttributes.Orientation)) target.TextRotation = alignment.TextRotation;
             if (alignment.IsSet(AlignmentAttributes.WrapText)) target.WrapText = alignment.WrapText;
             if (alignment.IsSet(AlignmentAttributes.ShrinkToFit)) target.ShrinkToFit = alignment.ShrinkToFit;

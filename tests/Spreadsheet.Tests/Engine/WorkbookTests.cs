@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using ClosedXML.Excel;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.IO;
 using Xunit;
@@ -34,6 +36,28 @@ namespace Spreadsheet.Tests.Engine
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void AlignmentsAndBordersOfAFileMadeElsewhereReadAsWritten()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            using (var book = new XLWorkbook())
+            {
+                var cell = book.AddWorksheet("Sheet1").Cell("B2");
+                cell.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
+                cell.Style.Alignment.Vertical = XLAlignmentVerticalValues.Top;
+                cell.Style.Border.BottomBorder = XLBorderStyleValues.Thin;
+                book.SaveAs(path);
+            }
+            var sheet = EngineFiles.Open(path).ActiveSheet;
+            File.Delete(path);
+
+            Assert.Equal(HorizontalAlignment.Left, sheet.Cells["B2"].HorizontalAlignment);
+            Assert.Equal(VerticalAlignment.Top, sheet.Cells["B2"].VerticalAlignment);
+            Assert.Equal(BorderLineStyle.Thin, sheet.Cells["B2"].Borders[BordersIndex.EdgeBottom].LineStyle);
+            Assert.Equal(BorderLineStyle.None, sheet.Cells["B2"].Borders[BordersIndex.EdgeTop].LineStyle);
+            Assert.Equal(HorizontalAlignment.General, sheet.Cells["C3"].HorizontalAlignment);
         }
     }
 }

@@ -9,13 +9,16 @@ namespace Spreadsheet.Tests.Engine
     public class WorkbooksTests
     {
         [Fact]
-        public void OpeningAMissingFileThrowsWithItsReason()
+        public void AMissingOrUnreadableFileGivesNoWorkbook()
         {
+            // The control's open takes null for a failed load and puts a blank workbook in its place.
             var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
             var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
+            Assert.Null(set.Workbooks.Open(path, new ImportContext()));
 
-            var error = Assert.Throws<FileNotFoundException>(() => set.Workbooks.Open(path, new ImportContext()));
-            Assert.Contains(Path.GetFileName(path), error.Message);
+            File.WriteAllText(path, "not a workbook");
+            Assert.Null(set.Workbooks.Open(path, new ImportContext()));
+            File.Delete(path);
             Assert.Equal(0, set.Workbooks.Count);
         }
     }
