@@ -324,6 +324,7 @@ class DocumentManager
             var spread = Spread;
             spread.OpenExcel(pathTemp, ImportOptions.UseInfinityFormula);
             currentPath = pathTemp;
+            currentExtension = GetExtension(pathTemp);
 
             // The recent list is checked by exact path string, so differently cased or relative
             // forms of the same file are added again.
@@ -892,6 +893,7 @@ class DocumentManager
             var spread = Spread;
             spread.OpenExcel(pathTemp, ImportOptions.UseInfinityFormula);
             currentPath = pathTemp;
+            currentExtension = GetExtension(pathTemp);
             UpdateTitle(pathTemp);
             // A workbook opened through the dialog is marked dirty straight away.
             SelectionUtilities.FindDesignerWindow(Spread).IsDirtied = true;

@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Windows.Markup;
 
 namespace Fluent
@@ -38,6 +39,9 @@ namespace Fluent
         static Ribbon()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(Ribbon), new FrameworkPropertyMetadata(typeof(Ribbon)));
+            // A focus scope, as menus and toolbars are: a routed command a ribbon button raises
+            // without a target goes on to the element focused outside the ribbon (the spread).
+            FocusManager.IsFocusScopeProperty.OverrideMetadata(typeof(Ribbon), new FrameworkPropertyMetadata(true));
         }
 
         public Ribbon()

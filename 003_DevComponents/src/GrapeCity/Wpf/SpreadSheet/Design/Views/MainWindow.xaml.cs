@@ -7,8 +7,8 @@ using GrapeCity.Wpf.SpreadSheet.Design.Resource;
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 {
     /// <summary>
-    /// The designer's main window: the ribbon, the formula bar and the design surface holding the
-    /// spread. It opens the workbook the application was started with and asks, through
+    /// The designer's main window: the ribbon, the formula bar (showing the spread's active cell)
+    /// and the design surface holding the spread. It opens the workbook the application was started with and asks, through
     /// DocumentManager, whether to save a changed workbook before it closes.
     /// </summary>
     partial class MainWindow
@@ -26,6 +26,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             DataContext = viewModel;
 
             InitializeComponent();
+            formulaBar.formulaBar.Spread = MainSpread;
+            // The name box, the ribbon's states and its contextual tabs follow the active cell.
+            MainSpread.EnterCell += (sender, e) =>
+            {
+                UpdateWorkbookToWindow();
+                ribbonView.UpdateContextualTabs(MainSpread);
+            };
 
             Title = string.Format(ResourceHelper.GetString("File_GcDesigner", false), string.Empty);
             RestorePlacement();
