@@ -28,6 +28,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly Reference[] _ranges;
         private readonly string _styleName;
         private readonly List<CellSnapshot> _saved = new List<CellSnapshot>();
+        private List<(Reference Range, string Name)> _savedStyleNames;
         private readonly Workbook _workbook;
         private readonly string _originalName;
         private readonly StyleFormat _format;
@@ -102,6 +103,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 _saved.Add(new CellSnapshot(Worksheet, r));
             }
+            _savedStyleNames = Worksheet.CopyStyleNames();
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -147,6 +149,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 s.Restore();
             }
+            Worksheet.RestoreStyleNames(_savedStyleNames);
             return new CommandResult(true, CommandActions.Select, Worksheet, _ranges);
         }
 

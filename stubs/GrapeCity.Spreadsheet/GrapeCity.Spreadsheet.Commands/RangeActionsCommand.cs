@@ -42,6 +42,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly MergeOption _merge;
         private readonly ManipulationOptions _clear;
         private CellSnapshot _saved;
+        private CellSnapshot _savedSource;
         private List<(Reference Range, ICellType CellType)> _savedCellTypes;
 
         public RangeActionsCommand(Worksheet sourceWorksheet, int sourceRow, int sourceColumn, int rowCount, int columnCount,
@@ -108,6 +109,9 @@ namespace GrapeCity.Spreadsheet.Commands
         protected override void SaveUndoStateCore()
         {
             _saved = _ranges != null && _ranges.Length == 0 ? null : new CellSnapshot(Worksheet, Area());
+            // A cut or move from another sheet also empties the source block there.
+            _savedSource = _source != Worksheet && (_action == Actions.Cut || _action == Actions.Move)
+                ? new CellSnapshot(_source, _sourceRange) : null;
             _savedCellTypes = Worksheet.CopyCellTypes();
         }
 
@@ -142,6 +146,7 @@ namespace GrapeCity.Spreadsheet.Commands
         public override CommandResult Undo(bool fireEvent = true)
         {
             _saved?.Restore();
+            _savedSource?.Restore();
             if (_savedCellTypes != null)
             {
                 Worksheet.RestoreCellTypes(_savedCellTypes);

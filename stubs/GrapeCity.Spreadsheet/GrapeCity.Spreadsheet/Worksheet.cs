@@ -681,6 +681,18 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        /// <summary>A copy of the named styles applied so far, for RestoreStyleNames.</summary>
+        internal System.Collections.Generic.List<(Reference Range, string Name)> CopyStyleNames()
+        {
+            return new System.Collections.Generic.List<(Reference, string)>(_styleNames);
+        }
+
+        internal void RestoreStyleNames(System.Collections.Generic.List<(Reference Range, string Name)> styleNames)
+        {
+            _styleNames.Clear();
+            _styleNames.AddRange(styleNames);
+        }
+
         internal void SetStyleName(Reference range, string name)
         {
             _styleNames.RemoveAll(entry => range.Contains(entry.Range));

@@ -19,9 +19,11 @@ namespace Spreadsheet.Tests.Engine
             Assert.False(book.Styles["Share"].IncludeFont);
             manager.Execute(CellStyleCommand.Apply(sheet, new[] { new Reference(20, 0, 20, 0) }, "Share"), book);
             Assert.Equal("0.0%", sheet.Cells["A21"].NumberFormat);
+            Assert.Equal("Share", sheet.Cells["A21"].Style.Name);
 
             manager.Undo();
             Assert.NotEqual("0.0%", sheet.Cells["A21"].NumberFormat);
+            Assert.Equal("Normal", sheet.Cells["A21"].Style.Name);
             manager.Undo();
             Assert.Null(book.Styles["Share"]);
             Assert.NotNull(book.Styles["Normal"]);

@@ -23,6 +23,15 @@ namespace Spreadsheet.Tests.Engine
             manager.Undo();
             Assert.Equal(venue, sheet.Cells["A4"].Value);
             Assert.Null(sheet.Cells["F21"].Value);
+
+            // Cut to another sheet: undo puts the source cells back too.
+            var other = (Worksheet)book.Worksheets.Add();
+            var cutAcross = new RangeActionsCommand(sheet, 3, 0, 1, 1, other, 0, 0, ManipulationOptions.All, RangeActionsCommand.Actions.Cut, true);
+            Assert.True(manager.Execute(cutAcross, book).Success);
+            Assert.Equal(venue, other.Cells["A1"].Value);
+            manager.Undo();
+            Assert.Equal(venue, sheet.Cells["A4"].Value);
+            Assert.Null(other.Cells["A1"].Value);
         }
 
         [Fact]
