@@ -134,8 +134,7 @@ namespace GrapeCity.Wpf.SpreadSheet
             _formulaSelectionFeature = new FormulaSelectionFeature(this);
             ClipToBounds = true;
             InitializeWorkbook();
-            BuiltInCommands.RegisterNavigationShortcuts(_spreadCommandManager);
-            BuiltInCommands.RegisterCellEditModeShortcuts(_spreadCommandManager);
+            _spreadCommandManager.InitializeNormalInputBinding();
         }
 
         /// <summary>

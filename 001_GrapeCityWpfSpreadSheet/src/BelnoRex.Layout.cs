@@ -321,7 +321,8 @@ namespace GrapeCity.Wpf.SpreadSheet
                 index--;
                 start = model.GetStartPostion(index);
             }
-            int offset = (int)Math.Round(position - start);
+            // The layout is measured at the zoom, while the pane keeps its offset unzoomed.
+            int offset = (int)Math.Round((position - start) * 100.0 / sheet.View.ZoomScale);
             var layoutManager = sheet.LayoutManager;
             if (isHorizontal)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
 using GrapeCity.Wpf.SpreadSheet.UI.Commands;
@@ -37,9 +38,43 @@ namespace GrapeCity.Wpf.SpreadSheet
                 return _canExecute == null || _canExecute(parameter, spread);
             }
 
+            /// <summary>
+            /// The engine refuses a change it may not make (a locked cell of a protected sheet,
+            /// nothing to paste) by throwing; the reason is shown, as a refused drag shows it.
+            /// </summary>
             protected override void ExecuteCore(object parameter, BelnoRex spread)
             {
-                _execute(parameter, spread);
+                try
+                {
+                    _execute(parameter, spread);
+                }
+                catch (InvalidOperationException e)
+                {
+                    ShowRefusal(e.Message);
+                }
+            }
+        }
+
+        private static void ShowRefusal(string message)
+        {
+            if (!string.IsNullOrEmpty(message))
+            {
+                MessageBox.Show(message, UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
+        }
+
+        /// <summary>
+        /// Clears what the options name from the selection through the workbook's command manager,
+        /// so the clearing can be undone; a refused one shows its reason.
+        /// </summary>
+        private static void ClearSelection(BelnoRex spread, ManipulationOptions options)
+        {
+            Worksheet sheet = spread.ActiveSheet;
+            var command = new RangeActionsCommand(sheet, BuiltInDialogs.SelectedRanges(spread), options);
+            CommandResult result = sheet.WorkbookSet.CommandManager.Execute(command, sheet.Workbook);
+            if (!result.Success && result.CustomData != null)
+            {
+                ShowRefusal(result.CustomData.ToString());
             }
         }
 
@@ -69,12 +104,18 @@ namespace GrapeCity.Wpf.SpreadSheet
             (p, s) => s.StopSheetTabEditing(p is bool && (bool)p, true));
 
         /// <summary>
-        /// Moves the active cell one row down (not past the last row) and selects it.
+        /// Moves the active cell one row down (not past the last row) and selects it; while a cell
+        /// is edited, it first commits the edit, which then moves on through this command.
         /// </summary>
         public static readonly SpreadCommand MoveDown = new DelegateSpreadCommand("MoveDown",
             (p, s) => s.ActiveSheet != null,
             (p, s) =>
             {
+                if (s.IsEditing && s.ProcessingAction == ProcessingAction.Editing)
+                {
+                    s.StopCellEditing(moveActiveCell: true);
+                    return;
+                }
                 Worksheet sheet = s.ActiveSheet;
                 int row, column;
                 sheet.View.GetActiveCell(out row, out column);
@@ -94,9 +135,23 @@ namespace GrapeCity.Wpf.SpreadSheet
                 SelectCell(s, (Worksheet)target.Worksheet, target.Reference.Row, target.Reference.Column);
             });
 
+        /// <summary>
+        /// Leaves the active cell for the given one, as a click does: the selection becomes that
+        /// cell, the enter and leave events are raised, and the selection is drawn again.
+        /// </summary>
         private static void SelectCell(BelnoRex spread, Worksheet sheet, int row, int column)
         {
-            sheet.View.SetActiveCell(row, column, true, false);
+            WorksheetView view = sheet.View;
+            view.GetActiveCell(out int activeRow, out int activeColumn);
+            if (spread.OnLeaveCell(activeRow, activeColumn, row, column))
+            {
+                return;
+            }
+            view.SetSelection(new Reference(row, column, row, column));
+            view.SetActiveCell(row, column, true, false);
+            spread.OnEnterCell(row, column);
+            spread.OnSelectionChanged(sheet);
+            spread.InvalidateSelections(false);
             spread.ScrollToActiveCell();
         }
 
@@ -125,11 +180,11 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand Delete = new DelegateSpreadCommand("Delete",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).ClearContents());
+            (p, s) => ClearSelection(s, ManipulationOptions.Value | ManipulationOptions.Formulas));
 
         public static readonly SpreadCommand ClearAll = new DelegateSpreadCommand("ClearAll",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).Clear());
+            (p, s) => ClearSelection(s, ManipulationOptions.All));
 
         public static readonly SpreadCommand ClearFormat = new DelegateSpreadCommand("ClearFormat",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
@@ -418,6 +473,8 @@ namespace GrapeCity.Wpf.SpreadSheet
             {
                 Worksheet sheet = s.ActiveSheet;
                 sheet.View.SetSelection(new Reference(0, 0, sheet.RowCount - 1, sheet.ColumnCount - 1));
+                s.OnSelectionChanged(sheet);
+                s.InvalidateSelections(false);
             });
 
         /// <summary>

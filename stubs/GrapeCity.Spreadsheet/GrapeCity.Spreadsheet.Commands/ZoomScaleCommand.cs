@@ -23,13 +23,21 @@ namespace GrapeCity.Spreadsheet.Commands
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
         {
             Worksheet.View.ZoomScale = _zoom;
+            LayoutChanged();
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.InvalidateLayout };
         }
 
         public override CommandResult Undo(bool fireEvent = true)
         {
             Worksheet.View.ZoomScale = _previous;
+            LayoutChanged();
             return new CommandResult(true, CommandActions.None, Worksheet, null);
+        }
+
+        /// <summary>The sheet is laid out again at the new scale.</summary>
+        private void LayoutChanged()
+        {
+            Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateLayout);
         }
     }
 }

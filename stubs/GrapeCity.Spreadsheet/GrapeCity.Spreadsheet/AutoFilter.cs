@@ -187,7 +187,8 @@ namespace GrapeCity.Spreadsheet
                     }
                 }
             }
-            _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, range.Row, range.Column, range.Row2, range.Column2, UI.ActionCategory.Data | UI.ActionCategory.InvalidateLayout);
+            // Rows were hidden or shown: the sheet's layout is rebuilt, not only the filter's cells.
+            _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, -1, -1, -1, -1, UI.ActionCategory.Data | UI.ActionCategory.InvalidateLayout);
         }
 
         /// <summary>

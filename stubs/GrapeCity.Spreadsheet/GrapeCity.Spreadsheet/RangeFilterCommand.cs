@@ -111,9 +111,10 @@ namespace GrapeCity.Spreadsheet
             return Changed();
         }
 
+        /// <summary>The rows shown change and are redrawn; the selection stays as it was.</summary>
         private CommandResult Changed()
         {
-            return new CommandResult(true, CommandActions.None, Worksheet, new[] { _autoFilter.Range }) { ActionCategory = UI.ActionCategory.Layout };
+            return new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout };
         }
     }
 }

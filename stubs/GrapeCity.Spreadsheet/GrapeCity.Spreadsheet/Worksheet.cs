@@ -403,7 +403,7 @@ namespace GrapeCity.Spreadsheet
 
         public NumberFormat GetNumberFormat(int row, int column)
         {
-            return new NumberFormat(new CellRange(this, row, column, row, column).NumberFormat);
+            return new NumberFormat(new CellRange(this, row, column, row, column).NumberFormat) { CellType = GetCellType(row, column) };
         }
 
         /// <summary>The block an array formula at the cell fills, or Empty.</summary>

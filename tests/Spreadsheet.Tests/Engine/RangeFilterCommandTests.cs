@@ -1,5 +1,6 @@
 using System.Globalization;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
 using Xunit;
 
 namespace Spreadsheet.Tests.Engine
@@ -15,7 +16,9 @@ namespace Spreadsheet.Tests.Engine
             sheet.Cells["A1:A5"].AutoFilter();
 
             var command = new RangeFilterCommand(sheet.AutoFilter, 0, false) { Values = new[] { "3" } };
-            Assert.True(set.CommandManager.Execute(command).Success);
+            CommandResult result = set.CommandManager.Execute(command);
+            Assert.True(result.Success);
+            Assert.Equal(0, result.SelectionLength); // the user's selection stays
             Assert.Equal(new[] { "3" }, sheet.AutoFilter[0].ActiveFilter.Values);
 
             set.CommandManager.Undo();
