@@ -28,6 +28,8 @@ internal abstract class PageCommandBinding : SpreadSheetCommandBinding
         Worksheet worksheet = ActiveWorksheet;
         if (worksheet != null && Apply(worksheet, worksheet.PageSetup, e.Parameter))
         {
+            // Gridlines and headings shown on the sheet follow the page options.
+            this.Spread.InvalidateLayout();
             SelectionUtilities.ExecuteOnWindow(this.Spread);
         }
     }

@@ -97,6 +97,7 @@ namespace GrapeCity.Spreadsheet
         public void Delete()
         {
             _sheet.FormatConditionList.Remove(this);
+            _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateLayout);
         }
 
         internal bool AppliesToCell(int row, int column)

@@ -21,6 +21,7 @@ namespace GrapeCity.Spreadsheet
         {
             var condition = new FormatCondition(_sheet, (Reference[])_ranges.Clone(), type);
             _sheet.FormatConditionList.Add(condition);
+            _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateLayout);
             return condition;
         }
 

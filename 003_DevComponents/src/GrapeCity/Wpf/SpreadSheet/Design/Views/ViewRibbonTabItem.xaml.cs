@@ -59,6 +59,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             MainWindow window = MainWindow;
             if (window != null)
             {
+                // The sheet's view settings are read when the panes are laid out and drawn.
+                Spread.InvalidateLayout();
+                Spread.Invalidate(true, false);
                 window.IsDirtied = true;
                 Spread.Focus();
             }
