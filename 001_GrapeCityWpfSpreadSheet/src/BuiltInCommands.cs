@@ -136,8 +136,8 @@ namespace GrapeCity.Wpf.SpreadSheet
             });
 
         /// <summary>
-        /// Leaves the active cell for the given one, as a click does: the selection becomes that
-        /// cell, the enter and leave events are raised, and the selection is drawn again.
+        /// Leaves the active cell for the given one: the selection becomes that cell, the leave and
+        /// enter events are raised, and the selection is drawn again.
         /// </summary>
         private static void SelectCell(BelnoRex spread, Worksheet sheet, int row, int column)
         {

@@ -359,7 +359,10 @@ internal class ScaledNumberFormatter
 		// unchanged.
 		if (!string.IsNullOrEmpty(tempStr))
 		{
-			str = AddDecimalString(tempStr) + str.Substring(tempStr.Length);
+			// A leading minus sign is no digit: the separators go between the digits after it.
+			string sign = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NegativeSign;
+			string signPart = worth < decimal.Zero && tempStr.StartsWith(sign) ? sign : string.Empty;
+			str = signPart + AddDecimalString(tempStr.Substring(signPart.Length)) + str.Substring(tempStr.Length);
 		}
 
 		// A pattern ending in '.' gets no point from ToString, so the point is added here.

@@ -113,15 +113,13 @@ namespace GrapeCity.Spreadsheet
         {
             // ClosedXML copies untouched parts from the source stream when saving, so it reads a
             // copy that lives as long as the workbook.
-            Workbook workbook;
+            var copy = new MemoryStream();
+            stream.CopyTo(copy);
+            copy.Position = 0;
+            XLWorkbook xl;
             try
             {
-                var copy = new MemoryStream();
-                stream.CopyTo(copy);
-                copy.Position = 0;
-                var xl = new XLWorkbook(copy);
-                workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
-                workbook.Load(xl, context);
+                xl = new XLWorkbook(copy);
             }
             catch (Exception)
             {
@@ -129,6 +127,8 @@ namespace GrapeCity.Spreadsheet
                 // in its place.
                 return null;
             }
+            var workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
+            workbook.Load(xl, context);
             _items.Add(workbook);
             return workbook;
         }

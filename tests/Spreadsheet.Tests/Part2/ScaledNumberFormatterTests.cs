@@ -19,6 +19,7 @@ namespace Spreadsheet.Tests.Part2
         {
             ScaledNumberFormatter formatter = new ScaledNumberFormatter("#,##0[000:K]");
             Assert.Equal("1,235K", formatter.Format(1234567m));
+            Assert.Equal("-123K", formatter.Format(-123000m));
             formatter.GroupSeparator = " ";
             Assert.Equal("1 235K", formatter.Format(1234567m));
         }

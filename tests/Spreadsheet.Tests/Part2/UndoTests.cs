@@ -29,6 +29,18 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
+        public void BackspaceThenTypingOverTheCharacterBeforeUndoesToTheOriginal()
+        {
+            EditableText text = new EditableText();
+            text.SetText("ABCD");
+            text.Remove(2, 1);
+            text.Replace(1, 1, "Z");
+            Assert.Equal("AZD", text.Text);
+            text.UndoLast();
+            Assert.Equal("ABCD", text.Text);
+        }
+
+        [Fact]
         public void DisabledUndoRecordsNothing()
         {
             Undo undo = new Undo { Enable = false };

@@ -147,6 +147,7 @@ namespace GrapeCity.Windows.Views.Documents
               {
                 nextAction.Kind = EditKind.Replace;
                 nextAction.Text = newAction.Text + nextAction.Text;
+                nextAction.Start = newAction.Start;
                 nextAction.Length = newAction.Length;
                 return true;
               }

@@ -24,7 +24,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal override string FormatPart(DateTime date)
         {
             EraInfo era = CalendarProvider.EraCalendar._gye(date);
-            if (era == null)
+            // Dates outside every era fall in the table's row of era 0, which is no era.
+            if (era == null || era.EraId == 0)
             {
                 return string.Empty;
             }

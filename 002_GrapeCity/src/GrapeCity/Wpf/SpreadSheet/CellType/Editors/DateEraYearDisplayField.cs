@@ -21,7 +21,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal override string FormatPart(DateTime date)
         {
             Calendar2 calendar = CalendarProvider.EraCalendar;
-            if (calendar._gye(date) == null)
+            EraInfo era = calendar._gye(date);
+            // Dates outside every era fall in the table's row of era 0, which is no era.
+            if (era == null || era.EraId == 0)
             {
                 return string.Empty;
             }

@@ -27,11 +27,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal override DateTimeEntity CreateEntity(DateTimeEditor model)
         {
-            if (_digitType == YearDigitType.TwoDigitYear)
-            {
-                return new TwoDigitYearEditor(model);
-            }
-            return new YearEditor(model);
+            // The year of the date itself (YearEditor is the era's year), in the digits given.
+            TwoDigitYearEditor editor = new TwoDigitYearEditor(model);
+            editor.DigitType = _digitType;
+            return editor;
         }
 
         internal override AbstractSegment CreateSegment(DateTimeEntity entity)

@@ -58,7 +58,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
         private void Remove()
         {
             ListBoxItem listItem = (ListBoxItem)this.editor.itemList.SelectedItem;
-            this.editor.Collection.Remove(listItem.Tag);
+            this.editor.Collection.RemoveAt(IndexOf(this.editor.Collection, listItem.Tag));
             this.editor.CollectionLayoutModify = true;
             this.editor.itemList.Items.Remove(listItem);
         }
@@ -67,7 +67,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
         {
             IList collection = this.editor.Collection;
             int index = this.editor.itemList.SelectedIndex + offset;
-            return collection != null && !collection.IsReadOnly && this.editor.itemList.SelectedIndex >= 0 &&
+            // A cancel copies the original order back with Clear and Add, which a fixed-size
+            // collection refuses, so its items stay where they are.
+            return collection != null && !collection.IsFixedSize && !collection.IsReadOnly && this.editor.itemList.SelectedIndex >= 0 &&
                 index >= 0 && index < this.editor.itemList.Items.Count;
         }
 
@@ -81,14 +83,29 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             int index = this.editor.itemList.SelectedIndex;
             ListBoxItem listItem = (ListBoxItem)this.editor.itemList.Items[index];
             ListBoxItem other = (ListBoxItem)this.editor.itemList.Items[index + offset];
-            int itemIndex = collection.IndexOf(listItem.Tag);
-            int otherIndex = collection.IndexOf(other.Tag);
+            int itemIndex = IndexOf(collection, listItem.Tag);
+            int otherIndex = IndexOf(collection, other.Tag);
             collection[otherIndex] = listItem.Tag;
             collection[itemIndex] = other.Tag;
             this.editor.CollectionLayoutModify = true;
             this.editor.itemList.Items.RemoveAt(index);
             this.editor.itemList.Items.Insert(index + offset, listItem);
             this.editor.itemList.SelectedItem = listItem;
+        }
+
+        /// <summary>
+        /// The index of the item itself, not of the first item equal to it.
+        /// </summary>
+        private static int IndexOf(IList collection, object item)
+        {
+            for (int i = 0; i < collection.Count; i++)
+            {
+                if (object.ReferenceEquals(collection[i], item))
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Threading;
 using GrapeCity.Wpf.SpreadSheet.Design.Common;
 using GrapeCity.Wpf.SpreadSheet.Design.Resource;
 
@@ -27,12 +28,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
             InitializeComponent();
             formulaBar.formulaBar.Spread = MainSpread;
-            // The name box, the ribbon's states and its contextual tabs follow the active cell.
-            MainSpread.EnterCell += (sender, e) =>
+            // The name box, the ribbon's states and its contextual tabs follow the active cell; they
+            // are brought up to date once the move is over, as Enter moves while the edit it
+            // commits is still being closed.
+            MainSpread.EnterCell += (sender, e) => Dispatcher.BeginInvoke(new Action(() =>
             {
                 UpdateWorkbookToWindow();
                 ribbonView.UpdateContextualTabs(MainSpread);
-            };
+            }), DispatcherPriority.Background);
 
             Title = string.Format(ResourceHelper.GetString("File_GcDesigner", false), string.Empty);
             RestorePlacement();
