@@ -64,7 +64,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 {
                     return EditingData.FromFormula(text);
                 }
-                return EditingData.FromValue(Parse(text));
+                object value = Parse(text);
+                if (value is string)
+                {
+                    // Text the cell's number format reads as a value (a percentage, a date, an
+                    // amount with its currency sign) is kept as that value.
+                    value = worksheet.GetNumberFormat(row, column).GetFormatter(worksheet.WorkbookSet.Culture).ParseText(text);
+                }
+                return EditingData.FromValue(value);
             }
             return EditingData.Empty;
         }

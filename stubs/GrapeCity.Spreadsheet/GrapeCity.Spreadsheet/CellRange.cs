@@ -333,6 +333,23 @@ namespace GrapeCity.Spreadsheet
             }
             var source = set.ClipboardSheet;
             var block = set.ClipboardReference;
+            if (options == ManipulationOptions.All)
+            {
+                // A whole paste runs as a command, so it is drawn and can be undone; a refused one
+                // throws as the other changes do.
+                var command = new Commands.RangeActionsCommand(source, block.Row, block.Column, block.RowCount, block.ColumnCount, _sheet, _row, _column,
+                    options, set.ClipboardIsCut ? Commands.RangeActionsCommand.Actions.Cut : Commands.RangeActionsCommand.Actions.Copy, true);
+                var result = set.CommandManager.Execute(command, _sheet.Workbook);
+                if (!result.Success)
+                {
+                    throw new InvalidOperationException(result.CustomData as string);
+                }
+                if (set.ClipboardIsCut)
+                {
+                    set.ClearClipboard();
+                }
+                return;
+            }
             source.Copy(block.Row, block.Column, _row, _column, block.RowCount, block.ColumnCount, options, _sheet);
             if (set.ClipboardIsCut)
             {

@@ -726,12 +726,23 @@ namespace GrapeCity.Spreadsheet
         }
         #endregion
 
+        /// <summary>
+        /// Makes this the workbook's active sheet; the view is told before (it may refuse) and
+        /// after, so it shows the sheet.
+        /// </summary>
         public void Activate()
         {
-            if (_workbook != null)
+            if (_workbook == null || _workbook.ActiveSheet == this)
             {
-                _workbook.ActiveSheet = this;
+                return;
             }
+            var ui = WorkbookSet?.UIManager;
+            if (ui != null && !ui.ActivatingSheet(this))
+            {
+                return;
+            }
+            _workbook.ActiveSheet = this;
+            ui?.SheetActivated(this);
         }
     }
 }

@@ -27,6 +27,10 @@ namespace Spreadsheet.Tests.Engine
             Assert.Null(sheet.Cells["A1"].Value);
             Assert.Equal(3.0, sheet.Cells["E2"].Value);
             Assert.Equal(5.0, sheet.Cells["C1"].Value);
+
+            sheet.WorkbookSet.CommandManager.Undo();
+            Assert.Equal(2.0, sheet.Cells["A1"].Value);
+            Assert.Null(sheet.Cells["E1"].Value);
         }
 
         [Fact]

@@ -506,6 +506,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             {
                 return;
             }
+            // A double click on a cell edits it.
+            if (e.ClickCount == 2 && provider is SelectionLayer && !Spread.IsEditing)
+            {
+                BuiltInCommands.EditActiveCell.Execute(e, Spread);
+                e.Handled = true;
+                return;
+            }
             if (Spread.IsEditing && provider.ShouldStopEditing(Spread, e)
                 && Spread.StopCellEditing() == StopEditingResult.Cancel)
             {
