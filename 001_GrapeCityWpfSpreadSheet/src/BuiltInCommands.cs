@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
+using GrapeCity.CalcEngine;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Commands;
@@ -119,9 +120,40 @@ namespace GrapeCity.Wpf.SpreadSheet
                 Worksheet sheet = s.ActiveSheet;
                 int row, column;
                 sheet.View.GetActiveCell(out row, out column);
-                row = Math.Min(Math.Max(row, -1) + 1, sheet.RowCount - 1);
-                SelectCell(s, sheet, row, Math.Max(column, 0));
+                if (!Move(s, Direction.Down))
+                {
+                    row = Math.Min(Math.Max(row, -1) + 1, sheet.RowCount - 1);
+                    SelectCell(s, sheet, row, Math.Max(column, 0));
+                }
             });
+
+        /// <summary>
+        /// Moves the active cell one step in the <see cref="Direction"/> given (arrow keys, Tab,
+        /// Shift+Tab, Shift+Enter) and selects it, while no cell is edited.
+        /// </summary>
+        public static readonly SpreadCommand MoveActiveCell = new DelegateSpreadCommand("MoveActiveCell",
+            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Move(s, (Direction)p));
+
+        /// <summary>
+        /// Steps from the active cell over hidden rows and columns and merged blocks; false when
+        /// there is no cell that way.
+        /// </summary>
+        private static bool Move(BelnoRex spread, Direction direction)
+        {
+            Worksheet sheet = spread.ActiveSheet;
+            int row, column;
+            sheet.View.GetActiveCell(out row, out column);
+            row = Math.Max(row, 0);
+            column = Math.Max(column, 0);
+            RangeReference next = spread.AdjustRangeReference(direction, new RangeReference(row, column, CellRelation.None), row, column, true, false);
+            if (next.IsEmpty())
+            {
+                return false;
+            }
+            SelectCell(spread, sheet, next.Row, next.Column);
+            return true;
+        }
 
         /// <summary>
         /// Makes the cell of a <see cref="WorksheetReference"/> (row and column of its
@@ -419,6 +451,13 @@ namespace GrapeCity.Wpf.SpreadSheet
         internal static void RegisterNavigationShortcuts(SpreadCommandManager manager)
         {
             Bind(manager, MoveDown, Key.Enter, ModifierKeys.None);
+            Bind(manager, MoveActiveCell, Key.Up, ModifierKeys.None, Direction.Up);
+            Bind(manager, MoveActiveCell, Key.Down, ModifierKeys.None, Direction.Down);
+            Bind(manager, MoveActiveCell, Key.Left, ModifierKeys.None, Direction.Left);
+            Bind(manager, MoveActiveCell, Key.Right, ModifierKeys.None, Direction.Right);
+            Bind(manager, MoveActiveCell, Key.Tab, ModifierKeys.None, Direction.Right);
+            Bind(manager, MoveActiveCell, Key.Tab, ModifierKeys.Shift, Direction.Left);
+            Bind(manager, MoveActiveCell, Key.Enter, ModifierKeys.Shift, Direction.Up);
         }
 
         internal static void RegisterCellEditModeShortcuts(SpreadCommandManager manager)
