@@ -6,5 +6,10 @@ namespace GrapeCity.Spreadsheet
     {
         /// <summary>False when the bar is drawn without the value.</summary>
         public bool ShowValue { get; set; }
+
+        /// <summary>The bar's length as a part of the cell's width, from 0 to 1.</summary>
+        public double Ratio { get; set; }
+
+        public Color Color { get; set; }
     }
 }

@@ -244,7 +244,12 @@ namespace GrapeCity.Spreadsheet
                 {
                     if (worksheet.Xl.Cell(row + 1, column + 1).Value.IsUnifiedNumber)
                     {
-                        result.DatabarRule = new DatabarCfRule { ShowValue = !condition.ShowBarOnly };
+                        result.DatabarRule = new DatabarCfRule
+                        {
+                            ShowValue = !condition.ShowBarOnly,
+                            Ratio = condition.GetDatabarRatio(row, column),
+                            Color = condition.BarColor.Color,
+                        };
                     }
                 }
                 else if (condition.Matches(row, column))

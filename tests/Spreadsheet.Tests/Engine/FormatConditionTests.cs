@@ -70,5 +70,19 @@ namespace Spreadsheet.Tests.Engine
             Assert.Equal(Color.FromRgb(200, 100, 50).ToArgb(), Render(sheet, 3).Format.Fill.BackgroundColor.ToArgb());
             Assert.Equal(Color.FromRgb(200, 100, 100).ToArgb(), Render(sheet, 4).Format.Fill.BackgroundColor.ToArgb());
         }
+
+        [Fact]
+        public void DataBarLengthFollowsTheValueFromZeroToTheHighest()
+        {
+            var sheet = (Worksheet)((Workbook)new WorkbookSet(null, CultureInfo.InvariantCulture).Workbooks.Add()).ActiveSheet;
+            for (int i = 0; i < 5; i++)
+            {
+                sheet.Cells[i, 0].Value = (i + 1) * 10.0;
+            }
+            sheet.Range(0, 0, 4, 0).FormatConditions.AddDatabar();
+
+            Assert.Equal(0.2, Render(sheet, 0).DatabarRule.Ratio, 6);
+            Assert.Equal(1.0, Render(sheet, 4).DatabarRule.Ratio, 6);
+        }
     }
 }

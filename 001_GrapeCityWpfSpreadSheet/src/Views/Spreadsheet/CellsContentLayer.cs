@@ -28,6 +28,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         {
             internal UIElement Background;
             internal UIElement Content;
+            internal UIElement Cf;
         }
 
         /// <summary>
@@ -75,7 +76,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                         Background = cellType.PaintBackground(context, viewRow, c, cellData),
                         Content = cellData == null ? null : cellType.PaintContent(context, viewRow, c, cellData),
                     };
-                    if (elements.Background == null && elements.Content == null)
+                    // A data bar or an icon is drawn under the text; the text is left out when the
+                    // rule shows the bar or icon only.
+                    if (cellData != null && (cellData.CellFormatInternal.DatabarRule != null || cellData.CellFormatInternal.IconSetRule != null))
+                    {
+                        elements.Cf = new CfVisualizer(context, cellData);
+                        if (cellData.ShowCfOnly())
+                        {
+                            elements.Content = null;
+                        }
+                    }
+                    if (elements.Background == null && elements.Content == null && elements.Cf == null)
                     {
                         continue;
                     }
@@ -87,6 +98,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                     if (elements.Background != null)
                     {
                         Children.Add(elements.Background);
+                    }
+                    if (elements.Cf != null)
+                    {
+                        Children.Add(elements.Cf);
                     }
                     if (elements.Content != null)
                     {
@@ -119,6 +134,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 if (elements.Content != null)
                 {
                     Children.Remove(elements.Content);
+                }
+                if (elements.Cf != null)
+                {
+                    Children.Remove(elements.Cf);
                 }
             }
             InvalidateMeasure();
@@ -198,6 +217,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 var size = new Size(Math.Max(0, width), Math.Max(0, height));
                 pair.Value.Background?.Measure(size);
                 pair.Value.Content?.Measure(size);
+                pair.Value.Cf?.Measure(size);
             }
             return new Size(
                 double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width,
@@ -213,6 +233,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 viewport.GetLayoutInfo(pair.Key.Row, pair.Key.Column, out double x, out double y, out double width, out double height);
                 var cell = new Rect(x, y, Math.Max(0, width), Math.Max(0, height));
                 pair.Value.Background?.Arrange(cell);
+                pair.Value.Cf?.Arrange(cell);
                 UIElement content = pair.Value.Content;
                 if (content == null)
                 {

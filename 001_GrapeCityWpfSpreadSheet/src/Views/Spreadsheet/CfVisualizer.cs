@@ -7,10 +7,10 @@ using Color = System.Windows.Media.Color;
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
     /// <summary>
-    /// Draws the icon a conditional format's icon set gives a cell, at the cell's left in the
-    /// space the cell's text leaves for it (as wide as the font is high, plus 2). The icons are
-    /// drawn as round marks coloured from red for the lowest values through amber to green for
-    /// the highest.
+    /// Draws the data bar a conditional format gives a cell, from the cell's left as long as the
+    /// rule's ratio of the width, and the icon of an icon set, at the cell's left in the space the
+    /// cell's text leaves for it (as wide as the font is high, plus 2). The icons are drawn as
+    /// round marks coloured from red for the lowest values through amber to green for the highest.
     /// </summary>
     internal sealed class CfVisualizer : FrameworkElement, IIndexedControlPresenter
     {
@@ -18,9 +18,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         private readonly double _iconWidth;
         private int _index;
 
+        private readonly Workbook _workbook;
+
         internal CfVisualizer(PaintingContext context, CellData cellData)
         {
             _cellData = cellData;
+            _workbook = context.Workbook;
             var format = cellData.CellFormatInternal;
             _iconWidth = context.Spread.SharedObjects.GetCfIconWidth(context, format.Format.Font.Size, false);
             IsHitTestVisible = false;
@@ -71,6 +74,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         protected override void OnRender(DrawingContext drawingContext)
         {
             var format = _cellData.CellFormatInternal;
+            DatabarCfRule bar = format.DatabarRule;
+            if (bar != null && bar.Ratio > 0)
+            {
+                var barBrush = new SolidColorBrush(bar.Color.ToPlatformColor(_workbook));
+                barBrush.Freeze();
+                drawingContext.DrawRectangle(barBrush, null, new Rect(1, 2, Math.Max(0, (RenderSize.Width - 2) * Math.Min(1, bar.Ratio)), Math.Max(0, RenderSize.Height - 4)));
+            }
             CfIcon icon = format.Icon;
             if (format.IconSetRule == null || icon.IconSet >= IconSet.NotSet || icon.IconId < 0)
             {
