@@ -365,6 +365,12 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         internal SpreadsheetLocation GetCell(Visual visual, Point position, out int rowOffset, out int columnOffset)
         {
+            // No point given (NaN): the cell of the element itself, with the pane row and column
+            // that show it, as an element in a cell asks for its own cell.
+            if (double.IsNaN(position.X) && visual is UIElement element)
+            {
+                return GetCell(element, out rowOffset, out columnOffset);
+            }
             rowOffset = columnOffset = 0;
             for (int r = 0; r < RowViewportCount; r++)
             {

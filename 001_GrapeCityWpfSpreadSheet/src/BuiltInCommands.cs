@@ -8,6 +8,7 @@ using GrapeCity.Spreadsheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
 using GrapeCity.Wpf.SpreadSheet.UI.Commands;
+using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
 using ICommand = System.Windows.Input.ICommand;
 
 namespace GrapeCity.Wpf.SpreadSheet
@@ -147,7 +148,8 @@ namespace GrapeCity.Wpf.SpreadSheet
             row = Math.Max(row, 0);
             column = Math.Max(column, 0);
             RangeReference next = spread.AdjustRangeReference(direction, new RangeReference(row, column, CellRelation.None), row, column, true, false);
-            if (next.IsEmpty())
+            // The bound sheet's new data row (row int.MaxValue - 1) is not a cell to step to here.
+            if (next.IsEmpty() || next.Row == Viewport.NewRowIndex)
             {
                 return false;
             }
@@ -157,14 +159,20 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// Makes the cell of a <see cref="WorksheetReference"/> (row and column of its
-        /// reference) the active and only selected cell of that sheet.
+        /// reference) the active and only selected cell of that sheet; with any other parameter
+        /// (an event, as a button cell passes), the active sheet's active cell.
         /// </summary>
         public static readonly SpreadCommand SelectActiveCell = new DelegateSpreadCommand("SelectActiveCell",
-            (p, s) => p is WorksheetReference && ((WorksheetReference)p).Worksheet != null,
+            (p, s) => p is WorksheetReference ? ((WorksheetReference)p).Worksheet != null : s.ActiveSheet != null,
             (p, s) =>
             {
-                var target = (WorksheetReference)p;
-                SelectCell(s, (Worksheet)target.Worksheet, target.Reference.Row, target.Reference.Column);
+                if (p is WorksheetReference target)
+                {
+                    SelectCell(s, (Worksheet)target.Worksheet, target.Reference.Row, target.Reference.Column);
+                    return;
+                }
+                s.ActiveSheet.View.GetActiveCell(out int row, out int column);
+                SelectCell(s, s.ActiveSheet, row, column);
             });
 
         /// <summary>

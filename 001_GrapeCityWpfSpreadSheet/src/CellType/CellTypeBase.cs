@@ -65,11 +65,16 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                     return EditingData.FromFormula(text);
                 }
                 object value = Parse(text);
-                if (value is string)
+                if (value is string && row >= 0 && column >= 0)
                 {
-                    // Text the cell's number format reads as a value (a percentage, a date, an
-                    // amount with its currency sign) is kept as that value.
-                    value = worksheet.GetNumberFormat(row, column).GetFormatter(worksheet.WorkbookSet.Culture).ParseText(text);
+                    // In a cell formatted as a percentage, a date or an amount, text that format
+                    // reads is kept as its value; General and text cells keep the text.
+                    NumberFormat format = worksheet.GetNumberFormat(row, column);
+                    string code = format.FormatCode;
+                    if (!string.IsNullOrEmpty(code) && !string.Equals(code, "General", StringComparison.OrdinalIgnoreCase) && code.IndexOf('@') < 0)
+                    {
+                        value = format.GetFormatter(worksheet.WorkbookSet.Culture).ParseText(text);
+                    }
                 }
                 return EditingData.FromValue(value);
             }

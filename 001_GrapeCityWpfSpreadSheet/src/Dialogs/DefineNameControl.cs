@@ -28,9 +28,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _spread = spread;
             _name = new TextBox { Text = name ?? string.Empty, MinWidth = 240 };
             // Without a base cell the reference is absolute; with one it is written relative, as
-            // a name made while editing a formula is.
+            // a name made while editing a formula is. A name refers to its cells with their sheet.
             bool absolute = baseCell.Equals(CellReference.Empty);
-            string reference = range != null ? range.Address(absolute, absolute, spread.Workbook.WorkbookSet.CalculationEngine.ReferenceStyle, false, null) : string.Empty;
+            string reference = range != null ? range.Address(absolute, absolute, spread.Workbook.WorkbookSet.CalculationEngine.ReferenceStyle, true, null) : string.Empty;
             _refersTo = new FormulaSelection { Text = "=" + reference };
 
             var grid = new Grid { Margin = new Thickness(4) };

@@ -209,6 +209,21 @@ namespace GrapeCity.Spreadsheet.Commands
                     }
                 }
             }
+            if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move)
+            {
+                // The cells keep their cell types where they land.
+                for (int r = 0; r < rows; r++)
+                {
+                    for (int c = 0; c < columns; c++)
+                    {
+                        var cellType = _source.GetCellType(_sourceRange.Row + r, _sourceRange.Column + c);
+                        if (cellType != null)
+                        {
+                            Worksheet.SetCellType(new Reference(targetRow + r, targetColumn + c, targetRow + r, targetColumn + c), cellType);
+                        }
+                    }
+                }
+            }
             return new Reference(targetRow, targetColumn, targetRow + rows - 1, targetColumn + columns - 1);
         }
 

@@ -15,11 +15,21 @@ namespace GrapeCity.Spreadsheet.Printing
         private int _pagesWide;
         private int _pagesTall;
 
+        /// <summary>
+        /// A fitted dimension left to follow the other one; the file writes it as 0.
+        /// </summary>
+        private const int Automatic = -4105;
+
         internal PageSetup(IXLPageSetup xl)
         {
             _xl = xl;
-            _pagesWide = xl.PagesWide > 0 ? xl.PagesWide : 1;
-            _pagesTall = xl.PagesTall > 0 ? xl.PagesTall : 1;
+            _pagesWide = xl.PagesWide > 0 ? xl.PagesWide : (xl.PagesTall > 0 ? Automatic : 1);
+            _pagesTall = xl.PagesTall > 0 ? xl.PagesTall : (xl.PagesWide > 0 ? Automatic : 1);
+        }
+
+        private static int ToFile(int pages)
+        {
+            return pages < 0 ? 0 : pages;
         }
 
         public double LeftMargin
@@ -83,8 +93,8 @@ namespace GrapeCity.Spreadsheet.Printing
             get { return _xl.PagesWide > 0 || _xl.PagesTall > 0; }
             set
             {
-                _xl.PagesWide = value ? _pagesWide : 0;
-                _xl.PagesTall = value ? _pagesTall : 0;
+                _xl.PagesWide = value ? ToFile(_pagesWide) : 0;
+                _xl.PagesTall = value ? ToFile(_pagesTall) : 0;
             }
         }
 
@@ -96,7 +106,7 @@ namespace GrapeCity.Spreadsheet.Printing
                 _pagesWide = value;
                 if (FitToPages)
                 {
-                    _xl.PagesWide = value;
+                    _xl.PagesWide = ToFile(value);
                 }
             }
         }
@@ -109,7 +119,7 @@ namespace GrapeCity.Spreadsheet.Printing
                 _pagesTall = value;
                 if (FitToPages)
                 {
-                    _xl.PagesTall = value;
+                    _xl.PagesTall = ToFile(value);
                 }
             }
         }

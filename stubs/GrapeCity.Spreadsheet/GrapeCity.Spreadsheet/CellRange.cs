@@ -538,6 +538,8 @@ namespace GrapeCity.Spreadsheet
                 }
                 _sheet.CheckFormatEditable();
                 _sheet.SetCellType(new Reference(_row, _column, _row2, _column2), value);
+                // The cells are drawn again by their new type.
+                _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, _row, _column, _row2, _column2, UI.ActionCategory.Data);
             }
         }
 

@@ -259,13 +259,8 @@ namespace GrapeCity.Spreadsheet
         internal bool ShowBarOnly { get; set; }
 
         /// <summary>
-        /// The colour a colour-scale rule gives the cell, or null when the rule gives none (not a
-        /// colour scale, or no number in the cell). Between two points the colour is graded
-        /// channel by channel; below the first point and above the last it is their colour.
-        /// </summary>
-        /// <summary>
-        /// A data bar's length for the cell: its value's place from the lowest to the highest value
-        /// of the ranges, from 0 to 1.
+        /// A data bar's length for the cell: its value's place from zero (or the lowest value, when
+        /// it is below zero) to the highest value of the ranges, from 0 to 1.
         /// </summary>
         internal double GetDatabarRatio(int row, int column)
         {
@@ -273,9 +268,14 @@ namespace GrapeCity.Spreadsheet
             List<double> numbers = Values(true).Select(n => n.GetUnifiedNumber()).ToList();
             double min = Math.Min(0, numbers.Min());
             double max = numbers.Max();
-            return max > min ? (x - min) / (max - min) : 1;
+            return max > min ? (x - min) / (max - min) : 0;
         }
 
+        /// <summary>
+        /// The colour a colour-scale rule gives the cell, or null when the rule gives none (not a
+        /// colour scale, or no number in the cell). Between two points the colour is graded
+        /// channel by channel; below the first point and above the last it is their colour.
+        /// </summary>
         internal Color? GetColorScaleColor(int row, int column)
         {
             XLCellValue v = _sheet.Xl.Cell(row + 1, column + 1).Value;

@@ -7,6 +7,10 @@ namespace Spreadsheet.Tests.Engine
 {
     public class CellRangeTests
     {
+        private sealed class AnyCellType : ICellType
+        {
+        }
+
         private static Worksheet NewSheet()
         {
             var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
@@ -20,6 +24,8 @@ namespace Spreadsheet.Tests.Engine
             sheet.Cells["A1"].Value = 2.0;
             sheet.Cells["A2"].Value = 3.0;
             sheet.Cells["C1"].Formula = "=SUM(E1:E2)";
+            var cellType = new AnyCellType();
+            sheet.Cells["A1"].CellType = cellType;
 
             sheet.Cells["A1:A2"].Cut();
             sheet.Cells["E1"].Paste();
@@ -27,6 +33,7 @@ namespace Spreadsheet.Tests.Engine
             Assert.Null(sheet.Cells["A1"].Value);
             Assert.Equal(3.0, sheet.Cells["E2"].Value);
             Assert.Equal(5.0, sheet.Cells["C1"].Value);
+            Assert.Same(cellType, sheet.Cells["E1"].CellType);
 
             sheet.WorkbookSet.CommandManager.Undo();
             Assert.Equal(2.0, sheet.Cells["A1"].Value);

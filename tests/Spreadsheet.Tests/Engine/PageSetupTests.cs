@@ -16,7 +16,7 @@ namespace Spreadsheet.Tests.Engine
             setup.Orientation = PageOrientation.Landscape;
             setup.LeftMargin = 1.25;
             setup.FitToPagesWide = 2;
-            setup.FitToPagesTall = 0;
+            setup.FitToPagesTall = -4105; // as many pages tall as the width needs
             setup.FitToPages = true;
             setup.PrintErrors = PrintErrors.Dash;
             setup.PrintArea = new Reference(0, 0, 11, 2);
@@ -30,6 +30,7 @@ namespace Spreadsheet.Tests.Engine
                 Assert.Equal(1.25, reopened.LeftMargin, 6);
                 Assert.True(reopened.FitToPages);
                 Assert.Equal(2, reopened.FitToPagesWide);
+                Assert.Equal(-4105, reopened.FitToPagesTall);
                 Assert.Equal(PrintErrors.Dash, reopened.PrintErrors);
                 Assert.Equal(new Reference(0, 0, 11, 2), reopened.PrintArea);
                 Assert.Equal(setup.PaperSize, reopened.PaperSize);

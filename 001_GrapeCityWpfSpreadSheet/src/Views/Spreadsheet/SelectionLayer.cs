@@ -53,9 +53,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         public SelectionLayer(Viewport viewport) : base(viewport)
         {
             IsHitTestVisible = true;
-            // A transparent background makes the whole layer, not only its drawn selection, take
-            // the presses on the cells under it.
-            Background = Brushes.Transparent;
             RenderOptions.SetEdgeMode(this, EdgeMode.Aliased);
         }
         #endregion

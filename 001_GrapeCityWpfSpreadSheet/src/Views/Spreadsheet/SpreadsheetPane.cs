@@ -602,6 +602,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 {
                     return provider;
                 }
+                // A press on a cell, or on what a cell shows, selects through the selection layer.
+                if (element is Viewport viewport && viewport.SelectionLayer != null)
+                {
+                    return viewport.SelectionLayer;
+                }
                 if (element is SpreadsheetPane)
                 {
                     return null;

@@ -47,6 +47,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             Column2 = -1;
             // Cell content and editors must not draw over the neighbouring viewports.
             ClipToBounds = true;
+            // Presses on cells with nothing drawn in them still reach the viewport (and through it
+            // the selection layer); elements drawn in the cells, such as check boxes, take their own.
+            Background = Brushes.Transparent;
         }
 
         internal BelnoRex Spread { get; }

@@ -341,6 +341,19 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             }
         }
 
+        /// <summary>
+        /// Focus given to the control goes on to its input container, where the keys and the caret
+        /// of the fields are handled.
+        /// </summary>
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            if (e.NewFocus == this)
+            {
+                _inputContainer.Focus();
+            }
+        }
+
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);

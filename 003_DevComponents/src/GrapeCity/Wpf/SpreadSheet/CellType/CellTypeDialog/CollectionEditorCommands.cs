@@ -94,7 +94,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
         }
 
         /// <summary>
-        /// The index of the item itself, not of the first item equal to it.
+        /// The index of the item itself, not of the first item equal to it; a value-type item,
+        /// boxed anew on each read, is found by equality.
         /// </summary>
         private static int IndexOf(IList collection, object item)
         {
@@ -105,7 +106,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
                     return i;
                 }
             }
-            return -1;
+            return collection.IndexOf(item);
         }
     }
 }
