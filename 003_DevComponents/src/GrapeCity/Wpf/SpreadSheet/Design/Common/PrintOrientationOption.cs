@@ -58,6 +58,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
             set { content = value; }
         }
 
+        /// <summary>
+        /// The text the print page's option template shows, as the other print options name it.
+        /// </summary>
+        public string Header
+        {
+            get { return content; }
+        }
+
         public ICommand Command
         {
             get { return currentPrintLayoutOrientationCommand; }
