@@ -106,7 +106,7 @@ namespace GrapeCity.Wpf.SpreadSheet
             (p, s) => s.StopSheetTabEditing(p is bool && (bool)p, true));
 
         /// <summary>
-        /// Moves the active cell one row down (not past the last row) and selects it; while a cell
+        /// Moves the active cell one row down (not past the last shown row) and selects it; while a cell
         /// is edited, it first commits the edit, which then moves on through this command.
         /// </summary>
         public static readonly SpreadCommand MoveDown = new DelegateSpreadCommand("MoveDown",
@@ -118,14 +118,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                     s.StopCellEditing(moveActiveCell: true);
                     return;
                 }
-                Worksheet sheet = s.ActiveSheet;
-                int row, column;
-                sheet.View.GetActiveCell(out row, out column);
-                if (!Move(s, Direction.Down))
-                {
-                    row = Math.Min(Math.Max(row, -1) + 1, sheet.RowCount - 1);
-                    SelectCell(s, sheet, row, Math.Max(column, 0));
-                }
+                Move(s, Direction.Down);
             });
 
         /// <summary>

@@ -44,6 +44,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private CellSnapshot _saved;
         private CellSnapshot _savedSource;
         private List<(Reference Range, ICellType CellType)> _savedCellTypes;
+        private List<(Reference Range, ICellType CellType)> _savedSourceCellTypes;
 
         public RangeActionsCommand(Worksheet sourceWorksheet, int sourceRow, int sourceColumn, int rowCount, int columnCount,
             Worksheet targetWorksheet, int targetRow, int targetColumn, ManipulationOptions options, Actions actions, bool copyStyle)
@@ -113,6 +114,7 @@ namespace GrapeCity.Spreadsheet.Commands
             _savedSource = _source != Worksheet && (_action == Actions.Cut || _action == Actions.Move)
                 ? new CellSnapshot(_source, _sourceRange) : null;
             _savedCellTypes = Worksheet.CopyCellTypes();
+            _savedSourceCellTypes = _source != null && _source != Worksheet ? _source.CopyCellTypes() : null;
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -150,6 +152,10 @@ namespace GrapeCity.Spreadsheet.Commands
             if (_savedCellTypes != null)
             {
                 Worksheet.RestoreCellTypes(_savedCellTypes);
+            }
+            if (_savedSourceCellTypes != null)
+            {
+                _source.RestoreCellTypes(_savedSourceCellTypes);
             }
             return new CommandResult(true, CommandActions.Select, Worksheet, new[] { _action.HasValue ? _sourceRange : _ranges[0] });
         }
@@ -211,15 +217,27 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move)
             {
-                // The cells keep their cell types where they land.
+                // The cells keep their cell types where they land; cut or moved cells leave theirs
+                // behind them. All are read before any is written, as the blocks may overlap.
+                var cellTypes = new ICellType[rows, columns];
                 for (int r = 0; r < rows; r++)
                 {
                     for (int c = 0; c < columns; c++)
                     {
-                        var cellType = _source.GetCellType(_sourceRange.Row + r, _sourceRange.Column + c);
-                        if (cellType != null)
+                        cellTypes[r, c] = _source.GetCellType(_sourceRange.Row + r, _sourceRange.Column + c);
+                    }
+                }
+                if (_action != Actions.Copy)
+                {
+                    _source.SetCellType(_sourceRange, null);
+                }
+                for (int r = 0; r < rows; r++)
+                {
+                    for (int c = 0; c < columns; c++)
+                    {
+                        if (cellTypes[r, c] != null)
                         {
-                            Worksheet.SetCellType(new Reference(targetRow + r, targetColumn + c, targetRow + r, targetColumn + c), cellType);
+                            Worksheet.SetCellType(new Reference(targetRow + r, targetColumn + c, targetRow + r, targetColumn + c), cellTypes[r, c]);
                         }
                     }
                 }

@@ -20,9 +20,12 @@ namespace GrapeCity.Spreadsheet.Printing
         /// </summary>
         private const int Automatic = -4105;
 
+        private bool _fitToPages;
+
         internal PageSetup(IXLPageSetup xl)
         {
             _xl = xl;
+            _fitToPages = xl.PagesWide > 0 || xl.PagesTall > 0;
             _pagesWide = xl.PagesWide > 0 ? xl.PagesWide : (xl.PagesTall > 0 ? Automatic : 1);
             _pagesTall = xl.PagesTall > 0 ? xl.PagesTall : (xl.PagesWide > 0 ? Automatic : 1);
         }
@@ -90,9 +93,10 @@ namespace GrapeCity.Spreadsheet.Printing
 
         public bool FitToPages
         {
-            get { return _xl.PagesWide > 0 || _xl.PagesTall > 0; }
+            get { return _fitToPages; }
             set
             {
+                _fitToPages = value;
                 _xl.PagesWide = value ? ToFile(_pagesWide) : 0;
                 _xl.PagesTall = value ? ToFile(_pagesTall) : 0;
             }

@@ -34,10 +34,13 @@ namespace Spreadsheet.Tests.Engine
             Assert.Equal(3.0, sheet.Cells["E2"].Value);
             Assert.Equal(5.0, sheet.Cells["C1"].Value);
             Assert.Same(cellType, sheet.Cells["E1"].CellType);
+            Assert.Null(sheet.Cells["A1"].CellType);
 
             sheet.WorkbookSet.CommandManager.Undo();
             Assert.Equal(2.0, sheet.Cells["A1"].Value);
             Assert.Null(sheet.Cells["E1"].Value);
+            Assert.Same(cellType, sheet.Cells["A1"].CellType);
+            Assert.Null(sheet.Cells["E1"].CellType);
         }
 
         [Fact]

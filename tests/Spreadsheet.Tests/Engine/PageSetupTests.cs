@@ -40,5 +40,18 @@ namespace Spreadsheet.Tests.Engine
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void TheAutomaticDimensionCanMoveWhileFitting()
+        {
+            IPageSetup setup = EngineFiles.Open(EngineFiles.EventBudgetPath).ActiveSheet.PageSetup;
+            setup.FitToPagesWide = 1;
+            setup.FitToPagesTall = -4105;
+            setup.FitToPages = true;
+            setup.FitToPagesWide = -4105;
+            setup.FitToPagesTall = 1;
+            Assert.True(setup.FitToPages);
+            Assert.Equal(1, setup.FitToPagesTall);
+        }
     }
 }

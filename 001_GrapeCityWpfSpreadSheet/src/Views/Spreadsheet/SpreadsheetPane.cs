@@ -596,21 +596,24 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         private static IConsumerProvider FindProvider(DependencyObject element)
         {
+            DependencyObject child = null;
             while (element != null)
             {
                 if (element is IConsumerProvider provider)
                 {
                     return provider;
                 }
-                // A press on a cell, or on what a cell shows, selects through the selection layer.
+                // A press on a cell, or on the text a cell shows, selects through the selection
+                // layer; shapes, editors and the other layers above keep theirs to themselves.
                 if (element is Viewport viewport && viewport.SelectionLayer != null)
                 {
-                    return viewport.SelectionLayer;
+                    return child == null || child is CellsContentLayer ? viewport.SelectionLayer : null;
                 }
                 if (element is SpreadsheetPane)
                 {
                     return null;
                 }
+                child = element;
                 element = VisualTreeHelper.GetParent(element);
             }
             return null;
