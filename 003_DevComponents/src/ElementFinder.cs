@@ -1,5 +1,5 @@
 using System.Windows;
-using System.Windows.Media;
+using GrapeCity.Wpf.SpreadSheet;
 
 /// <summary>
 /// Tree searches over the element tree.
@@ -7,30 +7,11 @@ using System.Windows.Media;
 internal static class ElementFinder
 {
     /// <summary>
-    /// The nearest ancestor of type T, the element itself excluded, or null. Visual parents are
-    /// followed, and logical parents where there is no visual one (popups, menus, content not yet
-    /// shown).
-    /// </summary>
-    public static T FindAncestor<T>(DependencyObject element) where T : DependencyObject
-    {
-        DependencyObject current = element == null ? null : GetParent(element);
-        while (current != null)
-        {
-            if (current is T found)
-            {
-                return found;
-            }
-            current = GetParent(current);
-        }
-        return null;
-    }
-
-    /// <summary>
     /// The element itself when it is a T, otherwise its nearest ancestor of type T, or null.
     /// </summary>
     public static T FindFromDependency<T>(DependencyObject element) where T : DependencyObject
     {
-        return element as T ?? FindAncestor<T>(element);
+        return element as T ?? TreeHelper.FindVisualParrent<T>(element);
     }
 
     public static T _bxy<T>(DependencyObject element) where T : DependencyObject => FindFromDependency<T>(element);
@@ -41,20 +22,10 @@ internal static class ElementFinder
     public static T GetTopParent<T>(this DependencyObject element) where T : DependencyObject
     {
         T top = null;
-        for (T found = FindAncestor<T>(element); found != null; found = FindAncestor<T>(found))
+        for (T found = TreeHelper.FindVisualParrent<T>(element); found != null; found = TreeHelper.FindVisualParrent<T>(found))
         {
             top = found;
         }
         return top;
-    }
-
-    private static DependencyObject GetParent(DependencyObject element)
-    {
-        DependencyObject parent = null;
-        if (element is Visual || element is System.Windows.Media.Media3D.Visual3D)
-        {
-            parent = VisualTreeHelper.GetParent(element);
-        }
-        return parent ?? LogicalTreeHelper.GetParent(element);
     }
 }

@@ -343,7 +343,7 @@ internal static class SelectionUtilities
 
     internal static MainWindow FindDesignerWindow(UIElement element)
     {
-        MainWindow window = ElementFinder.FindAncestor<MainWindow>(element);
+        MainWindow window = TreeHelper.FindVisualParrent<MainWindow>(element);
         if (window != null)
         {
             return window;
@@ -371,7 +371,7 @@ internal static class SelectionUtilities
     /// </summary>
     internal static BelnoRex GetDesignSurfaceSheet(UIElement element)
     {
-        MainWindow window = ElementFinder.FindAncestor<MainWindow>(element);
+        MainWindow window = TreeHelper.FindVisualParrent<MainWindow>(element);
         if (window != null)
         {
             return window.designSurface.TopSpread;
@@ -381,7 +381,7 @@ internal static class SelectionUtilities
 
     internal static void ExecuteOnWindow(BelnoRex spread)
     {
-        MainWindow window = ElementFinder.FindAncestor<MainWindow>(spread);
+        MainWindow window = TreeHelper.FindVisualParrent<MainWindow>(spread);
         if (window != null)
         {
             ContextMenuCommand command = new ContextMenuCommand(window);

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Properties = GrapeCity.Wpf.SpreadSheet.Design.Properties;
+using DateOccurrence = GrapeCity.Spreadsheet.TimePeriods;
 
 class UniqueRule : FormatRuleBase
 {

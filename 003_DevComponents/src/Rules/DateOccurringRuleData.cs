@@ -1,3 +1,5 @@
+using DateOccurrence = GrapeCity.Spreadsheet.TimePeriods;
+
 /// <summary>
 /// A rule that formats dates falling in a period; DateString is the period.
 /// </summary>

@@ -9,8 +9,8 @@ using GrapeCity.Spreadsheet;
 namespace GrapeCity.Wpf.SpreadSheet.CellType
 {
     /// <summary>
-    /// Shows the cell's value as a picture, scaled to fit the cell. The value may be an image, the
-    /// bytes of an image file, or the path or address of one; anything else shows nothing.
+    /// Shows the cell's value as a picture, scaled to fit the cell. The value may be an image or the
+    /// bytes of an image file; anything else shows nothing.
     /// </summary>
     public class ImageCellType : CellTypeBase
     {
@@ -70,25 +70,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                     bitmap.Freeze();
                     return bitmap;
                 }
-                string text = value as string;
-                Uri uri;
-                if (!string.IsNullOrWhiteSpace(text) && Uri.TryCreate(text.Trim(), UriKind.Absolute, out uri))
-                {
-                    BitmapImage bitmap = new BitmapImage();
-                    bitmap.BeginInit();
-                    bitmap.CacheOption = BitmapCacheOption.OnLoad;
-                    bitmap.UriSource = uri;
-                    bitmap.EndInit();
-                    return bitmap;
-                }
             }
             catch (NotSupportedException)
             {
             }
             catch (IOException)
-            {
-            }
-            catch (UnauthorizedAccessException)
             {
             }
             return null;
