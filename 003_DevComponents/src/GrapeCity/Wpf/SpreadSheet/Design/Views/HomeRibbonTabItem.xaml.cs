@@ -1562,7 +1562,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
       }
 
       // The dialog is modal, so the selection read below already reflects what it applied.
-      ShowCellTypeDialog(true, type);
+      // General and RadioGroup name no type, so the dialog opens with none chosen.
+      ShowCellTypeDialog(type != null, type);
       var cellType = Spread.Workbook.ActiveSheet.Selection.CellType;
 
       if (cellType is CellType.ButtonCellType)
