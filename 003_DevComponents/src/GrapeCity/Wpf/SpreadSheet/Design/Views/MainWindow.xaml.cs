@@ -161,33 +161,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 return;
             }
             DocumentManager.Instance.OpenPath(app.FileName);
-            WriteDataFields(app.DataFields);
             _ehk();
-        }
-
-        /// <summary>
-        /// The data fields given with the file become the headings of the active sheet's first
-        /// row, unless that row already holds something in their columns.
-        /// </summary>
-        private void WriteDataFields(string[] dataFields)
-        {
-            var sheet = MainSpread.Workbook.ActiveSheet;
-            if (dataFields == null || dataFields.Length == 0 || sheet == null)
-            {
-                return;
-            }
-            for (int column = 0; column < dataFields.Length; column++)
-            {
-                if (sheet.Cells[0, column].Value != null)
-                {
-                    return;
-                }
-            }
-            for (int column = 0; column < dataFields.Length; column++)
-            {
-                sheet.Cells[0, column].Value = dataFields[column];
-            }
-            IsDirtied = true;
         }
 
         private void OnClosing(object sender, CancelEventArgs e)
