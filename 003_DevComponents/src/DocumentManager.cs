@@ -116,9 +116,9 @@ class DocumentManager
 
             else if (currentPath is not null)
             {
-                using (FileStream stream = new FileStream(currentPath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                if (!SaveSpread(currentPath, currentExtension))
                 {
-                    spread.Workbook.SaveAs(stream, FileFormat.OpenXml, encoding: null, context);
+                    return false;
                 }
 
                 OnSaved(spread);
@@ -325,6 +325,7 @@ class DocumentManager
             spread.OpenExcel(pathTemp, ImportOptions.UseInfinityFormula);
             currentPath = pathTemp;
             currentExtension = GetExtension(pathTemp);
+            UpdateTitle(pathTemp);
 
             // The recent list is checked by exact path string, so differently cased or relative
             // forms of the same file are added again.
@@ -637,7 +638,8 @@ class DocumentManager
 
         if (saveFile)
         {
-            Save();
+            // A save that fails or whose dialog is cancelled keeps the workbook.
+            canceled = SaveSpread();
         }
 
         if (canceled)
@@ -670,7 +672,6 @@ class DocumentManager
             // The third argument is skipHistory, so a template open is kept out of the recent
             // list.
             OpenDocument(path, false, isTemplateOpen, false, false);
-            currentPath = path;
             // After opening by path the document is marked dirty. Closing or replacing it will
             // therefore prompt even without edits.
             SelectionUtilities.FindDesignerWindow(Spread).IsDirtied = true;
