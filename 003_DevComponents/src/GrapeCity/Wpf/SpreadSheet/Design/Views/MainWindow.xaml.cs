@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Threading;
 using GrapeCity.Wpf.SpreadSheet.Design.Common;
 using GrapeCity.Wpf.SpreadSheet.Design.Resource;
@@ -36,6 +37,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 UpdateWorkbookToWindow();
                 ribbonView.UpdateContextualTabs(MainSpread);
             }), DispatcherPriority.Background);
+
+            // The view model's file commands and their keys (Ctrl+N, Ctrl+O, Ctrl+S, Ctrl+P) run
+            // the File page's own actions; Print opens its Print page.
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.New, ribbonView.NewButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, ribbonView.OpenButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, ribbonView.SaveButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.SaveAs, ribbonView.SaveAsButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, ribbonView.ExitButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Print, (sender, e) =>
+            {
+                ribbonView.mainMenuBackstage.IsOpen = true;
+                ribbonView.printItem.IsSelected = true;
+            }));
 
             Title = string.Format(ResourceHelper.GetString("File_GcDesigner", false), string.Empty);
             RestorePlacement();

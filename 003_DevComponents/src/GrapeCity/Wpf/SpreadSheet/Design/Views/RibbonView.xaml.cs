@@ -1075,7 +1075,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         {
             DocumentManager.Instance.SaveDocument();
         }
-        private void NewButton_Click(object sender, RoutedEventArgs e)
+        internal void NewButton_Click(object sender, RoutedEventArgs e)
         {
             DocumentManager.Instance.NewDocument();
 
@@ -1086,7 +1086,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             SetTabsEnabled(true);
         }
 
-        private void OpenButton_Click(object sender, RoutedEventArgs e)
+        internal void OpenButton_Click(object sender, RoutedEventArgs e)
         {
             DocumentManager.Instance.OpenPath(null, false);
 
@@ -1098,17 +1098,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             UpdateContextualTabs(MainSpread);
         }
 
-        private void SaveButton_Click(object sender, RoutedEventArgs e)
+        internal void SaveButton_Click(object sender, RoutedEventArgs e)
         {
             DocumentManager.Instance.Save(false);
         }
 
-        private void SaveAsButton_Click(object sender, RoutedEventArgs e)
+        internal void SaveAsButton_Click(object sender, RoutedEventArgs e)
         {
             DocumentManager.Instance.Save(true);
         }
 
-        private void ExitButton_Click(object sender, RoutedEventArgs e)
+        internal void ExitButton_Click(object sender, RoutedEventArgs e)
         {
             this.MainWindow.Close();
         }
