@@ -448,6 +448,15 @@ namespace GrapeCity.Wpf.SpreadSheet {
 			add { AddHandler(LeaveCellEvent, value); }
 			remove { RemoveHandler(LeaveCellEvent, value); }
 		}
+
+		/// <summary>
+		/// Occurs when a command (an edit, a paste, a fill, an undo or a redo) has changed the workbook.
+		/// </summary>
+		public event EventHandler WorkbookChanged;
+
+		internal void OnWorkbookChanged() {
+			WorkbookChanged?.Invoke(this, EventArgs.Empty);
+		}
 		#endregion
 
 		internal ContextMenu OnBeforeRightClick(ContextMenu contextMenu) {

@@ -37,6 +37,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 UpdateWorkbookToWindow();
                 ribbonView.UpdateContextualTabs(MainSpread);
             }), DispatcherPriority.Background);
+            // Edits, pastes, fills, undo and redo in the grid mark the document changed.
+            MainSpread.WorkbookChanged += (sender, e) => ribbonView.homeTabItem.SetDirty(true);
 
             // The view model's file commands and their keys (Ctrl+N, Ctrl+O, Ctrl+S, Ctrl+P) run
             // the File page's own actions; Print opens its Print page.
