@@ -120,6 +120,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                     // after the dialog closes.
                     tmp.Activate();
                     tmp.SetEnabledState(true);
+                    // The new table's tab shows at once, not at the next cell move.
+                    tmp.ribbonView.UpdateContextualTabs(Spread);
                 };
                 dialog.Show();
             }
