@@ -110,6 +110,32 @@ internal class RecentFileList2
         }
     }
 
+    /// <summary>Empties the pinned files or the recent files.</summary>
+    public static void ClearFiles(bool pinned)
+    {
+        RecentFileList list = pinned
+            ? AppServices.Services.SpreadContext.GetValue<PinnedFilesBinding>()?.FileList
+            : AppServices.Services.SpreadContext.GetValue<RecentFilesBinding>()?.FileList;
+        if (list != null)
+        {
+            list.Clear();
+            RegistrySettings.SaveRecentFiles(list.RecentFiles, pinned);
+        }
+    }
+
+    /// <summary>Empties the pinned places or the recent places.</summary>
+    public static void ClearPlaces(bool pinned)
+    {
+        RecentPlaceTracker tracker = pinned
+            ? AppServices.Services.SpreadContext.GetValue<PinnedPlacesBinding>()?.Tracker
+            : AppServices.Services.SpreadContext.GetValue<RecentPlacesBinding>()?.Tracker;
+        if (tracker != null)
+        {
+            tracker.Clear();
+            RegistrySettings.SaveRecentPlaces(tracker.Places, pinned);
+        }
+    }
+
     private static RecentFileInfo CreateFileInfo(string path)
     {
         return new RecentFileInfo(Path.GetFileName(path), path, Path.GetDirectoryName(path), DocumentManager.GetFileIcon(path));

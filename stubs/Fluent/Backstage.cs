@@ -8,7 +8,7 @@ namespace Fluent
     /// <summary>
     /// The application menu button of the ribbon. Pressing it opens its content (a backstage tab
     /// control) in a page over the window; IsOpenChanged is raised on opening and on closing. A click
-    /// on a ribbon button in the page, or Escape, closes it.
+    /// on a ribbon button in the page (unless it is not IsDefinitive), or Escape, closes it.
     /// </summary>
     public class Backstage : System.Windows.Controls.HeaderedContentControl
     {
@@ -53,8 +53,8 @@ namespace Fluent
         private void OnButtonClick(object sender, RoutedEventArgs e)
         {
             // Only a ribbon button (New, Open, Save, ...) closes the page; the toggle that opens it
-            // and the plain buttons of a tab's content do not.
-            if (IsOpen && e.OriginalSource is Button)
+            // and the plain buttons of a tab's content do not, nor a ribbon button that is not definitive.
+            if (IsOpen && e.OriginalSource is Button button && button.IsDefinitive)
             {
                 SetCurrentValue(IsOpenProperty, false);
             }

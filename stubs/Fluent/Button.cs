@@ -18,6 +18,9 @@ namespace Fluent
 
         public static readonly DependencyProperty SizeDefinitionProperty = RibbonProperties.SizeDefinitionProperty.AddOwner(typeof(Button));
 
+        public static readonly DependencyProperty IsDefinitiveProperty =
+            DependencyProperty.Register("IsDefinitive", typeof(bool), typeof(Button), new PropertyMetadata(true));
+
         static Button()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(Button), new FrameworkPropertyMetadata(typeof(Button)));
@@ -51,6 +54,13 @@ namespace Fluent
         {
             get { return (RibbonControlSize)GetValue(SizeDefinitionProperty); }
             set { SetValue(SizeDefinitionProperty, value); }
+        }
+
+        /// <summary>Whether a click on the button closes the backstage it is on (true unless set).</summary>
+        public bool IsDefinitive
+        {
+            get { return (bool)GetValue(IsDefinitiveProperty); }
+            set { SetValue(IsDefinitiveProperty, value); }
         }
     }
 }
