@@ -44,7 +44,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // the File page's own actions; Print opens its Print page.
             CommandBindings.Add(new CommandBinding(ApplicationCommands.New, ribbonView.NewButton_Click));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, ribbonView.OpenButton_Click));
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, ribbonView.SaveButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, ribbonView.SaveButton_Click, (sender, e) => e.CanExecute = ribbonView.SaveButton.IsEnabled));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.SaveAs, ribbonView.SaveAsButton_Click));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, ribbonView.ExitButton_Click));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Print, (sender, e) =>
@@ -52,6 +52,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 ribbonView.mainMenuBackstage.IsOpen = true;
                 ribbonView.printItem.IsSelected = true;
             }));
+
+            // Started by the host with its marker, the designer edits the host's file as a template:
+            // Apply and Apply & Exit show, and saving writes back to that file.
+            var app = Application.Current as App;
+            ribbonView.IsActive = app != null && app.IsVsixActivation && !string.IsNullOrEmpty(app.FileName);
 
             Title = string.Format(ResourceHelper.GetString("File_GcDesigner", false), string.Empty);
             RestorePlacement();
@@ -176,7 +181,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             {
                 return;
             }
-            DocumentManager.Instance.OpenPath(app.FileName);
+            if (ribbonView.IsActive)
+            {
+                DocumentManager.Instance.OpenDocument(app.FileName, false, false, isTempFile: true);
+            }
+            DocumentManager.Instance.OpenPath(app.FileName, ribbonView.IsActive);
             _ehk();
         }
 
