@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Threading;
 using GrapeCity.Wpf.SpreadSheet.Design.Common;
 using GrapeCity.Wpf.SpreadSheet.Design.Resource;
@@ -36,6 +37,26 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 UpdateWorkbookToWindow();
                 ribbonView.UpdateContextualTabs(MainSpread);
             }), DispatcherPriority.Background);
+            // Edits, pastes, fills, undo and redo in the grid mark the document changed.
+            MainSpread.WorkbookChanged += (sender, e) => ribbonView.homeTabItem.SetDirty(true);
+
+            // The view model's file commands and their keys (Ctrl+N, Ctrl+O, Ctrl+S, Ctrl+P) run
+            // the File page's own actions; Print opens its Print page.
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.New, ribbonView.NewButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, ribbonView.OpenButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, ribbonView.SaveButton_Click, (sender, e) => e.CanExecute = ribbonView.SaveButton.IsEnabled));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.SaveAs, ribbonView.SaveAsButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, ribbonView.ExitButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Print, (sender, e) =>
+            {
+                ribbonView.mainMenuBackstage.IsOpen = true;
+                ribbonView.printItem.IsSelected = true;
+            }));
+
+            // Started by the host with its marker, the designer edits the host's file as a template:
+            // Apply and Apply & Exit show, and saving writes back to that file.
+            var app = Application.Current as App;
+            ribbonView.IsActive = app != null && app.IsVsixActivation && !string.IsNullOrEmpty(app.FileName);
 
             Title = string.Format(ResourceHelper.GetString("File_GcDesigner", false), string.Empty);
             RestorePlacement();
@@ -160,34 +181,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             {
                 return;
             }
-            DocumentManager.Instance.OpenPath(app.FileName);
-            WriteDataFields(app.DataFields);
+            if (ribbonView.IsActive)
+            {
+                DocumentManager.Instance.OpenDocument(app.FileName, false, false, isTempFile: true);
+            }
+            DocumentManager.Instance.OpenPath(app.FileName, ribbonView.IsActive);
             _ehk();
-        }
-
-        /// <summary>
-        /// The data fields given with the file become the headings of the active sheet's first
-        /// row, unless that row already holds something in their columns.
-        /// </summary>
-        private void WriteDataFields(string[] dataFields)
-        {
-            var sheet = MainSpread.Workbook.ActiveSheet;
-            if (dataFields == null || dataFields.Length == 0 || sheet == null)
-            {
-                return;
-            }
-            for (int column = 0; column < dataFields.Length; column++)
-            {
-                if (sheet.Cells[0, column].Value != null)
-                {
-                    return;
-                }
-            }
-            for (int column = 0; column < dataFields.Length; column++)
-            {
-                sheet.Cells[0, column].Value = dataFields[column];
-            }
-            IsDirtied = true;
         }
 
         private void OnClosing(object sender, CancelEventArgs e)
