@@ -60,8 +60,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _adjustTo = new RadioButton { Content = Resources.GetString("AdjustTo"), GroupName = "Scaling", IsChecked = !setup.FitToPages };
             _fitTo = new RadioButton { Content = Resources.GetString("FitTo"), GroupName = "Scaling", IsChecked = setup.FitToPages };
             _zoom = new Spinner { Minimum = 10, Maximum = 400, Value = setup.Zoom, Width = 70 };
-            _pagesWide = new Spinner { Minimum = 1, Maximum = 32767, Value = Math.Max(1, setup.FitToPagesWide), Width = 70 };
-            _pagesTall = new Spinner { Minimum = 1, Maximum = 32767, Value = Math.Max(1, setup.FitToPagesTall), Width = 70 };
+            // An automatic dimension (-4105) shows blank, and a blank one is written back as automatic.
+            _pagesWide = new Spinner { Minimum = 1, Maximum = 32767, Value = setup.FitToPagesWide > 0 ? setup.FitToPagesWide : (double?)null, Width = 70 };
+            _pagesTall = new Spinner { Minimum = 1, Maximum = 32767, Value = setup.FitToPagesTall > 0 ? setup.FitToPagesTall : (double?)null, Width = 70 };
             _top = Inches(setup.TopMargin);
             _bottom = Inches(setup.BottomMargin);
             _left = Inches(setup.LeftMargin);
@@ -178,8 +179,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             setup.Orientation = _landscape.IsChecked == true ? PageOrientation.Landscape : PageOrientation.Portrait;
             setup.FitToPages = _fitTo.IsChecked == true;
             setup.Zoom = (int)(_zoom.Value ?? 100);
-            setup.FitToPagesWide = (int)(_pagesWide.Value ?? 1);
-            setup.FitToPagesTall = (int)(_pagesTall.Value ?? 1);
+            setup.FitToPagesWide = (int)(_pagesWide.Value ?? -4105);
+            setup.FitToPagesTall = (int)(_pagesTall.Value ?? -4105);
             setup.TopMargin = _top.Value ?? setup.TopMargin;
             setup.BottomMargin = _bottom.Value ?? setup.BottomMargin;
             setup.LeftMargin = _left.Value ?? setup.LeftMargin;
@@ -215,7 +216,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             dialog.buttonOk_Click(sender, e);
             if (true.Equals(dialog.Value))
             {
-                _spread.Print(-1, null, true);
+                _spread.Print(_sheet.Index, null, true);
             }
         }
 
