@@ -262,12 +262,12 @@ namespace GrapeCity.Wpf.SpreadSheet {
 		/// <summary>
 		/// 打印指定的工作表
 		/// </summary>
-		/// <param name="sheetIndex">工作表的索引，如果没有指定索引，就打印当前工作表</param>
+		/// <param name="sheetIndex">工作表的索引，如果没有指定索引（负数），就打印所有工作表</param>
 		/// <param name="printSettings">打印页面的设置，如果没有指定就从打印设置对话框视同默认设置</param>
 		public void Print(int sheetIndex = -1, PrintSettings printSettings = null, bool showDialog = false) {
 			Printer printer = new Printer(this);
-			// A negative index passes null, which Printer treats as the current sheet, per the
-			// parameter doc. Any other index must be in range of WorkbookInternal.Sheets.
+			// A negative index passes null, which Printer treats as every sheet. Any other index
+			// must be in range of WorkbookInternal.Sheets.
 			printer.Print(
 				sheetIndex < 0
 				? null
@@ -281,6 +281,25 @@ namespace GrapeCity.Wpf.SpreadSheet {
 				sheetIndex < 0
 				? null
 				: (Worksheet)WorkbookInternal.Sheets[sheetIndex], printSettings);
+		}
+
+		private LayoutData _printingLayoutData;
+
+		/// <summary>
+		/// Runs <paramref name="draw"/> with the control set to draw a sheet on paper: the cell
+		/// layers read that sheet's own layout, at its zoom, and no selection is shown.
+		/// </summary>
+		internal void DrawForPrinting(Worksheet sheet, Action draw) {
+			ViewMode viewMode = _viewMode;
+			_printingLayoutData = new LayoutData(sheet, sheet.View.ZoomScale, double.MaxValue);
+			_viewMode = ViewMode.Print;
+			try {
+				draw();
+			}
+			finally {
+				_viewMode = viewMode;
+				_printingLayoutData = null;
+			}
 		}
 
 		/// <summary>

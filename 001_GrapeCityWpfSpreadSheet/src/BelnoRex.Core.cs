@@ -250,6 +250,10 @@ namespace GrapeCity.Wpf.SpreadSheet
         {
             get
             {
+                if (_printingLayoutData != null)
+                {
+                    return _printingLayoutData;
+                }
                 LayoutData layout = _spreadLayout;
                 Worksheet sheet = ActiveSheet;
                 if (layout == null || layout.Worksheet != sheet)

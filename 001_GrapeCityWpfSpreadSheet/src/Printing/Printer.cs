@@ -5,25 +5,22 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
-using GrapeCity.Spreadsheet.Printing;
 using GrapeCity.Wpf.SpreadSheet.Printing.Interactive;
+using GrapeCity.Wpf.SpreadSheet.Views;
+using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
+using Size = System.Windows.Size;
 
 namespace GrapeCity.Wpf.SpreadSheet.Printing
 {
     /// <summary>
-    /// Prints a sheet of a spread, or lays it out as a document: the cells of the print area
-    /// (the settings', else the sheet's, else its used cells) are cut into pages that fit inside
-    /// the page setup's margins, down then across, each page showing the cells' text and, when
-    /// the page setup asks for them, gridlines.
+    /// Prints a sheet of a spread, or every sheet, or lays them out as a document: the cells of
+    /// the print area (the settings', else the sheet's, else its used cells) are cut into pages
+    /// as the sheet's page setup lays them out (see <see cref="PrintPagination"/>), and each page
+    /// draws its cells through the control's own cell layers over a
+    /// <see cref="PrintingViewportData"/>, with the sheet's pictures and charts.
     /// </summary>
     public class Printer
     {
-        /// <summary>
-        /// A Letter page in device-independent pixels (1/96 inch), used when no printer gives the
-        /// page size.
-        /// </summary>
-        private static readonly Size LetterSize = new Size(8.5 * 96, 11 * 96);
-
         private readonly BelnoRex _spread;
 
         public Printer(BelnoRex spread)
@@ -36,17 +33,21 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
         }
 
         /// <summary>
-        /// Prints the sheet (the active one when null) on the default printer, or on the one the
+        /// Prints the sheet (every sheet when null) on the default printer, or on the one the
         /// user picks when <paramref name="showDialog"/> is set; cancelling prints nothing.
         /// </summary>
         public void Print(Worksheet sheet, PrintSettings settings, bool showDialog)
         {
-            sheet = sheet ?? _spread.ActiveSheet;
+            IList<Worksheet> sheets = GetSheets(sheet);
             settings = settings ?? new PrintSettings();
             PrintDialog dialog;
             if (showDialog)
             {
-                int pageCount = Paginate(sheet, settings, LetterSize).Count;
+                int pageCount = 0;
+                foreach (Worksheet each in sheets)
+                {
+                    pageCount += Paginate(each, settings).Pages.Count;
+                }
                 dialog = PrintDialogRunner.Show(settings, pageCount);
                 if (dialog == null)
                 {
@@ -57,123 +58,104 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             {
                 dialog = new PrintDialog();
             }
-            var pageSize = new Size(dialog.PrintableAreaWidth, dialog.PrintableAreaHeight);
-            FixedDocument document = CreateDocument(sheet, settings, pageSize);
-            dialog.PrintDocument(document.DocumentPaginator, sheet.Name);
+            FixedDocument document = CreateDocument(sheets, settings);
+            dialog.PrintDocument(document.DocumentPaginator, sheets.Count == 1 ? sheets[0].Name : _spread.WorkbookInternal.Name);
         }
 
         /// <summary>
-        /// The pages the sheet (the active one when null) would print, as a document on Letter
-        /// paper.
+        /// The pages the sheet (every sheet when null) would print, as a document.
         /// </summary>
         public IDocumentPaginatorSource PrintToDocument(Worksheet sheet, PrintSettings settings)
         {
-            sheet = sheet ?? _spread.ActiveSheet;
-            return CreateDocument(sheet, settings ?? new PrintSettings(), LetterSize);
+            return CreateDocument(GetSheets(sheet), settings ?? new PrintSettings());
         }
 
-        private FixedDocument CreateDocument(Worksheet sheet, PrintSettings settings, Size paperSize)
+        private IList<Worksheet> GetSheets(Worksheet sheet)
         {
-            Size pageSize = Oriented(sheet.PageSetup, paperSize);
-            var document = new FixedDocument();
-            document.DocumentPaginator.PageSize = pageSize;
-            IList<PrintPage> pages = Paginate(sheet, settings, paperSize);
-            for (int i = 0; i < pages.Count; i++)
+            var sheets = new List<Worksheet>();
+            if (sheet != null)
             {
-                if (!settings.IncludesPage(i + 1))
+                sheets.Add(sheet);
+                return sheets;
+            }
+            Worksheets all = _spread.WorkbookInternal.Worksheets;
+            for (int i = 0; i < all.Count; i++)
+            {
+                sheets.Add(all[i]);
+            }
+            return sheets;
+        }
+
+        /// <summary>
+        /// The pages of the sheets one after the other; the settings' page range counts over all
+        /// of them.
+        /// </summary>
+        private FixedDocument CreateDocument(IList<Worksheet> sheets, PrintSettings settings)
+        {
+            var document = new FixedDocument();
+            int pageNumber = 0;
+            foreach (Worksheet sheet in sheets)
+            {
+                PrintPagination pagination = Paginate(sheet, settings);
+                var pageSize = new Size(pagination.PageWidth, pagination.PageHeight);
+                if (document.Pages.Count == 0)
                 {
-                    continue;
+                    document.DocumentPaginator.PageSize = pageSize;
                 }
-                var fixedPage = new FixedPage { Width = pageSize.Width, Height = pageSize.Height };
-                fixedPage.Children.Add(RenderPage(sheet, pages[i]));
-                document.Pages.Add(new PageContent { Child = fixedPage });
+                Reference area = GetPrintArea(sheet, settings);
+                _spread.DrawForPrinting(sheet, () =>
+                {
+                    foreach (Reference page in pagination.Pages)
+                    {
+                        if (!settings.IncludesPage(++pageNumber))
+                        {
+                            continue;
+                        }
+                        var fixedPage = new FixedPage { Width = pageSize.Width, Height = pageSize.Height };
+                        UIElement cells = RenderPage(sheet, area, page, pagination);
+                        if (cells != null)
+                        {
+                            fixedPage.Children.Add(cells);
+                        }
+                        // Laid out now, while the control draws this sheet.
+                        fixedPage.Measure(pageSize);
+                        fixedPage.Arrange(new Rect(pageSize));
+                        fixedPage.UpdateLayout();
+                        document.Pages.Add(new PageContent { Child = fixedPage });
+                    }
+                });
             }
             return document;
         }
 
-        /// <summary>
-        /// Paper turned for landscape pages.
-        /// </summary>
-        private static Size Oriented(IPageSetup pageSetup, Size paperSize)
+        private static PrintPagination Paginate(Worksheet sheet, PrintSettings settings)
         {
-            bool landscape = pageSetup.Orientation == PageOrientation.Landscape;
-            bool isLandscape = paperSize.Width > paperSize.Height;
-            return landscape == isLandscape ? paperSize : new Size(paperSize.Height, paperSize.Width);
+            return new PrintPagination(sheet, GetPrintArea(sheet, settings));
         }
 
         /// <summary>
-        /// One page: its cells, and where it sits on the paper.
+        /// The settings' area (a whole row or column there reaches as far as the used cells),
+        /// else the sheet's print area, else its used cells.
         /// </summary>
-        private sealed class PrintPage
-        {
-            public int Row;
-            public int Row2;
-            public int Column;
-            public int Column2;
-            public double Left;
-            public double Top;
-            public double[] RowHeights;
-            public double[] ColumnWidths;
-        }
-
-        private IList<PrintPage> Paginate(Worksheet sheet, PrintSettings settings, Size paperSize)
-        {
-            IPageSetup pageSetup = sheet.PageSetup;
-            Size pageSize = Oriented(pageSetup, paperSize);
-            double left = pageSetup.LeftMargin * 96;
-            double top = pageSetup.TopMargin * 96;
-            double width = Math.Max(96, pageSize.Width - left - pageSetup.RightMargin * 96);
-            double height = Math.Max(96, pageSize.Height - top - pageSetup.BottomMargin * 96);
-
-            var pages = new List<PrintPage>();
-            Reference area = GetPrintArea(sheet, settings);
-            if (area.IsEmpty())
-            {
-                return pages;
-            }
-            var rowHeights = new List<double>();
-            for (int row = area.Row; row <= area.Row2; row++)
-            {
-                rowHeights.Add(sheet.Rows[row].RowHeight);
-            }
-            var columnWidths = new List<double>();
-            for (int column = area.Column; column <= area.Column2; column++)
-            {
-                columnWidths.Add(sheet.Columns[column].ColumnWidth);
-            }
-            // Pages go down first, then across.
-            foreach (Tuple<int, int> columns in PrintPagination.Split(columnWidths, width))
-            {
-                foreach (Tuple<int, int> rows in PrintPagination.Split(rowHeights, height))
-                {
-                    pages.Add(new PrintPage
-                    {
-                        Row = area.Row + rows.Item1,
-                        Row2 = area.Row + rows.Item2,
-                        Column = area.Column + columns.Item1,
-                        Column2 = area.Column + columns.Item2,
-                        Left = left,
-                        Top = top,
-                        RowHeights = Slice(rowHeights, rows),
-                        ColumnWidths = Slice(columnWidths, columns),
-                    });
-                }
-            }
-            return pages;
-        }
-
-        private static double[] Slice(List<double> sizes, Tuple<int, int> range)
-        {
-            return sizes.GetRange(range.Item1, range.Item2 - range.Item1 + 1).ToArray();
-        }
-
         private static Reference GetPrintArea(Worksheet sheet, PrintSettings settings)
         {
+            IRange used = sheet.UsedRange;
             if (!settings.PrintArea.IsEmpty())
             {
-                return settings.PrintArea;
+                Reference area = settings.PrintArea;
+                if (area.Row < 0 || area.Row2 < 0)
+                {
+                    area.Row = used.Row;
+                    area.Row2 = used.Row2;
+                }
+                if (area.Column < 0 || area.Column2 < 0)
+                {
+                    area.Column = used.Column;
+                    area.Column2 = used.Column2;
+                }
+                return area;
             }
-            IRange range = !sheet.PageSetup.PrintArea.IsEmpty() ? sheet.Range(sheet.PageSetup.PrintArea) : sheet.UsedRange;
+            IRange range = !sheet.PageSetup.PrintArea.IsEmpty() ? sheet.Range(sheet.PageSetup.PrintArea) : used;
             if (range == null)
             {
                 return Reference.Empty;
@@ -181,40 +163,75 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             return new Reference(range.Row, range.Column, range.Row2, range.Column2);
         }
 
-        private static UIElement RenderPage(Worksheet sheet, PrintPage page)
+        /// <summary>
+        /// One page: a viewport over the page's cells, placed at the margins and scaled from the
+        /// sheet's zoom to the print scale. Null when every row or column of the page is hidden.
+        /// </summary>
+        private UIElement RenderPage(Worksheet sheet, Reference area, Reference page, PrintPagination pagination)
         {
-            bool gridlines = sheet.PageSetup.PrintGridlines;
-            var canvas = new Canvas();
-            Pen pen = new Pen(Brushes.LightGray, 0.5);
-            double y = page.Top;
-            for (int r = 0; r < page.RowHeights.Length; r++)
+            LayoutData layoutData = _spread.LayoutData;
+            LayoutModel rows = layoutData.GetRowLayoutModel(ViewportType.Cell);
+            LayoutModel columns = layoutData.GetColumnLayoutModel(ViewportType.Cell);
+            int row = page.Row, row2 = page.Row2, column = page.Column, column2 = page.Column2;
+            if (!rows.GetViewIndexes(ref row, ref row2) || !columns.GetViewIndexes(ref column, ref column2))
             {
-                double x = page.Left;
-                double rowHeight = page.RowHeights[r];
-                for (int c = 0; c < page.ColumnWidths.Length; c++)
-                {
-                    double columnWidth = page.ColumnWidths[c];
-                    if (rowHeight > 0 && columnWidth > 0)
-                    {
-                        string text = sheet.Cells[page.Row + r, page.Column + c].Text;
-                        var cell = new System.Windows.Controls.Border
-                        {
-                            Width = columnWidth,
-                            Height = rowHeight,
-                            BorderBrush = gridlines ? pen.Brush : null,
-                            BorderThickness = gridlines ? new Thickness(0.5) : new Thickness(0),
-                            Child = new TextBlock { Text = text, Margin = new Thickness(2, 0, 2, 0), VerticalAlignment = System.Windows.VerticalAlignment.Bottom, TextTrimming = TextTrimming.None, ClipToBounds = true },
-                            ClipToBounds = true,
-                        };
-                        Canvas.SetLeft(cell, x);
-                        Canvas.SetTop(cell, y);
-                        canvas.Children.Add(cell);
-                    }
-                    x += columnWidth;
-                }
-                y += rowHeight;
+                return null;
             }
-            return canvas;
+            Reference viewArea;
+            layoutData.ConvertModelReferenceToViewReference(area, out viewArea);
+            var viewport = new PrintingViewport(_spread, sheet, viewArea, new Reference(row, column, row2, column2));
+            if (sheet.PageSetup.PrintGridlines)
+            {
+                viewport.AddLayer(new GridLineLayer(viewport));
+            }
+            viewport.AddLayer(new CellsContentLayer(viewport));
+            viewport.AddLayer(new MergedCellsContentLayer(viewport));
+            viewport.AddLayer(new BorderLayer(viewport));
+            viewport.AddLayer(new ShapesLayer(viewport));
+            viewport.Width = columns.GetEndPostion(column2) - columns.GetStartPostion(column);
+            viewport.Height = rows.GetEndPostion(row2) - rows.GetStartPostion(row);
+            double scale = pagination.Scale / layoutData.Zoom;
+            viewport.LayoutTransform = new ScaleTransform(scale, scale);
+            viewport.Refresh();
+            FixedPage.SetLeft(viewport, pagination.Left);
+            FixedPage.SetTop(viewport, pagination.Top);
+            return viewport;
+        }
+
+        /// <summary>
+        /// A cell viewport that shows a fixed range of view cells, the cells of one page, whose
+        /// data is refined for printing; borders combine only inside the print area.
+        /// </summary>
+        private sealed class PrintingViewport : Viewport
+        {
+            private readonly Reference _area;
+            private readonly Reference _page;
+
+            public PrintingViewport(BelnoRex spread, Worksheet worksheet, Reference area, Reference page)
+                : base(spread, null, worksheet)
+            {
+                _area = area;
+                _page = page;
+                UpdateRowColumn(Size.Empty);
+            }
+
+            internal override ViewportData CreateViewportData()
+            {
+                return new PrintingViewportData(Worksheet, Spread, _area);
+            }
+
+            internal override bool UpdateRowColumn(Size size)
+            {
+                LayoutData layoutData = Spread.LayoutData;
+                Row = _page.Row;
+                Row2 = _page.Row2;
+                Column = _page.Column;
+                Column2 = _page.Column2;
+                OffsetX = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetStartPostion(Column);
+                OffsetY = layoutData.GetRowLayoutModel(ViewportType.Cell).GetStartPostion(Row);
+                UpdateMergedCells(Worksheet);
+                return false;
+            }
         }
     }
 }

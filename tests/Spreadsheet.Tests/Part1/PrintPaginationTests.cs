@@ -1,4 +1,10 @@
 using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using ClosedXML.Excel;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 using GrapeCity.Wpf.SpreadSheet.Printing;
 using Xunit;
 
@@ -25,6 +31,90 @@ namespace Spreadsheet.Tests.Part1
         {
             Assert.Empty(PrintPagination.Split(new double[0], 100));
             Assert.Throws<ArgumentOutOfRangeException>(() => PrintPagination.Split(new double[] { 1 }, 0));
+        }
+
+        /// <summary>
+        /// A sheet saved on the given paper and opened through the engine, with 20 columns of 96
+        /// pixels, 100 rows of 20 and half-inch margins.
+        /// </summary>
+        private static Worksheet Sheet(XLPaperSize paper)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            using (var xl = new XLWorkbook())
+            {
+                IXLWorksheet xlSheet = xl.AddWorksheet("Sheet1");
+                xlSheet.PageSetup.PaperSize = paper;
+                xlSheet.Cell(1, 1).Value = 1;
+                xl.SaveAs(path);
+            }
+            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
+            var sheet = (Worksheet)set.Workbooks.Open(path, new ImportContext { Options = ImportOptions.Default }).ActiveSheet;
+            File.Delete(path);
+            sheet.LayoutManager.SetColumnWidth(0, 19, 96);
+            sheet.LayoutManager.SetRowHeight(0, 99, 20);
+            var setup = sheet.PageSetup;
+            setup.LeftMargin = setup.RightMargin = setup.TopMargin = setup.BottomMargin = 0.5;
+            return sheet;
+        }
+
+        private static readonly Reference Area = new Reference(0, 0, 99, 19);
+
+        [Fact]
+        public void PaperSizeSetsThePage()
+        {
+            // Letter: 7.5 x 10 inches inside the margins hold 7 columns and 48 rows.
+            var letter = new PrintPagination(Sheet(XLPaperSize.LetterPaper), Area);
+            Assert.Equal(8.5 * 96, letter.PageWidth, 3);
+            Assert.Equal(new Reference(0, 0, 47, 6), letter.Pages[0]);
+            Assert.Equal(9, letter.Pages.Count);
+
+            // A4: 7.27 x 10.69 inches hold 7 columns and 51 rows.
+            var a4 = new PrintPagination(Sheet(XLPaperSize.A4Paper), Area);
+            Assert.Equal(11.69 * 96, a4.PageHeight, 3);
+            Assert.Equal(new Reference(0, 0, 50, 6), a4.Pages[0]);
+            Assert.Equal(6, a4.Pages.Count);
+
+            // Landscape turns the paper.
+            Worksheet sheet = Sheet(XLPaperSize.A4Paper);
+            sheet.PageSetup.Orientation = GrapeCity.Spreadsheet.Printing.PageOrientation.Landscape;
+            Assert.Equal(new Reference(0, 0, 33, 9), new PrintPagination(sheet, Area).Pages[0]);
+        }
+
+        [Fact]
+        public void ZoomScalesThePages()
+        {
+            Worksheet sheet = Sheet(XLPaperSize.LetterPaper);
+            sheet.PageSetup.Zoom = 50;
+            var pagination = new PrintPagination(sheet, Area);
+            Assert.Equal(0.5, pagination.Scale);
+            // Twice the room: 15 columns and 96 rows a page, down first, then across.
+            Assert.Equal(new[] { new Reference(0, 0, 95, 14), new Reference(96, 0, 99, 14), new Reference(0, 15, 95, 19), new Reference(96, 15, 99, 19) }, pagination.Pages);
+        }
+
+        [Fact]
+        public void FitToPagesShrinksToTheCountAskedFor_AutomaticTakesWhatItNeeds()
+        {
+            Worksheet sheet = Sheet(XLPaperSize.LetterPaper);
+            var setup = sheet.PageSetup;
+            setup.Zoom = 100;
+            setup.FitToPages = true;
+            setup.FitToPagesWide = 1;
+            setup.FitToPagesTall = -4105;
+            var wide = new PrintPagination(sheet, Area);
+            Assert.True(wide.Scale <= 0.375 && wide.Scale > 0.3, wide.Scale.ToString(CultureInfo.InvariantCulture));
+            Assert.All(wide.Pages, page => Assert.Equal((0, 19), (page.Column, page.Column2)));
+            Assert.Equal(1, wide.Pages.Count);
+
+            setup.FitToPagesWide = -4105;
+            setup.FitToPagesTall = 1;
+            var tall = new PrintPagination(sheet, Area);
+            Assert.Equal(1, tall.Pages.Select(page => page.Row).Distinct().Count());
+            Assert.Equal(2, tall.Pages.Select(page => page.Column).Distinct().Count());
+
+            // Fitting never enlarges.
+            setup.FitToPagesWide = 5;
+            setup.FitToPagesTall = 5;
+            Assert.Equal(1, new PrintPagination(sheet, Area).Scale);
         }
     }
 }

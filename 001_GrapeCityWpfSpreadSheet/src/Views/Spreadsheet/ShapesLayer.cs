@@ -171,8 +171,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// Puts an adorner on every selected shape, replacing the ones shown before; withFocus
-        /// moves the keyboard focus to the control.
+        /// Puts an adorner on every selected shape, replacing the ones shown before (none while
+        /// the control shows no selection, as in print); withFocus moves the keyboard focus to
+        /// the control.
         /// </summary>
         internal void ShowAdorner(bool withFocus)
         {
@@ -183,7 +184,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             _adorners.Clear();
             foreach (WpfVisualShape visual in _shapes)
             {
-                if (visual.Shape.Selected || visual.ContainsSelectedChild())
+                if (Spread.IsDisplaySelection && (visual.Shape.Selected || visual.ContainsSelectedChild()))
                 {
                     var adorner = new ShapeAdorner(this, visual, true);
                     _adorners.Add(adorner);

@@ -82,12 +82,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// <summary>
         /// The layout position of the left edge of the viewport.
         /// </summary>
-        internal double OffsetX { get; private set; }
+        internal double OffsetX { get; private protected set; }
 
         /// <summary>
         /// The layout position of the top edge of the viewport.
         /// </summary>
-        internal double OffsetY { get; private set; }
+        internal double OffsetY { get; private protected set; }
 
         /// <summary>
         /// Where the cell area starts inside the viewport; the cell viewports of this control have
@@ -236,7 +236,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// Works out the shown range for the given size from the pane's first row and column in the
         /// sheet's layout manager, and the merged ranges in it. Returns whether the range changed.
         /// </summary>
-        internal bool UpdateRowColumn(Size size)
+        internal virtual bool UpdateRowColumn(Size size)
         {
             int oldRow = Row, oldColumn = Column, oldRow2 = Row2, oldColumn2 = Column2;
             double oldOffsetX = OffsetX, oldOffsetY = OffsetY;
@@ -387,7 +387,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// Collects every merged range that covers a shown cell, once each, in model and view
         /// indexes.
         /// </summary>
-        private void UpdateMergedCells(Worksheet major)
+        private protected void UpdateMergedCells(Worksheet major)
         {
             DisplayMergedCells = null;
             ModelMergedCells = null;
