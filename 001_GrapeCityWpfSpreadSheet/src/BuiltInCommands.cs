@@ -373,7 +373,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                 tab = args.Item2;
             }
             IRange range = Selection(spread);
-            StyleFormat format = ((Workbook)spread.Workbook).Styles.GetStyleFormat(range);
+            StyleFormat format = ((Worksheet)range.Worksheet).GetStyleFormat(range.Row, range.Column, true);
             FormatCellsTabs activeTab = tab is FormatCellsTabs ? (FormatCellsTabs)tab : (tab is int ? FormatCellsTabs.Number : spread.FormatCellsRecentTab);
             int numberCategory = tab is int ? (int)tab : 0;
             IDialog dialog = BuiltInDialogs.FormatCells(spread, range, format, activeTab, numberCategory, range.Value);
@@ -382,7 +382,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                 return;
             }
             var control = (FormatCellsControl)((DesignerDialog)dialog).DialogControl;
-            StyleFormatApplier.Apply(range, control.StyleFormat, control.IsMergedCell);
+            StyleFormatApplier.Apply(range, control.StyleFormat, control.ChangedTabs, control.IsMergedCell);
             spread.InvalidateLayout();
             if (after != null && after.CanExecute(dialog.Value))
             {

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
 
 namespace GrapeCity.Wpf.SpreadSheet.Commands
 {
@@ -8,16 +10,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Commands
     internal static class StyleFormatApplier
     {
         /// <summary>
-        /// Sets on the range every part the format carries, and merges or unmerges the cells
-        /// when that was chosen.
+        /// Sets on the range the parts the format carries whose tab was changed, and merges or
+        /// unmerges the cells when that was chosen on a changed Alignment tab. The parts of
+        /// unchanged tabs stay as each cell has them.
         /// </summary>
-        internal static void Apply(IRange range, StyleFormat format, bool? merge)
+        internal static void Apply(IRange range, StyleFormat format, ICollection<FormatCellsTabs> changedTabs, bool? merge)
         {
-            if (!format.NumberFormat.IsEmpty())
+            if (changedTabs.Contains(FormatCellsTabs.Number) && !format.NumberFormat.IsEmpty())
             {
                 range.NumberFormat = format.NumberFormatCode;
             }
-            Alignment alignment = format.Alignment;
+            Alignment alignment = changedTabs.Contains(FormatCellsTabs.Alignment) ? format.Alignment : Alignment.Empty;
             if (alignment.IsSet(AlignmentAttributes.HorizontalAlignment))
             {
                 range.HorizontalAlignment = alignment.HAlignment;
@@ -42,23 +45,23 @@ namespace GrapeCity.Wpf.SpreadSheet.Commands
             {
                 range.ShrinkToFit = alignment.ShrinkToFit;
             }
-            if (!format.Font.IsEmpty())
+            if (changedTabs.Contains(FormatCellsTabs.Font) && !format.Font.IsEmpty())
             {
                 range.Font.ApplyFont(format.Font);
             }
-            if (!format.Border.IsEmpty())
+            if (changedTabs.Contains(FormatCellsTabs.Border) && !format.Border.IsEmpty())
             {
                 range.Borders.ApplyBorder(format.Border);
             }
-            if (!format.Fill.IsEmpty())
+            if (changedTabs.Contains(FormatCellsTabs.Fill) && !format.Fill.IsEmpty())
             {
                 range.Interior.ApplyInterior(format.Fill);
             }
-            if (!format.Protection.IsEmpty())
+            if (changedTabs.Contains(FormatCellsTabs.Protection) && !format.Protection.IsEmpty())
             {
                 range.Locked = format.Protection.Locked;
             }
-            if (merge.HasValue && merge != range.MergeCells)
+            if (changedTabs.Contains(FormatCellsTabs.Alignment) && merge.HasValue && merge != range.MergeCells)
             {
                 if (merge.Value)
                 {

@@ -153,8 +153,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
-        /// Outline sets the four sides to the chosen line; None clears every line, diagonals
-        /// included.
+        /// Outline sets the four sides to the chosen line; None clears every line, diagonals and
+        /// the lines inside a range included.
         /// </summary>
         private void ApplyPreset(bool outline)
         {
@@ -166,6 +166,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             foreach (BordersIndex index in outline ? OutlineEdges : new List<BordersIndex>(_edges.Keys).ToArray())
             {
                 border[index] = outline ? CurrentLine : BorderLine.NoLine;
+            }
+            if (!outline)
+            {
+                border.Horizontal = BorderLine.NoLine;
+                border.Vertical = BorderLine.NoLine;
             }
             _info.Border = border;
             _isChanged = true;

@@ -80,6 +80,24 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
 
         internal Nullable<bool> IsMergedCell => ((FormatCellStyleInfo)_value).IsMergedCell;
+
+        /// <summary>
+        /// The tabs whose view the user changed; only their parts of the format are applied.
+        /// </summary>
+        internal IList<FormatCellsTabs> ChangedTabs
+        {
+            get
+            {
+                var tabs = new List<FormatCellsTabs>();
+                if (NumberFormatView.IsChanged()) tabs.Add(FormatCellsTabs.Number);
+                if (AlignmentView.IsChanged()) tabs.Add(FormatCellsTabs.Alignment);
+                if (FontView.IsChanged()) tabs.Add(FormatCellsTabs.Font);
+                if (BorderView.IsChanged()) tabs.Add(FormatCellsTabs.Border);
+                if (FillView.IsChanged()) tabs.Add(FormatCellsTabs.Fill);
+                if (ProtectionView.IsChanged()) tabs.Add(FormatCellsTabs.Protection);
+                return tabs;
+            }
+        }
         
         internal object Value
         {

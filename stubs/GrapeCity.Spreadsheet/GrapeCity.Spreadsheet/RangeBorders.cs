@@ -16,13 +16,87 @@ namespace GrapeCity.Spreadsheet
             {
                 return new BorderEdge(
                     () => XlStyles.ToBorder(_range.FirstStyle.Border)[index],
-                    line => _range.SetStyle(style => XlStyles.Apply(index, line, style.Border)));
+                    line =>
+                    {
+                        foreach (CellRange area in _range.AreaRanges)
+                        {
+                            SetLine(area, index, line);
+                        }
+                    });
             }
         }
 
+        /// <summary>
+        /// The edges go to the cells along each side of every block, the inside lines between its
+        /// cells, and the diagonals to every cell.
+        /// </summary>
         public void ApplyBorder(Border border)
         {
-            _range.SetStyle(style => XlStyles.Apply(border, style.Border));
+            foreach (CellRange area in _range.AreaRanges)
+            {
+                if (!border.Diagonal.IsEmpty())
+                {
+                    SetLine(area, BordersIndex.DiagonalUp, border.DiagonalUp ? border.Diagonal : BorderLine.NoLine);
+                    SetLine(area, BordersIndex.DiagonalDown, border.DiagonalDown ? border.Diagonal : BorderLine.NoLine);
+                }
+                SetLine(area, BordersIndex.EdgeLeft, border.Left);
+                SetLine(area, BordersIndex.EdgeTop, border.Top);
+                SetLine(area, BordersIndex.EdgeRight, border.Right);
+                SetLine(area, BordersIndex.EdgeBottom, border.Bottom);
+                SetLine(area, BordersIndex.InsideHorizontal, border.Horizontal);
+                SetLine(area, BordersIndex.InsideVertical, border.Vertical);
+            }
+        }
+
+        /// <summary>
+        /// Sets one line of a block where it lies: an edge on the cells along that side, an inside
+        /// line on both cells beside each line between rows or columns.
+        /// </summary>
+        private static void SetLine(CellRange area, BordersIndex index, BorderLine line)
+        {
+            if (line.IsEmpty())
+            {
+                return;
+            }
+            int last = area.RowCount - 1;
+            int lastColumn = area.ColumnCount - 1;
+            switch (index)
+            {
+                case BordersIndex.EdgeLeft:
+                    Set(area[0, 0, last, 0], index, line);
+                    break;
+                case BordersIndex.EdgeRight:
+                    Set(area[0, lastColumn, last, lastColumn], index, line);
+                    break;
+                case BordersIndex.EdgeTop:
+                    Set(area[0, 0, 0, lastColumn], index, line);
+                    break;
+                case BordersIndex.EdgeBottom:
+                    Set(area[last, 0, last, lastColumn], index, line);
+                    break;
+                case BordersIndex.InsideHorizontal:
+                    if (last > 0)
+                    {
+                        Set(area[0, 0, last - 1, lastColumn], BordersIndex.EdgeBottom, line);
+                        Set(area[1, 0, last, lastColumn], BordersIndex.EdgeTop, line);
+                    }
+                    break;
+                case BordersIndex.InsideVertical:
+                    if (lastColumn > 0)
+                    {
+                        Set(area[0, 0, last, lastColumn - 1], BordersIndex.EdgeRight, line);
+                        Set(area[0, 1, last, lastColumn], BordersIndex.EdgeLeft, line);
+                    }
+                    break;
+                default:
+                    Set(area, index, line);
+                    break;
+            }
+        }
+
+        private static void Set(IRange cells, BordersIndex edge, BorderLine line)
+        {
+            ((CellRange)cells).SetStyle(style => XlStyles.Apply(edge, line, style.Border));
         }
     }
 }

@@ -301,14 +301,6 @@ namespace GrapeCity.Spreadsheet
             return first;
         }
 
-        /// <summary>The format of a range's first cell, with its cell type.</summary>
-        public StyleFormat GetStyleFormat(IRange range)
-        {
-            var sheet = (Worksheet)range.Worksheet;
-            GetRenderStyle(sheet, range.Row, range.Column, CellRenderOptions.None, out CfExecutedResult result);
-            return result.Format;
-        }
-
         /// <summary>The format a named style gives.</summary>
         public StyleFormat GetStyleFormat(IStyle style)
         {
