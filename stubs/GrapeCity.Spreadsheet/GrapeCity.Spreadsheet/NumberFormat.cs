@@ -10,8 +10,13 @@ namespace GrapeCity.Spreadsheet
 
         public static readonly NumberFormat General = new NumberFormat("General");
 
+        /// <summary>A code the format library can't read is refused (<see cref="ArgumentException"/>).</summary>
         public NumberFormat(string formatCode)
         {
+            if (!string.IsNullOrEmpty(formatCode) && !new ExcelNumberFormat.NumberFormat(formatCode).IsValid)
+            {
+                throw new ArgumentException("Invalid number format code: " + formatCode, nameof(formatCode));
+            }
             FormatCode = formatCode;
             CellType = null;
         }
