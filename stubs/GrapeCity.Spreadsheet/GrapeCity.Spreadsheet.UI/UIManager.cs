@@ -106,6 +106,11 @@ namespace GrapeCity.Spreadsheet.UI
             OnShapeChanged(worksheet, e);
         }
 
+        internal bool InvalidCellsFound(IWorksheet worksheet, CellReference[] invalidCells)
+        {
+            return CircleInvalid(worksheet, invalidCells);
+        }
+
         /// <summary>Called when the view is to wake up and redraw after being idle.</summary>
         protected virtual void Awake()
         {

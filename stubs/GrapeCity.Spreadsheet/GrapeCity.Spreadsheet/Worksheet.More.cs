@@ -62,6 +62,51 @@ namespace GrapeCity.Spreadsheet
             get { return Xl.DataValidations.Any() ? new DataValidations(this) : null; }
         }
 
+        /// <summary>
+        /// Hands the view the cells whose value breaks their validation rule, to circle them; the
+        /// cells looked at are those of the rules within the sheet's used area (the cells beyond
+        /// it are blank). False when the view cannot show them.
+        /// </summary>
+        public bool CircleInvalid()
+        {
+            var cells = new System.Collections.Generic.List<CellReference>();
+            DataValidations validations = DataValidations;
+            ClosedXML.Excel.IXLRange used = Xl.RangeUsed();
+            if (validations != null && used != null)
+            {
+                foreach (ClosedXML.Excel.IXLDataValidation rule in Xl.DataValidations)
+                {
+                    foreach (ClosedXML.Excel.IXLRange range in rule.Ranges)
+                    {
+                        ClosedXML.Excel.IXLRangeAddress area = range.RangeAddress.Intersection(used.RangeAddress);
+                        if (!area.IsValid)
+                        {
+                            continue;
+                        }
+                        for (int row = area.FirstAddress.RowNumber - 1; row < area.LastAddress.RowNumber; row++)
+                        {
+                            for (int column = area.FirstAddress.ColumnNumber - 1; column < area.LastAddress.ColumnNumber; column++)
+                            {
+                                if (!validations.Execute(row, column, Cells[row, column].Value ?? DataValidation.Null).IsValid)
+                                {
+                                    cells.Add(new CellReference(row, column));
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            var ui = WorkbookSet?.UIManager;
+            return ui != null && ui.InvalidCellsFound(this, cells.ToArray());
+        }
+
+        /// <summary>Takes the validation circles away.</summary>
+        public bool ClearCircles()
+        {
+            var ui = WorkbookSet?.UIManager;
+            return ui != null && ui.InvalidCellsFound(this, null);
+        }
+
         /// <summary>True when the sheet is bound to a data source.</summary>
         public bool IsBindingData()
         {

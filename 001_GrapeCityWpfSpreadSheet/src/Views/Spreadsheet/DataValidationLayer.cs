@@ -9,7 +9,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
     /// <summary>
     /// Shows, when the control has a data validation template, an indicator beside the active cell
     /// if that cell is validated, and a red frame around it while its edit holds a value the
-    /// validation refuses.
+    /// validation refuses; and a red circle around each cell found invalid (Circle Invalid Data).
     /// </summary>
     internal sealed class DataValidationLayer : UILayer
     {
@@ -138,6 +138,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         protected override void OnRender(DrawingContext dc)
         {
+            DrawInvalidCells(dc);
             if (!_isEditError)
             {
                 return;
@@ -146,6 +147,41 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             if (!cell.IsEmpty)
             {
                 dc.DrawRectangle(null, new Pen(Brushes.Red, 2), cell);
+            }
+        }
+
+        /// <summary>
+        /// Circles the shown cells of the sheet's invalid cells (view positions; a hidden cell has
+        /// a negative one).
+        /// </summary>
+        private void DrawInvalidCells(DrawingContext dc)
+        {
+            Worksheet sheet = Viewport.Worksheet;
+            var uiData = sheet != null ? UI.WorksheetUIData.Get(Spread, sheet, false) : null;
+            CellReference[] cells = uiData != null && uiData.HasInvalideCells ? uiData.InvalidCells : null;
+            if (cells == null)
+            {
+                return;
+            }
+            var pen = new Pen(Brushes.Red, 1.5);
+            foreach (CellReference cell in cells)
+            {
+                if (cell.Row < 0 || cell.Column < 0)
+                {
+                    continue;
+                }
+                Reference viewRange = new Reference(cell.Row, cell.Column, cell.Row, cell.Column);
+                Reference merged = Reference.Empty;
+                if (Viewport.TryGetMergedCell(cell.Row, cell.Column, true, ref merged))
+                {
+                    viewRange = merged;
+                }
+                Rect bounds = Viewport.GetRangeBounds(viewRange, true);
+                if (!bounds.IsEmpty)
+                {
+                    bounds.Inflate(2, 2);
+                    dc.DrawEllipse(null, pen, new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2), bounds.Width / 2, bounds.Height / 2);
+                }
             }
         }
     }

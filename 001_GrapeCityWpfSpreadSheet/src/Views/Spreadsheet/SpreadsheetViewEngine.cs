@@ -51,6 +51,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 else
                 {
                     spreadsheetPane.Viewport.SelectionLayer?.Refresh();
+                    spreadsheetPane.Viewport.GetLayer<DataValidationLayer>()?.Refresh();
                 }
             }
         }

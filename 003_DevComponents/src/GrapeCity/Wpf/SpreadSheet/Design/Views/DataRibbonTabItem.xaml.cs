@@ -137,6 +137,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // its own Executed handler.
             btnUnGroup.CommandBindings.Add(new CommandBinding(DesignerCommands.GroupDesigner, (a, b) => UnGroup_Executed(a, b), (a, b) => GroupButton_CanExecute(a, b)));
             btnUnGroup.Command = DesignerCommands.GroupDesigner;
+            setCirclesInvalid.CommandBindings.Add(new CommandBinding(DesignerCommands.CircleInvalid, (a, b) => Spread.ActiveSheet.CircleInvalid(), (a, b) => ValidationCircles_CanExecute(a, b)));
+            setCirclesInvalid.Command = DesignerCommands.CircleInvalid;
+            clearCirclesInvalid.CommandBindings.Add(new CommandBinding(DesignerCommands.ClearCircles, (a, b) => Spread.ActiveSheet.ClearCircles(), (a, b) => ValidationCircles_CanExecute(a, b)));
+            clearCirclesInvalid.Command = DesignerCommands.ClearCircles;
+        }
+
+        private void ValidationCircles_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            // MWindow is checked first, as for the group buttons: Spread needs the window.
+            e.CanExecute = MWindow != null && Spread != null && Spread.ActiveSheet != null;
         }
 
         /// <summary>
