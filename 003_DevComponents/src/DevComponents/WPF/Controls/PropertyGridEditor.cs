@@ -594,6 +594,9 @@ namespace DevComponents.WPF.Controls
             {
                 _popup.Opened += _OnPopupOpened;
                 _popup.Closed += _OnPopupClosed;
+                // Handled mouse-ups count too: a click on a list item closes the drop-down.
+                if (DropDownClosesOnClick)
+                    _popup.Child.AddHandler(UIElement.MouseUpEvent, new MouseButtonEventHandler(_OnPopupChildMouseUp), true);
             }
 
             // Bindings are set up before the mode and state are computed, because the visual
