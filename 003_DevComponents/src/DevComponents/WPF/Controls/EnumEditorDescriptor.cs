@@ -2,11 +2,49 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
+using System.Windows.Data;
 
 namespace DevComponents.WPF.Controls
 {
+    /// <summary>
+    /// Lists the values of an enum property (or of an enum type) for the enum editors, each with the
+    /// name the property's descriptor gives it.
+    /// </summary>
+    internal class EnumEditorValuesListConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var property = value as PropertyGridProperty;
+            Type enumType = property != null ? EnumEditorDescriptor.GetEnumType(property) : value as Type;
+            if (enumType != null && !enumType.IsEnum)
+                enumType = Nullable.GetUnderlyingType(enumType);
+            if (enumType == null || !enumType.IsEnum)
+                return null;
+
+            var descriptor = property != null ? property.EditorDescriptor as EnumEditorDescriptor : null;
+            IList displayNames = descriptor != null ? descriptor.DisplayNames : null;
+            Array values = enumType.GetEnumValues();
+            List<EnumPickerValue> list = new List<EnumPickerValue>(values.Length);
+            foreach (Enum enumValue in values)
+            {
+                list.Add(new EnumPickerValue
+                {
+                    Value = enumValue,
+                    DisplayName = EnumEditorDescriptor.GetEnumDisplayName(enumType, System.Convert.ToInt32(enumValue), displayNames, values)
+                });
+            }
+            return list;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
     /// <summary>
     /// Edits enums, optionally with custom display names matched by position to the enum's declared
     /// values.
@@ -179,7 +217,7 @@ namespace DevComponents.WPF.Controls
             {
                 // A display name is chosen by the value's position in the declared values, not by
                 // its number. Names beyond the list fall back.
-                int index = Array.IndexOf(enumValues, enumValueIndex);
+                int index = Array.IndexOf(enumValues, Enum.ToObject(enumType, enumValueIndex));
                 if (index >= 0 && index < displayNames.Count)
                 {
                     return (string)displayNames[index];
