@@ -27,7 +27,7 @@ namespace GrapeCity.Spreadsheet
             get { return _subType; }
         }
 
-        public new Workbook Workbook
+        public override Workbook Workbook
         {
             get { return _owner.Workbook; }
         }

@@ -69,24 +69,24 @@ namespace GrapeCity.Spreadsheet
             get { return _factory; }
         }
 
-        public Workbook Workbook
+        public virtual Workbook Workbook
         {
             get { return _workbook; }
         }
 
         IWorkbook IWorksheet.Workbook
         {
-            get { return _workbook; }
+            get { return Workbook; }
         }
 
         IWorkbook ISheet.Workbook
         {
-            get { return _workbook; }
+            get { return Workbook; }
         }
 
         public WorkbookSet WorkbookSet
         {
-            get { return _workbook?.WorkbookSet; }
+            get { return Workbook?.WorkbookSet; }
         }
 
         public int Index
