@@ -244,7 +244,7 @@ namespace GrapeCity.Spreadsheet.Charts
                 WorksheetDrawing drawing = (WorksheetDrawing)sheet.Shapes;
                 if (_added == null)
                 {
-                    ChartObject chart = drawing.CreateChart(drawing.UsedRange());
+                    ChartObject chart = drawing.CreateChart(drawing.ChartSource());
                     chart.Left = _bounds.Left;
                     chart.Top = _bounds.Top;
                     chart.Width = _bounds.Width;

@@ -67,12 +67,12 @@ namespace GrapeCity.Spreadsheet.Drawing
         }
 
         /// <summary>
-        /// Places a new chart. With fromSource its series are read from the sheet's cells in use;
-        /// otherwise it starts without series.
+        /// Places a new chart. With fromSource its series are read from the selected cells (see
+        /// ChartSource); otherwise it starts without series.
         /// </summary>
         public ChartObject AddChart(ChartType chartType, double left, double top, double width, double height, bool fromSource)
         {
-            Reference source = fromSource ? UsedRange() : Reference.Empty;
+            Reference source = fromSource ? ChartSource() : Reference.Empty;
             ChartObject chart = CreateChart(source);
             chart.Left = left;
             chart.Top = top;
@@ -167,16 +167,24 @@ namespace GrapeCity.Spreadsheet.Drawing
             return charts;
         }
 
-        /// <summary>The block from the first to the last cell that holds anything.</summary>
-        internal Reference UsedRange()
+        /// <summary>
+        /// The cells a new chart is read from: the selection, or the current region around the
+        /// active cell when one cell is selected (none when that region holds nothing).
+        /// </summary>
+        internal Reference ChartSource()
         {
-            var used = Worksheet.Xl.RangeUsed();
-            if (used == null)
+            IRange selection = Worksheet.Selection;
+            if (selection.RowCount > 1 || selection.ColumnCount > 1)
+            {
+                return new Reference(selection.Row, selection.Column, selection.Row2, selection.Column2);
+            }
+            var region = Worksheet.Xl.Cell(selection.Row + 1, selection.Column + 1).CurrentRegion;
+            if (region.IsEmpty())
             {
                 return Reference.Empty;
             }
-            return new Reference(used.FirstRow().RowNumber() - 1, used.FirstColumn().ColumnNumber() - 1,
-                used.LastRow().RowNumber() - 1, used.LastColumn().ColumnNumber() - 1);
+            return new Reference(region.FirstRow().RowNumber() - 1, region.FirstColumn().ColumnNumber() - 1,
+                region.LastRow().RowNumber() - 1, region.LastColumn().ColumnNumber() - 1);
         }
     }
 }

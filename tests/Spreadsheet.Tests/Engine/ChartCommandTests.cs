@@ -41,6 +41,7 @@ namespace Spreadsheet.Tests.Engine
         {
             Workbook book = EngineFiles.Open(EngineFiles.EventBudgetPath);
             var manager = book.WorkbookSet.CommandManager;
+            book.ActiveSheet.Cells["A4:B10"].Select();
             manager.Execute(ChartCommand.AddChart(-1, ChartType.ColumnClustered, new Rectangle(0, 0, 300, 200), RowCol.Row), book);
             IChart chart = book.ActiveSheet.ChartObjects[0].Chart;
             Assert.True(chart.Series.Count > 1);
