@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 
@@ -7,13 +8,18 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 {
     /// <summary>
     /// Shows a button in the cell. The button shows <see cref="Content"/>, or the cell's value
-    /// when no content is set; pressing it makes its cell the active cell.
+    /// when no content is set; pressing it makes its cell the active cell and runs <see cref="Command"/>
+    /// with a <see cref="CellCommandParameter"/> for the cell.
     /// </summary>
     public class ButtonCellType : CellTypeBase
     {
         private static readonly Guid ButtonCellTypeKey = new Guid("a53477a5-4a63-4c97-b287-ade93b61e5d0");
 
         private object content;
+
+        private ICommand command;
+
+        private object commandParameter;
 
         public ButtonCellType()
         {
@@ -22,6 +28,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         private ButtonCellType(ButtonCellType source)
         {
             this.content = source.content;
+            this.command = source.command;
+            this.commandParameter = source.commandParameter;
         }
 
         /// <summary>
@@ -36,6 +44,36 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             set
             {
                 this.content = value;
+            }
+        }
+
+        /// <summary>
+        /// What a press of the button runs.
+        /// </summary>
+        public ICommand Command
+        {
+            get
+            {
+                return this.command;
+            }
+            set
+            {
+                this.command = value;
+            }
+        }
+
+        /// <summary>
+        /// Handed to <see cref="Command"/> as the <see cref="CellCommandParameter.CustomCommandParameter"/>.
+        /// </summary>
+        public object CommandParameter
+        {
+            get
+            {
+                return this.commandParameter;
+            }
+            set
+            {
+                this.commandParameter = value;
             }
         }
 
@@ -56,6 +94,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             ButtonEditElement button = new ButtonEditElement();
             button.Content = this.content ?? ((cellData == null) ? null : cellData.Value);
+            button.Command = this.command;
+            button.CustomCommandParameter = this.commandParameter;
+            button.CommandParameter = new CellCommandParameter(paintingContext.Worksheet, row, column, this.commandParameter);
             return button;
         }
 

@@ -17,6 +17,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     {
         private const string NumberPresenterPartName = "PART_NumberPresenter";
         private const string DropDownWindowPartName = "PART_DropDownWindow";
+        private const string ContentHostPartName = "PART_ContentHost";
 
         public static readonly RoutedUICommand SwitchDropDownCommand = new RoutedUICommand("Switch Drop Down", "SwitchDropDown", typeof(GcNumber));
         public static readonly RoutedUICommand ThreeZeroCommand = new RoutedUICommand("Three Zero", "ThreeZero", typeof(GcNumber));
@@ -70,6 +71,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             "SpinDown", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(GcNumber));
 
         private readonly NumberFieldsEditor _editor;
+        private readonly NumberInputContainer _inputContainer;
+        private ContentControl _contentHost;
         private readonly RecommendedValueHolder _recommendedValueHolder = new RecommendedValueHolder();
         private int _valueSyncSuspendCount;
         private bool _isSettingValueFromEditor;
@@ -96,6 +99,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public GcNumber()
         {
             _editor = new NumberFieldsEditor(this);
+            _inputContainer = new NumberInputContainer(_editor);
             CoerceValue(FieldSetProperty);
             _editor.NumberSpin.SpinUp += delegate { RaiseEvent(new RoutedEventArgs(SpinUpEvent, this)); };
             _editor.NumberSpin.SpinDown += delegate { RaiseEvent(new RoutedEventArgs(SpinDownEvent, this)); };
@@ -345,14 +349,36 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public override void OnApplyTemplate()
         {
+            if (_contentHost != null)
+            {
+                _contentHost.Content = null;
+            }
             base.OnApplyTemplate();
             m_numberPresenter = GetTemplateChild(NumberPresenterPartName) as FrameworkElement;
+            _contentHost = GetTemplateChild(ContentHostPartName) as ContentControl;
+            if (_contentHost != null)
+            {
+                _contentHost.Content = _inputContainer;
+            }
             _dropDownWindow = GetTemplateChild(DropDownWindowPartName) as DropDownWindow;
             if (_dropDownWindow != null)
             {
                 _dropDownWindow.IsOpen = IsDropDownOpen;
             }
             _editor.Refresh();
+        }
+
+        /// <summary>
+        /// Focus given to the control goes on to its input container, where the keys and the caret
+        /// of the fields are handled.
+        /// </summary>
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            if (e.NewFocus == this)
+            {
+                _inputContainer.Focus();
+            }
         }
 
         protected override void OnTextPropertyChanged(string oldText, string newText)
