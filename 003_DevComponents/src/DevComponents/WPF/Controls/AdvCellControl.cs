@@ -158,6 +158,7 @@ namespace DevComponents.WPF.Controls
                 SetBinding(ContentProperty, binding);
 
             IsConnected = true;
+            UpdateEditorStyle();
             if (row.ParentTable != null && GetBindingExpression(IsSelectedProperty) == null)
                 IsSelected = row.ParentTable.IsCellSelected(this);
         }
@@ -179,6 +180,7 @@ namespace DevComponents.WPF.Controls
             ClearValue(EditingContentControl.EditorSettingsProperty);
             ParentRow = null;
             CellDefinition = null;
+            UpdateEditorStyle();
         }
 
         /// <summary>
@@ -215,7 +217,27 @@ namespace DevComponents.WPF.Controls
             _editor = GetTemplateChild("Editor") as EditingContentControl;
             if (_editor != null)
                 _editor.IsEditingChanged += Editor_IsEditingChanged;
+            UpdateEditorStyle();
             UpdateEditState();
+        }
+
+        /// <summary>
+        /// The editor takes the column's CellEditorStyle, else the default editor style of the cell's
+        /// editor settings; a disconnected cell's editor goes back to its own style.
+        /// </summary>
+        private void UpdateEditorStyle()
+        {
+            if (_editor == null)
+                return;
+            Style style = null;
+            if (IsConnected)
+            {
+                style = CellDefinition.CellEditorStyle;
+                EditorSettings settings = EditingContentControl.GetEditorSettings(this);
+                if (style == null && settings != null)
+                    style = settings.GetEditorStyle(this);
+            }
+            _editor.Style = style;
         }
 
         private void Editor_IsEditingChanged(object sender, RoutedEventArgs e)
