@@ -62,7 +62,8 @@ namespace GrapeCity.Spreadsheet
                 case XLColorType.Indexed:
                     return color.Indexed == 64 ? Color.Auto : Color.FromIndexedColor(color.Indexed);
                 default:
-                    return Color.FromArgb(color.Color.ToArgb());
+                    // A file's RGB colours are opaque whatever their alpha byte says.
+                    return Color.FromArgb(unchecked((int)0xFF000000) | color.Color.ToArgb());
             }
         }
 
@@ -252,6 +253,12 @@ namespace GrapeCity.Spreadsheet
 
         public static Fill ToFill(IXLFill fill)
         {
+            if (fill.PatternType == XLFillPatternValues.Solid)
+            {
+                // ClosedXML keeps a solid fill's one colour as its background; the control paints
+                // a solid fill without a pattern colour in its background colour.
+                return new Fill(PatternType.Solid, Color.Empty, ToColor(fill.BackgroundColor));
+            }
             return new Fill(ToPatternType(fill.PatternType), ToColor(fill.PatternColor), ToColor(fill.BackgroundColor));
         }
 
