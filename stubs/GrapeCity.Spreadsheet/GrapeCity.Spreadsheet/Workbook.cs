@@ -150,6 +150,7 @@ namespace GrapeCity.Spreadsheet
         private TableStyles _tableStyles;
         private ITableStyle _defaultTableStyle;
         private ExtensionCollection<Workbook> _extensions;
+        private GrapeCity.CalcEngine.FormulaEngine _formulaEngine;
 
         public GrapeCity.Core.Theme Theme
         {
@@ -240,7 +241,7 @@ namespace GrapeCity.Spreadsheet
 
         public GrapeCity.CalcEngine.FormulaEngine FormulaEngine
         {
-            get { return new GrapeCity.CalcEngine.FormulaEngine(this); }
+            get { return _formulaEngine ?? (_formulaEngine = new GrapeCity.CalcEngine.FormulaEngine(this)); }
         }
 
         ExtensionCollection<Workbook> IExtensibleObject<Workbook>.Extensions
