@@ -52,8 +52,8 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Opens a workbook file. A missing or unreadable file gives null, which the control's open
-        /// takes for a failed load.
+        /// Opens a workbook file. A missing file throws as File.Open does; a file that is there but
+        /// can't be read gives null, which the control's open takes for a failed load.
         /// </summary>
         public IWorkbook Open(string filename, ImportContext context = null)
         {
@@ -63,7 +63,7 @@ namespace GrapeCity.Spreadsheet
             {
                 stream = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             }
-            catch (Exception)
+            catch (Exception) when (File.Exists(filename))
             {
                 return null;
             }

@@ -9,12 +9,12 @@ namespace Spreadsheet.Tests.Engine
     public class WorkbooksTests
     {
         [Fact]
-        public void AMissingOrUnreadableFileGivesNoWorkbook()
+        public void AnUnreadableFileGivesNoWorkbookAndAMissingOneThrows()
         {
             // The control's open takes null for a failed load and puts a blank workbook in its place.
             var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
             var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
-            Assert.Null(set.Workbooks.Open(path, new ImportContext()));
+            Assert.Throws<FileNotFoundException>(() => set.Workbooks.Open(path, new ImportContext()));
 
             File.WriteAllText(path, "not a workbook");
             Assert.Null(set.Workbooks.Open(path, new ImportContext()));
