@@ -57,7 +57,7 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
         }
 
-        private static void ShowRefusal(string message)
+        internal static void ShowRefusal(string message)
         {
             if (!string.IsNullOrEmpty(message))
             {

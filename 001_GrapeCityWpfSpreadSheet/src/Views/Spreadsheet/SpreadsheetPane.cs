@@ -369,7 +369,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             {
                 return StopEditingResult.Cancel;
             }
-            worksheet.WorkbookSet.CommandManager.Execute(command, null, true);
+            var result = worksheet.WorkbookSet.CommandManager.Execute(command, null, true);
+            if (!result.Success && result.CustomData != null)
+            {
+                // A refused edit (a locked cell of a protected sheet) shows its reason, as a
+                // refused clearing does.
+                BuiltInCommands.ShowRefusal(result.CustomData.ToString());
+            }
             return StopEditingResult.Normal;
         }
 
