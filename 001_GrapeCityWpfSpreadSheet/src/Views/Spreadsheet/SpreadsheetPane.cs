@@ -519,6 +519,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 e.Handled = true;
                 return;
             }
+            // A press on a cell or header takes the keyboard to the control; an edit that goes on
+            // (a reference picked into a formula) keeps it in its editor.
+            if (!Spread.IsEditing)
+            {
+                Spread.Focus();
+            }
             InteractionConsumer consumer = provider.GetConsumer(e);
             if (consumer == null)
             {
