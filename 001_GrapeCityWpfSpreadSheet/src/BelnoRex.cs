@@ -47,7 +47,10 @@ using System.Windows.Media.Effects;
 
 namespace GrapeCity.Wpf.SpreadSheet
 {
-    public partial class BelnoRex : WpfControl, GenericAdorner<ResizingLine>.IAdornerLayout, IBackgroundHoverManager
+    /// <summary>
+    /// The control's step rules over a sheet and its layout, apart from the control.
+    /// </summary>
+    internal static class CellNavigation
     {
         /// <summary>
         /// Computes the cell that a Tab, Enter or jump key moves to from baseRow/baseCol. nextCell
@@ -55,7 +58,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// the visible area. isFormula marks a reference being built in a formula, which cannot
         /// step into the add-new row.
         /// </summary>
-        internal RangeReference AdjustRangeReference(Direction direction, RangeReference range, int baseRow, int baseCol, bool nextCell, bool isFormula = true)
+        internal static RangeReference AdjustRangeReference(Worksheet viewSource, LayoutData layoutData, Direction direction, RangeReference range, int baseRow, int baseCol, bool nextCell, bool isFormula = true)
         {
             if (range.IsEmpty())
             {
@@ -63,7 +66,6 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             int newRow = range.Row;
             int newCol = range.Column;
-            Worksheet viewSource = this.ActiveSheet;
 
             // With neither base coordinate set there is nothing to move from. A single missing
             // coordinate falls back to 0.
@@ -79,8 +81,8 @@ namespace GrapeCity.Wpf.SpreadSheet
             {
                 baseCol = 0;
             }
-            LayoutModel layoutModelColumn = this.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
-            LayoutModel layoutModelRow = this.LayoutData.GetRowLayoutModel(ViewportType.Cell);
+            LayoutModel layoutModelColumn = layoutData.GetColumnLayoutModel(ViewportType.Cell);
+            LayoutModel layoutModelRow = layoutData.GetRowLayoutModel(ViewportType.Cell);
 
             // A whole-column (row -1) or whole-row (column -1) range starts from the first visible
             // row or column. When nothing is visible, it starts from the last index.
@@ -131,7 +133,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
                         if (index < layoutModelRow.Count)
                         {
-                            newRowOrigin = LayoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(index);
+                            newRowOrigin = layoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(index);
                             if (viewSource.LayoutManager.FindMergedCell(newRowOrigin, baseCol, out Reference r2))
                             {
                                 // The target row still belongs to the merge the cursor started in,
@@ -204,7 +206,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
                         if (index >= 0)
                         {
-                            newRowOrigin = LayoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(index);
+                            newRowOrigin = layoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(index);
                             if (viewSource.LayoutManager.FindMergedCell(newRowOrigin, baseCol, out Reference r1))
                             {
                                 if (viewSource.LayoutManager.FindMergedCell(baseRow, baseCol, out Reference r2)
@@ -255,7 +257,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         index--;
                         if (index >= 0)
                         {
-                            newColOrigin = LayoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(index);
+                            newColOrigin = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(index);
                             if (viewSource.LayoutManager.FindMergedCell(baseRow, newColOrigin, out Reference r1))
                             {
                                 if (viewSource.LayoutManager.FindMergedCell(baseRow, baseCol, out Reference r2) &&
@@ -318,7 +320,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         }
                         if (index < layoutModelColumn.Count)
                         {
-                            newColOrigin = LayoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(index);
+                            newColOrigin = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(index);
                             if (viewSource.LayoutManager.FindMergedCell(baseRow, newColOrigin, out Reference r2))
                             {
                                 if (viewSource.LayoutManager.FindMergedCell(baseRow, baseCol, out Reference r1) &&
@@ -667,6 +669,18 @@ namespace GrapeCity.Wpf.SpreadSheet
                 newCol = mr2.Column;
             }
             return new RangeReference(newRow, newCol, topLeftRelation);
+        }
+    }
+
+    public partial class BelnoRex : WpfControl, GenericAdorner<ResizingLine>.IAdornerLayout, IBackgroundHoverManager
+    {
+        /// <summary>
+        /// The cell a Tab, Enter or jump key moves to on the active sheet (see
+        /// <see cref="CellNavigation.AdjustRangeReference"/>).
+        /// </summary>
+        internal RangeReference AdjustRangeReference(Direction direction, RangeReference range, int baseRow, int baseCol, bool nextCell, bool isFormula = true)
+        {
+            return CellNavigation.AdjustRangeReference(this.ActiveSheet, this.LayoutData, direction, range, baseRow, baseCol, nextCell, isFormula);
         }
 
         internal void RemoveControls(FrameworkElement element)

@@ -8,6 +8,7 @@ using GrapeCity.Spreadsheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
 using GrapeCity.Wpf.SpreadSheet.UI.Commands;
+using GrapeCity.Wpf.SpreadSheet.Views;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
 using ICommand = System.Windows.Input.ICommand;
 
@@ -122,25 +123,116 @@ namespace GrapeCity.Wpf.SpreadSheet
             });
 
         /// <summary>
-        /// Moves the active cell one step in the <see cref="Direction"/> given (arrow keys, Tab,
-        /// Shift+Tab, Shift+Enter) and selects it, while no cell is edited.
+        /// Moves the active cell one step in the <see cref="Direction"/> given (arrow keys) and
+        /// selects it, while no cell is edited.
         /// </summary>
         public static readonly SpreadCommand MoveActiveCell = new DelegateSpreadCommand("MoveActiveCell",
             (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
             (p, s) => Move(s, (Direction)p));
 
         /// <summary>
-        /// Steps from the active cell over hidden rows and columns and merged blocks; false when
-        /// there is no cell that way.
+        /// Tab, Shift+Tab and Shift+Enter: moves the active cell as <see cref="MoveActiveCell"/>
+        /// does; while a cell is edited, it first commits the edit, as Enter does.
         /// </summary>
-        private static bool Move(BelnoRex spread, Direction direction)
+        public static readonly SpreadCommand CommitAndMoveActiveCell = new DelegateSpreadCommand("CommitAndMoveActiveCell",
+            (p, s) => p is Direction && s.ActiveSheet != null && (!s.IsEditing || s.ProcessingAction == ProcessingAction.Editing),
+            (p, s) =>
+            {
+                if (s.IsEditing && s.StopCellEditing() == StopEditingResult.Cancel)
+                {
+                    return;
+                }
+                Move(s, (Direction)p);
+            });
+
+        /// <summary>
+        /// Jumps the active cell (Ctrl+arrow) to the edge of the filled run in the
+        /// <see cref="Direction"/> given, or to the next filled cell, and selects it.
+        /// </summary>
+        public static readonly SpreadCommand JumpActiveCell = new DelegateSpreadCommand("JumpActiveCell",
+            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Move(s, (Direction)p, false));
+
+        /// <summary>
+        /// Moves the far corner of the last selection one step (Shift+arrow) in the
+        /// <see cref="Direction"/> given, keeping the active cell.
+        /// </summary>
+        public static readonly SpreadCommand ExtendSelection = new DelegateSpreadCommand("ExtendSelection",
+            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Extend(s, (Direction)p, true));
+
+        /// <summary>
+        /// Moves the far corner of the last selection as Ctrl+arrow jumps (Ctrl+Shift+arrow).
+        /// </summary>
+        public static readonly SpreadCommand ExtendSelectionToEdge = new DelegateSpreadCommand("ExtendSelectionToEdge",
+            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => Extend(s, (Direction)p, false));
+
+        /// <summary>
+        /// Moves the active cell a page (the rows the active pane shows) down (Down) or up (Up).
+        /// </summary>
+        public static readonly SpreadCommand MovePage = new DelegateSpreadCommand("MovePage",
+            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) =>
+            {
+                Worksheet sheet = s.ActiveSheet;
+                LayoutModel rows = s.LayoutData.GetRowLayoutModel(ViewportType.Cell);
+                s.GetActivePane(sheet, out int paneRow, out int paneColumn);
+                Viewport viewport = s.GetPane(paneRow, paneColumn)?.Viewport;
+                if (rows.Count == 0 || viewport == null)
+                {
+                    return;
+                }
+                sheet.View.GetActiveCell(out int row, out int column);
+                int index = rows.GetViewIndex(Math.Max(row, 0));
+                index = index < 0 ? ~index : index;
+                int page = Math.Max(1, Math.Min(viewport.Row2, rows.Count - 1) - Math.Max(viewport.Row, 0));
+                index = Math.Max(0, Math.Min(rows.Count - 1, (Direction)p == Direction.Up ? index - page : index + page));
+                SelectCell(s, sheet, rows.GetModelIndex(index), Math.Max(column, 0));
+            });
+
+        /// <summary>
+        /// Moves the active cell to the first shown column of its row (Home); with a parameter
+        /// of true, to the first shown cell of the sheet (Ctrl+Home).
+        /// </summary>
+        public static readonly SpreadCommand MoveHome = new DelegateSpreadCommand("MoveHome",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) =>
+            {
+                Worksheet sheet = s.ActiveSheet;
+                LayoutModel rows = s.LayoutData.GetRowLayoutModel(ViewportType.Cell);
+                LayoutModel columns = s.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
+                if (rows.Count == 0 || columns.Count == 0)
+                {
+                    return;
+                }
+                sheet.View.GetActiveCell(out int row, out int column);
+                SelectCell(s, sheet, p is bool && (bool)p ? rows.GetModelIndex(0) : Math.Max(row, 0), columns.GetModelIndex(0));
+            });
+
+        /// <summary>
+        /// Moves the active cell to the last cell of the sheet's used range (Ctrl+End).
+        /// </summary>
+        public static readonly SpreadCommand MoveEnd = new DelegateSpreadCommand("MoveEnd",
+            (p, s) => s.ActiveSheet != null && !s.IsEditing,
+            (p, s) =>
+            {
+                IRange used = s.ActiveSheet.UsedRange;
+                SelectCell(s, s.ActiveSheet, used.Row + used.RowCount - 1, used.Column + used.ColumnCount - 1);
+            });
+
+        /// <summary>
+        /// Steps from the active cell over hidden rows and columns and merged blocks (nextCell), or
+        /// jumps as Ctrl+arrow does; false when there is no cell that way.
+        /// </summary>
+        private static bool Move(BelnoRex spread, Direction direction, bool nextCell = true)
         {
             Worksheet sheet = spread.ActiveSheet;
             int row, column;
             sheet.View.GetActiveCell(out row, out column);
             row = Math.Max(row, 0);
             column = Math.Max(column, 0);
-            RangeReference next = spread.AdjustRangeReference(direction, new RangeReference(row, column, CellRelation.None), row, column, true, false);
+            RangeReference next = spread.AdjustRangeReference(direction, new RangeReference(row, column, CellRelation.None), row, column, nextCell, false);
             // The bound sheet's new data row (row int.MaxValue - 1) is not a cell to step to here.
             if (next.IsEmpty() || next.Row == Viewport.NewRowIndex)
             {
@@ -148,6 +240,49 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             SelectCell(spread, sheet, next.Row, next.Column);
             return true;
+        }
+
+        /// <summary>
+        /// Steps the corner of the last selection that lies across from the active cell and
+        /// selects from the active cell to there, widened over the merged cells it cuts.
+        /// </summary>
+        private static void Extend(BelnoRex spread, Direction direction, bool nextCell)
+        {
+            Worksheet sheet = spread.ActiveSheet;
+            WorksheetView view = sheet.View;
+            view.GetActiveCell(out int row, out int column);
+            row = Math.Max(row, 0);
+            column = Math.Max(column, 0);
+            Reference[] selections = view.GetSelections(true);
+            Reference last = selections.Length == 0 ? new Reference(row, column, row, column) : selections[selections.Length - 1];
+            int endRow = last.Row == row ? last.Row2 : last.Row;
+            int endColumn = last.Column == column ? last.Column2 : last.Column;
+            RangeReference next = spread.AdjustRangeReference(direction, new RangeReference(endRow, endColumn, CellRelation.None), endRow, endColumn, nextCell, false);
+            if (next.IsEmpty() || next.Row == Viewport.NewRowIndex)
+            {
+                return;
+            }
+            int row2 = direction == Direction.Left || direction == Direction.Right ? endRow : next.Row;
+            int column2 = direction == Direction.Up || direction == Direction.Down ? endColumn : next.Column;
+            int top = Math.Min(row, row2), left = Math.Min(column, column2), bottom = Math.Max(row, row2), right = Math.Max(column, column2);
+            while (sheet.LayoutManager.FindMergedCell(top, left, bottom, right, out Reference merged)
+                && (merged.Row < top || merged.Column < left || merged.Row2 > bottom || merged.Column2 > right))
+            {
+                top = Math.Min(top, merged.Row);
+                left = Math.Min(left, merged.Column);
+                bottom = Math.Max(bottom, merged.Row2);
+                right = Math.Max(right, merged.Column2);
+            }
+            view.ClearSelections(false);
+            for (int i = 0; i < selections.Length - 1; i++)
+            {
+                view.AddSelection(selections[i].Row, selections[i].Column, selections[i].Row2, selections[i].Column2, false);
+            }
+            view.AddSelection(top, left, bottom, right, false);
+            spread.OnSelectionChanged(sheet);
+            spread.InvalidateSelections(false);
+            spread.GetActivePane(sheet, out int paneRow, out int paneColumn);
+            spread.ScrollToRange(paneRow, paneColumn, row2, column2, row2, column2, ScrollMode.Nearest);
         }
 
         /// <summary>
@@ -456,9 +591,20 @@ namespace GrapeCity.Wpf.SpreadSheet
             Bind(manager, MoveActiveCell, Key.Down, ModifierKeys.None, Direction.Down);
             Bind(manager, MoveActiveCell, Key.Left, ModifierKeys.None, Direction.Left);
             Bind(manager, MoveActiveCell, Key.Right, ModifierKeys.None, Direction.Right);
-            Bind(manager, MoveActiveCell, Key.Tab, ModifierKeys.None, Direction.Right);
-            Bind(manager, MoveActiveCell, Key.Tab, ModifierKeys.Shift, Direction.Left);
-            Bind(manager, MoveActiveCell, Key.Enter, ModifierKeys.Shift, Direction.Up);
+            Bind(manager, CommitAndMoveActiveCell, Key.Tab, ModifierKeys.None, Direction.Right);
+            Bind(manager, CommitAndMoveActiveCell, Key.Tab, ModifierKeys.Shift, Direction.Left);
+            Bind(manager, CommitAndMoveActiveCell, Key.Enter, ModifierKeys.Shift, Direction.Up);
+            foreach (var key in new[] { Tuple.Create(Key.Up, Direction.Up), Tuple.Create(Key.Down, Direction.Down), Tuple.Create(Key.Left, Direction.Left), Tuple.Create(Key.Right, Direction.Right) })
+            {
+                Bind(manager, JumpActiveCell, key.Item1, ModifierKeys.Control, key.Item2);
+                Bind(manager, ExtendSelection, key.Item1, ModifierKeys.Shift, key.Item2);
+                Bind(manager, ExtendSelectionToEdge, key.Item1, ModifierKeys.Control | ModifierKeys.Shift, key.Item2);
+            }
+            Bind(manager, MovePage, Key.PageDown, ModifierKeys.None, Direction.Down);
+            Bind(manager, MovePage, Key.PageUp, ModifierKeys.None, Direction.Up);
+            Bind(manager, MoveHome, Key.Home, ModifierKeys.None, false);
+            Bind(manager, MoveHome, Key.Home, ModifierKeys.Control, true);
+            Bind(manager, MoveEnd, Key.End, ModifierKeys.Control);
         }
 
         internal static void RegisterCellEditModeShortcuts(SpreadCommandManager manager)

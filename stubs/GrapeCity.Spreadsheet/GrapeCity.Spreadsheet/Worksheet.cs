@@ -1,5 +1,6 @@
 // Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ClosedXML.Excel;
 
@@ -418,26 +419,48 @@ namespace GrapeCity.Spreadsheet
             return new Reference(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
         }
 
-        /// <summary>The next row below row in the column holding a value (notBlank: a non-empty value), or -1.</summary>
-        public int NextNonEmptyRowInColumn(int column, int row, bool notBlank)
+        /// <summary>
+        /// Where a jump (Ctrl+arrow) down the column from row stops: from a filled cell (filled)
+        /// whose neighbour is filled too, the last cell of that filled run; otherwise the next
+        /// filled cell; -1 when there is none.
+        /// </summary>
+        public int NextNonEmptyRowInColumn(int column, int row, bool filled)
         {
-            return Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 > row && Holds(c, notBlank)).Select(c => c.Address.RowNumber - 1).DefaultIfEmpty(-1).Min();
+            return JumpStop(Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 > row && Holds(c, true)).Select(c => c.Address.RowNumber - 1).OrderBy(r => r), row, 1, filled);
         }
 
-        public int PreviousNonEmptyRowInColumn(int column, int row, bool notBlank)
+        public int PreviousNonEmptyRowInColumn(int column, int row, bool filled)
         {
-            return Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 < row && Holds(c, notBlank)).Select(c => c.Address.RowNumber - 1).DefaultIfEmpty(-1).Max();
+            return JumpStop(Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 < row && Holds(c, true)).Select(c => c.Address.RowNumber - 1).OrderByDescending(r => r), row, -1, filled);
         }
 
-        public int NextNonEmptyColumnInRow(int row, int column, bool notBlank)
+        public int NextNonEmptyColumnInRow(int row, int column, bool filled)
         {
-            return Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 > column && Holds(c, notBlank)).Select(c => c.Address.ColumnNumber - 1).DefaultIfEmpty(-1).Min();
+            return JumpStop(Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 > column && Holds(c, true)).Select(c => c.Address.ColumnNumber - 1).OrderBy(c => c), column, 1, filled);
         }
 
-        public int PreviousNonEmptyColumnInRow(int row, int column, bool notBlank, bool includeHidden)
+        public int PreviousNonEmptyColumnInRow(int row, int column, bool filled, bool includeHidden)
         {
-            return Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 < column && Holds(c, notBlank)
-                && (includeHidden || !Xl.Column(c.Address.ColumnNumber).IsHidden)).Select(c => c.Address.ColumnNumber - 1).DefaultIfEmpty(-1).Max();
+            return JumpStop(Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 < column && Holds(c, true)
+                && (includeHidden || !Xl.Column(c.Address.ColumnNumber).IsHidden)).Select(c => c.Address.ColumnNumber - 1).OrderByDescending(c => c), column, -1, filled);
+        }
+
+        /// <summary>
+        /// The stop of a jump over the filled indexes met from start (in the order met, step apart
+        /// when adjacent): the end of the run next to a filled start, or else the first one met.
+        /// </summary>
+        private static int JumpStop(IEnumerable<int> filledIndexes, int start, int step, bool filled)
+        {
+            int last = -1;
+            foreach (int index in filledIndexes)
+            {
+                if (!filled || index != (last < 0 ? start : last) + step)
+                {
+                    return last < 0 ? index : last;
+                }
+                last = index;
+            }
+            return last;
         }
 
         private static bool Holds(IXLCell cell, bool notBlank)

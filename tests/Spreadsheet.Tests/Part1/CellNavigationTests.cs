@@ -1,0 +1,54 @@
+using System.Globalization;
+using GrapeCity.CalcEngine;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet;
+using GrapeCity.Wpf.SpreadSheet.Views;
+using Xunit;
+
+namespace Spreadsheet.Tests.Part1
+{
+    /// <summary>The step rules the navigation keys follow (Ctrl+arrow jumps, Enter steps).</summary>
+    public class CellNavigationTests
+    {
+        private static Worksheet Sheet()
+        {
+            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
+            return (Worksheet)((Workbook)set.Workbooks.Add()).ActiveSheet;
+        }
+
+        private static (int, int) Jump(Worksheet sheet, Direction direction, int row, int column)
+        {
+            RangeReference next = CellNavigation.AdjustRangeReference(sheet, new LayoutData(sheet, 100, double.MaxValue), direction,
+                new RangeReference(row, column, CellRelation.None), row, column, false, false);
+            return (next.Row, next.Column);
+        }
+
+        [Fact]
+        public void CtrlArrowStopsAtTheEndOfAFilledRunThenAtTheNextFilledCellThenAtTheSheetEdge()
+        {
+            var sheet = Sheet();
+            foreach (int row in new[] { 0, 1, 2, 5 })
+            {
+                sheet.SetValue(row, 0, 1.0);
+            }
+
+            Assert.Equal((2, 0), Jump(sheet, Direction.Down, 0, 0));
+            Assert.Equal((5, 0), Jump(sheet, Direction.Down, 2, 0));
+            Assert.Equal((sheet.RowCount - 1, 0), Jump(sheet, Direction.Down, 5, 0));
+            Assert.Equal((2, 0), Jump(sheet, Direction.Up, 5, 0));
+            Assert.Equal((0, 0), Jump(sheet, Direction.Up, 2, 0));
+        }
+
+        [Fact]
+        public void CtrlArrowAcrossARowSkipsHiddenColumns()
+        {
+            var sheet = Sheet();
+            sheet.SetValue(0, 4, "x");
+            sheet.LayoutManager.SetColumnWidth(5, sheet.ColumnCount - 1, 0);
+
+            Assert.Equal((0, 4), Jump(sheet, Direction.Right, 0, 0));
+            Assert.Equal((0, 4), Jump(sheet, Direction.Right, 0, 4));
+            Assert.Equal((0, 0), Jump(sheet, Direction.Left, 0, 4));
+        }
+    }
+}
