@@ -4,7 +4,7 @@ using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet.Commands
 {
-    /// <summary>A copy of a block of cells (values, formulas, formats, merges) that can be put back over the block.</summary>
+    /// <summary>A copy of a block of cells (values, formulas, formats, merges) that can be put back over the block, which the view is then told to redraw.</summary>
     internal sealed class CellSnapshot
     {
         private readonly Worksheet _sheet;
@@ -26,6 +26,8 @@ namespace GrapeCity.Spreadsheet.Commands
             block.Clear();
             _copy.Worksheet(1).Range(1, 1, _area.Row2 - _area.Row + 1, _area.Column2 - _area.Column + 1).CopyTo(block.FirstCell());
             _sheet.Workbook?.OnCellsChanged();
+            // The view draws the block again, as it was put back.
+            _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, _area.Row, _area.Column, _area.Row2, _area.Column2, UI.ActionCategory.Data | UI.ActionCategory.Layout);
         }
 
         private IXLRange Block(IXLWorksheet xl)
