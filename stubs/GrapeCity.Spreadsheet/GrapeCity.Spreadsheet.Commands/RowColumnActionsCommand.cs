@@ -153,7 +153,25 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
             }
             Worksheet.Workbook?.OnCellsChanged();
+            LayoutChanged();
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout | UI.ActionCategory.InvalidateLayout };
+        }
+
+        /// <summary>Tells the view that the rows or columns the command touched changed size or visibility.</summary>
+        private void LayoutChanged()
+        {
+            UI.UIManager uiManager = Worksheet.WorkbookSet?.UIManager;
+            if (uiManager == null || _saved.Count == 0)
+            {
+                return;
+            }
+            int first = int.MaxValue, last = -1;
+            foreach (Tuple<int, double, bool, int> s in _saved)
+            {
+                first = Math.Min(first, s.Item1);
+                last = Math.Max(last, s.Item1);
+            }
+            uiManager.RowColumnLayoutChanged(Worksheet, _isColumn, first, last);
         }
 
         public override CommandResult Undo(bool fireEvent = true)
@@ -177,6 +195,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
             }
             Worksheet.Workbook?.OnCellsChanged();
+            LayoutChanged();
             return new CommandResult(true, CommandActions.None, Worksheet, null);
         }
 

@@ -101,6 +101,19 @@ namespace GrapeCity.Spreadsheet.UI
             AfterActivateSheet(sheet);
         }
 
+        /// <summary>Tells the view that rows (isColumn false) or columns from first to last changed size or visibility.</summary>
+        internal void RowColumnLayoutChanged(IWorksheet worksheet, bool isColumn, int first, int last)
+        {
+            if (isColumn)
+            {
+                OnColumnVisibilityChanged(worksheet, first, last);
+            }
+            else
+            {
+                OnRowVisibilityChanged(worksheet, first, last, true);
+            }
+        }
+
         internal void ShapeChanged(IWorksheet worksheet, ShapeEventArgs e)
         {
             OnShapeChanged(worksheet, e);

@@ -4,7 +4,11 @@ namespace GrapeCity.Spreadsheet
     /// <summary>What conditional formats give a cell: the format to show it with and an icon.</summary>
     public partial struct CfExecutedResult
     {
-        public static readonly CfExecutedResult Empty = new CfExecutedResult { Icon = CfIcon.NoIcon };
+        /// <summary>No icon, and a format of its own to fill in.</summary>
+        public static CfExecutedResult Empty
+        {
+            get { return new CfExecutedResult { Icon = CfIcon.NoIcon, Format = StyleFormat.Empty }; }
+        }
 
         /// <summary>A field, so that callers can pass it by reference.</summary>
         public StyleFormat Format;

@@ -392,6 +392,12 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        /// <summary>The height in pixels an auto-fitted row needs for a font, as the view measures it.</summary>
+        internal int GetAutoFitRowHeight(Font font)
+        {
+            return GetPreferredRowHeight(ref font, true);
+        }
+
         /// <summary>Height in pixels a row needs for a font; the base gives 4/3 of the point size plus padding.</summary>
         protected virtual int GetPreferredRowHeight(ref Font font, bool autoFit = false)
         {

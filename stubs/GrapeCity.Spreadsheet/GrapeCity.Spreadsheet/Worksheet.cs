@@ -304,7 +304,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Host data attached to the sheet.</summary>
         public object Tag { get; set; }
 
-        /// <summary>Sizes rows to their content; the base gives each row the default height.</summary>
+        /// <summary>Sizes rows to their content: the height the styles give each cell's font (as the view measures it), or more where its content needs it.</summary>
         protected virtual bool AutoFitRow(int row, int row2, bool includeCustomSize, bool includeHidden = true)
         {
             bool changed = false;
@@ -319,6 +319,8 @@ namespace GrapeCity.Spreadsheet
                 foreach (var cell in xlRow.CellsUsed())
                 {
                     var cfResult = CfExecutedResult.Empty;
+                    cfResult.Format = GetStyleFormat(r, cell.Address.ColumnNumber - 1, true);
+                    size = Math.Max(size, Workbook.Styles.GetAutoFitRowHeight(cfResult.Format.Font));
                     size = Math.Max(size, GetPreferredCellSize(r, cell.Address.ColumnNumber - 1, ref cfResult, CellRange.ToObject(cell.Value), LayoutManager.GetColumnWidth(cell.Address.ColumnNumber - 1), true));
                 }
                 if (size > 0)
@@ -330,7 +332,7 @@ namespace GrapeCity.Spreadsheet
             return changed;
         }
 
-        /// <summary>Sizes columns to their content.</summary>
+        /// <summary>Sizes columns to their content, measured with each cell's format.</summary>
         protected virtual bool AutoFitColumn(int column, int column2, bool includeCustomSize, bool includeHidden = true)
         {
             bool changed = false;
@@ -345,6 +347,7 @@ namespace GrapeCity.Spreadsheet
                 foreach (var cell in xlColumn.CellsUsed())
                 {
                     var cfResult = CfExecutedResult.Empty;
+                    cfResult.Format = GetStyleFormat(cell.Address.RowNumber - 1, c, true);
                     size = Math.Max(size, GetPreferredCellSize(cell.Address.RowNumber - 1, c, ref cfResult, CellRange.ToObject(cell.Value), LayoutManager.GetRowHeight(cell.Address.RowNumber - 1), false));
                 }
                 if (size > 0)
