@@ -8,8 +8,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
     /// <summary>
     /// Base for the row and column header viewports. It keeps typed references to the resizer,
     /// selection and drag-drop layers as they are added, so callers need no search of the children.
+    /// A press on a header selects its whole rows or columns through the cell viewport's
+    /// selection layer.
     /// </summary>
-    internal class HeaderViewport : Viewport
+    internal class HeaderViewport : Viewport, IConsumerProvider
     {
         protected bool IsColumn;
 
@@ -64,6 +66,27 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 return finalSize;
             }
             return base.ArrangeWithoutCell(finalSize);
+        }
+
+        public InteractionConsumer GetConsumer(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            return new SelectionLayerConsumer(Pane.Viewport.SelectionLayer, new Adapters.WorksheetSelectionAdapter(Spread, wholeRows: !IsColumn, wholeColumns: IsColumn));
+        }
+
+        public bool IsAllowSelectionLayerHandleRightClick()
+        {
+            return true;
+        }
+
+        public bool IsConsummerAvailable(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            return Pane.Viewport.SelectionLayer != null;
+        }
+
+        public bool ShouldStopEditing(BelnoRex spread, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            // As on cells: a click stops editing unless a formula is being typed where ranges can be picked.
+            return spread.IsEditing && !(spread.FormulaSelectionFeauture.InputableRange);
         }
 
         protected override void OnRender(DrawingContext dc)

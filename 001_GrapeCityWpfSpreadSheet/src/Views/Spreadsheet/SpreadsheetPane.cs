@@ -501,6 +501,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             {
                 return;
             }
+            // The corner of the headers selects every cell.
+            if (_corner != null && ReferenceEquals(e.OriginalSource, _corner))
+            {
+                if (!Spread.IsEditing || Spread.StopCellEditing() != StopEditingResult.Cancel)
+                {
+                    Spread.Focus();
+                    BuiltInCommands.SelectAll.Execute(null, Spread);
+                }
+                e.Handled = true;
+                return;
+            }
             IConsumerProvider provider = FindProvider(e.OriginalSource as DependencyObject);
             if (provider == null || !provider.IsConsummerAvailable(e))
             {
@@ -588,6 +599,88 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 }
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// A right press on a cell or a header that lies outside the selection selects it as a
+        /// left press does; the menu shows on release.
+        /// </summary>
+        protected override void OnMouseRightButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseRightButtonDown(e);
+            if (e.Handled || _consumer != null)
+            {
+                return;
+            }
+            IConsumerProvider provider = FindProvider(e.OriginalSource as DependencyObject);
+            if (provider == null && !ReferenceEquals(e.OriginalSource, _corner))
+            {
+                return;
+            }
+            if (Spread.IsEditing && (provider == null || provider.ShouldStopEditing(Spread, e))
+                && Spread.StopCellEditing() == StopEditingResult.Cancel)
+            {
+                e.Handled = true;
+                return;
+            }
+            if (!Spread.IsEditing)
+            {
+                Spread.Focus();
+            }
+            if ((provider is SelectionLayer || provider is HeaderViewport) && provider.IsAllowSelectionLayerHandleRightClick()
+                && provider.IsConsummerAvailable(e) && !IsInSelection(e))
+            {
+                InteractionConsumer consumer = provider.GetConsumer(e);
+                consumer.StartMouseProcessing(CreateInfo(consumer, e));
+                consumer.FinishMouseProcessing(CreateInfo(consumer, e));
+            }
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// After a right press on the cells or headers, the control's menu (the one the
+        /// BeforeRightClick handlers leave) shows where the mouse is.
+        /// </summary>
+        protected override void OnMouseRightButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseRightButtonUp(e);
+            if (e.Handled || _consumer != null || Spread.IsEditing)
+            {
+                return;
+            }
+            IConsumerProvider provider = FindProvider(e.OriginalSource as DependencyObject);
+            if ((provider == null && !ReferenceEquals(e.OriginalSource, _corner)) || (provider != null && !provider.IsAllowSelectionLayerHandleRightClick()))
+            {
+                return;
+            }
+            System.Windows.Controls.ContextMenu menu = Spread.OnBeforeRightClick(Spread.ContextMenu);
+            if (menu != null)
+            {
+                Spread.OnContextMenu(e.GetPosition(Spread), menu);
+            }
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Whether the cell under the mouse (or, on a header, its whole row or column) is selected.
+        /// </summary>
+        private bool IsInSelection(MouseEventArgs e)
+        {
+            Worksheet sheet = Spread.ActiveSheet;
+            Viewport.GetCellLocation(e.GetPosition(Viewport), out int row, out int column);
+            LayoutData layoutData = Spread.LayoutData;
+            row = row < 0 ? -1 : layoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(row);
+            column = column < 0 ? -1 : layoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(column);
+            foreach (Reference s in sheet.View.GetSelections(true))
+            {
+                bool rowIn = row < 0 ? s.Row <= 0 && (s.Row2 < 0 || s.Row2 >= sheet.RowCount - 1) : s.Row < 0 || (s.Row <= row && row <= s.Row2);
+                bool columnIn = column < 0 ? s.Column <= 0 && (s.Column2 < 0 || s.Column2 >= sheet.ColumnCount - 1) : s.Column < 0 || (s.Column <= column && column <= s.Column2);
+                if (rowIn && columnIn)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         protected override void OnLostMouseCapture(MouseEventArgs e)

@@ -1,5 +1,6 @@
 using System;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Views;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
 {
@@ -7,17 +8,22 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
     /// Selecting cells with the mouse: a press selects the cell (Ctrl adds a range, Shift extends
     /// the current one from the active cell), dragging stretches the range to the cell under the
     /// mouse. A merged cell is selected whole. While a formula is typed where a reference can go,
-    /// the range is written into the formula instead.
+    /// the range is written into the formula instead. Started on a header, it selects whole rows
+    /// or columns the same way.
     /// </summary>
     internal sealed class WorksheetSelectionAdapter : SelectionAdapterBase
     {
         private int _anchorRow;
         private int _anchorColumn;
         private bool _pickingReference;
+        private readonly bool _wholeRows;
+        private readonly bool _wholeColumns;
 
-        internal WorksheetSelectionAdapter(BelnoRex spread)
+        internal WorksheetSelectionAdapter(BelnoRex spread, bool wholeRows = false, bool wholeColumns = false)
             : base(spread)
         {
+            _wholeRows = wholeRows;
+            _wholeColumns = wholeColumns;
         }
 
         protected override void OnAfterStartCellSelecting(ConsumerInfo info)
@@ -25,6 +31,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
             Worksheet sheet = Worksheet;
             int row = info.CurrentRow;
             int column = info.CurrentColumn;
+            // On a header the active cell goes to the first shown cell of the row or column.
+            if (sheet != null && _wholeColumns)
+            {
+                LayoutModel rows = _spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
+                row = rows.Count == 0 ? -1 : rows.GetModelIndex(0);
+            }
+            if (sheet != null && _wholeRows)
+            {
+                LayoutModel columns = _spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
+                column = columns.Count == 0 ? -1 : columns.GetModelIndex(0);
+            }
             if (sheet == null || row < 0 || column < 0)
             {
                 _isCellSelecting = false;
@@ -64,7 +81,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                 {
                     view.ClearSelections(false);
                 }
-                Reference range = GetMergedRange(sheet, row, column, row, column);
+                Reference range = SelectedRange(sheet, row, column, row, column);
                 view.AddSelection(range.Row, range.Column, range.Row2, range.Column2, false);
                 view.SetActiveCell(row, column, true, false);
                 spread.OnEnterCell(row, column);
@@ -75,6 +92,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
 
         protected override void ProcessContinueCellSelecting(int modelRow, int modelColumn, int originalModelRow, int originalModelColumn, MousePositionOnCellPart mousePositionOnCell)
         {
+            if (_wholeColumns)
+            {
+                modelRow = _anchorRow;
+            }
+            if (_wholeRows)
+            {
+                modelColumn = _anchorColumn;
+            }
             if (modelRow < 0 || modelColumn < 0)
             {
                 return;
@@ -105,7 +130,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
         /// </summary>
         private void ReplaceLastSelection(WorksheetView view, int row, int column)
         {
-            Reference range = GetMergedRange(Worksheet, Math.Min(_anchorRow, row), Math.Min(_anchorColumn, column),
+            Reference range = SelectedRange(Worksheet, Math.Min(_anchorRow, row), Math.Min(_anchorColumn, column),
                 Math.Max(_anchorRow, row), Math.Max(_anchorColumn, column));
             Reference[] selections = view.GetSelections(true);
             view.ClearSelections(false);
@@ -114,6 +139,23 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                 view.AddSelection(selections[i].Row, selections[i].Column, selections[i].Row2, selections[i].Column2, false);
             }
             view.AddSelection(range.Row, range.Column, range.Row2, range.Column2, false);
+        }
+
+        /// <summary>
+        /// The range to select: from a header, the whole rows or columns it spans; else the range
+        /// widened over its merged cells.
+        /// </summary>
+        private Reference SelectedRange(Worksheet sheet, int row, int column, int row2, int column2)
+        {
+            if (_wholeColumns)
+            {
+                return new Reference(0, column, sheet.RowCount - 1, column2);
+            }
+            if (_wholeRows)
+            {
+                return new Reference(row, 0, row2, sheet.ColumnCount - 1);
+            }
+            return GetMergedRange(sheet, row, column, row2, column2);
         }
 
         /// <summary>
