@@ -249,6 +249,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                     {
                         // A name the workbook refuses (taken or invalid) leaves the old name.
                     }
+                    catch (InvalidOperationException e)
+                    {
+                        // A locked workbook structure keeps the old name and shows why.
+                        MessageBox.Show(e.Message, GrapeCity.Wpf.SpreadSheet.UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    }
                 }
                 tab.Content = sheet.Name;
             }
