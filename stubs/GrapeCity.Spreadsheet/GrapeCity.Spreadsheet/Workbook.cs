@@ -405,6 +405,12 @@ namespace GrapeCity.Spreadsheet
         {
         }
 
+        /// <summary>Starts (cut or copy) or stops (None) the marquee around what was marked for pasting.</summary>
+        internal void CopyingUIChanged(Worksheet worksheet, CutCopyMode cutCopyMode)
+        {
+            ShowCopyingUI(worksheet, cutCopyMode);
+        }
+
         /// <summary>Shows or hides the marquee of a worksheet copied to the clipboard.</summary>
         protected virtual void ShowCopyingUI(Worksheet worksheet, CutCopyMode cutCopyMode)
         {

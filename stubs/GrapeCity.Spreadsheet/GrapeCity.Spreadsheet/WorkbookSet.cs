@@ -75,6 +75,7 @@ namespace GrapeCity.Spreadsheet
             if (sheet.Workbook != null)
             {
                 sheet.Workbook.CopyingRanges = new[] { new WorksheetReference(sheet, reference) };
+                sheet.Workbook.CopyingUIChanged(sheet, cut ? CutCopyMode.Cut : CutCopyMode.Copy);
             }
         }
 
@@ -83,6 +84,7 @@ namespace GrapeCity.Spreadsheet
             if (ClipboardSheet?.Workbook != null)
             {
                 ClipboardSheet.Workbook.CopyingRanges = null;
+                ClipboardSheet.Workbook.CopyingUIChanged(ClipboardSheet, CutCopyMode.None);
             }
             ClipboardSheet = null;
             ClipboardIsCut = false;
