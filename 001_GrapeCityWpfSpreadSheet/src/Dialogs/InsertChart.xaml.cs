@@ -289,8 +289,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 _isInsert = true;
                 _spreadPreview.Workbook.ActiveSheet.Shapes.Delete();
                 IRange range = _spreadPreview.Workbook.ActiveSheet.Selection;
-                // Re-selects the current selection range, presumably so AddChart picks up that
-                // range as its data source.
+                // Re-selects the current selection range, so AddChart picks up that range as its
+                // data source.
                 _spreadPreview.Workbook.ActiveSheet.Cells[range.Row, range.Column, range.Row2, range.Column2].Select();
                 var chartObject = _spreadPreview.Workbook.ActiveSheet.Shapes.AddChart(chartType == ChartType.Combo ? ChartType.ClusteredColumn : chartType, 0, 0, (double)_spreadPreview.Width, (double)_spreadPreview.Height, true);
                 // _activeChart stays null when AddChart returns null, and callers check for that

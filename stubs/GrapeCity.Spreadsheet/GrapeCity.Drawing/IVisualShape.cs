@@ -18,5 +18,8 @@ namespace GrapeCity.Drawing
         IVisualShape this[int index] { get; }
 
         void AddChild(IVisualShape child);
+
+        /// <summary>Shows a picture drawn for the shape (a chart's), over its bounds.</summary>
+        void AddPicture(IDrawingVisual picture);
     }
 }

@@ -238,6 +238,7 @@ namespace GrapeCity.Spreadsheet.Charts
             if (_chart != null)
             {
                 _change(_chart);
+                Redraw(_chart);
             }
             else
             {
@@ -262,12 +263,23 @@ namespace GrapeCity.Spreadsheet.Charts
             if (_chart != null && _before != null)
             {
                 _chart.Restore(_before);
+                Redraw(_chart);
             }
             else if (_added != null)
             {
                 _added.Delete();
             }
             return new CommandResult(true, CommandActions.None, Worksheet, null);
+        }
+
+        /// <summary>Tells the view that the chart changed, so its frame is drawn again.</summary>
+        private static void Redraw(ChartObject chart)
+        {
+            GraphicFrame frame = chart.WorksheetDrawing.FrameOf(chart);
+            if (frame != null)
+            {
+                chart.WorksheetDrawing.Changed(frame, ShapeChangeType.Change);
+            }
         }
 
         private static void ApplySettings(ChartObject chart, SeriesChartTypeData[] settings)

@@ -232,7 +232,7 @@ namespace GrapeCity.Spreadsheet.Charts
                 for (int c = firstColumn; c <= src.Column2; c++)
                 {
                     string name = headerRow ? Text(sheet.GetValue(src.Row, c)) : null;
-                    series.Add(new Series(name, type, Math.Max(0, dataRows)));
+                    series.Add(new Series(name, type, Math.Max(0, dataRows)) { Values = new Reference(firstRow, c, src.Row2, c) });
                 }
             }
             else
@@ -240,7 +240,7 @@ namespace GrapeCity.Spreadsheet.Charts
                 for (int r = firstRow; r <= src.Row2; r++)
                 {
                     string name = headerColumn ? Text(sheet.GetValue(r, src.Column)) : null;
-                    series.Add(new Series(name, type, Math.Max(0, dataColumns)));
+                    series.Add(new Series(name, type, Math.Max(0, dataColumns)) { Values = new Reference(r, firstColumn, r, src.Column2) });
                 }
             }
             foreach (Series s in series)

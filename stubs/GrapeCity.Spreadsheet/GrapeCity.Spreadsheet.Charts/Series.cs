@@ -29,6 +29,9 @@ namespace GrapeCity.Spreadsheet.Charts
 
         public DataLabels DataLabels { get; private set; }
 
+        /// <summary>The cells holding the series' values, one a point.</summary>
+        internal Reference Values { get; set; }
+
         public bool ShowDataLabels
         {
             get { return DataLabels.Visible; }

@@ -7,11 +7,23 @@ namespace GrapeCity.Spreadsheet.Drawing
     {
         public ShapeProperties ShapeProperties { get; } = new ShapeProperties();
 
-        /// <summary>Has the view make the shape's visual and gives it the painting size.</summary>
+        /// <summary>
+        /// Has the view make the shape's visual and gives it the painting size; a chart's frame
+        /// also gets a plain picture of its chart.
+        /// </summary>
         public IVisualShape DrawShape(IWorkbook workbook, IDrawingContext context, Size size)
         {
             IVisualShape visual = context.CreateVisualShape(this);
             visual.Bounds = new Rectangle(new Point(), size);
+            GraphicFrame frame = this as GraphicFrame;
+            if (frame != null && frame.GraphicObject is Charts.ChartObject chart)
+            {
+                IDrawingVisual picture = chart.Draw(this, size, context.ZoomScale);
+                if (picture != null)
+                {
+                    visual.AddPicture(picture);
+                }
+            }
             return visual;
         }
 

@@ -3,12 +3,18 @@ using System;
 
 namespace GrapeCity.Spreadsheet.Drawing
 {
-    /// <summary>What happened to a drawing object: added, removed, resized, or resized keeping its proportions.</summary>
+    /// <summary>
+    /// What happened to a drawing object: selected or unselected (the sheet itself is unchanged),
+    /// added, removed, resized, resized keeping its proportions, moved, or its content changed.
+    /// </summary>
     public enum ShapeChangeType
     {
+        Select,
         Insert,
         Delete,
         Resize,
-        KeepRatio
+        KeepRatio,
+        Move,
+        Change
     }
 }

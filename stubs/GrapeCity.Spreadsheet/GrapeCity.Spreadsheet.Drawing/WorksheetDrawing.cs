@@ -116,13 +116,14 @@ namespace GrapeCity.Spreadsheet.Drawing
         {
             if (_objects.Remove(drawingObject))
             {
-                drawingObject.WorksheetDrawing = null;
+                // Told while the object still knows its sheet.
                 Changed(drawingObject, ShapeChangeType.Delete);
+                drawingObject.WorksheetDrawing = null;
             }
         }
 
-        /// <summary>Tells the workbook set's view that an object was added or removed.</summary>
-        private void Changed(DrawingObject drawingObject, ShapeChangeType type)
+        /// <summary>Tells the workbook set's view that an object was added, removed or changed.</summary>
+        internal void Changed(DrawingObject drawingObject, ShapeChangeType type)
         {
             UI.UIManager uiManager = Worksheet.WorkbookSet == null ? null : Worksheet.WorkbookSet.UIManager;
             if (uiManager != null)

@@ -147,9 +147,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// </summary>
         internal Rect GetShapeRect(DrawingObject drawingObject, bool client)
         {
+            // The drawing measures the object already zoomed.
             Rectangle r = Viewport.GetMajorWorksheet().Drawing.GetDisplayRectangle(this, drawingObject);
-            double zoom = ZoomScale;
-            var rect = new Rect(r.Left * zoom, r.Top * zoom, Math.Max(0, r.Width * zoom), Math.Max(0, r.Height * zoom));
+            var rect = new Rect(r.Left, r.Top, Math.Max(0, r.Width), Math.Max(0, r.Height));
             if (client)
             {
                 rect.Offset(-Viewport.OffsetX, -Viewport.OffsetY);

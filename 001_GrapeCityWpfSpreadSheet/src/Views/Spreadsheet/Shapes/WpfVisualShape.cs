@@ -31,6 +31,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
         public bool DpiAwareness { get; set; } = true;
         internal List<IGeometry> _geometries;
         private ShapeTextElement _textElement;
+        // The picture the engine drew for the shape (a chart's), shown over Bounds.
+        private System.Windows.Media.Drawing _picture;
 
         internal WpfVisualShape(ShapesLayer owner, GrapeCity.Spreadsheet.Drawing.Shape shape, double dpi)
         {
@@ -51,6 +53,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
             // The text element instance is shared, not copied. It is only referenced and is not
             // added to the target's Children.
             target._textElement = this._textElement;
+            target._picture = this._picture;
             target.ClipToBounds = this.ClipToBounds;
             if (_geometries != null)
             {
@@ -230,6 +233,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
         {
             WpfVisualShape shape = (WpfVisualShape)child;
             this.Children.Add(shape);
+        }
+
+        public void AddPicture(IDrawingVisual picture)
+        {
+            _picture = ((GrapeCity.Wpf.SpreadSheet.Shapes.WpfDrawingVisual)picture).Picture;
+            InvalidateVisual();
         }
 
         public virtual void AddGeometry(IGeometry geometry)
@@ -564,6 +573,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
             if (renderSize.Width <= 0.0000001 && renderSize.Height <= 0.0000001)
             {
                 return;
+            }
+
+            if (_picture != null)
+            {
+                dc.PushTransform(new TranslateTransform(Bounds.X, Bounds.Y));
+                dc.DrawDrawing(_picture);
+                dc.Pop();
             }
 
             if (_geometries != null)
