@@ -9,8 +9,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
     /// Cuts the cells of a sheet into pages as its page setup lays them out: the paper of the page
     /// setup (turned for landscape) less the margins holds the cells at the page setup's scale,
     /// its zoom or, when fitting to pages, the largest scale (100% at most) that keeps the cells
-    /// within the pages asked for; an automatic dimension takes as many pages as it needs. Pages go
-    /// down first, then across. Sizes are in device-independent pixels (1/96 inch).
+    /// within the pages asked for; an automatic dimension takes as many pages as it needs. Printed
+    /// headings (the row and column headers) take their room on every page. Pages go down first,
+    /// then across. Sizes are in device-independent pixels (1/96 inch).
     /// </summary>
     internal sealed class PrintPagination
     {
@@ -25,6 +26,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             Top = pageSetup.TopMargin * 96;
             double width = Math.Max(96, PageWidth - Left - pageSetup.RightMargin * 96);
             double height = Math.Max(96, PageHeight - Top - pageSetup.BottomMargin * 96);
+
+            if (pageSetup.PrintHeadings)
+            {
+                for (int column = 0; column < sheet.RowHeader.ColumnCount; column++)
+                {
+                    HeadingWidth += sheet.RowHeader.LayoutManager.GetColumnWidth(column);
+                }
+                for (int row = 0; row < sheet.ColumnHeader.RowCount; row++)
+                {
+                    HeadingHeight += sheet.ColumnHeader.LayoutManager.GetRowHeight(row);
+                }
+            }
 
             Pages = new List<Reference>();
             Scale = 1;
@@ -44,15 +57,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             }
             if (pageSetup.FitToPages)
             {
-                Scale = Math.Min(FitScale(columnWidths, width, pageSetup.FitToPagesWide), FitScale(rowHeights, height, pageSetup.FitToPagesTall));
+                Scale = Math.Min(FitScale(columnWidths, width, HeadingWidth, pageSetup.FitToPagesWide), FitScale(rowHeights, height, HeadingHeight, pageSetup.FitToPagesTall));
             }
             else
             {
                 Scale = pageSetup.Zoom / 100d;
             }
-            foreach (Tuple<int, int> columns in Split(columnWidths, width / Scale))
+            foreach (Tuple<int, int> columns in Split(columnWidths, width / Scale - HeadingWidth))
             {
-                foreach (Tuple<int, int> rows in Split(rowHeights, height / Scale))
+                foreach (Tuple<int, int> rows in Split(rowHeights, height / Scale - HeadingHeight))
                 {
                     Pages.Add(new Reference(area.Row + rows.Item1, area.Column + columns.Item1, area.Row + rows.Item2, area.Column + columns.Item2));
                 }
@@ -74,6 +87,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
         internal double Top { get; }
 
         /// <summary>
+        /// The room the printed row headers take across and the column headers take down, at
+        /// 100%; 0 when headings are not printed.
+        /// </summary>
+        internal double HeadingWidth { get; }
+
+        internal double HeadingHeight { get; }
+
+        /// <summary>
         /// The factor the cells are printed at, 1 for 100%.
         /// </summary>
         internal double Scale { get; }
@@ -85,9 +106,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
 
         /// <summary>
         /// The largest scale, 100% at most and 10% at least, at which the lines take no more than
-        /// <paramref name="pages"/> pages; 100% for an automatic dimension (-4105).
+        /// <paramref name="pages"/> pages, each also holding the heading; 100% for an automatic
+        /// dimension (-4105).
         /// </summary>
-        private static double FitScale(IList<double> sizes, double pageSize, int pages)
+        private static double FitScale(IList<double> sizes, double pageSize, double heading, int pages)
         {
             if (pages <= 0)
             {
@@ -98,8 +120,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             {
                 total += Math.Max(0, size);
             }
-            double scale = Math.Min(1, total <= 0 ? 1 : pages * pageSize / total);
-            while (scale > 0.1 && Split(sizes, pageSize / scale).Count > pages)
+            double scale = Math.Min(1, pages * pageSize / (total + pages * heading));
+            while (scale > 0.1 && Split(sizes, pageSize / scale - heading).Count > pages)
             {
                 scale = Math.Max(0.1, scale * 0.98);
             }

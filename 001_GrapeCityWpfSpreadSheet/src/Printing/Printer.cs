@@ -164,8 +164,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
         }
 
         /// <summary>
-        /// One page: a viewport over the page's cells, placed at the margins and scaled from the
-        /// sheet's zoom to the print scale. Null when every row or column of the page is hidden.
+        /// One page: a viewport over the page's cells, with the headers of its rows and columns
+        /// when the page setup prints headings, placed at the margins and scaled from the sheet's
+        /// zoom to the print scale. Null when every row or column of the page is hidden.
         /// </summary>
         private UIElement RenderPage(Worksheet sheet, Reference area, Reference page, PrintPagination pagination)
         {
@@ -179,57 +180,114 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             }
             Reference viewArea;
             layoutData.ConvertModelReferenceToViewReference(area, out viewArea);
-            var viewport = new PrintingViewport(_spread, sheet, viewArea, new Reference(row, column, row2, column2));
+            var cells = new PrintingViewport(_spread, sheet, ViewportType.Cell, viewArea, new Reference(row, column, row2, column2));
             if (sheet.PageSetup.PrintGridlines)
             {
-                viewport.AddLayer(new GridLineLayer(viewport));
+                cells.AddLayer(new PrintingGridLineLayer(cells));
             }
-            viewport.AddLayer(new CellsContentLayer(viewport));
-            viewport.AddLayer(new MergedCellsContentLayer(viewport));
-            viewport.AddLayer(new BorderLayer(viewport));
-            viewport.AddLayer(new ShapesLayer(viewport));
-            viewport.Width = columns.GetEndPostion(column2) - columns.GetStartPostion(column);
-            viewport.Height = rows.GetEndPostion(row2) - rows.GetStartPostion(row);
+            cells.AddLayer(new CellsContentLayer(cells));
+            cells.AddLayer(new MergedCellsContentLayer(cells));
+            cells.AddLayer(new BorderLayer(cells));
+            cells.AddLayer(new ShapesLayer(cells));
+            cells.Refresh();
+            FrameworkElement content = cells;
+            if (sheet.PageSetup.PrintHeadings)
+            {
+                LayoutModel headerRows = layoutData.GetRowLayoutModel(ViewportType.ColumnHeader);
+                LayoutModel headerColumns = layoutData.GetColumnLayoutModel(ViewportType.RowHeader);
+                var columnHeader = new PrintingViewport(_spread, sheet.ColumnHeader, ViewportType.ColumnHeader, Reference.Empty, new Reference(0, column, headerRows.Count - 1, column2));
+                columnHeader.AddLayer(new ColumnHeaderCellsContentLayer(columnHeader));
+                columnHeader.AddLayer(new MergedCellsContentLayer(columnHeader));
+                columnHeader.AddLayer(new GridLineLayer(columnHeader));
+                var rowHeader = new PrintingViewport(_spread, sheet.RowHeader, ViewportType.RowHeader, Reference.Empty, new Reference(row, 0, row2, headerColumns.Count - 1));
+                rowHeader.AddLayer(new CellsContentLayer(rowHeader));
+                rowHeader.AddLayer(new MergedCellsContentLayer(rowHeader));
+                rowHeader.AddLayer(new GridLineLayer(rowHeader));
+                columnHeader.Refresh();
+                rowHeader.Refresh();
+                var grid = new Grid();
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                Grid.SetColumn(columnHeader, 1);
+                Grid.SetRow(rowHeader, 1);
+                Grid.SetRow(cells, 1);
+                Grid.SetColumn(cells, 1);
+                grid.Children.Add(columnHeader);
+                grid.Children.Add(rowHeader);
+                grid.Children.Add(cells);
+                content = grid;
+            }
             double scale = pagination.Scale / layoutData.Zoom;
-            viewport.LayoutTransform = new ScaleTransform(scale, scale);
-            viewport.Refresh();
-            FixedPage.SetLeft(viewport, pagination.Left);
-            FixedPage.SetTop(viewport, pagination.Top);
-            return viewport;
+            content.LayoutTransform = new ScaleTransform(scale, scale);
+            FixedPage.SetLeft(content, pagination.Left);
+            FixedPage.SetTop(content, pagination.Top);
+            return content;
         }
 
         /// <summary>
-        /// A cell viewport that shows a fixed range of view cells, the cells of one page, whose
-        /// data is refined for printing; borders combine only inside the print area.
+        /// The grid lines of the cells, printed when the page setup asks for them whether or not
+        /// the sheet shows them.
+        /// </summary>
+        private sealed class PrintingGridLineLayer : GridLineLayer
+        {
+            public PrintingGridLineLayer(Viewport viewport) : base(viewport)
+            {
+            }
+
+            internal override bool Visible => true;
+        }
+
+        /// <summary>
+        /// A viewport that shows a fixed range of view cells, the cells (or headers) of one page,
+        /// at its own size, drawn once its layers are added (Refresh). The cells' data is refined
+        /// for printing, their borders combining only inside the print area; the headers' data is
+        /// theirs as on screen.
         /// </summary>
         private sealed class PrintingViewport : Viewport
         {
+            private readonly ViewportType _type;
             private readonly Reference _area;
-            private readonly Reference _page;
+            private readonly Reference _range;
 
-            public PrintingViewport(BelnoRex spread, Worksheet worksheet, Reference area, Reference page)
+            public PrintingViewport(BelnoRex spread, Worksheet worksheet, ViewportType type, Reference area, Reference range)
                 : base(spread, null, worksheet)
             {
+                _type = type;
                 _area = area;
-                _page = page;
+                _range = range;
                 UpdateRowColumn(Size.Empty);
+                LayoutData layoutData = spread.LayoutData;
+                Width = layoutData.GetColumnLayoutModel(type).GetEndPostion(range.Column2) - OffsetX;
+                Height = layoutData.GetRowLayoutModel(type).GetEndPostion(range.Row2) - OffsetY;
             }
+
+            internal override ViewportType ViewportType => _type;
 
             internal override ViewportData CreateViewportData()
             {
-                return new PrintingViewportData(Worksheet, Spread, _area);
+                switch (_type)
+                {
+                    case ViewportType.ColumnHeader:
+                        return new ColumnHeaderViewportData(Worksheet, Spread);
+                    case ViewportType.RowHeader:
+                        return new RowHeaderViewportData(Worksheet, Spread);
+                    default:
+                        return new PrintingViewportData(Worksheet, Spread, _area);
+                }
             }
 
             internal override bool UpdateRowColumn(Size size)
             {
                 LayoutData layoutData = Spread.LayoutData;
-                Row = _page.Row;
-                Row2 = _page.Row2;
-                Column = _page.Column;
-                Column2 = _page.Column2;
-                OffsetX = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetStartPostion(Column);
-                OffsetY = layoutData.GetRowLayoutModel(ViewportType.Cell).GetStartPostion(Row);
-                UpdateMergedCells(Worksheet);
+                Row = _range.Row;
+                Row2 = _range.Row2;
+                Column = _range.Column;
+                Column2 = _range.Column2;
+                OffsetX = layoutData.GetColumnLayoutModel(_type).GetStartPostion(Column);
+                OffsetY = layoutData.GetRowLayoutModel(_type).GetStartPostion(Row);
+                UpdateMergedCells(GetMajorWorksheet());
                 return false;
             }
         }

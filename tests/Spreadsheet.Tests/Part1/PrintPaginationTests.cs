@@ -81,6 +81,18 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
+        public void PrintedHeadingsTakeTheirRoomOnEveryPage()
+        {
+            Worksheet sheet = Sheet(XLPaperSize.LetterPaper);
+            sheet.PageSetup.PrintHeadings = true;
+            var pagination = new PrintPagination(sheet, Area);
+            // The row header's 64 pixels leave 6 columns, the column header's 20 leave 47 rows.
+            Assert.Equal((64.0, 20.0), (pagination.HeadingWidth, pagination.HeadingHeight));
+            Assert.Equal(new Reference(0, 0, 46, 5), pagination.Pages[0]);
+            Assert.Equal(new Reference(47, 0, 93, 5), pagination.Pages[1]);
+        }
+
+        [Fact]
         public void ZoomScalesThePages()
         {
             Worksheet sheet = Sheet(XLPaperSize.LetterPaper);
