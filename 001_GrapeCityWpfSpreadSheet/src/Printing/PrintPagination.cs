@@ -9,7 +9,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
     /// Cuts the cells of a sheet into pages as its page setup lays them out: the paper of the page
     /// setup (turned for landscape) less the margins holds the cells at the page setup's scale,
     /// its zoom or, when fitting to pages, the largest scale (100% at most) that keeps the cells
-    /// within the pages asked for; an automatic dimension takes as many pages as it needs. Printed
+    /// within the pages asked for; an automatic dimension takes as many pages as it needs. The
+    /// sheet's page breaks start new pages, except when fitting to pages. Printed
     /// headings (the row and column headers) take their room on every page. Pages go down first,
     /// then across. Sizes are in device-independent pixels (1/96 inch).
     /// </summary>
@@ -63,9 +64,22 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             {
                 Scale = pageSetup.Zoom / 100d;
             }
-            foreach (Tuple<int, int> columns in Split(columnWidths, width / Scale - HeadingWidth))
+            var rowBreaks = new HashSet<int>();
+            var columnBreaks = new HashSet<int>();
+            if (!pageSetup.FitToPages)
             {
-                foreach (Tuple<int, int> rows in Split(rowHeights, height / Scale - HeadingHeight))
+                foreach (int row in sheet.RowPageBreaks)
+                {
+                    rowBreaks.Add(row - area.Row);
+                }
+                foreach (int column in sheet.ColumnPageBreaks)
+                {
+                    columnBreaks.Add(column - area.Column);
+                }
+            }
+            foreach (Tuple<int, int> columns in Split(columnWidths, width / Scale - HeadingWidth, columnBreaks))
+            {
+                foreach (Tuple<int, int> rows in Split(rowHeights, height / Scale - HeadingHeight, rowBreaks))
                 {
                     Pages.Add(new Reference(area.Row + rows.Item1, area.Column + columns.Item1, area.Row + rows.Item2, area.Column + columns.Item2));
                 }
@@ -131,10 +145,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
         /// <summary>
         /// Splits rows (or columns) into pages: each page takes as many whole lines as fit, and a
         /// line longer than a page gets a page of its own. Hidden lines (size 0) go with the page
-        /// they fall on. Gives the first and last index (into <paramref name="sizes"/>) of each
-        /// page, in order.
+        /// they fall on; a line among <paramref name="breaks"/> starts a page. Gives the first and
+        /// last index (into <paramref name="sizes"/>) of each page, in order.
         /// </summary>
-        internal static IList<Tuple<int, int>> Split(IList<double> sizes, double pageSize)
+        internal static IList<Tuple<int, int>> Split(IList<double> sizes, double pageSize, ICollection<int> breaks = null)
         {
             if (pageSize <= 0)
             {
@@ -146,7 +160,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             for (int i = 0; i < sizes.Count; i++)
             {
                 double size = Math.Max(0, sizes[i]);
-                if (i > start && used + size > pageSize)
+                if (i > start && (used + size > pageSize || breaks != null && breaks.Contains(i)))
                 {
                     pages.Add(Tuple.Create(start, i - 1));
                     start = i;

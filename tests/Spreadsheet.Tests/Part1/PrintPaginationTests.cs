@@ -93,6 +93,20 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
+        public void PageBreaksStartPages_ExceptWhenFitting()
+        {
+            Worksheet sheet = Sheet(XLPaperSize.LetterPaper);
+            sheet.AddPageBreak(10, 3);
+            var pages = new PrintPagination(sheet, Area).Pages;
+            Assert.Equal(new[] { new Reference(0, 0, 9, 2), new Reference(10, 0, 57, 2) }, pages.Take(2));
+            Assert.Equal(new Reference(0, 3, 9, 9), pages[3]);
+
+            sheet.PageSetup.FitToPages = true;
+            sheet.PageSetup.FitToPagesWide = sheet.PageSetup.FitToPagesTall = 5;
+            Assert.Equal(new Reference(0, 0, 47, 6), new PrintPagination(sheet, Area).Pages[0]);
+        }
+
+        [Fact]
         public void ZoomScalesThePages()
         {
             Worksheet sheet = Sheet(XLPaperSize.LetterPaper);
