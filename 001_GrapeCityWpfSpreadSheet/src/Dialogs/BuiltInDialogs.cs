@@ -195,7 +195,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         /// (<paramref name="isAbove"/>). Other rule types (data bars, colour scales, icon sets)
         /// have no such dialog, and null is returned for them. <paramref name="isNewRule"/> opens
         /// the New Formatting Rule dialog instead, on rule category <paramref name="category"/>
-        /// (<paramref name="subCategory"/>, the kind of scale rule, has no dialog here).
+        /// and, in category 0, format style <paramref name="subCategory"/>.
         /// </summary>
         public static IDialog ConditionalFormatting(BelnoRex spread, bool isNewRule, FormatConditionType type, FormatConditionOperator formatOperator,
             bool isPercent = false, TopBottom topBottom = TopBottom.Top, bool isAbove = true, int category = 0, int subCategory = 0)
@@ -207,7 +207,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             Reference[] ranges = SelectedRanges(spread);
             if (isNewRule)
             {
-                return Create(spread, new NewFormattingRuleControl(spread, ranges, category));
+                return Create(spread, new NewFormattingRuleControl(spread, ranges, category, subCategory));
             }
             BaseRuleFormatControl control;
             switch (type)

@@ -277,4 +277,158 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             condition.Format = Format;
         }
     }
+
+    /// <summary>
+    /// A colour scale on the cells' values: two or three points, each a kind of value (the
+    /// lowest or highest value, a number, a percent or a percentile), the value itself where
+    /// the kind takes one, and its colour.
+    /// </summary>
+    internal class ColorScaleThresholdRuleData : ICfRuleData
+    {
+        internal ColorScaleThresholdRuleData(CfValueType[] types, string[] values, Color[] colors)
+        {
+            Types = types;
+            Values = values;
+            Colors = colors;
+            Format = StyleFormat.Empty;
+        }
+
+        internal CfValueType[] Types { get; private set; }
+
+        internal string[] Values { get; private set; }
+
+        internal Color[] Colors { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.ColorScale; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            IColorScale condition = range.FormatConditions.AddColorScale(Types.Length);
+            for (int i = 0; i < Types.Length; i++)
+            {
+                ColorScaleCriterion point = condition.ColorScaleCriteria[i];
+                point.Type = Types[i];
+                point.Value = Types[i] == CfValueType.Lowest || Types[i] == CfValueType.Highest ? null : Values[i];
+                point.FormatColor.Color = Colors[i];
+            }
+        }
+    }
+
+    /// <summary>
+    /// A data bar on the cells' values, from the lowest to the highest value, in one colour
+    /// filled with a gradient or solid.
+    /// </summary>
+    internal class DataBarColorRuleData : ICfRuleData
+    {
+        internal DataBarColorRuleData(Color color, DataBarFillType fillType)
+        {
+            Color = color;
+            FillType = fillType;
+            Format = StyleFormat.Empty;
+        }
+
+        internal Color Color { get; private set; }
+
+        internal DataBarFillType FillType { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.DataBar; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            IDatabar condition = range.FormatConditions.AddDatabar();
+            condition.BarColor.Color = Color;
+            condition.BarFillType = FillType;
+        }
+    }
+
+    /// <summary>
+    /// A rule that gives its format to the cells for which a formula is true (written for the
+    /// first cell of the ranges).
+    /// </summary>
+    internal class FormulaRuleData : ICfRuleData
+    {
+        internal FormulaRuleData(string formula)
+        {
+            Formula = formula;
+            Format = StyleFormat.Empty;
+        }
+
+        internal string Formula { get; private set; }
+
+        public FormatConditionType Type
+        {
+            get { return FormatConditionType.Expression; }
+        }
+
+        public StyleFormat Format { get; set; }
+
+        public CfRuleCommand Create(Worksheet worksheet, Reference[] ranges)
+        {
+            return new CfRuleCommand(this, worksheet, ranges);
+        }
+
+        public void AddTo(IRange range)
+        {
+            IFormatCondition condition = range.FormatConditions.Add(FormatConditionType.Expression, default(FormatConditionOperator), Formula, null);
+            condition.Format = Format;
+        }
+    }
+
+    /// <summary>
+    /// The New Formatting Rule category of a rule, by its number in the designer's rule
+    /// categories: 0 all cells formatted on their values (format style 0 a 2-colour scale, 1 a
+    /// 3-colour scale, 2 a data bar, 3 icon sets), 1 cells that contain a value, a text or a date,
+    /// 2 top or bottom values, 3 values above or below average, 4 unique or duplicate values, 5 a
+    /// formula.
+    /// </summary>
+    internal static class NewRuleCategory
+    {
+        internal static int Of(IFormatCondition condition, out int formatStyle)
+        {
+            formatStyle = 0;
+            switch (condition.Type)
+            {
+                case FormatConditionType.ColorScale:
+                    formatStyle = ((IColorScale)condition).ColorScaleCriteria.Length == 3 ? 1 : 0;
+                    return 0;
+                case FormatConditionType.DataBar:
+                    formatStyle = 2;
+                    return 0;
+                case FormatConditionType.IconSet:
+                    formatStyle = 3;
+                    return 0;
+                case FormatConditionType.TopBottom:
+                    return 2;
+                case FormatConditionType.Averages:
+                    return 3;
+                case FormatConditionType.DuplicateValues:
+                case FormatConditionType.UniqueValues:
+                    return 4;
+                case FormatConditionType.Expression:
+                    return 5;
+                default:
+                    return 1;
+            }
+        }
+    }
 }

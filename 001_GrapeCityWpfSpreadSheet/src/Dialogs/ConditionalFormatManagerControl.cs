@@ -4,13 +4,16 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Services;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
     /// <summary>
     /// The conditional formatting rules manager: the rules of the selection or of the whole
-    /// active sheet, each with its kind and the cells it applies to; Delete Rule removes the
-    /// chosen one at once. The dialog's value is true when a rule was deleted.
+    /// active sheet, each with its kind and the cells it applies to. New Rule adds a rule to the
+    /// selection and Edit Rule replaces the chosen one, both in the New Formatting Rule dialog
+    /// (Edit Rule opens it on the rule's type, for the rule's cells); Delete Rule removes the
+    /// chosen one at once. The dialog's value is true when a rule was added, changed or deleted.
     /// </summary>
     internal class ConditionalFormatManagerControl : UserControl, IDialogControl
     {
@@ -30,6 +33,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private readonly ComboBox _scope;
         private readonly ListView _rules;
         private readonly Button _delete;
+        private readonly Button _edit;
         private bool _changed;
 
         private static ResourceManager Resources
@@ -52,14 +56,22 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _rules = new ListView { View = view, Height = 200 };
             _delete = new Button { Content = Resources.GetString("Manager_DeleteRule"), Padding = new Thickness(8, 2, 8, 2), IsEnabled = false, HorizontalAlignment = System.Windows.HorizontalAlignment.Left };
             _delete.Click += Delete_Click;
-            _rules.SelectionChanged += (s, e) => _delete.IsEnabled = _rules.SelectedItem != null;
+            var newRule = new Button { Content = Resources.GetString("Manager_NewRule"), Padding = new Thickness(8, 2, 8, 2), Margin = new Thickness(0, 0, 6, 0) };
+            newRule.Click += New_Click;
+            _edit = new Button { Content = Resources.GetString("Manager_EditRule"), Padding = new Thickness(8, 2, 8, 2), Margin = new Thickness(0, 0, 6, 0), IsEnabled = false };
+            _edit.Click += Edit_Click;
+            _rules.SelectionChanged += (s, e) => _delete.IsEnabled = _edit.IsEnabled = _rules.SelectedItem != null;
 
             var top = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 6) };
             top.Children.Add(new TextBlock { Text = Resources.GetString("Manager_ShowRulesFor"), VerticalAlignment = System.Windows.VerticalAlignment.Center, Margin = new Thickness(0, 0, 6, 0) });
             top.Children.Add(_scope);
             var root = new StackPanel();
             root.Children.Add(top);
-            root.Children.Add(_delete);
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal };
+            buttons.Children.Add(newRule);
+            buttons.Children.Add(_edit);
+            buttons.Children.Add(_delete);
+            root.Children.Add(buttons);
             root.Children.Add(_rules);
             _rules.Margin = new Thickness(0, 6, 0, 0);
             Content = root;
@@ -91,6 +103,50 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 return;
             }
             row.Condition.Delete();
+            _changed = true;
+            _spread.InvalidateLayout();
+            Reload();
+        }
+
+        private void New_Click(object sender, RoutedEventArgs e)
+        {
+            ShowRuleDialog(new NewFormattingRuleControl(_spread, BuiltInDialogs.SelectedRanges(_spread), 0, 0), null);
+        }
+
+        /// <summary>
+        /// The edited rule is added for the chosen rule's cells and takes the chosen one's place.
+        /// </summary>
+        private void Edit_Click(object sender, RoutedEventArgs e)
+        {
+            var row = _rules.SelectedItem as RuleRow;
+            if (row == null)
+            {
+                return;
+            }
+            IAreas areas = row.Condition.AppliesTo.Areas;
+            var ranges = new Reference[areas.Count];
+            for (int i = 0; i < ranges.Length; i++)
+            {
+                IRange area = areas[i];
+                ranges[i] = new Reference(area.Row, area.Column, area.Row2, area.Column2);
+            }
+            int formatStyle;
+            int category = NewRuleCategory.Of(row.Condition, out formatStyle);
+            ShowRuleDialog(new NewFormattingRuleControl(_spread, ranges, category, formatStyle), row.Condition);
+        }
+
+        private void ShowRuleDialog(NewFormattingRuleControl control, IFormatCondition replaced)
+        {
+            var dialog = new DesignerDialog(control);
+            DialogOwner.Assign(dialog, this);
+            if (!dialog.ShowDialog())
+            {
+                return;
+            }
+            if (replaced != null)
+            {
+                replaced.Delete();
+            }
             _changed = true;
             _spread.InvalidateLayout();
             Reload();

@@ -10,22 +10,23 @@ using GrapeCity.Wpf.SpreadSheet.UI;
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
     /// <summary>
-    /// The New Formatting Rule dialog: a rule type (icon sets on the cell values, cell values
-    /// compared, top or bottom values, values above or below average, duplicate or unique
-    /// values), its choices, and below them the rule's own control, made anew whenever a choice
-    /// changes. OK adds the rule through that control.
+    /// The New Formatting Rule dialog: a rule type (all cells formatted on their values by a 2- or
+    /// 3-colour scale, a data bar or an icon set; cell values compared, top or bottom values,
+    /// values above or below average, duplicate or unique values, a formula), its choices, and
+    /// below them the rule's own control, made anew whenever a choice changes. OK adds the rule
+    /// through that control.
     /// </summary>
     internal class NewFormattingRuleControl : UserControl, IDialogControl
     {
         /// <summary>
-        /// The rule types offered, by their number in the designer's rule categories (0 is
-        /// offered as icon sets; 5, formula rules, is not offered).
+        /// The rule types offered, by their number in the designer's rule categories.
         /// </summary>
-        internal static readonly int[] Categories = { 0, 1, 2, 3, 4 };
+        internal static readonly int[] Categories = { 0, 1, 2, 3, 4, 5 };
 
         private readonly BelnoRex _spread;
         private readonly Reference[] _ranges;
-        private readonly ListBox _types = new ListBox { Height = 90 };
+        private readonly ListBox _types = new ListBox { Height = 110 };
+        private readonly ComboBox _formatStyle = new ComboBox { MinWidth = 160 };
         private readonly ComboBox _operator = new ComboBox { MinWidth = 200 };
         private readonly ComboBox _topBottom = new ComboBox { MinWidth = 100 };
         private readonly CheckBox _percent;
@@ -40,9 +41,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         /// <summary>
         /// Starts on rule category <paramref name="category"/> when it is offered, else on the
-        /// first.
+        /// first; in category 0, on format style <paramref name="subCategory"/> (2-colour scale,
+        /// 3-colour scale, data bar, icon sets).
         /// </summary>
-        internal NewFormattingRuleControl(BelnoRex spread, Reference[] ranges, int category)
+        internal NewFormattingRuleControl(BelnoRex spread, Reference[] ranges, int category, int subCategory)
         {
             _spread = spread;
             _ranges = ranges;
@@ -55,6 +57,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 _operator.Items.Add(new ComboBoxItem { Content = Resources.GetString("HighlightRule_" + value) ?? value.ToString(), Tag = value });
             }
             _operator.SelectedIndex = 0;
+            for (int style = 0; style < 4; style++)
+            {
+                _formatStyle.Items.Add(new ComboBoxItem { Content = Resources.GetString("NewRule_Style" + style), Tag = style });
+            }
+            _formatStyle.SelectedIndex = subCategory >= 0 && subCategory < 4 ? subCategory : 0;
             _topBottom.Items.Add(new ComboBoxItem { Content = Resources.GetString("NewRule_Top"), Tag = TopBottom.Top });
             _topBottom.Items.Add(new ComboBoxItem { Content = Resources.GetString("NewRule_Bottom"), Tag = TopBottom.Bottom });
             _topBottom.SelectedIndex = 0;
@@ -74,6 +81,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _types.SelectedIndex = index >= 0 ? index : 0;
             Rebuild();
             _types.SelectionChanged += (s, e) => Rebuild();
+            _formatStyle.SelectionChanged += (s, e) => Rebuild();
             _operator.SelectionChanged += (s, e) => Rebuild();
             _topBottom.SelectionChanged += (s, e) => Rebuild();
             _percent.Click += (s, e) => Rebuild();
@@ -95,7 +103,23 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             switch ((int)TagOf(_types))
             {
                 case 0:
-                    rule = new IconSetRuleControl(_spread, _ranges);
+                    _options.Children.Add(new TextBlock { Text = Resources.GetString("NewRule_FormatStyle"), Margin = new Thickness(0, 0, 6, 0), VerticalAlignment = System.Windows.VerticalAlignment.Center });
+                    _options.Children.Add(_formatStyle);
+                    switch ((int)TagOf(_formatStyle))
+                    {
+                        case 0:
+                            rule = new ColorScaleRuleControl(_spread, _ranges, 2);
+                            break;
+                        case 1:
+                            rule = new ColorScaleRuleControl(_spread, _ranges, 3);
+                            break;
+                        case 2:
+                            rule = new DataBarRuleControl(_spread, _ranges);
+                            break;
+                        default:
+                            rule = new IconSetRuleControl(_spread, _ranges);
+                            break;
+                    }
                     break;
                 case 1:
                     _options.Children.Add(_operator);
@@ -110,8 +134,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     _options.Children.Add(_aboveBelow);
                     rule = new HighlightRuleFormatControl(_spread, _ranges, FormatConditionType.Averages, default(FormatConditionOperator), false, TopBottom.Top, (bool)TagOf(_aboveBelow));
                     break;
-                default:
+                case 4:
                     rule = new DuplicateValuesFormatControl(_spread, _ranges);
+                    break;
+                default:
+                    rule = new FormulaRuleFormatControl(_spread, _ranges);
                     break;
             }
             _ruleHost.Content = rule;

@@ -9,6 +9,6 @@ namespace GrapeCity.Spreadsheet
         public FormatColor FormatColor { get; } = new FormatColor();
 
         /// <summary>The number, percent or percentile the point stands at, for those types (as written in the file).</summary>
-        internal string Value { get; set; }
+        public string Value { get; set; }
     }
 }
