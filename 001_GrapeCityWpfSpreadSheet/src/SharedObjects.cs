@@ -107,10 +107,15 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// A new brush of a fill that the caller owns: a solid fill is its colour; a gray pattern
-        /// is a tile of pattern-coloured pixels over the background colour.
+        /// is a tile of pattern-coloured pixels over the background colour; a gradient runs
+        /// through its stops.
         /// </summary>
         internal Brush RequireBrush(ref Fill fill)
         {
+            if (fill.HasGradientEffect && fill.GradientEffect.Count > 0)
+            {
+                return CreateGradientBrush(fill.GradientEffect);
+            }
             Color background = fill.BackgroundColor;
             Color pattern = fill.PatternColor;
             WpfColor back = background.IsEmpty() || background.IsAutoColor() ? Colors.White : GetColor(ref background);
@@ -125,6 +130,28 @@ namespace GrapeCity.Wpf.SpreadSheet
                 default:
                     return CreatePatternBrush(fill.PatternType, fore, back);
             }
+        }
+
+        /// <summary>
+        /// A linear gradient runs at its angle (0 left to right, 90 top to bottom); a path
+        /// gradient grows from its rectangle (a corner or the centre) to the farthest corner.
+        /// </summary>
+        private Brush CreateGradientBrush(GradientFillEffect effect)
+        {
+            var stops = new GradientStopCollection();
+            foreach (GrapeCity.Spreadsheet.GradientStop stop in effect.ColorStops)
+            {
+                stops.Add(new System.Windows.Media.GradientStop(GetColor(stop.Color), stop.Position));
+            }
+            if (effect.GradientType == GradientType.Path)
+            {
+                var origin = new Point((effect.Left + effect.Right) / 2, (effect.Top + effect.Bottom) / 2);
+                double radius = Math.Max(Math.Max(origin.X, 1 - origin.X), Math.Max(origin.Y, 1 - origin.Y)) * Math.Sqrt(2);
+                return new RadialGradientBrush(stops) { GradientOrigin = origin, Center = origin, RadiusX = radius, RadiusY = radius };
+            }
+            double angle = effect.Degree * Math.PI / 180;
+            var direction = new Vector(Math.Cos(angle), Math.Sin(angle));
+            return new LinearGradientBrush(stops, new Point(0.5 - direction.X / 2, 0.5 - direction.Y / 2), new Point(0.5 + direction.X / 2, 0.5 + direction.Y / 2));
         }
 
         /// <summary>

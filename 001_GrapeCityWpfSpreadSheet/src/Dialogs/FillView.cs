@@ -197,6 +197,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 _sample.Fill = new SolidColorBrush(SpreadsheetHelper.ToPlatformColor(SolidColorOf(fill), workbook));
             }
+            else if (fill.HasGradientEffect && _spread != null)
+            {
+                _sample.Fill = _spread.SharedObjects.RequireBrush(ref fill);
+            }
             else
             {
                 // A pattern is shown as the mix of its two colours.

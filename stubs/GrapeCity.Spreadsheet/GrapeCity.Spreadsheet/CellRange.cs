@@ -305,6 +305,7 @@ namespace GrapeCity.Spreadsheet
             }
             _sheet.CheckFormatEditable();
             XlRange.Clear(XLClearOptions.AllFormats);
+            _sheet.SetGradient(new Reference(_row, _column, _row2, _column2), null);
         }
 
         public void ApplyAlignment(Alignment alignment)

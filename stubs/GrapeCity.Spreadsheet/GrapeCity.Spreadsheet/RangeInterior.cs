@@ -4,7 +4,6 @@ namespace GrapeCity.Spreadsheet
     internal sealed partial class RangeInterior : IInterior
     {
         private readonly CellRange _range;
-        private GradientFillEffect _gradient;
 
         internal RangeInterior(CellRange range)
         {
@@ -28,13 +27,19 @@ namespace GrapeCity.Spreadsheet
 
         public GradientFillEffect Gradient
         {
-            get { return _gradient; }
+            get { return ((Worksheet)_range.Worksheet).GetGradient(_range.Row, _range.Column); }
         }
 
         public void ApplyInterior(Fill fill)
         {
             _range.SetStyle(style => XlStyles.Apply(fill, style.Fill));
-            _gradient = fill.GradientEffect;
+            if (!fill.IsEmpty())
+            {
+                foreach (CellRange area in _range.AreaRanges)
+                {
+                    ((Worksheet)_range.Worksheet).SetGradient(new Reference(area.Row, area.Column, area.Row2, area.Column2), fill.GradientEffect);
+                }
+            }
         }
     }
 }

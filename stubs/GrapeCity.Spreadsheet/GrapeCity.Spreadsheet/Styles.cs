@@ -194,6 +194,10 @@ namespace GrapeCity.Spreadsheet
                 style = worksheet.Xl.Cell(row + 1, column + 1).Style;
             }
             var format = XlStyles.ToStyleFormat(style);
+            if (row >= 0 && column >= 0 && worksheet.GetGradient(row, column) != null)
+            {
+                format.Fill = new Fill(worksheet.GetGradient(row, column));
+            }
             if (row >= 0 && column >= 0)
             {
                 format.NumberFormat = new NumberFormat(format.NumberFormat.FormatCode) { CellType = worksheet.GetCellType(row, column) };

@@ -53,6 +53,36 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        /// <summary>
+        /// Gradient fills given to blocks of cells while the workbook is open, the last given to a
+        /// cell counting; a null effect took the gradient away. The file keeps only the gradient's
+        /// first colour, as a solid fill.
+        /// </summary>
+        private readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>> _gradients =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>>();
+
+        /// <summary>Gives a block of cells a gradient fill, or (null) takes theirs away.</summary>
+        internal void SetGradient(Reference area, GradientFillEffect effect)
+        {
+            if (effect != null || _gradients.Any(g => g.Key.IsIntersected(area)))
+            {
+                _gradients.Add(new System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>(area, effect));
+            }
+        }
+
+        /// <summary>The gradient fill of a cell; null when it has none.</summary>
+        internal GradientFillEffect GetGradient(int row, int column)
+        {
+            for (int i = _gradients.Count - 1; i >= 0; i--)
+            {
+                if (_gradients[i].Key.IsIntersected(row, column, row, column))
+                {
+                    return _gradients[i].Value;
+                }
+            }
+            return null;
+        }
+
         /// <summary>The sheet's conditional-format rules, in the order they were added.</summary>
         internal System.Collections.Generic.List<FormatCondition> FormatConditionList { get; } = new System.Collections.Generic.List<FormatCondition>();
 

@@ -542,6 +542,10 @@ namespace GrapeCity.Spreadsheet
         public StyleFormat GetStyleFormat(int row, int column, bool includeCellType)
         {
             var format = XlStyles.ToStyleFormat(Xl.Cell(row + 1, column + 1).Style);
+            if (GetGradient(row, column) != null)
+            {
+                format.Fill = new Fill(GetGradient(row, column));
+            }
             format.StyleName = GetStyleName(row, column);
             if (includeCellType)
             {
