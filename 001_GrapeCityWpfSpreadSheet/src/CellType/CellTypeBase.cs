@@ -6,6 +6,7 @@ using System.Xml;
 using GrapeCity.CalcEngine;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Commands;
+using GrapeCity.Spreadsheet.IO.Exchangeable;
 using GrapeCity.Spreadsheet.IO.OpenXml;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType
@@ -13,9 +14,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// <summary>
     /// The base of every cell type of the control: how a cell paints its background and content,
     /// how big its content wants to be, which editor edits it and what the editor's value is.
-    /// The defaults paint like <see cref="UniversalCellType"/>.
+    /// The defaults paint like <see cref="UniversalCellType"/>. In saved files a cell type is the
+    /// workbook styles' extension of its <see cref="UniqueKey"/>, written and read by its own
+    /// <see cref="Export"/> and <see cref="Import"/>.
     /// </summary>
-    public abstract class CellTypeBase : ICellType, GrapeCity.CalcEngine.ICloneable<ICellType>
+    public abstract class CellTypeBase : ICellType, GrapeCity.CalcEngine.ICloneable<ICellType>, IExtension<Styles>
     {
         /// <summary>
         /// Returned instead of an edit command when the edit must not happen (for example when the
@@ -200,6 +203,35 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             return Clone();
         }
+
+        #region IExtension<Styles>
+
+        Guid IExtension<Styles>.Key => UniqueKey;
+
+        void IExtension<Styles>.Attach(Styles owner)
+        {
+        }
+
+        void IExtension<Styles>.Detach(Styles owner)
+        {
+        }
+
+        bool IExtension<Styles>.IsRequiredExport(ExportContext context, Guid key)
+        {
+            return IsRequiredExport();
+        }
+
+        void IExtension<Styles>.ExportExtensionData(XmlWriter writer, ExportContext context, IExtensibleObject<Styles> extensibleObject, Guid key)
+        {
+            Export(writer, context);
+        }
+
+        void IExtension<Styles>.ImportExtensionData(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, IExtensibleObject<Styles> extensibleObject, Guid key)
+        {
+            Import(reader, context);
+        }
+
+        #endregion
 
         /// <summary>
         /// Makes the command that puts an edit into a cell: the formula when the edit has one,

@@ -411,6 +411,12 @@ namespace GrapeCity.Spreadsheet
             return null;
         }
 
+        /// <summary>The extension of a key read from a saved package, made by <see cref="CreateExtension"/>.</summary>
+        internal IExtension<Styles> CreateExtensionFor(XmlReader reader, ImportContext context, Guid key)
+        {
+            return CreateExtension(reader, context, key);
+        }
+
         public IEnumerator<IStyle> GetEnumerator()
         {
             return _items.Cast<IStyle>().GetEnumerator();

@@ -299,7 +299,14 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 sheets.ForEach(XlConditionalFormats.Write);
-                _xl.SaveAs(stream, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+                // The host's extensions and cell types go into a part of their own, added to the
+                // package ClosedXML wrote. ClosedXML reads that package again when it next saves,
+                // so it stays open.
+                var package = new MemoryStream();
+                _xl.SaveAs(package, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+                ExtensionPart.Write(this, package, exportContext ?? new ExportContext(this, null));
+                package.Position = 0;
+                package.CopyTo(stream);
             }
             finally
             {

@@ -129,6 +129,7 @@ namespace GrapeCity.Spreadsheet
             }
             var workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
             workbook.Load(xl, context);
+            ExtensionPart.Read(workbook, new MemoryStream(copy.ToArray()), context);
             _items.Add(workbook);
             return workbook;
         }

@@ -33,6 +33,22 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         }
 
         /// <summary>
+        /// Lets the control make the cell types this library ships from the keys a saved file
+        /// names them by, so they come back when the file is opened.
+        /// </summary>
+        internal static void RegisterCellTypes()
+        {
+            BelnoRex.RegisterExtension(ButtonCellType.ButtonCellTypeKey, spread => new ButtonCellType());
+            BelnoRex.RegisterExtension(CheckBoxCellType.CheckBoxCellTypeKey, spread => new CheckBoxCellType());
+            BelnoRex.RegisterExtension(ComboBoxCellType.ComboBoxCellTypeKey, spread => new ComboBoxCellType());
+            BelnoRex.RegisterExtension(DateTimeCellType.DateTimeCellTypeKey, spread => new DateTimeCellType());
+            BelnoRex.RegisterExtension(ImageCellType.ImageCellTypeKey, spread => new ImageCellType());
+            BelnoRex.RegisterExtension(_bze, spread => new MaskCellType());
+            BelnoRex.RegisterExtension(NumberCellType.NumberCellTypeKey, spread => new NumberCellType());
+            BelnoRex.RegisterExtension(TextCellType.TextCellTypeKey, spread => new TextCellType());
+        }
+
+        /// <summary>
         /// A copy keeps the source's settings and its kept attributes.
         /// </summary>
         private protected BuiltinCellTypeBase(BuiltinCellTypeBase source)

@@ -1,8 +1,11 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using System.Xml;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
+using OpenXmlHelper = GrapeCity.Spreadsheet.IO.OpenXml.OpenXmlHelper;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType
 {
@@ -13,7 +16,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// </summary>
     public class ButtonCellType : CellTypeBase
     {
-        private static readonly Guid ButtonCellTypeKey = new Guid("a53477a5-4a63-4c97-b287-ade93b61e5d0");
+        internal static readonly Guid ButtonCellTypeKey = new Guid("a53477a5-4a63-4c97-b287-ade93b61e5d0");
 
         private object content;
 
@@ -88,6 +91,31 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         protected override ICellType Clone()
         {
             return new ButtonCellType(this);
+        }
+
+        /// <summary>
+        /// Only the content is saved, as its text; the command lives in the program, not the file.
+        /// </summary>
+        protected override bool IsRequiredExport()
+        {
+            return this.content != null;
+        }
+
+        protected override void Import(XmlReader reader, ImportContext context)
+        {
+            string text = reader.GetAttribute("Content");
+            if (text != null)
+            {
+                this.content = text;
+            }
+            OpenXmlHelper.IgnoreReadingElement(reader);
+        }
+
+        protected override void Export(XmlWriter writer, ExportContext context)
+        {
+            writer.WriteStartElement("bct");
+            writer.WriteAttributeString("Content", this.content.ToString());
+            writer.WriteEndElement();
         }
 
         public override UIElement PaintContent(PaintingContext paintingContext, int row, int column, CellData cellData)

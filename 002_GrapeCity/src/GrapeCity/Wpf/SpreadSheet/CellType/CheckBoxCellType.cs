@@ -1,8 +1,11 @@
 using System;
 using System.Globalization;
 using System.Windows;
+using System.Xml;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
+using OpenXmlHelper = GrapeCity.Spreadsheet.IO.OpenXml.OpenXmlHelper;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType
 {
@@ -12,7 +15,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// </summary>
     public class CheckBoxCellType : CellTypeBase
     {
-        private static readonly Guid CheckBoxCellTypeKey = new Guid("4ae0e398-831e-4108-b085-757823d6cb64");
+        internal static readonly Guid CheckBoxCellTypeKey = new Guid("4ae0e398-831e-4108-b085-757823d6cb64");
 
         private object content;
 
@@ -166,6 +169,67 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         protected override ICellType Clone()
         {
             return new CheckBoxCellType(this);
+        }
+
+        /// <summary>
+        /// The captions are saved as their text, and three-state only when it is on.
+        /// </summary>
+        protected override bool IsRequiredExport()
+        {
+            return this.content != null || this.trueContent != null || this.falseContent != null
+                || this.indeterminateContent != null || this.isThreeState;
+        }
+
+        protected override void Import(XmlReader reader, ImportContext context)
+        {
+            if (reader.MoveToFirstAttribute())
+            {
+                do
+                {
+                    switch (reader.Name)
+                    {
+                        case "Content":
+                            this.content = reader.Value;
+                            break;
+                        case "TrueContent":
+                            this.trueContent = reader.Value;
+                            break;
+                        case "FalseContent":
+                            this.falseContent = reader.Value;
+                            break;
+                        case "IndeterminateContent":
+                            this.indeterminateContent = reader.Value;
+                            break;
+                        case "IsThreeState":
+                            this.isThreeState = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                    }
+                }
+                while (reader.MoveToNextAttribute());
+            }
+            OpenXmlHelper.IgnoreReadingElement(reader);
+        }
+
+        protected override void Export(XmlWriter writer, ExportContext context)
+        {
+            writer.WriteStartElement("cct");
+            WriteContent(writer, "Content", this.content);
+            WriteContent(writer, "TrueContent", this.trueContent);
+            WriteContent(writer, "FalseContent", this.falseContent);
+            WriteContent(writer, "IndeterminateContent", this.indeterminateContent);
+            if (this.isThreeState)
+            {
+                writer.WriteAttributeString("IsThreeState", "1");
+            }
+            writer.WriteEndElement();
+        }
+
+        private static void WriteContent(XmlWriter writer, string name, object value)
+        {
+            if (value != null)
+            {
+                writer.WriteAttributeString(name, value.ToString());
+            }
         }
 
         /// <summary>

@@ -3,7 +3,9 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Input;
+using System.Xml;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType
@@ -14,7 +16,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// </summary>
     public class ComboBoxCellType : CellTypeBase
     {
-        private static readonly Guid ComboBoxCellTypeKey = new Guid("fb957cb5-e27d-42f5-ba5c-49ca63ed77fb");
+        internal static readonly Guid ComboBoxCellTypeKey = new Guid("fb957cb5-e27d-42f5-ba5c-49ca63ed77fb");
 
         /// <summary>
         /// The keys the editor keeps for itself while it handles navigation keys.
@@ -54,6 +56,42 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         protected override ICellType Clone()
         {
             return new ComboBoxCellType(this);
+        }
+
+        /// <summary>
+        /// The items are saved in their order, one element each.
+        /// </summary>
+        protected override bool IsRequiredExport()
+        {
+            return this.items.Count > 0;
+        }
+
+        protected override void Import(XmlReader reader, ImportContext context)
+        {
+            if (reader.IsEmptyElement)
+            {
+                return;
+            }
+            int depth = reader.Depth;
+            while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth))
+            {
+                if (reader.NodeType == XmlNodeType.Element && reader.Name == "Item")
+                {
+                    this.items.Add(reader.GetAttribute("Value") ?? string.Empty);
+                }
+            }
+        }
+
+        protected override void Export(XmlWriter writer, ExportContext context)
+        {
+            writer.WriteStartElement("cbct");
+            foreach (string item in this.items)
+            {
+                writer.WriteStartElement("Item");
+                writer.WriteAttributeString("Value", item);
+                writer.WriteEndElement();
+            }
+            writer.WriteEndElement();
         }
 
         public override FrameworkElement GetEditingElement(PaintingContext paintingContext, int row, int column, CellData paintingData, EventArgs triggerArgs)

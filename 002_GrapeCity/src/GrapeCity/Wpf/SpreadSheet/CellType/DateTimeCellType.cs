@@ -13,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// </summary>
     public class DateTimeCellType : CellTypeBase
     {
-        private static readonly Guid DateTimeCellTypeKey = new Guid("fc85bde4-34e3-403f-b340-fddf0b30308f");
+        internal static readonly Guid DateTimeCellTypeKey = new Guid("fc85bde4-34e3-403f-b340-fddf0b30308f");
 
         public DateTimeCellType()
         {

@@ -14,7 +14,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// </summary>
     public class ImageCellType : CellTypeBase
     {
-        private static readonly Guid ImageCellTypeKey = new Guid("50a4b842-b881-465d-ae49-ac084af49c9a");
+        internal static readonly Guid ImageCellTypeKey = new Guid("50a4b842-b881-465d-ae49-ac084af49c9a");
 
         public ImageCellType()
         {

@@ -13,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// </summary>
     public class NumberCellType : CellTypeBase
     {
-        private static readonly Guid NumberCellTypeKey = new Guid("70b93442-fda3-459d-8f23-e7cbbabd9048");
+        internal static readonly Guid NumberCellTypeKey = new Guid("70b93442-fda3-459d-8f23-e7cbbabd9048");
 
         public NumberCellType()
         {

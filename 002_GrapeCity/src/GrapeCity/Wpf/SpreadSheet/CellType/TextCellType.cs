@@ -12,7 +12,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// </summary>
     public class TextCellType : CellTypeBase
     {
-        private static readonly Guid TextCellTypeKey = new Guid("a5a6186d-41ae-46df-8b8e-b34d1f3f790e");
+        internal static readonly Guid TextCellTypeKey = new Guid("a5a6186d-41ae-46df-8b8e-b34d1f3f790e");
 
         private string format;
 

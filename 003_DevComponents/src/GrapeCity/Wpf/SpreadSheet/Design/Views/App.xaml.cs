@@ -14,6 +14,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // Subscribed before the XAML Startup handler, so code-page encodings are registered
             // before any file is opened.
             Startup += OnRegisterEncodings;
+            // The cell types of saved files are made from their keys when a file is opened.
+            CellType.BuiltinCellTypeBase.RegisterCellTypes();
         }
 
         private void OnRegisterEncodings(object sender, System.Windows.StartupEventArgs e)
