@@ -19,6 +19,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
     private GrapeCity.Spreadsheet.IRange _selectedRange;
     private GrapeCity.Spreadsheet.ICellType _curCellType;
 
+    /// <summary>
+    /// Opens the collection dialog over the page's window on a collection the page edits: the
+    /// collection's owner, the collection, the item types it offers to add and the property's
+    /// name. The collection dialog is built by the designer, which sets this.
+    /// </summary>
+    internal static Action<Window, object, System.Collections.IList, Type[], string> ShowCollectionDialog;
+
     private bool _isButton;
     /// <summary>
     /// Cell type preselected when the dialog is opened for a button; used in place of the

@@ -1,11 +1,13 @@
 using System.ComponentModel;
+using System.Windows;
 using System.Windows.Controls;
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
 {
     /// <summary>
-    /// The cell type dialog's page for <see cref="MaskCellType"/>: its prompt character and how it
-    /// converts, exits and stores its value.
+    /// The cell type dialog's page for <see cref="MaskCellType"/>: its fields, its prompt character
+    /// and how it converts, exits and stores its value.
     /// </summary>
     [DesignTimeVisible(false)]
     internal partial class MaskCellTypeControl : UserControl, ICellTypeValidateSupportControl
@@ -20,6 +22,19 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             this.autoConvertCheck.IsChecked = cellType.AutoConvert;
             this.exitOnLastCharCheck.IsChecked = cellType.ExitOnLastChar;
             this.useTextAsValueCheck.IsChecked = cellType.UseTextAsValue;
+            this.fieldsButton.Content = SR.GetString("CellTypeDialog_Mask_Fields");
+        }
+
+        /// <summary>
+        /// Opens the collection dialog on the mask's fields, offering the mask field types.
+        /// </summary>
+        private void OnFieldsButtonClick(object sender, RoutedEventArgs e)
+        {
+            if (CellTypeControl.ShowCollectionDialog != null)
+            {
+                CellTypeControl.ShowCollectionDialog(Window.GetWindow(this), this._cellType.FieldSet, this._cellType.FieldSet.Fields,
+                    new[] { typeof(MaskPatternField), typeof(MaskLiteralField), typeof(MaskEnumerationField) }, "FieldSet");
+            }
         }
 
         public object Value

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.Text;
+using System.Windows;
+using GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 {
@@ -16,6 +19,21 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             Startup += OnRegisterEncodings;
             // The cell types of saved files are made from their keys when a file is opened.
             CellType.BuiltinCellTypeBase.RegisterCellTypes();
+            CellTypeControl.ShowCollectionDialog = ShowCollectionDialog;
+        }
+
+        /// <summary>
+        /// The cell type dialog's pages edit their collections in the collection dialog, which
+        /// offers the given item types and shows each item in the property grid.
+        /// </summary>
+        private static void ShowCollectionDialog(Window owner, object collectionOwner, IList collection, Type[] itemTypes, string propertyName)
+        {
+            var dialog = new CollectionDialog();
+            dialog.AddItemTypes = itemTypes;
+            dialog.CollectionOwner = collectionOwner;
+            dialog.Collection = collection;
+            dialog.PropertyName = propertyName;
+            dialog.ShowDialog(owner);
         }
 
         private void OnRegisterEncodings(object sender, System.Windows.StartupEventArgs e)
