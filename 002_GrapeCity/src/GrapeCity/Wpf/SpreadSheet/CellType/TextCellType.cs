@@ -1,8 +1,12 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Input;
+using System.Xml;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
+using OpenXmlHelper = GrapeCity.Spreadsheet.IO.OpenXml.OpenXmlHelper;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType
 {
@@ -393,6 +397,189 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         protected override ICellType Clone()
         {
             return new TextCellType(this);
+        }
+
+        /// <summary>
+        /// Only settings that differ from a new text cell type are saved.
+        /// </summary>
+        protected override bool IsRequiredExport()
+        {
+            return this.format != null || this.maxLength != 0 || this.maxLengthUnit != 0 || this.showRecommendedValue
+                || this.recommendedValue != null || this.exitOnLastChar || this.multiline || this.autoWordSelection
+                || this.isReadOnly || !this.autoConvert || this.acceptsReturn || this.textWrapping != TextWrapping.NoWrap
+                || this.acceptsCrLf != CrLfMode.NoControl || this.editMode != EditMode.Insert || this.selectionOpacity != 0.4
+                || this.textTrimming != TextTrimming.None || this.watermarkNull != null || this.watermarkDisplayNull != null
+                || !this.isInputMethodEnabled || this.imeState != InputMethodState.DoNotCare
+                || this.imeConversionMode != ImeConversionModeValues.DoNotCare || this.imeSentenceMode != ImeSentenceModeValues.DoNotCare
+                || (this.inputScope != null && this.inputScope.Names.Count > 0);
+        }
+
+        protected override void Import(XmlReader reader, ImportContext context)
+        {
+            // IsEmptyElement describes the element only while the reader is not on an attribute.
+            bool isEmptyElement = reader.IsEmptyElement;
+            if (reader.MoveToFirstAttribute())
+            {
+                do
+                {
+                    switch (reader.Name)
+                    {
+                        case "Format":
+                            this.format = reader.Value;
+                            break;
+                        case "MaxLength":
+                            this.maxLength = int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "MaxLengthUnit":
+                            this.maxLengthUnit = (LengthUnit)int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "ShowRecommendedValue":
+                            this.showRecommendedValue = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                        case "RecommendedValue":
+                            this.recommendedValue = reader.Value;
+                            break;
+                        case "ExitOnLastChar":
+                            this.exitOnLastChar = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                        case "Multiline":
+                            this.multiline = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                        case "AutoWordSelection":
+                            this.autoWordSelection = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                        case "IsReadOnly":
+                            this.isReadOnly = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                        case "AutoConvert":
+                            this.autoConvert = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                        case "AcceptsReturn":
+                            this.acceptsReturn = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                        case "TextWrapping":
+                            this.textWrapping = (TextWrapping)int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "AcceptsCrLf":
+                            this.acceptsCrLf = (CrLfMode)int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "EditMode":
+                            this.editMode = (EditMode)int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "SelectionOpacity":
+                            this.selectionOpacity = double.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "TextTrimming":
+                            this.textTrimming = (TextTrimming)int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "WatermarkNull":
+                            this.watermarkNull = reader.Value;
+                            break;
+                        case "WatermarkDisplayNull":
+                            this.watermarkDisplayNull = reader.Value;
+                            break;
+                        case "IsInputMethodEnabled":
+                            this.isInputMethodEnabled = OpenXmlHelper.ReadAttributeAsBoolean(reader);
+                            break;
+                        case "ImeState":
+                            this.imeState = (InputMethodState)int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "ImeConversionMode":
+                            this.imeConversionMode = (ImeConversionModeValues)int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                        case "ImeSentenceMode":
+                            this.imeSentenceMode = (ImeSentenceModeValues)int.Parse(reader.Value, CultureInfo.InvariantCulture);
+                            break;
+                    }
+                }
+                while (reader.MoveToNextAttribute());
+                reader.MoveToElement();
+            }
+            if (isEmptyElement)
+            {
+                return;
+            }
+            while (reader.Read() && reader.NodeType != XmlNodeType.EndElement)
+            {
+                if (reader.NodeType != XmlNodeType.Element)
+                {
+                    continue;
+                }
+                if (reader.Name == "InputScope")
+                {
+                    this.inputScope = FieldSetSerializer._cfy(reader);
+                    continue;
+                }
+                OpenXmlHelper.IgnoreReadingElement(reader);
+            }
+        }
+
+        protected override void Export(XmlWriter writer, ExportContext context)
+        {
+            // Each setting is written only when it differs from a new text cell type; numbers and
+            // enums are written with the invariant culture.
+            writer.WriteStartElement("tct");
+            if (this.format != null)
+            {
+                writer.WriteAttributeString("Format", this.format);
+            }
+            if (this.maxLength != 0)
+            {
+                writer.WriteAttributeString("MaxLength", this.maxLength.ToString(CultureInfo.InvariantCulture));
+            }
+            WriteEnum(writer, "MaxLengthUnit", (int)this.maxLengthUnit, 0);
+            WriteBoolean(writer, "ShowRecommendedValue", this.showRecommendedValue, false);
+            if (this.recommendedValue != null)
+            {
+                writer.WriteAttributeString("RecommendedValue", this.recommendedValue);
+            }
+            WriteBoolean(writer, "ExitOnLastChar", this.exitOnLastChar, false);
+            WriteBoolean(writer, "Multiline", this.multiline, false);
+            WriteBoolean(writer, "AutoWordSelection", this.autoWordSelection, false);
+            WriteBoolean(writer, "IsReadOnly", this.isReadOnly, false);
+            WriteBoolean(writer, "AutoConvert", this.autoConvert, true);
+            WriteBoolean(writer, "AcceptsReturn", this.acceptsReturn, false);
+            WriteEnum(writer, "TextWrapping", (int)this.textWrapping, (int)TextWrapping.NoWrap);
+            WriteEnum(writer, "AcceptsCrLf", (int)this.acceptsCrLf, (int)CrLfMode.NoControl);
+            WriteEnum(writer, "EditMode", (int)this.editMode, (int)EditMode.Insert);
+            if (this.selectionOpacity != 0.4)
+            {
+                writer.WriteAttributeString("SelectionOpacity", this.selectionOpacity.ToString("R", CultureInfo.InvariantCulture));
+            }
+            WriteEnum(writer, "TextTrimming", (int)this.textTrimming, (int)TextTrimming.None);
+            if (this.watermarkNull != null)
+            {
+                writer.WriteAttributeString("WatermarkNull", this.watermarkNull);
+            }
+            if (this.watermarkDisplayNull != null)
+            {
+                writer.WriteAttributeString("WatermarkDisplayNull", this.watermarkDisplayNull);
+            }
+            WriteBoolean(writer, "IsInputMethodEnabled", this.isInputMethodEnabled, true);
+            WriteEnum(writer, "ImeState", (int)this.imeState, (int)InputMethodState.DoNotCare);
+            WriteEnum(writer, "ImeConversionMode", (int)this.imeConversionMode, (int)ImeConversionModeValues.DoNotCare);
+            WriteEnum(writer, "ImeSentenceMode", (int)this.imeSentenceMode, (int)ImeSentenceModeValues.DoNotCare);
+            if (this.inputScope != null && this.inputScope.Names.Count > 0)
+            {
+                FieldSetSerializer._cfx(writer, this.inputScope, "InputScope");
+            }
+            writer.WriteEndElement();
+        }
+
+        private static void WriteBoolean(XmlWriter writer, string name, bool value, bool defaultValue)
+        {
+            if (value != defaultValue)
+            {
+                writer.WriteAttributeString(name, value ? "1" : "0");
+            }
+        }
+
+        private static void WriteEnum(XmlWriter writer, string name, int value, int defaultValue)
+        {
+            if (value != defaultValue)
+            {
+                writer.WriteAttributeString(name, value.ToString(CultureInfo.InvariantCulture));
+            }
         }
 
         /// <summary>
