@@ -3,8 +3,9 @@ using GrapeCity.Spreadsheet.Printing;
 using GrapeCity.Wpf.SpreadSheet.Design.Views;
 
 /// <summary>
-/// Set Print Area and Clear Print Area: the parameter is { "Set", reference } or
-/// { "Clear", Reference.Empty }.
+/// Set Print Area, Add to Print Area and Clear Print Area: the parameter is { "Set", reference },
+/// { "Add", reference } or { "Clear", Reference.Empty }. A print area is one block, so adding
+/// widens it to hold the reference too.
 /// </summary>
 internal class SpreadCommandBinding12 : PageCommandBinding
 {
@@ -24,6 +25,10 @@ internal class SpreadCommandBinding12 : PageCommandBinding
         {
             case "Set":
                 pageSetup.PrintArea = (Reference)args[1];
+                return true;
+            case "Add":
+                Reference added = (Reference)args[1];
+                pageSetup.PrintArea = pageSetup.PrintArea.Union(added.Row, added.Column, added.Row2, added.Column2);
                 return true;
             case "Clear":
                 pageSetup.PrintArea = Reference.Empty;

@@ -582,6 +582,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 case "btnClearPrintArea":
                     DesignerCommands._csh.Execute((object)(new object[] { "Clear", GrapeCity.Spreadsheet.Reference.Empty}), sender as IInputElement);
                     break;
+                case "btnAddToPrintArea":
+                    {
+                        GrapeCity.Spreadsheet.IRange range = Spread.Workbook.ActiveSheet.Selection;
+                        if (range != null)
+                            DesignerCommands._csh.Execute((object)(new object[] { "Add", new GrapeCity.Spreadsheet.Reference(range.Row, range.Column, range.Row2, range.Column2) }), sender as IInputElement);
+                    }
+                    break;
             }
             // Clear is enabled only while the sheet has a non-empty print area, and this is
             // rechecked after every menu click.

@@ -49,6 +49,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			this.CommandBindings.Add(new SpreadCommandBinding17() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding18() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding19() { Spread = this.spread });
+			this.CommandBindings.Add(new SpreadCommandBinding20() { Spread = this.spread });
 		}
 
 		private void InitializeContextMenu()
