@@ -299,7 +299,19 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 sheets.ForEach(XlConditionalFormats.Write);
-                _xl.SaveAs(stream, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+                // ClosedXML reads the stream it last saved to again on the next save, so it saves to
+                // a stream of its own that stays open, which is then copied out.
+                var package = new MemoryStream();
+                _xl.SaveAs(package, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+                // The package keeps the type of the one it was copied from; it is given the one asked for.
+                using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(package, true))
+                {
+                    document.ChangeDocumentType(fileFormat == FileFormat.OpenXmlMacroEnabled
+                        ? DocumentFormat.OpenXml.SpreadsheetDocumentType.MacroEnabledWorkbook
+                        : DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook);
+                }
+                package.Position = 0;
+                package.CopyTo(stream);
             }
             finally
             {
