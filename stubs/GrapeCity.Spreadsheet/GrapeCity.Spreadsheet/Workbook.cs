@@ -305,6 +305,13 @@ namespace GrapeCity.Spreadsheet
                 // so it stays open.
                 var package = new MemoryStream();
                 _xl.SaveAs(package, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+                // The package keeps the type of the one it was copied from; it is given the one asked for.
+                using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(package, true))
+                {
+                    document.ChangeDocumentType(fileFormat == FileFormat.OpenXmlMacroEnabled
+                        ? DocumentFormat.OpenXml.SpreadsheetDocumentType.MacroEnabledWorkbook
+                        : DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook);
+                }
                 ExtensionPart.Write(this, package, exportContext ?? new ExportContext(this, null));
                 package.Position = 0;
                 package.CopyTo(stream);
