@@ -658,10 +658,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls.Sheet
 				drawingContext.Pop();
 			}
 
-			// The value and formatter are released after one render, so a second call to Render
-			// would not reformat the value.
-			_formatter = null;
-			_cellValue = null;
+			// The value and formatter are released once drawn, so a second draw would not reformat
+			// the value; a measure (no drawing context) keeps them for the draw that follows.
+			if (isDrawing)
+			{
+				_formatter = null;
+				_cellValue = null;
+			}
 
 			return renderedSize;
 		}

@@ -4,6 +4,7 @@ using System.Windows;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.CellType;
 using GrapeCity.Wpf.SpreadSheet.Common;
+using GrapeCity.Wpf.SpreadSheet.Controls.Sheet;
 using Size = System.Windows.Size;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
@@ -55,6 +56,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             ViewportData data = viewport.ViewportData;
             int rowCount = Spread.LayoutData.GetRowLayoutModel(viewport.ViewportType).Count;
             Reference merged = Reference.Empty;
+            bool overflows = false;
             for (int r = Math.Max(row, viewport.ShowNewRow ? -1 : 0); r <= row2; r++)
             {
                 // The new data row sits at -1 or at the row count in the viewport's range.
@@ -95,6 +97,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                         hoverSupport.HoverManager = context.HoverManager;
                     }
                     _cells[(viewRow, c)] = elements;
+                    if (elements.Content is PlainTextCell text && text.Overflow == CellOverflow.TopMost && IsSupportedCellOverflow())
+                    {
+                        // The span text runs over comes from its measured width (a render without
+                        // a drawing context).
+                        viewport.GetLayoutInfo(viewRow, c, out _, out _, out double width, out double height);
+                        text.DesiredSize = text.Render(null, new Size(Math.Max(0, width), Math.Max(0, height)));
+                        overflows |= text.DesiredSize.Width > width;
+                    }
                     if (elements.Background != null)
                     {
                         Children.Add(elements.Background);
@@ -108,6 +118,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                         Children.Add(elements.Content);
                     }
                 }
+            }
+            // The grid lines were laid out before the text was; those under a span are dropped.
+            if (overflows)
+            {
+                viewport.GetLayer<GridLineLayer>()?.Refresh();
             }
             InvalidateMeasure();
         }
@@ -245,6 +260,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                         ? GetOverflowSpan(pair.Key.Row, pair.Key.Column, cell, text)
                         : cell;
                     text.Arrange(span, cell.X, cell.Width);
+                    if (overflow && text.Overflow == CellOverflow.TopMost)
+                    {
+                        // Drawn on top, the text stops where its span does: at the first cell
+                        // with content of its own.
+                        content.Clip = new System.Windows.Media.RectangleGeometry(new Rect(span.X - cell.X, 0, span.Width, span.Height));
+                    }
                 }
                 else
                 {

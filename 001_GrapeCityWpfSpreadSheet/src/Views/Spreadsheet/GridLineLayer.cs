@@ -237,14 +237,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
           ref CellBorderPresenter cellBorderPresenter)
         {
           Viewport viewport = this.Viewport;
+          // Text running over its neighbours hides the grid lines between the cells it covers.
+          OverflowData overflowData = viewport.CellsContentLayer?.GetOverflowData(row);
           // Grid lines are added only where the cell's actual border is empty or no-line, so real
           // borders are never overdrawn.
-          if (BorderLineLayoutEngine.IsEmptyOrNoLine(this._borderLineLayoutEngine.GetCellActualBorderLine(viewport, context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft).Style))
+          if ((overflowData == null || !overflowData.Contains(column - 1)) && BorderLineLayoutEngine.IsEmptyOrNoLine(this._borderLineLayoutEngine.GetCellActualBorderLine(viewport, context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft).Style))
             this.BuildStraightBorder(context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, ref cellBorderPresenter);
 
           // Left and top edges are built for every cell. Right and bottom edges are built only for
           // the last column and last row, so an edge shared by two cells is built once.
-          if (isLastCol && BorderLineLayoutEngine.IsEmptyOrNoLine(this._borderLineLayoutEngine.GetCellActualBorderLine(viewport, context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeRight).Style))
+          if (isLastCol && (overflowData == null || !overflowData.Contains(column)) && BorderLineLayoutEngine.IsEmptyOrNoLine(this._borderLineLayoutEngine.GetCellActualBorderLine(viewport, context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeRight).Style))
             this.BuildStraightBorder(context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, ref cellBorderPresenter);
 
           if (BorderLineLayoutEngine.IsEmptyOrNoLine(this._borderLineLayoutEngine.GetCellActualBorderLine(viewport, context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeTop).Style))
