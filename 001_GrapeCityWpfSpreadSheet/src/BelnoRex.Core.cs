@@ -725,12 +725,20 @@ namespace GrapeCity.Wpf.SpreadSheet
             _spreadLayout = null;
         }
 
+        /// <summary>
+        /// Occurs when a shape or chart is added, removed, moved, sized, changed, selected or
+        /// unselected; the sender is the sheet it is on.
+        /// </summary>
+        public event EventHandler<GrapeCity.Spreadsheet.Drawing.ShapeEventArgs> ShapeChanged;
+
         internal void WpfUIManager_ShapeChanged(GrapeCity.Spreadsheet.Drawing.ShapeEventArgs e)
         {
             if (ControlsCreated)
             {
                 ForEachPane(pane => pane.Viewport.ShapesLayer?.Refresh());
             }
+            var drawing = e.Shape.Root.WorksheetDrawing;
+            ShapeChanged?.Invoke(drawing == null ? null : drawing.Worksheet, e);
         }
 
         #endregion

@@ -79,5 +79,27 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
 				context == null ? 1d : context.ZoomScaleIncludeDpi());
 			return GetDisplayRectangle(drawingObject, anchorRect, true, false);
 		}
+
+		/// <summary>
+		/// Makes the object's topmost group the only selected drawing object of the sheet, as a
+		/// press on it does; null selects none, as a press on a cell does.
+		/// </summary>
+		/// <returns>Whether the selection changed.</returns>
+		internal static bool Select(WorksheetDrawing drawing, DrawingObject drawingObject)
+		{
+			DrawingObject target = drawingObject == null ? null : drawingObject.Root;
+			bool changed = false;
+			for (int i = 0; i < drawing.Count; i++)
+			{
+				var item = (DrawingObject)drawing[i];
+				bool selected = ReferenceEquals(item, target);
+				if (item.Selected != selected)
+				{
+					item.Selected = selected;
+					changed = true;
+				}
+			}
+			return changed;
+		}
 	}
 }

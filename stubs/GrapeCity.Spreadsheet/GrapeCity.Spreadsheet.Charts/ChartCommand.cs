@@ -273,7 +273,7 @@ namespace GrapeCity.Spreadsheet.Charts
         }
 
         /// <summary>Tells the view that the chart changed, so its frame is drawn again.</summary>
-        private static void Redraw(ChartObject chart)
+        internal static void Redraw(ChartObject chart)
         {
             GraphicFrame frame = chart.WorksheetDrawing.FrameOf(chart);
             if (frame != null)

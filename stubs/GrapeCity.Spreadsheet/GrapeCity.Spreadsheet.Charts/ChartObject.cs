@@ -99,6 +99,7 @@ namespace GrapeCity.Spreadsheet.Charts
             ChartType type = _series.Count > 0 ? _series[0].ChartType : EmptyType;
             Source = new Reference(source.Row, source.Column, source.Row2, source.Column2);
             ReadSeries(plotBy, type);
+            ChartCommand.Redraw(this);
         }
 
         public ISeriesCollection Series

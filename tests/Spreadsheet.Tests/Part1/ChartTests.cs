@@ -2,6 +2,8 @@ using System.Globalization;
 using GrapeCity.Drawing;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Charts;
+using GrapeCity.Spreadsheet.Drawing;
+using GrapeCity.Wpf.SpreadSheet.UI;
 using Xunit;
 
 namespace Spreadsheet.Tests.Part1
@@ -41,6 +43,28 @@ namespace Spreadsheet.Tests.Part1
 
             sheet.Cells["H20"].Select();
             Assert.Equal(0, Insert(set, sheet).Series.Count);
+        }
+
+        [Fact]
+        public void PressedChartAloneIsSelectedAndActiveUntilACellIsPressed()
+        {
+            var sheet = Sheet(out var set);
+            IChart first = Insert(set, sheet);
+            IChart second = Insert(set, sheet);
+            var drawing = (WorksheetDrawing)sheet.Shapes;
+            Assert.Null(sheet.Workbook.ActiveChart);
+
+            Assert.True(WpfWorksheetDrawing.Select(drawing, (DrawingObject)drawing[0]));
+            Assert.Same(first, sheet.Workbook.ActiveChart);
+            Assert.False(WpfWorksheetDrawing.Select(drawing, (DrawingObject)drawing[0]));
+
+            Assert.True(WpfWorksheetDrawing.Select(drawing, (DrawingObject)drawing[1]));
+            Assert.Same(second, sheet.Workbook.ActiveChart);
+            Assert.Equal(1, drawing.SelectedDrawingObjectCount);
+
+            Assert.True(WpfWorksheetDrawing.Select(drawing, null));
+            Assert.Null(sheet.Workbook.ActiveChart);
+            Assert.False(drawing.ContainsSelectedDrawingObjects);
         }
     }
 }

@@ -210,18 +210,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             ShapesLayer.IsProcessing = false;
             var rect = new Rect(default(Point), base.Bounds.Size);
             var newRect = GetResizedRect(rect, _anchor, _offset, GcShape.CanSize);
-            ApplyBounds(GcShape, rect, newRect, ShapesLayer.ZoomScale);
             _offset = new Vector();
-            ShapesLayer.Refresh();
+            ApplyBounds(ShapesLayer, GcShape, rect, newRect, ShapesLayer.ZoomScale);
             e.Handled = true;
         }
 
         /// <summary>
         /// Gives the shape its new size, keeping the opposite grip where it was on screen: the
         /// centre moves by the change of the outline's centre turned by the shape's rotation.
-        /// Sizes are view pixels, divided by zoom for the shape.
+        /// Sizes are view pixels, divided by zoom for the shape. The layer gives the shape its new
+        /// bounds through the command manager.
         /// </summary>
-        internal static void ApplyBounds(DrawingObject shape, Rect oldRect, Rect newRect, double zoom)
+        internal static void ApplyBounds(ShapesLayer layer, DrawingObject shape, Rect oldRect, Rect newRect, double zoom)
         {
             if (zoom <= 0)
             {
@@ -232,10 +232,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 newRect.Y + newRect.Height / 2 - (oldRect.Y + oldRect.Height / 2));
             var origin = new GrapeCity.Drawing.Point(0, 0);
             RotatePoint(shape.Rotation, ref shift, ref origin);
-            shape.Left += (shift.X - (newRect.Width - oldRect.Width) / 2) / zoom;
-            shape.Top += (shift.Y - (newRect.Height - oldRect.Height) / 2) / zoom;
-            shape.Width = newRect.Width / zoom;
-            shape.Height = newRect.Height / zoom;
+            layer.SetBounds(shape,
+                shape.Left + (shift.X - (newRect.Width - oldRect.Width) / 2) / zoom,
+                shape.Top + (shift.Y - (newRect.Height - oldRect.Height) / 2) / zoom,
+                newRect.Width / zoom, newRect.Height / zoom);
         }
 
         private static void RotatePoint(double angle, ref GrapeCity.Drawing.Point point, ref GrapeCity.Drawing.Point center)

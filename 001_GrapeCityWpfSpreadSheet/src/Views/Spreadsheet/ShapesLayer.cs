@@ -6,6 +6,7 @@ using System.Windows.Media;
 using GrapeCity.Drawing;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Drawing;
+using GrapeCity.Wpf.SpreadSheet.UI;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes;
 using Brush = System.Windows.Media.Brush;
 using Pen = System.Windows.Media.Pen;
@@ -28,6 +29,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         internal double _lastMouseX;
         internal double _lastMouseY;
         internal bool _overcamePrecision;
+
+        // The object a press on it is dragging, where the press was and how far it has gone.
+        private DrawingObject _moving;
+        private Point _pressPoint;
+        private Vector _moveOffset;
 
         public ShapesLayer(Viewport viewport) : base(viewport)
         {
@@ -204,13 +210,159 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         {
             foreach (WpfVisualShape visual in _shapes)
             {
-                visual.Shape.Selected = false;
                 foreach (WpfVisualShape child in visual.GetSelectedChild())
                 {
                     child.Shape.Selected = false;
                 }
             }
+            Select(null);
             ShowAdorner(false);
+        }
+
+        /// <summary>
+        /// Makes the object (its topmost group) the only selected one of the sheet, or none for
+        /// null; a change is shown in every pane and told through the control's ShapeChanged.
+        /// </summary>
+        internal void Select(DrawingObject drawingObject)
+        {
+            Worksheet sheet = Viewport.GetMajorWorksheet();
+            WorksheetDrawing drawing = sheet?.Drawing;
+            if (drawing == null)
+            {
+                return;
+            }
+            DrawingObject[] before = drawing.GetProcessingDrawingObjects();
+            if (WpfWorksheetDrawing.Select(drawing, drawingObject))
+            {
+                DrawingObject changed = drawingObject != null ? drawingObject.Root : before[0];
+                Spread.WpfUIManager_ShapeChanged(new ShapeEventArgs(changed, ShapeChangeType.Select));
+                // The cell selection is hidden while a drawing object is selected.
+                Spread.InvalidateSelections(false);
+            }
+        }
+
+        /// <summary>
+        /// Moves or sizes a drawing object (sheet units) through the command manager, so it can be undone.
+        /// </summary>
+        internal void SetBounds(DrawingObject drawingObject, double left, double top, double width, double height)
+        {
+            Workbook workbook = Workbook;
+            workbook.WorkbookSet.CommandManager.Execute(new ShapeBoundsCommand(drawingObject, left, top, width, height), workbook);
+        }
+
+        /// <summary>
+        /// The shape or chart a press landed on, from its visual or its adorner's outline; null for
+        /// anything else, the adorner's handles included.
+        /// </summary>
+        private DrawingObject FindPressedShape(DependencyObject element)
+        {
+            DrawingObject pressed = null;
+            while (element is Visual && element != this)
+            {
+                if (element is BaseAdornerElement && !(element is BoundaryAdorner))
+                {
+                    return null;
+                }
+                if (element is WpfVisualShape visual)
+                {
+                    pressed = visual.Shape;
+                }
+                else if (element is ShapeAdorner adorner)
+                {
+                    pressed = adorner.GcShape;
+                }
+                element = VisualTreeHelper.GetParent(element);
+            }
+            return element == this ? pressed : null;
+        }
+
+        /// <summary>
+        /// A press on a shape or chart, or on its outline, selects it alone and shows its adorners;
+        /// dragging it on moves it once it has gone MIN_SIZE_PROCESS pixels.
+        /// </summary>
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            DrawingObject pressed = e.Handled || IsShapeTextEditing ? null : FindPressedShape(e.OriginalSource as DependencyObject);
+            if (pressed == null)
+            {
+                return;
+            }
+            pressed = pressed.Root;
+            Select(pressed);
+            Spread.Focus();
+            _pressPoint = GetPointOnViewport(e, false);
+            _moveOffset = new Vector();
+            if (pressed.CanMove != Moving.None)
+            {
+                _moving = pressed;
+                CaptureMouse();
+            }
+            e.Handled = true;
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (_moving == null)
+            {
+                return;
+            }
+            Vector offset = GetPointOnViewport(e, false) - _pressPoint;
+            if (!IsProcessing && Math.Abs(offset.X) < BaseAdornerElement.MIN_SIZE_PROCESS && Math.Abs(offset.Y) < BaseAdornerElement.MIN_SIZE_PROCESS)
+            {
+                return;
+            }
+            IsProcessing = true;
+            _moveOffset = offset;
+            InvalidateVisual();
+            e.Handled = true;
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            DrawingObject moving = _moving;
+            if (moving == null)
+            {
+                return;
+            }
+            bool moved = IsProcessing;
+            _moving = null;
+            IsProcessing = false;
+            ReleaseMouseCapture();
+            InvalidateVisual();
+            if (moved)
+            {
+                double zoom = ZoomScale > 0 ? ZoomScale : 1;
+                SetBounds(moving, moving.Left + _moveOffset.X / zoom, moving.Top + _moveOffset.Y / zoom, moving.Width, moving.Height);
+            }
+            e.Handled = true;
+        }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
+            if (_moving != null)
+            {
+                _moving = null;
+                IsProcessing = false;
+                InvalidateVisual();
+            }
+        }
+
+        /// <summary>
+        /// While an object is dragged, a dashed outline shows where it goes.
+        /// </summary>
+        protected override void OnRender(DrawingContext dc)
+        {
+            base.OnRender(dc);
+            if (_moving != null && IsProcessing)
+            {
+                Rect rect = GetShapeRect(_moving, true);
+                rect.Offset(_moveOffset);
+                dc.DrawRectangle(null, new Pen(System.Windows.Media.Brushes.Gray, 1) { DashStyle = DashStyles.Dash }, rect);
+            }
         }
 
         /// <summary>
@@ -332,7 +484,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// Shapes and adorners place themselves from their bounds inside the layer.
+        /// Shapes place themselves from their bounds inside the layer; an adorner sits at its
+        /// shape's bounds.
         /// </summary>
         protected override Size ArrangeOverride(Size finalSize)
         {
@@ -340,6 +493,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             double y = -Viewport.OffsetY;
             foreach (UIElement child in Children)
             {
+                if (child is ShapeAdorner adorner)
+                {
+                    Rect bounds = ((IRect)adorner).Bounds;
+                    bounds.Offset(x, y);
+                    child.Arrange(bounds);
+                    continue;
+                }
                 child.Arrange(new Rect(x, y, Math.Max(finalSize.Width - x, 0), Math.Max(finalSize.Height - y, 0)));
             }
             return finalSize;

@@ -36,6 +36,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 UpdateWorkbookToWindow();
                 ribbonView.UpdateContextualTabs(MainSpread);
             }), DispatcherPriority.Background);
+            // Adding, changing, selecting or unselecting a shape or chart updates the ribbon and
+            // shows or hides its contextual tabs.
+            MainSpread.ShapeChanged += ribbonView.HandleShapeChanged;
+            MainSpread.ShapeChanged += (sender, e) => ribbonView.UpdateContextualTabs(MainSpread);
 
             Title = string.Format(ResourceHelper.GetString("File_GcDesigner", false), string.Empty);
             RestorePlacement();
