@@ -58,6 +58,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             var app = Application.Current as App;
             ribbonView.IsActive = app != null && app.IsVsixActivation && !string.IsNullOrEmpty(app.FileName);
 
+            // Adding, changing, selecting or unselecting a shape or chart updates the ribbon and
+            // shows or hides its contextual tabs.
+            MainSpread.ShapeChanged += ribbonView.HandleShapeChanged;
+            MainSpread.ShapeChanged += (sender, e) => ribbonView.UpdateContextualTabs(MainSpread);
+
             Title = string.Format(ResourceHelper.GetString("File_GcDesigner", false), string.Empty);
             RestorePlacement();
             WindowOwnerHelper.SetOwner(this);
