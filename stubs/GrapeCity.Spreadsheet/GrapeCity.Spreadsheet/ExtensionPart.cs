@@ -128,7 +128,7 @@ namespace GrapeCity.Spreadsheet
                                 ReadExtensions(reader, packagePart, context, (IExtensibleObject<Styles>)workbook.Styles, key => workbook.Styles.CreateExtensionFor(reader, context, key));
                                 break;
                             case "sheet":
-                                ReadCellTypes(reader, packagePart, context, workbook, workbook.Worksheets[reader.GetAttribute("name")] as Worksheet);
+                                ReadCellTypes(reader, packagePart, context, workbook, workbook.Worksheets[reader.GetAttribute("name")]);
                                 break;
                         }
                     }
