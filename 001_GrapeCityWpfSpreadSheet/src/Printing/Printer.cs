@@ -117,10 +117,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
                         {
                             fixedPage.Children.Add(cells);
                         }
-                        // Laid out now, while the control draws this sheet.
+                        // Laid out now, while the control draws this sheet; the page alone, so
+                        // that no layout of the control on screen runs meanwhile.
                         fixedPage.Measure(pageSize);
                         fixedPage.Arrange(new Rect(pageSize));
-                        fixedPage.UpdateLayout();
                         document.Pages.Add(new PageContent { Child = fixedPage });
                     }
                 });
