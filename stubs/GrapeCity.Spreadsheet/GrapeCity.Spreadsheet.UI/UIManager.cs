@@ -101,9 +101,27 @@ namespace GrapeCity.Spreadsheet.UI
             AfterActivateSheet(sheet);
         }
 
+        /// <summary>Tells the view that rows (isColumn false) or columns from first to last changed size or visibility.</summary>
+        internal void RowColumnLayoutChanged(IWorksheet worksheet, bool isColumn, int first, int last)
+        {
+            if (isColumn)
+            {
+                OnColumnVisibilityChanged(worksheet, first, last);
+            }
+            else
+            {
+                OnRowVisibilityChanged(worksheet, first, last, true);
+            }
+        }
+
         internal void ShapeChanged(IWorksheet worksheet, ShapeEventArgs e)
         {
             OnShapeChanged(worksheet, e);
+        }
+
+        internal bool InvalidCellsFound(IWorksheet worksheet, CellReference[] invalidCells)
+        {
+            return CircleInvalid(worksheet, invalidCells);
         }
 
         /// <summary>Called when the view is to wake up and redraw after being idle.</summary>

@@ -194,6 +194,10 @@ namespace GrapeCity.Spreadsheet
                 style = worksheet.Xl.Cell(row + 1, column + 1).Style;
             }
             var format = XlStyles.ToStyleFormat(style);
+            if (row >= 0 && column >= 0 && worksheet.GetGradient(row, column) != null)
+            {
+                format.Fill = new Fill(worksheet.GetGradient(row, column));
+            }
             if (row >= 0 && column >= 0)
             {
                 format.NumberFormat = new NumberFormat(format.NumberFormat.FormatCode) { CellType = worksheet.GetCellType(row, column) };
@@ -301,14 +305,6 @@ namespace GrapeCity.Spreadsheet
             return first;
         }
 
-        /// <summary>The format of a range's first cell, with its cell type.</summary>
-        public StyleFormat GetStyleFormat(IRange range)
-        {
-            var sheet = (Worksheet)range.Worksheet;
-            GetRenderStyle(sheet, range.Row, range.Column, CellRenderOptions.None, out CfExecutedResult result);
-            return result.Format;
-        }
-
         /// <summary>The format a named style gives.</summary>
         public StyleFormat GetStyleFormat(IStyle style)
         {
@@ -392,6 +388,12 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        /// <summary>The height in pixels an auto-fitted row needs for a font, as the view measures it.</summary>
+        internal int GetAutoFitRowHeight(Font font)
+        {
+            return GetPreferredRowHeight(ref font, true);
+        }
+
         /// <summary>Height in pixels a row needs for a font; the base gives 4/3 of the point size plus padding.</summary>
         protected virtual int GetPreferredRowHeight(ref Font font, bool autoFit = false)
         {
@@ -409,6 +411,12 @@ namespace GrapeCity.Spreadsheet
         protected virtual IExtension<Styles> CreateExtension(XmlReader reader, ImportContext context, Guid key)
         {
             return null;
+        }
+
+        /// <summary>The extension of a key read from a saved package, made by <see cref="CreateExtension"/>.</summary>
+        internal IExtension<Styles> CreateExtensionFor(XmlReader reader, ImportContext context, Guid key)
+        {
+            return CreateExtension(reader, context, key);
         }
 
         public IEnumerator<IStyle> GetEnumerator()

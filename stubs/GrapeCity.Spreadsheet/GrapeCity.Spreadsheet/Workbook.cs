@@ -150,6 +150,7 @@ namespace GrapeCity.Spreadsheet
         private TableStyles _tableStyles;
         private ITableStyle _defaultTableStyle;
         private ExtensionCollection<Workbook> _extensions;
+        private GrapeCity.CalcEngine.FormulaEngine _formulaEngine;
 
         public GrapeCity.Core.Theme Theme
         {
@@ -240,7 +241,7 @@ namespace GrapeCity.Spreadsheet
 
         public GrapeCity.CalcEngine.FormulaEngine FormulaEngine
         {
-            get { return new GrapeCity.CalcEngine.FormulaEngine(this); }
+            get { return _formulaEngine ?? (_formulaEngine = new GrapeCity.CalcEngine.FormulaEngine(this)); }
         }
 
         ExtensionCollection<Workbook> IExtensibleObject<Workbook>.Extensions
@@ -299,7 +300,21 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 sheets.ForEach(XlConditionalFormats.Write);
-                _xl.SaveAs(stream, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+                // The host's extensions and cell types go into a part of their own, added to the
+                // package ClosedXML wrote. ClosedXML reads that package again when it next saves,
+                // so it stays open.
+                var package = new MemoryStream();
+                _xl.SaveAs(package, new SaveOptions { EvaluateFormulasBeforeSaving = true });
+                // The package keeps the type of the one it was copied from; it is given the one asked for.
+                using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(package, true))
+                {
+                    document.ChangeDocumentType(fileFormat == FileFormat.OpenXmlMacroEnabled
+                        ? DocumentFormat.OpenXml.SpreadsheetDocumentType.MacroEnabledWorkbook
+                        : DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook);
+                }
+                ExtensionPart.Write(this, package, exportContext ?? new ExportContext(this, null));
+                package.Position = 0;
+                package.CopyTo(stream);
             }
             finally
             {
@@ -403,6 +418,12 @@ namespace GrapeCity.Spreadsheet
 
         protected virtual void OnWorksheetMoved(Worksheet movedWorksheet, int newPosition)
         {
+        }
+
+        /// <summary>Starts (cut or copy) or stops (None) the marquee around what was marked for pasting.</summary>
+        internal void CopyingUIChanged(Worksheet worksheet, CutCopyMode cutCopyMode)
+        {
+            ShowCopyingUI(worksheet, cutCopyMode);
         }
 
         /// <summary>Shows or hides the marquee of a worksheet copied to the clipboard.</summary>

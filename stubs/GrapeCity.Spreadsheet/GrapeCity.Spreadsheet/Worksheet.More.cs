@@ -53,6 +53,36 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        /// <summary>
+        /// Gradient fills given to blocks of cells while the workbook is open, the last given to a
+        /// cell counting; a null effect took the gradient away. The file keeps only the gradient's
+        /// first colour, as a solid fill.
+        /// </summary>
+        private readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>> _gradients =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>>();
+
+        /// <summary>Gives a block of cells a gradient fill, or (null) takes theirs away.</summary>
+        internal void SetGradient(Reference area, GradientFillEffect effect)
+        {
+            if (effect != null || _gradients.Any(g => g.Key.IsIntersected(area)))
+            {
+                _gradients.Add(new System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>(area, effect));
+            }
+        }
+
+        /// <summary>The gradient fill of a cell; null when it has none.</summary>
+        internal GradientFillEffect GetGradient(int row, int column)
+        {
+            for (int i = _gradients.Count - 1; i >= 0; i--)
+            {
+                if (_gradients[i].Key.IsIntersected(row, column, row, column))
+                {
+                    return _gradients[i].Value;
+                }
+            }
+            return null;
+        }
+
         /// <summary>The sheet's conditional-format rules, in the order they were added.</summary>
         internal System.Collections.Generic.List<FormatCondition> FormatConditionList { get; } = new System.Collections.Generic.List<FormatCondition>();
 
@@ -60,6 +90,51 @@ namespace GrapeCity.Spreadsheet
         public DataValidations DataValidations
         {
             get { return Xl.DataValidations.Any() ? new DataValidations(this) : null; }
+        }
+
+        /// <summary>
+        /// Hands the view the cells whose value breaks their validation rule, to circle them; the
+        /// cells looked at are those of the rules within the sheet's used area (the cells beyond
+        /// it are blank). False when the view cannot show them.
+        /// </summary>
+        public bool CircleInvalid()
+        {
+            var cells = new System.Collections.Generic.List<CellReference>();
+            DataValidations validations = DataValidations;
+            ClosedXML.Excel.IXLRange used = Xl.RangeUsed();
+            if (validations != null && used != null)
+            {
+                foreach (ClosedXML.Excel.IXLDataValidation rule in Xl.DataValidations)
+                {
+                    foreach (ClosedXML.Excel.IXLRange range in rule.Ranges)
+                    {
+                        ClosedXML.Excel.IXLRangeAddress area = range.RangeAddress.Intersection(used.RangeAddress);
+                        if (!area.IsValid)
+                        {
+                            continue;
+                        }
+                        for (int row = area.FirstAddress.RowNumber - 1; row < area.LastAddress.RowNumber; row++)
+                        {
+                            for (int column = area.FirstAddress.ColumnNumber - 1; column < area.LastAddress.ColumnNumber; column++)
+                            {
+                                if (!validations.Execute(row, column, Cells[row, column].Value ?? DataValidation.Null).IsValid)
+                                {
+                                    cells.Add(new CellReference(row, column));
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            var ui = WorkbookSet?.UIManager;
+            return ui != null && ui.InvalidCellsFound(this, cells.ToArray());
+        }
+
+        /// <summary>Takes the validation circles away.</summary>
+        public bool ClearCircles()
+        {
+            var ui = WorkbookSet?.UIManager;
+            return ui != null && ui.InvalidCellsFound(this, null);
         }
 
         /// <summary>True when the sheet is bound to a data source.</summary>

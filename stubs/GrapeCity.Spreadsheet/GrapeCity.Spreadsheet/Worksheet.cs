@@ -1,5 +1,6 @@
 // Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ClosedXML.Excel;
 
@@ -69,24 +70,24 @@ namespace GrapeCity.Spreadsheet
             get { return _factory; }
         }
 
-        public Workbook Workbook
+        public virtual Workbook Workbook
         {
             get { return _workbook; }
         }
 
         IWorkbook IWorksheet.Workbook
         {
-            get { return _workbook; }
+            get { return Workbook; }
         }
 
         IWorkbook ISheet.Workbook
         {
-            get { return _workbook; }
+            get { return Workbook; }
         }
 
         public WorkbookSet WorkbookSet
         {
-            get { return _workbook?.WorkbookSet; }
+            get { return Workbook?.WorkbookSet; }
         }
 
         public int Index
@@ -303,7 +304,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Host data attached to the sheet.</summary>
         public object Tag { get; set; }
 
-        /// <summary>Sizes rows to their content; the base gives each row the default height.</summary>
+        /// <summary>Sizes rows to their content: the height the styles give each cell's font (as the view measures it), or more where its content needs it.</summary>
         protected virtual bool AutoFitRow(int row, int row2, bool includeCustomSize, bool includeHidden = true)
         {
             bool changed = false;
@@ -318,6 +319,8 @@ namespace GrapeCity.Spreadsheet
                 foreach (var cell in xlRow.CellsUsed())
                 {
                     var cfResult = CfExecutedResult.Empty;
+                    cfResult.Format = GetStyleFormat(r, cell.Address.ColumnNumber - 1, true);
+                    size = Math.Max(size, Workbook.Styles.GetAutoFitRowHeight(cfResult.Format.Font));
                     size = Math.Max(size, GetPreferredCellSize(r, cell.Address.ColumnNumber - 1, ref cfResult, CellRange.ToObject(cell.Value), LayoutManager.GetColumnWidth(cell.Address.ColumnNumber - 1), true));
                 }
                 if (size > 0)
@@ -329,7 +332,7 @@ namespace GrapeCity.Spreadsheet
             return changed;
         }
 
-        /// <summary>Sizes columns to their content.</summary>
+        /// <summary>Sizes columns to their content, measured with each cell's format.</summary>
         protected virtual bool AutoFitColumn(int column, int column2, bool includeCustomSize, bool includeHidden = true)
         {
             bool changed = false;
@@ -344,6 +347,7 @@ namespace GrapeCity.Spreadsheet
                 foreach (var cell in xlColumn.CellsUsed())
                 {
                     var cfResult = CfExecutedResult.Empty;
+                    cfResult.Format = GetStyleFormat(cell.Address.RowNumber - 1, c, true);
                     size = Math.Max(size, GetPreferredCellSize(cell.Address.RowNumber - 1, c, ref cfResult, CellRange.ToObject(cell.Value), LayoutManager.GetRowHeight(cell.Address.RowNumber - 1), false));
                 }
                 if (size > 0)
@@ -418,26 +422,48 @@ namespace GrapeCity.Spreadsheet
             return new Reference(address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1, address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1);
         }
 
-        /// <summary>The next row below row in the column holding a value (notBlank: a non-empty value), or -1.</summary>
-        public int NextNonEmptyRowInColumn(int column, int row, bool notBlank)
+        /// <summary>
+        /// Where a jump (Ctrl+arrow) down the column from row stops: from a filled cell (filled)
+        /// whose neighbour is filled too, the last cell of that filled run; otherwise the next
+        /// filled cell; -1 when there is none.
+        /// </summary>
+        public int NextNonEmptyRowInColumn(int column, int row, bool filled)
         {
-            return Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 > row && Holds(c, notBlank)).Select(c => c.Address.RowNumber - 1).DefaultIfEmpty(-1).Min();
+            return JumpStop(Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 > row && Holds(c, true)).Select(c => c.Address.RowNumber - 1).OrderBy(r => r), row, 1, filled);
         }
 
-        public int PreviousNonEmptyRowInColumn(int column, int row, bool notBlank)
+        public int PreviousNonEmptyRowInColumn(int column, int row, bool filled)
         {
-            return Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 < row && Holds(c, notBlank)).Select(c => c.Address.RowNumber - 1).DefaultIfEmpty(-1).Max();
+            return JumpStop(Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 < row && Holds(c, true)).Select(c => c.Address.RowNumber - 1).OrderByDescending(r => r), row, -1, filled);
         }
 
-        public int NextNonEmptyColumnInRow(int row, int column, bool notBlank)
+        public int NextNonEmptyColumnInRow(int row, int column, bool filled)
         {
-            return Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 > column && Holds(c, notBlank)).Select(c => c.Address.ColumnNumber - 1).DefaultIfEmpty(-1).Min();
+            return JumpStop(Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 > column && Holds(c, true)).Select(c => c.Address.ColumnNumber - 1).OrderBy(c => c), column, 1, filled);
         }
 
-        public int PreviousNonEmptyColumnInRow(int row, int column, bool notBlank, bool includeHidden)
+        public int PreviousNonEmptyColumnInRow(int row, int column, bool filled, bool includeHidden)
         {
-            return Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 < column && Holds(c, notBlank)
-                && (includeHidden || !Xl.Column(c.Address.ColumnNumber).IsHidden)).Select(c => c.Address.ColumnNumber - 1).DefaultIfEmpty(-1).Max();
+            return JumpStop(Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 < column && Holds(c, true)
+                && (includeHidden || !Xl.Column(c.Address.ColumnNumber).IsHidden)).Select(c => c.Address.ColumnNumber - 1).OrderByDescending(c => c), column, -1, filled);
+        }
+
+        /// <summary>
+        /// The stop of a jump over the filled indexes met from start (in the order met, step apart
+        /// when adjacent): the end of the run next to a filled start, or else the first one met.
+        /// </summary>
+        private static int JumpStop(IEnumerable<int> filledIndexes, int start, int step, bool filled)
+        {
+            int last = -1;
+            foreach (int index in filledIndexes)
+            {
+                if (!filled || index != (last < 0 ? start : last) + step)
+                {
+                    return last < 0 ? index : last;
+                }
+                last = index;
+            }
+            return last;
         }
 
         private static bool Holds(IXLCell cell, bool notBlank)
@@ -542,6 +568,10 @@ namespace GrapeCity.Spreadsheet
         public StyleFormat GetStyleFormat(int row, int column, bool includeCellType)
         {
             var format = XlStyles.ToStyleFormat(Xl.Cell(row + 1, column + 1).Style);
+            if (GetGradient(row, column) != null)
+            {
+                format.Fill = new Fill(GetGradient(row, column));
+            }
             format.StyleName = GetStyleName(row, column);
             if (includeCellType)
             {
