@@ -136,7 +136,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         {
             if (_info != null)
             {
-                _info.NumberFormatCode = code;
+                try
+                {
+                    _info.NumberFormatCode = code;
+                }
+                catch (ArgumentException)
+                {
+                    // A code being typed may not be whole yet; ValidateValue refuses it if it
+                    // stays so.
+                }
             }
             _isChanged = true;
         }

@@ -10,10 +10,10 @@ namespace GrapeCity.Spreadsheet
 
         public static readonly NumberFormat General = new NumberFormat("General");
 
-        /// <summary>A code the format library can't read is refused (<see cref="ArgumentException"/>).</summary>
+        /// <summary>A code that isn't well formed is refused (<see cref="ArgumentException"/>).</summary>
         public NumberFormat(string formatCode)
         {
-            if (!string.IsNullOrEmpty(formatCode) && !new ExcelNumberFormat.NumberFormat(formatCode).IsValid)
+            if (!string.IsNullOrEmpty(formatCode) && !IsWellFormed(formatCode))
             {
                 throw new ArgumentException("Invalid number format code: " + formatCode, nameof(formatCode));
             }
@@ -22,6 +22,43 @@ namespace GrapeCity.Spreadsheet
         }
 
         public string FormatCode { get; }
+
+        /// <summary>
+        /// Whether every quoted text and bracket closes, every escape (\), space (_) and fill (*)
+        /// mark has its character, and there are at most four sections.
+        /// </summary>
+        private static bool IsWellFormed(string code)
+        {
+            int sections = 1;
+            for (int i = 0; i < code.Length; i++)
+            {
+                switch (code[i])
+                {
+                    case '"':
+                    case '[':
+                        i = code.IndexOf(code[i] == '"' ? '"' : ']', i + 1);
+                        if (i < 0)
+                        {
+                            return false;
+                        }
+                        break;
+                    case ']':
+                        return false;
+                    case '\\':
+                    case '_':
+                    case '*':
+                        if (++i >= code.Length)
+                        {
+                            return false;
+                        }
+                        break;
+                    case ';':
+                        sections++;
+                        break;
+                }
+            }
+            return sections <= 4;
+        }
 
         /// <summary>The cell type that shows and edits the cells, if any.</summary>
         public ICellType CellType { get; set; }
