@@ -164,7 +164,7 @@ namespace GrapeCity.Spreadsheet
 
         public object Value
         {
-            get { return ToObject(First.Value); }
+            get { return ToObject(_sheet.ValueOf(First)); }
             set
             {
                 if (ForAreas(a => a.Value = value))

@@ -138,10 +138,11 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        /// <summary>Recalculates every formula of the workbook.</summary>
+        /// <summary>Recalculates every formula of the workbook, and the view shows the results.</summary>
         public void Calculate()
         {
             _xl.RecalculateAllFormulas();
+            _workbookSet?.UIManager?.DataChanged(_activeSheet, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
 
         #region Settings

@@ -155,7 +155,16 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The value of a cell; a formula cell gives its result.</summary>
         public object GetValue(int row, int column)
         {
-            return CellRange.ToObject(Xl.Cell(row + 1, column + 1).Value);
+            return CellRange.ToObject(ValueOf(Xl.Cell(row + 1, column + 1)));
+        }
+
+        /// <summary>
+        /// A cell's value; ClosedXML evaluates a formula as it is read, so under manual calculation a
+        /// formula cell gives its last calculated result instead, until the workbook or sheet is calculated.
+        /// </summary>
+        internal XLCellValue ValueOf(IXLCell cell)
+        {
+            return cell.HasFormula && WorkbookSet?.CalculationEngine.Calculation == Calculation.Manual ? cell.CachedValue : cell.Value;
         }
 
         public void SetValue(int row, int column, object value)
