@@ -1,0 +1,76 @@
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace Spreadsheet.Tests.Part3
+{
+    /// <summary>
+    /// The recent page's Remove from list and Clear go through RecentFileList2, which changes the
+    /// filed list and saves it (the registry, which the test host lacks, takes nothing here).
+    /// </summary>
+    public class RecentFileList2Tests
+    {
+        // Built without its constructor, whose icon parameter is a WPF type the tests can't name.
+        private static RecentFileInfo File(string name)
+        {
+            var file = (RecentFileInfo)RuntimeHelpers.GetUninitializedObject(typeof(RecentFileInfo));
+            file.FileName = name;
+            file.FilePath = @"C:\d\" + name;
+            return file;
+        }
+
+        [Fact]
+        public void FilesAreRemovedAndClearedOnTheirOwnListOnly()
+        {
+            var recent = new RecentFileList();
+            recent.Insert(File("a.xlsx"));
+            recent.Insert(File("b.xlsx"));
+            var pinned = new SortedRecentFileList();
+            pinned.RecentFiles.Add(File("a.xlsx"));
+            pinned.RecentFiles.Add(File("p.xlsx"));
+            AppServices.Services.SpreadContext.SetValue(new RecentFilesBinding(recent));
+            AppServices.Services.SpreadContext.SetValue(new PinnedFilesBinding(pinned));
+
+            RecentFileList2.RemoveFile(@"C:\d\a.xlsx");
+            Assert.Equal(new[] { "b.xlsx" }, recent.RecentFiles.Select(f => f.FileName));
+            Assert.Equal(2, pinned.RecentFiles.Count);
+
+            RecentFileList2.RemovePinnedFile(@"C:\d\a.xlsx");
+            Assert.Equal(new[] { "p.xlsx" }, pinned.RecentFiles.Select(f => f.FileName));
+
+            RecentFileList2.ClearFiles(false);
+            Assert.Empty(recent.RecentFiles);
+            Assert.Single(pinned.RecentFiles);
+
+            RecentFileList2.ClearFiles(true);
+            Assert.Empty(pinned.RecentFiles);
+        }
+
+        [Fact]
+        public void PlacesAreRemovedAndClearedOnTheirOwnListOnly()
+        {
+            var recent = new RecentPlaceTracker();
+            recent.Insert(new RecentDirectory("a", @"C:\a"));
+            recent.Insert(new RecentDirectory("b", @"C:\b"));
+            var pinned = new PinnedPlaceTracker();
+            pinned.Insert(new RecentDirectory("a", @"C:\a"));
+            pinned.Insert(new RecentDirectory("p", @"C:\p"));
+            AppServices.Services.SpreadContext.SetValue(new RecentPlacesBinding(recent));
+            AppServices.Services.SpreadContext.SetValue(new PinnedPlacesBinding(pinned));
+
+            RecentFileList2._dgh(@"C:\a");
+            Assert.Equal(new[] { "b" }, recent.Places.Select(p => p.DirectoryName));
+            Assert.Equal(2, pinned.Places.Count);
+
+            RecentFileList2._dgi(@"C:\a");
+            Assert.Equal(new[] { "p" }, pinned.Places.Select(p => p.DirectoryName));
+
+            RecentFileList2.ClearPlaces(false);
+            Assert.Empty(recent.Places);
+            Assert.Single(pinned.Places);
+
+            RecentFileList2.ClearPlaces(true);
+            Assert.Empty(pinned.Places);
+        }
+    }
+}
