@@ -96,13 +96,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             int pageNumber = 0;
             foreach (Worksheet sheet in sheets)
             {
-                PrintPagination pagination = Paginate(sheet, settings);
+                Reference area = GetPrintArea(sheet, settings);
+                var pagination = new PrintPagination(sheet, area);
                 var pageSize = new Size(pagination.PageWidth, pagination.PageHeight);
                 if (document.Pages.Count == 0)
                 {
                     document.DocumentPaginator.PageSize = pageSize;
                 }
-                Reference area = GetPrintArea(sheet, settings);
                 _spread.DrawForPrinting(sheet, () =>
                 {
                     foreach (Reference page in pagination.Pages)
