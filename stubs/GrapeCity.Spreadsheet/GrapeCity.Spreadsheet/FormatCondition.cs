@@ -187,6 +187,8 @@ namespace GrapeCity.Spreadsheet
                     double average = Values(true).Average(n => n.GetUnifiedNumber());
                     return AboveBelow == AboveBelow.AboveAverage ? x > average : x < average;
                 }
+                case FormatConditionType.Expression:
+                    return IsTrue(row, column);
                 case FormatConditionType.DuplicateValues:
                 case FormatConditionType.UniqueValues:
                 {
@@ -200,6 +202,44 @@ namespace GrapeCity.Spreadsheet
                 }
             }
             return false;
+        }
+
+        /// <summary>A cell reference of a formula, outside quoted text and not a function's name.</summary>
+        private static readonly System.Text.RegularExpressions.Regex CellReferenceText =
+            new System.Text.RegularExpressions.Regex(@"""[^""]*""|(?<![A-Za-z0-9_.!])(\$?)([A-Za-z]{1,3})(\$?)(\d+)(?![A-Za-z0-9_(!])");
+
+        /// <summary>
+        /// Whether a formula rule is true for the cell: the formula, written for the first cell of
+        /// the first block, has its relative references moved to the cell and is worked out by
+        /// ClosedXML; TRUE or a number other than zero is true, anything else (an error too) false.
+        /// </summary>
+        private bool IsTrue(int row, int column)
+        {
+            int rows = row - _ranges[0].Row;
+            int columns = column - _ranges[0].Column;
+            string formula = CellReferenceText.Replace((Formula1 ?? string.Empty).TrimStart('='), m =>
+            {
+                if (!m.Groups[2].Success)
+                {
+                    return m.Value;
+                }
+                int referenceColumn = XLHelper.GetColumnNumberFromLetter(m.Groups[2].Value) + (m.Groups[1].Length == 0 ? columns : 0);
+                int referenceRow = int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) + (m.Groups[3].Length == 0 ? rows : 0);
+                if (referenceColumn < 1 || referenceRow < 1)
+                {
+                    return "#REF!";
+                }
+                return m.Groups[1].Value + XLHelper.GetColumnLetterFromNumber(referenceColumn) + m.Groups[3].Value + referenceRow.ToString(CultureInfo.InvariantCulture);
+            });
+            try
+            {
+                XLCellValue result = _sheet.Xl.Evaluate(formula, _sheet.Xl.Cell(row + 1, column + 1).Address.ToString());
+                return result.IsBoolean ? result.GetBoolean() : result.IsNumber && result.GetNumber() != 0;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>

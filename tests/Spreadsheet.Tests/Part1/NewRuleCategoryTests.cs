@@ -41,5 +41,23 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(blue, ((IDatabar)conditions[2]).BarColor.Color);
             Assert.Equal(FormatConditionType.Expression, conditions[8].Type);
         }
+
+        [Fact]
+        public void FormulaRuleFormatsTheCellsItsFormulaIsTrueFor()
+        {
+            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
+            var sheet = (Worksheet)set.Workbooks.Add().ActiveSheet;
+            sheet.Cells["B2:B5"].Value = new object[,] { { 1.0 }, { 5.0 }, { 2.0 }, { 7.0 } };
+            var fill = new Fill(PatternType.Solid, Color.Empty, Color.FromArgb(255, 199, 206));
+            var rule = new FormulaRuleData("=AND(B2>$B$3-3,B2<>\"B9\")") { Format = new StyleFormat { Fill = fill } };
+            rule.Create(sheet, new[] { new Reference(1, 1, 4, 1) }).Execute((Workbook)sheet.Workbook);
+
+            bool[] filled = Enumerable.Range(1, 4).Select(row =>
+            {
+                sheet.Workbook.Styles.GetRenderStyle(sheet, row, 1, CellRenderOptions.None, out CfExecutedResult result);
+                return result.Format.Fill == fill;
+            }).ToArray();
+            Assert.Equal(new[] { false, true, false, true }, filled);
+        }
     }
 }
