@@ -65,6 +65,26 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         internal abstract void ExecuteInternal(out ICfRuleData rule);
 
+        /// <summary>
+        /// Shows a rule being edited: its format as the custom style.
+        /// </summary>
+        internal virtual void Load(IFormatCondition condition)
+        {
+            if (_styleCombo == null)
+            {
+                return;
+            }
+            foreach (object item in _styleCombo.Items)
+            {
+                var style = item as Controls.CellStyle.BuiltInRuleStyle;
+                if (style != null && style.IsCustom)
+                {
+                    style.Format = condition.Format;
+                    _styleCombo.SelectedItem = style;
+                }
+            }
+        }
+
         public virtual bool ValidateValue()
         {
             return true;

@@ -121,6 +121,27 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             }
         }
 
+        /// <summary>
+        /// Shows a scale being edited, when it has as many points as this one.
+        /// </summary>
+        internal void Load(IColorScale scale)
+        {
+            if (scale.ColorScaleCriteria.Length != _types.Length)
+            {
+                return;
+            }
+            for (int i = 0; i < _types.Length; i++)
+            {
+                ColorScaleCriterion point = scale.ColorScaleCriteria[i];
+                SelectType(_types[i], point.Type);
+                if (point.Value != null)
+                {
+                    _values[i].Text = point.Value;
+                }
+                _colors[i].SelectedColor = point.FormatColor.Color;
+            }
+        }
+
         public ICommand Command { get; set; }
 
         public object Value { get; set; }

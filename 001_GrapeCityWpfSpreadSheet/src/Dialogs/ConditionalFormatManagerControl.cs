@@ -132,7 +132,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             }
             int formatStyle;
             int category = NewRuleCategory.Of(row.Condition, out formatStyle);
-            ShowRuleDialog(new NewFormattingRuleControl(_spread, ranges, category, formatStyle), row.Condition);
+            ShowRuleDialog(new NewFormattingRuleControl(_spread, ranges, category, formatStyle, row.Condition), row.Condition);
         }
 
         private void ShowRuleDialog(NewFormattingRuleControl control, IFormatCondition replaced)

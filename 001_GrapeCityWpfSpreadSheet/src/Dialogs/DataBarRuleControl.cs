@@ -38,6 +38,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             Content = root;
         }
 
+        /// <summary>
+        /// Shows a data bar being edited.
+        /// </summary>
+        internal void Load(IDatabar bar)
+        {
+            _fill.SelectedIndex = bar.BarFillType == DataBarFillType.Gradient ? 0 : 1;
+            _color.SelectedColor = bar.BarColor.Color;
+        }
+
         public ICommand Command { get; set; }
 
         public object Value { get; set; }

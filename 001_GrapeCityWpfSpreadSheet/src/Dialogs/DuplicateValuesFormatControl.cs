@@ -45,6 +45,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         #endregion
 
+        internal override void Load(Spreadsheet.IFormatCondition condition)
+        {
+            base.Load(condition);
+            comboBoxDumplicateTypes.SelectedIndex = ((Spreadsheet.IUniqueValues)condition).DupeUnique == Spreadsheet.DupeUnique.Unique ? 1 : 0;
+        }
+
         internal override void ExecuteInternal(out ICfRuleData rule)
         {
             var cfData = new DuplicateRuleData(comboBoxDumplicateTypes.SelectedIndex == 0? Spreadsheet.DupeUnique.Duplicate: Spreadsheet.DupeUnique.Unique);

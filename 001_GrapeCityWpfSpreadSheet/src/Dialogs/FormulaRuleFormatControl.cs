@@ -62,6 +62,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             return true;
         }
 
+        internal override void Load(IFormatCondition condition)
+        {
+            base.Load(condition);
+            _formula.Text = condition.Formula1;
+        }
+
         internal override void ExecuteInternal(out ICfRuleData rule)
         {
             rule = new FormulaRuleData(_formula.Text);

@@ -130,6 +130,23 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             return true;
         }
 
+        internal override void Load(IFormatCondition condition)
+        {
+            base.Load(condition);
+            if (_value1 != null)
+            {
+                _value1.Text = condition.Formula1;
+            }
+            if (_value2 != null)
+            {
+                _value2.Text = condition.Formula2;
+            }
+            if (_rank != null)
+            {
+                _rank.Value = ((ITop10)condition).Rank;
+            }
+        }
+
         internal override void ExecuteInternal(out ICfRuleData rule)
         {
             switch (_type)

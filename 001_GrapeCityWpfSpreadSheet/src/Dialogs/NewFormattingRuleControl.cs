@@ -33,6 +33,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private readonly ComboBox _aboveBelow = new ComboBox { MinWidth = 100 };
         private readonly StackPanel _options = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 8, 0, 8) };
         private readonly ContentControl _ruleHost = new ContentControl();
+        private readonly IFormatCondition _editing;
 
         private static ResourceManager Resources
         {
@@ -42,12 +43,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         /// <summary>
         /// Starts on rule category <paramref name="category"/> when it is offered, else on the
         /// first; in category 0, on format style <paramref name="subCategory"/> (2-colour scale,
-        /// 3-colour scale, data bar, icon sets).
+        /// 3-colour scale, data bar, icon sets). A rule being edited (<paramref name="editing"/>)
+        /// shows its settings.
         /// </summary>
-        internal NewFormattingRuleControl(BelnoRex spread, Reference[] ranges, int category, int subCategory)
+        internal NewFormattingRuleControl(BelnoRex spread, Reference[] ranges, int category, int subCategory, IFormatCondition editing = null)
         {
             _spread = spread;
             _ranges = ranges;
+            _editing = editing;
             foreach (int offered in Categories)
             {
                 _types.Items.Add(new ListBoxItem { Content = Resources.GetString("NewRule_Category" + offered), Tag = offered });
@@ -77,6 +80,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             root.Children.Add(_ruleHost);
             Content = root;
 
+            if (editing != null)
+            {
+                SelectTag(_operator, editing.Operator);
+                if (editing.Type == FormatConditionType.TopBottom)
+                {
+                    SelectTag(_topBottom, ((ITop10)editing).TopBottom);
+                    _percent.IsChecked = ((ITop10)editing).Percent;
+                }
+                if (editing.Type == FormatConditionType.Averages)
+                {
+                    SelectTag(_aboveBelow, ((IAboveAverage)editing).AboveBelow == AboveBelow.AboveAverage);
+                }
+            }
             int index = Array.IndexOf(Categories, category);
             _types.SelectedIndex = index >= 0 ? index : 0;
             Rebuild();
@@ -86,6 +102,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _topBottom.SelectionChanged += (s, e) => Rebuild();
             _percent.Click += (s, e) => Rebuild();
             _aboveBelow.SelectionChanged += (s, e) => Rebuild();
+        }
+
+        private static void SelectTag(Selector selector, object tag)
+        {
+            foreach (FrameworkElement item in selector.Items)
+            {
+                if (Equals(item.Tag, tag))
+                {
+                    selector.SelectedItem = item;
+                }
+            }
         }
 
         private static object TagOf(Selector selector)
@@ -142,6 +169,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     break;
             }
             _ruleHost.Content = rule;
+            if (_editing != null && _editing.Type == FormatConditionType.ColorScale && rule is ColorScaleRuleControl)
+            {
+                ((ColorScaleRuleControl)rule).Load((IColorScale)_editing);
+            }
+            else if (_editing != null && _editing.Type == FormatConditionType.DataBar && rule is DataBarRuleControl)
+            {
+                ((DataBarRuleControl)rule).Load((IDatabar)_editing);
+            }
+            else if (_editing != null && rule is BaseRuleFormatControl)
+            {
+                ((BaseRuleFormatControl)rule).Load(_editing);
+            }
         }
 
         private IDialogControl Rule

@@ -43,11 +43,11 @@ namespace GrapeCity.Spreadsheet
 
         public StyleFormat Format { get; set; }
 
-        internal FormatConditionOperator Operator { get; set; }
+        public FormatConditionOperator Operator { get; internal set; }
 
-        internal string Formula1 { get; set; }
+        public string Formula1 { get; internal set; }
 
-        internal string Formula2 { get; set; }
+        public string Formula2 { get; internal set; }
 
         internal TimePeriods TimePeriod { get; set; }
 

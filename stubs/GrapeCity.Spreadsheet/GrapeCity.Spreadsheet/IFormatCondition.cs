@@ -12,6 +12,15 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The format the rule gives the cells it matches.</summary>
         StyleFormat Format { get; set; }
 
+        /// <summary>The comparison of a cell value rule.</summary>
+        FormatConditionOperator Operator { get; }
+
+        /// <summary>The value, text or formula a rule tests with (a formula rule's formula).</summary>
+        string Formula1 { get; }
+
+        /// <summary>The upper value of a Between comparison.</summary>
+        string Formula2 { get; }
+
         /// <summary>Takes the rule off the sheet.</summary>
         void Delete();
     }
