@@ -130,12 +130,23 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 IRange area = areas[i];
                 ranges[i] = new Reference(area.Row, area.Column, area.Row2, area.Column2);
             }
+            if (row.Condition.Type == FormatConditionType.SpecificText || row.Condition.Type == FormatConditionType.TimePeriod)
+            {
+                // The New Formatting Rule dialog makes no text or date rules; these are edited in
+                // their own rule dialog.
+                BaseRuleFormatControl rule = row.Condition.Type == FormatConditionType.TimePeriod
+                    ? (BaseRuleFormatControl)new DateOccurringFormatControl(_spread, ranges)
+                    : new HighlightRuleFormatControl(_spread, ranges, FormatConditionType.SpecificText, default(FormatConditionOperator), false, TopBottom.Top, true);
+                rule.Load(row.Condition);
+                ShowRuleDialog(rule, row.Condition);
+                return;
+            }
             int formatStyle;
             int category = NewRuleCategory.Of(row.Condition, out formatStyle);
             ShowRuleDialog(new NewFormattingRuleControl(_spread, ranges, category, formatStyle, row.Condition), row.Condition);
         }
 
-        private void ShowRuleDialog(NewFormattingRuleControl control, IFormatCondition replaced)
+        private void ShowRuleDialog(IDialogControl control, IFormatCondition replaced)
         {
             var dialog = new DesignerDialog(control);
             DialogOwner.Assign(dialog, this);
