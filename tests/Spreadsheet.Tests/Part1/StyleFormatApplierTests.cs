@@ -38,6 +38,20 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
+        public void FillEffectsGradientStaysOnTheCellsUntilAnotherFill()
+        {
+            var sheet = Sheet();
+            var gradient = new Fill(FillEffectHelper.GetGradientFillEffect(FillEffect.Horizontal1, Color.FromArgb(255, 0, 0), Color.FromArgb(0, 0, 255)));
+            StyleFormatApplier.Apply(sheet.Cells["A1:B2"], new StyleFormat { Fill = gradient }, new[] { FormatCellsTabs.Fill }, null);
+            Assert.Equal(gradient, sheet.GetStyleFormat(1, 1, false).Fill);
+
+            var solid = new Fill(PatternType.Solid, Color.Empty, Color.FromArgb(0, 255, 0));
+            StyleFormatApplier.Apply(sheet.Cells["B2"], new StyleFormat { Fill = solid }, new[] { FormatCellsTabs.Fill }, null);
+            Assert.Equal(gradient, sheet.GetStyleFormat(0, 0, false).Fill);
+            Assert.False(sheet.GetStyleFormat(1, 1, false).Fill.HasGradientEffect);
+        }
+
+        [Fact]
         public void RangeBorderEdgesGoToOuterCellsAndInsideLinesBetweenThem()
         {
             var sheet = Sheet();
