@@ -232,11 +232,22 @@ namespace GrapeCity.Wpf.SpreadSheet
             sheet.View.GetActiveCell(out row, out column);
             row = Math.Max(row, 0);
             column = Math.Max(column, 0);
+            if (spread.IsNewRowSelected)
+            {
+                row = Viewport.NewRowIndex;
+                column = spread._newRowAnchorColumn;
+            }
             RangeReference next = spread.AdjustRangeReference(direction, new RangeReference(row, column, CellRelation.None), row, column, nextCell, false);
-            // The bound sheet's new data row (row int.MaxValue - 1) is not a cell to step to here.
-            if (next.IsEmpty() || next.Row == Viewport.NewRowIndex)
+            if (next.IsEmpty())
             {
                 return false;
+            }
+            // Enter from the last bound row steps onto the bound sheet's new data row, and Tab
+            // moves along it.
+            if (next.Row == Viewport.NewRowIndex)
+            {
+                spread.SelectNewRow(next.Column, next.Column, next.Column);
+                return true;
             }
             SelectCell(spread, sheet, next.Row, next.Column);
             return true;
@@ -314,6 +325,10 @@ namespace GrapeCity.Wpf.SpreadSheet
             if (spread.OnLeaveCell(activeRow, activeColumn, row, column))
             {
                 return;
+            }
+            if (spread.IsNewRowSelected)
+            {
+                spread.DeselectNewRow();
             }
             view.SetSelection(new Reference(row, column, row, column));
             view.SetActiveCell(row, column, true, false);

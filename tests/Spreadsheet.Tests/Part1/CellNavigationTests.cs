@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using GrapeCity.CalcEngine;
 using GrapeCity.Spreadsheet;
@@ -37,6 +38,23 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal((sheet.RowCount - 1, 0), Jump(sheet, Direction.Down, 5, 0));
             Assert.Equal((2, 0), Jump(sheet, Direction.Up, 5, 0));
             Assert.Equal((0, 0), Jump(sheet, Direction.Up, 2, 0));
+        }
+
+        [Fact]
+        public void EnterFromTheLastBoundRowStepsOntoTheNewDataRowOnlyWhereNewItemsCanBeAdded()
+        {
+            var sheet = Sheet();
+            sheet.RowCount = 3;
+            var layout = new LayoutData(sheet, 100, double.MaxValue);
+            RangeReference Enter(bool isFormula) => CellNavigation.AdjustRangeReference(sheet, layout, Direction.Down,
+                new RangeReference(2, 1, CellRelation.None), 2, 1, true, isFormula);
+
+            sheet.DataManager.DataSource = new List<string> { "a", "b", "c" };
+            Assert.Equal((2147483646, 1), (Enter(false).Row, Enter(false).Column));
+            Assert.True(Enter(true).IsEmpty());
+
+            sheet.DataManager.DataSource = new[] { "a", "b", "c" };
+            Assert.Equal((2, 1), (Enter(false).Row, Enter(false).Column));
         }
 
         [Fact]

@@ -136,13 +136,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// The height the pane wants out of the sheet's height: a frozen top pane is as high as its
-        /// headers and frozen rows; other panes take what they get.
+        /// The height the pane wants out of the sheet's height: a frozen or split top pane is as
+        /// high as its headers and the rows above the split; other panes take what they get.
         /// </summary>
         internal override double CalculatePaneHeight(double worksheetHeight)
         {
             var view = Spread.ActiveSheet.View;
-            if (PaneRow == 0 && view.FreezePanes && view.SplitRow > 0)
+            if (PaneRow == 0 && view.SplitRow > 0)
             {
                 LayoutModel rows = Spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
                 int index = rows.GetViewIndex(view.SplitRow);
@@ -155,7 +155,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         internal override double CalculatePaneWidth(double worksheetWidth)
         {
             var view = Spread.ActiveSheet.View;
-            if (PaneColumn == 0 && view.FreezePanes && view.SplitColumn > 0)
+            if (PaneColumn == 0 && view.SplitColumn > 0)
             {
                 LayoutModel columns = Spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
                 int index = columns.GetViewIndex(view.SplitColumn);
@@ -356,8 +356,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             EditingData data = cellType.GetEditingValue(worksheet, row, column, editor);
             if (row < 0)
             {
-                // The new data row keeps its values until the row is added.
-                spread.SetNewRowCellData(column, column, data);
+                // The new data row keeps its values until the row is added, through an undoable edit.
+                worksheet.WorkbookSet.CommandManager.Execute(new UI.Commands.NewDataRowCellEditCommand((UI.WpfWorksheet)worksheet, column, column, data), null, true);
                 return StopEditingResult.Normal;
             }
             var command = CellTypeBase.GetEditingCommand(worksheet, row, column, arrayFormula, ref data);
@@ -736,6 +736,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 {
                     modelRow = layoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(row);
                 }
+                else if (column >= 0 && IsOnNewRow(point))
+                {
+                    modelRow = Viewport.NewRowIndex;
+                }
                 if (column >= 0)
                 {
                     modelColumn = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(column);
@@ -747,6 +751,21 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 }
             }
             return new ConsumerInfo(modelRow, modelColumn, part, moved);
+        }
+
+        /// <summary>
+        /// Whether a point of the cell viewport lies on the bound sheet's new data row, shown above
+        /// the first row (Row -1) or after the last (Row2 at the row count).
+        /// </summary>
+        private bool IsOnNewRow(Point point)
+        {
+            Viewport viewport = Viewport;
+            if (viewport.Row != -1 && viewport.Row2 != Spread.LayoutData.GetRowLayoutModel(ViewportType.Cell).Count)
+            {
+                return false;
+            }
+            viewport.GetLayoutInfo(Viewport.NewRowIndex, Math.Max(viewport.Column, 0), out _, out double y, out _, out double height);
+            return point.Y >= y && point.Y < y + height;
         }
 
         #endregion

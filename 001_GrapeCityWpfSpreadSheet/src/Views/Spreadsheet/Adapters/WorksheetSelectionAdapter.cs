@@ -48,6 +48,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                 return;
             }
             BelnoRex spread = _spread;
+            // A press on the bound sheet's new data row selects its cell there.
+            if (row == Viewport.NewRowIndex)
+            {
+                _isCellSelecting = false;
+                if (!spread.IsEditing)
+                {
+                    spread.SelectNewRow(column, column, column);
+                }
+                return;
+            }
             _pickingReference = (spread.IsEditing || spread.IsModelessSelecting) && spread.FormulaSelectionFeauture.InputableRange;
             if (_pickingReference)
             {
