@@ -110,6 +110,34 @@ namespace GrapeCity.Wpf.SpreadSheet
         }
 
         /// <summary>
+        /// Moves the split between the panes to the row (horizontal bar) or column under a
+        /// position of the control, counted from the first pane's first cell; at or before it
+        /// the split goes.
+        /// </summary>
+        internal void MoveSplit(bool horizontal, double position)
+        {
+            Worksheet sheet = ActiveSheet;
+            SpreadsheetPane pane = GetPane(0, 0);
+            if (sheet == null || pane == null)
+            {
+                return;
+            }
+            Point origin = pane.Viewport.TranslatePoint(new Point(), this);
+            double distance = position - (horizontal ? origin.Y : origin.X);
+            LayoutModel model = horizontal ? LayoutData.GetRowLayoutModel(ViewportType.Cell) : LayoutData.GetColumnLayoutModel(ViewportType.Cell);
+            int index = distance <= 0 || model.Count == 0 ? 0 : model.GetModelIndex(Math.Max(0, Math.Min(model.Count - 1, model.FindIndex(0, distance))));
+            if (horizontal)
+            {
+                sheet.View.SplitRow = index;
+            }
+            else
+            {
+                sheet.View.SplitColumn = index;
+            }
+            Invalidate(false, false);
+        }
+
+        /// <summary>
         /// Drops the panes and bars; the next measure builds them for the sheet shown then. An
         /// editor hosted by the control itself stays.
         /// </summary>
