@@ -114,6 +114,28 @@ namespace GrapeCity.Spreadsheet.UI
             }
         }
 
+        /// <summary>
+        /// Tells the view the active cell moved; to scroll it into sight, the move is handed on as
+        /// a select-and-scroll result over the sheet's selection.
+        /// </summary>
+        internal void ActiveCellChanged(Worksheet worksheet, int row, int column, bool moveViewport)
+        {
+            OnActiveCellChanged(worksheet, row, column);
+            if (moveViewport)
+            {
+                Reference[] selections = worksheet.View.GetSelections(true);
+                var result = new CommandResult(true, CommandActions.SelectAndScroll, worksheet,
+                    selections.Length > 0 ? selections : new[] { new Reference(row, column, row, column) }, new CellReference(row, column));
+                OnExecutedCommand(ref result);
+            }
+        }
+
+        /// <summary>Wakes the view when the set's updating ends, so it redraws.</summary>
+        internal void WakeUp()
+        {
+            Awake();
+        }
+
         internal void ShapeChanged(IWorksheet worksheet, ShapeEventArgs e)
         {
             OnShapeChanged(worksheet, e);

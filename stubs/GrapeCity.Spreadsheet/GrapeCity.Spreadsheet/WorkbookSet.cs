@@ -111,6 +111,7 @@ namespace GrapeCity.Spreadsheet
                 _updateCount--;
                 if (_updateCount == 0)
                 {
+                    UIManager?.WakeUp();
                     UIManager?.FlushDataChanges();
                 }
             }

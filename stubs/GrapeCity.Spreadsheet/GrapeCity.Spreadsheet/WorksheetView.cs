@@ -87,10 +87,15 @@ namespace GrapeCity.Spreadsheet
             column = _activeColumn;
         }
 
+        /// <summary>
+        /// Moves the active cell and tells the view; with moveViewport the view also scrolls it
+        /// into sight.
+        /// </summary>
         public void SetActiveCell(int row, int column, bool moveViewport, bool notify)
         {
             _activeRow = row;
             _activeColumn = column;
+            _sheet.WorkbookSet?.UIManager?.ActiveCellChanged(_sheet, row, column, moveViewport);
         }
         #endregion
 
