@@ -13,14 +13,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
     /// <summary>
     /// One pane of the active sheet: the cell viewport and, for the first pane row and column, the
-    /// column and row headers. The pane scrolls its viewports, starts and stops cell editing, and
-    /// hands mouse presses to the element under the mouse that provides an interaction.
+    /// column and row headers (and the rows' outline bar). The pane scrolls its viewports, starts
+    /// and stops cell editing, and hands mouse presses to the element under the mouse that
+    /// provides an interaction.
     /// </summary>
     internal sealed class SpreadsheetPane : Pane
     {
         internal HeaderViewport _columnHeader;
         internal HeaderViewport _rowHeader;
         private readonly System.Windows.Controls.Border _corner;
+        private GrapeCity.Wpf.SpreadSheet.Controls.Outline _rowOutline;
         private InteractionConsumer _consumer;
         private Point _pressPoint;
         private bool _isActive;
@@ -83,6 +85,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 };
                 Children.Add(_corner);
             }
+            UpdateOutline();
         }
 
         /// <summary>
@@ -94,31 +97,86 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         private double RowHeaderWidth => _rowHeader == null ? 0 : Spread.LayoutData.GetColumnLayoutModel(ViewportType.RowHeader).TotalSize;
 
+        /// <summary>
+        /// The width of the outline bar left of the row header: a button for each level and one
+        /// more; 0 without a bar.
+        /// </summary>
+        private double RowOutlineWidth
+        {
+            get
+            {
+                if (_rowOutline == null)
+                {
+                    return 0;
+                }
+                _rowOutline.GetOutlineButtonSize(false, out _, out double width);
+                return width;
+            }
+        }
+
+        /// <summary>
+        /// Beside the row header the pane shows the outline bar of the rows (with the level
+        /// buttons above it, in the first pane row) while the sheet shows outlines and its rows
+        /// have levels; a bar kept is drawn again.
+        /// </summary>
+        private void UpdateOutline()
+        {
+            if (_rowHeader == null)
+            {
+                return;
+            }
+            Worksheet sheet = Spread.ActiveSheet;
+            bool show = sheet != null && sheet.View.DisplayOutline && sheet.LayoutManager.IsOutlineAvailable(true);
+            if (show && _rowOutline == null)
+            {
+                _rowOutline = new GrapeCity.Wpf.SpreadSheet.Controls.Outline(sheet.Outline, false, this, _columnHeader != null);
+                _rowOutline.IsEnabled = !Spread.IsEditing;
+                Children.Add(_rowOutline);
+            }
+            else if (!show && _rowOutline != null)
+            {
+                Children.Remove(_rowOutline);
+                _rowOutline = null;
+            }
+            else
+            {
+                _rowOutline?.Refresh();
+            }
+        }
+
         #region layout
 
         protected override Size MeasureOverride(Size availableSize)
         {
             double width = double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width;
             double height = double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height;
-            double headerWidth = Math.Min(RowHeaderWidth, width);
+            double outlineWidth = Math.Min(RowOutlineWidth, width);
+            double headerWidth = Math.Min(RowHeaderWidth, width - outlineWidth);
             double headerHeight = Math.Min(ColumnHeaderHeight, height);
-            Viewport.Measure(new Size(Math.Max(0, width - headerWidth), Math.Max(0, height - headerHeight)));
-            _columnHeader?.Measure(new Size(Math.Max(0, width - headerWidth), headerHeight));
+            Viewport.Measure(new Size(Math.Max(0, width - outlineWidth - headerWidth), Math.Max(0, height - headerHeight)));
+            _columnHeader?.Measure(new Size(Math.Max(0, width - outlineWidth - headerWidth), headerHeight));
             _rowHeader?.Measure(new Size(headerWidth, Math.Max(0, height - headerHeight)));
             _corner?.Measure(new Size(headerWidth, headerHeight));
+            if (_rowOutline != null)
+            {
+                _rowOutline.CornerSize = new Size(outlineWidth, headerHeight);
+                _rowOutline.Measure(new Size(outlineWidth, height));
+            }
             return new Size(width, height);
         }
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            double headerWidth = Math.Min(RowHeaderWidth, finalSize.Width);
+            double outlineWidth = Math.Min(RowOutlineWidth, finalSize.Width);
+            double headerWidth = Math.Min(RowHeaderWidth, finalSize.Width - outlineWidth);
             double headerHeight = Math.Min(ColumnHeaderHeight, finalSize.Height);
-            double cellWidth = Math.Max(0, finalSize.Width - headerWidth);
+            double cellWidth = Math.Max(0, finalSize.Width - outlineWidth - headerWidth);
             double cellHeight = Math.Max(0, finalSize.Height - headerHeight);
-            Viewport.Arrange(new Rect(headerWidth, headerHeight, cellWidth, cellHeight));
-            _columnHeader?.Arrange(new Rect(headerWidth, 0, cellWidth, headerHeight));
-            _rowHeader?.Arrange(new Rect(0, headerHeight, headerWidth, cellHeight));
-            _corner?.Arrange(new Rect(0, 0, headerWidth, headerHeight));
+            Viewport.Arrange(new Rect(outlineWidth + headerWidth, headerHeight, cellWidth, cellHeight));
+            _columnHeader?.Arrange(new Rect(outlineWidth + headerWidth, 0, cellWidth, headerHeight));
+            _rowHeader?.Arrange(new Rect(outlineWidth, headerHeight, headerWidth, cellHeight));
+            _corner?.Arrange(new Rect(outlineWidth, 0, headerWidth, headerHeight));
+            _rowOutline?.Arrange(new Rect(0, 0, outlineWidth, finalSize.Height));
             OnAfterArranged();
             return finalSize;
         }
@@ -160,7 +218,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 LayoutModel columns = Spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
                 int index = columns.GetViewIndex(view.SplitColumn);
                 index = index < 0 ? ~index : index;
-                return Math.Min(worksheetWidth, RowHeaderWidth + (index == 0 ? 0 : columns.GetDistance(0, index)));
+                return Math.Min(worksheetWidth, RowOutlineWidth + RowHeaderWidth + (index == 0 ? 0 : columns.GetDistance(0, index)));
             }
             return worksheetWidth;
         }
@@ -173,6 +231,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             Viewport.Refresh();
             _columnHeader?.Refresh();
             _rowHeader?.Refresh();
+            UpdateOutline();
             InvalidateMeasure();
         }
 
@@ -656,6 +715,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             System.Windows.Controls.ContextMenu menu = Spread.OnBeforeRightClick(Spread.ContextMenu);
             if (menu != null)
             {
+                // The menu's offsets are taken from the control.
+                menu.PlacementTarget = Spread;
                 Spread.OnContextMenu(e.GetPosition(Spread), menu);
             }
             e.Handled = true;
