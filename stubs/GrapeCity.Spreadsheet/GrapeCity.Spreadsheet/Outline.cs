@@ -6,16 +6,18 @@ using ClosedXML.Excel;
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>
-    /// The row outline (grouping) of a worksheet, read from the ClosedXML rows' outline levels. A
-    /// block is a run of rows with the same level.
+    /// The row (or column) outline (grouping) of a worksheet, read from the ClosedXML rows' (or
+    /// columns') outline levels. A block is a run of rows or columns with the same level.
     /// </summary>
     public partial class Outline : IOutline
     {
         private readonly Worksheet _sheet;
+        private readonly bool _columns;
 
-        internal Outline(Worksheet sheet)
+        internal Outline(Worksheet sheet, bool columns = false)
         {
             _sheet = sheet;
+            _columns = columns;
         }
 
         public SummaryRow SummaryRow
@@ -32,12 +34,17 @@ namespace GrapeCity.Spreadsheet
 
         public int MaxOutlineLevel
         {
-            get { return _sheet.LayoutManager.GetMaxOutlineLevel(true); }
+            get { return _sheet.LayoutManager.GetMaxOutlineLevel(!_columns); }
         }
 
-        private int Level(int row)
+        private int Count
         {
-            return row < 0 || row >= _sheet.RowCount ? 0 : _sheet.Xl.Row(row + 1).OutlineLevel;
+            get { return _columns ? _sheet.ColumnCount : _sheet.RowCount; }
+        }
+
+        private int Level(int index)
+        {
+            return index < 0 || index >= Count ? 0 : _columns ? _sheet.Xl.Column(index + 1).OutlineLevel : _sheet.Xl.Row(index + 1).OutlineLevel;
         }
 
         /// <summary>The block holding start: its bounds, level and whether it is collapsed; returns its first row.</summary>
@@ -51,7 +58,7 @@ namespace GrapeCity.Spreadsheet
         public int GetNextBlock(int modelIndex, out int blockStart, out int blockEnd, out int level, out bool collapsed)
         {
             Block(modelIndex, out int _, out int end, out int _, out bool _);
-            if (end >= _sheet.RowCount - 1)
+            if (end >= Count - 1)
             {
                 blockStart = blockEnd = level = 0;
                 collapsed = false;
@@ -68,9 +75,10 @@ namespace GrapeCity.Spreadsheet
             {
                 // Rows never grouped have level 0, so a level-0 block reaches from the grouped row
                 // before it to the grouped row after it.
-                var grouped = _sheet.Xl.Rows().Where(r => r.OutlineLevel > 0).Select(r => r.RowNumber() - 1).ToArray();
+                var grouped = _columns ? _sheet.Xl.Columns().Where(c => c.OutlineLevel > 0).Select(c => c.ColumnNumber() - 1).ToArray()
+                    : _sheet.Xl.Rows().Where(r => r.OutlineLevel > 0).Select(r => r.RowNumber() - 1).ToArray();
                 blockStart = grouped.Where(i => i < index).DefaultIfEmpty(-1).Max() + 1;
-                blockEnd = grouped.Where(i => i > index).DefaultIfEmpty(_sheet.RowCount).Min() - 1;
+                blockEnd = grouped.Where(i => i > index).DefaultIfEmpty(Count).Min() - 1;
                 collapsed = false;
                 return;
             }
@@ -80,11 +88,11 @@ namespace GrapeCity.Spreadsheet
                 blockStart--;
             }
             blockEnd = index;
-            while (blockEnd < _sheet.RowCount - 1 && Level(blockEnd + 1) == lvl)
+            while (blockEnd < Count - 1 && Level(blockEnd + 1) == lvl)
             {
                 blockEnd++;
             }
-            collapsed = _sheet.Xl.Row(blockStart + 1).IsHidden;
+            collapsed = _columns ? _sheet.Xl.Column(blockStart + 1).IsHidden : _sheet.Xl.Row(blockStart + 1).IsHidden;
         }
     }
 }

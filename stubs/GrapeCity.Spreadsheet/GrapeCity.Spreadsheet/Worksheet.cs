@@ -634,6 +634,14 @@ namespace GrapeCity.Spreadsheet
             get { return _outline ?? (_outline = new Outline(this)); }
         }
 
+        private Outline _columnOutline;
+
+        /// <summary>The column outline; its summary settings are the row outline's.</summary>
+        public Outline ColumnOutline
+        {
+            get { return _columnOutline ?? (_columnOutline = new Outline(this, true)); }
+        }
+
         private Tables _tables;
 
         public Tables Tables

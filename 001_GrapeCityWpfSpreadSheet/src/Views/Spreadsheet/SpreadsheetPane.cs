@@ -13,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
     /// <summary>
     /// One pane of the active sheet: the cell viewport and, for the first pane row and column, the
-    /// column and row headers (and the rows' outline bar). The pane scrolls its viewports, starts
+    /// column and row headers (and their outline bars). The pane scrolls its viewports, starts
     /// and stops cell editing, and hands mouse presses to the element under the mouse that
     /// provides an interaction.
     /// </summary>
@@ -23,6 +23,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         internal HeaderViewport _rowHeader;
         private readonly System.Windows.Controls.Border _corner;
         private GrapeCity.Wpf.SpreadSheet.Controls.Outline _rowOutline;
+        private GrapeCity.Wpf.SpreadSheet.Controls.Outline _columnOutline;
         private InteractionConsumer _consumer;
         private Point _pressPoint;
         private bool _isActive;
@@ -101,47 +102,57 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// The width of the outline bar left of the row header: a button for each level and one
         /// more; 0 without a bar.
         /// </summary>
-        private double RowOutlineWidth
+        private double RowOutlineWidth => OutlineSize(_rowOutline, false);
+
+        /// <summary>
+        /// The height of the outline bar above the column header; 0 without a bar.
+        /// </summary>
+        private double ColumnOutlineHeight => OutlineSize(_columnOutline, true);
+
+        private static double OutlineSize(GrapeCity.Wpf.SpreadSheet.Controls.Outline outline, bool horizontal)
         {
-            get
+            if (outline == null)
             {
-                if (_rowOutline == null)
-                {
-                    return 0;
-                }
-                _rowOutline.GetOutlineButtonSize(false, out _, out double width);
-                return width;
+                return 0;
             }
+            outline.GetOutlineButtonSize(horizontal, out _, out double size);
+            return size;
         }
 
         /// <summary>
-        /// Beside the row header the pane shows the outline bar of the rows (with the level
-        /// buttons above it, in the first pane row) while the sheet shows outlines and its rows
-        /// have levels; a bar kept is drawn again.
+        /// Beside the row header the pane shows the outline bar of the rows, above the column
+        /// header that of the columns (each with its level buttons by the headers' corner) while
+        /// the sheet shows outlines and they have levels; a bar kept is drawn again.
         /// </summary>
         private void UpdateOutline()
         {
-            if (_rowHeader == null)
-            {
-                return;
-            }
             Worksheet sheet = Spread.ActiveSheet;
-            bool show = sheet != null && sheet.View.DisplayOutline && sheet.LayoutManager.IsOutlineAvailable(true);
-            if (show && _rowOutline == null)
+            bool display = sheet != null && sheet.View.DisplayOutline;
+            _rowOutline = UpdateOutline(_rowOutline, _rowHeader != null && display && sheet.LayoutManager.IsOutlineAvailable(true),
+                () => new GrapeCity.Wpf.SpreadSheet.Controls.Outline(sheet.Outline, false, this, _columnHeader != null));
+            _columnOutline = UpdateOutline(_columnOutline, _columnHeader != null && display && sheet.LayoutManager.IsOutlineAvailable(false),
+                () => new GrapeCity.Wpf.SpreadSheet.Controls.Outline(sheet.ColumnOutline, true, this, _rowHeader != null));
+        }
+
+        private GrapeCity.Wpf.SpreadSheet.Controls.Outline UpdateOutline(GrapeCity.Wpf.SpreadSheet.Controls.Outline outline, bool show,
+            Func<GrapeCity.Wpf.SpreadSheet.Controls.Outline> create)
+        {
+            if (show && outline == null)
             {
-                _rowOutline = new GrapeCity.Wpf.SpreadSheet.Controls.Outline(sheet.Outline, false, this, _columnHeader != null);
-                _rowOutline.IsEnabled = !Spread.IsEditing;
-                Children.Add(_rowOutline);
+                outline = create();
+                outline.IsEnabled = !Spread.IsEditing;
+                Children.Add(outline);
             }
-            else if (!show && _rowOutline != null)
+            else if (!show && outline != null)
             {
-                Children.Remove(_rowOutline);
-                _rowOutline = null;
+                Children.Remove(outline);
+                outline = null;
             }
             else
             {
-                _rowOutline?.Refresh();
+                outline?.Refresh();
             }
+            return outline;
         }
 
         #region layout
@@ -151,16 +162,24 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             double width = double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width;
             double height = double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height;
             double outlineWidth = Math.Min(RowOutlineWidth, width);
+            double outlineHeight = Math.Min(ColumnOutlineHeight, height);
             double headerWidth = Math.Min(RowHeaderWidth, width - outlineWidth);
-            double headerHeight = Math.Min(ColumnHeaderHeight, height);
-            Viewport.Measure(new Size(Math.Max(0, width - outlineWidth - headerWidth), Math.Max(0, height - headerHeight)));
-            _columnHeader?.Measure(new Size(Math.Max(0, width - outlineWidth - headerWidth), headerHeight));
-            _rowHeader?.Measure(new Size(headerWidth, Math.Max(0, height - headerHeight)));
+            double headerHeight = Math.Min(ColumnHeaderHeight, height - outlineHeight);
+            double cellWidth = Math.Max(0, width - outlineWidth - headerWidth);
+            double cellHeight = Math.Max(0, height - outlineHeight - headerHeight);
+            Viewport.Measure(new Size(cellWidth, cellHeight));
+            _columnHeader?.Measure(new Size(cellWidth, headerHeight));
+            _rowHeader?.Measure(new Size(headerWidth, cellHeight));
             _corner?.Measure(new Size(headerWidth, headerHeight));
             if (_rowOutline != null)
             {
                 _rowOutline.CornerSize = new Size(outlineWidth, headerHeight);
-                _rowOutline.Measure(new Size(outlineWidth, height));
+                _rowOutline.Measure(new Size(outlineWidth, height - outlineHeight));
+            }
+            if (_columnOutline != null)
+            {
+                _columnOutline.CornerSize = new Size(headerWidth, outlineHeight);
+                _columnOutline.Measure(new Size(width - outlineWidth, outlineHeight));
             }
             return new Size(width, height);
         }
@@ -168,15 +187,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         protected override Size ArrangeOverride(Size finalSize)
         {
             double outlineWidth = Math.Min(RowOutlineWidth, finalSize.Width);
+            double outlineHeight = Math.Min(ColumnOutlineHeight, finalSize.Height);
             double headerWidth = Math.Min(RowHeaderWidth, finalSize.Width - outlineWidth);
-            double headerHeight = Math.Min(ColumnHeaderHeight, finalSize.Height);
-            double cellWidth = Math.Max(0, finalSize.Width - outlineWidth - headerWidth);
-            double cellHeight = Math.Max(0, finalSize.Height - headerHeight);
-            Viewport.Arrange(new Rect(outlineWidth + headerWidth, headerHeight, cellWidth, cellHeight));
-            _columnHeader?.Arrange(new Rect(outlineWidth + headerWidth, 0, cellWidth, headerHeight));
-            _rowHeader?.Arrange(new Rect(outlineWidth, headerHeight, headerWidth, cellHeight));
-            _corner?.Arrange(new Rect(outlineWidth, 0, headerWidth, headerHeight));
-            _rowOutline?.Arrange(new Rect(0, 0, outlineWidth, finalSize.Height));
+            double headerHeight = Math.Min(ColumnHeaderHeight, finalSize.Height - outlineHeight);
+            double left = outlineWidth + headerWidth;
+            double top = outlineHeight + headerHeight;
+            double cellWidth = Math.Max(0, finalSize.Width - left);
+            double cellHeight = Math.Max(0, finalSize.Height - top);
+            Viewport.Arrange(new Rect(left, top, cellWidth, cellHeight));
+            _columnHeader?.Arrange(new Rect(left, outlineHeight, cellWidth, headerHeight));
+            _rowHeader?.Arrange(new Rect(outlineWidth, top, headerWidth, cellHeight));
+            _corner?.Arrange(new Rect(outlineWidth, outlineHeight, headerWidth, headerHeight));
+            _rowOutline?.Arrange(new Rect(0, outlineHeight, outlineWidth, finalSize.Height - outlineHeight));
+            _columnOutline?.Arrange(new Rect(outlineWidth, 0, finalSize.Width - outlineWidth, outlineHeight));
             OnAfterArranged();
             return finalSize;
         }
@@ -205,7 +228,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 LayoutModel rows = Spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
                 int index = rows.GetViewIndex(view.SplitRow);
                 index = index < 0 ? ~index : index;
-                return Math.Min(worksheetHeight, ColumnHeaderHeight + (index == 0 ? 0 : rows.GetDistance(0, index)));
+                return Math.Min(worksheetHeight, ColumnOutlineHeight + ColumnHeaderHeight + (index == 0 ? 0 : rows.GetDistance(0, index)));
             }
             return worksheetHeight;
         }
