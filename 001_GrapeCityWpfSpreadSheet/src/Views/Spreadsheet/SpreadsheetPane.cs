@@ -13,14 +13,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
     /// <summary>
     /// One pane of the active sheet: the cell viewport and, for the first pane row and column, the
-    /// column and row headers. The pane scrolls its viewports, starts and stops cell editing, and
-    /// hands mouse presses to the element under the mouse that provides an interaction.
+    /// column and row headers (and their outline bars). The pane scrolls its viewports, starts
+    /// and stops cell editing, and hands mouse presses to the element under the mouse that
+    /// provides an interaction.
     /// </summary>
     internal sealed class SpreadsheetPane : Pane
     {
         internal HeaderViewport _columnHeader;
         internal HeaderViewport _rowHeader;
         private readonly System.Windows.Controls.Border _corner;
+        private GrapeCity.Wpf.SpreadSheet.Controls.Outline _rowOutline;
+        private GrapeCity.Wpf.SpreadSheet.Controls.Outline _columnOutline;
         private InteractionConsumer _consumer;
         private Point _pressPoint;
         private bool _isActive;
@@ -83,6 +86,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 };
                 Children.Add(_corner);
             }
+            UpdateOutline();
         }
 
         /// <summary>
@@ -94,31 +98,108 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         private double RowHeaderWidth => _rowHeader == null ? 0 : Spread.LayoutData.GetColumnLayoutModel(ViewportType.RowHeader).TotalSize;
 
+        /// <summary>
+        /// The width of the outline bar left of the row header: a button for each level and one
+        /// more; 0 without a bar.
+        /// </summary>
+        private double RowOutlineWidth => OutlineSize(_rowOutline, false);
+
+        /// <summary>
+        /// The height of the outline bar above the column header; 0 without a bar.
+        /// </summary>
+        private double ColumnOutlineHeight => OutlineSize(_columnOutline, true);
+
+        private static double OutlineSize(GrapeCity.Wpf.SpreadSheet.Controls.Outline outline, bool horizontal)
+        {
+            if (outline == null)
+            {
+                return 0;
+            }
+            outline.GetOutlineButtonSize(horizontal, out _, out double size);
+            return size;
+        }
+
+        /// <summary>
+        /// Beside the row header the pane shows the outline bar of the rows, above the column
+        /// header that of the columns (each with its level buttons by the headers' corner) while
+        /// the sheet shows outlines and they have levels; a bar kept is drawn again.
+        /// </summary>
+        private void UpdateOutline()
+        {
+            Worksheet sheet = Spread.ActiveSheet;
+            bool display = sheet != null && sheet.View.DisplayOutline;
+            _rowOutline = UpdateOutline(_rowOutline, _rowHeader != null && display && sheet.LayoutManager.IsOutlineAvailable(true),
+                () => new GrapeCity.Wpf.SpreadSheet.Controls.Outline(sheet.Outline, false, this, _columnHeader != null));
+            _columnOutline = UpdateOutline(_columnOutline, _columnHeader != null && display && sheet.LayoutManager.IsOutlineAvailable(false),
+                () => new GrapeCity.Wpf.SpreadSheet.Controls.Outline(sheet.ColumnOutline, true, this, _rowHeader != null));
+        }
+
+        private GrapeCity.Wpf.SpreadSheet.Controls.Outline UpdateOutline(GrapeCity.Wpf.SpreadSheet.Controls.Outline outline, bool show,
+            Func<GrapeCity.Wpf.SpreadSheet.Controls.Outline> create)
+        {
+            if (show && outline == null)
+            {
+                outline = create();
+                outline.IsEnabled = !Spread.IsEditing;
+                Children.Add(outline);
+            }
+            else if (!show && outline != null)
+            {
+                Children.Remove(outline);
+                outline = null;
+            }
+            else
+            {
+                outline?.Refresh();
+            }
+            return outline;
+        }
+
         #region layout
 
         protected override Size MeasureOverride(Size availableSize)
         {
             double width = double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width;
             double height = double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height;
-            double headerWidth = Math.Min(RowHeaderWidth, width);
-            double headerHeight = Math.Min(ColumnHeaderHeight, height);
-            Viewport.Measure(new Size(Math.Max(0, width - headerWidth), Math.Max(0, height - headerHeight)));
-            _columnHeader?.Measure(new Size(Math.Max(0, width - headerWidth), headerHeight));
-            _rowHeader?.Measure(new Size(headerWidth, Math.Max(0, height - headerHeight)));
+            double outlineWidth = Math.Min(RowOutlineWidth, width);
+            double outlineHeight = Math.Min(ColumnOutlineHeight, height);
+            double headerWidth = Math.Min(RowHeaderWidth, width - outlineWidth);
+            double headerHeight = Math.Min(ColumnHeaderHeight, height - outlineHeight);
+            double cellWidth = Math.Max(0, width - outlineWidth - headerWidth);
+            double cellHeight = Math.Max(0, height - outlineHeight - headerHeight);
+            Viewport.Measure(new Size(cellWidth, cellHeight));
+            _columnHeader?.Measure(new Size(cellWidth, headerHeight));
+            _rowHeader?.Measure(new Size(headerWidth, cellHeight));
             _corner?.Measure(new Size(headerWidth, headerHeight));
+            if (_rowOutline != null)
+            {
+                _rowOutline.CornerSize = new Size(outlineWidth, headerHeight);
+                _rowOutline.Measure(new Size(outlineWidth, height - outlineHeight));
+            }
+            if (_columnOutline != null)
+            {
+                _columnOutline.CornerSize = new Size(headerWidth, outlineHeight);
+                _columnOutline.Measure(new Size(width - outlineWidth, outlineHeight));
+            }
             return new Size(width, height);
         }
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            double headerWidth = Math.Min(RowHeaderWidth, finalSize.Width);
-            double headerHeight = Math.Min(ColumnHeaderHeight, finalSize.Height);
-            double cellWidth = Math.Max(0, finalSize.Width - headerWidth);
-            double cellHeight = Math.Max(0, finalSize.Height - headerHeight);
-            Viewport.Arrange(new Rect(headerWidth, headerHeight, cellWidth, cellHeight));
-            _columnHeader?.Arrange(new Rect(headerWidth, 0, cellWidth, headerHeight));
-            _rowHeader?.Arrange(new Rect(0, headerHeight, headerWidth, cellHeight));
-            _corner?.Arrange(new Rect(0, 0, headerWidth, headerHeight));
+            double outlineWidth = Math.Min(RowOutlineWidth, finalSize.Width);
+            double outlineHeight = Math.Min(ColumnOutlineHeight, finalSize.Height);
+            double headerWidth = Math.Min(RowHeaderWidth, finalSize.Width - outlineWidth);
+            double headerHeight = Math.Min(ColumnHeaderHeight, finalSize.Height - outlineHeight);
+            double left = outlineWidth + headerWidth;
+            double top = outlineHeight + headerHeight;
+            double cellWidth = Math.Max(0, finalSize.Width - left);
+            double cellHeight = Math.Max(0, finalSize.Height - top);
+            Viewport.Arrange(new Rect(left, top, cellWidth, cellHeight));
+            _columnHeader?.Arrange(new Rect(left, outlineHeight, cellWidth, headerHeight));
+            _rowHeader?.Arrange(new Rect(outlineWidth, top, headerWidth, cellHeight));
+            _corner?.Arrange(new Rect(outlineWidth, outlineHeight, headerWidth, headerHeight));
+            _rowOutline?.Arrange(new Rect(0, outlineHeight, outlineWidth, finalSize.Height - outlineHeight));
+            _columnOutline?.Arrange(new Rect(outlineWidth, 0, finalSize.Width - outlineWidth, outlineHeight));
             OnAfterArranged();
             return finalSize;
         }
@@ -136,18 +217,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// The height the pane wants out of the sheet's height: a frozen top pane is as high as its
-        /// headers and frozen rows; other panes take what they get.
+        /// The height the pane wants out of the sheet's height: a frozen or split top pane is as
+        /// high as its headers and the rows above the split; other panes take what they get.
         /// </summary>
         internal override double CalculatePaneHeight(double worksheetHeight)
         {
             var view = Spread.ActiveSheet.View;
-            if (PaneRow == 0 && view.FreezePanes && view.SplitRow > 0)
+            if (PaneRow == 0 && view.SplitRow > 0)
             {
                 LayoutModel rows = Spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
                 int index = rows.GetViewIndex(view.SplitRow);
                 index = index < 0 ? ~index : index;
-                return Math.Min(worksheetHeight, ColumnHeaderHeight + (index == 0 ? 0 : rows.GetDistance(0, index)));
+                return Math.Min(worksheetHeight, ColumnOutlineHeight + ColumnHeaderHeight + (index == 0 ? 0 : rows.GetDistance(0, index)));
             }
             return worksheetHeight;
         }
@@ -155,12 +236,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         internal override double CalculatePaneWidth(double worksheetWidth)
         {
             var view = Spread.ActiveSheet.View;
-            if (PaneColumn == 0 && view.FreezePanes && view.SplitColumn > 0)
+            if (PaneColumn == 0 && view.SplitColumn > 0)
             {
                 LayoutModel columns = Spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
                 int index = columns.GetViewIndex(view.SplitColumn);
                 index = index < 0 ? ~index : index;
-                return Math.Min(worksheetWidth, RowHeaderWidth + (index == 0 ? 0 : columns.GetDistance(0, index)));
+                return Math.Min(worksheetWidth, RowOutlineWidth + RowHeaderWidth + (index == 0 ? 0 : columns.GetDistance(0, index)));
             }
             return worksheetWidth;
         }
@@ -173,6 +254,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             Viewport.Refresh();
             _columnHeader?.Refresh();
             _rowHeader?.Refresh();
+            UpdateOutline();
             InvalidateMeasure();
         }
 
@@ -356,8 +438,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             EditingData data = cellType.GetEditingValue(worksheet, row, column, editor);
             if (row < 0)
             {
-                // The new data row keeps its values until the row is added.
-                spread.SetNewRowCellData(column, column, data);
+                // The new data row keeps its values until the row is added, through an undoable edit.
+                worksheet.WorkbookSet.CommandManager.Execute(new UI.Commands.NewDataRowCellEditCommand((UI.WpfWorksheet)worksheet, column, column, data), null, true);
                 return StopEditingResult.Normal;
             }
             var command = CellTypeBase.GetEditingCommand(worksheet, row, column, arrayFormula, ref data);
@@ -662,6 +744,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             System.Windows.Controls.ContextMenu menu = Spread.OnBeforeRightClick(Spread.ContextMenu);
             if (menu != null)
             {
+                // The menu's offsets are taken from the control.
+                menu.PlacementTarget = Spread;
                 Spread.OnContextMenu(e.GetPosition(Spread), menu);
             }
             e.Handled = true;
@@ -742,6 +826,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 {
                     modelRow = layoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(row);
                 }
+                else if (column >= 0 && IsOnNewRow(point))
+                {
+                    modelRow = Viewport.NewRowIndex;
+                }
                 if (column >= 0)
                 {
                     modelColumn = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(column);
@@ -753,6 +841,21 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 }
             }
             return new ConsumerInfo(modelRow, modelColumn, part, moved);
+        }
+
+        /// <summary>
+        /// Whether a point of the cell viewport lies on the bound sheet's new data row, shown above
+        /// the first row (Row -1) or after the last (Row2 at the row count).
+        /// </summary>
+        private bool IsOnNewRow(Point point)
+        {
+            Viewport viewport = Viewport;
+            if (viewport.Row != -1 && viewport.Row2 != Spread.LayoutData.GetRowLayoutModel(ViewportType.Cell).Count)
+            {
+                return false;
+            }
+            viewport.GetLayoutInfo(Viewport.NewRowIndex, Math.Max(viewport.Column, 0), out _, out double y, out _, out double height);
+            return point.Y >= y && point.Y < y + height;
         }
 
         #endregion
