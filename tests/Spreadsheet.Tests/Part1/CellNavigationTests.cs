@@ -16,10 +16,10 @@ namespace Spreadsheet.Tests.Part1
             return (Worksheet)((Workbook)set.Workbooks.Add()).ActiveSheet;
         }
 
-        private static (int, int) Jump(Worksheet sheet, Direction direction, int row, int column)
+        private static (int, int) Jump(Worksheet sheet, Direction direction, int row, int column, bool nextCell = false)
         {
             RangeReference next = CellNavigation.AdjustRangeReference(sheet, new LayoutData(sheet, 100, double.MaxValue), direction,
-                new RangeReference(row, column, CellRelation.None), row, column, false, false);
+                new RangeReference(row, column, CellRelation.None), row, column, nextCell, false);
             return (next.Row, next.Column);
         }
 
@@ -49,6 +49,20 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal((0, 4), Jump(sheet, Direction.Right, 0, 0));
             Assert.Equal((0, 4), Jump(sheet, Direction.Right, 0, 4));
             Assert.Equal((0, 0), Jump(sheet, Direction.Left, 0, 4));
+        }
+
+        [Fact]
+        public void EnterLeavesAMergedBlockBelowItsLastRow_EntersOneAtItsAnchorAndSkipsHiddenRows()
+        {
+            var sheet = Sheet();
+            sheet.Cells["B2:B3"].Merge();
+            sheet.Cells["A5:B6"].Merge();
+            sheet.LayoutManager.SetRowHeight(6, 6, 0);
+
+            Assert.Equal((1, 1), Jump(sheet, Direction.Down, 0, 1, true));
+            Assert.Equal((3, 1), Jump(sheet, Direction.Down, 1, 1, true));
+            Assert.Equal((4, 0), Jump(sheet, Direction.Down, 3, 1, true));
+            Assert.Equal((7, 0), Jump(sheet, Direction.Down, 4, 0, true));
         }
     }
 }
