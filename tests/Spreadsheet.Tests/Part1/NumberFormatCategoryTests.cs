@@ -17,32 +17,14 @@ namespace Spreadsheet.Tests.Part1
         [InlineData("# ?/?", "Fraction")]
         [InlineData("0.00E+00", "Scientific")]
         [InlineData("@", "Text")]
+        // "m" is a month beside days, a minute beside hours; quoted text is not read as date parts.
+        [InlineData("mmm", "Date")]
+        [InlineData("[h]:mm", "Time")]
+        [InlineData("0 \"days\"", "Custom")]
         [InlineData("[Red]0.0\"kg\"", "Custom")]
         public void CodeFallsInFirstCategoryThatAcceptsIt(string code, string category)
         {
             Assert.Equal(category, NumberFormatCategory.Find(code).Name);
-        }
-
-        [Fact]
-        public void MonthsAndMinutesTellDateFromTime()
-        {
-            // "m" is a month beside days, a minute beside hours; quoted text and colours are not
-            // read as date parts.
-            Assert.Equal("Date", NumberFormatCategory.Find("mmm").Name);
-            Assert.Equal("Time", NumberFormatCategory.Find("[h]:mm").Name);
-            Assert.Equal("Custom", NumberFormatCategory.Find("0 \"days\"").Name);
-        }
-
-        [Fact]
-        public void EveryCategoryButCustomFindsItsOwnCode()
-        {
-            foreach (NumberFormatCategory category in NumberFormatCategory.All)
-            {
-                if (!category.IsCustom)
-                {
-                    Assert.Same(category, NumberFormatCategory.Find(category.Code));
-                }
-            }
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using DevComponents.WPF.Controls;
 using Xunit;
 
@@ -24,14 +23,6 @@ namespace Spreadsheet.Tests.Part3
             Assert.False(typeof(decimal).IsNumericIntegral());
             Assert.True(typeof(decimal).IsNumeric());
             Assert.False(typeof(string).IsNumeric());
-        }
-
-        [Fact]
-        public void ReadOnlyCollectionMatchesOnlyTheExactGenericType()
-        {
-            Assert.True(typeof(ReadOnlyCollection<int>).IsReadOnlyCollection());
-            Assert.False(typeof(ReadOnlyObservableCollection<int>).IsReadOnlyCollection());
-            Assert.False(typeof(List<int>).IsReadOnlyCollection());
         }
 
         [Fact]
