@@ -142,5 +142,30 @@ namespace Spreadsheet.Tests.Part1
             setup.FitToPagesTall = 5;
             Assert.Equal(1, new PrintPagination(sheet, Area).Scale);
         }
+    
+
+        [Fact]
+        public void ASavedPageSetupLaysOutTheSamePagesWhenOpenedAgain()
+        {
+            Worksheet sheet = Sheet(XLPaperSize.A4Paper);
+            var setup = sheet.PageSetup;
+            setup.Orientation = GrapeCity.Spreadsheet.Printing.PageOrientation.Landscape;
+            setup.LeftMargin = 1.25;
+            setup.PrintHeadings = true;
+            setup.FitToPages = true;
+            setup.FitToPagesWide = 1;
+            setup.FitToPagesTall = -4105;
+            var before = new PrintPagination(sheet, Area);
+            var stream = new MemoryStream();
+            Assert.True(sheet.Workbook.SaveAs(stream, GrapeCity.Spreadsheet.IO.FileFormat.OpenXml));
+            stream.Position = 0;
+
+            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
+            var reopened = (Worksheet)set.Workbooks.Open(stream, new ImportContext { Options = ImportOptions.Default }).ActiveSheet;
+            var after = new PrintPagination(reopened, Area);
+
+            Assert.Equal((before.PageWidth, before.PageHeight, before.Scale), (after.PageWidth, after.PageHeight, after.Scale));
+            Assert.Equal(before.Pages, after.Pages);
+        }
     }
 }

@@ -62,5 +62,18 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(new[] { thin, thin, thin, thin }, Edges(0, 0));
             Assert.Equal(new[] { none, none, none, none }, Edges(0, 3));
         }
+
+        [Fact]
+        public void AProtectedSheetRefusesTheFormatBeforeAnyCellChanges()
+        {
+            var sheet = Sheet();
+            sheet.Cells["B1"].Locked = false;
+            ((ISheet)sheet).Protect(null);
+            var format = new StyleFormat { Font = new Font { Bold = true } };
+
+            // The Format Cells command shows the refusal the engine throws.
+            Assert.Throws<System.InvalidOperationException>(() => StyleFormatApplier.Apply(sheet.Cells["A1:B1"], format, new[] { FormatCellsTabs.Font }, null));
+            Assert.False(sheet.Cells["B1"].Font.Bold);
+        }
     }
 }
