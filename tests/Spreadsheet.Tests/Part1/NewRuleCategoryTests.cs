@@ -1,6 +1,9 @@
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.IO;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
 using Xunit;
 
@@ -40,6 +43,13 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(blue, points[1].FormatColor.Color);
             Assert.Equal(blue, ((IDatabar)conditions[2]).BarColor.Color);
             Assert.Equal(FormatConditionType.Expression, conditions[8].Type);
+
+            // Saved and opened again, each rule still opens in its own category for editing.
+            var stream = new MemoryStream();
+            Assert.True(sheet.Workbook.SaveAs(stream, FileFormat.OpenXml));
+            stream.Position = 0;
+            var reopened = (Worksheet)new WorkbookSet(null, CultureInfo.InvariantCulture).Workbooks.Open(stream, new ImportContext { Options = ImportOptions.Default }).ActiveSheet;
+            Assert.Equal(rules.Select(r => (r.Category, r.Style)), reopened.Cells["A1:A5"].FormatConditions.ToList().Select(c => (NewRuleCategory.Of(c, out int style), style)));
         }
     }
 }

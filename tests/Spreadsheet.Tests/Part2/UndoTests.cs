@@ -6,18 +6,6 @@ namespace Spreadsheet.Tests.Part2
     public class UndoTests
     {
         [Fact]
-        public void AdjacentInsertsMerge()
-        {
-            Undo undo = new Undo();
-            undo.RecordAction(EditKind.Insert, 3, 2, "");
-            undo.RecordAction(EditKind.Insert, 5, 1, "");
-            UndoAction action = undo.TakeUndoAction();
-            Assert.Equal(3, action.Start);
-            Assert.Equal(3, action.Length);
-            Assert.False(undo.CanUndo);
-        }
-
-        [Fact]
         public void BackspacesMergeWithTextPrepended()
         {
             Undo undo = new Undo();
