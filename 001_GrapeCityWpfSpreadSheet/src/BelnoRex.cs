@@ -670,6 +670,21 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             return new RangeReference(newRow, newCol, topLeftRelation);
         }
+
+        /// <summary>
+        /// The row a page key moves to from row: pageRows shown rows further down (or up), over
+        /// hidden rows, stopping at the first or last shown row.
+        /// </summary>
+        internal static int PageStep(LayoutModel rows, int row, int pageRows, bool up)
+        {
+            int index = rows.GetViewIndex(row);
+            if (index < 0)
+            {
+                index = ~index;
+            }
+            index = up ? index - pageRows : index + pageRows;
+            return rows.GetModelIndex(Math.Max(0, Math.Min(rows.Count - 1, index)));
+        }
     }
 
     public partial class BelnoRex : WpfControl, GenericAdorner<ResizingLine>.IAdornerLayout, IBackgroundHoverManager

@@ -184,11 +184,8 @@ namespace GrapeCity.Wpf.SpreadSheet
                     return;
                 }
                 sheet.View.GetActiveCell(out int row, out int column);
-                int index = rows.GetViewIndex(Math.Max(row, 0));
-                index = index < 0 ? ~index : index;
                 int page = Math.Max(1, Math.Min(viewport.Row2, rows.Count - 1) - Math.Max(viewport.Row, 0));
-                index = Math.Max(0, Math.Min(rows.Count - 1, (Direction)p == Direction.Up ? index - page : index + page));
-                SelectCell(s, sheet, rows.GetModelIndex(index), Math.Max(column, 0));
+                SelectCell(s, sheet, CellNavigation.PageStep(rows, Math.Max(row, 0), page, (Direction)p == Direction.Up), Math.Max(column, 0));
             });
 
         /// <summary>
