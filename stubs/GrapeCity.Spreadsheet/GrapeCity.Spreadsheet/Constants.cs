@@ -3,8 +3,8 @@ namespace GrapeCity.Spreadsheet
 {
     public static partial class Constants
     {
-        /// <summary>The row index that stands for the add-new row of a data-bound sheet.</summary>
-        public const int NewRow = -2;
+        /// <summary>The row index that stands for the add-new row of a data-bound sheet (the view's new-row index).</summary>
+        public const int NewRow = int.MaxValue - 1;
 
         /// <summary>Title of the engine's message boxes.</summary>
         public const string DefaultDialogTitle = "Spreadsheet";
