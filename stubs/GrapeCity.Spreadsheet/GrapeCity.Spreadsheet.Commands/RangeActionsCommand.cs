@@ -142,6 +142,12 @@ namespace GrapeCity.Spreadsheet.Commands
                 selection = _ranges.Length > 0 ? _ranges[0] : Reference.Empty;
             }
             Worksheet.Workbook?.OnCellsChanged();
+            if (redo)
+            {
+                // A redo is drawn again as its undo is: the blocks it changed.
+                Redrawn(Worksheet, _saved == null ? Reference.Empty : Area());
+                Redrawn(_source, _savedSource == null ? Reference.Empty : _sourceRange);
+            }
             commandResult = new CommandResult(true, CommandActions.Select, Worksheet, selection.IsEmpty() ? null : new[] { selection }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.Layout };
         }
 
@@ -321,6 +327,14 @@ namespace GrapeCity.Spreadsheet.Commands
         /// The block to keep for undo: every range merged, or the source and target together; an
         /// insert also shifts the cells after it, so the block runs on to the last cell in use.
         /// </summary>
+        private static void Redrawn(Worksheet sheet, Reference area)
+        {
+            if (!area.IsEmpty())
+            {
+                sheet.WorkbookSet?.UIManager?.DataChanged(sheet, area.Row, area.Column, area.Row2, area.Column2, UI.ActionCategory.Data | UI.ActionCategory.Layout);
+            }
+        }
+
         private Reference Area()
         {
             var parts = new List<Reference>(Changed());
