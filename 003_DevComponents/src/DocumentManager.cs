@@ -78,9 +78,9 @@ class DocumentManager
         // Any save-as target only changes currentPath outside template mode.
         if (IsTemplateMode && templatePath is not null && templateExtension is not null)
         {
-            using (FileStream stream = File.Open(templatePath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+            if (!SaveSpread(templatePath, templateExtension))
             {
-                spread.Workbook.SaveAs(stream, FileFormat.OpenXml, encoding: null, context);
+                return false;
             }
 
             OnSaved(spread);
