@@ -420,10 +420,6 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
         }
     }
     /// <summary>
-    /// Null, so the command routes from the element with the keyboard focus.
-    /// </summary>
-    public IInputElement CommandTarget { get; set; }
-    /// <summary>
     /// Only the six *Content setters raise this event; Header, Icon, Margins and the command
     /// members change silently.
     /// </summary>

@@ -420,6 +420,4 @@ internal class PaperSizeOption : ICommandSource
     get => commandParameter;
     set => commandParameter = value;
   }
-
-  public IInputElement CommandTarget { get; set; }
 }

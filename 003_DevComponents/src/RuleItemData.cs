@@ -5,7 +5,7 @@ using System.Windows.Input;
 /// which the click handlers switch on, its picture, the gallery group it sits in, and the command,
 /// parameter and tooltip copied onto its gallery item.
 /// </summary>
-internal class RuleItemData : ICommandItem
+internal class RuleItemData
 {
     public RuleItemData(string name, string image, string text)
     {
@@ -28,8 +28,6 @@ internal class RuleItemData : ICommandItem
     public ICommand Command { get; set; }
 
     public object CommandParameter { get; set; }
-
-    public object Tag { get; set; }
 
     public string TooltipTitle { get; set; }
 

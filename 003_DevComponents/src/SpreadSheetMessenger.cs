@@ -1,6 +1,4 @@
-using System.Windows;
 using GrapeCity.Wpf.SpreadSheet;
-using GrapeCity.Wpf.SpreadSheet.Design.MessageBox;
 
 /// <summary>
 /// Shows messages about the designer's spread, filed in AppServices' SpreadContext beside it.
@@ -13,14 +11,4 @@ internal class SpreadSheetMessenger
     }
 
     public BelnoRex Spread { get; }
-
-    public void ShowWarning(string text)
-    {
-        SpreadMessageBox.Show(Spread, text, MessageBoxButton.OK, MessageBoxImage.Warning);
-    }
-
-    public bool Confirm(string text)
-    {
-        return SpreadMessageBox.Show(Spread, text, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
-    }
 }

@@ -6,6 +6,5 @@ namespace Fluent
     /// </summary>
     public interface IKeyTipedControl
     {
-        void OnKeyTipPressed();
     }
 }

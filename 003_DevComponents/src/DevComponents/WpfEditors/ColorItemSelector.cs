@@ -47,12 +47,6 @@ namespace DevComponents.WpfEditors
             private set { SetValue(SelectedColorItemProperty, value); }
         }
 
-        public event RoutedEventHandler SelectedColorChanged
-        {
-            add { AddHandler(SelectedColorChangedEvent, value); }
-            remove { RemoveHandler(SelectedColorChangedEvent, value); }
-        }
-
         protected override bool IsItemItsOwnContainerOverride(object item)
         {
             return item is ColorItem;

@@ -48,15 +48,6 @@ namespace DevComponents.WpfEditors
         private readonly List<InputButtonSettings> _customButtons = new List<InputButtonSettings>();
 
         /// <summary>
-        /// Occurs when a custom button is clicked; the source is the control, the original source the button.
-        /// </summary>
-        public event RoutedEventHandler ButtonCustomClick
-        {
-            add { AddHandler(ButtonCustomClickEvent, value); }
-            remove { RemoveHandler(ButtonCustomClickEvent, value); }
-        }
-
-        /// <summary>
         /// Whether the value cannot be changed by the user.
         /// </summary>
         public bool IsReadOnly

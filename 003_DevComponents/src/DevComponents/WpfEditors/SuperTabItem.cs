@@ -70,33 +70,12 @@ namespace DevComponents.WpfEditors
         }
 
         /// <summary>
-        /// Occurs after the tab was closed.
-        /// </summary>
-        public event RoutedEventHandler Closed
-        {
-            add { AddHandler(ClosedEvent, value); }
-            remove { RemoveHandler(ClosedEvent, value); }
-        }
-
-        /// <summary>
         /// When the tab's close button shows; the control's CloseButtonVisibility unless set here.
         /// </summary>
         public eTabCloseButtonVisibility EffectiveCloseButtonVisibility
         {
             get { return (eTabCloseButtonVisibility)GetValue(EffectiveCloseButtonVisibilityProperty); }
             set { SetValue(EffectiveCloseButtonVisibilityProperty, value); }
-        }
-
-        public eSuperTabControlLayoutType TabLayoutType
-        {
-            get { return (eSuperTabControlLayoutType)GetValue(TabLayoutTypeProperty); }
-            set { SetValue(TabLayoutTypeProperty, value); }
-        }
-
-        public eTabStyle TabStripStyle
-        {
-            get { return (eTabStyle)GetValue(TabStripStyleProperty); }
-            set { SetValue(TabStripStyleProperty, value); }
         }
 
         /// <summary>

@@ -45,24 +45,6 @@ namespace DevComponents.WPF.Controls
             FocusableProperty.OverrideMetadata(typeof(AdvCellControl), new FrameworkPropertyMetadata(true));
         }
 
-        /// <summary>
-        /// Occurs when the cell becomes selected.
-        /// </summary>
-        public event RoutedEventHandler Selected
-        {
-            add { AddHandler(SelectedEvent, value); }
-            remove { RemoveHandler(SelectedEvent, value); }
-        }
-
-        /// <summary>
-        /// Occurs when the cell stops being selected.
-        /// </summary>
-        public event RoutedEventHandler Unselected
-        {
-            add { AddHandler(UnselectedEvent, value); }
-            remove { RemoveHandler(UnselectedEvent, value); }
-        }
-
         public bool IsSelected
         {
             get { return (bool)GetValue(IsSelectedProperty); }

@@ -86,24 +86,6 @@ namespace DevComponents.WPF.Controls
             DefaultStyleKeyProperty.OverrideMetadata(typeof(AdvTreeNode), new FrameworkPropertyMetadata(typeof(AdvTreeNode)));
         }
 
-        /// <summary>
-        /// Occurs when the node is expanded.
-        /// </summary>
-        public event RoutedEventHandler Expanded
-        {
-            add { AddHandler(ExpandedEvent, value); }
-            remove { RemoveHandler(ExpandedEvent, value); }
-        }
-
-        /// <summary>
-        /// Occurs when the node is collapsed.
-        /// </summary>
-        public event RoutedEventHandler Collapsed
-        {
-            add { AddHandler(CollapsedEvent, value); }
-            remove { RemoveHandler(CollapsedEvent, value); }
-        }
-
         public bool IsExpanded
         {
             get { return (bool)GetValue(IsExpandedProperty); }

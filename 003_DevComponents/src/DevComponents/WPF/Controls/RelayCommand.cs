@@ -12,11 +12,6 @@ namespace DevComponents.WPF.Controls
         private readonly Predicate<object> _CanExecute;
         private readonly object _DefaultParameter;
 
-        public RelayCommand(Action<object> execute)
-            : this(execute, null, null)
-        {
-        }
-
         public RelayCommand(Action<object> execute, Predicate<object> canExecute)
             : this(execute, canExecute, null)
         {

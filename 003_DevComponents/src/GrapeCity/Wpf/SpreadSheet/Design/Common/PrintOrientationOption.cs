@@ -77,7 +77,5 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
             set { parm = value; }
         }
 
-        public System.Windows.IInputElement CommandTarget { get; set; }
-
     }
 }

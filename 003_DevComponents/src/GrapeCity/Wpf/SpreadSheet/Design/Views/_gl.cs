@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Input;
 
 namespace GrapeCity.Wpf.SpreadSheet.Design.Views
@@ -7,25 +6,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
     /// DesignerCommands.SecondCustomCommand: runs the host's SecondaryCommand, and is disabled while
     /// the host has set none.
     /// </summary>
-    internal class _gl : ICommand
+    internal class _gl : _gm
     {
-        public event EventHandler CanExecuteChanged
+        protected override ICommand HostCommand
         {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return DesignerCommands.SecondaryCommand != null && DesignerCommands.SecondaryCommand.CanExecute(parameter);
-        }
-
-        public void Execute(object parameter)
-        {
-            if (CanExecute(parameter))
-            {
-                DesignerCommands.SecondaryCommand.Execute(parameter);
-            }
+            get { return DesignerCommands.SecondaryCommand; }
         }
     }
 }

@@ -15,16 +15,24 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             remove { CommandManager.RequerySuggested -= value; }
         }
 
+        /// <summary>
+        /// The host's command this one runs.
+        /// </summary>
+        protected virtual ICommand HostCommand
+        {
+            get { return DesignerCommands.PrimaryCommand; }
+        }
+
         public bool CanExecute(object parameter)
         {
-            return DesignerCommands.PrimaryCommand != null && DesignerCommands.PrimaryCommand.CanExecute(parameter);
+            return HostCommand != null && HostCommand.CanExecute(parameter);
         }
 
         public void Execute(object parameter)
         {
             if (CanExecute(parameter))
             {
-                DesignerCommands.PrimaryCommand.Execute(parameter);
+                HostCommand.Execute(parameter);
             }
         }
     }
