@@ -14,16 +14,15 @@ namespace DevComponents.WPF.Controls
     /// </summary>
     public class ItemsCollection : IList, INotifyCollectionChanged
     {
-        private readonly object _owner;
         private readonly ObservableCollection<object> _internalItems = new ObservableCollection<object>();
         private IEnumerable _source;
         private ICollectionView _view;
         private bool _isInternalUpdate;
         private NotifyCollectionChangedEventHandler _collectionChanged;
 
+        /// <param name="owner">The control the items belong to; the collection needs nothing of it.</param>
         public ItemsCollection(object owner)
         {
-            _owner = owner;
             AttachView(new ListCollectionView(_internalItems));
         }
 
@@ -31,14 +30,6 @@ namespace DevComponents.WPF.Controls
         {
             add { _collectionChanged += value; }
             remove { _collectionChanged -= value; }
-        }
-
-        /// <summary>
-        /// The control that owns the items.
-        /// </summary>
-        public object Owner
-        {
-            get { return _owner; }
         }
 
         /// <summary>
