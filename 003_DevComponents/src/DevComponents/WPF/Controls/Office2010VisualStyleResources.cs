@@ -11,7 +11,6 @@ namespace DevComponents.WPF.Controls
     {
         public Office2010VisualStyleResources(Office2010SkinColor skinColor)
         {
-            SkinColor = skinColor;
             Color back, border, header, selected, highlight, inactive, text;
             switch (skinColor)
             {
@@ -58,11 +57,6 @@ namespace DevComponents.WPF.Controls
             Add(EditingContentControl.EditingBackgroundKey, Brush(back));
             Add(EditingContentControl.EditingForegroundKey, Brush(text));
         }
-
-        /// <summary>
-        /// The skin colour the resources were made for.
-        /// </summary>
-        public Office2010SkinColor SkinColor { get; private set; }
 
         private static SolidColorBrush Brush(Color color)
         {

@@ -59,7 +59,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
             {
                 int index = styleNames.Count;
                 styleNames.Add(style.Name);
-                var item = new ToggleButton { Content = new TableStyleItem(style.Name, index), Width = 60, Height = 44, Margin = new Thickness(2), ToolTip = style.Name };
+                var item = new ToggleButton { Content = new TableStyleItem(style.Name), Width = 60, Height = 44, Margin = new Thickness(2), ToolTip = style.Name };
                 item.Click += (s, e) => Execute(index, PopupAction.Apply);
                 item.ContextMenu = HomeRibbonTabItem.CreateNamedStyleContextMenu(OnMenuItemClick, true);
                 item.ContextMenuOpening += (s, e) => SetSelectedIndex(index);

@@ -1,20 +1,16 @@
 namespace GrapeCity.Wpf.SpreadSheet.Design.Models
 {
     /// <summary>
-    /// One entry of the table style gallery: the style's name and its place in the workbook's
-    /// TableStyles.
+    /// One entry of the table style gallery: the style's name.
     /// </summary>
     internal class TableStyleItem
     {
-        public TableStyleItem(string name, int index)
+        public TableStyleItem(string name)
         {
             Name = name;
-            Index = index;
         }
 
         public string Name { get; }
-
-        public int Index { get; }
 
         public override string ToString()
         {
