@@ -130,21 +130,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             }
         }
 
+        /// <summary>
+        /// Runs the view model's FreezePanes from the spread, so the spread view's binding freezes at
+        /// the active cell or unfreezes.
+        /// </summary>
         private void mniFreezePanes_Click(object sender, RoutedEventArgs e)
         {
-            Worksheet sheet = ActiveWorksheet;
-            if (sheet == null)
+            if (Spread != null)
             {
-                return;
-            }
-            if (sheet.View.FreezePanes)
-            {
-                Freeze(sheet, 0, 0);
-            }
-            else
-            {
-                IRange cell = sheet.ActiveCell;
-                Freeze(sheet, cell == null ? 0 : cell.Row, cell == null ? 0 : cell.Column);
+                DesignerCommands.FreezePanes.Execute(null, Spread);
+                btnSplit.IsChecked = false;
+                UpdateFreezeUI();
             }
         }
 
