@@ -9,6 +9,5 @@ namespace GrapeCity.Core
         Shade,
         LumMod,
         LumOff,
-        Alpha,
     }
 }

@@ -6,13 +6,5 @@ namespace GrapeCity.Core
     public enum KnownColor
     {
         Black,
-        White,
-        Red,
-        Green,
-        Blue,
-        Yellow,
-        Magenta,
-        Cyan,
-        Gray,
     }
 }

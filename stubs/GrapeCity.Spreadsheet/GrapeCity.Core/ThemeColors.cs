@@ -19,7 +19,5 @@ namespace GrapeCity.Core
         FollowedHyperlink,
         Background1 = Light1,
         Text1 = Dark1,
-        Background2 = Light2,
-        Text2 = Dark2,
     }
 }

@@ -6,11 +6,6 @@ namespace GrapeCity.Drawing
     /// <summary>A picture, as the stream of its file.</summary>
     public partial class Image
     {
-        public Image(Stream data)
-        {
-            Data = data;
-        }
-
         public Stream Data { get; }
     }
 }

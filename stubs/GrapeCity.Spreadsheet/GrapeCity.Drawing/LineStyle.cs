@@ -10,6 +10,5 @@ namespace GrapeCity.Drawing
         Double,
         ThickThin,
         ThinThick,
-        Triple
     }
 }

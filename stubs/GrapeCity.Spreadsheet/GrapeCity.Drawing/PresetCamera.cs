@@ -7,6 +7,5 @@ namespace GrapeCity.Drawing
     public enum PresetCamera
     {
         OrthographicFront,
-        PerspectiveFront
     }
 }

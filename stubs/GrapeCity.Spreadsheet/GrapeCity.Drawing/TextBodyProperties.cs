@@ -10,15 +10,6 @@ namespace GrapeCity.Drawing
     /// </summary>
     public partial class TextBodyProperties
     {
-        public TextBodyProperties()
-        {
-            WrapText = true;
-            InsetLeft = 7.2;
-            InsetRight = 7.2;
-            InsetTop = 3.6;
-            InsetBottom = 3.6;
-        }
-
         public VerticalAnchor VerticalAnchor { get; set; }
 
         public bool WrapText { get; set; }

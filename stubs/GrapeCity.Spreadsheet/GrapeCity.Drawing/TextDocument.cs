@@ -8,11 +8,6 @@ namespace GrapeCity.Drawing
     {
         private readonly List<TextParagraph> _paragraphs = new List<TextParagraph>();
 
-        public TextDocument()
-        {
-            BodyProperties = new TextBodyProperties();
-        }
-
         public TextBodyProperties BodyProperties { get; set; }
 
         public int ParagraphCount
@@ -29,11 +24,6 @@ namespace GrapeCity.Drawing
         public string Text
         {
             get { return string.Join("\n", _paragraphs.ConvertAll(p => p.Text)); }
-        }
-
-        internal void AddParagraph(TextParagraph paragraph)
-        {
-            _paragraphs.Add(paragraph);
         }
     }
 }

@@ -25,11 +25,6 @@ namespace GrapeCity.Drawing
             get { return string.Concat(_runs.ConvertAll(r => r.Key)); }
         }
 
-        internal void AddRun(string text, TextFormat format)
-        {
-            _runs.Add(new KeyValuePair<string, TextFormat>(text, format));
-        }
-
         /// <summary>The format of a run, with where the run starts in the paragraph's text and how long it is.</summary>
         public TextFormat GetRun(int index, out int startIndex, out int length)
         {

@@ -7,7 +7,6 @@ namespace GrapeCity.Native
     [Flags]
     public enum TextFormatFlags
     {
-        None = 0,
         NoPadding = 1,
         LeftAndRightPadding = 2
     }

@@ -6,13 +6,6 @@ namespace GrapeCity.Spreadsheet.Charts
     {
         private readonly ChartObject _chart;
 
-        public ChartHitTestResult(ChartObject chart, ISeries series, int dataPointIndex)
-        {
-            _chart = chart;
-            Series = series;
-            DataPointIndex = dataPointIndex;
-        }
-
         public ISeries Series { get; }
 
         /// <summary>The point picked, or -1 for the whole series.</summary>

@@ -29,9 +29,6 @@ namespace GrapeCity.Spreadsheet.Charts
         /// <summary>The colour style (10 and up for the colourful palettes).</summary>
         int ChartColor { get; }
 
-        /// <summary>Whether the chart is 3-D with axes, so its axes can be kept at right angles.</summary>
-        bool RightAngleAxesAvailable { get; }
-
         /// <summary>Whether a 3-D chart keeps its axes at right angles, without perspective.</summary>
         bool RightAngleAxes { get; set; }
 

@@ -4,12 +4,6 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>A point on a shape's outline that connectors can attach to, numbered from 0.</summary>
     public partial class ConnectionSite
     {
-        public ConnectionSite(int index, GrapeCity.Drawing.Point position)
-        {
-            Index = index;
-            Position = position;
-        }
-
         public int Index { get; }
 
         /// <summary>Where the site is, relative to the shape's top-left corner.</summary>

@@ -7,6 +7,5 @@ namespace GrapeCity.Spreadsheet.Drawing
     public enum CopyPictureFormat
     {
         Picture,
-        Bitmap
     }
 }

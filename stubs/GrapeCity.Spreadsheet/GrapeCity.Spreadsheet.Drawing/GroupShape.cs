@@ -8,18 +8,6 @@ namespace GrapeCity.Spreadsheet.Drawing
     {
         private readonly List<DrawingObject> _children = new List<DrawingObject>();
 
-        public IList<DrawingObject> Children
-        {
-            get { return _children.AsReadOnly(); }
-        }
-
-        public void AddChild(DrawingObject child)
-        {
-            child.Parent = this;
-            child.WorksheetDrawing = WorksheetDrawing;
-            _children.Add(child);
-        }
-
         /// <summary>Whether a shape inside the group (at any depth) is selected.</summary>
         public bool ContainsSelectedChild()
         {

@@ -8,14 +8,6 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         ShapeType Type { get; }
 
-        double Left { get; set; }
-
-        double Top { get; set; }
-
-        double Width { get; set; }
-
-        double Height { get; set; }
-
         /// <summary>The object's 3-D settings.</summary>
         IThreeDFormat ThreeD { get; }
 

@@ -4,13 +4,6 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>A point in 3-D space, such as where a 3-D shape's camera stands.</summary>
     public partial struct Point3D
     {
-        public Point3D(double x, double y, double z)
-        {
-            X = x;
-            Y = y;
-            Z = z;
-        }
-
         public double X { get; set; }
 
         public double Y { get; set; }

@@ -50,16 +50,6 @@ namespace GrapeCity.Spreadsheet.IO.Exchangeable
             extension.Attach(_owner);
         }
 
-        public bool Remove(IExtension<T> extension)
-        {
-            if (!_items.Remove(extension))
-            {
-                return false;
-            }
-            extension.Detach(_owner);
-            return true;
-        }
-
         public IEnumerator<IExtension<T>> GetEnumerator()
         {
             return _items.GetEnumerator();

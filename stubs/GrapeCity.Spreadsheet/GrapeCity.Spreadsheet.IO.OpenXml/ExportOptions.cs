@@ -6,7 +6,6 @@ namespace GrapeCity.Spreadsheet.IO.OpenXml
     [Flags]
     public enum ExportOptions
     {
-        None = 0,
         KeepLastSelection = 1,
         FIT_CHARTS_SIZE = 2,
     }

@@ -7,7 +7,6 @@ namespace GrapeCity.Spreadsheet.IO
     {
         OpenXml = 0,
         OpenXMLWorkbook = OpenXml,
-        OpenXmlExcel = OpenXml,
         OpenXmlExcel2024 = OpenXml,
         OpenXmlMacroEnabled,
         Csv,

@@ -8,6 +8,5 @@ namespace GrapeCity.Spreadsheet.Printing
     {
         Portrait = 1,
         Landscape = 2,
-        ReversePortrait = 3
     }
 }

@@ -53,11 +53,6 @@ namespace GrapeCity.Spreadsheet
             set { _indent = value; _set |= AlignmentAttributes.Indent; }
         }
 
-        public bool Vertical
-        {
-            get { return _textRotation == 255; }
-        }
-
         public bool IsSet(AlignmentAttributes attributes)
         {
             return (_set & attributes) == attributes;

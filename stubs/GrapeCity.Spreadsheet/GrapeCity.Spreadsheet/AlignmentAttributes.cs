@@ -13,6 +13,5 @@ namespace GrapeCity.Spreadsheet
         WrapText = 8,
         ShrinkToFit = 16,
         Indent = 32,
-        All = 63,
     }
 }

@@ -28,11 +28,6 @@ namespace GrapeCity.Spreadsheet
             get { return _container ?? _sheet; }
         }
 
-        internal IXLAutoFilter XlFilter
-        {
-            get { return Xl; }
-        }
-
         private IXLAutoFilter Xl
         {
             get { return _xl ?? _sheet.Xl.AutoFilter; }

@@ -13,11 +13,6 @@ namespace GrapeCity.Spreadsheet
             _isVisible = isVisible;
         }
 
-        public bool IsVisible(int index)
-        {
-            return _isVisible(index);
-        }
-
         /// <summary>True when no index from start to end is visible.</summary>
         public bool IsEmpty(int start, int end)
         {

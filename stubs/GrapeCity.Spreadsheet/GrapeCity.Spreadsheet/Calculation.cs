@@ -7,6 +7,5 @@ namespace GrapeCity.Spreadsheet
     {
         Automatic,
         Manual,
-        SemiAutomatic,
     }
 }

@@ -224,18 +224,6 @@ namespace GrapeCity.Spreadsheet
             set { Formula = value; }
         }
 
-        public bool Contains(int row, int column)
-        {
-            foreach (var area in AreaRanges)
-            {
-                if (row >= area._row && row <= area._row2 && column >= area._column && column <= area._column2)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public string NumberFormat
         {
             get
@@ -292,11 +280,6 @@ namespace GrapeCity.Spreadsheet
             XlRange.Unmerge();
         }
 
-        public void ClearContents()
-        {
-            Clear();
-        }
-
         public void ClearFormats()
         {
             if (ForAreas(a => a.ClearFormats()))
@@ -306,11 +289,6 @@ namespace GrapeCity.Spreadsheet
             _sheet.CheckFormatEditable();
             XlRange.Clear(XLClearOptions.AllFormats);
             _sheet.SetGradient(new Reference(_row, _column, _row2, _column2), null);
-        }
-
-        public void ApplyAlignment(Alignment alignment)
-        {
-            SetStyle(style => XlStyles.Apply(alignment, style.Alignment));
         }
 
         public void Copy()
@@ -412,17 +390,6 @@ namespace GrapeCity.Spreadsheet
             }
             // The filter buttons come or go.
             _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateLayout);
-        }
-
-        public void Clear()
-        {
-            if (ForAreas(a => a.Clear()))
-            {
-                return;
-            }
-            _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
-            XlRange.Clear(XLClearOptions.Contents);
-            CellsChanged();
         }
 
         /// <summary>Typed input: a number or TRUE/FALSE is kept as such, anything else as text.</summary>
@@ -595,16 +562,6 @@ namespace GrapeCity.Spreadsheet
             get { return new RangeAreas(AreaRanges); }
         }
 
-        public bool IsWholeRow
-        {
-            get { return _column == 0 && _column2 >= _sheet.ColumnCount - 1; }
-        }
-
-        public bool IsWholeColumn
-        {
-            get { return _row == 0 && _row2 >= _sheet.RowCount - 1; }
-        }
-
         public IRange CurrentArray
         {
             get
@@ -636,12 +593,6 @@ namespace GrapeCity.Spreadsheet
                 text = "'" + _sheet.Name.Replace("'", "''") + "'!" + text;
             }
             return text;
-        }
-
-        public Reference IntersectWith(ref Reference reference)
-        {
-            var own = new Reference(_row, _column, _row2, _column2);
-            return own.IntersectWith(ref reference);
         }
 
         public ITable Table

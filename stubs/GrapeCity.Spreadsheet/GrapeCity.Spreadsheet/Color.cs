@@ -32,16 +32,6 @@ namespace GrapeCity.Spreadsheet
 
         public static readonly Color Auto = new Color { Type = ColorType.Auto, A = 255 };
 
-        public static Color Red
-        {
-            get { return FromArgb(255, 0, 0); }
-        }
-
-        public static Color Yellow
-        {
-            get { return FromArgb(255, 255, 0); }
-        }
-
         public byte A { get; set; }
 
         public byte R { get; set; }
@@ -76,11 +66,6 @@ namespace GrapeCity.Spreadsheet
         public static Color FromArgb(int alpha, int red, int green, int blue)
         {
             return new Color { A = (byte)alpha, R = (byte)red, G = (byte)green, B = (byte)blue, Type = ColorType.RGB };
-        }
-
-        public static Color FromRgb(int red, int green, int blue)
-        {
-            return FromArgb(255, red, green, blue);
         }
 
         public static Color FromIndexedColor(int index, double tint = 0.0)

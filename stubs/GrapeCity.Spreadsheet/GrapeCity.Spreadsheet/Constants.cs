@@ -5,8 +5,5 @@ namespace GrapeCity.Spreadsheet
     {
         /// <summary>The row index that stands for the add-new row of a data-bound sheet.</summary>
         public const int NewRow = -2;
-
-        /// <summary>Title of the engine's message boxes.</summary>
-        public const string DefaultDialogTitle = "Spreadsheet";
     }
 }

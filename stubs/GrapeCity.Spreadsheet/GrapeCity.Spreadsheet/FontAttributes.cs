@@ -18,6 +18,5 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The same as VerticalAlign.</summary>
         VerticalTextAlignment = VerticalAlign,
         ThemeFont = 256,
-        All = 511,
     }
 }

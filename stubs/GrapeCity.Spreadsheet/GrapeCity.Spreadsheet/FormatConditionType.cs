@@ -18,10 +18,6 @@ namespace GrapeCity.Spreadsheet
         UniqueValues,
         DuplicateValues,
         SpecificText,
-        Blanks,
-        NoBlanks,
-        Errors,
-        NoErrors,
         TimePeriod,
         Averages,
     }

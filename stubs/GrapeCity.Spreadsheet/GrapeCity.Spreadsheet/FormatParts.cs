@@ -59,12 +59,6 @@ namespace GrapeCity.Spreadsheet
             set { SetFont(new Font { Color = value }); }
         }
 
-        VerticalTextAlignment IFont.VerticalAlign
-        {
-            get { return _format.Font.VerticalAlign; }
-            set { SetFont(new Font { VerticalAlign = value }); }
-        }
-
         bool IFont.Superscript
         {
             get { return _format.Font.Superscript; }
@@ -75,11 +69,6 @@ namespace GrapeCity.Spreadsheet
         {
             get { return _format.Font.Subscript; }
             set { SetFont(new Font { VerticalAlign = value ? VerticalTextAlignment.Subscript : VerticalTextAlignment.Baseline }); }
-        }
-
-        ThemeFont IFont.ThemeFont
-        {
-            get { return _format.Font.ThemeFont; }
         }
 
         FontStyle IFont.Style
@@ -114,19 +103,9 @@ namespace GrapeCity.Spreadsheet
         #endregion
 
         #region IInterior
-        PatternType IInterior.Pattern
-        {
-            get { return _format.Fill.PatternType; }
-        }
-
         Color IInterior.Color
         {
             get { return _format.Fill.BackgroundColor; }
-        }
-
-        Color IInterior.PatternColor
-        {
-            get { return _format.Fill.PatternColor; }
         }
 
         GradientFillEffect IInterior.Gradient

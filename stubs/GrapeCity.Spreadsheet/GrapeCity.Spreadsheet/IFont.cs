@@ -18,13 +18,9 @@ namespace GrapeCity.Spreadsheet
 
         Color Color { get; set; }
 
-        VerticalTextAlignment VerticalAlign { get; set; }
-
         bool Superscript { get; set; }
 
         bool Subscript { get; set; }
-
-        ThemeFont ThemeFont { get; }
 
         FontStyle Style { get; }
 

@@ -4,11 +4,7 @@ namespace GrapeCity.Spreadsheet
     /// <summary>The fill of a range or style.</summary>
     public partial interface IInterior
     {
-        PatternType Pattern { get; }
-
         Color Color { get; }
-
-        Color PatternColor { get; }
 
         /// <summary>The gradient, or null.</summary>
         GradientFillEffect Gradient { get; }

@@ -6,9 +6,6 @@ namespace GrapeCity.Spreadsheet
     {
         string Name { get; }
 
-        /// <summary>What the name stands for, as a formula ("=Sheet1!$A$1:$B$4").</summary>
-        string RefersTo { get; }
-
         void Delete();
     }
 }

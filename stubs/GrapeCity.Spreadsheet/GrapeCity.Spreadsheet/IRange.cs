@@ -36,8 +36,6 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The first cell as shown; setting enters the text as if typed.</summary>
         string Text { get; set; }
 
-        bool Contains(int row, int column);
-
         string NumberFormat { get; set; }
 
         /// <summary>Null when the cells differ.</summary>
@@ -48,8 +46,6 @@ namespace GrapeCity.Spreadsheet
         void Merge();
 
         void UnMerge();
-
-        void Clear();
 
         IFont Font { get; }
 
@@ -86,10 +82,6 @@ namespace GrapeCity.Spreadsheet
 
         IAreas Areas { get; }
 
-        bool IsWholeRow { get; }
-
-        bool IsWholeColumn { get; }
-
         /// <summary>The cell type of the first cell; setting gives it to every cell.</summary>
         ICellType CellType { get; set; }
 
@@ -102,11 +94,6 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>The block filled by the array formula of the first cell, or null.</summary>
         IRange CurrentArray { get; }
-
-        void ApplyAlignment(Alignment alignment);
-
-        /// <summary>Clears values and formulas, keeping formats.</summary>
-        void ClearContents();
 
         /// <summary>Gives the cells the Normal format back, keeping values.</summary>
         void ClearFormats();
@@ -128,9 +115,6 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>The address text, e.g. "B4:B10" or "$B$4" (R1C1 style relative to relativeTo's first cell).</summary>
         string Address(bool rowAbsolute, bool columnAbsolute, GrapeCity.CalcEngine.ReferenceStyle referenceStyle, bool external, IRange relativeTo);
-
-        /// <summary>The overlap of the range's first block and the reference, or Reference.Empty.</summary>
-        Reference IntersectWith(ref Reference reference);
 
         /// <summary>The table holding the range's first cell, or null.</summary>
         ITable Table { get; }

@@ -15,8 +15,6 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Removes protection; false when the password does not match.</summary>
         bool Unprotect(string password);
 
-        bool ProtectContents { get; }
-
         void Activate();
     }
 }

@@ -14,9 +14,6 @@ namespace GrapeCity.Spreadsheet
 
         ITableStyleElement this[TableStyleElementType elementType] { get; }
 
-        /// <summary>A copy under a new name, added to the same workbook.</summary>
-        ITableStyle Duplicate(string newName);
-
         void Delete();
     }
 }

@@ -4,8 +4,6 @@ namespace GrapeCity.Spreadsheet
     /// <summary>The format a table style gives one part of a table.</summary>
     public partial interface ITableStyleElement
     {
-        TableStyleElementType ElementType { get; }
-
         DifferentialFormat Formatting { get; }
 
         IFont Font { get; }

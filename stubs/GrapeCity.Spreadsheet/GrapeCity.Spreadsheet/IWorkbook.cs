@@ -16,8 +16,6 @@ namespace GrapeCity.Spreadsheet
 
         WorkbookSet WorkbookSet { get; }
 
-        WorkbookLocks Locks { get; }
-
         void Protect(WorkbookLocks locks, string password);
 
         bool Unprotect(string password);
@@ -27,8 +25,6 @@ namespace GrapeCity.Spreadsheet
         bool SaveAs(Stream stream, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null);
 
         bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null);
-
-        void Close();
 
         GrapeCity.Core.Theme Theme { get; set; }
 

@@ -11,7 +11,5 @@ namespace GrapeCity.Spreadsheet
         IShapes Shapes { get; }
 
         IChartObjects ChartObjects { get; }
-
-        IPageSetup PageSetup { get; }
     }
 }

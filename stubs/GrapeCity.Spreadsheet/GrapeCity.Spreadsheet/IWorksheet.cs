@@ -24,10 +24,6 @@ namespace GrapeCity.Spreadsheet
 
         IRange Range(Reference reference);
 
-        object GetValue(int row, int column);
-
-        bool ProtectContents { get; }
-
         ITables Tables { get; }
 
         WorksheetType Type { get; }

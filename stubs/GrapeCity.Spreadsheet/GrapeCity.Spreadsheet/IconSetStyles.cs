@@ -4,6 +4,5 @@ namespace GrapeCity.Spreadsheet
     /// <summary>Icon sets by their file-format names.</summary>
     public static partial class IconSetStyles
     {
-        public const IconSet Three_TrafficLights1 = IconSet.Three_TrafficLights1;
     }
 }

@@ -138,12 +138,5 @@ namespace GrapeCity.Spreadsheet
                 return value;
             }
         }
-
-        public void Clear()
-        {
-            _starts.Clear();
-            _ends.Clear();
-            _values.Clear();
-        }
     }
 }

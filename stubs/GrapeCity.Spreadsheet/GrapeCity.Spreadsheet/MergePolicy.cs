@@ -6,7 +6,5 @@ namespace GrapeCity.Spreadsheet
     public enum MergePolicy
     {
         None,
-        Always,
-        Restricted,
     }
 }

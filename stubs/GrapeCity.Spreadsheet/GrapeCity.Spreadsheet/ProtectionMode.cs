@@ -5,7 +5,5 @@ namespace GrapeCity.Spreadsheet
     public enum ProtectionMode
     {
         None = 0,
-        Structure = 1,
-        Windows = 2,
     }
 }

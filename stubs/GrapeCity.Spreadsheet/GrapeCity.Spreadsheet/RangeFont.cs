@@ -64,12 +64,6 @@ namespace GrapeCity.Spreadsheet
             set { Set(new Font { Color = value }); }
         }
 
-        public VerticalTextAlignment VerticalAlign
-        {
-            get { return Current.VerticalAlign; }
-            set { Set(new Font { VerticalAlign = value }); }
-        }
-
         public bool Superscript
         {
             get { return Current.Superscript; }
@@ -80,11 +74,6 @@ namespace GrapeCity.Spreadsheet
         {
             get { return Current.Subscript; }
             set { Set(new Font { VerticalAlign = value ? VerticalTextAlignment.Subscript : VerticalTextAlignment.Baseline }); }
-        }
-
-        public ThemeFont ThemeFont
-        {
-            get { return Current.ThemeFont; }
         }
 
         public FontStyle Style

@@ -10,19 +10,9 @@ namespace GrapeCity.Spreadsheet
             _range = range;
         }
 
-        public PatternType Pattern
-        {
-            get { return XlStyles.ToPatternType(_range.FirstStyle.Fill.PatternType); }
-        }
-
         public Color Color
         {
             get { return XlStyles.ToColor(_range.FirstStyle.Fill.BackgroundColor); }
-        }
-
-        public Color PatternColor
-        {
-            get { return XlStyles.ToColor(_range.FirstStyle.Fill.PatternColor); }
         }
 
         public GradientFillEffect Gradient

@@ -29,10 +29,5 @@ namespace GrapeCity.Spreadsheet
         {
             get { return _items.Count; }
         }
-
-        public void Clear()
-        {
-            _items.Clear();
-        }
     }
 }

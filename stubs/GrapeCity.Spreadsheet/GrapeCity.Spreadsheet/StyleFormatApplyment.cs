@@ -5,7 +5,6 @@ namespace GrapeCity.Spreadsheet
     [System.Flags]
     public enum StyleFormatApplyment
     {
-        None = 0,
         NumberFormat = 1,
         Alignment = 2,
         Font = 4,

@@ -8,6 +8,5 @@ namespace GrapeCity.Spreadsheet
     {
         None = 0,
         Structure = 1,
-        Windows = 2,
     }
 }

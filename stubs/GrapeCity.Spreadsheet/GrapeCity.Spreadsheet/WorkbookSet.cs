@@ -139,10 +139,5 @@ namespace GrapeCity.Spreadsheet
             }
             OnWorkbookRemoved(workbook, true);
         }
-
-        internal bool Supports(SupportedFeatures feature)
-        {
-            return IsSupported(feature);
-        }
     }
 }

@@ -45,7 +45,7 @@ namespace Spreadsheet.Tests.Part1
 
             Assert.Equal(PatternType.Solid, data.Format.Fill.PatternType);
             Assert.True(data.Format.Fill.PatternColor.IsEmpty());
-            Assert.True(Color.FromRgb(0xDD, 0xEB, 0xF7) == data.Format.Fill.BackgroundColor);
+            Assert.True(Color.FromArgb(0xDD, 0xEB, 0xF7) == data.Format.Fill.BackgroundColor);
         }
     }
 }

@@ -28,11 +28,11 @@ namespace Spreadsheet.Tests.Part1
 
             StyleFormatApplier.Apply(sheet.Cells["A1:B1"], format, new FormatCellsTabs[0], true);
             Assert.False(sheet.Cells["B1"].Font.Bold);
-            Assert.Equal(PatternType.None, sheet.Cells["B1"].Interior.Pattern);
+            Assert.Equal(PatternType.None, sheet.GetStyleFormat(0, 1, true).Fill.PatternType);
 
             StyleFormatApplier.Apply(sheet.Cells["A1:B1"], format, new[] { FormatCellsTabs.Font }, true);
             Assert.True(sheet.Cells["B1"].Font.Bold);
-            Assert.Equal(PatternType.None, sheet.Cells["B1"].Interior.Pattern);
+            Assert.Equal(PatternType.None, sheet.GetStyleFormat(0, 1, true).Fill.PatternType);
             Assert.Equal("0%", sheet.Cells["B1"].NumberFormat);
             Assert.NotEqual(true, sheet.Cells["A1:B1"].MergeCells);
         }
