@@ -4,8 +4,6 @@ namespace GrapeCity.Spreadsheet.Charts
     /// <summary>The charts of a worksheet, in the order they were added.</summary>
     public partial interface IChartObjects
     {
-        int Count { get; }
-
         ChartObject this[int index] { get; }
     }
 }

@@ -4,9 +4,6 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>A handle that changes one adjustment of a preset shape (such as the rounding of a rounded rectangle).</summary>
     public partial class AdjustHandle
     {
-        /// <summary>The adjustment's name in the shape's geometry ("adj", "adj1", ...).</summary>
-        public string Name { get; }
-
         public double Value { get; set; }
     }
 }

@@ -4,8 +4,6 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>A drawing object as the worksheet's shape list hands it out.</summary>
     public partial interface IShape
     {
-        string Name { get; set; }
-
         ShapeType Type { get; }
 
         /// <summary>The object's 3-D settings.</summary>

@@ -34,11 +34,6 @@ namespace GrapeCity.Spreadsheet.Drawing
             get { return (IShape)_objects[index]; }
         }
 
-        int IChartObjects.Count
-        {
-            get { return Charts().Count; }
-        }
-
         ChartObject IChartObjects.this[int index]
         {
             get { return Charts()[index]; }

@@ -17,11 +17,6 @@ namespace GrapeCity.Spreadsheet.IO.Exchangeable
             _owner = owner;
         }
 
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
         public IExtension<T> this[Guid key]
         {
             get { return _items.Find(e => e.Key == key); }

@@ -236,28 +236,12 @@ namespace GrapeCity.Spreadsheet
 
         public bool? Locked
         {
-            get
-            {
-                var values = XlRange.Cells(false).Take(65536).Select(c => c.Style.Protection.Locked).Distinct().ToArray();
-                return values.Length == 1 ? values[0] : (bool?)null;
-            }
             set { SetStyle(style => style.Protection.Locked = value ?? true); }
         }
 
         public bool? MergeCells
         {
             get { return First.IsMerged(); }
-            set
-            {
-                if (value == true)
-                {
-                    Merge();
-                }
-                else
-                {
-                    UnMerge();
-                }
-            }
         }
 
         public void Merge()
@@ -545,11 +529,6 @@ namespace GrapeCity.Spreadsheet
         public IRange Columns
         {
             get { return new CellRange(_sheet, 0, _column, _sheet.RowCount - 1, _column2) { _kind = Kind.Columns }; }
-        }
-
-        public long Count
-        {
-            get { return (long)RowCount * ColumnCount; }
         }
 
         public IFormatConditions FormatConditions

@@ -71,11 +71,6 @@ namespace GrapeCity.Spreadsheet
             set { SetFont(new Font { VerticalAlign = value ? VerticalTextAlignment.Subscript : VerticalTextAlignment.Baseline }); }
         }
 
-        FontStyle IFont.Style
-        {
-            get { return _format.Font.Style; }
-        }
-
         void IFont.ApplyFont(Font font)
         {
             _format.Font = font.IsEmpty() ? GrapeCity.Spreadsheet.Font.Empty : _format.Font.Merge(font);
@@ -103,11 +98,6 @@ namespace GrapeCity.Spreadsheet
         #endregion
 
         #region IInterior
-        Color IInterior.Color
-        {
-            get { return _format.Fill.BackgroundColor; }
-        }
-
         GradientFillEffect IInterior.Gradient
         {
             get { return _format.Fill.GradientEffect; }

@@ -22,8 +22,6 @@ namespace GrapeCity.Spreadsheet
 
         bool Subscript { get; set; }
 
-        FontStyle Style { get; }
-
         /// <summary>Sets every attribute the font has set.</summary>
         void ApplyFont(Font font);
     }

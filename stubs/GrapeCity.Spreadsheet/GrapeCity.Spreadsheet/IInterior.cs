@@ -4,8 +4,6 @@ namespace GrapeCity.Spreadsheet
     /// <summary>The fill of a range or style.</summary>
     public partial interface IInterior
     {
-        Color Color { get; }
-
         /// <summary>The gradient, or null.</summary>
         GradientFillEffect Gradient { get; }
 

@@ -38,10 +38,9 @@ namespace GrapeCity.Spreadsheet
 
         string NumberFormat { get; set; }
 
-        /// <summary>Null when the cells differ.</summary>
-        bool? Locked { get; set; }
+        bool? Locked { set; }
 
-        bool? MergeCells { get; set; }
+        bool? MergeCells { get; }
 
         void Merge();
 
@@ -78,8 +77,6 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The whole columns of the range.</summary>
         IRange Columns { get; }
 
-        long Count { get; }
-
         IAreas Areas { get; }
 
         /// <summary>The cell type of the first cell; setting gives it to every cell.</summary>
@@ -89,8 +86,6 @@ namespace GrapeCity.Spreadsheet
         IStyle Style { get; }
 
         void ApplyStyle(string styleName);
-
-        void ApplyStyle(BuiltInStyle builtInStyle);
 
         /// <summary>The block filled by the array formula of the first cell, or null.</summary>
         IRange CurrentArray { get; }

@@ -11,7 +11,5 @@ namespace GrapeCity.Spreadsheet
         IStyle this[string name] { get; }
 
         IStyle this[BuiltInStyle builtInStyle] { get; }
-
-        IStyle Add(string name, string basedOn = null);
     }
 }

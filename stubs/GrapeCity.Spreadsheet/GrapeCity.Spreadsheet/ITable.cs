@@ -34,7 +34,5 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>Makes the table cover another block with the same first row.</summary>
         void Resize(IRange range);
-
-        void Delete();
     }
 }

@@ -6,12 +6,6 @@ namespace GrapeCity.Spreadsheet
     {
         DifferentialFormat Formatting { get; }
 
-        IFont Font { get; }
-
-        IBorders Borders { get; }
-
-        IInterior Interior { get; }
-
         /// <summary>True once the element's format has anything set.</summary>
         bool HasFormat { get; }
 

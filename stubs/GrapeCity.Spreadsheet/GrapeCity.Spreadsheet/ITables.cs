@@ -6,8 +6,6 @@ namespace GrapeCity.Spreadsheet
     /// <summary>The tables of a worksheet.</summary>
     public partial interface ITables : IEnumerable<ITable>
     {
-        int Count { get; }
-
         ITable this[int index] { get; }
 
         ITable this[string name] { get; }

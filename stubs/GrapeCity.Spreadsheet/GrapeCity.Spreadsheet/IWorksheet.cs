@@ -7,16 +7,12 @@ namespace GrapeCity.Spreadsheet
 
         IWorkbook Workbook { get; }
 
-        WorkbookSet WorkbookSet { get; }
-
         int RowCount { get; set; }
 
         int ColumnCount { get; set; }
 
         /// <summary>All cells of the sheet; index it with "A1:B2", [row, column] or [row, column, row2, column2].</summary>
         IRange Cells { get; }
-
-        IRange Range(string reference);
 
         IRange Range(int row, int column, int row2, int column2);
 

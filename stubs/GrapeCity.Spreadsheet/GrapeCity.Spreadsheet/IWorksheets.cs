@@ -12,7 +12,5 @@ namespace GrapeCity.Spreadsheet
         IWorksheet this[string name] { get; }
 
         IWorksheet Add();
-
-        IWorksheet Add(string name);
     }
 }

@@ -16,11 +16,6 @@ namespace GrapeCity.Spreadsheet
             _workbook = workbook;
         }
 
-        public int Count
-        {
-            get { return _workbook.Xl.DefinedNames.Count(); }
-        }
-
         /// <summary>The name, or null when the workbook defines none by that text.</summary>
         public IName this[string name]
         {

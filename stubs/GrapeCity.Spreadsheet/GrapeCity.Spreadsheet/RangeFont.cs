@@ -76,11 +76,6 @@ namespace GrapeCity.Spreadsheet
             set { Set(new Font { VerticalAlign = value ? VerticalTextAlignment.Subscript : VerticalTextAlignment.Baseline }); }
         }
 
-        public FontStyle Style
-        {
-            get { return Current.Style; }
-        }
-
         public void ApplyFont(Font font)
         {
             Set(font);

@@ -10,11 +10,6 @@ namespace GrapeCity.Spreadsheet
             _range = range;
         }
 
-        public Color Color
-        {
-            get { return XlStyles.ToColor(_range.FirstStyle.Fill.BackgroundColor); }
-        }
-
         public GradientFillEffect Gradient
         {
             get { return ((Worksheet)_range.Worksheet).GetGradient(_range.Row, _range.Column); }

@@ -23,11 +23,5 @@ namespace GrapeCity.Spreadsheet
                 }
             }
         }
-
-        /// <summary>Number of entries set.</summary>
-        public int Count
-        {
-            get { return _items.Count; }
-        }
     }
 }

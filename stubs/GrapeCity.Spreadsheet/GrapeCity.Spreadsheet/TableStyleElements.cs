@@ -26,11 +26,6 @@ namespace GrapeCity.Spreadsheet
             get { return _items[(int)elementType]; }
         }
 
-        public int Count
-        {
-            get { return _items.Length; }
-        }
-
         public IEnumerator<ITableStyleElement> GetEnumerator()
         {
             return _items.Cast<ITableStyleElement>().GetEnumerator();

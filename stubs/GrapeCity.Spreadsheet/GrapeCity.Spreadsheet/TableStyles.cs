@@ -27,11 +27,6 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
         public ITableStyle this[int index]
         {
             get { return _items[index]; }

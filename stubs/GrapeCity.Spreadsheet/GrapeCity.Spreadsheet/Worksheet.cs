@@ -168,11 +168,6 @@ namespace GrapeCity.Spreadsheet
             return cell.HasFormula && WorkbookSet?.CalculationEngine.Calculation == Calculation.Manual ? cell.CachedValue : cell.Value;
         }
 
-        public void SetValue(int row, int column, object value)
-        {
-            Range(row, column, row, column).Value = value;
-        }
-
         #region Protection
         private string _password;
 
@@ -189,28 +184,6 @@ namespace GrapeCity.Spreadsheet
                 Xl.Unprotect();
             }
             Xl.Protect(_password);
-        }
-
-        public bool Unprotect(string password)
-        {
-            if (!Xl.IsProtected)
-            {
-                return true;
-            }
-            if (_password != null && _password != password)
-            {
-                return false;
-            }
-            try
-            {
-                Xl.Unprotect(_password ?? password);
-            }
-            catch (ArgumentException)
-            {
-                return false;
-            }
-            _password = null;
-            return true;
         }
 
         /// <summary>Throws when the sheet is protected and a cell of the block is locked.</summary>

@@ -32,11 +32,6 @@ namespace GrapeCity.Spreadsheet
             get { return _sheet.Xl.SheetView; }
         }
 
-        public Worksheet Worksheet
-        {
-            get { return _sheet; }
-        }
-
         #region Selection
         /// <summary>Which selection range holds the active cell.</summary>
         public int ActiveCellIndex { get; set; }

@@ -29,7 +29,7 @@ namespace Spreadsheet.Tests.Part1
             var sheet = Sheet();
             foreach (int row in new[] { 0, 1, 2, 5 })
             {
-                sheet.SetValue(row, 0, 1.0);
+                sheet.Cells[row, 0].Value = 1.0;
             }
 
             Assert.Equal((2, 0), Jump(sheet, Direction.Down, 0, 0));
@@ -43,7 +43,7 @@ namespace Spreadsheet.Tests.Part1
         public void CtrlArrowAcrossARowSkipsHiddenColumns()
         {
             var sheet = Sheet();
-            sheet.SetValue(0, 4, "x");
+            sheet.Cells[0, 4].Value = "x";
             sheet.LayoutManager.SetColumnWidth(5, sheet.ColumnCount - 1, 0);
 
             Assert.Equal((0, 4), Jump(sheet, Direction.Right, 0, 0));

@@ -24,7 +24,8 @@ namespace Spreadsheet.Tests.Part1
             // As the designer's Insert tab adds a chart.
             var command = ChartCommand.AddChart(-1, ChartType.ColumnClustered, new Rectangle(0, 0, 300, 200));
             Assert.True(set.CommandManager.Execute(command, sheet.Workbook, true).Success);
-            return sheet.ChartObjects[sheet.ChartObjects.Count - 1].Chart;
+            var drawing = (WorksheetDrawing)sheet.Shapes;
+            return (IChart)((GraphicFrame)drawing[drawing.Count - 1]).GraphicObject;
         }
 
         [Fact]
