@@ -23,7 +23,7 @@ namespace GrapeCity.CalcEngine
 
         public Calculation Calculation { get; set; }
 
-        public ReferenceStyle ReferenceStyle { get; set; }
+        public ReferenceStyle ReferenceStyle { get; }
 
         public EvaluationContext EvaluationContext { get; } = new EvaluationContext();
 

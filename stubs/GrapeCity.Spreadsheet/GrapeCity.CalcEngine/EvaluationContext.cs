@@ -5,6 +5,6 @@ namespace GrapeCity.CalcEngine
     public partial class EvaluationContext
     {
         /// <summary>Dates and times follow Excel's serial numbers, 1900 leap-year bug included.</summary>
-        public bool ExcelDateTimeCompatible { get; set; } = true;
+        public bool ExcelDateTimeCompatible { get; } = true;
     }
 }

@@ -4,10 +4,10 @@ namespace GrapeCity.Drawing
     /// <summary>What a line ends in, and how big that end is.</summary>
     public partial struct LineEnd
     {
-        public ArrowheadStyle Type { get; set; }
+        public ArrowheadStyle Type { get; }
 
-        public ArrowheadWidth Width { get; set; }
+        public ArrowheadWidth Width { get; }
 
-        public ArrowheadLength Length { get; set; }
+        public ArrowheadLength Length { get; }
     }
 }

@@ -14,10 +14,10 @@ namespace GrapeCity.Drawing
 
         public double Width { get; set; }
 
-        public LineStyle Style { get; set; }
+        public LineStyle Style { get; }
 
-        public LineEnd LineEndHead { get; set; }
+        public LineEnd LineEndHead { get; }
 
-        public LineEnd LineEndTail { get; set; }
+        public LineEnd LineEndTail { get; }
     }
 }

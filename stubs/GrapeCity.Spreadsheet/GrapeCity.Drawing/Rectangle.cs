@@ -71,11 +71,6 @@ namespace GrapeCity.Drawing
         public Size Size
         {
             get { return new Size(Width, Height); }
-            set
-            {
-                Right = Left + value.Width;
-                Bottom = Top + value.Height;
-            }
         }
 
         /// <summary>Moves the rectangle by the point's coordinates.</summary>

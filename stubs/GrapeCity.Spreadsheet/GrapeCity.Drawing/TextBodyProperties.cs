@@ -10,20 +10,20 @@ namespace GrapeCity.Drawing
     /// </summary>
     public partial class TextBodyProperties
     {
-        public VerticalAnchor VerticalAnchor { get; set; }
+        public VerticalAnchor VerticalAnchor { get; }
 
-        public bool WrapText { get; set; }
+        public bool WrapText { get; }
 
-        public TextOverflowType HorizontalOverflow { get; set; }
+        public TextOverflowType HorizontalOverflow { get; }
 
-        public TextOverflowType VerticalOverflow { get; set; }
+        public TextOverflowType VerticalOverflow { get; }
 
-        public double InsetLeft { get; set; }
+        public double InsetLeft { get; }
 
-        public double InsetTop { get; set; }
+        public double InsetTop { get; }
 
-        public double InsetRight { get; set; }
+        public double InsetRight { get; }
 
-        public double InsetBottom { get; set; }
+        public double InsetBottom { get; }
     }
 }

@@ -8,7 +8,7 @@ namespace GrapeCity.Drawing
     {
         private readonly List<TextParagraph> _paragraphs = new List<TextParagraph>();
 
-        public TextBodyProperties BodyProperties { get; set; }
+        public TextBodyProperties BodyProperties { get; }
 
         public int ParagraphCount
         {

@@ -9,6 +9,6 @@ namespace GrapeCity.Drawing
         public Brush Fill { get; set; }
 
         /// <summary>The outline drawn around the letters; null draws none.</summary>
-        public Pen Stroke { get; set; }
+        public Pen Stroke { get; }
     }
 }

@@ -9,10 +9,10 @@ namespace GrapeCity.Drawing
         private readonly List<KeyValuePair<string, TextFormat>> _runs = new List<KeyValuePair<string, TextFormat>>();
 
         /// <summary>The format of runs that have none of their own.</summary>
-        public TextFormat DefaultFormat { get; set; }
+        public TextFormat DefaultFormat { get; }
 
         /// <summary>The format of the paragraph mark, used when the paragraph is empty.</summary>
-        public TextFormat EndParagraphFormat { get; set; }
+        public TextFormat EndParagraphFormat { get; }
 
         public int TextRunCount
         {

@@ -148,11 +148,11 @@ namespace GrapeCity.Spreadsheet.Charts
         }
 
         /// <summary>The element the user picked in the chart; null when none is.</summary>
-        public ChartHitTestResult SelectedElement { get; set; }
+        public ChartHitTestResult SelectedElement { get; }
 
-        public bool RightAngleAxes { get; set; } = true;
+        public bool RightAngleAxes { get; } = true;
 
-        public int Perspective { get; set; } = 30;
+        public int Perspective { get; } = 30;
 
         /// <summary>Whether series lines, drop lines and high-low lines are drawn.</summary>
         internal bool[] Lines { get; set; } = new bool[3];

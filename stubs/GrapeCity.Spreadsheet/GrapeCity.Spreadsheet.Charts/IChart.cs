@@ -30,9 +30,9 @@ namespace GrapeCity.Spreadsheet.Charts
         int ChartColor { get; }
 
         /// <summary>Whether a 3-D chart keeps its axes at right angles, without perspective.</summary>
-        bool RightAngleAxes { get; set; }
+        bool RightAngleAxes { get; }
 
         /// <summary>The perspective of a 3-D chart in degrees of field of view (0 to 100).</summary>
-        int Perspective { get; set; }
+        int Perspective { get; }
     }
 }

@@ -6,9 +6,9 @@ namespace GrapeCity.Spreadsheet.Charts
     {
         string Name { get; }
 
-        ChartType ChartType { get; set; }
+        ChartType ChartType { get; }
 
-        AxisGroup AxisGroup { get; set; }
+        AxisGroup AxisGroup { get; }
 
         bool Visible { get; }
 

@@ -41,7 +41,6 @@ namespace GrapeCity.Spreadsheet.Commands
         public WorksheetReference[] CopyingRanges
         {
             get { return _copyingRanges ?? new WorksheetReference[0]; }
-            set { _copyingRanges = value; }
         }
 
         /// <summary>Whether the marked ranges are cut (moved on paste) rather than copied.</summary>

@@ -4,10 +4,10 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>A point in 3-D space, such as where a 3-D shape's camera stands.</summary>
     public partial struct Point3D
     {
-        public double X { get; set; }
+        public double X { get; }
 
-        public double Y { get; set; }
+        public double Y { get; }
 
-        public double Z { get; set; }
+        public double Z { get; }
     }
 }

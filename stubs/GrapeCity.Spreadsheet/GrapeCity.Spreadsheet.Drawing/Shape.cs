@@ -42,7 +42,7 @@ namespace GrapeCity.Spreadsheet.Drawing
         public bool Selectable { get; set; }
 
         /// <summary>For a 3-D shape: its outline is laid along the depth (x becomes z) instead of across the face.</summary>
-        public bool UseXAsZ { get; set; }
+        public bool UseXAsZ { get; }
 
         public System.Collections.Generic.IList<AdjustHandle> AdjustHandles { get; }
 
@@ -63,10 +63,10 @@ namespace GrapeCity.Spreadsheet.Drawing
         }
 
         /// <summary>A connector joins two shapes; it has no rotation handle or bounds of its own.</summary>
-        public bool Connector { get; set; }
+        public bool Connector { get; }
 
         /// <summary>The macro or hyperlink run when the shape is clicked, if any.</summary>
-        public string Action { get; set; }
+        public string Action { get; }
 
         public bool IsAssignedAction()
         {

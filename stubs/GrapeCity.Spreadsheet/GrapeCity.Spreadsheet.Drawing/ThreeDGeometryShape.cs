@@ -9,9 +9,9 @@ namespace GrapeCity.Spreadsheet.Drawing
         public List<Point3D> Geometry3DPositions { get; } = new List<Point3D>();
 
         /// <summary>Three indices into the positions for each triangle of the mesh.</summary>
-        public int[] TriangleIndices { get; set; }
+        public int[] TriangleIndices { get; }
 
         /// <summary>Whether the positions are line pairs (grid lines) rather than triangles.</summary>
-        public bool IsGridLines { get; set; }
+        public bool IsGridLines { get; }
     }
 }

@@ -16,37 +16,31 @@ namespace GrapeCity.Spreadsheet
         public string Title
         {
             get { return _properties.Title; }
-            set { _properties.Title = value; }
         }
 
         public string Subject
         {
             get { return _properties.Subject; }
-            set { _properties.Subject = value; }
         }
 
         public string Author
         {
             get { return _properties.Author; }
-            set { _properties.Author = value; }
         }
 
         public string Company
         {
             get { return _properties.Company; }
-            set { _properties.Company = value; }
         }
 
         public string Keywords
         {
             get { return _properties.Keywords; }
-            set { _properties.Keywords = value; }
         }
 
         public string Comments
         {
             get { return _properties.Comments; }
-            set { _properties.Comments = value; }
         }
 
         internal void CopyTo(XLWorkbookProperties target)

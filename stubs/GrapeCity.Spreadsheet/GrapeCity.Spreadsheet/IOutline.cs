@@ -4,8 +4,8 @@ namespace GrapeCity.Spreadsheet
     /// <summary>Where the summary rows and columns of outline groups sit.</summary>
     public partial interface IOutline
     {
-        SummaryRow SummaryRow { get; set; }
+        SummaryRow SummaryRow { get; }
 
-        SummaryColumn SummaryColumn { get; set; }
+        SummaryColumn SummaryColumn { get; }
     }
 }

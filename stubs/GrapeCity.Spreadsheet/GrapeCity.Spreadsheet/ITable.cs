@@ -4,7 +4,7 @@ namespace GrapeCity.Spreadsheet
     /// <summary>A table (list object) on a worksheet.</summary>
     public partial interface ITable
     {
-        string Name { get; set; }
+        string Name { get; }
 
         IWorksheet Worksheet { get; }
 
@@ -26,9 +26,9 @@ namespace GrapeCity.Spreadsheet
 
         bool ShowTableStyleLastColumn { get; set; }
 
-        bool ShowAutoFilterDropDown { get; set; }
+        bool ShowAutoFilterDropDown { get; }
 
-        bool ShowAutoFilter { get; set; }
+        bool ShowAutoFilter { get; }
 
         ITableStyle TableStyle { get; set; }
 

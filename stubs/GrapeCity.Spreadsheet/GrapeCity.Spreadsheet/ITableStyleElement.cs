@@ -10,6 +10,6 @@ namespace GrapeCity.Spreadsheet
         bool HasFormat { get; }
 
         /// <summary>Rows or columns per stripe (stripe elements only).</summary>
-        int StripeSize { get; set; }
+        int StripeSize { get; }
     }
 }

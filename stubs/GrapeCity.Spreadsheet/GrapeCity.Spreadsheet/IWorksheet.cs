@@ -3,7 +3,7 @@ namespace GrapeCity.Spreadsheet
 {
     public partial interface IWorksheet
     {
-        string Name { get; set; }
+        string Name { get; }
 
         IWorkbook Workbook { get; }
 

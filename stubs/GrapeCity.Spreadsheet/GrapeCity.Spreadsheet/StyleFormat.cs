@@ -24,7 +24,6 @@ namespace GrapeCity.Spreadsheet
         public string NumberFormatCode
         {
             get { return NumberFormat.FormatCode; }
-            set { NumberFormat = new NumberFormat(value) { CellType = NumberFormat.CellType }; }
         }
 
         public Font Font { get; set; }

@@ -114,7 +114,6 @@ namespace GrapeCity.Spreadsheet
         public bool ShowAutoFilter
         {
             get { return _xl.ShowAutoFilter; }
-            set { _xl.ShowAutoFilter = value; }
         }
 
         /// <summary>The table's filter, or null when its buttons are off.</summary>

@@ -27,7 +27,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>The picture shown behind the cells; null when there is none.</summary>
-        public GrapeCity.Drawing.Image BackgroundImage { get; set; }
+        public GrapeCity.Drawing.Image BackgroundImage { get; }
 
         public IPageSetup PageSetup
         {
