@@ -17,7 +17,6 @@ namespace GrapeCity.Spreadsheet
 
         public BorderLineStyle LineStyle
         {
-            get { return _get().Style; }
             set
             {
                 var line = _get();
@@ -27,7 +26,6 @@ namespace GrapeCity.Spreadsheet
 
         public Color Color
         {
-            get { return _get().Color; }
             set
             {
                 var line = _get();

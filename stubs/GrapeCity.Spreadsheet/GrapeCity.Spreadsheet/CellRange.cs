@@ -425,25 +425,21 @@ namespace GrapeCity.Spreadsheet
 
         public HorizontalAlignment HorizontalAlignment
         {
-            get { return XlStyles.ToHorizontalAlignment(FirstStyle.Alignment.Horizontal); }
             set { SetStyle(style => style.Alignment.Horizontal = XlStyles.ToXLHorizontalAlignment(value)); }
         }
 
         public VerticalAlignment VerticalAlignment
         {
-            get { return XlStyles.ToVerticalAlignment(FirstStyle.Alignment.Vertical); }
             set { SetStyle(style => style.Alignment.Vertical = XlStyles.ToXLVerticalAlignment(value)); }
         }
 
         public bool WrapText
         {
-            get { return FirstStyle.Alignment.WrapText; }
             set { SetStyle(style => style.Alignment.WrapText = value); }
         }
 
         public bool ShrinkToFit
         {
-            get { return FirstStyle.Alignment.ShrinkToFit; }
             set { SetStyle(style => style.Alignment.ShrinkToFit = value); }
         }
 
@@ -455,13 +451,11 @@ namespace GrapeCity.Spreadsheet
 
         public int Orientation
         {
-            get { return FirstStyle.Alignment.TextRotation; }
             set { SetStyle(style => style.Alignment.TextRotation = value); }
         }
 
         public double RowHeight
         {
-            get { return _sheet.LayoutManager.GetRowHeight(_row); }
             set
             {
                 _sheet.CheckFormatEditable();
@@ -471,7 +465,6 @@ namespace GrapeCity.Spreadsheet
 
         public double ColumnWidth
         {
-            get { return _sheet.LayoutManager.GetColumnWidth(_column); }
             set
             {
                 _sheet.CheckFormatEditable();

@@ -43,7 +43,6 @@ namespace GrapeCity.Spreadsheet
 
         bool IFont.Strikethrough
         {
-            get { return _format.Font.Strikethrough; }
             set { SetFont(new Font { Strikethrough = value }); }
         }
 
@@ -55,7 +54,6 @@ namespace GrapeCity.Spreadsheet
 
         Color IFont.Color
         {
-            get { return _format.Font.Color; }
             set { SetFont(new Font { Color = value }); }
         }
 

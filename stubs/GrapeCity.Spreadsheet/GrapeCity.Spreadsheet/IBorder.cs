@@ -4,8 +4,8 @@ namespace GrapeCity.Spreadsheet
     /// <summary>One edge of the borders of a range or style.</summary>
     public partial interface IBorder
     {
-        BorderLineStyle LineStyle { get; set; }
+        BorderLineStyle LineStyle { set; }
 
-        Color Color { get; set; }
+        Color Color { set; }
     }
 }

@@ -6,6 +6,6 @@ namespace GrapeCity.Spreadsheet
     {
         FormatColor BarColor { get; }
 
-        DataBarFillType BarFillType { get; set; }
+        DataBarFillType BarFillType { set; }
     }
 }

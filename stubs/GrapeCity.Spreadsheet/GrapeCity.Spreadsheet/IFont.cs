@@ -12,11 +12,11 @@ namespace GrapeCity.Spreadsheet
 
         bool Italic { get; set; }
 
-        bool Strikethrough { get; set; }
+        bool Strikethrough { set; }
 
         UnderlineStyle Underline { get; set; }
 
-        Color Color { get; set; }
+        Color Color { set; }
 
         bool Superscript { get; set; }
 

@@ -52,24 +52,24 @@ namespace GrapeCity.Spreadsheet
 
         IInterior Interior { get; }
 
-        HorizontalAlignment HorizontalAlignment { get; set; }
+        HorizontalAlignment HorizontalAlignment { set; }
 
-        VerticalAlignment VerticalAlignment { get; set; }
+        VerticalAlignment VerticalAlignment { set; }
 
-        bool WrapText { get; set; }
+        bool WrapText { set; }
 
-        bool ShrinkToFit { get; set; }
+        bool ShrinkToFit { set; }
 
         int IndentLevel { get; set; }
 
         /// <summary>Text rotation in degrees (-90..90, 255 for stacked text).</summary>
-        int Orientation { get; set; }
+        int Orientation { set; }
 
         /// <summary>Height in pixels of the first row; setting sizes every row.</summary>
-        double RowHeight { get; set; }
+        double RowHeight { set; }
 
         /// <summary>Width in pixels of the first column; setting sizes every column.</summary>
-        double ColumnWidth { get; set; }
+        double ColumnWidth { set; }
 
         /// <summary>The whole rows of the range.</summary>
         IRange Rows { get; }

@@ -14,13 +14,13 @@ namespace GrapeCity.Spreadsheet
 
         IInterior Interior { get; }
 
-        string NumberFormat { get; set; }
+        string NumberFormat { set; }
 
-        HorizontalAlignment HorizontalAlignment { get; set; }
+        HorizontalAlignment HorizontalAlignment { set; }
 
-        VerticalAlignment VerticalAlignment { get; set; }
+        VerticalAlignment VerticalAlignment { set; }
 
-        bool Locked { get; set; }
+        bool Locked { set; }
 
         bool IncludeNumber { get; set; }
 

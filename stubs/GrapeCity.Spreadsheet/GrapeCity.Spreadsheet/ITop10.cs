@@ -4,10 +4,10 @@ namespace GrapeCity.Spreadsheet
     /// <summary>A rule on the highest or lowest values: Rank cells, or Rank percent of them.</summary>
     public partial interface ITop10 : IFormatCondition
     {
-        TopBottom TopBottom { get; set; }
+        TopBottom TopBottom { set; }
 
-        int Rank { get; set; }
+        int Rank { set; }
 
-        bool Percent { get; set; }
+        bool Percent { set; }
     }
 }

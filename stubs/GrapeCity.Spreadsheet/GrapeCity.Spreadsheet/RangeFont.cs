@@ -48,7 +48,6 @@ namespace GrapeCity.Spreadsheet
 
         public bool Strikethrough
         {
-            get { return Current.Strikethrough; }
             set { Set(new Font { Strikethrough = value }); }
         }
 
@@ -60,7 +59,6 @@ namespace GrapeCity.Spreadsheet
 
         public Color Color
         {
-            get { return Current.Color; }
             set { Set(new Font { Color = value }); }
         }
 

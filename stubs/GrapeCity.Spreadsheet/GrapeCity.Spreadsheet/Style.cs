@@ -47,25 +47,21 @@ namespace GrapeCity.Spreadsheet
 
         public string NumberFormat
         {
-            get { return Format.NumberFormat.FormatCode ?? "General"; }
             set { Format.NumberFormat = new NumberFormat(value); }
         }
 
         public HorizontalAlignment HorizontalAlignment
         {
-            get { return Format.Alignment.HAlignment; }
             set { var a = Format.Alignment; a.HAlignment = value; Format.Alignment = a; }
         }
 
         public VerticalAlignment VerticalAlignment
         {
-            get { return Format.Alignment.VAlignment; }
             set { var a = Format.Alignment; a.VAlignment = value; Format.Alignment = a; }
         }
 
         public bool Locked
         {
-            get { return Format.Protection.IsEmpty() || Format.Protection.Locked; }
             set { Format.Protection = new Protection(value, Format.Protection.Hidden); }
         }
 

@@ -111,12 +111,10 @@ namespace GrapeCity.Spreadsheet
         public bool DisplayFormulas
         {
             get { return _sheet.Xl.ShowFormulas; }
-            set { _sheet.Xl.ShowFormulas = value; }
         }
 
         public bool DisplayOutline
         {
-            get { return _sheet.Xl.ShowOutlineSymbols; }
             set { _sheet.Xl.ShowOutlineSymbols = value; }
         }
 
@@ -124,7 +122,6 @@ namespace GrapeCity.Spreadsheet
         public int GridlineColorIndex
         {
             get { return _gridlineColorIndex; }
-            set { _gridlineColorIndex = value; }
         }
 
         public bool DefaultGridlineColor
@@ -141,11 +138,6 @@ namespace GrapeCity.Spreadsheet
 
         public CellReference TopLeftCell
         {
-            get
-            {
-                var cell = XlView.TopLeftCellAddress;
-                return cell == null || cell.RowNumber == 0 ? new CellReference(0, 0) : new CellReference(cell.RowNumber - 1, cell.ColumnNumber - 1);
-            }
             set { XlView.TopLeftCellAddress = _sheet.Xl.Cell(value.Row + 1, value.Column + 1).Address; }
         }
         #endregion
