@@ -4,6 +4,6 @@ namespace GrapeCity.Spreadsheet
     /// <summary>A rule on the values above or below the average of the cells.</summary>
     public partial interface IAboveAverage : IFormatCondition
     {
-        AboveBelow AboveBelow { set; }
+        AboveBelow AboveBelow { get; set; }
     }
 }

@@ -6,6 +6,6 @@ namespace GrapeCity.Spreadsheet
     {
         FormatColor BarColor { get; }
 
-        DataBarFillType BarFillType { set; }
+        DataBarFillType BarFillType { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace GrapeCity.Spreadsheet
         IRange AppliesTo { get; }
 
         /// <summary>The format the rule gives the cells it matches.</summary>
-        StyleFormat Format { set; }
+        StyleFormat Format { get; set; }
 
         /// <summary>Takes the rule off the sheet.</summary>
         void Delete();

@@ -5,11 +5,11 @@ namespace GrapeCity.Spreadsheet
     public partial interface IIconSetCondition : IFormatCondition
     {
         /// <summary>Setting it gives one criterion per icon of the set, at even percent steps.</summary>
-        IconSetType IconSet { set; }
+        IconSetType IconSet { get; set; }
 
-        bool ReverseOrder { set; }
+        bool ReverseOrder { get; set; }
 
-        bool ShowIconOnly { set; }
+        bool ShowIconOnly { get; set; }
 
         /// <summary>One per icon from the lowest values up; the first one's threshold is not used.</summary>
         IconCriterion[] IconCriteria { get; }

@@ -4,10 +4,10 @@ namespace GrapeCity.Spreadsheet
     /// <summary>A rule on the highest or lowest values: Rank cells, or Rank percent of them.</summary>
     public partial interface ITop10 : IFormatCondition
     {
-        TopBottom TopBottom { set; }
+        TopBottom TopBottom { get; set; }
 
-        int Rank { set; }
+        int Rank { get; set; }
 
-        bool Percent { set; }
+        bool Percent { get; set; }
     }
 }

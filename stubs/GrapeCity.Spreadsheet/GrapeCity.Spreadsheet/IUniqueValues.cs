@@ -4,6 +4,6 @@ namespace GrapeCity.Spreadsheet
     /// <summary>A rule on values that appear more than once, or only once, among the cells.</summary>
     public partial interface IUniqueValues : IFormatCondition
     {
-        DupeUnique DupeUnique { set; }
+        DupeUnique DupeUnique { get; set; }
     }
 }

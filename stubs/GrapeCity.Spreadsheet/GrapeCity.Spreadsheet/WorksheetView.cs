@@ -111,10 +111,12 @@ namespace GrapeCity.Spreadsheet
         public bool DisplayFormulas
         {
             get { return _sheet.Xl.ShowFormulas; }
+            set { _sheet.Xl.ShowFormulas = value; }
         }
 
         public bool DisplayOutline
         {
+            get { return _sheet.Xl.ShowOutlineSymbols; }
             set { _sheet.Xl.ShowOutlineSymbols = value; }
         }
 
@@ -122,6 +124,7 @@ namespace GrapeCity.Spreadsheet
         public int GridlineColorIndex
         {
             get { return _gridlineColorIndex; }
+            set { _gridlineColorIndex = value; }
         }
 
         public bool DefaultGridlineColor
@@ -138,6 +141,11 @@ namespace GrapeCity.Spreadsheet
 
         public CellReference TopLeftCell
         {
+            get
+            {
+                var cell = XlView.TopLeftCellAddress;
+                return cell == null || cell.RowNumber == 0 ? new CellReference(0, 0) : new CellReference(cell.RowNumber - 1, cell.ColumnNumber - 1);
+            }
             set { XlView.TopLeftCellAddress = _sheet.Xl.Cell(value.Row + 1, value.Column + 1).Address; }
         }
         #endregion
