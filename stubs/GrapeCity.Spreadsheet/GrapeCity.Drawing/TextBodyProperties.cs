@@ -10,29 +10,20 @@ namespace GrapeCity.Drawing
     /// </summary>
     public partial class TextBodyProperties
     {
-        public TextBodyProperties()
-        {
-            WrapText = true;
-            InsetLeft = 7.2;
-            InsetRight = 7.2;
-            InsetTop = 3.6;
-            InsetBottom = 3.6;
-        }
+        public VerticalAnchor VerticalAnchor { get; }
 
-        public VerticalAnchor VerticalAnchor { get; set; }
+        public bool WrapText { get; }
 
-        public bool WrapText { get; set; }
+        public TextOverflowType HorizontalOverflow { get; }
 
-        public TextOverflowType HorizontalOverflow { get; set; }
+        public TextOverflowType VerticalOverflow { get; }
 
-        public TextOverflowType VerticalOverflow { get; set; }
+        public double InsetLeft { get; }
 
-        public double InsetLeft { get; set; }
+        public double InsetTop { get; }
 
-        public double InsetTop { get; set; }
+        public double InsetRight { get; }
 
-        public double InsetRight { get; set; }
-
-        public double InsetBottom { get; set; }
+        public double InsetBottom { get; }
     }
 }

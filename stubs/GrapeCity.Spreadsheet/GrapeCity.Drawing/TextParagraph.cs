@@ -9,10 +9,10 @@ namespace GrapeCity.Drawing
         private readonly List<KeyValuePair<string, TextFormat>> _runs = new List<KeyValuePair<string, TextFormat>>();
 
         /// <summary>The format of runs that have none of their own.</summary>
-        public TextFormat DefaultFormat { get; set; }
+        public TextFormat DefaultFormat { get; }
 
         /// <summary>The format of the paragraph mark, used when the paragraph is empty.</summary>
-        public TextFormat EndParagraphFormat { get; set; }
+        public TextFormat EndParagraphFormat { get; }
 
         public int TextRunCount
         {
@@ -23,11 +23,6 @@ namespace GrapeCity.Drawing
         public string Text
         {
             get { return string.Concat(_runs.ConvertAll(r => r.Key)); }
-        }
-
-        internal void AddRun(string text, TextFormat format)
-        {
-            _runs.Add(new KeyValuePair<string, TextFormat>(text, format));
         }
 
         /// <summary>The format of a run, with where the run starts in the paragraph's text and how long it is.</summary>

@@ -4,17 +4,7 @@ namespace GrapeCity.Spreadsheet.Drawing
     /// <summary>A drawing object as the worksheet's shape list hands it out.</summary>
     public partial interface IShape
     {
-        string Name { get; set; }
-
         ShapeType Type { get; }
-
-        double Left { get; set; }
-
-        double Top { get; set; }
-
-        double Width { get; set; }
-
-        double Height { get; set; }
 
         /// <summary>The object's 3-D settings.</summary>
         IThreeDFormat ThreeD { get; }

@@ -17,11 +17,6 @@ namespace GrapeCity.Spreadsheet.IO.Exchangeable
             _owner = owner;
         }
 
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
         public IExtension<T> this[Guid key]
         {
             get { return _items.Find(e => e.Key == key); }
@@ -48,16 +43,6 @@ namespace GrapeCity.Spreadsheet.IO.Exchangeable
             }
             _items.Add(extension);
             extension.Attach(_owner);
-        }
-
-        public bool Remove(IExtension<T> extension)
-        {
-            if (!_items.Remove(extension))
-            {
-                return false;
-            }
-            extension.Detach(_owner);
-            return true;
         }
 
         public IEnumerator<IExtension<T>> GetEnumerator()

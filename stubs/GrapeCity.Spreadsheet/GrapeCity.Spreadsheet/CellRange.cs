@@ -224,18 +224,6 @@ namespace GrapeCity.Spreadsheet
             set { Formula = value; }
         }
 
-        public bool Contains(int row, int column)
-        {
-            foreach (var area in AreaRanges)
-            {
-                if (row >= area._row && row <= area._row2 && column >= area._column && column <= area._column2)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public string NumberFormat
         {
             get
@@ -248,28 +236,12 @@ namespace GrapeCity.Spreadsheet
 
         public bool? Locked
         {
-            get
-            {
-                var values = XlRange.Cells(false).Take(65536).Select(c => c.Style.Protection.Locked).Distinct().ToArray();
-                return values.Length == 1 ? values[0] : (bool?)null;
-            }
             set { SetStyle(style => style.Protection.Locked = value ?? true); }
         }
 
         public bool? MergeCells
         {
             get { return First.IsMerged(); }
-            set
-            {
-                if (value == true)
-                {
-                    Merge();
-                }
-                else
-                {
-                    UnMerge();
-                }
-            }
         }
 
         public void Merge()
@@ -292,11 +264,6 @@ namespace GrapeCity.Spreadsheet
             XlRange.Unmerge();
         }
 
-        public void ClearContents()
-        {
-            Clear();
-        }
-
         public void ClearFormats()
         {
             if (ForAreas(a => a.ClearFormats()))
@@ -306,11 +273,6 @@ namespace GrapeCity.Spreadsheet
             _sheet.CheckFormatEditable();
             XlRange.Clear(XLClearOptions.AllFormats);
             _sheet.SetGradient(new Reference(_row, _column, _row2, _column2), null);
-        }
-
-        public void ApplyAlignment(Alignment alignment)
-        {
-            SetStyle(style => XlStyles.Apply(alignment, style.Alignment));
         }
 
         public void Copy()
@@ -414,17 +376,6 @@ namespace GrapeCity.Spreadsheet
             _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateLayout);
         }
 
-        public void Clear()
-        {
-            if (ForAreas(a => a.Clear()))
-            {
-                return;
-            }
-            _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
-            XlRange.Clear(XLClearOptions.Contents);
-            CellsChanged();
-        }
-
         /// <summary>Typed input: a number or TRUE/FALSE is kept as such, anything else as text.</summary>
         private XLCellValue ParseInput(string text)
         {
@@ -474,25 +425,21 @@ namespace GrapeCity.Spreadsheet
 
         public HorizontalAlignment HorizontalAlignment
         {
-            get { return XlStyles.ToHorizontalAlignment(FirstStyle.Alignment.Horizontal); }
             set { SetStyle(style => style.Alignment.Horizontal = XlStyles.ToXLHorizontalAlignment(value)); }
         }
 
         public VerticalAlignment VerticalAlignment
         {
-            get { return XlStyles.ToVerticalAlignment(FirstStyle.Alignment.Vertical); }
             set { SetStyle(style => style.Alignment.Vertical = XlStyles.ToXLVerticalAlignment(value)); }
         }
 
         public bool WrapText
         {
-            get { return FirstStyle.Alignment.WrapText; }
             set { SetStyle(style => style.Alignment.WrapText = value); }
         }
 
         public bool ShrinkToFit
         {
-            get { return FirstStyle.Alignment.ShrinkToFit; }
             set { SetStyle(style => style.Alignment.ShrinkToFit = value); }
         }
 
@@ -504,13 +451,11 @@ namespace GrapeCity.Spreadsheet
 
         public int Orientation
         {
-            get { return FirstStyle.Alignment.TextRotation; }
             set { SetStyle(style => style.Alignment.TextRotation = value); }
         }
 
         public double RowHeight
         {
-            get { return _sheet.LayoutManager.GetRowHeight(_row); }
             set
             {
                 _sheet.CheckFormatEditable();
@@ -520,7 +465,6 @@ namespace GrapeCity.Spreadsheet
 
         public double ColumnWidth
         {
-            get { return _sheet.LayoutManager.GetColumnWidth(_column); }
             set
             {
                 _sheet.CheckFormatEditable();
@@ -580,11 +524,6 @@ namespace GrapeCity.Spreadsheet
             get { return new CellRange(_sheet, 0, _column, _sheet.RowCount - 1, _column2) { _kind = Kind.Columns }; }
         }
 
-        public long Count
-        {
-            get { return (long)RowCount * ColumnCount; }
-        }
-
         public IFormatConditions FormatConditions
         {
             get { return new RangeFormatConditions(_sheet, AreaRanges.Select(a => new Reference(a._row, a._column, a._row2, a._column2)).ToArray()); }
@@ -593,16 +532,6 @@ namespace GrapeCity.Spreadsheet
         public IAreas Areas
         {
             get { return new RangeAreas(AreaRanges); }
-        }
-
-        public bool IsWholeRow
-        {
-            get { return _column == 0 && _column2 >= _sheet.ColumnCount - 1; }
-        }
-
-        public bool IsWholeColumn
-        {
-            get { return _row == 0 && _row2 >= _sheet.RowCount - 1; }
         }
 
         public IRange CurrentArray
@@ -636,12 +565,6 @@ namespace GrapeCity.Spreadsheet
                 text = "'" + _sheet.Name.Replace("'", "''") + "'!" + text;
             }
             return text;
-        }
-
-        public Reference IntersectWith(ref Reference reference)
-        {
-            var own = new Reference(_row, _column, _row2, _column2);
-            return own.IntersectWith(ref reference);
         }
 
         public ITable Table

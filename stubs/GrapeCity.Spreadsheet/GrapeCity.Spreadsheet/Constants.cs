@@ -5,8 +5,5 @@ namespace GrapeCity.Spreadsheet
     {
         /// <summary>The row index that stands for the add-new row of a data-bound sheet (the view's new-row index).</summary>
         public const int NewRow = int.MaxValue - 1;
-
-        /// <summary>Title of the engine's message boxes.</summary>
-        public const string DefaultDialogTitle = "Spreadsheet";
     }
 }

@@ -43,7 +43,6 @@ namespace GrapeCity.Spreadsheet
 
         bool IFont.Strikethrough
         {
-            get { return _format.Font.Strikethrough; }
             set { SetFont(new Font { Strikethrough = value }); }
         }
 
@@ -55,14 +54,7 @@ namespace GrapeCity.Spreadsheet
 
         Color IFont.Color
         {
-            get { return _format.Font.Color; }
             set { SetFont(new Font { Color = value }); }
-        }
-
-        VerticalTextAlignment IFont.VerticalAlign
-        {
-            get { return _format.Font.VerticalAlign; }
-            set { SetFont(new Font { VerticalAlign = value }); }
         }
 
         bool IFont.Superscript
@@ -75,16 +67,6 @@ namespace GrapeCity.Spreadsheet
         {
             get { return _format.Font.Subscript; }
             set { SetFont(new Font { VerticalAlign = value ? VerticalTextAlignment.Subscript : VerticalTextAlignment.Baseline }); }
-        }
-
-        ThemeFont IFont.ThemeFont
-        {
-            get { return _format.Font.ThemeFont; }
-        }
-
-        FontStyle IFont.Style
-        {
-            get { return _format.Font.Style; }
         }
 
         void IFont.ApplyFont(Font font)
@@ -114,21 +96,6 @@ namespace GrapeCity.Spreadsheet
         #endregion
 
         #region IInterior
-        PatternType IInterior.Pattern
-        {
-            get { return _format.Fill.PatternType; }
-        }
-
-        Color IInterior.Color
-        {
-            get { return _format.Fill.BackgroundColor; }
-        }
-
-        Color IInterior.PatternColor
-        {
-            get { return _format.Fill.PatternColor; }
-        }
-
         GradientFillEffect IInterior.Gradient
         {
             get { return _format.Fill.GradientEffect; }

@@ -12,21 +12,15 @@ namespace GrapeCity.Spreadsheet
 
         bool Italic { get; set; }
 
-        bool Strikethrough { get; set; }
+        bool Strikethrough { set; }
 
         UnderlineStyle Underline { get; set; }
 
-        Color Color { get; set; }
-
-        VerticalTextAlignment VerticalAlign { get; set; }
+        Color Color { set; }
 
         bool Superscript { get; set; }
 
         bool Subscript { get; set; }
-
-        ThemeFont ThemeFont { get; }
-
-        FontStyle Style { get; }
 
         /// <summary>Sets every attribute the font has set.</summary>
         void ApplyFont(Font font);

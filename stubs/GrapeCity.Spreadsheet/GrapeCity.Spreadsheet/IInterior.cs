@@ -4,12 +4,6 @@ namespace GrapeCity.Spreadsheet
     /// <summary>The fill of a range or style.</summary>
     public partial interface IInterior
     {
-        PatternType Pattern { get; }
-
-        Color Color { get; }
-
-        Color PatternColor { get; }
-
         /// <summary>The gradient, or null.</summary>
         GradientFillEffect Gradient { get; }
 

@@ -36,20 +36,15 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The first cell as shown; setting enters the text as if typed.</summary>
         string Text { get; set; }
 
-        bool Contains(int row, int column);
-
         string NumberFormat { get; set; }
 
-        /// <summary>Null when the cells differ.</summary>
-        bool? Locked { get; set; }
+        bool? Locked { set; }
 
-        bool? MergeCells { get; set; }
+        bool? MergeCells { get; }
 
         void Merge();
 
         void UnMerge();
-
-        void Clear();
 
         IFont Font { get; }
 
@@ -57,24 +52,24 @@ namespace GrapeCity.Spreadsheet
 
         IInterior Interior { get; }
 
-        HorizontalAlignment HorizontalAlignment { get; set; }
+        HorizontalAlignment HorizontalAlignment { set; }
 
-        VerticalAlignment VerticalAlignment { get; set; }
+        VerticalAlignment VerticalAlignment { set; }
 
-        bool WrapText { get; set; }
+        bool WrapText { set; }
 
-        bool ShrinkToFit { get; set; }
+        bool ShrinkToFit { set; }
 
         int IndentLevel { get; set; }
 
         /// <summary>Text rotation in degrees (-90..90, 255 for stacked text).</summary>
-        int Orientation { get; set; }
+        int Orientation { set; }
 
         /// <summary>Height in pixels of the first row; setting sizes every row.</summary>
-        double RowHeight { get; set; }
+        double RowHeight { set; }
 
         /// <summary>Width in pixels of the first column; setting sizes every column.</summary>
-        double ColumnWidth { get; set; }
+        double ColumnWidth { set; }
 
         /// <summary>The whole rows of the range.</summary>
         IRange Rows { get; }
@@ -82,13 +77,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The whole columns of the range.</summary>
         IRange Columns { get; }
 
-        long Count { get; }
-
         IAreas Areas { get; }
-
-        bool IsWholeRow { get; }
-
-        bool IsWholeColumn { get; }
 
         /// <summary>The cell type of the first cell; setting gives it to every cell.</summary>
         ICellType CellType { get; set; }
@@ -98,15 +87,8 @@ namespace GrapeCity.Spreadsheet
 
         void ApplyStyle(string styleName);
 
-        void ApplyStyle(BuiltInStyle builtInStyle);
-
         /// <summary>The block filled by the array formula of the first cell, or null.</summary>
         IRange CurrentArray { get; }
-
-        void ApplyAlignment(Alignment alignment);
-
-        /// <summary>Clears values and formulas, keeping formats.</summary>
-        void ClearContents();
 
         /// <summary>Gives the cells the Normal format back, keeping values.</summary>
         void ClearFormats();
@@ -128,9 +110,6 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>The address text, e.g. "B4:B10" or "$B$4" (R1C1 style relative to relativeTo's first cell).</summary>
         string Address(bool rowAbsolute, bool columnAbsolute, GrapeCity.CalcEngine.ReferenceStyle referenceStyle, bool external, IRange relativeTo);
-
-        /// <summary>The overlap of the range's first block and the reference, or Reference.Empty.</summary>
-        Reference IntersectWith(ref Reference reference);
 
         /// <summary>The table holding the range's first cell, or null.</summary>
         ITable Table { get; }

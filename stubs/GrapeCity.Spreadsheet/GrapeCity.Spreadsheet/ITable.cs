@@ -4,7 +4,7 @@ namespace GrapeCity.Spreadsheet
     /// <summary>A table (list object) on a worksheet.</summary>
     public partial interface ITable
     {
-        string Name { get; set; }
+        string Name { get; }
 
         IWorksheet Worksheet { get; }
 
@@ -26,15 +26,13 @@ namespace GrapeCity.Spreadsheet
 
         bool ShowTableStyleLastColumn { get; set; }
 
-        bool ShowAutoFilterDropDown { get; set; }
+        bool ShowAutoFilterDropDown { get; }
 
-        bool ShowAutoFilter { get; set; }
+        bool ShowAutoFilter { get; }
 
         ITableStyle TableStyle { get; set; }
 
         /// <summary>Makes the table cover another block with the same first row.</summary>
         void Resize(IRange range);
-
-        void Delete();
     }
 }

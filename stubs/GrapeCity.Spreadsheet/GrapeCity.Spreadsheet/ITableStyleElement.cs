@@ -4,20 +4,12 @@ namespace GrapeCity.Spreadsheet
     /// <summary>The format a table style gives one part of a table.</summary>
     public partial interface ITableStyleElement
     {
-        TableStyleElementType ElementType { get; }
-
         DifferentialFormat Formatting { get; }
-
-        IFont Font { get; }
-
-        IBorders Borders { get; }
-
-        IInterior Interior { get; }
 
         /// <summary>True once the element's format has anything set.</summary>
         bool HasFormat { get; }
 
         /// <summary>Rows or columns per stripe (stripe elements only).</summary>
-        int StripeSize { get; set; }
+        int StripeSize { get; }
     }
 }

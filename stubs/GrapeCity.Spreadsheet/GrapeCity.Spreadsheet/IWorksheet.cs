@@ -3,11 +3,9 @@ namespace GrapeCity.Spreadsheet
 {
     public partial interface IWorksheet
     {
-        string Name { get; set; }
+        string Name { get; }
 
         IWorkbook Workbook { get; }
-
-        WorkbookSet WorkbookSet { get; }
 
         int RowCount { get; set; }
 
@@ -16,17 +14,11 @@ namespace GrapeCity.Spreadsheet
         /// <summary>All cells of the sheet; index it with "A1:B2", [row, column] or [row, column, row2, column2].</summary>
         IRange Cells { get; }
 
-        IRange Range(string reference);
-
         IRange Range(int row, int column, int row2, int column2);
 
         IRange Range(Reference[] references);
 
         IRange Range(Reference reference);
-
-        object GetValue(int row, int column);
-
-        bool ProtectContents { get; }
 
         ITables Tables { get; }
 

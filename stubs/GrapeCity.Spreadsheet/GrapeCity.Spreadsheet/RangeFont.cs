@@ -48,7 +48,6 @@ namespace GrapeCity.Spreadsheet
 
         public bool Strikethrough
         {
-            get { return Current.Strikethrough; }
             set { Set(new Font { Strikethrough = value }); }
         }
 
@@ -60,14 +59,7 @@ namespace GrapeCity.Spreadsheet
 
         public Color Color
         {
-            get { return Current.Color; }
             set { Set(new Font { Color = value }); }
-        }
-
-        public VerticalTextAlignment VerticalAlign
-        {
-            get { return Current.VerticalAlign; }
-            set { Set(new Font { VerticalAlign = value }); }
         }
 
         public bool Superscript
@@ -80,16 +72,6 @@ namespace GrapeCity.Spreadsheet
         {
             get { return Current.Subscript; }
             set { Set(new Font { VerticalAlign = value ? VerticalTextAlignment.Subscript : VerticalTextAlignment.Baseline }); }
-        }
-
-        public ThemeFont ThemeFont
-        {
-            get { return Current.ThemeFont; }
-        }
-
-        public FontStyle Style
-        {
-            get { return Current.Style; }
         }
 
         public void ApplyFont(Font font)

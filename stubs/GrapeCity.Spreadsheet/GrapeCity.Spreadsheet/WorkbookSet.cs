@@ -140,10 +140,5 @@ namespace GrapeCity.Spreadsheet
             }
             OnWorkbookRemoved(workbook, true);
         }
-
-        internal bool Supports(SupportedFeatures feature)
-        {
-            return IsSupported(feature);
-        }
     }
 }
