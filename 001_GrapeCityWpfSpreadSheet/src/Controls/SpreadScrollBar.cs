@@ -25,8 +25,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             LargeChange = 10;
         }
 
-        internal int PaneIndex => _paneIndex;
-
         internal void SetValueInternal(int value)
         {
             _settingValue = true;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Controls;
 using HAlign = GrapeCity.Spreadsheet.HorizontalAlignment;
@@ -14,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     /// merge and text orientation. Controls showing an unset attribute start empty or
     /// indeterminate and write nothing until the user changes them.
     /// </summary>
-    internal class AlignmentView : UserControl, IDialogControl
+    internal class AlignmentView : UserControl
     {
         /// <summary>
         /// Orientation value the spreadsheet uses for stacked (vertical) text.
@@ -83,10 +82,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _rotation.ValueChanged += (s, e) => OnChanged(() => _info.TextRotation = _rotation.IsVIndent ? StackedTextRotation : _rotation.Value);
             _rotation.IsVIndentChanged += (s, e) => OnChanged(() => _info.TextRotation = _rotation.IsVIndent ? StackedTextRotation : (_rotation.Value ?? 0));
         }
-
-        public ICommand Command { get; set; }
-
-        public object Value { get; set; }
 
         internal bool IsChanged()
         {
@@ -180,23 +175,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         public bool ValidateValue()
         {
             return true;
-        }
-
-        public bool Execute()
-        {
-            return true;
-        }
-
-        void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)
-        {
-        }
-
-        void IDialogControl.OnClosing()
-        {
-        }
-
-        public void OnShown()
-        {
         }
     }
 }

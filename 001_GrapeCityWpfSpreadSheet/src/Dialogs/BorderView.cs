@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Input;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Controls;
@@ -17,7 +16,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     /// one toggle per edge of the cell format (four sides and two diagonals). Turning an edge on
     /// sets it to the chosen style and colour; turning it off sets no line.
     /// </summary>
-    internal class BorderView : UserControl, IDialogControl
+    internal class BorderView : UserControl
     {
         private static readonly BordersIndex[] OutlineEdges = { BordersIndex.EdgeTop, BordersIndex.EdgeBottom, BordersIndex.EdgeLeft, BordersIndex.EdgeRight };
 
@@ -89,10 +88,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             LoadEdges();
             _changing = false;
         }
-
-        public ICommand Command { get; set; }
-
-        public object Value { get; set; }
 
         internal bool IsChanged()
         {
@@ -182,23 +177,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         public bool ValidateValue()
         {
             return true;
-        }
-
-        public bool Execute()
-        {
-            return true;
-        }
-
-        void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)
-        {
-        }
-
-        void IDialogControl.OnClosing()
-        {
-        }
-
-        public void OnShown()
-        {
         }
     }
 }

@@ -102,8 +102,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         /// <summary>
         /// The Page Setup dialog for the active sheet, opened on <paramref name="activeTab"/>;
-        /// <paramref name="includePrintButtons"/> adds a Print button that applies the settings
-        /// and prints. Its value is true once the settings were applied.
+        /// its value is true once the settings were applied. Every caller passes
+        /// <paramref name="includePrintButtons"/> false: the dialog has no Print button.
         /// </summary>
         public static IDialog PageSetup(BelnoRex spread, PageSetupTab activeTab, bool includePrintButtons = false)
         {
@@ -111,7 +111,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 throw new ArgumentNullException("spread");
             }
-            return Create(spread, new PageSetupControl(spread, activeTab, includePrintButtons));
+            return Create(spread, new PageSetupControl(spread, activeTab));
         }
 
         /// <summary>

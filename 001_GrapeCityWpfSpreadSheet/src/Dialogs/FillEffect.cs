@@ -34,7 +34,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         Vertical,
         DiagonalUp,
         DiagonalDown,
-        FromCorner,
         FromCenter,
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Controls;
@@ -14,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     /// The Fill tab of Format Cells: the background colour, a pattern with its colour, and the
     /// gradient of the Fill Effects dialog. No Color takes the fill away.
     /// </summary>
-    internal class FillView : UserControl, IDialogControl
+    internal class FillView : UserControl
     {
         private readonly BelnoRex _spread;
         private readonly FormatCellStyleInfo _info;
@@ -76,10 +75,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _patternColor.SelectedColorChanged += (s, e) => Change(() => _info.Fill = BuildFill());
             _patternStyle.SelectionChanged += (s, e) => Change(() => _info.Fill = BuildFill());
         }
-
-        public ICommand Command { get; set; }
-
-        public object Value { get; set; }
 
         internal bool IsChanged()
         {
@@ -213,23 +208,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         public bool ValidateValue()
         {
             return true;
-        }
-
-        public bool Execute()
-        {
-            return true;
-        }
-
-        void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)
-        {
-        }
-
-        void IDialogControl.OnClosing()
-        {
-        }
-
-        public void OnShown()
-        {
         }
     }
 }

@@ -1,8 +1,8 @@
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
     /// <summary>
-    /// The tabs of the Format Cells dialog, valued by their position in it. Each tab also goes by
-    /// a name ending in "Tab".
+    /// The tabs of the Format Cells dialog, valued by their position in it. The Number, Alignment,
+    /// Font and Border tabs also go by a name ending in "Tab".
     /// </summary>
     public enum FormatCellsTabs
     {
@@ -16,7 +16,5 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         AlignmentTab = Alignment,
         FontTab = Font,
         BorderTab = Border,
-        FillTab = Fill,
-        ProtectionTab = Protection,
     }
 }

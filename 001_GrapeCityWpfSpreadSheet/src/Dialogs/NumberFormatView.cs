@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.Dialogs.FormatCell;
 
@@ -11,7 +10,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     /// The Number tab of Format Cells: a list of format categories and the format code. Picking a
     /// category puts its code in the box; the code in the box is what is applied.
     /// </summary>
-    internal class NumberFormatView : UserControl, IDialogControl
+    internal class NumberFormatView : UserControl
     {
         /// <summary>
         /// The category list; callers may select an entry by index after construction.
@@ -20,7 +19,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private readonly TextBox _codeBox;
         private readonly TextBlock _description;
         private readonly FormatCellStyleInfo _info;
-        private readonly bool _isCf;
         private bool _changing;
         private bool _isChanged;
 
@@ -29,7 +27,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         public NumberFormatView(BelnoRex spread, IRange range, FormatCellStyleInfo info, bool isCf)
         {
             _info = info;
-            _isCf = isCf;
 
             formatTypeList = new ListBox { Height = 220, MinWidth = 120 };
             foreach (NumberFormatCategory category in NumberFormatCategory.All)
@@ -66,10 +63,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             formatTypeList.SelectionChanged += FormatTypeList_SelectionChanged;
             _codeBox.TextChanged += CodeBox_TextChanged;
         }
-
-        public ICommand Command { get; set; }
-
-        public object Value { get; set; }
 
         internal bool IsChanged()
         {
@@ -177,23 +170,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 _codeBox.SelectAll();
                 return false;
             }
-        }
-
-        public bool Execute()
-        {
-            return true;
-        }
-
-        void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)
-        {
-        }
-
-        void IDialogControl.OnClosing()
-        {
-        }
-
-        public void OnShown()
-        {
         }
     }
 }

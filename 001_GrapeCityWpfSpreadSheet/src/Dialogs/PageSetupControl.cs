@@ -27,9 +27,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     /// </summary>
     internal class PageSetupControl : UserControl, IDialogControl
     {
-        private readonly BelnoRex _spread;
         private readonly Worksheet _sheet;
-        private readonly bool _includePrintButtons;
         private readonly TabControl _tabs = new TabControl();
         private readonly RadioButton _portrait;
         private readonly RadioButton _landscape;
@@ -48,11 +46,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             get { return UI.ResourceManagers.PageSetup; }
         }
 
-        internal PageSetupControl(BelnoRex spread, PageSetupTab activeTab, bool includePrintButtons)
+        internal PageSetupControl(BelnoRex spread, PageSetupTab activeTab)
         {
-            _spread = spread;
             _sheet = spread.ActiveSheet;
-            _includePrintButtons = includePrintButtons;
             IPageSetup setup = _sheet.PageSetup;
 
             _portrait = new RadioButton { Content = Resources.GetString("Portrait"), GroupName = "Orientation", IsChecked = setup.Orientation != PageOrientation.Landscape };
@@ -98,16 +94,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Row(Resources.GetString("CellErrorsAs"), _errors))));
             _tabs.SelectedIndex = (int)activeTab;
 
-            var root = new DockPanel();
-            if (includePrintButtons)
-            {
-                var print = new Button { Content = Resources.GetString("Print"), Padding = new Thickness(8, 2, 8, 2), Margin = new Thickness(0, 6, 0, 0), HorizontalAlignment = System.Windows.HorizontalAlignment.Right };
-                print.Click += Print_Click;
-                DockPanel.SetDock(print, Dock.Bottom);
-                root.Children.Add(print);
-            }
-            root.Children.Add(_tabs);
-            Content = root;
+            Content = _tabs;
         }
 
         private static Spinner Inches(double value)
@@ -200,24 +187,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             }
             Value = true;
             return true;
-        }
-
-        /// <summary>
-        /// Accepts the dialog as OK does (applying the settings) and then prints the sheet,
-        /// asking for the printer. Nothing is printed when the settings are refused.
-        /// </summary>
-        private void Print_Click(object sender, RoutedEventArgs e)
-        {
-            var dialog = Window.GetWindow(this) as DesignerDialogBase;
-            if (dialog == null)
-            {
-                return;
-            }
-            dialog.buttonOk_Click(sender, e);
-            if (true.Equals(dialog.Value))
-            {
-                _spread.Print(_sheet.Index, null, true);
-            }
         }
 
         void IDialogControl.AttachToDialogWindow(DesignerDialogBase dialog)

@@ -94,19 +94,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (!_isPress)
+            Point? dragPoint = GetDragPoint(e, _lastMouseX, _lastMouseY);
+            if (dragPoint == null)
             {
                 return;
             }
-            var point = ShapesLayer.GetPointOnViewport(e, false);
+            var point = dragPoint.Value;
             double dx = point.X - _lastMouseX;
             double dy = point.Y - _lastMouseY;
-            if (!OvercamePrecision && Math.Abs(dx) < MIN_SIZE_PROCESS && Math.Abs(dy) < MIN_SIZE_PROCESS)
-            {
-                return;
-            }
-            OvercamePrecision = true;
-            ShapesLayer.IsProcessing = true;
             var local = new GrapeCity.Drawing.Point(dx, dy);
             var origin = new GrapeCity.Drawing.Point(0, 0);
             Rotate(-GcShape.Rotation, ref local, ref origin);
@@ -122,12 +117,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         {
             bool adjusted = _isPress && OvercamePrecision;
             base.OnMouseUp(e);
-            if (!adjusted)
+            if (!EndDrag(adjusted))
             {
                 return;
             }
-            OvercamePrecision = false;
-            ShapesLayer.IsProcessing = false;
             _handle.Value = _value;
             ShapesLayer.Refresh();
             e.Handled = true;

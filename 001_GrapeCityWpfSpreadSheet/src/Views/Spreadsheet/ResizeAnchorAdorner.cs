@@ -26,8 +26,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             SetDefaultCursor();
         }
 
-        internal ResizeAnchor Anchor => _anchor;
-
         /// <summary>
         /// The outline rect the grips sit on, at the adorner's origin; groups are drawn inflated.
         /// </summary>
@@ -174,19 +172,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (!_isPress)
+            Point? dragPoint = GetDragPoint(e, _startX, _startY);
+            if (dragPoint == null)
             {
                 return;
             }
-            var point = ShapesLayer.GetPointOnViewport(e, false);
+            var point = dragPoint.Value;
             double dx = point.X - _startX;
             double dy = point.Y - _startY;
-            if (!OvercamePrecision && Math.Abs(dx) < MIN_SIZE_PROCESS && Math.Abs(dy) < MIN_SIZE_PROCESS)
-            {
-                return;
-            }
-            OvercamePrecision = true;
-            ShapesLayer.IsProcessing = true;
             _lastMouseX = point.X;
             _lastMouseY = point.Y;
             // Screen movement is turned back by the shape's rotation into its own axes.
@@ -202,12 +195,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         {
             bool resized = _isPress && OvercamePrecision;
             base.OnMouseUp(e);
-            if (!resized)
+            if (!EndDrag(resized))
             {
                 return;
             }
-            OvercamePrecision = false;
-            ShapesLayer.IsProcessing = false;
             var rect = new Rect(default(Point), base.Bounds.Size);
             var newRect = GetResizedRect(rect, _anchor, _offset, GcShape.CanSize);
             _offset = new Vector();
@@ -221,7 +212,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// Sizes are view pixels, divided by zoom for the shape. The layer gives the shape its new
         /// bounds through the command manager.
         /// </summary>
-        internal static void ApplyBounds(ShapesLayer layer, DrawingObject shape, Rect oldRect, Rect newRect, double zoom)
+        private void ApplyBounds(ShapesLayer layer, DrawingObject shape, Rect oldRect, Rect newRect, double zoom)
         {
             if (zoom <= 0)
             {
@@ -231,22 +222,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 newRect.X + newRect.Width / 2 - (oldRect.X + oldRect.Width / 2),
                 newRect.Y + newRect.Height / 2 - (oldRect.Y + oldRect.Height / 2));
             var origin = new GrapeCity.Drawing.Point(0, 0);
-            RotatePoint(shape.Rotation, ref shift, ref origin);
+            Rotate(shape.Rotation, ref shift, ref origin);
             layer.SetBounds(shape,
                 shape.Left + (shift.X - (newRect.Width - oldRect.Width) / 2) / zoom,
                 shape.Top + (shift.Y - (newRect.Height - oldRect.Height) / 2) / zoom,
                 newRect.Width / zoom, newRect.Height / zoom);
-        }
-
-        private static void RotatePoint(double angle, ref GrapeCity.Drawing.Point point, ref GrapeCity.Drawing.Point center)
-        {
-            var a = angle * Math.PI / 180;
-            var sin = Math.Sin(a);
-            var cos = Math.Cos(a);
-            var x = point.X - center.X;
-            var y = point.Y - center.Y;
-            point.X = cos * x - sin * y + center.X;
-            point.Y = sin * x + cos * y + center.Y;
         }
     }
 }

@@ -99,20 +99,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (!_isPress)
+            Point? point = GetDragPoint(e, _lastMouseX, _lastMouseY);
+            if (point == null)
             {
                 return;
             }
-            var point = ShapesLayer.GetPointOnViewport(e, false);
-            if (!OvercamePrecision && Math.Abs(point.X - _lastMouseX) < MIN_SIZE_PROCESS && Math.Abs(point.Y - _lastMouseY) < MIN_SIZE_PROCESS)
-            {
-                return;
-            }
-            OvercamePrecision = true;
-            ShapesLayer.IsProcessing = true;
             var shapeRect = ShapesLayer.GetShapeRect(GcShape, true);
             var center = new Point(shapeRect.X + shapeRect.Width / 2, shapeRect.Y + shapeRect.Height / 2);
-            _angle = GetAngle(center, point, (Keyboard.Modifiers & ModifierKeys.Shift) != 0);
+            _angle = GetAngle(center, point.Value, (Keyboard.Modifiers & ModifierKeys.Shift) != 0);
             InvalidateVisual();
             e.Handled = true;
         }
@@ -121,12 +115,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         {
             bool rotated = _isPress && OvercamePrecision;
             base.OnMouseUp(e);
-            if (!rotated)
+            if (!EndDrag(rotated))
             {
                 return;
             }
-            OvercamePrecision = false;
-            ShapesLayer.IsProcessing = false;
             GcShape.Rotation = _angle;
             ShapesLayer.Refresh();
             e.Handled = true;

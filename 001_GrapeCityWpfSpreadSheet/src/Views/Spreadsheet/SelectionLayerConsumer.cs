@@ -18,8 +18,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             _adapter = adapter;
         }
 
-        internal SelectionAdapterBase Adapter => _adapter;
-
         internal override Cursor GetCursor()
         {
             return _adapter.GetCursor();

@@ -119,6 +119,42 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
+        /// The pointer on the viewport while this handle is pressed, once it has gone
+        /// MIN_SIZE_PROCESS pixels from (fromX, fromY); the layer is processing from then on.
+        /// Null before that, and when the handle is not pressed.
+        /// </summary>
+        protected Point? GetDragPoint(MouseEventArgs e, double fromX, double fromY)
+        {
+            if (!_isPress)
+            {
+                return null;
+            }
+            var point = ShapesLayer.GetPointOnViewport(e, false);
+            if (!OvercamePrecision && Math.Abs(point.X - fromX) < MIN_SIZE_PROCESS && Math.Abs(point.Y - fromY) < MIN_SIZE_PROCESS)
+            {
+                return null;
+            }
+            OvercamePrecision = true;
+            ShapesLayer.IsProcessing = true;
+            return point;
+        }
+
+        /// <summary>
+        /// Ends a drag on release: false when the press never went past MIN_SIZE_PROCESS, else
+        /// the layer stops processing and the handle applies its result.
+        /// </summary>
+        protected bool EndDrag(bool dragged)
+        {
+            if (!dragged)
+            {
+                return false;
+            }
+            OvercamePrecision = false;
+            ShapesLayer.IsProcessing = false;
+            return true;
+        }
+
+        /// <summary>
         /// Releases capture and raises the base event only when a press began here or was not
         /// cancelled by CancelAction.
         /// </summary>
