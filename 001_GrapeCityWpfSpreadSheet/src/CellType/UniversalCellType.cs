@@ -21,11 +21,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     {
         public static readonly Guid UNIVERSAL_CELL_TYPE_GUID = new Guid("6F1B0C8E-3D2A-4E5B-9C47-2A8D1E0F5B63");
 
-        private readonly Workbook _workbook;
-
         internal UniversalCellType(Workbook workbook)
         {
-            _workbook = workbook;
         }
 
         /// <summary>

@@ -10,8 +10,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
     /// </summary>
     internal class ComboCfIconGallery : ComboBox
     {
-        private BelnoRex _owner;
-
         public static readonly RoutedEvent SelectedItemChangedEvent = EventManager.RegisterRoutedEvent(
             "SelectedItemChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ComboCfIconGallery));
 
@@ -32,7 +30,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
         /// </summary>
         internal void AttachOwner(BelnoRex owner)
         {
-            _owner = owner;
             Items.Clear();
             Items.Add(CfIcon.NoIcon);
             foreach (IconSetType type in Enum.GetValues(typeof(IconSetType)))

@@ -32,7 +32,6 @@ namespace GrapeCity.Windows.Views
         private bool _canExitOnLastChar;
         private bool _checkModifiedOnDropDownValueSubmission;
         private bool _isDropDownOpen;
-        private string _lastText = string.Empty;
         private int _lastSelectionStart;
         private int _lastSelectionLength;
 
@@ -95,7 +94,6 @@ namespace GrapeCity.Windows.Views
 
         protected virtual void SegmentsActionExecutor_BeforeExecuteAction(object sender, OperationEventArgs e)
         {
-            _lastText = Segments.Text;
         }
 
         /// <summary>

@@ -47,7 +47,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal ScrollViewer _ern;
 
-        readonly GcComboBox _ownerComboBox;
         readonly ObservableCollection<ListColumn> _columns = new ObservableCollection<ListColumn>();
         readonly List<ListColumn> _generatedColumns = new List<ListColumn>();
         readonly ListSorter _sorter;
@@ -71,7 +70,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal GcListBox(GcComboBox ownerComboBox)
         {
-            _ownerComboBox = ownerComboBox;
             _sorter = new ListSorter(this);
             _sorter.SortChanged += OnSortChanged;
             _columns.CollectionChanged += OnColumnsChanged;

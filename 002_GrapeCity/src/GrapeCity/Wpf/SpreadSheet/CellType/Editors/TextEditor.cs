@@ -17,7 +17,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     internal class TextEditor : TextEditorBase
     {
-        private readonly GcTextBox _owner;
         private readonly TextFilter _filter = new TextFilter();
         private string _text = string.Empty;
         private int _selectionStart;
@@ -31,7 +30,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public TextEditor(GcTextBox owner)
             : base(owner)
         {
-            _owner = owner;
         }
 
         #region Settings
