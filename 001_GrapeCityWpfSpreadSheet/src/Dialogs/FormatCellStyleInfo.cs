@@ -12,20 +12,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal StyleFormat _styleFormat;
         private readonly BelnoRex _spread;
         private readonly IRange _range;
-        private readonly bool _isDifferential;
         private readonly object _cellValue;
         private bool? _isMergedCell;
 
-        /// <summary>
-        /// <paramref name="isDifferential"/> is set for conditional and differential formats,
-        /// which carry only what the user sets.
-        /// </summary>
         internal FormatCellStyleInfo(BelnoRex spread, IRange range, StyleFormat styleFormat, bool isDifferential, object cellValue)
         {
             _spread = spread;
             _range = range;
             _styleFormat = styleFormat;
-            _isDifferential = isDifferential;
             _cellValue = cellValue ?? (range != null ? range.Value : null);
             if (range != null)
             {
@@ -41,11 +35,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal IRange Range
         {
             get { return _range; }
-        }
-
-        internal bool IsDifferential
-        {
-            get { return _isDifferential; }
         }
 
         /// <summary>
