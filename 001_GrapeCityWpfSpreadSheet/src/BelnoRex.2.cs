@@ -991,7 +991,8 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
 
             workbookSet.BeginUpdate();
-
+            try
+            {
             // Closing the workbook can reset the shared calculation features. They are saved first
             // and restored when at most one workbook remains.
             var calc = _workbook.WorkbookSet.CalculationEngine.CalcFeatures;
@@ -1012,7 +1013,11 @@ namespace GrapeCity.Wpf.SpreadSheet
                 var obj = ext.Find<WpfWorkbookExtension>();
                 obj?.Load(this);
             }
-            workbookSet.EndUpdate();
+            }
+            finally
+            {
+                workbookSet.EndUpdate();
+            }
         }
 
         public IWorkbook Workbook
