@@ -117,13 +117,17 @@ namespace GrapeCity.Spreadsheet.Drawing
             }
         }
 
-        /// <summary>Tells the workbook set's view that an object was added, removed or changed.</summary>
+        /// <summary>Tells the workbook set's view that an object was added, removed or changed; a changed one is drawn again.</summary>
         internal void Changed(DrawingObject drawingObject, ShapeChangeType type)
         {
             UI.UIManager uiManager = Worksheet.WorkbookSet == null ? null : Worksheet.WorkbookSet.UIManager;
             if (uiManager != null)
             {
                 uiManager.ShapeChanged(Worksheet, new ShapeEventArgs(drawingObject, type));
+                if (type == ShapeChangeType.Change)
+                {
+                    uiManager.ShapeInvalidated(Worksheet, drawingObject);
+                }
             }
         }
 

@@ -141,6 +141,29 @@ namespace GrapeCity.Spreadsheet.UI
             OnShapeChanged(worksheet, e);
         }
 
+        /// <summary>Asks the view to draw a changed drawing object again.</summary>
+        internal void ShapeInvalidated(Worksheet worksheet, DrawingObject shape)
+        {
+            Invalidate(worksheet, shape);
+        }
+
+        /// <summary>Tells the view that a circular reference was made (true) or removed.</summary>
+        internal void CircularChanged(bool detected)
+        {
+            OnCircularChanged(detected);
+        }
+
+        /// <summary>Tells the view that a formula's result changed when the workbook was recalculated (held back while the set is updating).</summary>
+        internal void FormulaResultChanged(IWorksheet worksheet, int row, int column)
+        {
+            if (WorkbookSet != null && WorkbookSet.IsUpdating)
+            {
+                DataChanged(worksheet, row, column, row, column, ActionCategory.InvalidateFormula);
+                return;
+            }
+            OnDataChanged(worksheet, row, column);
+        }
+
         internal bool InvalidCellsFound(IWorksheet worksheet, CellReference[] invalidCells)
         {
             return CircleInvalid(worksheet, invalidCells);

@@ -18,6 +18,7 @@ namespace GrapeCity.Spreadsheet
     {
         private readonly WorkbookSet _workbookSet;
         private readonly Worksheets _worksheets;
+        private bool _circular;
         private readonly Styles _styles;
         private XLWorkbook _xl;
         private Worksheet _activeSheet;
@@ -281,12 +282,42 @@ namespace GrapeCity.Spreadsheet
         }
         #endregion
 
-        /// <summary>After input, formulas follow it unless calculation is manual.</summary>
+        /// <summary>
+        /// After input, formulas follow it unless calculation is manual; the view redraws each
+        /// formula whose result changed, and is told when a circular reference is made or removed
+        /// (ClosedXML stops recalculating at one).
+        /// </summary>
         internal void OnCellsChanged()
         {
             if (_workbookSet.CalculationEngine.Calculation != Calculation.Manual)
             {
-                _xl.RecalculateAllFormulas();
+                var formulas = _xl.Worksheets.SelectMany(s => s.CellsUsed(c => c.HasFormula)).ToDictionary(c => c, c => c.CachedValue);
+                bool circular = false;
+                try
+                {
+                    _xl.RecalculateAllFormulas();
+                }
+                catch (InvalidOperationException)
+                {
+                    circular = true;
+                }
+                var ui = _workbookSet.UIManager;
+                if (ui == null)
+                {
+                    return;
+                }
+                if (circular != _circular)
+                {
+                    _circular = circular;
+                    ui.CircularChanged(circular);
+                }
+                foreach (Worksheet sheet in _worksheets.Cast<Worksheet>())
+                {
+                    foreach (IXLCell cell in formulas.Keys.Where(c => c.Worksheet == sheet.Xl && !c.CachedValue.Equals(formulas[c])))
+                    {
+                        ui.FormulaResultChanged(sheet, cell.Address.RowNumber - 1, cell.Address.ColumnNumber - 1);
+                    }
+                }
             }
         }
 
