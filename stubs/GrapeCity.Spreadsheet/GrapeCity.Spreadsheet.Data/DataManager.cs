@@ -15,6 +15,7 @@ namespace GrapeCity.Spreadsheet.Data
     /// </summary>
     public partial class DataManager
     {
+        private readonly Worksheet _worksheet;
         private object _dataSource;
         private PropertyDescriptorCollection _columns = PropertyDescriptorCollection.Empty;
 
@@ -23,14 +24,20 @@ namespace GrapeCity.Spreadsheet.Data
             NewRowPosition = NewRowPosition.Bottom;
         }
 
-        /// <summary>The bound list; setting it works out the item type and the bound columns.</summary>
+        internal DataManager(Worksheet worksheet) : this()
+        {
+            _worksheet = worksheet;
+        }
+
+        /// <summary>The bound list; setting it works out the item type (from the rows the view reads from it) and the bound columns.</summary>
         public object DataSource
         {
             get { return _dataSource; }
             set
             {
                 _dataSource = value;
-                ItemType = FindItemType(value);
+                UI.UIManager ui = _worksheet?.WorkbookSet?.UIManager;
+                ItemType = FindItemType(value, ui?.SourceRows(value));
                 ITypedList typed = value as ITypedList;
                 _columns = typed != null ? typed.GetItemProperties(null)
                     : ItemType != null ? TypeDescriptor.GetProperties(ItemType) : PropertyDescriptorCollection.Empty;
@@ -108,7 +115,7 @@ namespace GrapeCity.Spreadsheet.Data
             return true;
         }
 
-        private static Type FindItemType(object source)
+        private static Type FindItemType(object source, IList rows)
         {
             if (source == null)
             {
@@ -121,7 +128,7 @@ namespace GrapeCity.Spreadsheet.Data
                     return i.GetGenericArguments()[0];
                 }
             }
-            IEnumerable items = source as IEnumerable;
+            IEnumerable items = rows ?? source as IEnumerable;
             if (items != null)
             {
                 foreach (object item in items)

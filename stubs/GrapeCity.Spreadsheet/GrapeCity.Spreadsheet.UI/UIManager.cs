@@ -147,6 +147,12 @@ namespace GrapeCity.Spreadsheet.UI
             Invalidate(worksheet, shape);
         }
 
+        /// <summary>The rows of a data source bound to a sheet; null when the view cannot bind it.</summary>
+        internal IList SourceRows(object source)
+        {
+            return source != null && ResolveDataSource(source) ? GetSourceCollectionList(source) : null;
+        }
+
         /// <summary>Tells the view that a circular reference was made (true) or removed.</summary>
         internal void CircularChanged(bool detected)
         {

@@ -37,7 +37,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Binds the sheet to a data source.</summary>
         public DataManager DataManager
         {
-            get { return _dataManager ?? (_dataManager = new DataManager()); }
+            get { return _dataManager ?? (_dataManager = new DataManager(this)); }
         }
 
         /// <summary>Fits the rows or columns from first to last to their contents, as the view measures them.</summary>
