@@ -428,6 +428,8 @@ internal class MaskedTextEditor : TextEditorBase
                 if (old != this.InsertMode)
                 {
                     ChangeEditStatus(!OverWrite);
+                    foreach (CellEditorBase cb in this.CharBoxes)
+                        cb.OnEditModeChanged();
                 }
             }
         }
@@ -2480,6 +2482,8 @@ internal class MaskedTextEditor : TextEditorBase
 
         if (!this._focusInDropDown)
             HideCharBoxSelection();
+        foreach (CellEditorBase cb in this.CharBoxes)
+            cb.OnFocusChanged();
     }
 
     private void HideCharBoxSelection()
