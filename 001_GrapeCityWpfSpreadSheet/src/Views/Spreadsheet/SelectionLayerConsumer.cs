@@ -25,8 +25,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         protected override void StartMouseProcessingCore(ConsumerInfo consumerInfo)
         {
-            // A press on the cells ends the selection of shapes and charts.
-            _layer.Viewport.ShapesLayer?.DeselectAll();
             _layer.IsSelectingCells = true;
             _adapter.StartCellSelecting(_layer.Viewport, consumerInfo);
         }

@@ -630,6 +630,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 return;
             }
             consumer.ProcessMouseDown(e);
+            // A press on the cells or a header ends the selection of shapes and charts.
+            if (consumer.ShouldDeselectDrawingObjects())
+            {
+                Viewport.ShapesLayer?.DeselectAll();
+            }
             if (consumer.ShouldFinishedByMouseDown(e))
             {
                 consumer.OnFinishedByMouseDown(e);
