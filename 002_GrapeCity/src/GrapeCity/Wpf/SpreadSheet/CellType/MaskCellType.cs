@@ -756,6 +756,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             if ((mask != null))
             {
                 mask._gtz();
+                mask.ResetEditState();
             }
         }
         
