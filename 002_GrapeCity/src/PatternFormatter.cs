@@ -94,7 +94,7 @@ internal class PatternFormatter
         System.Text.StringBuilder builder = new System.Text.StringBuilder();
         foreach (GrapeCity.Wpf.SpreadSheet.CellType.Editors.DisplayField field in fields)
         {
-            if (field.IsHolder)
+            if (field.ShowsValue)
             {
                 // Holder positions become fillers of equal length, e.g. a 4-character holder with
                 // '*' gives "****".
