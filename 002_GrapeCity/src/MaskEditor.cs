@@ -82,6 +82,22 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
+        /// The caret left the mask by a key: a cell's mask takes its cell's state, which cancels the
+        /// move (the spreadsheet moves between cells); otherwise the focus moves on.
+        /// </summary>
+        protected internal override void OnKeyExit(KeyExitEventArgs e)
+        {
+            base.OnKeyExit(e);
+            EditStateInfo state = new EditStateInfo(e.Key);
+            _owner.ApplyCellState(state);
+            if (!state.IsCanceled)
+            {
+                bool back = (e.Key & (ExitKey.Left | ExitKey.CtrlLeft | ExitKey.ShiftTab | ExitKey.PreviousControl)) != 0;
+                _owner.MoveFocus(new TraversalRequest(back ? FocusNavigationDirection.Previous : FocusNavigationDirection.Next));
+            }
+        }
+
+        /// <summary>
         /// A setting of the mask changed: the segment document, and the pattern fields that take
         /// the setting from the mask, follow.
         /// </summary>
