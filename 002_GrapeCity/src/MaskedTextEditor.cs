@@ -104,6 +104,7 @@ internal class MaskedTextEditor : TextEditorBase
         CommandHelper.RegisterClassHandler(type, System.Windows.Documents.EditingCommands.Backspace, Key.Back, new ExecutedRoutedEventHandler(ExecuteDeleteKey), new CanExecuteRoutedEventHandler(CanExecuteEditing));
         CommandHelper.RegisterClassHandler(type, System.Windows.Documents.EditingCommands.Delete, Key.Delete, new ExecutedRoutedEventHandler(ExecuteDeleteKey), new CanExecuteRoutedEventHandler(CanExecuteEditing));
         CommandHelper.RegisterClassHandler(type, GcCharMask.ClearValueCommand, Key.F2, ModifierKeys.None, new ExecutedRoutedEventHandler(ExecuteClear), new CanExecuteRoutedEventHandler(CanExecuteEditing));
+        CommandHelper.RegisterClassHandler(type, System.Windows.Documents.EditingCommands.ToggleInsert, Key.Insert, new ExecutedRoutedEventHandler(ExecuteToggleInsert), new CanExecuteRoutedEventHandler(CanExecuteEditing));
         CommandManager.RegisterClassCommandBinding(type, new CommandBinding(ApplicationCommands.Copy, new ExecutedRoutedEventHandler(ExecuteCopy)));
         CommandManager.RegisterClassCommandBinding(type, new CommandBinding(ApplicationCommands.Cut, new ExecutedRoutedEventHandler(ExecuteCut)));
         CommandManager.RegisterClassCommandBinding(type, new CommandBinding(ApplicationCommands.Paste, new ExecutedRoutedEventHandler(ExecutePaste)));
@@ -207,6 +208,16 @@ internal class MaskedTextEditor : TextEditorBase
                 DeleteAction delete = new DeleteAction(ModifierKeys.None);
                 delete.Execute(editor);
             }
+        }
+    }
+
+    internal static void ExecuteToggleInsert(object sender, ExecutedRoutedEventArgs e)
+    {
+        MaskedTextEditor editor = GetEditorFromElement(sender as FrameworkElement);
+        if (editor != null && editor.Enabled && !editor.ReadOnly && editor.AcceptsInput)
+        {
+            editor.ProcessInsertKey();
+            e.Handled = true;
         }
     }
 
