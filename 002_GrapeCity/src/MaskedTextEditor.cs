@@ -2841,6 +2841,8 @@ internal class MaskedTextEditor : TextEditorBase
         {
             this.CharBoxes[i].SetState(CharBoxState.Normal);
         }
+        foreach (CellEditorBase charbox in this.CharBoxes)
+            charbox.OnSelectionChanged();
         this._owner.RefreshCharBoxes();
     }
 
