@@ -104,6 +104,7 @@ internal class MaskedTextEditor : TextEditorBase
         CommandHelper.RegisterClassHandler(type, System.Windows.Documents.EditingCommands.Backspace, Key.Back, new ExecutedRoutedEventHandler(ExecuteDeleteKey), new CanExecuteRoutedEventHandler(CanExecuteEditing));
         CommandHelper.RegisterClassHandler(type, System.Windows.Documents.EditingCommands.Delete, Key.Delete, new ExecutedRoutedEventHandler(ExecuteDeleteKey), new CanExecuteRoutedEventHandler(CanExecuteEditing));
         CommandHelper.RegisterClassHandler(type, GcCharMask.ClearValueCommand, Key.F2, ModifierKeys.None, new ExecutedRoutedEventHandler(ExecuteClear), new CanExecuteRoutedEventHandler(CanExecuteEditing));
+        CommandHelper.RegisterClassHandler(type, System.Windows.Documents.EditingCommands.ToggleInsert, Key.Insert, new ExecutedRoutedEventHandler(ExecuteToggleInsert), new CanExecuteRoutedEventHandler(CanExecuteEditing));
         CommandManager.RegisterClassCommandBinding(type, new CommandBinding(ApplicationCommands.Copy, new ExecutedRoutedEventHandler(ExecuteCopy)));
         CommandManager.RegisterClassCommandBinding(type, new CommandBinding(ApplicationCommands.Cut, new ExecutedRoutedEventHandler(ExecuteCut)));
         CommandManager.RegisterClassCommandBinding(type, new CommandBinding(ApplicationCommands.Paste, new ExecutedRoutedEventHandler(ExecutePaste)));
@@ -207,6 +208,16 @@ internal class MaskedTextEditor : TextEditorBase
                 DeleteAction delete = new DeleteAction(ModifierKeys.None);
                 delete.Execute(editor);
             }
+        }
+    }
+
+    internal static void ExecuteToggleInsert(object sender, ExecutedRoutedEventArgs e)
+    {
+        MaskedTextEditor editor = GetEditorFromElement(sender as FrameworkElement);
+        if (editor != null && editor.Enabled && !editor.ReadOnly && editor.AcceptsInput)
+        {
+            editor.ProcessInsertKey();
+            e.Handled = true;
         }
     }
 
@@ -428,6 +439,8 @@ internal class MaskedTextEditor : TextEditorBase
                 if (old != this.InsertMode)
                 {
                     ChangeEditStatus(!OverWrite);
+                    foreach (CellEditorBase cb in this.CharBoxes)
+                        cb.OnEditModeChanged();
                 }
             }
         }
@@ -2480,6 +2493,8 @@ internal class MaskedTextEditor : TextEditorBase
 
         if (!this._focusInDropDown)
             HideCharBoxSelection();
+        foreach (CellEditorBase cb in this.CharBoxes)
+            cb.OnFocusChanged();
     }
 
     private void HideCharBoxSelection()
@@ -2826,6 +2841,8 @@ internal class MaskedTextEditor : TextEditorBase
         {
             this.CharBoxes[i].SetState(CharBoxState.Normal);
         }
+        foreach (CellEditorBase charbox in this.CharBoxes)
+            charbox.OnSelectionChanged();
         this._owner.RefreshCharBoxes();
     }
 
