@@ -74,9 +74,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                     // reads is kept as its value; General and text cells keep the text.
                     NumberFormat format = worksheet.GetNumberFormat(row, column);
                     string code = format.FormatCode;
-                    if (!string.IsNullOrEmpty(code) && !string.Equals(code, "General", StringComparison.OrdinalIgnoreCase) && code.IndexOf('@') < 0)
+                    IFormatter formatter = format.GetFormatter(worksheet.WorkbookSet.Culture);
+                    if (!formatter.IsGeneral() && (code == null || code.IndexOf('@') < 0))
                     {
-                        value = format.GetFormatter(worksheet.WorkbookSet.Culture).ParseText(text);
+                        value = formatter.ParseText(text);
                     }
                 }
                 return EditingData.FromValue(value);
