@@ -899,6 +899,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// </summary>
         public override EditingData GetEditingValue(Worksheet worksheet, int row, int column, System.Windows.FrameworkElement editor)
         {
+            ((IEditElementInternal)(editor)).ForceUpdateBinding(true);
             object _effective = ((IEditElement)(editor)).GetValue();
             string _effectiveValue = (_effective as string);
             if (((_effectiveValue != null) 
