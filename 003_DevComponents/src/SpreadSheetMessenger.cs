@@ -1,7 +1,7 @@
 using GrapeCity.Wpf.SpreadSheet;
 
 /// <summary>
-/// Shows messages about the designer's spread, filed in AppServices' SpreadContext beside it.
+/// The designer's spread, filed in AppServices' SpreadContext beside it.
 /// </summary>
 internal class SpreadSheetMessenger
 {
