@@ -323,10 +323,6 @@ namespace GrapeCity.Spreadsheet.Commands
             return new[] { new Reference(_targetRow, _targetColumn, _targetRow + rows, _targetColumn + columns) };
         }
 
-        /// <summary>
-        /// The block to keep for undo: every range merged, or the source and target together; an
-        /// insert also shifts the cells after it, so the block runs on to the last cell in use.
-        /// </summary>
         private static void Redrawn(Worksheet sheet, Reference area)
         {
             if (!area.IsEmpty())
@@ -335,6 +331,10 @@ namespace GrapeCity.Spreadsheet.Commands
             }
         }
 
+        /// <summary>
+        /// The block to keep for undo: every range merged, or the source and target together; an
+        /// insert also shifts the cells after it, so the block runs on to the last cell in use.
+        /// </summary>
         private Reference Area()
         {
             var parts = new List<Reference>(Changed());
