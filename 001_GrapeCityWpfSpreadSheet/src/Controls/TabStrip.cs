@@ -252,7 +252,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                     catch (InvalidOperationException e)
                     {
                         // A locked workbook structure keeps the old name and shows why.
-                        MessageBox.Show(e.Message, GrapeCity.Wpf.SpreadSheet.UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                        BuiltInCommands.ShowRefusal(e.Message);
                     }
                 }
                 tab.Content = sheet.Name;
