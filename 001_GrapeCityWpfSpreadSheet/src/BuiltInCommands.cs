@@ -272,21 +272,13 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             int row2 = direction == Direction.Left || direction == Direction.Right ? endRow : next.Row;
             int column2 = direction == Direction.Up || direction == Direction.Down ? endColumn : next.Column;
-            int top = Math.Min(row, row2), left = Math.Min(column, column2), bottom = Math.Max(row, row2), right = Math.Max(column, column2);
-            while (sheet.LayoutManager.FindMergedCell(top, left, bottom, right, out Reference merged)
-                && (merged.Row < top || merged.Column < left || merged.Row2 > bottom || merged.Column2 > right))
-            {
-                top = Math.Min(top, merged.Row);
-                left = Math.Min(left, merged.Column);
-                bottom = Math.Max(bottom, merged.Row2);
-                right = Math.Max(right, merged.Column2);
-            }
+            Reference range = Views.Spreadsheet.Adapters.WorksheetSelectionAdapter.GetMergedRange(sheet, Math.Min(row, row2), Math.Min(column, column2), Math.Max(row, row2), Math.Max(column, column2));
             view.ClearSelections(false);
             for (int i = 0; i < selections.Length - 1; i++)
             {
                 view.AddSelection(selections[i].Row, selections[i].Column, selections[i].Row2, selections[i].Column2, false);
             }
-            view.AddSelection(top, left, bottom, right, false);
+            view.AddSelection(range.Row, range.Column, range.Row2, range.Column2, false);
             spread.OnSelectionChanged(sheet);
             spread.InvalidateSelections(false);
             spread.GetActivePane(sheet, out int paneRow, out int paneColumn);

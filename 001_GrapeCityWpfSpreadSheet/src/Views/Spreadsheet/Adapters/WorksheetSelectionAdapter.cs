@@ -171,7 +171,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
         /// <summary>
         /// Widens a range until no merged cell sticks out of it.
         /// </summary>
-        private static Reference GetMergedRange(Worksheet sheet, int row, int column, int row2, int column2)
+        internal static Reference GetMergedRange(Worksheet sheet, int row, int column, int row2, int column2)
         {
             var layoutManager = sheet.LayoutManager;
             bool grown = true;
