@@ -74,19 +74,23 @@ namespace GrapeCity.Spreadsheet
                 writer.WriteAttributeString("name", sheet.Name);
                 foreach (var entry in sheet.CopyCellTypes())
                 {
-                    // Only a cell type that is an extension of the styles can say what it is.
+                    // Only a cell type that is an extension of the styles can say what it is; an
+                    // entry with no type (cleared cells) is written without a key.
                     var extension = entry.CellType as IExtension<Styles>;
-                    if (extension == null)
+                    if (extension == null && entry.CellType != null)
                     {
                         continue;
                     }
                     writer.WriteStartElement("cellType");
-                    writer.WriteAttributeString("key", extension.Key.ToString());
+                    if (extension != null)
+                    {
+                        writer.WriteAttributeString("key", extension.Key.ToString());
+                    }
                     writer.WriteAttributeString("row", entry.Range.Row.ToString(CultureInfo.InvariantCulture));
                     writer.WriteAttributeString("column", entry.Range.Column.ToString(CultureInfo.InvariantCulture));
                     writer.WriteAttributeString("row2", entry.Range.Row2.ToString(CultureInfo.InvariantCulture));
                     writer.WriteAttributeString("column2", entry.Range.Column2.ToString(CultureInfo.InvariantCulture));
-                    if (extension.IsRequiredExport(context, extension.Key))
+                    if (extension != null && extension.IsRequiredExport(context, extension.Key))
                     {
                         extension.ExportExtensionData(writer, context, styles, extension.Key);
                     }
@@ -168,7 +172,8 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Makes each cell type through the styles' extension of its key, lets it read its data and
-        /// gives it to its range again; one the host cannot make is left out.
+        /// gives it to its range again, in the order written; one the host cannot make is left out,
+        /// and an entry with no key clears its range again.
         /// </summary>
         private static void ReadCellTypes(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, Workbook workbook, Worksheet sheet)
         {
@@ -181,12 +186,18 @@ namespace GrapeCity.Spreadsheet
                     {
                         continue;
                     }
-                    var key = new Guid(list.GetAttribute("key"));
+                    var keyText = list.GetAttribute("key");
                     var range = new Reference(
                         int.Parse(list.GetAttribute("row"), CultureInfo.InvariantCulture),
                         int.Parse(list.GetAttribute("column"), CultureInfo.InvariantCulture),
                         int.Parse(list.GetAttribute("row2"), CultureInfo.InvariantCulture),
                         int.Parse(list.GetAttribute("column2"), CultureInfo.InvariantCulture));
+                    if (keyText == null)
+                    {
+                        sheet.SetCellType(range, null);
+                        continue;
+                    }
+                    var key = new Guid(keyText);
                     var extension = workbook.Styles.CreateExtensionFor(list, context, key);
                     ReadData(list, extension, packagePart, context, workbook.Styles, key);
                     if (extension is ICellType cellType)
