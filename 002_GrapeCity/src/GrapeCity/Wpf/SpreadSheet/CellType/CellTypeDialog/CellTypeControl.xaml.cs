@@ -381,7 +381,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
 
       /// <summary>
       /// Every sub-control must pass before anything is written; only then is the edited cell type
-      /// put on the selection, which may be null to clear it.
+      /// put on the selection, which may be null to clear it. A sheet that refuses it (a protected
+      /// one) shows its reason and nothing is written; otherwise the control tells its host that
+      /// the workbook changed.
       /// </summary>
       public bool ValidateValue()
       {
@@ -395,7 +397,16 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
               }
           }
 
-          _selectedRange.CellType = _curCellType;
+          try
+          {
+              _selectedRange.CellType = _curCellType;
+          }
+          catch (InvalidOperationException e)
+          {
+              BuiltInCommands.ShowRefusal(e.Message);
+              return false;
+          }
+          _spread.OnWorkbookChanged();
           return true;
       }
     #endregion
