@@ -164,7 +164,7 @@ namespace GrapeCity.Spreadsheet
 
         public object Value
         {
-            get { return ToObject(_sheet.ValueOf(First)); }
+            get { return _sheet.GetValue(_row, _column); }
             set
             {
                 if (ForAreas(a => a.Value = value))
@@ -181,12 +181,20 @@ namespace GrapeCity.Spreadsheet
                         for (int c = 0; c < columns; c++)
                         {
                             _sheet.Xl.Cell(_row + r + 1, _column + c + 1).Value = ToCellValue(values[r, c]);
+                            if (IsKeptValue(values[r, c]))
+                            {
+                                _sheet.KeepValue(new Reference(_row + r, _column + c, _row + r, _column + c), values[r, c]);
+                            }
                         }
                     }
                 }
                 else
                 {
                     XlRange.Value = ToCellValue(value);
+                    if (IsKeptValue(value))
+                    {
+                        _sheet.KeepValue(new Reference(_row, _column, _row2, _column2), value);
+                    }
                 }
                 CellsChanged();
             }
@@ -607,6 +615,15 @@ namespace GrapeCity.Spreadsheet
                 default:
                     return value.ToString();
             }
+        }
+
+        /// <summary>
+        /// Whether the file can't hold the value (an image, a byte array): ToCellValue gives its
+        /// text, and the sheet keeps the value itself while the workbook is open.
+        /// </summary>
+        private static bool IsKeptValue(object value)
+        {
+            return value != null && !(value is IConvertible || value is XLCellValue || value is GrapeCity.CalcEngine.CalcError || value is TimeSpan);
         }
 
         internal static XLCellValue ToCellValue(object value)

@@ -156,8 +156,36 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The value of a cell; a formula cell gives its result.</summary>
         public object GetValue(int row, int column)
         {
-            return CellRange.ToObject(ValueOf(Xl.Cell(row + 1, column + 1)));
+            XLCellValue value = ValueOf(Xl.Cell(row + 1, column + 1));
+            return KeptValue(row, column, value) ?? CellRange.ToObject(value);
         }
+
+        #region Values the file can't hold
+        // Values the file can't hold (an image, a byte array), kept as themselves while the
+        // workbook is open; their cells hold their text, the last given last.
+        private readonly List<(Reference Range, object Value)> _keptValues = new List<(Reference, object)>();
+
+        /// <summary>Keeps the value for the block, whose cells have just been given its text.</summary>
+        internal void KeepValue(Reference range, object value)
+        {
+            _keptValues.RemoveAll(entry => range.Contains(entry.Range));
+            _keptValues.Add((range, value));
+        }
+
+        /// <summary>The value kept for a cell that still holds its text; null once the cell holds anything else.</summary>
+        private object KeptValue(int row, int column, XLCellValue value)
+        {
+            for (int i = _keptValues.Count - 1; i >= 0; i--)
+            {
+                if (_keptValues[i].Range.Contains(row, column))
+                {
+                    object kept = _keptValues[i].Value;
+                    return value.IsText && value.GetText() == kept.ToString() ? kept : null;
+                }
+            }
+            return null;
+        }
+        #endregion
 
         /// <summary>
         /// A cell's value; ClosedXML evaluates a formula as it is read, so under manual calculation a
