@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Controls;
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
 {
@@ -15,6 +16,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
         public ComboBoxCellTypeControl(ComboBoxCellType cellType)
         {
             this.InitializeComponent();
+            this.itemsGroup.Header = SR.GetString("CellTypeDialog_ComboBox_Items");
             this._cellType = cellType;
             this.itemsTextBox.Text = string.Join(Environment.NewLine, cellType.Items);
         }

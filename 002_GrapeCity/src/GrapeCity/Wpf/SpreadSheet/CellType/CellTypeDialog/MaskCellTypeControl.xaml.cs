@@ -23,6 +23,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             this.exitOnLastCharCheck.IsChecked = cellType.ExitOnLastChar;
             this.useTextAsValueCheck.IsChecked = cellType.UseTextAsValue;
             this.fieldsButton.Content = SR.GetString("CellTypeDialog_Mask_Fields");
+            this.generalGroup.Header = SR.GetString("CellTypeDialog_General");
+            this.promptCharLabel.Content = SR.GetString("CellTypeDialog_Mask_PromptChar");
+            this.autoConvertCheck.Content = SR.GetString("CellTypeDialog_AutoConvert");
+            this.exitOnLastCharCheck.Content = SR.GetString("CellTypeDialog_ExitOnLastChar");
+            this.useTextAsValueCheck.Content = SR.GetString("CellTypeDialog_Mask_UseTextAsValue");
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Controls;
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
 {
@@ -14,6 +15,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
         protected NoSettingsCellTypeControl(object cellType, string note)
         {
             this.InitializeComponent();
+            this.generalGroup.Header = SR.GetString("CellTypeDialog_General");
             this._cellType = cellType;
             this.noteText.Text = note;
         }
@@ -35,7 +37,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
     internal class DateTimeCellTypeControl : NoSettingsCellTypeControl
     {
         public DateTimeCellTypeControl(DateTimeCellType cellType)
-            : base(cellType, "The date-time cell type has no settings.")
+            : base(cellType, SR.GetString("CellTypeDialog_NoSettings_DateTime"))
         {
         }
     }
@@ -43,7 +45,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
     internal class NumberCellTypeControl : NoSettingsCellTypeControl
     {
         public NumberCellTypeControl(NumberCellType cellType)
-            : base(cellType, "The number cell type has no settings.")
+            : base(cellType, SR.GetString("CellTypeDialog_NoSettings_Number"))
         {
         }
     }
@@ -51,7 +53,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
     internal class ImageCellTypeControl : NoSettingsCellTypeControl
     {
         public ImageCellTypeControl(ImageCellType cellType)
-            : base(cellType, "The image cell type has no settings.")
+            : base(cellType, SR.GetString("CellTypeDialog_NoSettings_Image"))
         {
         }
     }

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Controls;
+using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 
 namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
 {
@@ -20,7 +21,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             StackPanel panel = new StackPanel();
             panel.Margin = new System.Windows.Thickness(2, 0, 2, 0);
             Label label = new Label();
-            label.Content = "Format:";
+            label.Content = SR.GetString("CellTypeDialog_TextFormat");
             this.formatTextBox = new TextBox();
             this.formatTextBox.Margin = new System.Windows.Thickness(5);
             label.Target = this.formatTextBox;
