@@ -11,6 +11,7 @@ namespace DevComponents.WPF.Controls
     using System.ComponentModel;
     using System.Windows.Controls.Primitives;
     using System.Linq;
+    using System.Windows.Threading;
 
     [DesignTimeVisible(false)]
     public class BrushControl : Control
@@ -114,7 +115,7 @@ namespace DevComponents.WPF.Controls
 
         #region Mode
 
-        internal enum BrushMode
+        public enum BrushMode
         {
             None,
             NullBrush,
@@ -128,17 +129,17 @@ namespace DevComponents.WPF.Controls
         }
 
         /// <summary>
-        /// Private registration; the mode is derived from Brush and can also be set to convert the
-        /// brush to another kind.
+        /// The brush's kind, derived from Brush; the template's picker sets it to convert the brush
+        /// to another kind.
         /// </summary>
-        private static readonly DependencyProperty Mode_Property =
+        public static readonly DependencyProperty ModeProperty =
             DependencyProperty.Register(nameof(Mode), typeof(BrushMode), typeof(BrushControl),
             new PropertyMetadata(BrushMode.None, (d, e) => ((BrushControl)d).OnModeChanged((BrushMode)e.OldValue, (BrushMode)e.NewValue)));
 
-        internal BrushMode Mode
+        public BrushMode Mode
         {
-            get { return (BrushMode)GetValue(Mode_Property); }
-            set { SetCurrentValue(Mode_Property, value); }
+            get { return (BrushMode)GetValue(ModeProperty); }
+            set { SetCurrentValue(ModeProperty, value); }
         }
 
         #endregion // Mode
@@ -198,6 +199,19 @@ namespace DevComponents.WPF.Controls
 
         #endregion ResourceKeys
 
+        #region Strings
+
+        // The labels' text, which the theme gives the keys above.
+        public static string VerticalGradientBrushString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.BrushControl_VerticalGradientBrush;
+        public static string HorizontalGradientBrushString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.BrushControl_HorizontalGradientBrush;
+        public static string RadialGradientBrushString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.BrushControl_RadialGradientBrush;
+        public static string NullBrushString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.BrushControl_NullBrush;
+        public static string SolidColorBrushString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.BrushControl_SolidColorBrush;
+        public static string UnsupportedBrushString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.BrushControl_UnsupportedBrush;
+        public static string AddNewGradientStopString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.BrushControl_AddNewGradientStop;
+
+        #endregion Strings
+
         #region Public methods
 
         public override void OnApplyTemplate()
@@ -207,10 +221,10 @@ namespace DevComponents.WPF.Controls
             _GradientStops = GetTemplateChild("GradientStops") as ListBox;
             if (GetTemplateChild("NewGradientStopButton") is Button addNew)
                 addNew.Click += OnNewGradientStopButtonClick;
-            // The stop list is filled later through the dispatcher rather than during template
-            // application; the mode is set right away.
+            // The stop list is filled once the template is laid out, so the stops' positions take
+            // the list's width; the mode is set right away.
             if (Brush is GradientBrush gb)
-                Dispatcher.BeginInvoke(new Action<GradientBrush>(UpdateGradientStops), gb);
+                Dispatcher.BeginInvoke(new Action<GradientBrush>(UpdateGradientStops), DispatcherPriority.Loaded, gb);
             Mode = GetMode(Brush);
         }
 

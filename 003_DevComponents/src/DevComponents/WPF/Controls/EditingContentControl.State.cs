@@ -14,6 +14,11 @@ namespace DevComponents.WPF.Controls
         private const string EditingTextBoxName = "EditingTextBox";
 
         /// <summary>
+        /// Name of the settings editors' template part that holds the EditingTemplate while editing.
+        /// </summary>
+        private const string EditingContentName = "EditingContent";
+
+        /// <summary>
         /// Opening the dialog flag shows the dialog window once the change has settled; the flag is
         /// cleared when the dialog closes (or when there is no dialog to show).
         /// </summary>
@@ -29,36 +34,54 @@ namespace DevComponents.WPF.Controls
         }
 
         /// <summary>
-        /// Starting an edit seeds the text with InitialText (a typed first character) and moves the
-        /// keyboard into the editing text box; ending it goes back to the display state. Either way the
-        /// visual state follows and IsEditingChanged is raised.
+        /// Starting an edit seeds the text with InitialText (a typed first character) where the
+        /// template's editing text box shows it, and then moves the keyboard into the editor; ending
+        /// it goes back to the display state. Either way the visual state follows and
+        /// IsEditingChanged is raised.
         /// </summary>
         private void _IsEditingChanged(bool isEditing)
         {
             if (isEditing)
             {
                 string initialText = InitialText;
-                if (initialText != null && IsInCellEditingEnabled)
+                if (initialText != null && IsInCellEditingEnabled && GetTemplateChild(EditingTextBoxName) is TextBox)
                 {
                     ContentString = initialText;
                     _ContentModifiedPending = true;
                 }
                 InitialText = null;
-                Dispatcher.BeginInvoke(new Action<bool>(_FocusEditingTextBox), DispatcherPriority.Input, initialText != null);
+                Dispatcher.BeginInvoke(new Action<string>(_FocusEditingTextBox), DispatcherPriority.Input, initialText);
             }
             VisualStateManager.GoToState(this, isEditing ? "Editing" : "NotEditing", true);
             OnIsEditingChanged();
         }
 
-        private void _FocusEditingTextBox(bool caretAtEnd)
+        /// <summary>
+        /// Focuses the editing text box; a settings editor's template has none and shows its own
+        /// editor (spinner, date picker, list, check box) in the EditingContent part, whose first
+        /// tab stop takes the keyboard and, when it is a text box, the typed first character.
+        /// </summary>
+        private void _FocusEditingTextBox(string initialText)
         {
             if (!IsEditing)
                 return;
             TextBox textBox = GetTemplateChild(EditingTextBoxName) as TextBox;
-            if (textBox == null)
-                return;
-            textBox.Focus();
-            if (caretAtEnd)
+            if (textBox != null)
+            {
+                textBox.Focus();
+            }
+            else
+            {
+                UIElement editor = GetTemplateChild(EditingContentName) as UIElement;
+                if (editor == null || !editor.MoveFocus(new TraversalRequest(FocusNavigationDirection.First)))
+                    return;
+                textBox = Keyboard.FocusedElement as TextBox;
+                if (textBox == null)
+                    return;
+                if (initialText != null && IsInCellEditingEnabled)
+                    textBox.Text = initialText;
+            }
+            if (initialText != null)
                 textBox.CaretIndex = textBox.Text.Length;
             else
                 textBox.SelectAll();

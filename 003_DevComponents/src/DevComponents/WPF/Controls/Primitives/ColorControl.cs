@@ -25,6 +25,12 @@ namespace DevComponents.WPF.Controls.Primitives
         public static readonly DependencyProperty GProperty = RegisterComponent("G");
         public static readonly DependencyProperty BProperty = RegisterComponent("B");
 
+        // The sliders' tool tips.
+        public static string AlphaString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.ColorControl_Alpha;
+        public static string RedString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.ColorControl_Red;
+        public static string GreenString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.ColorControl_Green;
+        public static string BlueString => GrapeCity.Wpf.SpreadSheet.Design.Properties.Resources.ColorControl_Blue;
+
         private bool _updatingComponents;
 
         public ColorControl()

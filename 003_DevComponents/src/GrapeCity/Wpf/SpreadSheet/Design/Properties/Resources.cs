@@ -24,6 +24,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Properties
 
         internal static CultureInfo Culture { get; set; }
 
+        internal static string BrushControl_AddNewGradientStop => ResourceManager.GetString(nameof(BrushControl_AddNewGradientStop), Culture);
+        internal static string BrushControl_HorizontalGradientBrush => ResourceManager.GetString(nameof(BrushControl_HorizontalGradientBrush), Culture);
+        internal static string BrushControl_NullBrush => ResourceManager.GetString(nameof(BrushControl_NullBrush), Culture);
+        internal static string BrushControl_RadialGradientBrush => ResourceManager.GetString(nameof(BrushControl_RadialGradientBrush), Culture);
+        internal static string BrushControl_SolidColorBrush => ResourceManager.GetString(nameof(BrushControl_SolidColorBrush), Culture);
+        internal static string BrushControl_UnsupportedBrush => ResourceManager.GetString(nameof(BrushControl_UnsupportedBrush), Culture);
+        internal static string BrushControl_VerticalGradientBrush => ResourceManager.GetString(nameof(BrushControl_VerticalGradientBrush), Culture);
+        internal static string ColorControl_Alpha => ResourceManager.GetString(nameof(ColorControl_Alpha), Culture);
+        internal static string ColorControl_Blue => ResourceManager.GetString(nameof(ColorControl_Blue), Culture);
+        internal static string ColorControl_Green => ResourceManager.GetString(nameof(ColorControl_Green), Culture);
+        internal static string ColorControl_Red => ResourceManager.GetString(nameof(ColorControl_Red), Culture);
         internal static string DesignSurface_Separator_CollapsePane_Tooltip => ResourceManager.GetString(nameof(DesignSurface_Separator_CollapsePane_Tooltip), Culture);
         internal static string DesignSurface_Separator_DesignerTabHeader => ResourceManager.GetString(nameof(DesignSurface_Separator_DesignerTabHeader), Culture);
         internal static string DesignSurface_Separator_DesignerTabHeader_Tooltip => ResourceManager.GetString(nameof(DesignSurface_Separator_DesignerTabHeader_Tooltip), Culture);
