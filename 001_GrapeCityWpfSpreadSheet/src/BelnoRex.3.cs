@@ -571,6 +571,9 @@ namespace GrapeCity.Wpf.SpreadSheet
                                 if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
                                 {
                                     var result = WorkbookInternal.WorkbookSet.CommandManager.Redo();
+                                    // A command redone changes the workbook again.
+                                    if (result.Success)
+                                        OnWorkbookChanged();
                                     int paneRow2;
                                     int paneColumn2;
                                     activeSheet.LayoutManager.GetActivePane(out paneRow2, out paneColumn2);
@@ -590,6 +593,8 @@ namespace GrapeCity.Wpf.SpreadSheet
                                 {
                                     var commandManager = WorkbookInternal.WorkbookSet.CommandManager;
                                     var result = commandManager.Undo();
+                                    if (result.Success)
+                                        OnWorkbookChanged();
 
                                     int paneRow2;
                                     int paneColumn2;

@@ -469,10 +469,14 @@ namespace GrapeCity.Wpf.SpreadSheet {
 		}
 
 		/// <summary>
-		/// Occurs when a command (an edit, a paste, a fill, an undo or a redo) has changed the workbook.
+		/// Occurs when a command (an edit, a paste, a fill, an undo or a redo), or a sheet added or
+		/// renamed on the sheet tabs, has changed the workbook.
 		/// </summary>
 		public event EventHandler WorkbookChanged;
 
+		/// <summary>
+		/// Raises WorkbookChanged; a change made outside the command manager calls it itself.
+		/// </summary>
 		internal void OnWorkbookChanged() {
 			WorkbookChanged?.Invoke(this, EventArgs.Empty);
 		}

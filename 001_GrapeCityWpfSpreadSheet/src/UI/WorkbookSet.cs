@@ -140,7 +140,8 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
 
         /// <summary>
         /// After a successful command, the view selection is replaced with the selection the
-        /// command returned, and the first range's top-left cell becomes the active cell.
+        /// command returned, and the first range's top-left cell becomes the active cell. The
+        /// command changed the workbook, so its control tells its host.
         /// </summary>
         public override CommandResult Execute(Command command, IWorkbook workbook = null, bool notifyUI = true)
         {
@@ -150,6 +151,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
                 var sheet = (Worksheet)result.Worksheet;
                 var wbk = (WpfWorkbook)sheet.Workbook;
                 var spread = wbk.Spread;
+                spread?.OnWorkbookChanged();
                 int len = result.SelectionLength;
                 if (len != 0)
                 {

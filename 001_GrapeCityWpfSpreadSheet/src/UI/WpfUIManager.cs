@@ -909,9 +909,6 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
             if (!result.Success)
                 return;
 
-            // Every command run, undone or redone here changes the workbook; its control tells its host.
-            (result.Worksheet?.Workbook as WpfWorkbook)?.Spread?.OnWorkbookChanged();
-
             bool isNew = false;
             bool scrollToCell = false;
             WpfWorksheet? worksheet = null;
