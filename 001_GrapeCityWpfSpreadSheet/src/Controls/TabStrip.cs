@@ -189,6 +189,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             sheet.Activate();
             BuildTabs();
             ShowActiveSheet();
+            _spread.OnWorkbookChanged();
         }
 
         /// <summary>
@@ -244,6 +245,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                     try
                     {
                         sheet.Name = name;
+                        _spread.OnWorkbookChanged();
                     }
                     catch (ArgumentException)
                     {
