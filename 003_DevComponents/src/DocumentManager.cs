@@ -171,33 +171,14 @@ class DocumentManager
         curSpread.Workbook.Name = spread1.Workbook.Name;
     }
 
+    /// <summary>
+    /// Saves as Save As does (its dialog, the format of the extension chosen and its message on
+    /// failure) when there is no current path or forceRenew asks for the dialog; otherwise to the
+    /// current path in its format.
+    /// </summary>
     internal bool SaveWithDialog(bool forceRenew = false)
     {
-        var spread = Spread;
-        var context = new ExportContext();
-        // The non-short-circuit "|" has the same effect as "||" here. forceRenew always shows the
-        // dialog, even when a current path exists.
-        if (string.IsNullOrEmpty(currentPath) | forceRenew)
-        {
-            var dialog = new SaveFileDialog();
-            dialog.FileName = spread.Workbook.Name;
-            dialog.Filter = OpenFilter;
-
-            if (dialog.ShowDialog(MainWindow) == true)
-            {
-                context.Options |= ExportOptions.KeepLastSelection;
-                spread.Workbook.SaveAs(dialog.FileName, FileFormat.OpenXml, encoding: null, context);
-            }
-            else
-            {
-                return false;
-            }
-        }
-        else
-        {                
-            spread.Workbook.SaveAs(currentPath, FileFormat.OpenXml, encoding: null, context);
-        }
-        return true;
+        return SaveSpread(forceRenew);
     }
 
     /// <summary>
@@ -219,7 +200,7 @@ class DocumentManager
 
     /// <summary>
     /// isTempFile only records the template and current paths and returns without loading anything
-    /// or prompting about unsaved changes.
+    /// or prompting about unsaved changes. With useDialog, path is the folder the dialog starts in.
     /// </summary>
     internal void OpenDocument(string path, bool useDialog, bool skipHistory, bool isTempFile = false, bool isTemplateOpen = false)
     {
@@ -258,24 +239,15 @@ class DocumentManager
 
         if (saveFile)
         {
-            if (IsTemplateMode)
-            {
-                SaveDocument();
-            }
-            else
-            {
-                Save(false);
-            }
-            // The dirty flag is cleared even if the save dialog behind Save was cancelled, so the
-            // discarded changes are not asked about again.
-            owner.IsDirtied = false;
+            // A save that fails or whose dialog is cancelled keeps the workbook.
+            canceled = IsTemplateMode ? SaveDocument() : SaveSpread();
         }
 
         if (canceled)
         {
             if (useDialog)
             {
-                OpenWithDialog();
+                OpenWithDialog(path);
             }
             else
             {
@@ -313,38 +285,13 @@ class DocumentManager
         }
     }
 
+    /// <summary>
+    /// Opens a file picked in the open dialog started in a recent place's folder, asking about
+    /// unsaved changes first, as Open does.
+    /// </summary>
     internal void OpenFromDialog(string path, bool isTemplateOpen)
     {
-        OpenFileDialog dialog = new OpenFileDialog();
-        dialog.Filter = OpenFilter;
-        dialog.InitialDirectory = path;
-        if (dialog.ShowDialog(MainWindow) == true)
-        {
-            string pathTemp = dialog.FileName;
-            var spread = Spread;
-            spread.OpenExcel(pathTemp, ImportOptions.UseInfinityFormula);
-            currentPath = pathTemp;
-            currentExtension = GetExtension(pathTemp);
-            UpdateTitle(pathTemp);
-
-            // The recent list is checked by exact path string, so differently cased or relative
-            // forms of the same file are added again.
-            var items = AppServices.Services.SpreadContext.GetValue<PinnedFilesBinding>().Source.RecentFiles;
-            bool isExist = false;
-            for (int i = 0; i < items.Count; i++)
-            {
-                var item = items[i];
-                if (item.FilePath == pathTemp)
-                {
-                    isExist = true;
-                    break;
-                }
-            }
-            if (!isExist)
-            {
-                RecentFileList2.AddFile(pathTemp);
-            }
-        }
+        OpenDocument(path, true, false);
     }
     private bool IsTemplateMode
     {
@@ -518,10 +465,11 @@ class DocumentManager
 
         using (stream)
         {
+            bool loaded;
             try
             {
                 Mouse.OverrideCursor = Cursors.Wait;
-                LoadSpread(Spread, stream, extension, path);
+                loaded = LoadSpread(Spread, stream, extension, path);
             }
             catch (OperationCanceledException)
             {
@@ -543,6 +491,14 @@ class DocumentManager
             {
                 Mouse.OverrideCursor = null;
             }
+
+            if (!loaded)
+            {
+                OpenFailed();
+                return;
+            }
+            // A workbook just opened has no changes.
+            SelectionUtilities.FindDesignerWindow(Spread).IsDirtied = false;
 
             if (!IsTemplateMode)
             {
@@ -570,18 +526,23 @@ class DocumentManager
         }
     }
 
-    private void LoadSpread(BelnoRex spread, Stream stream, string extension, string path)
+    /// <summary>
+    /// False when nothing was read: the engine could not read the file (a blank workbook took its
+    /// place) or the extension is not one that is loaded.
+    /// </summary>
+    private bool LoadSpread(BelnoRex spread, Stream stream, string extension, string path)
     {
         var mainSpread = AppServices.Services.SpreadContext.GetValue<SpreadService>();
         // Only .xlsx and .xlsm are loaded, and they are read by path rather than from the stream.
         // BeginLoad and EndLoad bracket the load whatever the extension is.
         mainSpread.BeginLoad();
+        bool loaded = false;
         switch (extension)
         {
             case ".xlsx":
             case ".xlsm":
                 {
-                    spread.OpenExcel(path, ImportOptions.UseInfinityFormula);
+                    loaded = spread.OpenExcel(path, ImportOptions.UseInfinityFormula);
                     break;
                 }
         }
@@ -594,6 +555,19 @@ class DocumentManager
             owner.ribbonView.homeTabItem.RefreshStyles();
             owner.RefreshRibbon();
         }
+        return loaded;
+    }
+
+    /// <summary>
+    /// After a file the engine could not read: the blank workbook put in its place stays untitled,
+    /// so Save asks for a name instead of writing over the file.
+    /// </summary>
+    private void OpenFailed()
+    {
+        MessageBox.Show(ResourceHelper.GetString("File_OpenError", false), ResourceHelper.GetString("File_CanNotOpenFile", false), MessageBoxButton.OK, MessageBoxImage.Warning);
+        currentPath = null;
+        currentExtension = null;
+        UpdateTitle(null);
     }
 
     private void UpdateTitle(string path)
@@ -672,9 +646,6 @@ class DocumentManager
             // The third argument is skipHistory, so a template open is kept out of the recent
             // list.
             OpenDocument(path, false, isTemplateOpen, false, false);
-            // After opening by path the document is marked dirty. Closing or replacing it will
-            // therefore prompt even without edits.
-            SelectionUtilities.FindDesignerWindow(Spread).IsDirtied = true;
         }
         else
         {
@@ -884,20 +855,25 @@ class DocumentManager
     /// <summary>
     /// 开启文件
     /// </summary>
-    private void OpenWithDialog()
+    private void OpenWithDialog(string initialDirectory)
     {
         OpenFileDialog dialog = new OpenFileDialog();
         dialog.Filter = OpenFilter;
+        dialog.InitialDirectory = initialDirectory;
         if (dialog.ShowDialog(MainWindow) == true)
         {
             var pathTemp = dialog.FileName;
             var spread = Spread;
-            spread.OpenExcel(pathTemp, ImportOptions.UseInfinityFormula);
+            if (!spread.OpenExcel(pathTemp, ImportOptions.UseInfinityFormula))
+            {
+                OpenFailed();
+                return;
+            }
             currentPath = pathTemp;
             currentExtension = GetExtension(pathTemp);
             UpdateTitle(pathTemp);
-            // A workbook opened through the dialog is marked dirty straight away.
-            SelectionUtilities.FindDesignerWindow(Spread).IsDirtied = true;
+            // A workbook just opened has no changes.
+            SelectionUtilities.FindDesignerWindow(Spread).IsDirtied = false;
 
             var items = AppServices.Services.SpreadContext.GetValue<PinnedFilesBinding>().Source.RecentFiles;
             bool isExist = false;
