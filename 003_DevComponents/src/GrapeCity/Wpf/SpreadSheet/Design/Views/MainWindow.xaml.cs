@@ -42,16 +42,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
             // The view model's file commands and their keys (Ctrl+N, Ctrl+O, Ctrl+S, Ctrl+P) run
             // the File page's own actions; Print opens its Print page.
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.New, ribbonView.NewButton_Click));
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, ribbonView.OpenButton_Click));
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, ribbonView.SaveButton_Click, (sender, e) => e.CanExecute = ribbonView.SaveButton.IsEnabled));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.New, AfterEditing(ribbonView.NewButton_Click)));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, AfterEditing(ribbonView.OpenButton_Click)));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, AfterEditing(ribbonView.SaveButton_Click), (sender, e) => e.CanExecute = ribbonView.SaveButton.IsEnabled));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.SaveAs, ribbonView.SaveAsButton_Click));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, ribbonView.ExitButton_Click));
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.Print, (sender, e) =>
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Print, AfterEditing((sender, e) =>
             {
                 ribbonView.mainMenuBackstage.IsOpen = true;
                 ribbonView.printItem.IsSelected = true;
-            }));
+            })));
 
             // Started by the host with its marker, the designer edits the host's file as a template:
             // Apply and Apply & Exit show, and saving writes back to that file.
@@ -205,6 +205,35 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             RegistrySettings.SaveLastSize(new Size(RestoreBounds.Width, RestoreBounds.Height));
             RegistrySettings.SaveLastLocation(new Point(RestoreBounds.Left, RestoreBounds.Top));
             WindowOwnerHelper.ReleaseOwner(this);
+        }
+
+        /// <summary>
+        /// A file key's action runs once a pending cell edit and sheet-tab rename have ended, as the
+        /// ribbon ends them before its File page opens; while either goes on (the entry was
+        /// refused), the key does nothing.
+        /// </summary>
+        private ExecutedRoutedEventHandler AfterEditing(RoutedEventHandler action)
+        {
+            return (sender, e) =>
+            {
+                BelnoRex spread = MainSpread;
+                try
+                {
+                    if (spread.IsEditing)
+                        BuiltInCommands.StopEditing.Execute(null, spread);
+
+                    if (BuiltInCommands.StopSheetTabEditing.CanExecute(false, spread))
+                        BuiltInCommands.StopSheetTabEditing.Execute(false, spread);
+                }
+                catch
+                {
+                    // As on the ribbon, the state left afterwards decides.
+                }
+                if (!spread.IsEditing && !BuiltInCommands.StopSheetTabEditing.CanExecute(false, spread))
+                {
+                    action(sender, e);
+                }
+            };
         }
 
         /// <summary>
