@@ -38,14 +38,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             mniGridlinesAutomatic.Header = ResourceHelper.GetString("Ribbon_Home_Font_ColorSelector_Automatic");
             grpWindow.Header = ResourceHelper.GetString("Ribbon_View_Window");
             btnFreeze.Header = ResourceHelper.GetString("Ribbon_View_FreezePanes");
-            mniFreezeTopRow.Header = ResourceHelper.GetString("Ribbon_View_FreezeTopRow");
-            mniFreezeFirstColumn.Header = ResourceHelper.GetString("Ribbon_View_FreezeFirstColumn");
             btnSplit.Header = ResourceHelper.GetString("Ribbon_View_Split");
             UpdateFreezeUI();
         }
 
         /// <summary>
-        /// The first freeze entry freezes at the active cell, or unfreezes while panes are frozen.
+        /// The Freeze Panes entry freezes at the active cell, or unfreezes while panes are frozen.
         /// </summary>
         internal void UpdateFreezeUI()
         {
@@ -142,36 +140,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 btnSplit.IsChecked = false;
                 UpdateFreezeUI();
             }
-        }
-
-        private void mniFreezeTopRow_Click(object sender, RoutedEventArgs e)
-        {
-            if (ActiveWorksheet != null)
-            {
-                Freeze(ActiveWorksheet, 1, 0);
-            }
-        }
-
-        private void mniFreezeFirstColumn_Click(object sender, RoutedEventArgs e)
-        {
-            if (ActiveWorksheet != null)
-            {
-                Freeze(ActiveWorksheet, 0, 1);
-            }
-        }
-
-        /// <summary>
-        /// Freezes the rows above and the columns left of (row, column); 0 and 0 unfreezes.
-        /// </summary>
-        private void Freeze(Worksheet sheet, int row, int column)
-        {
-            sheet.View.Split = false;
-            sheet.View.SplitRow = row;
-            sheet.View.SplitColumn = column;
-            sheet.View.FreezePanes = row > 0 || column > 0;
-            btnSplit.IsChecked = false;
-            UpdateFreezeUI();
-            Changed();
         }
 
         /// <summary>
