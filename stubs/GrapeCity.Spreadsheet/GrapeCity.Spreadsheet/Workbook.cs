@@ -336,6 +336,8 @@ namespace GrapeCity.Spreadsheet
                 // package ClosedXML wrote. ClosedXML reads that package again when it next saves,
                 // so it stays open.
                 var package = new MemoryStream();
+                // The set's calculation mode is kept in the file.
+                _xl.CalculateMode = _workbookSet.CalculationEngine.Calculation == Calculation.Manual ? XLCalculateMode.Manual : XLCalculateMode.Auto;
                 _xl.SaveAs(package, new SaveOptions { EvaluateFormulasBeforeSaving = true });
                 // The package keeps the type of the one it was copied from; it is given the one asked for.
                 using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(package, true))

@@ -127,6 +127,8 @@ namespace GrapeCity.Spreadsheet
                 // in its place.
                 return null;
             }
+            // The file's calculation mode becomes the set's.
+            _workbookSet.CalculationEngine.Calculation = xl.CalculateMode == XLCalculateMode.Manual ? Calculation.Manual : Calculation.Automatic;
             var workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
             workbook.Load(xl, context);
             ExtensionPart.Read(workbook, new MemoryStream(copy.ToArray()), context);
