@@ -66,6 +66,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     cell.Formula = formula;
                 }
+                Worksheet.CalculateEntered(_row, _column);
             }
             else
             {

@@ -168,6 +168,38 @@ namespace GrapeCity.Spreadsheet
             return cell.HasFormula && WorkbookSet?.CalculationEngine.Calculation == Calculation.Manual ? cell.CachedValue : cell.Value;
         }
 
+        /// <summary>
+        /// Under manual calculation, calculates a formula just entered in a cell, so it shows its
+        /// result. ClosedXML brings every formula up to date when it evaluates one, so the others
+        /// (array formulas aside) get their last calculated results back.
+        /// </summary>
+        internal void CalculateEntered(int row, int column)
+        {
+            if (WorkbookSet?.CalculationEngine.Calculation != Calculation.Manual)
+            {
+                return;
+            }
+            IXLCell entered = Xl.Cell(row + 1, column + 1);
+            var others = Xl.Workbook.Worksheets
+                .SelectMany(s => s.CellsUsed(c => c.HasFormula && !c.HasArrayFormula))
+                .Where(c => c.Worksheet != Xl || c.Address.RowNumber != row + 1 || c.Address.ColumnNumber != column + 1)
+                .ToDictionary(c => c, c => c.CachedValue);
+            try
+            {
+                _ = entered.Value;
+            }
+            catch (InvalidOperationException)
+            {
+                // A formula in a circular reference has no result.
+            }
+            foreach (var other in others.Where(o => !o.Key.CachedValue.Equals(o.Value)))
+            {
+                string formula = other.Key.FormulaA1;
+                other.Key.Value = other.Value;
+                other.Key.FormulaA1 = formula;
+            }
+        }
+
         #region Protection
         private string _password;
 
@@ -503,17 +535,11 @@ namespace GrapeCity.Spreadsheet
             destination.Workbook?.OnCellsChanged();
         }
 
-        /// <summary>Recalculates the formulas (ClosedXML recalculates the whole workbook).</summary>
+        /// <summary>Recalculates the sheet's formulas; those of the other sheets are left as they are.</summary>
         public void Calculate()
         {
-            if (_workbook != null)
-            {
-                _workbook.Calculate();
-            }
-            else
-            {
-                Xl.Workbook.RecalculateAllFormulas();
-            }
+            Xl.RecalculateAllFormulas();
+            WorkbookSet?.UIManager?.DataChanged(this, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
 
         /// <summary>Inserts empty rows before row, moving the rows below (and their formulas' references) down.</summary>
