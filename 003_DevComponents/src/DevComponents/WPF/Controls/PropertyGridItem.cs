@@ -301,6 +301,12 @@ namespace DevComponents.WPF.Controls
 
             HeaderPresenter = GetTemplateChild("HeaderPresenter") as FrameworkElement;
 
+            // Indent and NameColumnWidth have no public accessor a template binding could name.
+            if (GetTemplateChild("IndentBox") is FrameworkElement indentBox)
+                indentBox.Bind(WidthProperty, this, Indent_Property);
+            if (GetTemplateChild("HeaderBox") is FrameworkElement headerBox)
+                headerBox.Bind(WidthProperty, this, NameColumnWidth_Property);
+
             _advancedPropertiesButtonElement = GetTemplateChild("AdvancedPropertiesButton") as Button;
             if (_advancedPropertiesButtonElement != null)
                 _advancedPropertiesButtonElement.Click += _advancedPropertiesButtonElement_Click;
