@@ -134,33 +134,38 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
         }
 
         /// <summary>
-        /// The settings' area (a whole row or column there reaches as far as the used cells),
-        /// else the sheet's print area, else its used cells.
+        /// The settings' area, else the sheet's print area, else its used cells. Whole rows or
+        /// columns there (all the sheet's columns or rows, or -1 bounds) reach as far as the used
+        /// cells.
         /// </summary>
-        private static Reference GetPrintArea(Worksheet sheet, PrintSettings settings)
+        internal static Reference GetPrintArea(Worksheet sheet, PrintSettings settings)
         {
             IRange used = sheet.UsedRange;
             if (!settings.PrintArea.IsEmpty())
             {
-                Reference area = settings.PrintArea;
-                if (area.Row < 0 || area.Row2 < 0)
-                {
-                    area.Row = used.Row;
-                    area.Row2 = used.Row2;
-                }
-                if (area.Column < 0 || area.Column2 < 0)
-                {
-                    area.Column = used.Column;
-                    area.Column2 = used.Column2;
-                }
-                return area;
+                return ToUsedCells(sheet, settings.PrintArea, used);
             }
             IRange range = !sheet.PageSetup.PrintArea.IsEmpty() ? sheet.Range(sheet.PageSetup.PrintArea) : used;
             if (range == null)
             {
                 return Reference.Empty;
             }
-            return new Reference(range.Row, range.Column, range.Row2, range.Column2);
+            return ToUsedCells(sheet, new Reference(range.Row, range.Column, range.Row2, range.Column2), used);
+        }
+
+        private static Reference ToUsedCells(Worksheet sheet, Reference area, IRange used)
+        {
+            if (area.Row < 0 || area.Row2 < 0 || (area.Row == 0 && area.Row2 >= sheet.RowCount - 1))
+            {
+                area.Row = used.Row;
+                area.Row2 = used.Row2;
+            }
+            if (area.Column < 0 || area.Column2 < 0 || (area.Column == 0 && area.Column2 >= sheet.ColumnCount - 1))
+            {
+                area.Column = used.Column;
+                area.Column2 = used.Column2;
+            }
+            return area;
         }
 
         /// <summary>
