@@ -11,7 +11,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
     /// its zoom or, when fitting to pages, the largest scale (100% at most) that keeps the cells
     /// within the pages asked for; an automatic dimension takes as many pages as it needs. The
     /// sheet's page breaks start new pages, except when fitting to pages. Printed
-    /// headings (the row and column headers) take their room on every page. Pages go down first,
+    /// headings (the row and column headers) take their room on every page, half of it at most:
+    /// the scale is lowered until they fit. Pages go down first,
     /// then across. Sizes are in device-independent pixels (1/96 inch).
     /// </summary>
     internal sealed class PrintPagination
@@ -63,6 +64,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             else
             {
                 Scale = pageSetup.Zoom / 100d;
+            }
+            if (pageSetup.PrintHeadings)
+            {
+                Scale = Math.Min(Scale, Math.Min(width / (2 * HeadingWidth), height / (2 * HeadingHeight)));
             }
             var rowBreaks = new HashSet<int>();
             var columnBreaks = new HashSet<int>();
