@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Printing;
 using GrapeCity.Wpf.SpreadSheet.Printing.Interactive;
 using GrapeCity.Wpf.SpreadSheet.Views;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
@@ -59,6 +60,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
                 dialog = new PrintDialog();
             }
             FixedDocument document = CreateDocument(sheets, settings);
+            // The printer is told the paper and orientation the pages are laid out for, those of
+            // the first sheet, whose page size the document takes.
+            IPageSetup pageSetup = sheets[0].PageSetup;
+            dialog.PrintTicket.PageMediaSize = new System.Printing.PageMediaSize(pageSetup.PaperSize.Width * 96 / 100d, pageSetup.PaperSize.Height * 96 / 100d);
+            dialog.PrintTicket.PageOrientation = pageSetup.Orientation == PageOrientation.Landscape ? System.Printing.PageOrientation.Landscape : System.Printing.PageOrientation.Portrait;
             dialog.PrintDocument(document.DocumentPaginator, sheets.Count == 1 ? sheets[0].Name : _spread.WorkbookInternal.Name);
         }
 
@@ -111,7 +117,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
                         {
                             continue;
                         }
-                        var fixedPage = new FixedPage { Width = pageSize.Width, Height = pageSize.Height };
+                        // Inert, as the control is in print mode: a press on a previewed page
+                        // reaches none of its shapes or charts.
+                        var fixedPage = new FixedPage { Width = pageSize.Width, Height = pageSize.Height, IsHitTestVisible = false };
                         UIElement cells = RenderPage(sheet, area, page, pagination);
                         if (cells != null)
                         {
