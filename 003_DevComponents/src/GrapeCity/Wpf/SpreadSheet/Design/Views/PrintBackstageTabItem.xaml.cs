@@ -764,11 +764,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
                     PageMarginItem.ApplyMargins(newMargin, UnitConverter.InchesToPixels(s.HeaderMargin, 96), UnitConverter.InchesToPixels(s.FooterMargin, 96));
                     // Handlers are detached while the combos are refilled from the dialog's
-                    // result, so the new selections are not written back into the page setup.
+                    // result, so the new selections are not written back into the page setup;
+                    // the preview is then rebuilt, as a combo change does.
                     ReigstServiceEvent(false);
                     SetCollections();
                     UpdateUIByPageSetup();
                     ReigstServiceEvent(true);
+                    UpdatePrintPreview();
                 }
                 win.Activate();
             }
