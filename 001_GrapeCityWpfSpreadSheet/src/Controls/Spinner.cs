@@ -8,8 +8,9 @@ using System.Windows.Input;
 namespace GrapeCity.Wpf.SpreadSheet.Controls
 {
     /// <summary>
-    /// A number box with up and down buttons. The value may be empty (null); typed text that is
-    /// not a number leaves the value as it was and is put back when the box loses focus. Values
+    /// A number box with up and down buttons. The value may be empty (null), as it is once the
+    /// text is cleared; other typed text that is not a number leaves the value as it was and is
+    /// put back when the box loses focus. Values
     /// are kept between <see cref="Minimum"/> and <see cref="Maximum"/>.
     /// </summary>
     public class Spinner : UserControl
@@ -157,12 +158,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             {
                 return;
             }
-            double parsed;
+            double parsed = 0;
             string text = _textBox.Text;
-            if (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out parsed))
+            bool empty = string.IsNullOrWhiteSpace(text);
+            if (empty || double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out parsed))
             {
                 _updatingText = true;
-                Value = parsed;
+                Value = empty ? (double?)null : parsed;
                 _updatingText = false;
             }
         }
