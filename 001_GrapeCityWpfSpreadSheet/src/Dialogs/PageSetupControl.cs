@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Printing;
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
@@ -6,6 +8,7 @@ using System.Windows.Input;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Printing;
 using GrapeCity.Wpf.SpreadSheet.Controls;
+using PageOrientation = GrapeCity.Spreadsheet.Printing.PageOrientation;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
@@ -21,7 +24,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     }
 
     /// <summary>
-    /// The Page Setup dialog for the active sheet: orientation and scaling, the margins, the
+    /// The Page Setup dialog for the active sheet: orientation, scaling and paper size, the margins, the
     /// header and footer distances, and what of the sheet is printed. OK writes them to the
     /// sheet's page setup; the dialog's value is then true.
     /// </summary>
@@ -36,6 +39,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private readonly Spinner _zoom;
         private readonly Spinner _pagesWide;
         private readonly Spinner _pagesTall;
+        private readonly ComboBox _paperSize;
         private readonly Spinner _top, _bottom, _left, _right, _header, _footer;
         private readonly TextBox _printArea;
         private readonly CheckBox _gridlines, _headings, _blackAndWhite, _draft;
@@ -59,6 +63,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             // An automatic dimension (-4105) shows blank, and a blank one is written back as automatic.
             _pagesWide = new Spinner { Minimum = 1, Maximum = 32767, Value = setup.FitToPagesWide > 0 ? setup.FitToPagesWide : (double?)null, Width = 70 };
             _pagesTall = new Spinner { Minimum = 1, Maximum = 32767, Value = setup.FitToPagesTall > 0 ? setup.FitToPagesTall : (double?)null, Width = 70 };
+            _paperSize = new ComboBox { MinWidth = 200 };
+            foreach (Tuple<PaperSize, string> paper in GetPaperSizes())
+            {
+                _paperSize.Items.Add(new ComboBoxItem { Content = paper.Item2, Tag = paper.Item1, IsSelected = paper.Item1 == setup.PaperSize });
+            }
             _top = Inches(setup.TopMargin);
             _bottom = Inches(setup.BottomMargin);
             _left = Inches(setup.LeftMargin);
@@ -80,7 +89,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Row(Resources.GetString("Orientation"), _portrait, _landscape),
                 Row(Resources.GetString("Scaling")),
                 Row(null, _adjustTo, _zoom, new TextBlock { Text = "%", Margin = new Thickness(4, 0, 0, 0) }),
-                Row(null, _fitTo, _pagesWide, Text("PagesWideBy"), _pagesTall, Text("PagesTall")))));
+                Row(null, _fitTo, _pagesWide, Text("PagesWideBy"), _pagesTall, Text("PagesTall")),
+                Row(Resources.GetString("PaperSize"), _paperSize))));
             _tabs.Items.Add(Tab("Tab.Margins", Stack(
                 Row(Resources.GetString("Top"), _top), Row(Resources.GetString("Bottom"), _bottom),
                 Row(Resources.GetString("Left"), _left), Row(Resources.GetString("Right"), _right),
@@ -95,6 +105,50 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _tabs.SelectedIndex = (int)activeTab;
 
             Content = _tabs;
+        }
+
+        /// <summary>
+        /// The paper sizes of the default printer that a page setup knows, as the designer's Size
+        /// list offers them; none when there is no printer.
+        /// </summary>
+        private static List<Tuple<PaperSize, string>> GetPaperSizes()
+        {
+            var sizes = new List<Tuple<PaperSize, string>>();
+            var printDialog = new PrintDialog();
+            PrintQueue printQueue = printDialog.PrintQueue;
+            if (printQueue == null)
+            {
+                return sizes;
+            }
+            foreach (PageMediaSize media in printQueue.GetPrintCapabilities(printDialog.PrintTicket).PageMediaSizeCapability)
+            {
+                Tuple<PaperSize, string> size = media.PageMediaSizeName.HasValue ? PageSetupHelper.GetPaperSize(media.PageMediaSizeName.Value) : null;
+                if (size != null)
+                {
+                    sizes.Add(size);
+                }
+            }
+            return sizes;
+        }
+
+        /// <summary>
+        /// The paper chosen, else the sheet's.
+        /// </summary>
+        private PaperSize SelectedPaperSize
+        {
+            get
+            {
+                var item = _paperSize.SelectedItem as ComboBoxItem;
+                return item != null ? (PaperSize)item.Tag : _sheet.PageSetup.PaperSize;
+            }
+        }
+
+        /// <summary>
+        /// The print area typed, without a leading "=".
+        /// </summary>
+        private string PrintAreaText
+        {
+            get { return _printArea.Text.Trim().TrimStart('='); }
         }
 
         private static Spinner Inches(double value)
@@ -146,16 +200,35 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         public object Value { get; set; }
 
         /// <summary>
-        /// Margins must leave room on the page: top and bottom, and left and right, together
-        /// under the width of a Letter page's shorter side (8.5 inches).
+        /// Margins must leave room on the page: top and bottom together under the height of the
+        /// paper chosen, left and right under its width, as the orientation chosen turns it. A
+        /// print area must be a range of the sheet.
         /// </summary>
         public bool ValidateValue()
         {
-            if ((_top.Value ?? 0) + (_bottom.Value ?? 0) >= 8.5 || (_left.Value ?? 0) + (_right.Value ?? 0) >= 8.5)
+            PaperSize paper = SelectedPaperSize;
+            bool landscape = _landscape.IsChecked == true;
+            double width = (landscape ? paper.Height : paper.Width) / 100d;
+            double height = (landscape ? paper.Width : paper.Height) / 100d;
+            if ((_top.Value ?? 0) + (_bottom.Value ?? 0) >= height || (_left.Value ?? 0) + (_right.Value ?? 0) >= width)
             {
                 MessageBox.Show(Resources.GetString("MarginsTooLarge"), UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
                 _tabs.SelectedIndex = (int)PageSetupTab.Margins;
                 return false;
+            }
+            if (PrintAreaText.Length > 0)
+            {
+                try
+                {
+                    _sheet.Range(PrintAreaText);
+                }
+                catch (ArgumentException)
+                {
+                    MessageBox.Show(Resources.GetString("InvalidPrintArea"), UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    _tabs.SelectedIndex = (int)PageSetupTab.Sheet;
+                    _printArea.Focus();
+                    return false;
+                }
             }
             return true;
         }
@@ -164,6 +237,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         {
             IPageSetup setup = _sheet.PageSetup;
             setup.Orientation = _landscape.IsChecked == true ? PageOrientation.Landscape : PageOrientation.Portrait;
+            setup.PaperSize = SelectedPaperSize;
             setup.FitToPages = _fitTo.IsChecked == true;
             setup.Zoom = (int)(_zoom.Value ?? 100);
             setup.FitToPagesWide = (int)(_pagesWide.Value ?? -4105);
@@ -174,7 +248,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             setup.RightMargin = _right.Value ?? setup.RightMargin;
             setup.HeaderMargin = _header.Value ?? setup.HeaderMargin;
             setup.FooterMargin = _footer.Value ?? setup.FooterMargin;
-            IRange area = string.IsNullOrWhiteSpace(_printArea.Text) ? null : _sheet.Range(_printArea.Text.Trim());
+            IRange area = PrintAreaText.Length == 0 ? null : _sheet.Range(PrintAreaText);
             setup.PrintArea = area == null ? Reference.Empty : new Reference(area.Row, area.Column, area.Row2, area.Column2);
             setup.PrintGridlines = _gridlines.IsChecked == true;
             setup.PrintHeadings = _headings.IsChecked == true;
