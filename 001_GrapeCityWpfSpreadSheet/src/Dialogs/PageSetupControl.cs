@@ -24,9 +24,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     }
 
     /// <summary>
-    /// The Page Setup dialog for the active sheet: orientation, scaling and paper size, the margins, the
-    /// header and footer distances, and what of the sheet is printed. OK writes them to the
-    /// sheet's page setup; the dialog's value is then true.
+    /// The Page Setup dialog for the active sheet: orientation, scaling and paper size, the
+    /// margins, the header and footer distances, and what of the sheet is printed. OK writes
+    /// them to the sheet's page setup; the dialog's value is then true.
     /// </summary>
     internal class PageSetupControl : UserControl, IDialogControl
     {
