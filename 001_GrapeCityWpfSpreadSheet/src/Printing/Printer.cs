@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Printing;
 using GrapeCity.Wpf.SpreadSheet.Printing.Interactive;
 using GrapeCity.Wpf.SpreadSheet.Views;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
@@ -59,6 +60,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
                 dialog = new PrintDialog();
             }
             FixedDocument document = CreateDocument(sheets, settings);
+            // The printer is told the paper and orientation the pages are laid out for, those of
+            // the first sheet, whose page size the document takes.
+            IPageSetup pageSetup = sheets[0].PageSetup;
+            dialog.PrintTicket.PageMediaSize = new System.Printing.PageMediaSize(pageSetup.PaperSize.Width * 96 / 100d, pageSetup.PaperSize.Height * 96 / 100d);
+            dialog.PrintTicket.PageOrientation = pageSetup.Orientation == PageOrientation.Landscape ? System.Printing.PageOrientation.Landscape : System.Printing.PageOrientation.Portrait;
             dialog.PrintDocument(document.DocumentPaginator, sheets.Count == 1 ? sheets[0].Name : _spread.WorkbookInternal.Name);
         }
 
@@ -111,7 +117,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
                         {
                             continue;
                         }
-                        var fixedPage = new FixedPage { Width = pageSize.Width, Height = pageSize.Height };
+                        // Inert, as the control is in print mode: a press on a previewed page
+                        // reaches none of its shapes or charts.
+                        var fixedPage = new FixedPage { Width = pageSize.Width, Height = pageSize.Height, IsHitTestVisible = false };
                         UIElement cells = RenderPage(sheet, area, page, pagination);
                         if (cells != null)
                         {
@@ -134,33 +142,38 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
         }
 
         /// <summary>
-        /// The settings' area (a whole row or column there reaches as far as the used cells),
-        /// else the sheet's print area, else its used cells.
+        /// The settings' area, else the sheet's print area, else its used cells. Whole rows or
+        /// columns there (all the sheet's columns or rows, or -1 bounds) reach as far as the used
+        /// cells.
         /// </summary>
-        private static Reference GetPrintArea(Worksheet sheet, PrintSettings settings)
+        internal static Reference GetPrintArea(Worksheet sheet, PrintSettings settings)
         {
             IRange used = sheet.UsedRange;
             if (!settings.PrintArea.IsEmpty())
             {
-                Reference area = settings.PrintArea;
-                if (area.Row < 0 || area.Row2 < 0)
-                {
-                    area.Row = used.Row;
-                    area.Row2 = used.Row2;
-                }
-                if (area.Column < 0 || area.Column2 < 0)
-                {
-                    area.Column = used.Column;
-                    area.Column2 = used.Column2;
-                }
-                return area;
+                return ToUsedCells(sheet, settings.PrintArea, used);
             }
             IRange range = !sheet.PageSetup.PrintArea.IsEmpty() ? sheet.Range(sheet.PageSetup.PrintArea) : used;
             if (range == null)
             {
                 return Reference.Empty;
             }
-            return new Reference(range.Row, range.Column, range.Row2, range.Column2);
+            return ToUsedCells(sheet, new Reference(range.Row, range.Column, range.Row2, range.Column2), used);
+        }
+
+        private static Reference ToUsedCells(Worksheet sheet, Reference area, IRange used)
+        {
+            if (area.Row < 0 || area.Row2 < 0 || (area.Row == 0 && area.Row2 >= sheet.RowCount - 1))
+            {
+                area.Row = used.Row;
+                area.Row2 = used.Row2;
+            }
+            if (area.Column < 0 || area.Column2 < 0 || (area.Column == 0 && area.Column2 >= sheet.ColumnCount - 1))
+            {
+                area.Column = used.Column;
+                area.Column2 = used.Column2;
+            }
+            return area;
         }
 
         /// <summary>
