@@ -521,7 +521,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                 return;
             }
             var control = (FormatCellsControl)((DesignerDialog)dialog).DialogControl;
-            StyleFormatApplier.Apply(range, control.StyleFormat, control.ChangedTabs, control.IsMergedCell);
+            StyleFormatApplier.Apply(range, control.ChangedFormat, control.IsMergedCell);
             spread.InvalidateLayout();
             if (after != null && after.CanExecute(dialog.Value))
             {

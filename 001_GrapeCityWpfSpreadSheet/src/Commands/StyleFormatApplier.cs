@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using GrapeCity.Spreadsheet;
-using GrapeCity.Wpf.SpreadSheet.Dialogs;
 
 namespace GrapeCity.Wpf.SpreadSheet.Commands
 {
@@ -10,17 +8,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Commands
     internal static class StyleFormatApplier
     {
         /// <summary>
-        /// Sets on the range the parts the format carries whose tab was changed, and merges or
-        /// unmerges the cells when that was chosen on a changed Alignment tab. The parts of
-        /// unchanged tabs stay as each cell has them.
+        /// Sets on the range the settings the format carries (those the user changed), and merges
+        /// or unmerges the cells when <paramref name="merge"/> differs from the range. What the
+        /// format leaves unset stays as each cell has it.
         /// </summary>
-        internal static void Apply(IRange range, StyleFormat format, ICollection<FormatCellsTabs> changedTabs, bool? merge)
+        internal static void Apply(IRange range, StyleFormat format, bool? merge)
         {
-            if (changedTabs.Contains(FormatCellsTabs.Number) && !format.NumberFormat.IsEmpty())
+            if (!format.NumberFormat.IsEmpty())
             {
                 range.NumberFormat = format.NumberFormatCode;
             }
-            Alignment alignment = changedTabs.Contains(FormatCellsTabs.Alignment) ? format.Alignment : Alignment.Empty;
+            Alignment alignment = format.Alignment;
             if (alignment.IsSet(AlignmentAttributes.HorizontalAlignment))
             {
                 range.HorizontalAlignment = alignment.HAlignment;
@@ -45,23 +43,23 @@ namespace GrapeCity.Wpf.SpreadSheet.Commands
             {
                 range.ShrinkToFit = alignment.ShrinkToFit;
             }
-            if (changedTabs.Contains(FormatCellsTabs.Font) && !format.Font.IsEmpty())
+            if (!format.Font.IsEmpty())
             {
                 range.Font.ApplyFont(format.Font);
             }
-            if (changedTabs.Contains(FormatCellsTabs.Border) && !format.Border.IsEmpty())
+            if (!format.Border.IsEmpty())
             {
                 range.Borders.ApplyBorder(format.Border);
             }
-            if (changedTabs.Contains(FormatCellsTabs.Fill) && !format.Fill.IsEmpty())
+            if (!format.Fill.IsEmpty())
             {
                 range.Interior.ApplyInterior(format.Fill);
             }
-            if (changedTabs.Contains(FormatCellsTabs.Protection) && !format.Protection.IsEmpty())
+            if (!format.Protection.IsEmpty())
             {
                 range.Locked = format.Protection.Locked;
             }
-            if (changedTabs.Contains(FormatCellsTabs.Alignment) && merge.HasValue && merge != range.MergeCells)
+            if (merge.HasValue && merge != range.MergeCells)
             {
                 if (merge.Value)
                 {

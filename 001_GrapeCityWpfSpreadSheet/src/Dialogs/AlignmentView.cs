@@ -29,7 +29,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private readonly CheckBox _mergeCells;
         private readonly TextRotationControl _rotation;
         private bool _changing;
-        private bool _isChanged;
 
         private System.Resources.ResourceManager resourceManager => UI.ResourceManagers.AlignmentView;
 
@@ -83,11 +82,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _rotation.IsVIndentChanged += (s, e) => OnChanged(() => _info.TextRotation = _rotation.IsVIndent ? StackedTextRotation : (_rotation.Value ?? 0));
         }
 
-        internal bool IsChanged()
-        {
-            return _isChanged;
-        }
-
         private void LoadState()
         {
             if (_info == null)
@@ -120,7 +114,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             }
             _changing = true;
             apply();
-            _isChanged = true;
             _changing = false;
         }
 

@@ -138,9 +138,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 return;
             }
-            GcBorder border = _info.Border;
-            border[index] = on ? CurrentLine : BorderLine.NoLine;
-            _info.Border = border;
+            _info.SetBorderLine(index, on ? CurrentLine : BorderLine.NoLine);
             _isChanged = true;
             _changing = true;
             LoadEdges();
@@ -157,17 +155,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 return;
             }
-            GcBorder border = _info.Border;
             foreach (BordersIndex index in outline ? OutlineEdges : new List<BordersIndex>(_edges.Keys).ToArray())
             {
-                border[index] = outline ? CurrentLine : BorderLine.NoLine;
+                _info.SetBorderLine(index, outline ? CurrentLine : BorderLine.NoLine);
             }
             if (!outline)
             {
-                border.Horizontal = BorderLine.NoLine;
-                border.Vertical = BorderLine.NoLine;
+                _info.SetBorderLine(BordersIndex.InsideHorizontal, BorderLine.NoLine);
+                _info.SetBorderLine(BordersIndex.InsideVertical, BorderLine.NoLine);
             }
-            _info.Border = border;
             _isChanged = true;
             _changing = true;
             LoadEdges();

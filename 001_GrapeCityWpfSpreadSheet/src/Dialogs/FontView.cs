@@ -674,20 +674,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             switch (selectedIndex)
             {
                 case 0:
-                    this.CellStyleInfo.Bold = false;
-                    this.CellStyleInfo.Itatlic = false;
+                    this.SetFontStyle(false, false);
                     break;
                 case 1:
-                    this.CellStyleInfo.Bold = false;
-                    this.CellStyleInfo.Itatlic = true;
+                    this.SetFontStyle(false, true);
                     break;
                 case 2:
-                    this.CellStyleInfo.Bold = true;
-                    this.CellStyleInfo.Itatlic = false;
+                    this.SetFontStyle(true, false);
                     break;
                 case 3:
-                    this.CellStyleInfo.Bold = true;
-                    this.CellStyleInfo.Itatlic = true;
+                    this.SetFontStyle(true, true);
                     break;
                 default:
                     if (_originalFont.Bold)
@@ -696,6 +692,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                         this.CellStyleInfo.Itatlic = _originalFont.Italic;
                     break;
             }
+        }
+
+        /// <summary>
+        /// Sets bold and italic as a style entry has them, each only where the font differs (or
+        /// leaves it unset), so that picking Bold leaves italic as each cell has it.
+        /// </summary>
+        private void SetFontStyle(bool bold, bool italic)
+        {
+            Font font = this.CellStyleInfo._styleFormat.Font;
+            if (!font.IsSet(FontAttributes.Bold) || font.Bold != bold)
+                this.CellStyleInfo.Bold = bold;
+            if (!font.IsSet(FontAttributes.Italic) || font.Italic != italic)
+                this.CellStyleInfo.Itatlic = italic;
         }
 
         private void FontStyleTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)

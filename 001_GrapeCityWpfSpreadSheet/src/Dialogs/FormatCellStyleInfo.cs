@@ -4,32 +4,39 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
     /// <summary>
     /// The format the Format Cells tabs edit together. Every setter changes one attribute of
-    /// <see cref="_styleFormat"/>; a null value takes the attribute out, so it is left as it is
-    /// where the format is applied. The tabs read the attributes back to show the current state.
+    /// <see cref="_styleFormat"/> and records it in <see cref="_changedFormat"/>, which holds only
+    /// what the user set and is what a range is given; a null value takes the attribute out of
+    /// both, so it is left as it is where the format is applied. The tabs read the attributes back
+    /// to show the current state.
     /// </summary>
     internal class FormatCellStyleInfo
     {
         internal StyleFormat _styleFormat;
-        private readonly BelnoRex _spread;
+        private readonly StyleFormat _changedFormat = new StyleFormat();
+        private readonly Workbook _workbook;
         private readonly IRange _range;
         private readonly object _cellValue;
         private bool? _isMergedCell;
 
-        internal FormatCellStyleInfo(BelnoRex spread, IRange range, StyleFormat styleFormat, bool isDifferential, object cellValue)
+        /// <summary>
+        /// <paramref name="workbook"/> gives the Normal style font; none when null.
+        /// </summary>
+        internal FormatCellStyleInfo(Workbook workbook, IRange range, StyleFormat styleFormat, bool isDifferential, object cellValue)
         {
-            _spread = spread;
+            _workbook = workbook;
             _range = range;
             _styleFormat = styleFormat;
             _cellValue = cellValue ?? (range != null ? range.Value : null);
             if (range != null)
             {
                 _isMergedCell = range.MergeCells;
+                // The border shown for a block is its outline: each side as a cell on that side has it.
+                var sheet = (Worksheet)range.Worksheet;
+                Border border = _styleFormat.Border;
+                border.Right = sheet.GetStyleFormat(range.Row, range.Column2, true).Border.Right;
+                border.Bottom = sheet.GetStyleFormat(range.Row2, range.Column, true).Border.Bottom;
+                _styleFormat.Border = border;
             }
-        }
-
-        internal BelnoRex Spread
-        {
-            get { return _spread; }
         }
 
         internal IRange Range
@@ -48,6 +55,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal StyleFormat GetStyleFormat()
         {
             return _styleFormat;
+        }
+
+        /// <summary>
+        /// The settings the user set, each on its own; only these are applied to a range.
+        /// </summary>
+        internal StyleFormat GetChangedFormat()
+        {
+            return _changedFormat;
         }
 
         /// <summary>
@@ -70,6 +85,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Font font = _styleFormat.Font;
                 font.Name = value;
                 _styleFormat.Font = font;
+                _changedFormat.Font = _changedFormat.Font.Merge(new Font { Name = value });
             }
         }
 
@@ -81,6 +97,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Font font = _styleFormat.Font;
                 font.Size = value;
                 _styleFormat.Font = font;
+                _changedFormat.Font = _changedFormat.Font.Merge(new Font { Size = value });
             }
         }
 
@@ -92,6 +109,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Font font = _styleFormat.Font;
                 font.Bold = value;
                 _styleFormat.Font = font;
+                _changedFormat.Font = _changedFormat.Font.Merge(new Font { Bold = value });
             }
         }
 
@@ -106,6 +124,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Font font = _styleFormat.Font;
                 font.Italic = value;
                 _styleFormat.Font = font;
+                _changedFormat.Font = _changedFormat.Font.Merge(new Font { Italic = value });
             }
         }
 
@@ -117,6 +136,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Font font = _styleFormat.Font;
                 font.ThemeFont = value;
                 _styleFormat.Font = font;
+                _changedFormat.Font = _changedFormat.Font.Merge(new Font { ThemeFont = value });
             }
         }
 
@@ -128,6 +148,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Font font = _styleFormat.Font;
                 font.Color = value;
                 _styleFormat.Font = font;
+                _changedFormat.Font = _changedFormat.Font.Merge(new Font { Color = value });
             }
         }
 
@@ -141,10 +162,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Font font = _styleFormat.Font;
                     font.Underline = value.Value;
                     _styleFormat.Font = font;
+                    _changedFormat.Font = _changedFormat.Font.Merge(new Font { Underline = value.Value });
                 }
                 else
                 {
                     _styleFormat.Font = Without(_styleFormat.Font, FontAttributes.Underline);
+                    _changedFormat.Font = Without(_changedFormat.Font, FontAttributes.Underline);
                 }
             }
         }
@@ -159,10 +182,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Font font = _styleFormat.Font;
                     font.Strikethrough = value.Value;
                     _styleFormat.Font = font;
+                    _changedFormat.Font = _changedFormat.Font.Merge(new Font { Strikethrough = value.Value });
                 }
                 else
                 {
                     _styleFormat.Font = Without(_styleFormat.Font, FontAttributes.Strikethrough);
+                    _changedFormat.Font = Without(_changedFormat.Font, FontAttributes.Strikethrough);
                 }
             }
         }
@@ -177,10 +202,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Font font = _styleFormat.Font;
                     font.VerticalAlign = value.Value;
                     _styleFormat.Font = font;
+                    _changedFormat.Font = _changedFormat.Font.Merge(new Font { VerticalAlign = value.Value });
                 }
                 else
                 {
                     _styleFormat.Font = Without(_styleFormat.Font, FontAttributes.VerticalAlign);
+                    _changedFormat.Font = Without(_changedFormat.Font, FontAttributes.VerticalAlign);
                 }
             }
         }
@@ -190,9 +217,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         /// </summary>
         internal void FontToNormal()
         {
-            if (_spread != null)
+            if (_workbook != null)
             {
-                _styleFormat.Font = ((Workbook)_spread.Workbook).Styles.NormalStyle.Font;
+                _styleFormat.Font = _workbook.Styles.NormalStyle.Font;
+                _changedFormat.Font = _styleFormat.Font;
             }
         }
 
@@ -202,6 +230,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal void ClearFont()
         {
             _styleFormat.Font = StyleFormat.Empty.Font;
+            _changedFormat.Font = StyleFormat.Empty.Font;
         }
 
         /// <summary>
@@ -240,10 +269,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Protection protection = _styleFormat.Protection;
                     protection.Locked = value.Value;
                     _styleFormat.Protection = protection;
+                    _changedFormat.Protection = new Protection(value.Value, protection.Hidden);
                 }
                 else
                 {
                     _styleFormat.Protection = StyleFormat.Empty.Protection;
+                    _changedFormat.Protection = StyleFormat.Empty.Protection;
                 }
             }
         }
@@ -258,7 +289,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal string NumberFormatCode
         {
             get { return _styleFormat.NumberFormat.IsEmpty() ? null : _styleFormat.NumberFormatCode; }
-            set { _styleFormat.NumberFormat = string.IsNullOrEmpty(value) ? NumberFormat.Empty : new NumberFormat(value); }
+            set { _changedFormat.NumberFormat = _styleFormat.NumberFormat = string.IsNullOrEmpty(value) ? NumberFormat.Empty : new NumberFormat(value); }
         }
 
         #endregion
@@ -275,6 +306,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Alignment alignment = _styleFormat.Alignment;
                     alignment.HAlignment = value.Value;
                     _styleFormat.Alignment = alignment;
+                    alignment = _changedFormat.Alignment;
+                    alignment.HAlignment = value.Value;
+                    _changedFormat.Alignment = alignment;
                 }
             }
         }
@@ -289,6 +323,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Alignment alignment = _styleFormat.Alignment;
                     alignment.VAlignment = value.Value;
                     _styleFormat.Alignment = alignment;
+                    alignment = _changedFormat.Alignment;
+                    alignment.VAlignment = value.Value;
+                    _changedFormat.Alignment = alignment;
                 }
             }
         }
@@ -301,6 +338,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 Alignment alignment = _styleFormat.Alignment;
                 alignment.Indent = value;
                 _styleFormat.Alignment = alignment;
+                alignment = _changedFormat.Alignment;
+                alignment.Indent = value;
+                _changedFormat.Alignment = alignment;
             }
         }
 
@@ -317,6 +357,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Alignment alignment = _styleFormat.Alignment;
                     alignment.TextRotation = value.Value;
                     _styleFormat.Alignment = alignment;
+                    alignment = _changedFormat.Alignment;
+                    alignment.TextRotation = value.Value;
+                    _changedFormat.Alignment = alignment;
                 }
             }
         }
@@ -331,6 +374,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Alignment alignment = _styleFormat.Alignment;
                     alignment.WrapText = value.Value;
                     _styleFormat.Alignment = alignment;
+                    alignment = _changedFormat.Alignment;
+                    alignment.WrapText = value.Value;
+                    _changedFormat.Alignment = alignment;
                 }
             }
         }
@@ -345,6 +391,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     Alignment alignment = _styleFormat.Alignment;
                     alignment.ShrinkToFit = value.Value;
                     _styleFormat.Alignment = alignment;
+                    alignment = _changedFormat.Alignment;
+                    alignment.ShrinkToFit = value.Value;
+                    _changedFormat.Alignment = alignment;
                 }
             }
         }
@@ -356,13 +405,36 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal Fill Fill
         {
             get { return _styleFormat.Fill; }
-            set { _styleFormat.Fill = value; }
+            set { _changedFormat.Fill = _styleFormat.Fill = value; }
         }
 
         internal Border Border
         {
             get { return _styleFormat.Border; }
-            set { _styleFormat.Border = value; }
+        }
+
+        /// <summary>
+        /// Sets one line of the border (an edge, a diagonal or the lines inside a block). A cell
+        /// has one diagonal line, drawn up, down or both, so setting either diagonal records both
+        /// directions as the border now has them.
+        /// </summary>
+        internal void SetBorderLine(BordersIndex index, BorderLine line)
+        {
+            Border border = _styleFormat.Border;
+            border[index] = line;
+            _styleFormat.Border = border;
+            Border changed = _changedFormat.Border;
+            if (index == BordersIndex.DiagonalUp || index == BordersIndex.DiagonalDown)
+            {
+                changed.Diagonal = border.Diagonal.IsEmpty() ? BorderLine.NoLine : border.Diagonal;
+                changed.DiagonalUp = border.DiagonalUp;
+                changed.DiagonalDown = border.DiagonalDown;
+            }
+            else
+            {
+                changed[index] = line;
+            }
+            _changedFormat.Border = changed;
         }
 
         #endregion

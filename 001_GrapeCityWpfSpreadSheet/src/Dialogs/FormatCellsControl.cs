@@ -52,7 +52,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             
             this._range = range;
             _spread = spread;
-            _value = new FormatCellStyleInfo(spread, range, styleFormat, _isCfForm || _isDxf , cellValue);
+            _value = new FormatCellStyleInfo(spread != null ? (Workbook)spread.Workbook : null, range, styleFormat, _isCfForm || _isDxf , cellValue);
             InitViewItems(activeTab);
         }
 
@@ -82,22 +82,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal Nullable<bool> IsMergedCell => ((FormatCellStyleInfo)_value).IsMergedCell;
 
         /// <summary>
-        /// The tabs whose view the user changed; only their parts of the format are applied.
+        /// The settings the user changed, each on its own; only they are applied to a range.
         /// </summary>
-        internal IList<FormatCellsTabs> ChangedTabs
-        {
-            get
-            {
-                var tabs = new List<FormatCellsTabs>();
-                if (NumberFormatView.IsChanged()) tabs.Add(FormatCellsTabs.Number);
-                if (AlignmentView.IsChanged()) tabs.Add(FormatCellsTabs.Alignment);
-                if (FontView.IsChanged()) tabs.Add(FormatCellsTabs.Font);
-                if (BorderView.IsChanged()) tabs.Add(FormatCellsTabs.Border);
-                if (FillView.IsChanged()) tabs.Add(FormatCellsTabs.Fill);
-                if (ProtectionView.IsChanged()) tabs.Add(FormatCellsTabs.Protection);
-                return tabs;
-            }
-        }
+        internal StyleFormat ChangedFormat => ((FormatCellStyleInfo)_value).GetChangedFormat();
         
         internal object Value
         {

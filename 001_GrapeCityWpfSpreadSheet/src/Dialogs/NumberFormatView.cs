@@ -20,7 +20,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         private readonly TextBlock _description;
         private readonly FormatCellStyleInfo _info;
         private bool _changing;
-        private bool _isChanged;
 
         private System.Resources.ResourceManager resourceManager => UI.ResourceManagers.NumberFormatView;
 
@@ -62,11 +61,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
             formatTypeList.SelectionChanged += FormatTypeList_SelectionChanged;
             _codeBox.TextChanged += CodeBox_TextChanged;
-        }
-
-        internal bool IsChanged()
-        {
-            return _isChanged;
         }
 
         private int IndexOf(NumberFormatCategory category)
@@ -139,7 +133,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     // stays so.
                 }
             }
-            _isChanged = true;
         }
 
         private void UpdateDescription()

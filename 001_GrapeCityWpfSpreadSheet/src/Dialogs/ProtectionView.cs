@@ -21,7 +21,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         /// locked box show a definite state.
         /// </summary>
         private GrapeCity.Spreadsheet.IRange _range;
-        private bool _isChanged;
         /**************************** Private Members ****************************/
         private System.Resources.ResourceManager resourceManager
         {
@@ -91,12 +90,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             // Assumes CellStyleInfo was given; with a null style info the box still accepts clicks
             // and this line throws.
             this.CellStyleInfo.Locked = this.lockedCheckBox.IsChecked;
-            _isChanged = true;
-        }
-
-        internal bool IsChanged()
-        {
-            return _isChanged;
         }
 
         public bool ValidateValue()
