@@ -8,7 +8,7 @@ namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
     /// Moves, copies, merges or clears cells (clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
-    /// change (values, formulas, formats and merges) and undo puts that copy back. On a
+    /// change (values, formulas, formats and merges, and the sheet's gradient fills) and undo puts that copy back. On a
     /// protected sheet it refuses to change locked cells and says why in CustomData.
     /// </summary>
     public partial class RangeActionsCommand : Command
@@ -45,6 +45,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private CellSnapshot _savedSource;
         private List<(Reference Range, ICellType CellType)> _savedCellTypes;
         private List<(Reference Range, ICellType CellType)> _savedSourceCellTypes;
+        private List<KeyValuePair<Reference, GradientFillEffect>> _savedGradients;
 
         public RangeActionsCommand(Worksheet sourceWorksheet, int sourceRow, int sourceColumn, int rowCount, int columnCount,
             Worksheet targetWorksheet, int targetRow, int targetColumn, ManipulationOptions options, Actions actions, bool copyStyle)
@@ -74,7 +75,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         /// <summary>
         /// Clears from the ranges what the options name: Value the values, Formulas the formulas,
-        /// Formatting the formats (number formats kept unless NumberFormat is named too),
+        /// Formatting the formats, gradient fills among them (number formats kept unless NumberFormat is named too),
         /// NumberFormat the number formats, CellType the cell types.
         /// </summary>
         public RangeActionsCommand(Worksheet worksheet, Reference[] ranges, ManipulationOptions clear)
@@ -114,6 +115,7 @@ namespace GrapeCity.Spreadsheet.Commands
             _savedSource = _source != Worksheet && (_action == Actions.Cut || _action == Actions.Move)
                 ? new CellSnapshot(_source, _sourceRange) : null;
             _savedCellTypes = Worksheet.CopyCellTypes();
+            _savedGradients = Worksheet.CopyGradients();
             _savedSourceCellTypes = _source != null && _source != Worksheet ? _source.CopyCellTypes() : null;
         }
 
@@ -158,6 +160,10 @@ namespace GrapeCity.Spreadsheet.Commands
             if (_savedCellTypes != null)
             {
                 Worksheet.RestoreCellTypes(_savedCellTypes);
+            }
+            if (_savedGradients != null)
+            {
+                Worksheet.RestoreGradients(_savedGradients);
             }
             if (_savedSourceCellTypes != null)
             {
@@ -281,6 +287,10 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     cell.Style.NumberFormat.NumberFormatId = 0;
                 }
+            }
+            if ((_clear & ManipulationOptions.Formatting) != 0)
+            {
+                Worksheet.SetGradient(r, null);
             }
             if ((_clear & ManipulationOptions.CellType) != 0)
             {

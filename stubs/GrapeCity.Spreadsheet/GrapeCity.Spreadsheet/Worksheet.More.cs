@@ -70,6 +70,18 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        /// <summary>A copy of the gradient fills given so far, for RestoreGradients.</summary>
+        internal System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>> CopyGradients()
+        {
+            return new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>>(_gradients);
+        }
+
+        internal void RestoreGradients(System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>> gradients)
+        {
+            _gradients.Clear();
+            _gradients.AddRange(gradients);
+        }
+
         /// <summary>The gradient fill of a cell; null when it has none.</summary>
         internal GradientFillEffect GetGradient(int row, int column)
         {
