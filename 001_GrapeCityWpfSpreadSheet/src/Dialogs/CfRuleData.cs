@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
@@ -54,6 +55,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             }
             _rule.AddTo(_worksheet.Range(_ranges));
             return true;
+        }
+
+        /// <summary>
+        /// Deletes a rule that was edited and gives its place among the sheet's rules to the rule
+        /// made from it, the one added last.
+        /// </summary>
+        internal static void Replace(Worksheet worksheet, IFormatCondition edited)
+        {
+            int priority = edited.Priority;
+            edited.Delete();
+            worksheet.Cells.FormatConditions.Last().Priority = priority;
         }
     }
 

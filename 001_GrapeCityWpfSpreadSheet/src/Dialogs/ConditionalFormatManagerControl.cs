@@ -11,7 +11,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     /// <summary>
     /// The conditional formatting rules manager: the rules of the selection or of the whole
     /// active sheet, each with its kind and the cells it applies to. New Rule adds a rule to the
-    /// selection and Edit Rule replaces the chosen one, both in the New Formatting Rule dialog
+    /// selection and Edit Rule replaces the chosen one in its place, both in the New Formatting Rule dialog
     /// (Edit Rule opens it on the rule's type, for the rule's cells); Delete Rule removes the
     /// chosen one at once. The dialog's value is true when a rule was added, changed or deleted.
     /// </summary>
@@ -156,7 +156,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             }
             if (replaced != null)
             {
-                replaced.Delete();
+                CfRuleCommand.Replace(_spread.ActiveSheet, replaced);
             }
             _changed = true;
             _spread.InvalidateLayout();

@@ -58,6 +58,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         #endregion
 
         /// <summary>
+        /// Shows a TimePeriod rule being edited: its format and its period.
+        /// </summary>
+        internal override void Load(Spreadsheet.IFormatCondition condition)
+        {
+            base.Load(condition);
+            comboBoxOccuringTypes.SelectedValue = ((Spreadsheet.FormatCondition)condition).TimePeriod;
+        }
+
+        /// <summary>
         /// Builds a TimePeriod rule from the chosen period and style. This relies on a
         /// DateOperatorItem being selected, which InitOccuringTypesCombo arranges by selecting the
         /// first entry.

@@ -93,6 +93,33 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             lower.SetMaxValue(upper.MinValue, upper.MinValueType, !upper.IsGreaterThanOrEqualToMin);
         }
 
+        /// <summary>
+        /// Shows an icon-set rule being edited: its icon set, Show Icon Only, and each row's icon
+        /// and the value it starts at.
+        /// </summary>
+        internal void Load(IIconSetCondition condition)
+        {
+            foreach (ComboBoxItem item in _iconSets.Items)
+            {
+                if (Equals(item.Tag, condition.IconSet))
+                {
+                    _iconSets.SelectedItem = item;
+                }
+            }
+            _showIconOnly.IsChecked = condition.ShowIconOnly;
+            for (int index = 0; index < _controls.Count && index < condition.IconCriteria.Length; index++)
+            {
+                IconCriterion criterion = condition.IconCriteria[index];
+                _controls[index].ChangeComboMinCfIcon(criterion.Icon);
+                if (index > 0)
+                {
+                    _controls[index].IconValueType = criterion.Type;
+                    _controls[index].IsGreaterThanOrEqualToMin = criterion.Operator != FormatConditionOperator.GreaterThan;
+                    _controls[index].MinValue = criterion.Value;
+                }
+            }
+        }
+
         public ICommand Command { get; set; }
 
         public object Value { get; set; }

@@ -177,6 +177,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 ((DataBarRuleControl)rule).Load((IDatabar)_editing);
             }
+            else if (_editing != null && _editing.Type == FormatConditionType.IconSet && rule is IconSetRuleControl)
+            {
+                ((IconSetRuleControl)rule).Load((IIconSetCondition)_editing);
+            }
             else if (_editing != null && rule is BaseRuleFormatControl)
             {
                 ((BaseRuleFormatControl)rule).Load(_editing);

@@ -49,7 +49,7 @@ namespace GrapeCity.Spreadsheet
 
         public string Formula2 { get; internal set; }
 
-        internal TimePeriods TimePeriod { get; set; }
+        public TimePeriods TimePeriod { get; internal set; }
 
         public TopBottom TopBottom { get; set; }
 
@@ -93,6 +93,20 @@ namespace GrapeCity.Spreadsheet
         public FormatColor BarColor { get; } = new FormatColor();
 
         public DataBarFillType BarFillType { get; set; }
+
+        public int Priority
+        {
+            get { return _sheet.FormatConditionList.IndexOf(this) + 1; }
+            set
+            {
+                List<FormatCondition> conditions = _sheet.FormatConditionList;
+                if (conditions.Remove(this))
+                {
+                    conditions.Insert(Math.Max(0, Math.Min(conditions.Count, value - 1)), this);
+                    _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateLayout);
+                }
+            }
+        }
 
         public void Delete()
         {

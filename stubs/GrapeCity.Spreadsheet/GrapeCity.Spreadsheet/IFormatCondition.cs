@@ -21,6 +21,12 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The upper value of a Between comparison.</summary>
         string Formula2 { get; }
 
+        /// <summary>
+        /// The rule's place among its sheet's rules, from 1, the first, which wins over those after
+        /// it; setting it moves the rule there.
+        /// </summary>
+        int Priority { get; set; }
+
         /// <summary>Takes the rule off the sheet.</summary>
         void Delete();
     }
