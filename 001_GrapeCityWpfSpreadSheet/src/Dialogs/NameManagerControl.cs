@@ -15,6 +15,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     /// </summary>
     internal class NameManagerControl : UserControl, IDialogControl
     {
+        /// <summary>
+        /// A name as the list shows it.
+        /// </summary>
+        private sealed class NameRow
+        {
+            public IName DefinedName { get; set; }
+
+            public string Name { get; set; }
+
+            public string RefersTo { get; set; }
+        }
+
         private readonly BelnoRex _spread;
         private readonly ListView _names;
         private readonly Button _delete;
@@ -55,7 +67,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _names.Items.Clear();
             foreach (IName name in _spread.Workbook.Names)
             {
-                _names.Items.Add(name);
+                _names.Items.Add(new NameRow { DefinedName = name, Name = name.Name, RefersTo = name.RefersTo });
             }
         }
 
@@ -73,11 +85,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         private void Delete_Click(object sender, RoutedEventArgs e)
         {
-            var name = _names.SelectedItem as IName;
-            if (name == null)
+            var row = _names.SelectedItem as NameRow;
+            if (row == null)
             {
                 return;
             }
+            IName name = row.DefinedName;
             if (MessageBox.Show(string.Format(Resources.GetString("ConfirmDelete"), name.Name), UI.ResourceManagers.Constants.DefaultDialogTitle,
                 MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
             {

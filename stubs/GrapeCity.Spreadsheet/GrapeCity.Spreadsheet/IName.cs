@@ -6,6 +6,9 @@ namespace GrapeCity.Spreadsheet
     {
         string Name { get; }
 
+        /// <summary>What the name stands for: a formula or reference text, starting with "=".</summary>
+        string RefersTo { get; }
+
         void Delete();
     }
 }

@@ -55,6 +55,11 @@ namespace GrapeCity.Spreadsheet
                 get { return _defined.Name; }
             }
 
+            string IName.RefersTo
+            {
+                get { return "=" + _defined.RefersTo; }
+            }
+
             void IName.Delete()
             {
                 _defined.Delete();
