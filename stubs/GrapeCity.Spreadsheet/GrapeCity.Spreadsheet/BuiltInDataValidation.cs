@@ -3,52 +3,98 @@ using ClosedXML.Excel;
 
 namespace GrapeCity.Spreadsheet
 {
-    /// <summary>A validation rule of the kinds a workbook file holds (numbers, dates, text length, lists, formulas).</summary>
+    /// <summary>
+    /// A validation rule of the kinds a workbook file holds (numbers, dates, text length, lists, formulas).
+    /// A rule read from a sheet holds what its cells' rule held then; a new rule holds what it is
+    /// given until <see cref="Commands.DataValidationCommand"/> puts it on cells.
+    /// </summary>
     public partial class BuiltInDataValidation : DataValidation
     {
         internal BuiltInDataValidation(Worksheet sheet, IXLDataValidation rule)
         {
             Worksheet = sheet;
             Rule = rule;
+            Type = (DataValidationType)rule.AllowedValues;
+            Operator = (DataValidationOperator)rule.Operator;
+            // A list's own items are kept in quotes, as the file holds them.
+            Formula1 = rule.AllowedValues == XLAllowedValues.List ? rule.Value?.Trim('"') : rule.MinValue;
+            Formula2 = rule.MaxValue;
+            IgnoreBlank = rule.IgnoreBlanks;
+            InCellDropdown = rule.InCellDropdown;
+            ShowInput = rule.ShowInputMessage;
+            InputTitle = rule.InputTitle;
+            InputMessage = rule.InputMessage;
+            ShowError = rule.ShowErrorMessage;
+            AlertStyle = (DataValidationErrorStyle)rule.ErrorStyle;
+            ErrorTitle = rule.ErrorTitle;
+            ErrorMessage = rule.ErrorMessage;
+        }
+
+        /// <summary>A new rule allowing <paramref name="type"/>, which ignores blanks and shows its drop-down, input message and error.</summary>
+        public BuiltInDataValidation(DataValidationType type)
+        {
+            Type = type;
+            IgnoreBlank = InCellDropdown = ShowInput = ShowError = true;
         }
 
         internal Worksheet Worksheet { get; }
 
         internal IXLDataValidation Rule { get; }
 
+        public DataValidationType Type { get; set; }
+
+        public DataValidationOperator Operator { get; set; }
+
+        /// <summary>The value compared with (the lower one of a range), a list's items or the cells it names, or a custom rule's formula; "=" starts a formula.</summary>
+        public string Formula1 { get; set; }
+
+        /// <summary>The upper value of Between and NotBetween.</summary>
+        public string Formula2 { get; set; }
+
         /// <summary>An empty value passes.</summary>
-        public bool IgnoreBlank
-        {
-            get { return Rule.IgnoreBlanks; }
-        }
+        public bool IgnoreBlank { get; set; }
+
+        /// <summary>A list rule offers its items in a drop-down beside the cell.</summary>
+        public bool InCellDropdown { get; set; }
+
+        /// <summary>The input message is shown while the cell is selected.</summary>
+        public bool ShowInput { get; set; }
+
+        public string InputTitle { get; set; }
+
+        public string InputMessage { get; set; }
 
         /// <summary>A broken rule is reported.</summary>
-        public bool ShowError
+        public bool ShowError { get; set; }
+
+        public DataValidationErrorStyle AlertStyle { get; set; }
+
+        public string ErrorTitle { get; set; }
+
+        public string ErrorMessage { get; set; }
+
+        /// <summary>The items a list rule offers: its comma-separated values, or those of the cells its formula names.</summary>
+        public string[] GetListItems()
         {
-            get { return Rule.ShowErrorMessage; }
+            return Rule == null ? new string[0] : new DataValidator(this).ListItems(Rule.Value);
         }
 
-        public DataValidationErrorStyle AlertStyle
+        /// <summary>Gives a ClosedXML rule what this rule holds.</summary>
+        internal void CopyTo(IXLDataValidation rule)
         {
-            get
-            {
-                switch (Rule.ErrorStyle)
-                {
-                    case XLErrorStyle.Warning: return DataValidationErrorStyle.Warning;
-                    case XLErrorStyle.Information: return DataValidationErrorStyle.Information;
-                    default: return DataValidationErrorStyle.Stop;
-                }
-            }
-        }
-
-        public string ErrorTitle
-        {
-            get { return Rule.ErrorTitle; }
-        }
-
-        public string ErrorMessage
-        {
-            get { return Rule.ErrorMessage; }
+            rule.AllowedValues = (XLAllowedValues)Type;
+            rule.Operator = (XLOperator)Operator;
+            rule.MinValue = Type == DataValidationType.List && Formula1 != null && !Formula1.StartsWith("=", System.StringComparison.Ordinal) ? "\"" + Formula1 + "\"" : Formula1 ?? string.Empty;
+            rule.MaxValue = Formula2 ?? string.Empty;
+            rule.IgnoreBlanks = IgnoreBlank;
+            rule.InCellDropdown = InCellDropdown;
+            rule.ShowInputMessage = ShowInput;
+            rule.InputTitle = InputTitle ?? string.Empty;
+            rule.InputMessage = InputMessage ?? string.Empty;
+            rule.ShowErrorMessage = ShowError;
+            rule.ErrorStyle = (XLErrorStyle)AlertStyle;
+            rule.ErrorTitle = ErrorTitle ?? string.Empty;
+            rule.ErrorMessage = ErrorMessage ?? string.Empty;
         }
     }
 }

@@ -98,7 +98,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>The items of a list rule: its comma-separated text, or the values of the cells its formula names.</summary>
-        private string[] ListItems(string source)
+        internal string[] ListItems(string source)
         {
             if (string.IsNullOrEmpty(source))
             {
