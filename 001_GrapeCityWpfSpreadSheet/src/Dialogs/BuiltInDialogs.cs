@@ -101,6 +101,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
+        /// The Data Validation dialog for the selection of the active sheet, opened on the active
+        /// cell's rule. Its value is true once the rule was set.
+        /// </summary>
+        public static IDialog DataValidation(BelnoRex spread)
+        {
+            if (spread == null)
+            {
+                throw new ArgumentNullException("spread");
+            }
+            return Create(spread, new DataValidationControl(spread));
+        }
+
+        /// <summary>
         /// The Page Setup dialog for the active sheet, opened on <paramref name="activeTab"/>;
         /// its value is true once the settings were applied. Every caller passes
         /// <paramref name="includePrintButtons"/> false: the dialog has no Print button.
