@@ -1,7 +1,11 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.UI;
 using Size = System.Windows.Size;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
@@ -10,16 +14,21 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
     /// Shows, when the control has a data validation template, an indicator beside the active cell
     /// if that cell is validated, and a red frame around it while its edit holds a value the
     /// validation refuses; and a red circle around each cell found invalid (Circle Invalid Data).
+    /// Without a template, a list rule's items are offered by a drop-down button beside the active
+    /// cell, and its rule's input message is shown below it.
     /// </summary>
     internal sealed class DataValidationLayer : UILayer
     {
         private readonly Control _indicator = new Control { Focusable = false };
+        private readonly FilterButton _dropDown;
         private bool _indicatorHidden;
         private bool _isEditError;
 
         public DataValidationLayer(Viewport viewport) : base(viewport)
         {
             Children.Add(_indicator);
+            _dropDown = new FilterButton(viewport.Spread, viewport.Worksheet, new DropDownCommand(this)) { Visibility = Visibility.Collapsed };
+            Children.Add(_dropDown);
         }
 
         /// <summary>
@@ -83,18 +92,28 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         /// <summary>
         /// The bounds of the active cell in the viewport, or Rect.Empty when it is not shown or
-        /// not validated.
+        /// not validated, or the control has no data validation template.
         /// </summary>
         private Rect GetActiveCellBounds()
         {
+            return Spread.DataValidationTemplate == null ? Rect.Empty : GetActiveCellBounds(out BuiltInDataValidation validation);
+        }
+
+        /// <summary>
+        /// The bounds of the active cell in the viewport, or Rect.Empty when it is not shown or
+        /// not validated; and its rule (also when it is not shown), or null.
+        /// </summary>
+        private Rect GetActiveCellBounds(out BuiltInDataValidation validation)
+        {
+            validation = null;
             BelnoRex spread = Spread;
             Worksheet sheet = Viewport.Worksheet;
-            if (spread.DataValidationTemplate == null || sheet == null || spread.IsNewRowSelected)
+            if (sheet == null || spread.IsNewRowSelected)
             {
                 return Rect.Empty;
             }
             sheet.View.GetActiveCell(out int row, out int column);
-            if (row < 0 || column < 0 || sheet.DataValidations == null || sheet.DataValidations[row, column] == null)
+            if (row < 0 || column < 0 || sheet.DataValidations == null || (validation = sheet.DataValidations[row, column] as BuiltInDataValidation) == null)
             {
                 return Rect.Empty;
             }
@@ -116,6 +135,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             _indicator.Template = spread.DataValidationTemplate;
             _indicator.Style = spread.DataValidationStyle;
             _indicator.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            _dropDown.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             return base.MeasureOverride(availableSize);
         }
 
@@ -133,7 +153,44 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 Size size = _indicator.DesiredSize;
                 _indicator.Arrange(new Rect(cell.Right, cell.Top, size.Width, size.Height > 0 ? size.Height : cell.Height));
             }
+            ArrangeList();
             return finalSize;
+        }
+
+        /// <summary>
+        /// Without a template: puts the drop-down beside the active cell when its rule is a list
+        /// with an in-cell drop-down, and shows the rule's input message below the cell (the
+        /// control's tooltip), or hides it when the active cell has no rule.
+        /// </summary>
+        private void ArrangeList()
+        {
+            BelnoRex spread = Spread;
+            BuiltInDataValidation validation = null;
+            Rect cell = spread.DataValidationTemplate == null ? GetActiveCellBounds(out validation) : Rect.Empty;
+            if (!cell.IsEmpty && validation.Type == DataValidationType.List && validation.InCellDropdown)
+            {
+                _dropDown.Visibility = Visibility.Visible;
+                Size size = _dropDown.DesiredSize;
+                _dropDown.Arrange(new Rect(cell.Right, cell.Bottom - size.Height, size.Width, size.Height));
+            }
+            else
+            {
+                _dropDown.Visibility = Visibility.Collapsed;
+                _dropDown.Arrange(new Rect(0, 0, 0, 0));
+            }
+            if (spread.DataValidationTemplate != null)
+            {
+                return;
+            }
+            if (validation == null)
+            {
+                spread.ShowTooltip(null, null, TooltipType.Others);
+            }
+            else if (!cell.IsEmpty)
+            {
+                Point at = Viewport.TranslatePoint(cell.BottomLeft, spread);
+                spread.ShowTooltip(validation.InputTitle, validation.ShowInput ? validation.InputMessage : null, TooltipType.Others, at.X, at.Y);
+            }
         }
 
         protected override void OnRender(DrawingContext dc)
@@ -182,6 +239,49 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                     bounds.Inflate(2, 2);
                     dc.DrawEllipse(null, pen, new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2), bounds.Width / 2, bounds.Height / 2);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Opens the items of the active cell's list below the drop-down; the chosen item goes
+        /// into the cell as a typed entry does, through an undoable command.
+        /// </summary>
+        private sealed class DropDownCommand : ICommand
+        {
+            private readonly DataValidationLayer _layer;
+
+            internal DropDownCommand(DataValidationLayer layer)
+            {
+                _layer = layer;
+            }
+
+            public event EventHandler CanExecuteChanged
+            {
+                add { }
+                remove { }
+            }
+
+            public bool CanExecute(object parameter)
+            {
+                return true;
+            }
+
+            public void Execute(object parameter)
+            {
+                BelnoRex spread = _layer.Spread;
+                _layer.GetActiveCellBounds(out BuiltInDataValidation validation);
+                if (validation == null)
+                {
+                    return;
+                }
+                var menu = new ContextMenu { PlacementTarget = _layer._dropDown, Placement = PlacementMode.Bottom };
+                foreach (string item in validation.GetListItems())
+                {
+                    var menuItem = new MenuItem { Header = new TextBlock { Text = item } };
+                    menuItem.Click += (s, e) => spread.Workbook.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(item), spread.Workbook, true);
+                    menu.Items.Add(menuItem);
+                }
+                menu.IsOpen = true;
             }
         }
     }

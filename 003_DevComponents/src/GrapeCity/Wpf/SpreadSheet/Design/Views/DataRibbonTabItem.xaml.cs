@@ -137,10 +137,24 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // its own Executed handler.
             btnUnGroup.CommandBindings.Add(new CommandBinding(DesignerCommands.GroupDesigner, (a, b) => UnGroup_Executed(a, b), (a, b) => GroupButton_CanExecute(a, b)));
             btnUnGroup.Command = DesignerCommands.GroupDesigner;
+            // The Data Validation item and the split button's face open the same dialog.
+            setValidation.CommandBindings.Add(new CommandBinding(DesignerCommands.SetValidation, (a, b) => SetValidation_Executed(a, b), (a, b) => ValidationCircles_CanExecute(a, b)));
+            setValidation.Command = DesignerCommands.SetValidation;
+            btnValidation.CommandBindings.Add(new CommandBinding(DesignerCommands.SetValidation, (a, b) => SetValidation_Executed(a, b), (a, b) => ValidationCircles_CanExecute(a, b)));
+            btnValidation.Click += (a, b) => DesignerCommands.SetValidation.Execute(null, btnValidation);
             setCirclesInvalid.CommandBindings.Add(new CommandBinding(DesignerCommands.CircleInvalid, (a, b) => Spread.ActiveSheet.CircleInvalid(), (a, b) => ValidationCircles_CanExecute(a, b)));
             setCirclesInvalid.Command = DesignerCommands.CircleInvalid;
             clearCirclesInvalid.CommandBindings.Add(new CommandBinding(DesignerCommands.ClearCircles, (a, b) => Spread.ActiveSheet.ClearCircles(), (a, b) => ValidationCircles_CanExecute(a, b)));
             clearCirclesInvalid.Command = DesignerCommands.ClearCircles;
+        }
+
+        /// <summary>
+        /// The Data Validation dialog for the selection; its OK runs through the command manager,
+        /// which marks the document changed.
+        /// </summary>
+        private void SetValidation_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            BuiltInDialogs.DataValidation(Spread).ShowDialog(double.NaN, double.NaN);
         }
 
         private void ValidationCircles_CanExecute(object sender, CanExecuteRoutedEventArgs e)
