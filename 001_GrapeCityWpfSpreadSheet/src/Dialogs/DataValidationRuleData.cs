@@ -14,11 +14,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
     internal class DataValidationRuleData
     {
         /// <summary>
-        /// A rule allowing any value, as Clear All leaves the dialog.
+        /// A rule allowing any value (a comparison would be Between), as Clear All leaves the dialog.
         /// </summary>
         internal DataValidationRuleData()
         {
             Type = DataValidationType.AnyValue;
+            Operator = DataValidationOperator.Between;
             IgnoreBlank = InCellDropdown = ShowInput = ShowError = true;
         }
 
