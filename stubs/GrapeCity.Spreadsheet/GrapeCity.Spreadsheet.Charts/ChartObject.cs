@@ -32,13 +32,44 @@ namespace GrapeCity.Spreadsheet.Charts
 
         public string Name { get; set; }
 
-        public double Left { get; set; }
+        private double _left;
+        private double _top;
+        private double _width;
+        private double _height;
 
-        public double Top { get; set; }
+        /// <summary>Where the chart stands; its frame, once it has one, is moved along (as moving the frame takes the chart).</summary>
+        public double Left
+        {
+            get { return _left; }
+            set { _left = value; Frame(f => f.Left = value); }
+        }
 
-        public double Width { get; set; }
+        public double Top
+        {
+            get { return _top; }
+            set { _top = value; Frame(f => f.Top = value); }
+        }
 
-        public double Height { get; set; }
+        public double Width
+        {
+            get { return _width; }
+            set { _width = value; Frame(f => f.Width = value); }
+        }
+
+        public double Height
+        {
+            get { return _height; }
+            set { _height = value; Frame(f => f.Height = value); }
+        }
+
+        private void Frame(Action<GraphicFrame> set)
+        {
+            GraphicFrame frame = WorksheetDrawing.FrameOf(this);
+            if (frame != null)
+            {
+                set(frame);
+            }
+        }
 
         public WorksheetDrawing WorksheetDrawing { get; }
 

@@ -100,6 +100,25 @@ namespace GrapeCity.Spreadsheet.Drawing
             return new ChartObject(this, "Chart " + _chartNumber.ToString(CultureInfo.InvariantCulture), source);
         }
 
+        /// <summary>
+        /// Puts a copy of each chart of another sheet here, with its name, frame and everything a
+        /// chart command can change; its series read this sheet's cells.
+        /// </summary>
+        internal void CopyCharts(WorksheetDrawing source)
+        {
+            foreach (DrawingObject o in source._objects)
+            {
+                GraphicFrame frame = o as GraphicFrame;
+                if (frame != null && frame.GraphicObject is ChartObject chart)
+                {
+                    var copy = new ChartObject(this, chart.Name, chart.Source);
+                    copy.Restore(chart);
+                    Add(new GraphicFrame(copy) { Name = frame.Name, Left = frame.Left, Top = frame.Top, Width = frame.Width, Height = frame.Height });
+                }
+            }
+            _chartNumber = Math.Max(_chartNumber, source._chartNumber);
+        }
+
         internal void Add(DrawingObject drawingObject)
         {
             drawingObject.WorksheetDrawing = this;

@@ -347,6 +347,7 @@ namespace GrapeCity.Spreadsheet
                 ExtensionPart.Write(this, package, exportContext ?? new ExportContext(this, null));
                 package.Position = 0;
                 package.CopyTo(stream);
+                Workbooks.Saved(stream, this);
             }
             finally
             {

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using ClosedXML.Excel;
 using GrapeCity.Spreadsheet.IO.OpenXml;
 
@@ -13,6 +14,9 @@ namespace GrapeCity.Spreadsheet
     /// </summary>
     public partial class Workbooks : IEnumerable<IWorkbook>
     {
+        /// <summary>The workbook last saved to each stream.</summary>
+        private static readonly ConditionalWeakTable<Stream, Workbook> SavedTo = new ConditionalWeakTable<Stream, Workbook>();
+
         private readonly WorkbookSet _workbookSet;
         private readonly List<Workbook> _items = new List<Workbook>();
 
@@ -98,6 +102,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     workbook.Name = NextName();
                 }
+                TakeChartsAndSelections(stream, workbook);
                 return workbook;
             }
             finally
@@ -132,6 +137,32 @@ namespace GrapeCity.Spreadsheet
             ExtensionPart.Read(workbook, new MemoryStream(copy.ToArray()), context);
             _items.Add(workbook);
             return workbook;
+        }
+
+        internal static void Saved(Stream stream, Workbook workbook)
+        {
+            SavedTo.AddOrUpdate(stream, workbook);
+        }
+
+        /// <summary>
+        /// A workbook opened again from the stream it was saved to, while that one is still open,
+        /// takes its sheets' charts and selections, which the file does not keep.
+        /// </summary>
+        private static void TakeChartsAndSelections(Stream stream, Workbook workbook)
+        {
+            Workbook source;
+            if (!SavedTo.TryGetValue(stream, out source) || !source.WorkbookSet.Workbooks._items.Contains(source))
+            {
+                return;
+            }
+            foreach (Worksheet sheet in source.Worksheets)
+            {
+                Worksheet copy = workbook.Worksheets[sheet.Name];
+                if (copy != null)
+                {
+                    copy.CopyChartsAndSelection(sheet);
+                }
+            }
         }
 
         internal void Remove(Workbook workbook)

@@ -143,6 +143,16 @@ namespace GrapeCity.Spreadsheet
             return _dataManager != null && _dataManager.DataSource != null;
         }
 
+        /// <summary>
+        /// Takes copies of the charts and the selection of the sheet this one was copied or
+        /// reopened from, which the file does not keep.
+        /// </summary>
+        internal void CopyChartsAndSelection(Worksheet source)
+        {
+            Drawing.CopyCharts(source.Drawing);
+            View.CopySelection(source.View);
+        }
+
         /// <summary>The sheet's drawing layer; the factory makes it the first time it is asked for.</summary>
         public WorksheetDrawing Drawing
         {

@@ -563,8 +563,8 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Copies worksheets (cells, formats, merges, sizes) into a workbook, inserting them from
-        /// position index on; a name already there gets " (2)", " (3)", ... added.
+        /// Copies worksheets (cells, formats, merges, sizes, charts and selection) into a workbook,
+        /// inserting them from position index on; a name already there gets " (2)", " (3)", ... added.
         /// </summary>
         public static void Copy(int index, Workbook target, Worksheet[] worksheets)
         {
@@ -581,6 +581,7 @@ namespace GrapeCity.Spreadsheet
                 target.Worksheets.Move(copy, Math.Min(index + i, target.Worksheets.Count - 1));
                 copy.RowCount = source.RowCount;
                 copy.ColumnCount = source.ColumnCount;
+                copy.CopyChartsAndSelection(source);
             }
         }
 

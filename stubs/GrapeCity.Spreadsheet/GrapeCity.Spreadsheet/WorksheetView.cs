@@ -60,6 +60,16 @@ namespace GrapeCity.Spreadsheet
             SetActiveCell(Math.Max(0, reference.Row), Math.Max(0, reference.Column), false, false);
         }
 
+        /// <summary>Takes the selections and active cell of another sheet's view, without telling the view.</summary>
+        internal void CopySelection(WorksheetView source)
+        {
+            _selections.Clear();
+            _selections.AddRange(source._selections);
+            ActiveCellIndex = source.ActiveCellIndex;
+            _activeRow = source._activeRow;
+            _activeColumn = source._activeColumn;
+        }
+
         public Reference GetSelection(int index)
         {
             return _selections[index];
