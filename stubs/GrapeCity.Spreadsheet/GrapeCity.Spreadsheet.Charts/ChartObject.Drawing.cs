@@ -2,6 +2,7 @@
 // a chart drawn into the surface the view's factory makes.
 using System;
 using System.Collections.Generic;
+using GrapeCity.Core;
 using GrapeCity.Drawing;
 using GrapeCity.Spreadsheet.Drawing;
 
@@ -9,15 +10,25 @@ namespace GrapeCity.Spreadsheet.Charts
 {
     public partial class ChartObject
     {
-        /// <summary>The accent colours of the default theme, one a series in turn.</summary>
-        private static readonly uint[] SeriesColors = { 0xFF4472C4, 0xFFED7D31, 0xFFA5A5A5, 0xFFFFC000, 0xFF5B9BD5, 0xFF70AD47 };
+        /// <summary>The accents of the colourful colour styles (10 to 13), in turn; one with fewer than six repeats them at 60% luminance.</summary>
+        private static readonly int[][] ColorfulAccents =
+        {
+            new[] { 0, 1, 2, 3, 4, 5 },
+            new[] { 1, 3, 5 },
+            new[] { 2, 4, 0 },
+            new[] { 5, 4, 3 },
+        };
+
+        /// <summary>The luminance steps of the monochromatic colour styles (14 to 26), from dark to light.</summary>
+        private static readonly double[] MonochromaticSteps = { 0.5, 0.65, 0.8, 1.0 };
 
         /// <summary>
         /// Draws the chart plainly into a picture of the given size that the sheet's factory makes
         /// (null when the factory makes none): a white frame with a grey rim, the title when it is
         /// shown (the only series' name, or "Chart Title"), and the values of the shown series as
         /// columns side by side, or as a line for line, scatter and radar types, over one scale
-        /// that takes in zero. No axes, gridlines, labels, legend or chart styles are drawn.
+        /// that takes in zero, in the colours of the chart's colour style. No axes, gridlines,
+        /// labels, legend or chart styles are drawn.
         /// </summary>
         internal IDrawingVisual Draw(IShape frame, Size size, double zoom)
         {
@@ -66,7 +77,7 @@ namespace GrapeCity.Spreadsheet.Charts
             for (int i = 0; i < _series.Count; i++)
             {
                 double[] v = values[i];
-                var color = new Brush(SeriesColors[i % SeriesColors.Length]);
+                var color = new Brush(SeriesArgb(i));
                 if (IsLine(_series[i].ChartType))
                 {
                     var line = new Point[v.Length];
@@ -87,6 +98,33 @@ namespace GrapeCity.Spreadsheet.Charts
                 column++;
             }
             return picture;
+        }
+
+        /// <summary>
+        /// The colour of the series at the index in the chart's colour style, through the
+        /// workbook's theme: a colourful style takes its accents in turn; a monochromatic one takes
+        /// one colour (accents 1 to 6 for 14 to 19, the text colour for 20, accents 1 to 6 for 21 to
+        /// 26) in four luminance steps, dark to light up to 20 and light to dark after.
+        /// </summary>
+        internal uint SeriesArgb(int index)
+        {
+            SchemeColor color;
+            if (ChartColor >= 14 && ChartColor <= 26)
+            {
+                int palette = ChartColor - 14;
+                ThemeColors baseColor = palette == 6 ? ThemeColors.Text1 : ThemeColors.Accent1 + (palette < 6 ? palette : palette - 7);
+                int step = index % MonochromaticSteps.Length;
+                color = new SchemeColor(baseColor, ColorTransformType.LumMod, MonochromaticSteps[palette <= 6 ? step : MonochromaticSteps.Length - 1 - step]);
+            }
+            else
+            {
+                int[] accents = ColorfulAccents[ChartColor >= 10 && ChartColor <= 13 ? ChartColor - 10 : 0];
+                int turn = index % (accents.Length == 6 ? 6 : accents.Length * 2);
+                color = new SchemeColor(ThemeColors.Accent1 + accents[turn % accents.Length], ColorTransformType.LumMod, turn < accents.Length ? 1.0 : 0.6);
+            }
+            Worksheet sheet = WorksheetDrawing.Worksheet;
+            Color argb = sheet.WorkbookSet == null ? color.ToColor() : sheet.WorkbookSet.ColorManager.ToArgbColor(sheet.Workbook, color);
+            return unchecked((uint)argb.ToArgb());
         }
 
         /// <summary>The numbers in a series' cells; anything else counts as 0.</summary>

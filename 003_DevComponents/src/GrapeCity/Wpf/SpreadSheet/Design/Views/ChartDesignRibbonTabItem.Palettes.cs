@@ -66,11 +66,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         }
 
         /// <summary>
-        /// A theme colour with its luminance scaled (1 is the colour itself).
+        /// A theme colour with its luminance scaled (1 is the colour itself) and no shade (0), the
+        /// two transforms the gallery's tooltips read.
         /// </summary>
         private static SchemeColor CreateSchemeColor(ThemeColors value, double lumMod)
         {
-            return new SchemeColor(value, ColorTransformType.LumMod, lumMod);
+            var color = new SchemeColor(value, ColorTransformType.LumMod, lumMod);
+            color.SetColorTransform(ColorTransformType.Shade, 0);
+            return color;
         }
     }
 }
