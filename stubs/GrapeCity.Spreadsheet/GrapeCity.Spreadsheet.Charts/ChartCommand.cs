@@ -35,6 +35,7 @@ namespace GrapeCity.Spreadsheet.Charts
         private readonly ChartObject _chart;
         private readonly Action<ChartObject> _change;
         private readonly Rectangle _bounds;
+        private readonly bool _adds;
         private ChartObject _before;
         private GraphicFrame _added;
 
@@ -50,6 +51,7 @@ namespace GrapeCity.Spreadsheet.Charts
         {
             _bounds = bounds;
             _change = build;
+            _adds = true;
         }
 
         /// <summary>Adds a chart whose series take the given types and axes; series not listed stay clustered columns.</summary>
@@ -220,6 +222,12 @@ namespace GrapeCity.Spreadsheet.Charts
         public override Command Clone()
         {
             return this;
+        }
+
+        /// <summary>A change of no chart (none is selected) is refused: it adds none.</summary>
+        protected override CommandResult CanExecuteCore()
+        {
+            return new CommandResult(_adds || _chart != null, CommandActions.None, Worksheet, null);
         }
 
         protected override void SaveUndoStateCore()

@@ -311,8 +311,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         }
         /// <summary>
         /// With drawing objects selected, the Table tab is hidden, and the Chart Design tab is
-        /// shown and selected only if a chart is active. Otherwise the chart tab is hidden and
-        /// every tab's content is refreshed, table visibility first.
+        /// shown and selected only if a chart is active. Otherwise the chart tab is hidden (Home
+        /// selected in its place when it was current) and every tab's content is refreshed, table
+        /// visibility first.
         /// </summary>
         internal void UpdateContextualTabs(BelnoRex spread)
         {
@@ -334,6 +335,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
                 if (chartDesignTabItem.Visibility != Visibility.Collapsed)
                     chartDesignTabItem.Visibility = Visibility.Collapsed;
+                if (tabItemCurrent == chartDesignTabItem)
+                    SetActiveTab(this.homeTabItem);
 
                 ContainTable(spread);
                 UpdateInsertTabContent(spread);
