@@ -137,10 +137,10 @@ namespace GrapeCity.Spreadsheet.Charts
             });
         }
 
-        /// <summary>Shows the legend on the given side.</summary>
+        /// <summary>Shows the legend on the given side; a position that names no side removes it.</summary>
         public static ChartCommand AddChartElementLegend(IChart chart, Position position)
         {
-            return new ChartCommand((ChartObject)chart, c => c.Legend = new Legend { Position = ToLegendPosition(position) });
+            return new ChartCommand((ChartObject)chart, c => c.Legend = Enum.IsDefined(typeof(Position), position) ? new Legend { Position = ToLegendPosition(position) } : null);
         }
 
         /// <summary>null removes the title; false puts it above the plot area, true lays it over the plot area.</summary>
