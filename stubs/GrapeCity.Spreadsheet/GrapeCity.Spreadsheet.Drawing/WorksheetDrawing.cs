@@ -187,15 +187,23 @@ namespace GrapeCity.Spreadsheet.Drawing
         }
 
         /// <summary>
-        /// The cells a new chart is read from: the selection, or the current region around the
-        /// active cell when one cell is selected (none when that region holds nothing).
+        /// The cells a new chart is read from: the selection within the sheet's used range (so a
+        /// whole column or row reads only the cells in use), or the current region around the
+        /// active cell when one cell is selected (none when either holds nothing).
         /// </summary>
         internal Reference ChartSource()
         {
             IRange selection = Worksheet.Selection;
             if (selection.RowCount > 1 || selection.ColumnCount > 1)
             {
-                return new Reference(selection.Row, selection.Column, selection.Row2, selection.Column2);
+                var used = Worksheet.Xl.RangeUsed();
+                if (used == null)
+                {
+                    return Reference.Empty;
+                }
+                var source = new Reference(Math.Max(selection.Row, used.FirstRow().RowNumber() - 1), Math.Max(selection.Column, used.FirstColumn().ColumnNumber() - 1),
+                    Math.Min(selection.Row2, used.LastRow().RowNumber() - 1), Math.Min(selection.Column2, used.LastColumn().ColumnNumber() - 1));
+                return source.Row > source.Row2 || source.Column > source.Column2 ? Reference.Empty : source;
             }
             var region = Worksheet.Xl.Cell(selection.Row + 1, selection.Column + 1).CurrentRegion;
             if (region.IsEmpty())
