@@ -57,8 +57,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// The bounds of a part of a pane in the control's coordinates; Rect.Empty when the pane is
-        /// not shown.
+        /// The bounds of a part of a pane in sheet units, the ones shapes are placed in (the view
+        /// draws them at place × zoom − scroll offset): its place in the cells' viewport with the
+        /// scroll offset added, the zoom divided out; Rect.Empty when the pane is not shown.
         /// </summary>
         internal Rect GetBound(BelnoRex spread, _SpreadsheetAreas area, int index, int paneRow, int paneColumn)
         {
@@ -68,8 +69,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 return Rect.Empty;
             }
             UIElement element = area == _SpreadsheetAreas.BackgroundCells ? (UIElement)pane.Viewport : pane;
-            Point origin = element.TranslatePoint(new Point(0, 0), spread);
-            return new Rect(origin, element.RenderSize);
+            Point origin = element.TranslatePoint(new Point(0, 0), pane.Viewport);
+            double zoom = spread.LayoutData.Zoom * spread.DpiX / 96d;
+            return new Rect((origin.X + pane.Viewport.OffsetX) / zoom, (origin.Y + pane.Viewport.OffsetY) / zoom,
+                element.RenderSize.Width / zoom, element.RenderSize.Height / zoom);
         }
     }
 }
