@@ -7,6 +7,7 @@ using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using GrapeCity.Wpf.SpreadSheet.UI;
 using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 using GrapeCity.Wpf.SpreadSheet.Views;
 using GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet;
@@ -348,11 +349,18 @@ namespace GrapeCity.Wpf.SpreadSheet
             (p, s) => Selection(s).Paste(p is ManipulationOptions ? (ManipulationOptions)p : ManipulationOptions.All));
 
         /// <summary>
-        /// Clears the values of the selection, keeping its formats.
+        /// Deletes the selected shapes and charts; with none selected, clears the values of the
+        /// selection, keeping its formats.
         /// </summary>
         public static readonly SpreadCommand Delete = new DelegateSpreadCommand("Delete",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => ClearSelection(s, ManipulationOptions.Value | ManipulationOptions.Formulas));
+            (p, s) =>
+            {
+                if (!WpfWorksheetDrawing.DeleteSelected(s.ActiveSheet.Drawing))
+                {
+                    ClearSelection(s, ManipulationOptions.Value | ManipulationOptions.Formulas);
+                }
+            }) { IncludeShapes = true };
 
         public static readonly SpreadCommand ClearAll = new DelegateSpreadCommand("ClearAll",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,

@@ -101,5 +101,20 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
 			}
 			return changed;
 		}
+
+		/// <summary>
+		/// Deletes the selected drawing objects of the sheet through the workbook set's command
+		/// manager, so undo brings them back.
+		/// </summary>
+		/// <returns>Whether any was selected.</returns>
+		internal static bool DeleteSelected(WorksheetDrawing drawing)
+		{
+			DrawingObject[] selected = drawing.GetProcessingDrawingObjects();
+			if (selected.Length == 0)
+				return false;
+			Worksheet sheet = drawing.Worksheet;
+			sheet.WorkbookSet.CommandManager.Execute(new ShapeDeleteCommand(drawing, selected), sheet.Workbook);
+			return true;
+		}
 	}
 }

@@ -119,11 +119,17 @@ namespace GrapeCity.Spreadsheet.Drawing
             _chartNumber = Math.Max(_chartNumber, source._chartNumber);
         }
 
-        internal void Add(DrawingObject drawingObject)
+        /// <summary>Adds the object on top, or at the given place from the bottom.</summary>
+        internal void Add(DrawingObject drawingObject, int index = -1)
         {
             drawingObject.WorksheetDrawing = this;
-            _objects.Add(drawingObject);
+            _objects.Insert(index < 0 || index > _objects.Count ? _objects.Count : index, drawingObject);
             Changed(drawingObject, ShapeChangeType.Insert);
+        }
+
+        internal int IndexOf(DrawingObject drawingObject)
+        {
+            return _objects.IndexOf(drawingObject);
         }
 
         internal void Remove(DrawingObject drawingObject)
