@@ -35,6 +35,7 @@ namespace GrapeCity.Spreadsheet.Charts
         private readonly ChartObject _chart;
         private readonly Action<ChartObject> _change;
         private readonly Rectangle _bounds;
+        private readonly bool _adds;
         private ChartObject _before;
         private GraphicFrame _added;
 
@@ -50,6 +51,7 @@ namespace GrapeCity.Spreadsheet.Charts
         {
             _bounds = bounds;
             _change = build;
+            _adds = true;
         }
 
         /// <summary>Adds a chart whose series take the given types and axes; series not listed stay clustered columns.</summary>
@@ -135,10 +137,10 @@ namespace GrapeCity.Spreadsheet.Charts
             });
         }
 
-        /// <summary>Shows the legend on the given side.</summary>
+        /// <summary>Shows the legend on the given side; a position that names no side removes it.</summary>
         public static ChartCommand AddChartElementLegend(IChart chart, Position position)
         {
-            return new ChartCommand((ChartObject)chart, c => c.Legend = new Legend { Position = ToLegendPosition(position) });
+            return new ChartCommand((ChartObject)chart, c => c.Legend = Enum.IsDefined(typeof(Position), position) ? new Legend { Position = ToLegendPosition(position) } : null);
         }
 
         /// <summary>null removes the title; false puts it above the plot area, true lays it over the plot area.</summary>
@@ -220,6 +222,12 @@ namespace GrapeCity.Spreadsheet.Charts
         public override Command Clone()
         {
             return this;
+        }
+
+        /// <summary>A change of no chart (none is selected) is refused: it adds none.</summary>
+        protected override CommandResult CanExecuteCore()
+        {
+            return new CommandResult(_adds || _chart != null, CommandActions.None, Worksheet, null);
         }
 
         protected override void SaveUndoStateCore()

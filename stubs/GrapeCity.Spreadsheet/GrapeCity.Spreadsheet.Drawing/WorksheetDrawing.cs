@@ -100,11 +100,36 @@ namespace GrapeCity.Spreadsheet.Drawing
             return new ChartObject(this, "Chart " + _chartNumber.ToString(CultureInfo.InvariantCulture), source);
         }
 
-        internal void Add(DrawingObject drawingObject)
+        /// <summary>
+        /// Puts a copy of each chart of another sheet here, with its name, frame and everything a
+        /// chart command can change; its series read this sheet's cells.
+        /// </summary>
+        internal void CopyCharts(WorksheetDrawing source)
+        {
+            foreach (DrawingObject o in source._objects)
+            {
+                GraphicFrame frame = o as GraphicFrame;
+                if (frame != null && frame.GraphicObject is ChartObject chart)
+                {
+                    var copy = new ChartObject(this, chart.Name, chart.Source);
+                    copy.Restore(chart);
+                    Add(new GraphicFrame(copy) { Name = frame.Name, Left = frame.Left, Top = frame.Top, Width = frame.Width, Height = frame.Height });
+                }
+            }
+            _chartNumber = Math.Max(_chartNumber, source._chartNumber);
+        }
+
+        /// <summary>Adds the object on top, or at the given place from the bottom.</summary>
+        internal void Add(DrawingObject drawingObject, int index = -1)
         {
             drawingObject.WorksheetDrawing = this;
-            _objects.Add(drawingObject);
+            _objects.Insert(index < 0 || index > _objects.Count ? _objects.Count : index, drawingObject);
             Changed(drawingObject, ShapeChangeType.Insert);
+        }
+
+        internal int IndexOf(DrawingObject drawingObject)
+        {
+            return _objects.IndexOf(drawingObject);
         }
 
         internal void Remove(DrawingObject drawingObject)
@@ -168,15 +193,23 @@ namespace GrapeCity.Spreadsheet.Drawing
         }
 
         /// <summary>
-        /// The cells a new chart is read from: the selection, or the current region around the
-        /// active cell when one cell is selected (none when that region holds nothing).
+        /// The cells a new chart is read from: the selection within the sheet's used range (so a
+        /// whole column or row reads only the cells in use), or the current region around the
+        /// active cell when one cell is selected (none when either holds nothing).
         /// </summary>
         internal Reference ChartSource()
         {
             IRange selection = Worksheet.Selection;
             if (selection.RowCount > 1 || selection.ColumnCount > 1)
             {
-                return new Reference(selection.Row, selection.Column, selection.Row2, selection.Column2);
+                var used = Worksheet.Xl.RangeUsed();
+                if (used == null)
+                {
+                    return Reference.Empty;
+                }
+                var source = new Reference(Math.Max(selection.Row, used.FirstRow().RowNumber() - 1), Math.Max(selection.Column, used.FirstColumn().ColumnNumber() - 1),
+                    Math.Min(selection.Row2, used.LastRow().RowNumber() - 1), Math.Min(selection.Column2, used.LastColumn().ColumnNumber() - 1));
+                return source.Row > source.Row2 || source.Column > source.Column2 ? Reference.Empty : source;
             }
             var region = Worksheet.Xl.Cell(selection.Row + 1, selection.Column + 1).CurrentRegion;
             if (region.IsEmpty())
