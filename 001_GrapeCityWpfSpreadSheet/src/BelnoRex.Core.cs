@@ -751,11 +751,11 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// Shows that a range of a sheet is being copied (or cut): the workbook keeps the copied
-        /// ranges and the selection layer draws their moving border.
+        /// ranges and the selection layer draws their moving border from them, so no processing
+        /// state is kept and other input goes on.
         /// </summary>
         internal void StartClipboardCopyingWorksheet(Worksheet worksheet, Reference range, bool cutting)
         {
-            ProcessingAction = cutting ? ProcessingAction.Cut : ProcessingAction.Copy;
             InvalidateSelections(false);
         }
 
@@ -769,10 +769,6 @@ namespace GrapeCity.Wpf.SpreadSheet
             if (workbookSet == null)
             {
                 return;
-            }
-            if (ProcessingAction == ProcessingAction.Copy || ProcessingAction == ProcessingAction.Cut)
-            {
-                ProcessingAction = ProcessingAction.None;
             }
             if (clearClipboard && workbookSet.CopyingWorkbook == WorkbookInternal)
             {

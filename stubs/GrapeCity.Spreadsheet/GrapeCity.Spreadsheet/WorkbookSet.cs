@@ -72,6 +72,7 @@ namespace GrapeCity.Spreadsheet
             ClipboardSheet = sheet;
             ClipboardReference = reference;
             ClipboardIsCut = cut;
+            _copyingWorkbook = sheet.Workbook;
             if (sheet.Workbook != null)
             {
                 sheet.Workbook.CopyingRanges = new[] { new WorksheetReference(sheet, reference) };
@@ -79,20 +80,39 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        /// <summary>Forgets the copied block; its workbook is told after the set no longer holds it.</summary>
         internal void ClearClipboard()
         {
-            if (ClipboardSheet?.Workbook != null)
-            {
-                ClipboardSheet.Workbook.CopyingRanges = null;
-                ClipboardSheet.Workbook.CopyingUIChanged(ClipboardSheet, CutCopyMode.None);
-            }
+            Worksheet sheet = ClipboardSheet;
             ClipboardSheet = null;
             ClipboardIsCut = false;
+            _copyingWorkbook = null;
+            if (sheet?.Workbook != null)
+            {
+                sheet.Workbook.CopyingRanges = null;
+                sheet.Workbook.CopyingUIChanged(sheet, CutCopyMode.None);
+            }
         }
         #endregion
 
-        /// <summary>The workbook whose worksheet is being copied to the clipboard, if any.</summary>
-        public Workbook CopyingWorkbook { get; set; }
+        private Workbook _copyingWorkbook;
+
+        /// <summary>
+        /// The workbook whose worksheet is being copied to the clipboard, if any; set to null, the
+        /// copied block is forgotten, so nothing is pasted from it any more.
+        /// </summary>
+        public Workbook CopyingWorkbook
+        {
+            get { return _copyingWorkbook; }
+            set
+            {
+                _copyingWorkbook = value;
+                if (value == null && ClipboardSheet != null)
+                {
+                    ClearClipboard();
+                }
+            }
+        }
 
         public bool IsUpdating
         {
