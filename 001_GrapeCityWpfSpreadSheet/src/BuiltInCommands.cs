@@ -281,7 +281,19 @@ namespace GrapeCity.Wpf.SpreadSheet
             view.AddSelection(range.Row, range.Column, range.Row2, range.Column2, false);
             spread.OnSelectionChanged(sheet);
             spread.InvalidateSelections(false);
+            // Only the axis that moved scrolls: the other keeps a row or column the pane shows.
             spread.GetActivePane(sheet, out int paneRow, out int paneColumn);
+            Viewport viewport = spread.GetPane(paneRow, paneColumn)?.Viewport;
+            LayoutModel rows = spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
+            LayoutModel columns = spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
+            if (viewport != null && (direction == Direction.Left || direction == Direction.Right) && rows.Count > 0)
+            {
+                row2 = rows.GetModelIndex(Math.Min(Math.Max(viewport.Row, 0), rows.Count - 1));
+            }
+            if (viewport != null && (direction == Direction.Up || direction == Direction.Down) && columns.Count > 0)
+            {
+                column2 = columns.GetModelIndex(Math.Min(Math.Max(viewport.Column, 0), columns.Count - 1));
+            }
             spread.ScrollToRange(paneRow, paneColumn, row2, column2, row2, column2, ScrollMode.Nearest);
         }
 

@@ -91,6 +91,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         protected override void OnRender(DrawingContext dc)
         {
+            // The transparent background Viewport sets, so a press on the blank part of a header
+            // reaches it, as on cells.
+            base.OnRender(dc);
             // draw border
             if (Worksheet.View.DisplayGridlines)
             {

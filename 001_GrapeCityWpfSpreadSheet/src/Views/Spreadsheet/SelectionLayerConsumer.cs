@@ -23,6 +23,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             return _adapter.GetCursor();
         }
 
+        /// <summary>
+        /// A drag along a row header scrolls only up and down.
+        /// </summary>
+        internal override bool IsAllowHorizontalScroll => !(_adapter is WorksheetSelectionAdapter adapter && adapter.WholeRows);
+
+        /// <summary>
+        /// A drag along a column header scrolls only sideways.
+        /// </summary>
+        internal override bool IsAllowVerticalScroll => !(_adapter is WorksheetSelectionAdapter adapter && adapter.WholeColumns);
+
         protected override void StartMouseProcessingCore(ConsumerInfo consumerInfo)
         {
             _layer.IsSelectingCells = true;

@@ -26,21 +26,32 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
             _wholeColumns = wholeColumns;
         }
 
+        /// <summary>
+        /// Started on a row header: whole rows are selected.
+        /// </summary>
+        internal bool WholeRows => _wholeRows;
+
+        /// <summary>
+        /// Started on a column header: whole columns are selected.
+        /// </summary>
+        internal bool WholeColumns => _wholeColumns;
+
         protected override void OnAfterStartCellSelecting(ConsumerInfo info)
         {
             Worksheet sheet = Worksheet;
             int row = info.CurrentRow;
             int column = info.CurrentColumn;
-            // On a header the active cell goes to the first shown cell of the row or column.
+            // On a header the active cell goes to the first cell of the row or column that the
+            // pane shows, so the view stays where it is.
             if (sheet != null && _wholeColumns)
             {
                 LayoutModel rows = _spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
-                row = rows.Count == 0 ? -1 : rows.GetModelIndex(0);
+                row = rows.Count == 0 ? -1 : rows.GetModelIndex(Math.Min(Math.Max(Viewport.Row, 0), rows.Count - 1));
             }
             if (sheet != null && _wholeRows)
             {
                 LayoutModel columns = _spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
-                column = columns.Count == 0 ? -1 : columns.GetModelIndex(0);
+                column = columns.Count == 0 ? -1 : columns.GetModelIndex(Math.Min(Math.Max(Viewport.Column, 0), columns.Count - 1));
             }
             if (sheet == null || row < 0 || column < 0)
             {
@@ -93,7 +104,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                 }
                 Reference range = SelectedRange(sheet, row, column, row, column);
                 view.AddSelection(range.Row, range.Column, range.Row2, range.Column2, false);
-                view.SetActiveCell(row, column, true, false);
+                view.SetActiveCell(row, column, !_wholeRows && !_wholeColumns, false);
                 spread.OnEnterCell(row, column);
             }
             spread.OnSelectionChanged(sheet);
