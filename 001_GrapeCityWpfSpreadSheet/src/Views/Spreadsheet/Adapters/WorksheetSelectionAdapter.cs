@@ -202,13 +202,22 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
         /// </summary>
         private void PickReference(int row, int column)
         {
-            var reference = new GrapeCity.CalcEngine.RangeReference(
-                Math.Min(_anchorRow, row), Math.Min(_anchorColumn, column), GrapeCity.CalcEngine.CellRelation.Both,
-                Math.Max(_anchorRow, row), Math.Max(_anchorColumn, column), GrapeCity.CalcEngine.CellRelation.Both);
+            var reference = PickedReference(_anchorRow, _anchorColumn, row, column, _wholeRows, _wholeColumns);
             _spread.FormulaSelectionFeauture.FormulaEditorConnector.AppendReference(reference, Worksheet);
             _spread.FormulaChoosingRanges.Clear();
             _spread.FormulaChoosingRanges.Add(new Reference(reference.Row, reference.Column, reference.Row2, reference.Column2));
             _spread.InvalidateFormulaSelectionLayer(true);
+        }
+
+        /// <summary>
+        /// The relative reference a pick from one cell to another writes into a formula; picked on
+        /// a header, the whole columns (A:C) or rows (1:3) it spans (-1 on the other axis).
+        /// </summary>
+        internal static GrapeCity.CalcEngine.RangeReference PickedReference(int row, int column, int row2, int column2, bool wholeRows, bool wholeColumns)
+        {
+            return new GrapeCity.CalcEngine.RangeReference(
+                wholeColumns ? -1 : Math.Min(row, row2), wholeRows ? -1 : Math.Min(column, column2), GrapeCity.CalcEngine.CellRelation.Both,
+                wholeColumns ? -1 : Math.Max(row, row2), wholeRows ? -1 : Math.Max(column, column2), GrapeCity.CalcEngine.CellRelation.Both);
         }
     }
 }
