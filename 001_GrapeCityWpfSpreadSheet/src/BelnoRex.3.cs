@@ -606,6 +606,14 @@ namespace GrapeCity.Wpf.SpreadSheet
                         }
                     }
 
+                    // Any key but an arrow (or a modifier held for one) keeps the reference the
+                    // arrows picked, so typing goes on after it.
+                    var appending = _formulaSelectionFeature.FormulaEditorConnector._appendingParamInfo;
+                    if (IsEditing && appending.RowMain >= 0 && !IsReferencePickingKey(key))
+                    {
+                        _formulaSelectionFeature.FormulaEditorConnector.ConfirmAppendingParam();
+                    }
+
                     switch (ProcessingAction)
                     {
                         case ProcessingAction.ModifyTable:
@@ -703,6 +711,31 @@ namespace GrapeCity.Wpf.SpreadSheet
                         BuiltInCommands.EditActiveCell.Execute(e, this);
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// The keys that pick a reference into a formula (the arrows, with Ctrl to jump) and the
+        /// modifiers pressed before them.
+        /// </summary>
+        private static bool IsReferencePickingKey(Key key)
+        {
+            switch (key)
+            {
+                case Key.Left:
+                case Key.Right:
+                case Key.Up:
+                case Key.Down:
+                case Key.LeftCtrl:
+                case Key.RightCtrl:
+                case Key.LeftShift:
+                case Key.RightShift:
+                case Key.LeftAlt:
+                case Key.RightAlt:
+                case Key.System:
+                    return true;
+                default:
+                    return false;
             }
         }
 

@@ -698,6 +698,62 @@ namespace GrapeCity.Wpf.SpreadSheet
             return CellNavigation.AdjustRangeReference(this.ActiveSheet, this.LayoutData, direction, range, baseRow, baseCol, nextCell, isFormula);
         }
 
+        /// <summary>
+        /// Whether an arrow key picks a reference into the formula being typed in the cell: the
+        /// caret stands where a reference can go, or an arrow picked the reference being appended.
+        /// </summary>
+        internal bool CanPickReferenceByKey
+        {
+            get
+            {
+                if (!IsEditing || ProcessingAction != ProcessingAction.Editing)
+                {
+                    return false;
+                }
+                var param = _formulaSelectionFeature.FormulaEditorConnector._appendingParamInfo;
+                return (param.IsAppending && param.RowMain >= 0) || _formulaSelectionFeature.InputableRange;
+            }
+        }
+
+        /// <summary>
+        /// Picks into the formula the cell an arrow steps (nextCell) or jumps to: first from the
+        /// edited cell, then from the cell picked last (RowMain, ColumnMain), whose reference the
+        /// new one replaces.
+        /// </summary>
+        internal void PickReferenceByKey(Direction direction, bool nextCell)
+        {
+            var connector = _formulaSelectionFeature.FormulaEditorConnector;
+            var param = connector._appendingParamInfo;
+            Worksheet sheet = ActiveSheet;
+            int row = param.RowMain;
+            int column = param.ColumnMain;
+            if (!param.IsAppending || row < 0)
+            {
+                if (IsNewRowSelected)
+                {
+                    row = Viewport.NewRowIndex;
+                    column = _newRowAnchorColumn;
+                }
+                else
+                {
+                    sheet.View.GetActiveCell(out row, out column);
+                }
+            }
+            RangeReference next = AdjustRangeReference(direction, new RangeReference(row, column, CellRelation.Both), row, column, nextCell);
+            if (next.IsEmpty() || next.Row == Viewport.NewRowIndex)
+            {
+                return;
+            }
+            connector.AppendReference(new RangeReference(next.Row, next.Column, CellRelation.Both), sheet);
+            param.RowMain = next.Row;
+            param.ColumnMain = next.Column;
+            FormulaChoosingRanges.Clear();
+            FormulaChoosingRanges.Add(new Reference(next.Row, next.Column, next.Row, next.Column));
+            InvalidateFormulaSelectionLayer(true);
+            GetActivePane(sheet, out int paneRow, out int paneColumn);
+            ScrollToRange(paneRow, paneColumn, next.Row, next.Column, next.Row, next.Column, ScrollMode.Nearest);
+        }
+
         internal void RemoveControls(FrameworkElement element)
         {
             this.Children.Remove(element);

@@ -124,11 +124,20 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// Moves the active cell one step in the <see cref="Direction"/> given (arrow keys) and
-        /// selects it, while no cell is edited.
+        /// selects it, while no cell is edited; while a formula is typed where a reference can go,
+        /// it picks the cell that way into the formula instead.
         /// </summary>
         public static readonly SpreadCommand MoveActiveCell = new DelegateSpreadCommand("MoveActiveCell",
-            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Move(s, (Direction)p));
+            (p, s) => p is Direction && s.ActiveSheet != null && (!s.IsEditing || s.CanPickReferenceByKey),
+            (p, s) =>
+            {
+                if (s.IsEditing)
+                {
+                    s.PickReferenceByKey((Direction)p, true);
+                    return;
+                }
+                Move(s, (Direction)p);
+            });
 
         /// <summary>
         /// Tab, Shift+Tab and Shift+Enter: moves the active cell as <see cref="MoveActiveCell"/>
@@ -147,11 +156,20 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// Jumps the active cell (Ctrl+arrow) to the edge of the filled run in the
-        /// <see cref="Direction"/> given, or to the next filled cell, and selects it.
+        /// <see cref="Direction"/> given, or to the next filled cell, and selects it; while a
+        /// formula is typed where a reference can go, it picks that cell into the formula instead.
         /// </summary>
         public static readonly SpreadCommand JumpActiveCell = new DelegateSpreadCommand("JumpActiveCell",
-            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Move(s, (Direction)p, false));
+            (p, s) => p is Direction && s.ActiveSheet != null && (!s.IsEditing || s.CanPickReferenceByKey),
+            (p, s) =>
+            {
+                if (s.IsEditing)
+                {
+                    s.PickReferenceByKey((Direction)p, false);
+                    return;
+                }
+                Move(s, (Direction)p, false);
+            });
 
         /// <summary>
         /// Moves the far corner of the last selection one step (Shift+arrow) in the

@@ -7,8 +7,8 @@ namespace GrapeCity.Wpf.SpreadSheet.FormulaControl
 {
     /// <summary>
     /// Where a picked reference goes in the formula: the text it replaces runs from
-    /// AppendingStartLocation to AppendingClearLocation. RowMain and ColumnMain keep the cell where
-    /// picking started; -1 when none.
+    /// AppendingStartLocation to AppendingClearLocation. RowMain and ColumnMain keep the cell an
+    /// arrow key picked last, from which the next arrow moves on; -1 when none.
     /// </summary>
     internal sealed class AppendingParamInfo
     {
@@ -72,6 +72,8 @@ namespace GrapeCity.Wpf.SpreadSheet.FormulaControl
                     _appendingParamInfo.IsAppending = false;
                     _appendingParamInfo.AppendingStartLocation = -1;
                     _appendingParamInfo.AppendingClearLocation = -1;
+                    _appendingParamInfo.RowMain = -1;
+                    _appendingParamInfo.ColumnMain = -1;
                 }
             }
         }
@@ -123,6 +125,8 @@ namespace GrapeCity.Wpf.SpreadSheet.FormulaControl
             _appendingParamInfo.IsAppending = false;
             _appendingParamInfo.AppendingStartLocation = -1;
             _appendingParamInfo.AppendingClearLocation = -1;
+            _appendingParamInfo.RowMain = -1;
+            _appendingParamInfo.ColumnMain = -1;
         }
 
         /// <summary>
