@@ -278,43 +278,84 @@ namespace GrapeCity.Spreadsheet
         public void Copy()
         {
             _sheet.WorkbookSet?.SetClipboard(_sheet, new Reference(_row, _column, _row2, _column2), false);
+            PutTextOnClipboard();
         }
 
         public void Cut()
         {
             _sheet.CheckCellsEditable(_row, _column, _row2, _column2);
             _sheet.WorkbookSet?.SetClipboard(_sheet, new Reference(_row, _column, _row2, _column2), true);
+            PutTextOnClipboard();
         }
 
-        /// <summary>Copies the clipboard block here; a cut block is cleared at its source afterwards.</summary>
+        /// <summary>
+        /// Puts the cells' text on the system clipboard for other programs, cells by tab and rows
+        /// by line; a block past the sheet's used cells ends where they do.
+        /// </summary>
+        private void PutTextOnClipboard()
+        {
+            IRange used = _sheet.UsedRange;
+            int row2 = Math.Max(_row, Math.Min(_row2, used.Row + used.RowCount - 1));
+            int column2 = Math.Max(_column, Math.Min(_column2, used.Column + used.ColumnCount - 1));
+            var text = new System.Text.StringBuilder();
+            for (int r = _row; r <= row2; r++)
+            {
+                for (int c = _column; c <= column2; c++)
+                {
+                    if (c > _column)
+                    {
+                        text.Append('\t');
+                    }
+                    text.Append(_sheet.GetFormattedValue(r, c));
+                }
+                text.Append("\r\n");
+            }
+            System.Windows.Clipboard.SetText(text.ToString());
+        }
+
+        /// <summary>
+        /// Copies the clipboard block here; a cut block is cleared at its source afterwards. With
+        /// nothing copied in the workbooks, the system clipboard's text is pasted, read as the new
+        /// data row reads it.
+        /// </summary>
         public void Paste(ManipulationOptions options = ManipulationOptions.All)
         {
             var set = _sheet.WorkbookSet;
-            if (set == null || set.ClipboardSheet == null)
+            if (set == null)
             {
                 throw new InvalidOperationException("Nothing has been copied.");
             }
             var source = set.ClipboardSheet;
             var block = set.ClipboardReference;
+            bool cut = set.ClipboardIsCut;
+            if (source == null)
+            {
+                source = Commands.ClipboardPasteCommand.LoadWorksheetFromClipboard_ReCheck(_sheet, out int row, out int column, out int rowCount, out int columnCount);
+                if (source == null)
+                {
+                    throw new InvalidOperationException("Nothing has been copied.");
+                }
+                block = new Reference(row, column, row + rowCount - 1, column + columnCount - 1);
+            }
             if (options == ManipulationOptions.All)
             {
                 // A whole paste runs as a command, so it is drawn and can be undone; a refused one
-                // throws as the other changes do.
+                // throws as the other changes do. Text from the system clipboard brings no formats.
                 var command = new Commands.RangeActionsCommand(source, block.Row, block.Column, block.RowCount, block.ColumnCount, _sheet, _row, _column,
-                    options, set.ClipboardIsCut ? Commands.RangeActionsCommand.Actions.Cut : Commands.RangeActionsCommand.Actions.Copy, true);
+                    options, cut ? Commands.RangeActionsCommand.Actions.Cut : Commands.RangeActionsCommand.Actions.Copy, set.ClipboardSheet != null);
                 var result = set.CommandManager.Execute(command, _sheet.Workbook);
                 if (!result.Success)
                 {
                     throw new InvalidOperationException(result.CustomData as string);
                 }
-                if (set.ClipboardIsCut)
+                if (cut)
                 {
                     set.ClearClipboard();
                 }
                 return;
             }
             source.Copy(block.Row, block.Column, _row, _column, block.RowCount, block.ColumnCount, options, _sheet);
-            if (set.ClipboardIsCut)
+            if (cut)
             {
                 var moved = new Reference(_row, _column, _row + block.RowCount - 1, _column + block.ColumnCount - 1);
                 if (source != _sheet || !moved.IsIntersected(block))
