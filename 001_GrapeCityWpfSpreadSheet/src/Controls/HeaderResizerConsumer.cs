@@ -456,7 +456,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                             isColumnHeader
                                 ? new Reference(-1, modelIndex, -1, modelIndex)
                                 : new Reference(modelIndex, -1, modelIndex, -1) });
-                    spread.WorkbookInternal.WorkbookSet.CommandManager.Execute(command, null, true);
+                    Execute(spread, command);
                 }
                 else
                 {
@@ -484,7 +484,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                     }
 
                     var command = new RowColumnActionsCommand(RowColumnActionsCommand.Actions.AutoFit, isColumnHeader, worksheet, selection);
-                    spread.WorkbookInternal.WorkbookSet.CommandManager.Execute(command, null, true);
+                    Execute(spread, command);
                 }
             }
             else
@@ -525,7 +525,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                         new Tuple<Reference[], int>(target, (int)newLogicalSize)
                     };
                     var command = new RowColumnActionsCommand(isColumnHeader, worksheet, paneIndex, changes);
-                    spread.WorkbookInternal.WorkbookSet.CommandManager.Execute(command, null, true);
+                    Execute(spread, command);
                 }
                 else if (useDefaultSetting)
                 {
@@ -593,7 +593,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                             };
                             command = new RowColumnActionsCommand(isColumnHeader, worksheet, paneIndex, changes);
                         }
-                        spread.WorkbookInternal.WorkbookSet.CommandManager.Execute(command, null, true);
+                        Execute(spread, command);
                     }
                 }
                 else
@@ -606,11 +606,24 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                         new Tuple<Reference[], int>(target, (int)newLogicalSize)
                     };
                     var command = new RowColumnActionsCommand(isColumnHeader, worksheet, paneIndex, changes);
-                    spread.WorkbookInternal.WorkbookSet.CommandManager.Execute(command, null, true);
+                    Execute(spread, command);
                 }
             }
             // startOffset is reset so no drag continues from stale geometry.
             startOffset = int.MinValue;
+        }
+
+        /// <summary>
+        /// Runs a size or auto-fit change; one a protected sheet refuses shows its reason, as a
+        /// refused edit does.
+        /// </summary>
+        private static void Execute(BelnoRex spread, RowColumnActionsCommand command)
+        {
+            CommandResult result = spread.WorkbookInternal.WorkbookSet.CommandManager.Execute(command, null, true);
+            if (!result.Success && result.CustomData != null)
+            {
+                BuiltInCommands.ShowRefusal(result.CustomData.ToString());
+            }
         }
 
         protected override void ProcessingMouseCore(ConsumerInfo consumerInfo)

@@ -149,8 +149,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             if (command != null)
             {
                 // Outline changes go through the command manager rather than straight to the
-                // worksheet.
-                ws.WorkbookSet.CommandManager.Execute(command, null, true);
+                // worksheet; one a protected sheet refuses shows its reason.
+                var result = ws.WorkbookSet.CommandManager.Execute(command, null, true);
+                if (!result.Success && result.CustomData != null)
+                {
+                    BuiltInCommands.ShowRefusal(result.CustomData.ToString());
+                }
             }
             e.Handled = true;
             // Focus goes back to the grid so that keyboard input keeps reaching the sheet after a

@@ -10,7 +10,8 @@ namespace GrapeCity.Spreadsheet.Commands
     /// Changes rows or columns of a worksheet: sizes them, fits them to their contents, groups
     /// or ungroups them, opens or closes an outline group, or shows an outline level. Before it
     /// runs it keeps the size, hidden flag and outline level of every row or column it may touch,
-    /// and undo puts them back.
+    /// and undo puts them back. A protected sheet refuses it unless formatting rows (columns) is
+    /// allowed.
     /// </summary>
     public sealed partial class RowColumnActionsCommand : Command
     {
@@ -86,6 +87,21 @@ namespace GrapeCity.Spreadsheet.Commands
             _action = Actions.Resize;
             _isColumn = isColumn;
             _sizes = changes;
+        }
+
+        /// <summary>
+        /// A protected sheet refuses changes to its rows (columns) unless its protection allows
+        /// formatting them, and says why in CustomData.
+        /// </summary>
+        protected override CommandResult CanExecuteCore()
+        {
+            IXLWorksheet xl = Worksheet.Xl;
+            XLSheetProtectionElements allowed = _isColumn ? XLSheetProtectionElements.FormatColumns : XLSheetProtectionElements.FormatRows;
+            if (xl.IsProtected && !xl.Protection.AllowedElements.HasFlag(allowed))
+            {
+                return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The sheet '" + Worksheet.Name + "' is protected." };
+            }
+            return base.CanExecuteCore();
         }
 
         protected override void SaveUndoStateCore()
