@@ -711,7 +711,26 @@ namespace GrapeCity.Wpf.SpreadSheet {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void DeselectNewRow() {
 			IsNewRowSelected = false;
+			CommitNewRow();
 			FormulaBar?.UpdateCellText();
+		}
+
+		/// <summary>
+		/// A filled new data row becomes an item of the bound source and a row of the sheet (the
+		/// engine asks the view for the item); the new row is then empty for the next one.
+		/// </summary>
+		internal void CommitNewRow() {
+			RowData data = _newRowData;
+			Worksheet sheet = ActiveSheet;
+			if (data == null || data.DataLength == 0 || sheet == null || !sheet.IsBindingData())
+				return;
+			var values = new object[data.Length];
+			for (int i = 0; i < data.Length; i++)
+				values[i] = data[i]?.Value;
+			if (sheet.DataManager.AddNewItem(values)) {
+				_newRowData = null;
+				Invalidate(false, false);
+			}
 		}
 
 		/// <summary>

@@ -258,9 +258,13 @@ namespace GrapeCity.Wpf.SpreadSheet
                 return false;
             }
             // Enter from the last bound row steps onto the bound sheet's new data row, and Tab
-            // moves along it.
+            // moves along it. Enter on the filled new row adds it, and the next new row follows.
             if (next.Row == Viewport.NewRowIndex)
             {
+                if (spread.IsNewRowSelected && direction == Direction.Down)
+                {
+                    spread.CommitNewRow();
+                }
                 spread.SelectNewRow(next.Column, next.Column, next.Column);
                 return true;
             }

@@ -65,6 +65,52 @@ namespace GrapeCity.Spreadsheet.Data
             }
         }
 
+        /// <summary>
+        /// Adds a filled new data row (values by column) to the source: the view makes the item,
+        /// a list that does not hold it yet takes it at its end, each bound column's value that
+        /// fits its property is set on it, and the sheet grows by the row where the new row stood,
+        /// which takes the values. False when no item could be made.
+        /// </summary>
+        public bool AddNewItem(object[] values)
+        {
+            UI.UIManager ui = _worksheet?.WorkbookSet?.UIManager;
+            object item;
+            if (ui == null || !ui.CreateNewItem(_worksheet, out item))
+            {
+                return false;
+            }
+            IList list = ui.SourceRows(_dataSource);
+            if (list != null && !list.IsReadOnly && !list.IsFixedSize && !list.Contains(item))
+            {
+                list.Add(item);
+            }
+            int row = NewRowPosition == NewRowPosition.Bottom ? _worksheet.RowCount : 0;
+            if (row == 0)
+            {
+                _worksheet.InsertRows(0, 1);
+            }
+            _worksheet.RowCount++;
+            for (int column = 0; column < values.Length; column++)
+            {
+                object value = values[column];
+                if (value == null)
+                {
+                    continue;
+                }
+                if (IsColumnBound(column))
+                {
+                    PropertyDescriptor property = _columns[column];
+                    Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                    if (!property.IsReadOnly && type.IsInstanceOfType(value))
+                    {
+                        property.SetValue(item, value);
+                    }
+                }
+                _worksheet.Cells[row, column].Value = value;
+            }
+            return true;
+        }
+
         /// <summary>Bound columns can be moved unless the source fixes their order itself (a typed list such as a data table).</summary>
         public bool IsMoveableColumn()
         {

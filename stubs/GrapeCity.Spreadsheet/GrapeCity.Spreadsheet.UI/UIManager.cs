@@ -154,6 +154,12 @@ namespace GrapeCity.Spreadsheet.UI
         }
 
         /// <summary>Tells the view that a circular reference was made (true) or removed.</summary>
+        /// <summary>The item a filled new data row becomes, made by the view (<see cref="AddNewItem"/>).</summary>
+        internal bool CreateNewItem(Worksheet worksheet, out object newItem)
+        {
+            return AddNewItem(worksheet, out newItem);
+        }
+
         internal void CircularChanged(bool detected)
         {
             OnCircularChanged(detected);

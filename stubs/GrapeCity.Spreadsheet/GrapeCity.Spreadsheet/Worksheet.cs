@@ -153,9 +153,13 @@ namespace GrapeCity.Spreadsheet
             return new CellRange(this, row, column, row2, column2);
         }
 
-        /// <summary>The value of a cell; a formula cell gives its result.</summary>
+        /// <summary>The value of a cell; a formula cell gives its result. A row outside the sheet (the new data row) holds none.</summary>
         public object GetValue(int row, int column)
         {
+            if (row < 0 || row >= RowCount)
+            {
+                return null;
+            }
             return CellRange.ToObject(ValueOf(Xl.Cell(row + 1, column + 1)));
         }
 
@@ -419,13 +423,22 @@ namespace GrapeCity.Spreadsheet
             return JumpStop(Xl.Column(column + 1).CellsUsed(c => c.Address.RowNumber - 1 < row && Holds(c, true)).Select(c => c.Address.RowNumber - 1).OrderByDescending(r => r), row, -1, filled);
         }
 
+        /// <summary>As <see cref="NextNonEmptyRowInColumn"/> along a row; -1 for a row outside the sheet (the new data row).</summary>
         public int NextNonEmptyColumnInRow(int row, int column, bool filled)
         {
+            if (row < 0 || row >= RowCount)
+            {
+                return -1;
+            }
             return JumpStop(Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 > column && Holds(c, true)).Select(c => c.Address.ColumnNumber - 1).OrderBy(c => c), column, 1, filled);
         }
 
         public int PreviousNonEmptyColumnInRow(int row, int column, bool filled, bool includeHidden)
         {
+            if (row < 0 || row >= RowCount)
+            {
+                return -1;
+            }
             return JumpStop(Xl.Row(row + 1).CellsUsed(c => c.Address.ColumnNumber - 1 < column && Holds(c, true)
                 && (includeHidden || !Xl.Column(c.Address.ColumnNumber).IsHidden)).Select(c => c.Address.ColumnNumber - 1).OrderByDescending(c => c), column, -1, filled);
         }

@@ -363,6 +363,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 return false;
             }
             worksheet.View.GetActiveCell(out int row, out int column);
+            // On the new data row the edited cell is the one a press or Tab moved its anchor to.
+            if (spread.IsNewRowSelected)
+            {
+                column = spread._newRowAnchorColumn;
+            }
             LayoutData layoutData = spread.LayoutData;
             int viewRow = spread.IsNewRowSelected ? Viewport.NewRowIndex : layoutData.GetRowLayoutModel(ViewportType.Cell).GetViewIndex(row);
             int viewColumn = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetViewIndex(column);
