@@ -1003,7 +1003,19 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             this.ClearWorkbookDependentProperties();
             SharedObjects.Clear();
-            this.WorkbookInternal = getNewWorkbook();
+            WpfWorkbook newWorkbook;
+            try
+            {
+                newWorkbook = getNewWorkbook();
+            }
+            catch
+            {
+                // The old workbook is closed already: a blank one with its name takes its place, so
+                // the control still has a workbook to show, and the caller hears of the failure.
+                this.WorkbookInternal = (WpfWorkbook)workbookSet.Workbooks.Add(oldWorkbook.Name);
+                throw;
+            }
+            this.WorkbookInternal = newWorkbook;
             // Only workbooks loaded from a file carry the WPF extension data, which is applied
             // back onto the control.
             if (fromLoadingXLSX)
