@@ -1247,9 +1247,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls.Sheet
 			}
 			double accountingUnderlineHeight = accountingLineIndex == -1 ? 0 : CalculateAccountingUnderlineHeight(accountingUnderlineThickness);
 
-			// In overflow mode the desired width is the first line, the padding and the indent,
-			// which the grid uses to decide how far the text spills over.
-			if (Overflow == CellOverflow.Overflow)
+			// In overflow mode, and when measuring, the desired width is the first line, the
+			// padding and the indent, which the grid uses to decide how far the text spills over;
+			// it leaves out the offset the alignment puts the line at.
+			if (Overflow == CellOverflow.Overflow || !isDrawing)
 			{
 				var line0 = textLines[0];
 				var minimumWidth = line0.Width + spaceLeading + _alignment.Indent * _spread.WorkbookInternal.Styles.PixelsPerIndent * _zoomScale;

@@ -99,10 +99,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                     _cells[(viewRow, c)] = elements;
                     if (elements.Content is PlainTextCell text && text.Overflow == CellOverflow.TopMost && IsSupportedCellOverflow())
                     {
-                        // The span text runs over comes from its measured width (a render without
-                        // a drawing context).
+                        // The span text runs over comes from its own width, which a render without
+                        // a drawing context sets (DesiredSize) for a horizontal line; rotated text
+                        // takes the size it is drawn in.
                         viewport.GetLayoutInfo(viewRow, c, out _, out _, out double width, out double height);
-                        text.DesiredSize = text.Render(null, new Size(Math.Max(0, width), Math.Max(0, height)));
+                        Size measured = text.Render(null, new Size(Math.Max(0, width), Math.Max(0, height)));
+                        if (text.DesiredSize.Width <= 0)
+                        {
+                            text.DesiredSize = measured;
+                        }
                         overflows |= text.DesiredSize.Width > width;
                     }
                     if (elements.Background != null)
@@ -360,9 +365,25 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             return data;
         }
 
+        /// <summary>
+        /// Whether a cell shows content of its own; a merged cell (drawn by the merged-cell layer)
+        /// does when its top-left cell holds a value.
+        /// </summary>
         private bool HasContent(int row, int column)
         {
-            return _cells.TryGetValue((row, column), out CellElements elements) && elements.Content != null;
+            if (_cells.TryGetValue((row, column), out CellElements elements))
+            {
+                return elements.Content != null;
+            }
+            Viewport viewport = Viewport;
+            Reference merged = Reference.Empty;
+            if (row == Viewport.NewRowIndex || !viewport.TryGetMergedCell(row, column, true, ref merged))
+            {
+                return false;
+            }
+            LayoutData layout = Spread.LayoutData;
+            return !viewport.Worksheet.IsEmpty(layout.GetRowLayoutModel(viewport.ViewportType).GetModelIndex(Math.Max(0, merged.Row)),
+                layout.GetColumnLayoutModel(viewport.ViewportType).GetModelIndex(Math.Max(0, merged.Column)));
         }
     }
 }
