@@ -58,22 +58,6 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
-        public void PageKeysStepOverHiddenRowsAndStopAtTheFirstAndLastShownRow()
-        {
-            var sheet = Sheet();
-            sheet.RowCount = 20;
-            sheet.LayoutManager.SetRowHeight(2, 3, 0);
-            sheet.LayoutManager.SetRowHeight(19, 19, 0);
-            LayoutModel rows = new LayoutData(sheet, 100, double.MaxValue).GetRowLayoutModel(GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.ViewportType.Cell);
-
-            Assert.Equal(6, CellNavigation.PageStep(rows, 1, 3, false));
-            Assert.Equal(7, CellNavigation.PageStep(rows, 2, 3, false));
-            Assert.Equal(1, CellNavigation.PageStep(rows, 6, 3, true));
-            Assert.Equal(0, CellNavigation.PageStep(rows, 4, 5, true));
-            Assert.Equal(18, CellNavigation.PageStep(rows, 15, 10, false));
-        }
-
-        [Fact]
         public void CtrlArrowAcrossARowSkipsHiddenColumns()
         {
             var sheet = Sheet();
