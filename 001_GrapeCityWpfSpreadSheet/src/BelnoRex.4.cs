@@ -728,8 +728,9 @@ namespace GrapeCity.Wpf.SpreadSheet {
 			for (int i = 0; i < data.Length; i++)
 				values[i] = data[i]?.Value;
 			if (sheet.DataManager.AddNewItem(values)) {
+				// The panes stay (a press may be under way); the sheet's new row count is laid out.
 				_newRowData = null;
-				Invalidate(false, false);
+				InvalidateLayout();
 			}
 		}
 

@@ -106,8 +106,9 @@ namespace GrapeCity.Spreadsheet.Data
                         property.SetValue(item, value);
                     }
                 }
-                _worksheet.Cells[row, column].Value = value;
+                _worksheet.Xl.Cell(row + 1, column + 1).Value = CellRange.ToCellValue(value);
             }
+            _worksheet.Workbook?.OnCellsChanged();
             return true;
         }
 
