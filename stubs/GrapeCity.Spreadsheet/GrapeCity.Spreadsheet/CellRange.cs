@@ -310,7 +310,14 @@ namespace GrapeCity.Spreadsheet
                 }
                 text.Append("\r\n");
             }
-            System.Windows.Clipboard.SetText(text.ToString());
+            try
+            {
+                System.Windows.Clipboard.SetText(text.ToString());
+            }
+            catch (System.Runtime.InteropServices.ExternalException)
+            {
+                // Another program holds the system clipboard: the copy stays within the workbooks.
+            }
         }
 
         /// <summary>
