@@ -160,8 +160,36 @@ namespace GrapeCity.Spreadsheet
             {
                 return null;
             }
-            return CellRange.ToObject(ValueOf(Xl.Cell(row + 1, column + 1)));
+            XLCellValue value = ValueOf(Xl.Cell(row + 1, column + 1));
+            return KeptValue(row, column, value) ?? CellRange.ToObject(value);
         }
+
+        #region Values the file can't hold
+        // Values the file can't hold (an image, a byte array), kept as themselves while the
+        // workbook is open; their cells hold their text, the last given last.
+        private readonly List<(Reference Range, object Value)> _keptValues = new List<(Reference, object)>();
+
+        /// <summary>Keeps the value for the block, whose cells have just been given its text.</summary>
+        internal void KeepValue(Reference range, object value)
+        {
+            _keptValues.RemoveAll(entry => range.Contains(entry.Range));
+            _keptValues.Add((range, value));
+        }
+
+        /// <summary>The value kept for a cell that still holds its text; null once the cell holds anything else.</summary>
+        private object KeptValue(int row, int column, XLCellValue value)
+        {
+            for (int i = _keptValues.Count - 1; i >= 0; i--)
+            {
+                if (_keptValues[i].Range.Contains(row, column))
+                {
+                    object kept = _keptValues[i].Value;
+                    return value.IsText && value.GetText() == kept.ToString() ? kept : null;
+                }
+            }
+            return null;
+        }
+        #endregion
 
         /// <summary>
         /// A cell's value; ClosedXML evaluates a formula as it is read, so under manual calculation a
@@ -170,6 +198,38 @@ namespace GrapeCity.Spreadsheet
         internal XLCellValue ValueOf(IXLCell cell)
         {
             return cell.HasFormula && WorkbookSet?.CalculationEngine.Calculation == Calculation.Manual ? cell.CachedValue : cell.Value;
+        }
+
+        /// <summary>
+        /// Under manual calculation, calculates a formula just entered in a cell, so it shows its
+        /// result. ClosedXML brings every formula up to date when it evaluates one, so the others
+        /// (array formulas aside) get their last calculated results back.
+        /// </summary>
+        internal void CalculateEntered(int row, int column)
+        {
+            if (WorkbookSet?.CalculationEngine.Calculation != Calculation.Manual)
+            {
+                return;
+            }
+            IXLCell entered = Xl.Cell(row + 1, column + 1);
+            var others = Xl.Workbook.Worksheets
+                .SelectMany(s => s.CellsUsed(c => c.HasFormula && !c.HasArrayFormula))
+                .Where(c => c.Worksheet != Xl || c.Address.RowNumber != row + 1 || c.Address.ColumnNumber != column + 1)
+                .ToDictionary(c => c, c => c.CachedValue);
+            try
+            {
+                _ = entered.Value;
+            }
+            catch (InvalidOperationException)
+            {
+                // A formula in a circular reference has no result.
+            }
+            foreach (var other in others.Where(o => !o.Key.CachedValue.Equals(o.Value)))
+            {
+                string formula = other.Key.FormulaA1;
+                other.Key.Value = other.Value;
+                other.Key.FormulaA1 = formula;
+            }
         }
 
         #region Protection
@@ -516,17 +576,11 @@ namespace GrapeCity.Spreadsheet
             destination.Workbook?.OnCellsChanged();
         }
 
-        /// <summary>Recalculates the formulas (ClosedXML recalculates the whole workbook).</summary>
+        /// <summary>Recalculates the sheet's formulas; those of the other sheets are left as they are.</summary>
         public void Calculate()
         {
-            if (_workbook != null)
-            {
-                _workbook.Calculate();
-            }
-            else
-            {
-                Xl.Workbook.RecalculateAllFormulas();
-            }
+            Xl.RecalculateAllFormulas();
+            WorkbookSet?.UIManager?.DataChanged(this, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
 
         /// <summary>Inserts empty rows before row, moving the rows below (and their formulas' references) down.</summary>
