@@ -125,11 +125,20 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// Moves the active cell one step in the <see cref="Direction"/> given (arrow keys) and
-        /// selects it, while no cell is edited.
+        /// selects it, while no cell is edited; while a formula is typed where a reference can go,
+        /// it picks the cell that way into the formula instead.
         /// </summary>
         public static readonly SpreadCommand MoveActiveCell = new DelegateSpreadCommand("MoveActiveCell",
-            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Move(s, (Direction)p));
+            (p, s) => p is Direction && s.ActiveSheet != null && (!s.IsEditing || s.CanPickReferenceByKey),
+            (p, s) =>
+            {
+                if (s.IsEditing)
+                {
+                    s.PickReferenceByKey((Direction)p, true);
+                    return;
+                }
+                Move(s, (Direction)p);
+            });
 
         /// <summary>
         /// Tab, Shift+Tab and Shift+Enter: moves the active cell as <see cref="MoveActiveCell"/>
@@ -148,11 +157,20 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// Jumps the active cell (Ctrl+arrow) to the edge of the filled run in the
-        /// <see cref="Direction"/> given, or to the next filled cell, and selects it.
+        /// <see cref="Direction"/> given, or to the next filled cell, and selects it; while a
+        /// formula is typed where a reference can go, it picks that cell into the formula instead.
         /// </summary>
         public static readonly SpreadCommand JumpActiveCell = new DelegateSpreadCommand("JumpActiveCell",
-            (p, s) => p is Direction && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Move(s, (Direction)p, false));
+            (p, s) => p is Direction && s.ActiveSheet != null && (!s.IsEditing || s.CanPickReferenceByKey),
+            (p, s) =>
+            {
+                if (s.IsEditing)
+                {
+                    s.PickReferenceByKey((Direction)p, false);
+                    return;
+                }
+                Move(s, (Direction)p, false);
+            });
 
         /// <summary>
         /// Moves the far corner of the last selection one step (Shift+arrow) in the
@@ -241,9 +259,13 @@ namespace GrapeCity.Wpf.SpreadSheet
                 return false;
             }
             // Enter from the last bound row steps onto the bound sheet's new data row, and Tab
-            // moves along it.
+            // moves along it. Enter on the filled new row adds it, and the next new row follows.
             if (next.Row == Viewport.NewRowIndex)
             {
+                if (spread.IsNewRowSelected && direction == Direction.Down)
+                {
+                    spread.CommitNewRow();
+                }
                 spread.SelectNewRow(next.Column, next.Column, next.Column);
                 return true;
             }
@@ -282,7 +304,19 @@ namespace GrapeCity.Wpf.SpreadSheet
             view.AddSelection(range.Row, range.Column, range.Row2, range.Column2, false);
             spread.OnSelectionChanged(sheet);
             spread.InvalidateSelections(false);
+            // Only the axis that moved scrolls: the other keeps a row or column the pane shows.
             spread.GetActivePane(sheet, out int paneRow, out int paneColumn);
+            Viewport viewport = spread.GetPane(paneRow, paneColumn)?.Viewport;
+            LayoutModel rows = spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
+            LayoutModel columns = spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
+            if (viewport != null && (direction == Direction.Left || direction == Direction.Right) && rows.Count > 0)
+            {
+                row2 = rows.GetModelIndex(Math.Min(Math.Max(viewport.Row, 0), rows.Count - 1));
+            }
+            if (viewport != null && (direction == Direction.Up || direction == Direction.Down) && columns.Count > 0)
+            {
+                column2 = columns.GetModelIndex(Math.Min(Math.Max(viewport.Column, 0), columns.Count - 1));
+            }
             spread.ScrollToRange(paneRow, paneColumn, row2, column2, row2, column2, ScrollMode.Nearest);
         }
 
