@@ -80,12 +80,23 @@ namespace GrapeCity.Spreadsheet
             _column2 = Math.Max(column, column2);
         }
 
-        /// <summary>A reference such as "B4:B10" or "C3", read relative to this block's first cell.</summary>
+        /// <summary>
+        /// A reference such as "B4:B10" or "C3", read relative to this block's first cell. Text
+        /// that is no reference of the sheet is refused (ArgumentException), a row past its end too.
+        /// </summary>
         public IRange this[string reference]
         {
             get
             {
-                var address = _sheet.Xl.Range(reference).RangeAddress;
+                IXLRangeAddress address;
+                try
+                {
+                    address = _sheet.Xl.Range(reference).RangeAddress;
+                }
+                catch (OverflowException e)
+                {
+                    throw new ArgumentException("'" + reference + "' is not a reference of the sheet.", nameof(reference), e);
+                }
                 return this[address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1,
                     address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1];
             }
