@@ -222,7 +222,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             }
             this.orientationGallery.ItemsSource = orientationItems;
             this.orientationGallery.ItemContainerGenerator.StatusChanged += new EventHandler(ItemContainerGenerator_StatusChanged);
-            List<PaperSizeOption> sizeItems = PaperSizeOption.GetAvailablePaperSizes();
+            // With no printer there are no paper sizes (null), and the Size list is empty.
+            List<PaperSizeOption> sizeItems = PaperSizeOption.GetAvailablePaperSizes() ?? new List<PaperSizeOption>();
             foreach (PaperSizeOption item in sizeItems)
             {
                 item.Command = DesignerCommands._cse;
@@ -519,7 +520,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                             gallery.SelectedIndex = -1;
                         break;
                     case "sizeGallery":
-                        List<PaperSizeOption> paperSizeItems = PaperSizeOption.GetAvailablePaperSizes();
+                        List<PaperSizeOption> paperSizeItems = PaperSizeOption.GetAvailablePaperSizes() ?? new List<PaperSizeOption>();
                         // If the sheet's paper size is not in the list, the previous selection is
                         // left unchanged.
                         for (int i = 0; i < paperSizeItems.Count; i++)

@@ -213,10 +213,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 _pageSizes = PaperSizeOption.GetAvailablePaperSizes();
             }
 
-            // An unknown paper size falls back to the first entry in the list.
+            // An unknown paper size falls back to the first entry in the list; with no printer
+            // there is no list (null).
             int _paperSizeIndex = 0;
             //size
-            for (int i = 0; i < _pageSizes.Count; i++)
+            for (int i = 0; _pageSizes != null && i < _pageSizes.Count; i++)
             {
                 if (_pageSetup.PaperSize == _pageSizes[i].PaperSize)
                 {
