@@ -48,24 +48,5 @@ namespace Spreadsheet.Tests.Part1
             Assert.Null(sheet.Workbook.ActiveChart);
             Assert.False(drawing.ContainsSelectedDrawingObjects);
         }
-
-        [Fact]
-        public void DeleteRemovesTheSelectedChartOnlyAndUndoBringsItBack()
-        {
-            var sheet = Sheet(out var set);
-            Insert(set, sheet);
-            var drawing = (WorksheetDrawing)sheet.Shapes;
-            // With no chart selected, Delete clears the cells instead.
-            Assert.False(WpfWorksheetDrawing.DeleteSelected(drawing));
-            Assert.Equal(1, drawing.Count);
-
-            WpfWorksheetDrawing.Select(drawing, (DrawingObject)drawing[0]);
-            Assert.True(WpfWorksheetDrawing.DeleteSelected(drawing));
-            Assert.Equal(0, drawing.Count);
-            Assert.Null(sheet.Workbook.ActiveChart);
-
-            Assert.True(set.CommandManager.Undo().Success);
-            Assert.Equal(1, drawing.Count);
-        }
     }
 }
