@@ -127,7 +127,7 @@ namespace GrapeCity.Spreadsheet.Charts
             return unchecked((uint)argb.ToArgb());
         }
 
-        /// <summary>The numbers in a series' cells; anything else counts as 0.</summary>
+        /// <summary>The numbers in a series' cells (a date as its serial number); anything else counts as 0.</summary>
         private static double[] ReadValues(Worksheet sheet, Reference cells)
         {
             if (cells.IsEmpty())
@@ -140,7 +140,8 @@ namespace GrapeCity.Spreadsheet.Charts
                 for (int c = cells.Column; c <= cells.Column2; c++)
                 {
                     object value = sheet.GetValue(r, c);
-                    values.Add(value is string || !(value is IConvertible) ? 0 : Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture));
+                    values.Add(value is DateTime date ? date.ToOADate()
+                        : value is string || !(value is IConvertible) ? 0 : Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             return values.ToArray();
