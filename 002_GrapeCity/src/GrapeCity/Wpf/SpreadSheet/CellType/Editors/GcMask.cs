@@ -182,7 +182,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         /// <summary>
         /// What was entered, without the literals: the texts of the fields that take input, in
-        /// order. Setting it fills those fields in order, each with as many characters as it takes.
+        /// order. Setting it fills those fields in order, each with as many characters as it takes;
+        /// a field whose pattern refuses its characters is left empty.
         /// </summary>
         public string Value
         {
@@ -209,7 +210,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                         continue;
                     }
                     int length = System.Math.Min(rest.Length, maskField.Segment.MaximumLength);
-                    maskField.SetText(rest.Substring(0, length));
+                    try
+                    {
+                        maskField.SetText(rest.Substring(0, length));
+                    }
+                    catch (System.ArgumentException)
+                    {
+                        maskField.SetText(null);
+                    }
                     rest = rest.Substring(length);
                 }
             }
