@@ -381,7 +381,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 ? spread.GetNewRowCellData(column, false)
                 : LayoutData.CreateCellDataFromModelIndexes(worksheet, row, column, true);
             CellTypeBase cellType = data?.CellType ?? context.DefaultCellType;
-            FrameworkElement editor = cellType.GetEditingElement(context, viewRow, viewColumn, data, parameter as EventArgs);
+            FrameworkElement editor;
+            try
+            {
+                editor = cellType.GetEditingElement(context, viewRow, viewColumn, data, parameter as EventArgs);
+            }
+            catch (System.ComponentModel.LicenseException e)
+            {
+                // A licensed editor (mask, combo box) the licence refuses: the refusal shows and
+                // the cell is not edited.
+                BuiltInCommands.ShowRefusal(e.Message);
+                return false;
+            }
             // A cell type's editor starts without the typed text; it is typed into it once focused.
             TextCompositionEventArgs typedText = parameter as TextCompositionEventArgs;
             if (editor == null)
