@@ -847,6 +847,11 @@ namespace GrapeCity.Wpf.SpreadSheet
                 IsNewRowSelected = false;
             }
             Invalidate(true, false);
+            // The sheet's active cell is entered, so the host follows the sheet (its contextual
+            // tabs too: a chart selected on the sheet left is not selected here).
+            int row, column;
+            ActiveSheet.View.GetActiveCell(out row, out column);
+            OnEnterCell(row, column);
         }
 
         internal void Invalidate(Worksheet worksheet, int row, int column, int row2, int column2, bool isModelIndexes, ActionCategory category)
