@@ -11,7 +11,7 @@ namespace GrapeCity.Spreadsheet.Commands
         /// Reads the text on the system clipboard (rows by line, cells by tab) into a scratch
         /// worksheet of a new workbook set with the sheet's culture, each cell entered as if
         /// typed. The scratch sheet is as large as the text; row and column give where its data
-        /// starts, the counts its size. Null when the clipboard holds no text.
+        /// starts, the counts its size. Null when the clipboard holds no text (or can't be read).
         /// </summary>
         public static Worksheet LoadWorksheetFromClipboard_ReCheck(Worksheet worksheet, out int row, out int column, out int pasteRowCount, out int pasteColumnCount)
         {
@@ -19,7 +19,7 @@ namespace GrapeCity.Spreadsheet.Commands
             column = 0;
             pasteRowCount = 0;
             pasteColumnCount = 0;
-            string text = System.Windows.Clipboard.ContainsText() ? System.Windows.Clipboard.GetText() : null;
+            string text = ReadText();
             if (string.IsNullOrEmpty(text))
             {
                 return null;
@@ -44,6 +44,22 @@ namespace GrapeCity.Spreadsheet.Commands
             scratch.RowCount = pasteRowCount;
             scratch.ColumnCount = pasteColumnCount;
             return scratch;
+        }
+
+        /// <summary>
+        /// The text on the system clipboard; null when it holds none, or another program holds
+        /// the clipboard so it can't be read.
+        /// </summary>
+        internal static string ReadText()
+        {
+            try
+            {
+                return System.Windows.Clipboard.ContainsText() ? System.Windows.Clipboard.GetText() : null;
+            }
+            catch (System.Runtime.InteropServices.ExternalException)
+            {
+                return null;
+            }
         }
     }
 }

@@ -321,6 +321,10 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 System.Windows.Clipboard.SetText(text.ToString());
+                if (_sheet.WorkbookSet != null)
+                {
+                    _sheet.WorkbookSet.ClipboardText = text.ToString();
+                }
             }
             catch (System.Runtime.InteropServices.ExternalException)
             {
@@ -330,8 +334,8 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Copies the clipboard block here; a cut block is cleared at its source afterwards. With
-        /// nothing copied in the workbooks, the system clipboard's text is pasted, read as the new
-        /// data row reads it.
+        /// nothing copied in the workbooks, or other text put on the system clipboard since (by
+        /// another program), the system clipboard's text is pasted, read as the new data row reads it.
         /// </summary>
         public void Paste(ManipulationOptions options = ManipulationOptions.All)
         {
@@ -339,6 +343,14 @@ namespace GrapeCity.Spreadsheet
             if (set == null)
             {
                 throw new InvalidOperationException("Nothing has been copied.");
+            }
+            if (set.ClipboardSheet != null && set.ClipboardText != null)
+            {
+                string text = Commands.ClipboardPasteCommand.ReadText();
+                if (text != null && text != set.ClipboardText)
+                {
+                    set.ClearClipboard();
+                }
             }
             var source = set.ClipboardSheet;
             var block = set.ClipboardReference;

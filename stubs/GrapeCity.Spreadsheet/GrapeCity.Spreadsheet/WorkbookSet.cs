@@ -66,6 +66,9 @@ namespace GrapeCity.Spreadsheet
 
         internal bool ClipboardIsCut { get; private set; }
 
+        /// <summary>The text the copy put on the system clipboard; null when it put none there.</summary>
+        internal string ClipboardText { get; set; }
+
         internal void SetClipboard(Worksheet sheet, Reference reference, bool cut)
         {
             ClearClipboard();
@@ -86,6 +89,7 @@ namespace GrapeCity.Spreadsheet
             Worksheet sheet = ClipboardSheet;
             ClipboardSheet = null;
             ClipboardIsCut = false;
+            ClipboardText = null;
             _copyingWorkbook = null;
             if (sheet?.Workbook != null)
             {
