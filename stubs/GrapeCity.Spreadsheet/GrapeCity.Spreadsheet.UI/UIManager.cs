@@ -153,13 +153,13 @@ namespace GrapeCity.Spreadsheet.UI
             return source != null && ResolveDataSource(source) ? GetSourceCollectionList(source) : null;
         }
 
-        /// <summary>Tells the view that a circular reference was made (true) or removed.</summary>
         /// <summary>The item a filled new data row becomes, made by the view (<see cref="AddNewItem"/>).</summary>
         internal bool CreateNewItem(Worksheet worksheet, out object newItem)
         {
             return AddNewItem(worksheet, out newItem);
         }
 
+        /// <summary>Tells the view that a circular reference was made (true) or removed.</summary>
         internal void CircularChanged(bool detected)
         {
             OnCircularChanged(detected);
