@@ -75,7 +75,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                 cmd = rbRows.IsChecked == true ? new RowColumnActionsCommand(false, sheet, selection.Row, selection.Row2, true)
                     : new RowColumnActionsCommand(true, sheet, selection.Column, selection.Column2, true);
             }
-            wp.WorkbookSet.CommandManager.Execute(cmd);
+            // A refusal (protected rows or columns) shows its reason.
+            Views.DataRibbonTabItem.ExecuteOutlineCommand(wp.WorkbookSet.CommandManager, cmd);
 
             // Always true, whatever the command did to the sheet.
             return true;

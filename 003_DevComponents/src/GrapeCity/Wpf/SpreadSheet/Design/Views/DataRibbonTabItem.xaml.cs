@@ -231,6 +231,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         }
         #endregion
         #region Group, UnGroup
+        /// <summary>
+        /// Runs a grouping or outline command; one the sheet refuses (its rows or columns are
+        /// protected) shows its reason.
+        /// </summary>
+        internal static void ExecuteOutlineCommand(GrapeCity.Spreadsheet.Commands.CommandManager manager, GrapeCity.Spreadsheet.Commands.Command command)
+        {
+            var result = manager.Execute(command);
+            if (!result.Success && result.CustomData != null)
+            {
+                MessageBox.Show(result.CustomData.ToString(), ResourceHelper.GetString("SpreadMessageBox_Caption"), MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
+        }
+
         private void Group_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             IWorksheet sheet = Spread.Workbook.ActiveSheet;
@@ -253,7 +266,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                             new GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand(false, (Worksheet)sheet,
                                                                                         sheetSelection.Rows.Row,
                                                                                         sheetSelection.Rows.Row2, true);
-                        sheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                        ExecuteOutlineCommand(sheet.Workbook.WorkbookSet.CommandManager, command);
                 }
                 else if ((sheetSelection.RowCount == sheet.RowCount && sheetSelection.ColumnCount < sheet.ColumnCount) || (sheet.RowCount == 0))
                 {
@@ -262,7 +275,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                                                                                         sheetSelection.Columns.Column,
                                                                                         sheetSelection.Columns.Column2,
                                                                                         true);
-                        sheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                        ExecuteOutlineCommand(sheet.Workbook.WorkbookSet.CommandManager, command);
                 }
                 else
                 {
@@ -333,7 +346,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                             new GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand(false, worksheet,
                                                                                         sheetSelection.Rows.Row,
                                                                                         sheetSelection.Rows.Row2, false);
-                    worksheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                    ExecuteOutlineCommand(worksheet.Workbook.WorkbookSet.CommandManager, command);
                 }
                 else if (sheetSelection.RowCount == Spread.Workbook.ActiveSheet.RowCount && sheetSelection.ColumnCount < Spread.Workbook.ActiveSheet.ColumnCount)
                 {
@@ -342,7 +355,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                                                                                         sheetSelection.Columns.Column,
                                                                                         sheetSelection.Columns.Column2,
                                                                                         false);
-                    worksheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                    ExecuteOutlineCommand(worksheet.Workbook.WorkbookSet.CommandManager, command);
                 }
                 else
                 {
@@ -382,19 +395,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 {
                     GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand command =
                            new GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand((Worksheet)sheet, sheetSelection.Rows.Row, -1, sheetSelection.Rows.Row2, -1, true);
-                    sheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                    ExecuteOutlineCommand(sheet.Workbook.WorkbookSet.CommandManager, command);
                 }
                 else if (isEntireRow && !isEntireCol)
                 {
                     GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand command =
                            new GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand((Worksheet)sheet, -1, sheetSelection.Columns.Column, -1, sheetSelection.Columns.Column2, true);
-                    sheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                    ExecuteOutlineCommand(sheet.Workbook.WorkbookSet.CommandManager, command);
                 }
                 else
                 {
                     GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand command =
                            new GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand((Worksheet)sheet, sheetSelection.Rows.Row, sheetSelection.Columns.Column, sheetSelection.Rows.Row2, sheetSelection.Columns.Column2, true);
-                    sheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                    ExecuteOutlineCommand(sheet.Workbook.WorkbookSet.CommandManager, command);
 
                 }
             }
@@ -414,20 +427,20 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 {
                     GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand command =
                            new GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand((Worksheet)sheet, sheetSelection.Rows.Row, -1, sheetSelection.Rows.Row2, -1, false);
-                    sheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                    ExecuteOutlineCommand(sheet.Workbook.WorkbookSet.CommandManager, command);
 
                 }
                 else if (!isEntireCol && isEntireRow)
                 {
                     GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand command =
                            new GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand((Worksheet)sheet, -1, sheetSelection.Columns.Column, -1, sheetSelection.Columns.Column2, false);
-                    sheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                    ExecuteOutlineCommand(sheet.Workbook.WorkbookSet.CommandManager, command);
                 }
                 else
                 {
                     GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand command =
                            new GrapeCity.Spreadsheet.Commands.RowColumnActionsCommand((Worksheet)sheet, sheetSelection.Rows.Row, sheetSelection.Columns.Column, sheetSelection.Rows.Row2, sheetSelection.Columns.Column2, false);
-                    sheet.Workbook.WorkbookSet.CommandManager.Execute(command);
+                    ExecuteOutlineCommand(sheet.Workbook.WorkbookSet.CommandManager, command);
                 }
 
             }
