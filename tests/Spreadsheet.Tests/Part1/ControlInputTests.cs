@@ -22,6 +22,17 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal("A:C", Picked(0, 2, 0, 0, false, true));
             Assert.Equal("3:5", Picked(4, 10, 2, 10, true, false));
             Assert.Equal("A1:B3", Picked(2, 1, 0, 0, false, false));
+
+            // The frame the pick is shown in (its range laid out as the formula layer does) spans
+            // every row of the column.
+            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
+            var sheet = (Worksheet)((Workbook)set.Workbooks.Add()).ActiveSheet;
+            sheet.RowCount = 10;
+            sheet.ColumnCount = 5;
+            RangeReference column = WorksheetSelectionAdapter.PickedReference(4, 2, 4, 2, false, true);
+            Assert.True(new LayoutData(sheet, 100, double.MaxValue).ConvertModelReferenceToViewReference(
+                new Reference(column.Row, column.Column, column.Row2, column.Column2), out Reference frame));
+            Assert.Equal(new Reference(0, 2, 9, 2), frame);
         }
 
         [Fact]
