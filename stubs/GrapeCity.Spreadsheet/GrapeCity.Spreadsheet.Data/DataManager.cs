@@ -68,8 +68,8 @@ namespace GrapeCity.Spreadsheet.Data
         /// <summary>
         /// Adds a filled new data row (values by column) to the source: the view makes the item,
         /// a list that does not hold it yet takes it at its end, each bound column's value that
-        /// fits its property is set on it, and the sheet grows by the row where the new row stood,
-        /// which takes the values. False when no item could be made.
+        /// fits its property (or converts to its type) is set on it, and the sheet grows by the
+        /// row where the new row stood, which takes the values. False when no item could be made.
         /// </summary>
         public bool AddNewItem(object[] values)
         {
@@ -101,9 +101,22 @@ namespace GrapeCity.Spreadsheet.Data
                 {
                     PropertyDescriptor property = _columns[column];
                     Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                    if (!property.IsReadOnly && type.IsInstanceOfType(value))
+                    object converted = value;
+                    if (!type.IsInstanceOfType(value) && value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
                     {
-                        property.SetValue(item, value);
+                        // A value of another kind (a number typed for a whole-number property) is
+                        // converted to the property's type.
+                        try
+                        {
+                            converted = Convert.ChangeType(value, type, _worksheet.WorkbookSet.Culture);
+                        }
+                        catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+                        {
+                        }
+                    }
+                    if (!property.IsReadOnly && type.IsInstanceOfType(converted))
+                    {
+                        property.SetValue(item, converted);
                     }
                 }
                 _worksheet.Xl.Cell(row + 1, column + 1).Value = CellRange.ToCellValue(value);
