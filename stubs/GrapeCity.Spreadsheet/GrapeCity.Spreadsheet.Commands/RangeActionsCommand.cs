@@ -169,7 +169,9 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 _source.RestoreCellTypes(_savedSourceCellTypes);
             }
-            return new CommandResult(true, CommandActions.Select, Worksheet, new[] { _action.HasValue ? _sourceRange : _ranges[0] });
+            // An undone paste selects the block it had filled; a move or cut, the block the cells went back to.
+            Reference selection = !_action.HasValue ? _ranges[0] : _action == Actions.Copy ? new List<Reference>(Changed())[0] : _sourceRange;
+            return new CommandResult(true, CommandActions.Select, Worksheet, new[] { selection });
         }
 
         private Reference Relocate(IXLWorksheet xl)
