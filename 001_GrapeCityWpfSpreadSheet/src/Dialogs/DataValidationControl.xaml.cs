@@ -175,7 +175,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         {
             Workbook workbook = (Workbook)_spread.Workbook;
             var command = GetRule().Create(_spread.ActiveSheet, BuiltInDialogs.SelectedRanges(_spread));
-            Value = workbook.WorkbookSet.CommandManager.Execute(command, workbook, true).Success;
+            var result = workbook.WorkbookSet.CommandManager.Execute(command, workbook, true);
+            if (!result.Success && result.CustomData != null)
+            {
+                // A rule the engine can't keep shows its reason, and the dialog stays open.
+                BuiltInCommands.ShowRefusal(result.CustomData.ToString());
+                return false;
+            }
+            Value = result.Success;
             return true;
         }
 

@@ -25,6 +25,16 @@ namespace GrapeCity.Spreadsheet.Commands
             _validation = validation;
         }
 
+        /// <summary>The file keeps at most 255 characters of each of a rule's values; a longer one is refused and CustomData says why.</summary>
+        protected override CommandResult CanExecuteCore()
+        {
+            if (_validation != null && Math.Max(_validation.FileValue1.Length, BuiltInDataValidation.ToFile(_validation.Formula2).Length) > 255)
+            {
+                return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "A validation rule's source, formula or value can't be longer than 255 characters." };
+            }
+            return base.CanExecuteCore();
+        }
+
         protected override void SaveUndoStateCore()
         {
             _saved = Worksheet.Xl.DataValidations.Select(v => (v, v.Ranges.Select(r => r.RangeAddress.ToString()).ToArray())).ToList();

@@ -16,9 +16,9 @@ namespace GrapeCity.Spreadsheet
             Rule = rule;
             Type = (DataValidationType)rule.AllowedValues;
             Operator = (DataValidationOperator)rule.Operator;
-            // A list's own items are kept in quotes, as the file holds them.
-            Formula1 = rule.AllowedValues == XLAllowedValues.List ? rule.Value?.Trim('"') : rule.MinValue;
-            Formula2 = rule.MaxValue;
+            // A list's own items are kept in quotes, and a formula without its "=", as the file holds them.
+            Formula1 = rule.AllowedValues == XLAllowedValues.List ? ToFormula(rule.Value)?.Trim('"') : ToFormula(rule.MinValue);
+            Formula2 = ToFormula(rule.MaxValue);
             IgnoreBlank = rule.IgnoreBlanks;
             InCellDropdown = rule.InCellDropdown;
             ShowInput = rule.ShowInputMessage;
@@ -79,13 +79,36 @@ namespace GrapeCity.Spreadsheet
             return Rule == null ? new string[0] : new DataValidator(this).ListItems(Rule.Value);
         }
 
+        /// <summary>Formula1 as the file keeps it: a list's own items in quotes, a formula without its "=".</summary>
+        internal string FileValue1
+        {
+            get { return Type == DataValidationType.List && Formula1 != null && !Formula1.StartsWith("=", System.StringComparison.Ordinal) ? "\"" + Formula1 + "\"" : ToFile(Formula1); }
+        }
+
+        /// <summary>A value as the file keeps it: a formula without its "=".</summary>
+        internal static string ToFile(string formula)
+        {
+            return formula == null ? string.Empty : formula.StartsWith("=", System.StringComparison.Ordinal) ? formula.Substring(1) : formula;
+        }
+
+        /// <summary>
+        /// A value of the file as the rule holds it: a number or a list's quoted items as they are,
+        /// anything else a formula, which starts with "=".
+        /// </summary>
+        internal static string ToFormula(string value)
+        {
+            double number;
+            return string.IsNullOrEmpty(value) || value.StartsWith("=", System.StringComparison.Ordinal) || value.StartsWith("\"", System.StringComparison.Ordinal)
+                || double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number) ? value : "=" + value;
+        }
+
         /// <summary>Gives a ClosedXML rule what this rule holds.</summary>
         internal void CopyTo(IXLDataValidation rule)
         {
             rule.AllowedValues = (XLAllowedValues)Type;
             rule.Operator = (XLOperator)Operator;
-            rule.MinValue = Type == DataValidationType.List && Formula1 != null && !Formula1.StartsWith("=", System.StringComparison.Ordinal) ? "\"" + Formula1 + "\"" : Formula1 ?? string.Empty;
-            rule.MaxValue = Formula2 ?? string.Empty;
+            rule.MinValue = FileValue1;
+            rule.MaxValue = ToFile(Formula2);
             rule.IgnoreBlanks = IgnoreBlank;
             rule.InCellDropdown = InCellDropdown;
             rule.ShowInputMessage = ShowInput;

@@ -76,9 +76,10 @@ namespace GrapeCity.Spreadsheet
             return true;
         }
 
-        /// <summary>A rule value: a formula ("=...") evaluated on the sheet, else the text itself.</summary>
+        /// <summary>A rule value: a formula (any text but a number, as the file keeps it) evaluated on the sheet, else the text itself.</summary>
         private object Evaluate(string text)
         {
+            text = BuiltInDataValidation.ToFormula(text);
             if (string.IsNullOrEmpty(text))
             {
                 return null;
@@ -97,14 +98,14 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        /// <summary>The items of a list rule: its comma-separated text, or the values of the cells its formula names.</summary>
+        /// <summary>The items of a list rule: its comma-separated text (in quotes in the file), or the values of the cells its formula names.</summary>
         internal string[] ListItems(string source)
         {
             if (string.IsNullOrEmpty(source))
             {
                 return new string[0];
             }
-            string text = source.Trim('"');
+            string text = BuiltInDataValidation.ToFormula(source).Trim('"');
             if (text.StartsWith("=", StringComparison.Ordinal))
             {
                 try
