@@ -244,7 +244,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         /// <summary>
         /// Opens the items of the active cell's list below the drop-down; the chosen item goes
-        /// into the cell as a typed entry does, through an undoable command.
+        /// into the cell as a typed entry does, through an undoable command; a refused one shows why.
         /// </summary>
         private sealed class DropDownCommand : ICommand
         {
@@ -278,7 +278,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 foreach (string item in validation.GetListItems())
                 {
                     var menuItem = new MenuItem { Header = new TextBlock { Text = item } };
-                    menuItem.Click += (s, e) => spread.Workbook.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(item), spread.Workbook, true);
+                    menuItem.Click += (s, e) =>
+                    {
+                        var result = spread.Workbook.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(item), spread.Workbook, true);
+                        if (!result.Success && result.CustomData != null)
+                        {
+                            // A refused pick (a locked cell of a protected sheet) shows its reason, as a refused edit does.
+                            BuiltInCommands.ShowRefusal(result.CustomData.ToString());
+                        }
+                    };
                     menu.Items.Add(menuItem);
                 }
                 menu.IsOpen = true;
