@@ -205,14 +205,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         /// <summary>
         /// A kept value as it is typed: a number of a date or time rule as a date or a time, any
-        /// other number in the current culture, anything else (a formula, a list, a number past
-        /// the last date) as it is.
+        /// other number in the current culture, anything else (a formula, a list, a number of a date or
+        /// time rule outside the dates) as it is.
         /// </summary>
         private string ToText(string formula)
         {
             double number;
             if (!IsComparison || string.IsNullOrEmpty(formula) || !double.TryParse(formula, NumberStyles.Float, CultureInfo.InvariantCulture, out number)
-                || Math.Abs(number) > 2958465)
+                || ((Type == DataValidationType.Date || Type == DataValidationType.Time) && (number < -657435 || number > 2958465)))
             {
                 return formula;
             }

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.IO;
 using GrapeCity.Spreadsheet.IO.OpenXml;
@@ -72,6 +73,38 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
+        public void FormulasAreWrittenAsTheFileKeepsThemAndStillCheckedAndValuesItCannotHoldAreRefused()
+        {
+            var sheet = Sheet(out var set);
+            sheet.Cells["A1:A3"].Value = new object[,] { { 5.0 }, { "Red" }, { "Blue" } };
+            Ok(set, sheet, new DataValidationRuleData { Type = DataValidationType.WholeNumber, Operator = DataValidationOperator.Between, Formula1 = "=A1", Formula2 = "10" }, new Reference(1, 1, 1, 1));
+            Ok(set, sheet, new DataValidationRuleData { Type = DataValidationType.List, Formula1 = "=$A$2:$A$3" }, new Reference(1, 2, 1, 2));
+
+            // A rule's source, formula or value past the file's 255 characters is refused and changes nothing.
+            var tooLong = new DataValidationRuleData { Type = DataValidationType.List, Formula1 = new string('x', 254) };
+            Assert.Null(tooLong.Check());
+            Assert.NotNull(set.CommandManager.Execute(tooLong.Create(sheet, new[] { new Reference(1, 2, 1, 2) }), sheet.Workbook, true).CustomData);
+            Assert.Equal("=$A$2:$A$3", ((BuiltInDataValidation)sheet.DataValidations[1, 2]).Formula1);
+
+            var stream = new MemoryStream();
+            Assert.True(sheet.Workbook.SaveAs(stream, FileFormat.OpenXml));
+            stream.Position = 0;
+            using (var zip = new ZipArchive(new MemoryStream(stream.ToArray())))
+            {
+                string xml = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).ReadToEnd();
+                Assert.Contains("formula1>A1<", xml);
+                Assert.Contains("formula1>$A$2:$A$3<", xml);
+            }
+            sheet = (Worksheet)new WorkbookSet(null, CultureInfo.InvariantCulture).Workbooks.Open(stream, new ImportContext { Options = ImportOptions.Default }).ActiveSheet;
+
+            Assert.False(sheet.DataValidations.Execute(1, 1, 3.0).IsValid);
+            Assert.True(sheet.DataValidations.Execute(1, 1, 7.0).IsValid);
+            var c2 = (BuiltInDataValidation)sheet.DataValidations[1, 2];
+            Assert.Equal(new[] { "Red", "Blue" }, c2.GetListItems());
+            Assert.Equal(("=A1", "=$A$2:$A$3"), (new DataValidationRuleData((BuiltInDataValidation)sheet.DataValidations[1, 1]).Formula1, new DataValidationRuleData(c2).Formula1));
+        }
+
+        [Fact]
         public void DatesAndTimesAreKeptAsNumbersAndShownAsTyped()
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
@@ -91,6 +124,10 @@ namespace Spreadsheet.Tests.Part1
                 Assert.Equal("01/31/2024", new DataValidationRuleData(date).Formula1);
                 var time = (BuiltInDataValidation)sheet.DataValidations[0, 1];
                 Assert.Equal(("0.5", "12:00:00"), (time.Formula1, new DataValidationRuleData(time).Formula1));
+
+                // A number before the first date opens as it is.
+                Ok(set, sheet, new DataValidationRuleData { Type = DataValidationType.Date, Operator = DataValidationOperator.GreaterThan, Formula1 = "-700000" }, new Reference(0, 2, 0, 2));
+                Assert.Equal("-700000", new DataValidationRuleData((BuiltInDataValidation)sheet.DataValidations[0, 2]).Formula1);
             }
             finally
             {
