@@ -160,13 +160,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// <summary>
         /// Without a template: puts the drop-down beside the active cell when its rule is a list
         /// with an in-cell drop-down, and shows the rule's input message below the cell (the
-        /// control's tooltip), or hides it when the active cell has no rule.
+        /// control's tooltip), or hides it when the active cell has no rule. A control showing
+        /// only the print layout (a chart preview) shows neither, as it shows no selection.
         /// </summary>
         private void ArrangeList()
         {
             BelnoRex spread = Spread;
             BuiltInDataValidation validation = null;
-            Rect cell = spread.DataValidationTemplate == null ? GetActiveCellBounds(out validation) : Rect.Empty;
+            Rect cell = spread.DataValidationTemplate == null && spread.IsDisplaySelection ? GetActiveCellBounds(out validation) : Rect.Empty;
             if (!cell.IsEmpty && validation.Type == DataValidationType.List && validation.InCellDropdown)
             {
                 _dropDown.Visibility = Visibility.Visible;
