@@ -160,13 +160,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// <summary>
         /// Without a template: puts the drop-down beside the active cell when its rule is a list
         /// with an in-cell drop-down, and shows the rule's input message below the cell (the
-        /// control's tooltip), or hides it when the active cell has no rule.
+        /// control's tooltip), or hides it when the active cell has no rule. A control showing
+        /// only the print layout (a chart preview) shows neither, as it shows no selection.
         /// </summary>
         private void ArrangeList()
         {
             BelnoRex spread = Spread;
             BuiltInDataValidation validation = null;
-            Rect cell = spread.DataValidationTemplate == null ? GetActiveCellBounds(out validation) : Rect.Empty;
+            Rect cell = spread.DataValidationTemplate == null && spread.IsDisplaySelection ? GetActiveCellBounds(out validation) : Rect.Empty;
             if (!cell.IsEmpty && validation.Type == DataValidationType.List && validation.InCellDropdown)
             {
                 _dropDown.Visibility = Visibility.Visible;
@@ -244,7 +245,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         /// <summary>
         /// Opens the items of the active cell's list below the drop-down; the chosen item goes
-        /// into the cell as a typed entry does, through an undoable command.
+        /// into the cell as a typed entry does, through an undoable command; a refused one shows why.
         /// </summary>
         private sealed class DropDownCommand : ICommand
         {
@@ -278,7 +279,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 foreach (string item in validation.GetListItems())
                 {
                     var menuItem = new MenuItem { Header = new TextBlock { Text = item } };
-                    menuItem.Click += (s, e) => spread.Workbook.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(item), spread.Workbook, true);
+                    menuItem.Click += (s, e) =>
+                    {
+                        var result = spread.Workbook.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(item), spread.Workbook, true);
+                        if (!result.Success && result.CustomData != null)
+                        {
+                            // A refused pick (a locked cell of a protected sheet) shows its reason, as a refused edit does.
+                            BuiltInCommands.ShowRefusal(result.CustomData.ToString());
+                        }
+                    };
                     menu.Items.Add(menuItem);
                 }
                 menu.IsOpen = true;
