@@ -185,7 +185,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             {
                 return;
             }
-            var sheet = (Worksheet)_spread.WorkbookInternal.Worksheets.Add();
+            Worksheet sheet;
+            try
+            {
+                sheet = (Worksheet)_spread.WorkbookInternal.Worksheets.Add();
+            }
+            catch (InvalidOperationException e)
+            {
+                // A locked workbook structure adds no sheet and shows why, as a rename does.
+                BuiltInCommands.ShowRefusal(e.Message);
+                return;
+            }
             sheet.Activate();
             BuildTabs();
             ShowActiveSheet();
