@@ -142,7 +142,14 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Recalculates every formula of the workbook, and the view shows the results.</summary>
         public void Calculate()
         {
-            _xl.RecalculateAllFormulas();
+            try
+            {
+                _xl.RecalculateAllFormulas();
+            }
+            catch (InvalidOperationException)
+            {
+                // ClosedXML stops at a circular reference; the formulas before it keep their results.
+            }
             _workbookSet?.UIManager?.DataChanged(_activeSheet, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
 

@@ -194,10 +194,19 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// A cell's value; ClosedXML evaluates a formula as it is read, so under manual calculation a
         /// formula cell gives its last calculated result instead, until the workbook or sheet is calculated.
+        /// ClosedXML can't evaluate a formula while the workbook holds a circular reference; it gives its
+        /// last result then too.
         /// </summary>
         internal XLCellValue ValueOf(IXLCell cell)
         {
-            return cell.HasFormula && WorkbookSet?.CalculationEngine.Calculation == Calculation.Manual ? cell.CachedValue : cell.Value;
+            try
+            {
+                return cell.HasFormula && WorkbookSet?.CalculationEngine.Calculation == Calculation.Manual ? cell.CachedValue : cell.Value;
+            }
+            catch (InvalidOperationException)
+            {
+                return cell.CachedValue;
+            }
         }
 
         /// <summary>
@@ -579,7 +588,14 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Recalculates the sheet's formulas; those of the other sheets are left as they are.</summary>
         public void Calculate()
         {
-            Xl.RecalculateAllFormulas();
+            try
+            {
+                Xl.RecalculateAllFormulas();
+            }
+            catch (InvalidOperationException)
+            {
+                // ClosedXML stops at a circular reference; the formulas before it keep their results.
+            }
             WorkbookSet?.UIManager?.DataChanged(this, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
 
