@@ -457,7 +457,7 @@ class DocumentManager
             // below before any loading starts.
             stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         }
-        catch (IOException ioex)
+        catch (Exception ioex) when (ioex is IOException || ioex is UnauthorizedAccessException)
         {
             MessageBox.Show($"{ResourceHelper.GetString("File_OpenError", false)}{Environment.NewLine}{ioex.Message}", ResourceHelper.GetString("File_CanNotOpenFile", false), MessageBoxButton.OK, MessageBoxImage.Warning);
             return;
@@ -484,17 +484,20 @@ class DocumentManager
                 {
                     throw;
                 }
-                MessageBox.Show($"{ResourceHelper.GetString("File_OpenError", false)}{Environment.NewLine}{stex.Message}", ResourceHelper.GetString("File_CanNotOpenFile", false), MessageBoxButton.OK, MessageBoxImage.Warning);
+                OpenFailed(path, stex.Message);
                 return;
             }
             finally
             {
                 Mouse.OverrideCursor = null;
+                // A load that threw never reached its EndLoad; without it no later change would
+                // mark the document dirty. After a load that ended, this does nothing.
+                MainSpread.EndLoad();
             }
 
             if (!loaded)
             {
-                OpenFailed();
+                OpenFailed(path);
                 return;
             }
             // A workbook just opened has no changes.
@@ -559,12 +562,19 @@ class DocumentManager
     }
 
     /// <summary>
-    /// After a file the engine could not read: the blank workbook put in its place stays untitled,
-    /// so Save asks for a name instead of writing over the file.
+    /// After a file the engine could not read, or whose read threw (detail is its message): the
+    /// blank workbook put in its place stays untitled, so Save asks for a name instead of writing
+    /// over a file; in template mode, that file is no longer the one saving writes back to.
     /// </summary>
-    private void OpenFailed()
+    private void OpenFailed(string path, string detail = null)
     {
-        MessageBox.Show(ResourceHelper.GetString("File_OpenError", false), ResourceHelper.GetString("File_CanNotOpenFile", false), MessageBoxButton.OK, MessageBoxImage.Warning);
+        if (path == templatePath)
+        {
+            templatePath = null;
+            templateExtension = null;
+        }
+        string message = ResourceHelper.GetString("File_OpenError", false);
+        MessageBox.Show(detail == null ? message : $"{message}{Environment.NewLine}{detail}", ResourceHelper.GetString("File_CanNotOpenFile", false), MessageBoxButton.OK, MessageBoxImage.Warning);
         currentPath = null;
         currentExtension = null;
         UpdateTitle(null);
@@ -864,9 +874,19 @@ class DocumentManager
         {
             var pathTemp = dialog.FileName;
             var spread = Spread;
-            if (!spread.OpenExcel(pathTemp, ImportOptions.UseInfinityFormula))
+            bool loaded;
+            try
             {
-                OpenFailed();
+                loaded = spread.OpenExcel(pathTemp, ImportOptions.UseInfinityFormula);
+            }
+            catch (Exception ex)
+            {
+                OpenFailed(pathTemp, ex.Message);
+                return;
+            }
+            if (!loaded)
+            {
+                OpenFailed(pathTemp);
                 return;
             }
             currentPath = pathTemp;
