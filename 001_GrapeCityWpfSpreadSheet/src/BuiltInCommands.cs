@@ -23,18 +23,21 @@ namespace GrapeCity.Wpf.SpreadSheet
     public static class BuiltInCommands
     {
         /// <summary>
-        /// A command whose checks and work are given as delegates.
+        /// A command whose checks and work are given as delegates. One that changes the workbook
+        /// outside the command manager (changesWorkbook) tells the control's host when it is done.
         /// </summary>
         private sealed class DelegateSpreadCommand : SpreadCommand
         {
             private readonly Func<object, BelnoRex, bool> _canExecute;
             private readonly Action<object, BelnoRex> _execute;
+            private readonly bool _changesWorkbook;
 
-            internal DelegateSpreadCommand(string name, Func<object, BelnoRex, bool> canExecute, Action<object, BelnoRex> execute)
+            internal DelegateSpreadCommand(string name, Func<object, BelnoRex, bool> canExecute, Action<object, BelnoRex> execute, bool changesWorkbook = false)
                 : base(name)
             {
                 _canExecute = canExecute;
                 _execute = execute;
+                _changesWorkbook = changesWorkbook;
             }
 
             protected override bool CanExecuteCore(object parameter, BelnoRex spread)
@@ -51,6 +54,10 @@ namespace GrapeCity.Wpf.SpreadSheet
                 try
                 {
                     _execute(parameter, spread);
+                    if (_changesWorkbook)
+                    {
+                        spread.OnWorkbookChanged();
+                    }
                 }
                 catch (InvalidOperationException e)
                 {
@@ -380,7 +387,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand PasteContentFromClipboard = new DelegateSpreadCommand("PasteContentFromClipboard",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).Paste(p is ManipulationOptions ? (ManipulationOptions)p : ManipulationOptions.All));
+            (p, s) => Selection(s).Paste(p is ManipulationOptions ? (ManipulationOptions)p : ManipulationOptions.All), true);
 
         /// <summary>
         /// Deletes the selected shapes and charts; with none selected, clears the values of the
@@ -402,7 +409,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         public static readonly SpreadCommand ClearFormat = new DelegateSpreadCommand("ClearFormat",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).ClearFormats());
+            (p, s) => Selection(s).ClearFormats(), true);
 
         #endregion
 
@@ -418,7 +425,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                 int row, column;
                 s.ActiveSheet.View.GetActiveCell(out row, out column);
                 Selection(s).Sort(new[] { new SortField(Math.Max(column, 0), (SortOrder)p) }, false, false);
-            });
+            }, true);
 
         /// <summary>
         /// Whether the selection can take an auto filter (sort and filter need one area).
@@ -432,15 +439,15 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand ApplyFilterSelection = new DelegateSpreadCommand("ApplyFilterSelection",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).AutoFilter());
+            (p, s) => Selection(s).AutoFilter(), true);
 
         public static readonly SpreadCommand ReApplySortFilterSelection = new DelegateSpreadCommand("ReApplySortFilterSelection",
             (p, s) => s.ActiveSheet != null && s.ActiveSheet.AutoFilter != null,
-            (p, s) => s.ActiveSheet.AutoFilter.ApplyFilter());
+            (p, s) => s.ActiveSheet.AutoFilter.ApplyFilter(), true);
 
         public static readonly SpreadCommand ClearSortFilterSelection = new DelegateSpreadCommand("ClearSortFilterSelection",
             (p, s) => s.ActiveSheet != null && s.ActiveSheet.AutoFilter != null,
-            (p, s) => s.ActiveSheet.AutoFilter.ShowAllData());
+            (p, s) => s.ActiveSheet.AutoFilter.ShowAllData(), true);
 
         #endregion
 
@@ -455,15 +462,15 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand FontCommand = new DelegateSpreadCommand("FontCommand",
             (p, s) => p != null && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => ApplyFormatValue(Selection(s), p));
+            (p, s) => ApplyFormatValue(Selection(s), p), true);
 
         public static readonly SpreadCommand FontBoldCommand = new DelegateSpreadCommand("FontBoldCommand",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => { IRange range = Selection(s); range.Font.Bold = p is bool ? (bool)p : !(range.Font.Bold == true); });
+            (p, s) => { IRange range = Selection(s); range.Font.Bold = p is bool ? (bool)p : !(range.Font.Bold == true); }, true);
 
         public static readonly SpreadCommand FontItalicCommand = new DelegateSpreadCommand("FontItalicCommand",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => { IRange range = Selection(s); range.Font.Italic = p is bool ? (bool)p : !(range.Font.Italic == true); });
+            (p, s) => { IRange range = Selection(s); range.Font.Italic = p is bool ? (bool)p : !(range.Font.Italic == true); }, true);
 
         /// <summary>
         /// Sets the underline given (an <see cref="UnderlineStyle"/>), or switches a single
@@ -476,7 +483,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                 IRange range = Selection(s);
                 range.Font.Underline = p is UnderlineStyle ? (UnderlineStyle)p
                     : (range.Font.Underline == UnderlineStyle.None ? UnderlineStyle.Single : UnderlineStyle.None);
-            });
+            }, true);
 
         /// <summary>
         /// The parameter is (spread, button, value, default): the alignment value is set when the
@@ -502,7 +509,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                 {
                     range.VerticalAlignment = (GrapeCity.Spreadsheet.VerticalAlignment)value;
                 }
-            });
+            }, true);
 
         /// <summary>
         /// Increases the indent by one (parameter true) or decreases it (false), between 0 and 15; a
@@ -516,14 +523,14 @@ namespace GrapeCity.Wpf.SpreadSheet
                 object current = range.IndentLevel;
                 int indent = current is int ? (int)current : 0;
                 range.IndentLevel = Math.Max(0, Math.Min(15, indent + ((bool)p ? 1 : -1)));
-            });
+            }, true);
 
         /// <summary>
         /// Sets the number format given as a <see cref="NumberFormat"/> or a format code.
         /// </summary>
         public static readonly SpreadCommand NumberFormat = new DelegateSpreadCommand("NumberFormat",
             (p, s) => (p is GrapeCity.Spreadsheet.NumberFormat || p is string) && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).NumberFormat = p is string ? (string)p : ((GrapeCity.Spreadsheet.NumberFormat)p).FormatCode);
+            (p, s) => Selection(s).NumberFormat = p is string ? (string)p : ((GrapeCity.Spreadsheet.NumberFormat)p).FormatCode, true);
 
         /// <summary>
         /// Applies a built-in cell style (a <see cref="BuiltInStyle"/>, such as Percent or Comma), by
@@ -531,7 +538,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand ApplyBuiltInCellStyle = new DelegateSpreadCommand("ApplyBuiltInCellStyle",
             (p, s) => p is BuiltInStyle && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).ApplyStyle(((BuiltInStyle)p).ToString()));
+            (p, s) => Selection(s).ApplyStyle(((BuiltInStyle)p).ToString()), true);
 
         /// <summary>
         /// Opens Format Cells for the selection. The parameter is (command, tab): the tab as a
@@ -565,6 +572,7 @@ namespace GrapeCity.Wpf.SpreadSheet
             var control = (FormatCellsControl)((DesignerDialog)dialog).DialogControl;
             StyleFormatApplier.Apply(range, control.ChangedFormat, control.IsMergedCell);
             spread.InvalidateLayout();
+            spread.OnWorkbookChanged();
             if (after != null && after.CanExecute(dialog.Value))
             {
                 after.Execute(dialog.Value);
