@@ -91,7 +91,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
-        /// Builds the rule and adds it to the ranges of the active sheet.
+        /// Builds the rule and adds it to the ranges of the active sheet; the control tells its host
+        /// that the workbook changed.
         /// </summary>
         public bool Execute()
         {
@@ -103,6 +104,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 var workbook = (Workbook)_spread.Workbook;
                 rule.Create((Worksheet)workbook.ActiveSheet, _ranges).Execute(workbook);
                 _spread.InvalidateLayout();
+                _spread.OnWorkbookChanged();
             }
             return true;
         }

@@ -105,6 +105,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             row.Condition.Delete();
             _changed = true;
             _spread.InvalidateLayout();
+            _spread.OnWorkbookChanged();
             Reload();
         }
 

@@ -154,6 +154,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 var workbook = (Workbook)_spread.Workbook;
                 rule.Create((Worksheet)workbook.ActiveSheet, _ranges).Execute(workbook);
                 _spread.InvalidateLayout();
+                _spread.OnWorkbookChanged();
             }
             return true;
         }

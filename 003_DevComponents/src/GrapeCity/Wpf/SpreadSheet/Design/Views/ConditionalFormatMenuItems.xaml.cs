@@ -379,6 +379,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 var cf = CfRuleData.YG_SCALE_RULE.Create((Worksheet)Spread.Workbook.ActiveSheet, GetSelection(Spread));
                 cf.Execute(workbook);
             }
+            SelectionUtilities.ExecuteOnWindow(Spread);
         }
         /// <summary>
         /// As with the color scales, the preset is chosen by matching the item Name against the
@@ -449,6 +450,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 var cf = CfRuleData.SolidFillPurple.Create((Worksheet)Spread.Workbook.ActiveSheet, GetSelection(Spread));
                 cf.Execute(workbook);
             }
+            SelectionUtilities.ExecuteOnWindow(Spread);
         }
         private void ItemContainerGenerator_StatusChangedIconSet(object? sender, EventArgs e)
         {
@@ -504,6 +506,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             ICfRuleData cf = CfRuleData.CreateIconSetRule(i, false, false);
             Workbook workbook = (Workbook)Spread.Workbook;
             cf.Create((Worksheet)Spread.Workbook.ActiveSheet, GetSelection(Spread)).Execute(workbook);
+            SelectionUtilities.ExecuteOnWindow(Spread);
         }
         /// <summary>
         /// Pairs a fill color with a flag that marks the fill as a gradient.
@@ -525,6 +528,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // 1). On a 100 by 26 sheet, for example, that is (0, 0, 99, 25). This clears every
             // rule, not only those on used cells.
             Spread.Workbook.ActiveSheet.Range(new Reference(0, 0, Spread.Workbook.ActiveSheet.RowCount - 1, Spread.Workbook.ActiveSheet.ColumnCount - 1)).FormatConditions.Delete();
+            SelectionUtilities.ExecuteOnWindow(Spread);
         }
 
         private void ClearSelectionRules_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -533,6 +537,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // active cell's rules are removed.
             IRange range = Spread.Workbook.ActiveSheet.Range(GetSelection(Spread));
             range.FormatConditions.Delete();
+            SelectionUtilities.ExecuteOnWindow(Spread);
         }
 
         // Opens the dialog for the chosen Highlight Cells rule.
