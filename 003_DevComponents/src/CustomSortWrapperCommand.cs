@@ -25,9 +25,10 @@ internal class CustomSortWrapperCommand : WrapperCommand
             return;
         }
         IDialog dialog = BuiltInDialogs.Sort(spread, spread.Workbook.ActiveSheet.Name, true, false);
-        if (dialog != null)
+        // A sort made with OK changes the workbook.
+        if (dialog != null && dialog.ShowDialog(double.NaN, double.NaN))
         {
-            dialog.ShowDialog(double.NaN, double.NaN);
+            SelectionUtilities.ExecuteOnWindow(spread);
         }
     }
 }

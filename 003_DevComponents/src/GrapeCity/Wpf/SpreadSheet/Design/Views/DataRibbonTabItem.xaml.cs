@@ -456,9 +456,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // The dialog is built for the active sheet by name. The null check skips showing it
             // when no dialog is returned.
             IDialog dialog = BuiltInDialogs.Sort(Spread, Spread.Workbook.ActiveSheet.Name, true, false);
-            if (dialog != null)
+            // A sort made with OK changes the workbook.
+            if (dialog != null && dialog.ShowDialog(double.NaN, double.NaN))
             {
-                dialog.ShowDialog(double.NaN, double.NaN);
+                SelectionUtilities.ExecuteOnWindow(Spread);
             }
         }
         #endregion
