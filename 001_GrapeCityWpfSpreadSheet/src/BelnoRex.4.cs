@@ -469,8 +469,8 @@ namespace GrapeCity.Wpf.SpreadSheet {
 		}
 
 		/// <summary>
-		/// Occurs when a command (an edit, a paste, a fill, an undo or a redo), or a sheet added or
-		/// renamed on the sheet tabs, has changed the workbook.
+		/// Occurs when a command (an edit, a paste, a fill, a format, an undo or a redo), a dialog's
+		/// change, or a sheet added or renamed on the sheet tabs, has changed the workbook.
 		/// </summary>
 		public event EventHandler WorkbookChanged;
 

@@ -37,8 +37,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 UpdateWorkbookToWindow();
                 ribbonView.UpdateContextualTabs(MainSpread);
             }), DispatcherPriority.Background);
-            // Edits, pastes, fills, undo and redo in the grid, and sheets added or renamed on its
-            // tabs, mark the document changed; moving the active cell does not.
+            // Edits, pastes, fills, formats, undo and redo, dialogs' changes, and sheets added or
+            // renamed on the tabs, mark the document changed; moving the active cell does not.
             MainSpread.WorkbookChanged += (sender, e) => ribbonView.homeTabItem.SetDirty(true);
 
             // The view model's file commands and their keys (Ctrl+N, Ctrl+O, Ctrl+S, Ctrl+P) run
