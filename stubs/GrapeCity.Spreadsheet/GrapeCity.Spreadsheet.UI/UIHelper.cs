@@ -10,21 +10,19 @@ namespace GrapeCity.Spreadsheet.UI
     /// <summary>Helpers the chart dialogs and cell editing use.</summary>
     public static partial class UIHelper
     {
-        /// <summary>The six accent colours of the default Office theme, in order.</summary>
-        private static readonly uint[] Accents = { 0xFF4472C4, 0xFFED7D31, 0xFFA5A5A5, 0xFFFFC000, 0xFF5B9BD5, 0xFF70AD47 };
+        /// <summary>The first accent colour of the default Office theme.</summary>
+        private const uint Accent1 = 0xFF4472C4;
 
         /// <summary>
-        /// The fill and the line a series is shown with in the legend. Series take the theme's
-        /// accent colours in turn, the colour style shifting where the turn starts; line and
+        /// The fill and the line a series is shown with in the legend: the colour the chart draws
+        /// it in (its colour style's, the first accent for a series of no chart); line and
         /// scatter-with-lines series have a line and no fill, the others a fill and no line.
         /// </summary>
         public static (Brush, Pen) GetLegendEntryColor(ISeries series)
         {
             Series s = (Series)series;
             ChartObject chart = s.Owner;
-            int index = chart == null ? 0 : chart.SeriesList.IndexOf(s);
-            int shift = chart == null ? 0 : Math.Max(0, chart.ChartColor - 10);
-            Brush brush = new Brush(Accents[(index + shift) % Accents.Length]);
+            Brush brush = new Brush(chart == null ? Accent1 : chart.SeriesArgb(chart.SeriesList.IndexOf(s)));
             if (IsLine(s.ChartType))
             {
                 return (Brush.Empty, new Pen(brush, 2.25));
