@@ -101,19 +101,11 @@ namespace GrapeCity.Spreadsheet.Data
                 {
                     PropertyDescriptor property = _columns[column];
                     Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                    object converted = value;
-                    if (!type.IsInstanceOfType(value) && value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
-                    {
-                        // A value of another kind (a number typed for a whole-number property) is
-                        // converted to the property's type.
-                        try
-                        {
-                            converted = Convert.ChangeType(value, type, _worksheet.WorkbookSet.Culture);
-                        }
-                        catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
-                        {
-                        }
-                    }
+                    // A value of another kind (a number typed for a whole-number property) is
+                    // converted to the property's type, as an edit of a bound cell is.
+                    var cellValue = new CalcEngine.CellValue();
+                    cellValue.SetValue(value);
+                    object converted = Commands.CellEditCommand.TryCorrectValueByColumnType(_worksheet, cellValue, type, null, 0);
                     if (!property.IsReadOnly && type.IsInstanceOfType(converted))
                     {
                         property.SetValue(item, converted);
