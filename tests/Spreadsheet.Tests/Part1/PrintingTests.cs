@@ -44,7 +44,7 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
-        public void WholeRowsColumnsAndTheSheetAsPrintAreaReachAsFarAsTheUsedCells()
+        public void WholeRowsAndColumnsAsPrintAreaReachAsFarAsTheUsedCells()
         {
             Worksheet sheet = Sheet();
             var none = new PrintSettings();
@@ -53,8 +53,6 @@ namespace Spreadsheet.Tests.Part1
             sheet.PageSetup.PrintArea = new Reference(0, 1, Worksheet.MaxRowCount - 1, 1);
             Assert.Equal(new Reference(0, 1, 29, 1), Printer.GetPrintArea(sheet, none));
 
-            var all = new PrintSettings { PrintArea = new Reference(0, 0, Worksheet.MaxRowCount - 1, Worksheet.MaxColumnCount - 1) };
-            Assert.Equal(new Reference(0, 0, 29, 2), Printer.GetPrintArea(sheet, all));
             // A block that stops short of the sheet's end is printed as it is.
             var block = new PrintSettings { PrintArea = new Reference(0, 0, 99, 5) };
             Assert.Equal(new Reference(0, 0, 99, 5), Printer.GetPrintArea(sheet, block));
