@@ -30,11 +30,10 @@ namespace GrapeCity.Spreadsheet
             ErrorMessage = rule.ErrorMessage;
         }
 
-        /// <summary>A new rule allowing <paramref name="type"/>, which ignores blanks and shows its drop-down, input message and error.</summary>
+        /// <summary>A new rule allowing <paramref name="type"/>.</summary>
         public BuiltInDataValidation(DataValidationType type)
         {
             Type = type;
-            IgnoreBlank = InCellDropdown = ShowInput = ShowError = true;
         }
 
         internal Worksheet Worksheet { get; }
