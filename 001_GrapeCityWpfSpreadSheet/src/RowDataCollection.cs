@@ -42,13 +42,5 @@ namespace GrapeCity.Wpf.SpreadSheet
                 }
             }
         }
-
-        /// <summary>
-        /// Drops every row, so the next paint reads the sheet again.
-        /// </summary>
-        internal void Clear()
-        {
-            _rows.Clear();
-        }
     }
 }

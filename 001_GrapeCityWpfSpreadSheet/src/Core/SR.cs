@@ -52,16 +52,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Core
             return string.Format(CultureInfo.CurrentCulture, GetString(name), args);
         }
 
-        public static BitmapImage GetImage(string resourceUri)
-        {
-            return GetImageCore(resourceUri, null);
-        }
-
-        public static Cursor GetCursor(string resourceUri)
-        {
-            return GetCursorCore(resourceUri, null);
-        }
-
         /// <summary>
         /// Loads the image at the pack URI, preferring a copy in a folder named after the culture
         /// (or its parents) beside the file; a null culture means the current UI culture.

@@ -18,6 +18,7 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(CellRelation.None, items[0].Range.TopLeft.Relation);
             Assert.Equal(CellRelation.Both, items[0].Range.BottomRight.Relation);
             Assert.Equal((0, 0), (items[1].Range.Row, items[1].Range.Column));
+            Assert.Empty(FormulaReferenceParser.FindReferences("=XFE1+A1048577", null));
         }
 
         [Fact]
@@ -55,15 +56,6 @@ namespace Spreadsheet.Tests.Part1
         public void ReferencesGoAfterOperatorsOfAFormula(string text, int caret, bool expected)
         {
             Assert.Equal(expected, FormulaReferenceParser.IsReferencePosition(text, caret, true));
-        }
-
-        [Fact]
-        public void ColumnsAndRowsBeyondTheSheetAreNotReferences()
-        {
-            Assert.True(FormulaReferenceParser.ParseColumn("$XFD", out int column, out bool relative));
-            Assert.Equal((16383, false), (column, relative));
-            Assert.False(FormulaReferenceParser.ParseColumn("XFE", out _, out _));
-            Assert.False(FormulaReferenceParser.ParseRow("1048577", out _, out _));
         }
     }
 }

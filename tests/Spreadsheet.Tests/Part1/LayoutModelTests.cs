@@ -29,18 +29,10 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
-        public void AHiddenRowMapsToTheComplementOfTheNextVisibleIndex()
-        {
-            var model = RowsWithTwoHidden();
-
-            Assert.Equal(~2, model.GetViewIndex(2));
-            Assert.Equal(~2, model.GetViewIndex(3));
-        }
-
-        [Fact]
         public void ARangeInsideOneHiddenGapHasNoViewRange()
         {
             var model = RowsWithTwoHidden();
+            Assert.Equal(~2, model.GetViewIndex(3));
             int row = 2, row2 = 3;
             Assert.False(model.GetViewIndexes(ref row, ref row2));
 

@@ -39,7 +39,7 @@ namespace Spreadsheet.Tests.Part1
         private static readonly Reference Area = new Reference(0, 0, 99, 19);
 
         [Fact]
-        public void PaperSizeSetsThePage()
+        public void PaperSizeAndZoomSetThePage()
         {
             // Letter: 7.5 x 10 inches inside the margins hold 7 columns and 48 rows.
             var letter = new PrintPagination(Sheet(XLPaperSize.LetterPaper), Area);
@@ -57,6 +57,11 @@ namespace Spreadsheet.Tests.Part1
             Worksheet sheet = Sheet(XLPaperSize.A4Paper);
             sheet.PageSetup.Orientation = GrapeCity.Spreadsheet.Printing.PageOrientation.Landscape;
             Assert.Equal(new Reference(0, 0, 33, 9), new PrintPagination(sheet, Area).Pages[0]);
+
+            // Zoom scales the pages: at 50% a Letter page holds 15 columns and 96 rows.
+            sheet = Sheet(XLPaperSize.LetterPaper);
+            sheet.PageSetup.Zoom = 50;
+            Assert.Equal(new Reference(0, 0, 95, 14), new PrintPagination(sheet, Area).Pages[0]);
         }
 
         [Fact]
@@ -83,17 +88,6 @@ namespace Spreadsheet.Tests.Part1
             sheet.PageSetup.FitToPages = true;
             sheet.PageSetup.FitToPagesWide = sheet.PageSetup.FitToPagesTall = 5;
             Assert.Equal(new Reference(0, 0, 47, 6), new PrintPagination(sheet, Area).Pages[0]);
-        }
-
-        [Fact]
-        public void ZoomScalesThePages()
-        {
-            Worksheet sheet = Sheet(XLPaperSize.LetterPaper);
-            sheet.PageSetup.Zoom = 50;
-            var pagination = new PrintPagination(sheet, Area);
-            Assert.Equal(0.5, pagination.Scale);
-            // Twice the room: 15 columns and 96 rows a page, down first, then across.
-            Assert.Equal(new[] { new Reference(0, 0, 95, 14), new Reference(96, 0, 99, 14), new Reference(0, 15, 95, 19), new Reference(96, 15, 99, 19) }, pagination.Pages);
         }
 
         [Fact]

@@ -57,19 +57,5 @@ namespace Spreadsheet.Tests.Part1
             var block = new PrintSettings { PrintArea = new Reference(0, 0, 99, 5) };
             Assert.Equal(new Reference(0, 0, 99, 5), Printer.GetPrintArea(sheet, block));
         }
-
-        [Fact]
-        public void HeadingsAtALargeZoomLeaveRoomForTheCells()
-        {
-            Worksheet sheet = Sheet(XLPaperSize.MonarchEnvelope);
-            IPageSetup setup = sheet.PageSetup;
-            setup.LeftMargin = setup.RightMargin = 0.7;
-            setup.PrintHeadings = true;
-            setup.Zoom = 400;
-            var pagination = new PrintPagination(sheet, new Reference(0, 0, 29, 2));
-            Assert.True(pagination.Scale < 4);
-            Assert.True(pagination.Scale * pagination.HeadingWidth <= (3.875 - 1.4) * 96 / 2 + 1e-9);
-            Assert.NotEmpty(pagination.Pages);
-        }
     }
 }

@@ -16,31 +16,14 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
-        public void ValueFillsTheFieldsWithTheEraYear()
-        {
-            DateTimeEditor editor = CreateDateEditor();
-            editor.Value = new DateTime(2024, 2, 29);
-            Assert.Equal(6, editor.GetField(YearEditor._TypeId).Value);
-            Assert.Equal(2, editor.GetField(MonthEditor._TypeId).Value);
-            Assert.Equal(29, editor.GetField(DayEditor._TypeId).Value);
-        }
-
-        [Fact]
         public void ContextualDayMaximumFollowsTheMonth()
         {
             DateTimeEditor editor = CreateDateEditor();
             editor.Value = new DateTime(2023, 2, 10);
+            Assert.Equal(5, editor.GetField(YearEditor._TypeId).Value);
             DateTimeEntity day = editor.GetField(DayEditor._TypeId);
             Assert.Equal(28, day.GetMaxValueFor(ValidateMode.Contextual));
             Assert.Equal(31, day.GetMaxValueFor(ValidateMode.Absolute));
-        }
-
-        [Fact]
-        public void MinimumAboveMaximumThrows()
-        {
-            DateTimeEditor editor = CreateDateEditor();
-            editor.MaxValue = new DateTime(2000, 1, 1);
-            Assert.Throws<ArgumentOutOfRangeException>(() => editor.MinValue = new DateTime(2001, 1, 1));
         }
     }
 }

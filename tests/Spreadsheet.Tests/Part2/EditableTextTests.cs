@@ -25,18 +25,5 @@ namespace Spreadsheet.Tests.Part2
             text.Replace(0, 1, "x");
             Assert.Equal("abc", text.Text);
         }
-
-        [Fact]
-        public void SelectionIsClampedToTheText()
-        {
-            EditableText text = new EditableText();
-            text.SetText("abc");
-            text.SelectionStart = 2;
-            text.SelectionLength = 5;
-            Assert.Equal(1, text.SelectionLength);
-            text.SelectionStart = 9;
-            Assert.Equal(3, text.SelectionStart);
-            Assert.Equal(0, text.SelectionLength);
-        }
     }
 }

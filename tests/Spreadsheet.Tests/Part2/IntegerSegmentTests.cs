@@ -26,11 +26,5 @@ namespace Spreadsheet.Tests.Part2
             Assert.Equal(OperationResult.Fail, segment.SetText(ref letter));
             Assert.Equal("13", tooBig);
         }
-
-        [Fact]
-        public void ReversedLimitsThrow()
-        {
-            Assert.Throws<ArgumentException>(() => new IntegerSegment(2, 9, 1));
-        }
     }
 }

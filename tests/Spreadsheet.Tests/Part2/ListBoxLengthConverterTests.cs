@@ -15,14 +15,6 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
-        public void StarTextGivesAWeight()
-        {
-            Assert.Equal(ListBoxLengthUnitType.Star, From("2.5*").UnitType);
-            Assert.Equal(2.5, From("2.5*").Value);
-            Assert.Equal(1.0, From(" * ").Value);
-        }
-
-        [Fact]
         public void NamedAndPlainTexts()
         {
             Assert.Equal(ListBoxLengthUnitType.Auto, From("auto").UnitType);
@@ -33,6 +25,7 @@ namespace Spreadsheet.Tests.Part2
         [Fact]
         public void UnitStarPrintsBare()
         {
+            Assert.Equal(2.5, From("2.5*").Value);
             ListBoxLengthConverter converter = new ListBoxLengthConverter();
             Assert.Equal("*", converter.ConvertTo(null, CultureInfo.InvariantCulture, From("1*"), typeof(string)));
             Assert.Throws<NotSupportedException>(() => converter.ConvertTo(null, CultureInfo.InvariantCulture, From("1*"), typeof(int)));

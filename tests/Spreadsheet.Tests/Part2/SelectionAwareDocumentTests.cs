@@ -16,21 +16,12 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
-        public void TypedDigitsFlowOverTheLiteralIntoTheNextField()
-        {
-            SelectionAwareDocument document = CreateDate();
-            string text = "1234";
-            document.Insert(ref text);
-            Assert.Equal("12/34", document.Text);
-            Assert.Equal(new CharPosition(2, 2), document.SelectionEnd);
-        }
-
-        [Fact]
         public void BackspaceAtAFieldStartDeletesFromTheFieldBefore()
         {
             SelectionAwareDocument document = CreateDate();
             string text = "1234";
             document.Insert(ref text);
+            Assert.Equal("12/34", document.Text);
             CharPosition start = new CharPosition(2, 0);
             document.SetSelection(start, start);
             new DeleteCommand().Execute(document, new OperationContext());

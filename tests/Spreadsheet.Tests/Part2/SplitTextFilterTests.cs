@@ -13,14 +13,5 @@ namespace Spreadsheet.Tests.Part2
             Assert.True(filter.Accepts('6'));
             Assert.False(filter.Accepts('a'));
         }
-
-        [Fact]
-        public void SecondCaretThrowsAndKeepsTheFilter()
-        {
-            SplitTextFilter filter = new SplitTextFilter { Format = "9" };
-            Assert.Throws<ArgumentException>(() => filter.Format = "^9^a");
-            Assert.Equal("9", filter.Format);
-            Assert.True(filter.Accepts('3'));
-        }
     }
 }

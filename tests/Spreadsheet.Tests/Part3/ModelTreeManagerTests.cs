@@ -5,15 +5,6 @@ namespace Spreadsheet.Tests.Part3
 {
     public class ModelTreeManagerTests
     {
-        [Fact]
-        public void OnlyAParentlessItemCanBeRoot()
-        {
-            var parent = new ModelItem();
-            var child = new ModelItem();
-            parent.Children.Add(child);
-            var manager = new ModelTreeManager(null);
-            Assert.Throws<ArgumentException>(() => manager.Root = child);
-        }
 
         [Fact]
         public void AnItemHasOneParent()

@@ -243,11 +243,6 @@ namespace GrapeCity.Windows.Views
             OnHideSelectionChanged(e);
         }
 
-        internal void RaiseTextChanging(TextChangingEventArgs e)
-        {
-            OnTextChanging(e);
-        }
-
         #endregion
 
         #region State

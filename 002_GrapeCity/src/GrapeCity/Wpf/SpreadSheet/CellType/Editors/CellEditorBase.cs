@@ -15,10 +15,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     internal abstract class CellEditorBase : DependencyObject
     {
-        // Measured character sizes shared by all boxes, keyed by font.
-        internal static Dictionary<string, Size> _sizeCache;
-        internal static object _syncRoot = new object();
-
         [ThreadStatic]
         private static TextBox measureTextBox;
 
@@ -56,31 +52,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                     measureTextBox = new TextBox();
                 }
                 return measureTextBox;
-            }
-        }
-
-        internal static Size GetCachedSize(string key)
-        {
-            lock (_syncRoot)
-            {
-                Size size;
-                if (_sizeCache != null && _sizeCache.TryGetValue(key, out size))
-                {
-                    return size;
-                }
-                return Size.Empty;
-            }
-        }
-
-        internal static void StoreCachedSize(string key, Size size)
-        {
-            lock (_syncRoot)
-            {
-                if (_sizeCache == null)
-                {
-                    _sizeCache = new Dictionary<string, Size>();
-                }
-                _sizeCache[key] = size;
             }
         }
 
