@@ -61,9 +61,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
         double IDrawingContext.DpiX => Spread.DpiX;
 
+        /// <summary>
+        /// The zoom alone: the layer draws in WPF units, which already include the display's
+        /// scale, as the cells are laid out at the zoom alone.
+        /// </summary>
         public double ZoomScaleIncludeDpi()
         {
-            return ZoomScale * Spread.DpiX / 96d;
+            return ZoomScale;
         }
 
         public Rectangle MeasureVisualShape(IVisualShape visualShape)

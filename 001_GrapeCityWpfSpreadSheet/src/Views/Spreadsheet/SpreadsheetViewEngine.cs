@@ -70,7 +70,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             }
             UIElement element = area == _SpreadsheetAreas.BackgroundCells ? (UIElement)pane.Viewport : pane;
             Point origin = element.TranslatePoint(new Point(0, 0), pane.Viewport);
-            double zoom = spread.LayoutData.Zoom * spread.DpiX / 96d;
+            double zoom = spread.LayoutData.Zoom;
             return new Rect((origin.X + pane.Viewport.OffsetX) / zoom, (origin.Y + pane.Viewport.OffsetY) / zoom,
                 element.RenderSize.Width / zoom, element.RenderSize.Height / zoom);
         }
