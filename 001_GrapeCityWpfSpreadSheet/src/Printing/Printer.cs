@@ -144,7 +144,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
         /// <summary>
         /// The settings' area, else the sheet's print area, else its used cells. Whole rows or
         /// columns there (all the sheet's columns or rows, or -1 bounds) reach as far as the used
-        /// cells.
+        /// cells, and an area running to the sheet's last row or column ends at the used cells'.
         /// </summary>
         internal static Reference GetPrintArea(Worksheet sheet, PrintSettings settings)
         {
@@ -163,14 +163,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
 
         private static Reference ToUsedCells(Worksheet sheet, Reference area, IRange used)
         {
-            if (area.Row < 0 || area.Row2 < 0 || (area.Row == 0 && area.Row2 >= sheet.RowCount - 1))
+            if (area.Row < 0 || area.Row2 < 0 || area.Row2 >= sheet.RowCount - 1)
             {
-                area.Row = used.Row;
+                area.Row = area.Row <= 0 || area.Row2 < 0 ? used.Row : area.Row;
                 area.Row2 = used.Row2;
             }
-            if (area.Column < 0 || area.Column2 < 0 || (area.Column == 0 && area.Column2 >= sheet.ColumnCount - 1))
+            if (area.Column < 0 || area.Column2 < 0 || area.Column2 >= sheet.ColumnCount - 1)
             {
-                area.Column = used.Column;
+                area.Column = area.Column <= 0 || area.Column2 < 0 ? used.Column : area.Column;
                 area.Column2 = used.Column2;
             }
             return area;

@@ -44,6 +44,17 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
+        public void ASelectionToTheSheetsLastRowPrintsToTheUsedRows()
+        {
+            // B5, then Ctrl+Shift+Down in an empty column, then Print Selection.
+            Worksheet sheet = Sheet();
+            var settings = new PrintSettings { PrintArea = new Reference(4, 1, Worksheet.MaxRowCount - 1, 1) };
+            Reference area = Printer.GetPrintArea(sheet, settings);
+            Assert.Equal(new Reference(4, 1, 29, 1), area);
+            Assert.Single(new PrintPagination(sheet, area).Pages);
+        }
+
+        [Fact]
         public void WholeRowsAndColumnsAsPrintAreaReachAsFarAsTheUsedCells()
         {
             Worksheet sheet = Sheet();
