@@ -826,7 +826,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         {
             int activeSheetIndex;
             PrintSettings settings = GetPrintSettings(false, out activeSheetIndex);
-            MainSpread.Print(activeSheetIndex, settings, true);
+            // A print cancelled in the printer's own file dialog ends quietly; a failed one
+            // shows why.
+            try
+            {
+                MainSpread.Print(activeSheetIndex, settings, true);
+            }
+            catch (PrintingCanceledException)
+            {
+            }
+            catch (PrintSystemException ex)
+            {
+                System.Windows.MessageBox.Show(ex.Message, ResourceHelper.GetString("SpreadMessageBox_Caption"), MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
         }
 
         private void btnPrint_DialogLauncherClick(object sender, RoutedEventArgs e)
