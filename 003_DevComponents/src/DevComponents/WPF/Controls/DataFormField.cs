@@ -104,7 +104,17 @@ namespace DevComponents.WPF.Controls
             if (_editor != null)
             {
                 _editor.ChangeCommitted += Editor_ChangeCommitted;
+                _editor.IsEditingChanged += Editor_IsEditingChanged;
             }
+        }
+
+        /// <summary>
+        /// Leaving the editor gives the focus back to the field, as a grid cell takes it back from its editor.
+        /// </summary>
+        void Editor_IsEditingChanged(object sender, RoutedEventArgs e)
+        {
+            if (!_editor.IsEditing && IsKeyboardFocusWithin && !IsKeyboardFocused)
+                Focus();
         }
 
         /// <summary>

@@ -43,6 +43,8 @@ namespace DevComponents.WPF.Controls
         {
             if (isEditing)
             {
+                // A commit compares with the value the edit starts from.
+                _changeCommittedEventArgs = null;
                 string initialText = InitialText;
                 if (initialText != null && IsInCellEditingEnabled && GetTemplateChild(EditingTextBoxName) is TextBox)
                 {

@@ -345,11 +345,12 @@ namespace DevComponents.WPF.Controls
             {
                 if(IsEditing)
                 {
-                    // Re-reading both bindings from their sources throws away typed text and any
-                    // uncommitted Content.
-                    ClearPendingChanges();
 					Focus();
 					IsEditing = false;
+                    // Re-reading both bindings from their sources throws away typed text and any
+                    // uncommitted Content. It runs once the edit has ended, as the keyboard leaving
+                    // the editor lets a spinner or date picker store its typed text first.
+                    ClearPendingChanges();
                     e.Handled = true;
                 }
             }
