@@ -1280,9 +1280,10 @@ namespace GrapeCity.Wpf.SpreadSheet
                 }
                 else
                 {
-                    // A cancelled stop keeps editing alive, so focus goes back to the cell editor
-                    // unless the formula bar already has it.
+                    // A cancelled stop keeps editing alive, so the control is editing again and
+                    // focus goes back to the cell editor unless the formula bar already has it.
                     this.PostponeUpdateView = cachedPostpone;
+                    this.ProcessingAction = ProcessingAction.Editing;
 
                     // formula bar 有可能是唯讀的，所以可能沒有 focus
                     if (formulaBar == null || !formulaBar.formulaTextBox.IsKeyboardFocused)
