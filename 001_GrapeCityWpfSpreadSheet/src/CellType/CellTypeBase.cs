@@ -236,16 +236,22 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         /// <summary>
         /// Makes the command that puts an edit into a cell: the formula when the edit has one,
-        /// otherwise the value. A rejected data validation gives <see cref="CancelCommand"/>.
+        /// otherwise the value. A value the data validation rejects for a retry gives
+        /// <see cref="CancelCommand"/> (editing goes on); one cancelled in its box gives null (the
+        /// edit is dropped and the cell stays as it was).
         /// </summary>
         internal static Command GetEditingCommand(Worksheet worksheet, int row, int column, bool arrayFormula, ref EditingData data)
         {
             if (worksheet.DataValidations != null)
             {
                 var result = SpreadsheetHelper.ValidateCell(worksheet, row, column, ref data);
-                if (result == MessageBoxResult.No || result == MessageBoxResult.Cancel)
+                if (result == MessageBoxResult.No)
                 {
                     return CancelCommand;
+                }
+                if (result == MessageBoxResult.Cancel)
+                {
+                    return null;
                 }
             }
             if (data.IsFormula)
