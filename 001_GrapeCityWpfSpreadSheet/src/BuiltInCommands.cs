@@ -377,21 +377,52 @@ namespace GrapeCity.Wpf.SpreadSheet
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
             (p, s) => Selection(s).Copy());
 
+        /// <summary>
+        /// Cuts the selection; on the new data row, puts its anchor cell's text on the system
+        /// clipboard (which a paste then reads) and clears that cell as <see cref="Delete"/> does.
+        /// </summary>
         public static readonly SpreadCommand CutSelectedCells = new DelegateSpreadCommand("CutSelectedCells",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).Cut());
+            (p, s) =>
+            {
+                if (s.IsNewRowSelected)
+                {
+                    s.StopClipboardCopyingWorksheet(true);
+                    try
+                    {
+                        Clipboard.SetText(Convert.ToString(s.GetNewRowCellData(s._newRowAnchorColumn, false)?.Value));
+                    }
+                    catch (System.Runtime.InteropServices.ExternalException)
+                    {
+                        // Another program holds the system clipboard: nothing is cut.
+                        return;
+                    }
+                    ClearNewRowCell(s);
+                    return;
+                }
+                Selection(s).Cut();
+            });
 
         /// <summary>
         /// Pastes at the active cell what the parameter names (a <see cref="ManipulationOptions"/>;
-        /// everything when there is none).
+        /// everything when there is none). On the new data row, the copied cells (or the system
+        /// clipboard's) go into the row from its anchor column on, through the command manager.
         /// </summary>
         public static readonly SpreadCommand PasteContentFromClipboard = new DelegateSpreadCommand("PasteContentFromClipboard",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).Paste(p is ManipulationOptions ? (ManipulationOptions)p : ManipulationOptions.All), true);
+            (p, s) =>
+            {
+                if (s.IsNewRowSelected)
+                {
+                    s.ActiveSheet.WorkbookSet.CommandManager.Execute(new NewDataRowClipboardPasteCommand((WpfWorksheet)s.ActiveSheet, 0, 0, s._newRowAnchorColumn), null, true);
+                    return;
+                }
+                Selection(s).Paste(p is ManipulationOptions ? (ManipulationOptions)p : ManipulationOptions.All);
+            }, true);
 
         /// <summary>
         /// Deletes the selected shapes and charts; with none selected, clears the values of the
-        /// selection, keeping its formats.
+        /// selection, keeping its formats, or the anchor cell of the new data row.
         /// </summary>
         public static readonly SpreadCommand Delete = new DelegateSpreadCommand("Delete",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
@@ -399,9 +430,23 @@ namespace GrapeCity.Wpf.SpreadSheet
             {
                 if (!WpfWorksheetDrawing.DeleteSelected(s.ActiveSheet.Drawing))
                 {
+                    if (s.IsNewRowSelected)
+                    {
+                        ClearNewRowCell(s);
+                        return;
+                    }
                     ClearSelection(s, ManipulationOptions.Value | ManipulationOptions.Formulas);
                 }
             }) { IncludeShapes = true };
+
+        /// <summary>
+        /// Clears the anchor cell of the new data row through the command manager, as an edit of
+        /// the row does, so undo brings it back.
+        /// </summary>
+        private static void ClearNewRowCell(BelnoRex spread)
+        {
+            spread.ActiveSheet.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(null), null, true);
+        }
 
         public static readonly SpreadCommand ClearAll = new DelegateSpreadCommand("ClearAll",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
