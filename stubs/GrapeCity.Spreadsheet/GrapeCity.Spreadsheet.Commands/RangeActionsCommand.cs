@@ -8,7 +8,8 @@ namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
     /// Moves, copies, merges or clears cells (clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
-    /// change (values, formulas, formats and merges, and the sheet's gradient fills) and undo puts that copy back. On a
+    /// change (values, formulas, formats and merges, and the sheet's cell types and gradient fills) and undo puts that copy
+    /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. On a
     /// protected sheet it refuses to change locked cells and says why in CustomData.
     /// </summary>
     public partial class RangeActionsCommand : Command
@@ -116,7 +117,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 ? new CellSnapshot(_source, _sourceRange) : null;
             _savedCellTypes = Worksheet.CopyCellTypes();
             _savedGradients = Worksheet.CopyGradients();
-            _savedSourceCellTypes = _source != null && _source != Worksheet ? _source.CopyCellTypes() : null;
+            _savedSourceCellTypes = _source != null ? _source.CopyCellTypes() : null;
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -157,17 +158,24 @@ namespace GrapeCity.Spreadsheet.Commands
         {
             _saved?.Restore();
             _savedSource?.Restore();
-            if (_savedCellTypes != null)
+            // A copy, cut or move gives the target cells types and takes them from cut or moved cells; a clear takes what it names.
+            if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move || (_clear & ManipulationOptions.CellType) != 0)
             {
-                Worksheet.RestoreCellTypes(_savedCellTypes);
+                foreach (Reference r in Changed())
+                {
+                    Worksheet.RestoreCellTypes(r, _savedCellTypes);
+                }
             }
-            if (_savedGradients != null)
+            if (_action == Actions.Cut || _action == Actions.Move)
             {
-                Worksheet.RestoreGradients(_savedGradients);
+                _source.RestoreCellTypes(_sourceRange, _savedSourceCellTypes);
             }
-            if (_savedSourceCellTypes != null)
+            if ((_clear & ManipulationOptions.Formatting) != 0)
             {
-                _source.RestoreCellTypes(_savedSourceCellTypes);
+                foreach (Reference r in _ranges)
+                {
+                    Worksheet.RestoreGradients(r, _savedGradients);
+                }
             }
             // An undone paste selects the block it had filled; a move or cut, the block the cells went back to.
             Reference selection = !_action.HasValue ? _ranges[0] : _action == Actions.Copy ? new List<Reference>(Changed())[0] : _sourceRange;

@@ -76,10 +76,17 @@ namespace GrapeCity.Spreadsheet
             return new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>>(_gradients);
         }
 
-        internal void RestoreGradients(System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>> gradients)
+        /// <summary>Gives the cells of the area the gradient fills a copy held for them; the cells outside it keep theirs.</summary>
+        internal void RestoreGradients(Reference area, System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Reference, GradientFillEffect>> gradients)
         {
-            _gradients.Clear();
-            _gradients.AddRange(gradients);
+            SetGradient(area, null);
+            foreach (var gradient in gradients)
+            {
+                if (gradient.Key.IsIntersected(area))
+                {
+                    SetGradient(gradient.Key.IntersectWith(ref area), gradient.Value);
+                }
+            }
         }
 
         /// <summary>The gradient fill of a cell; null when it has none.</summary>

@@ -753,10 +753,20 @@ namespace GrapeCity.Spreadsheet
             return new System.Collections.Generic.List<(Reference, ICellType)>(_cellTypes);
         }
 
-        internal void RestoreCellTypes(System.Collections.Generic.List<(Reference Range, ICellType CellType)> cellTypes)
+        /// <summary>Gives the cells of the area the cell types a copy held for them; the cells outside it keep theirs.</summary>
+        internal void RestoreCellTypes(Reference area, System.Collections.Generic.List<(Reference Range, ICellType CellType)> cellTypes)
         {
-            _cellTypes.Clear();
-            _cellTypes.AddRange(cellTypes);
+            if (_cellTypes.Exists(entry => entry.Range.IsIntersected(area)))
+            {
+                SetCellType(area, null);
+            }
+            foreach (var entry in cellTypes)
+            {
+                if (entry.Range.IsIntersected(area))
+                {
+                    SetCellType(entry.Range.IntersectWith(ref area), entry.CellType);
+                }
+            }
         }
 
         /// <summary>The named style last applied to a block holding the cell; "Normal" when none was.</summary>
