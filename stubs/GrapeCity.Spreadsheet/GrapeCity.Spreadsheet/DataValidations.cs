@@ -27,7 +27,7 @@ namespace GrapeCity.Spreadsheet
         public override DataValidationExecutedResult Execute(int row, int column, object value)
         {
             var validation = this[row, column] as BuiltInDataValidation;
-            return new DataValidationExecutedResult(validation == null || new DataValidator(validation).IsValid(value));
+            return new DataValidationExecutedResult(validation == null || new DataValidator(validation).IsValid(row, column, value));
         }
     }
 }

@@ -10,20 +10,27 @@ namespace GrapeCity.Spreadsheet
     /// Checks a value against a validation rule: whole numbers, decimals, dates and times
     /// compared by the rule's operator with its values (formulas among them evaluated), text by
     /// its length, a list by its items (or the cells it names), a custom rule by its formula's
-    /// result. An empty value (DataValidation.Null) passes when blanks are ignored.
+    /// result with the value in the cell. A rule's formulas have their relative references moved
+    /// from the rule's first cell to the cell checked. An empty value (DataValidation.Null) passes
+    /// when blanks are ignored.
     /// </summary>
     public partial class DataValidator
     {
         private readonly BuiltInDataValidation _validation;
+        private int _row;
+        private int _column;
 
         public DataValidator(BuiltInDataValidation validation)
         {
             _validation = validation;
         }
 
-        public bool IsValid(object value)
+        /// <summary>Whether the value, typed into the cell at row and column, keeps to the rule.</summary>
+        public bool IsValid(int row, int column, object value)
         {
             IXLDataValidation rule = _validation.Rule;
+            _row = row;
+            _column = column;
             bool blank = value == null || value == DataValidation.Null || (value is string && ((string)value).Length == 0);
             if (blank)
             {
@@ -51,7 +58,19 @@ namespace GrapeCity.Spreadsheet
                     return ListItems(rule.Value).Any(item => string.Equals(item, Convert.ToString(value, CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase));
                 case XLAllowedValues.Custom:
                 {
+                    // Worked out with the typed value in the cell, which is then put back as it was.
+                    IXLCell cell = _validation.Worksheet.Xl.Cell(row + 1, column + 1);
+                    IXLStyle style = cell.Style;
+                    XLCellValue old = cell.CachedValue;
+                    string formula = cell.HasFormula ? cell.FormulaA1 : null;
+                    cell.Value = CellRange.ToCellValue(value);
                     object result = Evaluate(rule.Value);
+                    cell.Value = old;
+                    if (formula != null)
+                    {
+                        cell.FormulaA1 = formula;
+                    }
+                    cell.Style = style;
                     return result is bool ? (bool)result : Number(result).GetValueOrDefault() != 0;
                 }
             }
@@ -76,7 +95,7 @@ namespace GrapeCity.Spreadsheet
             return true;
         }
 
-        /// <summary>A rule value: a formula (any text but a number, as the file keeps it) evaluated on the sheet, else the text itself.</summary>
+        /// <summary>A rule value: a formula (any text but a number, as the file keeps it) evaluated on the sheet for the cell, else the text itself.</summary>
         private object Evaluate(string text)
         {
             text = BuiltInDataValidation.ToFormula(text);
@@ -90,7 +109,10 @@ namespace GrapeCity.Spreadsheet
             }
             try
             {
-                return CellRange.ToObject(_validation.Worksheet.Xl.Evaluate(text.Substring(1)));
+                IXLWorksheet xl = _validation.Worksheet.Xl;
+                IXLAddress first = _validation.Rule.Ranges.First().RangeAddress.FirstAddress;
+                string formula = FormatCondition.MoveReferences(text.Substring(1), _row + 1 - first.RowNumber, _column + 1 - first.ColumnNumber);
+                return CellRange.ToObject(xl.Evaluate(formula, xl.Cell(_row + 1, _column + 1).Address.ToString()));
             }
             catch (Exception e) when (!(e is OutOfMemoryException))
             {

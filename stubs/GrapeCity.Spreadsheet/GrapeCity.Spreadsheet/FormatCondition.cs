@@ -229,9 +229,22 @@ namespace GrapeCity.Spreadsheet
         /// </summary>
         private bool IsTrue(int row, int column)
         {
-            int rows = row - _ranges[0].Row;
-            int columns = column - _ranges[0].Column;
-            string formula = CellReferenceText.Replace((Formula1 ?? string.Empty).TrimStart('='), m =>
+            string formula = MoveReferences((Formula1 ?? string.Empty).TrimStart('='), row - _ranges[0].Row, column - _ranges[0].Column);
+            try
+            {
+                XLCellValue result = _sheet.Xl.Evaluate(formula, _sheet.Xl.Cell(row + 1, column + 1).Address.ToString());
+                return result.IsBoolean ? result.GetBoolean() : result.IsNumber && result.GetNumber() != 0;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>A formula with its relative references moved by rows and columns (validation rules move theirs so too).</summary>
+        internal static string MoveReferences(string formula, int rows, int columns)
+        {
+            return CellReferenceText.Replace(formula, m =>
             {
                 if (!m.Groups[2].Success)
                 {
@@ -245,15 +258,6 @@ namespace GrapeCity.Spreadsheet
                 }
                 return m.Groups[1].Value + XLHelper.GetColumnLetterFromNumber(referenceColumn) + m.Groups[3].Value + referenceRow.ToString(CultureInfo.InvariantCulture);
             });
-            try
-            {
-                XLCellValue result = _sheet.Xl.Evaluate(formula, _sheet.Xl.Cell(row + 1, column + 1).Address.ToString());
-                return result.IsBoolean ? result.GetBoolean() : result.IsNumber && result.GetNumber() != 0;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
         }
 
         /// <summary>
