@@ -120,7 +120,10 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        /// <summary>The items of a list rule: its comma-separated text (in quotes in the file), or the values of the cells its formula names.</summary>
+        /// <summary>
+        /// The items of a list rule: its comma-separated text (in quotes in the file), or the values of the cells its formula
+        /// names, read through the workbook (another sheet's cells or a named range; none on a sheet it lacks), a plain reference on the rule's sheet.
+        /// </summary>
         internal string[] ListItems(string source)
         {
             if (string.IsNullOrEmpty(source))
@@ -132,8 +135,10 @@ namespace GrapeCity.Spreadsheet
             {
                 try
                 {
-                    return _validation.Worksheet.Xl.Range(text.Substring(1).Replace("$", string.Empty)).Cells()
-                        .Select(c => c.GetFormattedString()).ToArray();
+                    string reference = text.Substring(1).Replace("$", string.Empty);
+                    IXLWorksheet xl = _validation.Worksheet.Xl;
+                    IXLRange range = xl.Workbook.Range(reference) ?? (reference.IndexOf('!') < 0 ? xl.Range(reference) : null);
+                    return range == null ? new string[0] : range.Cells().Select(c => c.GetFormattedString()).ToArray();
                 }
                 catch (ArgumentException)
                 {

@@ -119,6 +119,20 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
+        public void ListFromAnotherSheetOffersThatSheetsCells()
+        {
+            var sheet = Sheet(out var set);
+            var lists = (Worksheet)sheet.Workbook.Worksheets.Add("Lists");
+            lists.Cells["A1:A3"].Value = new object[,] { { "Red" }, { "Green" }, { "Blue" } };
+            sheet.Cells["A1:A3"].Value = new object[,] { { "x" }, { "y" }, { "z" } };
+            Ok(set, sheet, new DataValidationRuleData { Type = DataValidationType.List, Formula1 = "=Lists!$A$1:$A$3" }, new Reference(1, 2, 1, 2));
+
+            Assert.Equal(new[] { "Red", "Green", "Blue" }, ((BuiltInDataValidation)sheet.DataValidations[1, 2]).GetListItems());
+            Assert.True(sheet.DataValidations.Execute(1, 2, "Red").IsValid);
+            Assert.False(sheet.DataValidations.Execute(1, 2, "x").IsValid);
+        }
+
+        [Fact]
         public void DatesAndTimesAreKeptAsNumbersAndShownAsTyped()
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
