@@ -15,8 +15,9 @@ namespace GrapeCity.Spreadsheet.Commands
         {
             _sheet = sheet;
             _area = area;
+            // The copy is held at the block's own place, so its formulas' references stay as they are.
             IXLWorksheet held = _copy.AddWorksheet("held");
-            Block(sheet.Xl).CopyTo(held.Cell(1, 1));
+            Block(sheet.Xl).CopyTo(held.Cell(_area.Row + 1, _area.Column + 1));
         }
 
         internal void Restore()
@@ -24,7 +25,7 @@ namespace GrapeCity.Spreadsheet.Commands
             IXLRange block = Block(_sheet.Xl);
             block.Unmerge();
             block.Clear();
-            _copy.Worksheet(1).Range(1, 1, _area.Row2 - _area.Row + 1, _area.Column2 - _area.Column + 1).CopyTo(block.FirstCell());
+            Block(_copy.Worksheet(1)).CopyTo(block.FirstCell());
             _sheet.Workbook?.OnCellsChanged();
             // The view draws the block again, as it was put back.
             _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, _area.Row, _area.Column, _area.Row2, _area.Column2, UI.ActionCategory.Data | UI.ActionCategory.Layout);
