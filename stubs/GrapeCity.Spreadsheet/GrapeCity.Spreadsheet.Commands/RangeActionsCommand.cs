@@ -7,7 +7,7 @@ using GrapeCity.Spreadsheet;
 namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
-    /// Moves, copies, merges or clears cells (clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
+    /// Moves, copies, fills, merges or clears cells (clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
     /// change (values, formulas, formats and merges, and the sheet's gradient fills) and undo puts that copy back. On a
     /// protected sheet it refuses to change locked cells and says why in CustomData.
     /// </summary>
@@ -41,6 +41,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly Reference[] _ranges;
         private readonly MergeOption _merge;
         private readonly ManipulationOptions _clear;
+        private readonly Reference? _fill;
         private CellSnapshot _saved;
         private CellSnapshot _savedSource;
         private List<(Reference Range, ICellType CellType)> _savedCellTypes;
@@ -57,6 +58,18 @@ namespace GrapeCity.Spreadsheet.Commands
             _targetColumn = targetColumn;
             _action = actions;
             _copyStyle = copyStyle;
+        }
+
+        /// <summary>
+        /// Fills the block beside the source (below, above, right or left of it) with the source
+        /// repeated over it, copied as a copy is (formulas' relative references moved); a repeat at the
+        /// block's far end is cut short. Like a move, it needs the source editable too.
+        /// </summary>
+        public RangeActionsCommand(Worksheet worksheet, Reference sourceRange, Reference fillRange)
+            : this(worksheet, sourceRange.Row, sourceRange.Column, sourceRange.RowCount, sourceRange.ColumnCount,
+                worksheet, fillRange.Row, fillRange.Column, ManipulationOptions.All, Actions.Copy, true)
+        {
+            _fill = fillRange;
         }
 
         /// <summary>For a derived command that changes something other than cells.</summary>
@@ -96,7 +109,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     Worksheet.CheckCellsEditable(r.Row, r.Column, r.Row2, r.Column2);
                 }
-                if (_action == Actions.Cut || _action == Actions.Move)
+                if (_action == Actions.Cut || _action == Actions.Move || _fill.HasValue)
                 {
                     _source.CheckCellsEditable(_sourceRange.Row, _sourceRange.Column, _sourceRange.Row2, _sourceRange.Column2);
                 }
@@ -169,8 +182,8 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 _source.RestoreCellTypes(_savedSourceCellTypes);
             }
-            // An undone paste selects the block it had filled; a move or cut, the block the cells went back to.
-            Reference selection = !_action.HasValue ? _ranges[0] : _action == Actions.Copy ? new List<Reference>(Changed())[0] : _sourceRange;
+            // An undone paste selects the block it had filled; a move, cut or fill, the block the cells went back to or came from.
+            Reference selection = !_action.HasValue ? _ranges[0] : _action == Actions.Copy && !_fill.HasValue ? new List<Reference>(Changed())[0] : _sourceRange;
             return new CommandResult(true, CommandActions.Select, Worksheet, new[] { selection });
         }
 
@@ -179,10 +192,11 @@ namespace GrapeCity.Spreadsheet.Commands
             int rows = _sourceRange.Row2 - _sourceRange.Row + 1;
             int columns = _sourceRange.Column2 - _sourceRange.Column + 1;
             IXLRange source = _source.Xl.Range(_sourceRange.Row + 1, _sourceRange.Column + 1, _sourceRange.Row2 + 1, _sourceRange.Column2 + 1);
+            // The cells are held at their own place, so their formulas' references stay as they are
+            // until they land.
             var scratch = new XLWorkbook();
             IXLWorksheet held = scratch.AddWorksheet("held");
-            source.CopyTo(held.Cell(1, 1));
-            IXLRange cells = held.Range(1, 1, rows, columns);
+            source.CopyTo(held.Cell(_sourceRange.Row + 1, _sourceRange.Column + 1));
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
             switch (_action.Value)
@@ -209,23 +223,27 @@ namespace GrapeCity.Spreadsheet.Commands
                     xl.Range(targetRow + 1, targetColumn + 1, targetRow + rows, targetColumn + 1).InsertColumnsBefore(columns);
                     break;
             }
-            IXLCell target = xl.Cell(targetRow + 1, targetColumn + 1);
-            if (_copyStyle)
+            foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
             {
-                cells.CopyTo(target);
-            }
-            else
-            {
-                foreach (IXLCell cell in cells.Cells())
+                IXLRange cells = held.Range(from.Row + 1, from.Column + 1, from.Row2 + 1, from.Column2 + 1);
+                IXLCell target = xl.Cell(row + 1, column + 1);
+                if (_copyStyle)
                 {
-                    IXLCell to = target.CellBelow(cell.Address.RowNumber - 1).CellRight(cell.Address.ColumnNumber - 1);
-                    if (cell.HasFormula)
+                    cells.CopyTo(target);
+                }
+                else
+                {
+                    foreach (IXLCell cell in cells.Cells())
                     {
-                        to.FormulaA1 = cell.FormulaA1;
-                    }
-                    else
-                    {
-                        to.Value = cell.Value;
+                        IXLCell to = target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column);
+                        if (cell.HasFormula)
+                        {
+                            to.FormulaA1 = cell.FormulaA1;
+                        }
+                        else
+                        {
+                            to.Value = cell.Value;
+                        }
                     }
                 }
             }
@@ -245,18 +263,54 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     _source.SetCellType(_sourceRange, null);
                 }
-                for (int r = 0; r < rows; r++)
+                foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
                 {
-                    for (int c = 0; c < columns; c++)
+                    for (int r = from.Row; r <= from.Row2; r++)
                     {
-                        if (cellTypes[r, c] != null)
+                        for (int c = from.Column; c <= from.Column2; c++)
                         {
-                            Worksheet.SetCellType(new Reference(targetRow + r, targetColumn + c, targetRow + r, targetColumn + c), cellTypes[r, c]);
+                            ICellType cellType = cellTypes[r - _sourceRange.Row, c - _sourceRange.Column];
+                            if (cellType != null)
+                            {
+                                Worksheet.SetCellType(new Reference(row + r - from.Row, column + c - from.Column, row + r - from.Row, column + c - from.Column), cellType);
+                            }
                         }
                     }
                 }
             }
+            // A fill selects the source with the block it filled.
+            if (_fill.HasValue)
+            {
+                Reference f = _fill.Value;
+                return new Reference(Math.Min(f.Row, _sourceRange.Row), Math.Min(f.Column, _sourceRange.Column),
+                    Math.Max(f.Row2, _sourceRange.Row2), Math.Max(f.Column2, _sourceRange.Column2));
+            }
             return new Reference(targetRow, targetColumn, targetRow + rows - 1, targetColumn + columns - 1);
+        }
+
+        /// <summary>
+        /// Where the source goes: all of it to the target cell or, for a fill, a repeat of it at every
+        /// multiple of its size from it that meets the fill block, each given as the part of the
+        /// source that lands in the block and the cell that part starts at.
+        /// </summary>
+        private IEnumerable<(Reference From, int Row, int Column)> Blocks(int targetRow, int targetColumn)
+        {
+            if (!_fill.HasValue)
+            {
+                yield return (_sourceRange, targetRow, targetColumn);
+                yield break;
+            }
+            Reference s = _sourceRange, f = _fill.Value;
+            int rows = s.RowCount, columns = s.ColumnCount;
+            for (int r = s.Row + (int)Math.Floor((double)(f.Row - s.Row) / rows) * rows; r <= f.Row2; r += rows)
+            {
+                for (int c = s.Column + (int)Math.Floor((double)(f.Column - s.Column) / columns) * columns; c <= f.Column2; c += columns)
+                {
+                    int top = Math.Max(r, f.Row), left = Math.Max(c, f.Column);
+                    int bottom = Math.Min(r + rows - 1, f.Row2), right = Math.Min(c + columns - 1, f.Column2);
+                    yield return (new Reference(s.Row + top - r, s.Column + left - c, s.Row + bottom - r, s.Column + right - c), top, left);
+                }
+            }
         }
 
         private void Clear(Reference r)
@@ -329,6 +383,10 @@ namespace GrapeCity.Spreadsheet.Commands
             if (!_action.HasValue)
             {
                 return _ranges;
+            }
+            if (_fill.HasValue)
+            {
+                return new[] { _fill.Value };
             }
             int rows = _sourceRange.Row2 - _sourceRange.Row;
             int columns = _sourceRange.Column2 - _sourceRange.Column;
