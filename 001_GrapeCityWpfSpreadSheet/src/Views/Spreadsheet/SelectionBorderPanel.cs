@@ -18,7 +18,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
     /// <summary>
     /// The frame around the selection: its four edges (an edge outside the viewport is not drawn),
     /// the fill handle in one corner, and, while range dragging is allowed, a grip that moves the
-    /// selection when its edge is pressed.
+    /// selection when its edge is pressed, or fills from it when the fill handle is.
     /// </summary>
     internal sealed class SelectionBorderPanel : FrameworkElement, IConsumerProvider
     {
@@ -81,23 +81,45 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             }
             if (IsFillIndicatorVisible)
             {
-                Point corner;
-                switch (FillIndicatorPosition)
-                {
-                    case FillIndicatorPosition.BottomLeft:
-                        corner = new Point(0, size.Height);
-                        break;
-                    case FillIndicatorPosition.TopRight:
-                        corner = new Point(size.Width, 0);
-                        break;
-                    default:
-                        corner = new Point(size.Width, size.Height);
-                        break;
-                }
-                double half = FillIndicatorSize / 2;
-                drawingContext.DrawRectangle(brush, new Pen(Brushes.White, 1),
-                    new Rect(corner.X - half, corner.Y - half, FillIndicatorSize, FillIndicatorSize));
+                drawingContext.DrawRectangle(brush, new Pen(Brushes.White, 1), FillIndicatorBounds());
             }
+        }
+
+        /// <summary>
+        /// The fill handle's square, centred on its corner of the frame.
+        /// </summary>
+        private Rect FillIndicatorBounds()
+        {
+            Size size = RenderSize;
+            Point corner;
+            switch (FillIndicatorPosition)
+            {
+                case FillIndicatorPosition.BottomLeft:
+                    corner = new Point(0, size.Height);
+                    break;
+                case FillIndicatorPosition.TopRight:
+                    corner = new Point(size.Width, 0);
+                    break;
+                default:
+                    corner = new Point(size.Width, size.Height);
+                    break;
+            }
+            double half = FillIndicatorSize / 2;
+            return new Rect(corner.X - half, corner.Y - half, FillIndicatorSize, FillIndicatorSize);
+        }
+
+        private bool IsOnFillIndicator(Point point)
+        {
+            return IsFillIndicatorVisible && FillIndicatorBounds().Contains(point);
+        }
+
+        /// <summary>
+        /// Over the fill handle the cursor shows a fill rather than a move.
+        /// </summary>
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            Cursor = IsOnFillIndicator(e.GetPosition(this)) ? Cursors.Cross : Cursors.SizeAll;
         }
 
         /// <summary>
@@ -115,6 +137,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         public InteractionConsumer GetConsumer(MouseButtonEventArgs e)
         {
             BelnoRex spread = _viewport.Spread;
+            if (IsOnFillIndicator(e.GetPosition(this)))
+            {
+                return new SelectionLayerConsumer(_viewport.SelectionLayer, new DragFillAdapter(spread));
+            }
             return new SelectionLayerConsumer(_viewport.SelectionLayer, new DragCellRangeAdapter(spread, spread._dragDropMode));
         }
 
