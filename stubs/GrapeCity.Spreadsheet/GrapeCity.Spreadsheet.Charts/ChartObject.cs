@@ -235,11 +235,12 @@ namespace GrapeCity.Spreadsheet.Charts
             }
             bool headerRow = false;
             bool headerColumn = false;
-            for (int c = src.Column + 1; c <= src.Column2 && src.Row < src.Row2; c++)
+            // With a single column (or row) its first cell is the only heading there is.
+            for (int c = src.Column < src.Column2 ? src.Column + 1 : src.Column; c <= src.Column2 && src.Row < src.Row2; c++)
             {
                 headerRow |= IsText(sheet.GetValue(src.Row, c));
             }
-            for (int r = src.Row + 1; r <= src.Row2 && src.Column < src.Column2; r++)
+            for (int r = src.Row < src.Row2 ? src.Row + 1 : src.Row; r <= src.Row2 && src.Column < src.Column2; r++)
             {
                 headerColumn |= IsText(sheet.GetValue(r, src.Column));
             }

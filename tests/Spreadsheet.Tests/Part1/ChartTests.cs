@@ -28,6 +28,19 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
+        public void OneColumnSourceTakesItsTextHeadingAsTheSeriesName()
+        {
+            var sheet = Sheet(out var set);
+            sheet.Cells["B1:B4"].Value = new object[,] { { "Sales" }, { 4.0 }, { 6.0 }, { 5.0 } };
+            sheet.Cells["B1:B4"].Select();
+
+            ISeries series = Insert(set, sheet).Series[0];
+
+            Assert.Equal("Sales", series.Name);
+            Assert.Equal(3, series.Points.Count);
+        }
+
+        [Fact]
         public void PressedChartAloneIsSelectedAndActiveUntilACellIsPressed()
         {
             var sheet = Sheet(out var set);
