@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Drawing;
 
@@ -322,6 +324,111 @@ namespace GrapeCity.Spreadsheet.Charts
             Top = s.Top;
             Width = s.Width;
             Height = s.Height;
+        }
+
+        /// <summary>
+        /// The chart as the workbook's extension part keeps it: what a snapshot holds, the name
+        /// and place of its frame and the sheet's chart count, so that it comes back on open.
+        /// </summary>
+        internal XElement ToXml(GraphicFrame frame, int chartNumber)
+        {
+            var chart = new XElement("chart", new XAttribute("name", Name), new XAttribute("frame", frame.Name), new XAttribute("number", chartNumber),
+                new XAttribute("left", frame.Left), new XAttribute("top", frame.Top), new XAttribute("width", frame.Width), new XAttribute("height", frame.Height),
+                new XAttribute("source", Join(Source)), new XAttribute("plotBy", _plotBy), new XAttribute("type", EmptyType), new XAttribute("color", ChartColor),
+                new XAttribute("lines", string.Join(" ", Lines)), Legend == null ? null : new XAttribute("legend", Legend.Position),
+                ChartTitle == null ? null : new XAttribute("title", ChartTitle.IncludeInLayout));
+            foreach (Series s in _series)
+            {
+                var series = new XElement("series", s.Name == null ? null : new XAttribute("name", s.Name), new XAttribute("type", s.ChartType),
+                    new XAttribute("axis", s.AxisGroup), new XAttribute("points", s.Points.Count), new XAttribute("values", Join(s.Values)),
+                    new XAttribute("errorBar", s.ErrorBarType), new XAttribute("errorAmount", s.ErrorBarAmount),
+                    new XAttribute("labels", s.DataLabels.Visible), new XAttribute("labelPosition", s.DataLabels.Position), new XAttribute("labelShape", s.DataLabels.Shape));
+                foreach (var pair in s.DataLabels.Own)
+                {
+                    series.Add(new XElement("label", new XAttribute("point", pair.Key), pair.Value.OwnVisible.HasValue ? new XAttribute("visible", pair.Value.OwnVisible.Value) : null,
+                        pair.Value.OwnPosition.HasValue ? new XAttribute("position", pair.Value.OwnPosition.Value) : null));
+                }
+                chart.Add(series);
+            }
+            foreach (var pair in _gridlines)
+            {
+                chart.Add(new XElement("gridlines", new XAttribute("axis", pair.Key.Key), new XAttribute("group", pair.Key.Value), new XAttribute("shown", string.Join(" ", pair.Value))));
+            }
+            foreach (var key in _axisTitles)
+            {
+                chart.Add(new XElement("axisTitle", new XAttribute("axis", key.Key), new XAttribute("group", key.Value)));
+            }
+            return chart;
+        }
+
+        /// <summary>A chart of the sheet's drawing made again from what <see cref="ToXml"/> wrote, not yet placed.</summary>
+        internal static ChartObject FromXml(WorksheetDrawing drawing, XElement element)
+        {
+            var chart = new ChartObject(drawing, (string)element.Attribute("name"), ReferenceOf(element, "source"))
+            {
+                Left = (double)element.Attribute("left"),
+                Top = (double)element.Attribute("top"),
+                Width = (double)element.Attribute("width"),
+                Height = (double)element.Attribute("height"),
+                _plotBy = Enum.Parse<RowCol>((string)element.Attribute("plotBy")),
+                EmptyType = Enum.Parse<ChartType>((string)element.Attribute("type")),
+                ChartColor = (int)element.Attribute("color"),
+                Lines = Flags(element, "lines"),
+                Legend = element.Attribute("legend") == null ? null : new Legend { Position = Enum.Parse<LegendPosition>((string)element.Attribute("legend")) },
+                ChartTitle = element.Attribute("title") == null ? null : new ChartTitle { IncludeInLayout = (bool)element.Attribute("title") },
+                _gridlines = new Dictionary<KeyValuePair<AxisType, AxisGroup>, bool[]>(),
+            };
+            foreach (XElement e in element.Elements("series"))
+            {
+                var s = new Series((string)e.Attribute("name"), Enum.Parse<ChartType>((string)e.Attribute("type")), (int)e.Attribute("points"))
+                {
+                    AxisGroup = Enum.Parse<AxisGroup>((string)e.Attribute("axis")),
+                    Values = ReferenceOf(e, "values"),
+                    ErrorBarType = Enum.Parse<ErrorBarType>((string)e.Attribute("errorBar")),
+                    ErrorBarAmount = (int)e.Attribute("errorAmount"),
+                    Owner = chart,
+                };
+                s.DataLabels.Visible = (bool)e.Attribute("labels");
+                s.DataLabels.Position = Enum.Parse<DataLabelPosition>((string)e.Attribute("labelPosition"));
+                s.DataLabels.Shape = Enum.Parse<AutoShapeType>((string)e.Attribute("labelShape"));
+                foreach (XElement l in e.Elements("label"))
+                {
+                    DataLabel label = s.DataLabels[(int)l.Attribute("point")];
+                    label.OwnVisible = (bool?)l.Attribute("visible");
+                    label.OwnPosition = l.Attribute("position") == null ? null : Enum.Parse<DataLabelPosition>((string)l.Attribute("position"));
+                }
+                chart._series.Add(s);
+            }
+            foreach (XElement e in element.Elements("gridlines"))
+            {
+                chart._gridlines[Axis(e)] = Flags(e, "shown");
+            }
+            foreach (XElement e in element.Elements("axisTitle"))
+            {
+                chart._axisTitles.Add(Axis(e));
+            }
+            return chart;
+        }
+
+        private static string Join(Reference reference)
+        {
+            return FormattableString.Invariant($"{reference.Row} {reference.Column} {reference.Row2} {reference.Column2}");
+        }
+
+        private static Reference ReferenceOf(XElement element, string name)
+        {
+            int[] n = ((string)element.Attribute(name)).Split(' ').Select(t => int.Parse(t, CultureInfo.InvariantCulture)).ToArray();
+            return new Reference(n[0], n[1], n[2], n[3]);
+        }
+
+        private static bool[] Flags(XElement element, string name)
+        {
+            return ((string)element.Attribute(name)).Split(' ').Select(bool.Parse).ToArray();
+        }
+
+        private static KeyValuePair<AxisType, AxisGroup> Axis(XElement element)
+        {
+            return new KeyValuePair<AxisType, AxisGroup>(Enum.Parse<AxisType>((string)element.Attribute("axis")), Enum.Parse<AxisGroup>((string)element.Attribute("group")));
         }
 
         private Axis MakeAxis(AxisType type, AxisGroup group)

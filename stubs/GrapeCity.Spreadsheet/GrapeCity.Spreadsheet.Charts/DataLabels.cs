@@ -32,6 +32,12 @@ namespace GrapeCity.Spreadsheet.Charts
             }
         }
 
+        /// <summary>The labels single points were given, by point.</summary>
+        internal System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<int, DataLabel>> Own
+        {
+            get { return _points; }
+        }
+
         internal DataLabels Clone()
         {
             DataLabels copy = new DataLabels { Position = Position, Visible = Visible, Shape = Shape };

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Xml.Linq;
 using GrapeCity.Drawing;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Charts;
@@ -117,6 +118,20 @@ namespace GrapeCity.Spreadsheet.Drawing
                 }
             }
             _chartNumber = Math.Max(_chartNumber, source._chartNumber);
+        }
+
+        /// <summary>The sheet's charts as the workbook's extension part keeps them, bottom to top.</summary>
+        internal List<XElement> ChartsToXml()
+        {
+            return Charts().ConvertAll(chart => chart.ToXml(FrameOf(chart), _chartNumber));
+        }
+
+        /// <summary>Puts back a chart the extension part kept, on top, in a frame of its name and place, as <see cref="CopyCharts"/> does.</summary>
+        internal void ReadChart(XElement element)
+        {
+            ChartObject chart = ChartObject.FromXml(this, element);
+            Add(new GraphicFrame(chart) { Name = (string)element.Attribute("frame"), Left = chart.Left, Top = chart.Top, Width = chart.Width, Height = chart.Height });
+            _chartNumber = Math.Max(_chartNumber, (int)element.Attribute("number"));
         }
 
         /// <summary>Adds the object on top, or at the given place from the bottom.</summary>

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using GrapeCity.Spreadsheet.IO.Exchangeable;
 using GrapeCity.Spreadsheet.IO.OpenXml;
@@ -14,7 +15,8 @@ namespace GrapeCity.Spreadsheet
     /// Keeps what the host adds to a workbook in a custom XML part of the package: the workbook's
     /// and the styles' extensions, and each worksheet's cell types, each written and read by the
     /// extension itself (a cell type is the styles' extension of its key, made on open by
-    /// <see cref="Styles.CreateExtension"/>). ClosedXML writes and reads everything else.
+    /// <see cref="Styles.CreateExtension"/>), and its charts, which ClosedXML does not write.
+    /// ClosedXML writes and reads everything else.
     /// </summary>
     internal static class ExtensionPart
     {
@@ -96,6 +98,7 @@ namespace GrapeCity.Spreadsheet
                     }
                     writer.WriteEndElement();
                 }
+                sheet.Drawing.ChartsToXml().ForEach(chart => chart.WriteTo(writer));
                 writer.WriteEndElement();
             }
             writer.WriteEndElement();
@@ -173,7 +176,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// Makes each cell type through the styles' extension of its key, lets it read its data and
         /// gives it to its range again, in the order written; one the host cannot make is left out,
-        /// and an entry with no key clears its range again.
+        /// and an entry with no key clears its range again. The sheet's charts are put back too.
         /// </summary>
         private static void ReadCellTypes(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, Workbook workbook, Worksheet sheet)
         {
@@ -182,6 +185,14 @@ namespace GrapeCity.Spreadsheet
                 list.Read();
                 while (list.Read())
                 {
+                    if (sheet != null && list.NodeType == XmlNodeType.Element && list.LocalName == "chart")
+                    {
+                        using (var chart = list.ReadSubtree())
+                        {
+                            sheet.Drawing.ReadChart(XElement.Load(chart));
+                        }
+                        continue;
+                    }
                     if (sheet == null || list.NodeType != XmlNodeType.Element || list.LocalName != "cellType")
                     {
                         continue;

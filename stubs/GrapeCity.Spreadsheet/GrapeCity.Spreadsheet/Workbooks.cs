@@ -102,7 +102,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     workbook.Name = NextName();
                 }
-                TakeChartsAndSelections(stream, workbook);
+                TakeSelections(stream, workbook);
                 return workbook;
             }
             finally
@@ -148,9 +148,9 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// A workbook opened again from the stream it was saved to, while that one is still open,
-        /// takes its sheets' charts and selections, which the file does not keep.
+        /// takes its sheets' selections, which the file does not keep.
         /// </summary>
-        private static void TakeChartsAndSelections(Stream stream, Workbook workbook)
+        private static void TakeSelections(Stream stream, Workbook workbook)
         {
             Workbook source;
             if (!SavedTo.TryGetValue(stream, out source) || !source.WorkbookSet.Workbooks._items.Contains(source))
@@ -162,7 +162,7 @@ namespace GrapeCity.Spreadsheet
                 Worksheet copy = workbook.Worksheets[sheet.Name];
                 if (copy != null)
                 {
-                    copy.CopyChartsAndSelection(sheet);
+                    copy.View.CopySelection(sheet.View);
                 }
             }
         }

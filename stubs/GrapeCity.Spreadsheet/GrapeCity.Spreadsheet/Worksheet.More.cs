@@ -156,8 +156,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Takes copies of the charts and the selection of the sheet this one was copied or
-        /// reopened from, which the file does not keep.
+        /// Takes copies of the charts and the selection of the sheet this one was copied from.
         /// </summary>
         internal void CopyChartsAndSelection(Worksheet source)
         {
