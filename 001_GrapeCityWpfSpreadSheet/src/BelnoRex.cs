@@ -1281,7 +1281,8 @@ namespace GrapeCity.Wpf.SpreadSheet
                 else
                 {
                     // A cancelled stop keeps editing alive, so the control is editing again and
-                    // focus goes back to the cell editor unless the formula bar already has it.
+                    // focus goes back to the cell editor unless the formula bar already has it; its text
+                    // is selected, so a retry types over the refused entry.
                     this.PostponeUpdateView = cachedPostpone;
                     this.ProcessingAction = ProcessingAction.Editing;
 
@@ -1292,6 +1293,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         {
                             this.EditingControl.Focus();
                         }
+                        (this.EditingControl as System.Windows.Controls.Primitives.TextBoxBase)?.SelectAll();
                     }
                     InvalidateFormulaSelectionLayer(includeMeasure: true);
                     return StopEditingResult.Cancel;

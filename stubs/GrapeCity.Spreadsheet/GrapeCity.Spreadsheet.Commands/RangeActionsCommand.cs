@@ -238,6 +238,14 @@ namespace GrapeCity.Spreadsheet.Commands
                 if (_copyStyle)
                 {
                     cells.CopyTo(target);
+                    // Cut or moved cells keep their formulas as they were, still naming the cells they named.
+                    if (_action != Actions.Copy)
+                    {
+                        foreach (IXLCell cell in cells.CellsUsed(c => c.HasFormula))
+                        {
+                            target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column).FormulaA1 = cell.FormulaA1;
+                        }
+                    }
                 }
                 else
                 {
