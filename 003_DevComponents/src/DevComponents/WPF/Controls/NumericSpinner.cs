@@ -328,7 +328,9 @@ namespace DevComponents.WPF.Controls
             if (this._txtBox != null)
             {
                 this._txtBox.KeyDown += new global::System.Windows.Input.KeyEventHandler(this.HandleTextBoxKeyDown);
-                this._txtBox.LostFocus += new global::System.Windows.RoutedEventHandler(this.HandleTextBoxLostFocus);
+                // The keyboard leaving the box stores its text, before an editor holding the spinner
+                // sees the keyboard leave and commits.
+                this._txtBox.LostKeyboardFocus += new global::System.Windows.Input.KeyboardFocusChangedEventHandler(this.HandleTextBoxLostFocus);
                 this._txtBox.GotFocus += new global::System.Windows.RoutedEventHandler(this.HandleTextBoxGotFocus);
                 this._txtBox.PreviewTextInput += new global::System.Windows.Input.TextCompositionEventHandler(this.HandleTextBoxPreviewTextInput);
                 this._txtBox.TextChanged += new global::System.Windows.Controls.TextChangedEventHandler(this.HandleTextBoxTextChanged);
