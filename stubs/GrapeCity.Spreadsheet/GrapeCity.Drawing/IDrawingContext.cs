@@ -15,7 +15,7 @@ namespace GrapeCity.Drawing
         /// <summary>Horizontal dots per inch of the surface.</summary>
         double DpiX { get; }
 
-        /// <summary>The zoom factor times the surface's scale against 96 dpi.</summary>
+        /// <summary>The scale shapes are drawn and placed at: the zoom, times the display's scale where the surface's units do not hold it already.</summary>
         double ZoomScaleIncludeDpi();
 
         /// <summary>The rectangle the shape covers, relative to its own origin.</summary>
