@@ -8,8 +8,8 @@ namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
     /// Changes a table: shows or hides one of its options, renames it, turns it back into a
-    /// plain range, or moves rows or columns inside it. Undo puts back the option, the name or
-    /// the table as it was.
+    /// plain range, moves rows or columns inside it, makes a table of a range or gives a table
+    /// another range. Undo puts back the option, the name, the cells or the table as it was.
     /// </summary>
     public sealed partial class TableActionsCommand : RangeActionsCommand
     {
@@ -18,7 +18,9 @@ namespace GrapeCity.Spreadsheet.Commands
             Toggle,
             Rename,
             ConvertToRange,
-            Move
+            Move,
+            Create,
+            Resize
         }
 
         private static readonly Regex NamePattern = new Regex(@"^[A-Za-z_\\][A-Za-z0-9_.\\]*$");
@@ -34,6 +36,9 @@ namespace GrapeCity.Spreadsheet.Commands
         private Reference _oldReference;
         private bool[] _oldOptions;
         private ITableStyle _oldStyle;
+        private readonly Reference _range;
+        private readonly bool _hasHeaders;
+        private CellSnapshot _saved;
 
         /// <summary>Shows (value true) or hides the table option.</summary>
         public TableActionsCommand(ITable table, TableActions action, bool value)
@@ -83,6 +88,33 @@ namespace GrapeCity.Spreadsheet.Commands
             _kind = Kind.Move;
         }
 
+        /// <summary>
+        /// Makes a table of the range; without headers a header row is put in above it. Undo
+        /// takes the table away and puts the cells back.
+        /// </summary>
+        public TableActionsCommand(IRange range, bool hasHeaders)
+            : base((Worksheet)range.Worksheet)
+        {
+            _kind = Kind.Create;
+            _range = new Reference(range.Row, range.Column, range.Row2, range.Column2);
+            _hasHeaders = hasHeaders;
+        }
+
+        /// <summary>Makes the table cover the range instead; undo gives it its old range.</summary>
+        public TableActionsCommand(ITable table, IRange range)
+            : base((Worksheet)table.Worksheet)
+        {
+            _table = (Table)table;
+            _kind = Kind.Resize;
+            _range = new Reference(range.Row, range.Column, range.Row2, range.Column2);
+        }
+
+        /// <summary>The table changed; after a run that makes one, the table made.</summary>
+        public ITable Table
+        {
+            get { return _table; }
+        }
+
         protected override CommandResult CanExecuteCore()
         {
             if (_kind == Kind.Move)
@@ -98,6 +130,15 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 refusal = CheckName(_name);
             }
+            else if (_kind == Kind.Resize && (_range.Row != _table.Reference.Row || !_range.IsIntersected(_table.Reference) || (_table.ShowHeaders && _range.Row2 == _range.Row)))
+            {
+                // A table without a row below its headers can't be saved.
+                refusal = "The headers must remain in the same row, with a row below them, and the new range must overlap the table.";
+            }
+            else if ((_kind == Kind.Create || _kind == Kind.Resize) && Worksheet.Tables.Query(_range.Row, _range.Column, _range.Row2, _range.Column2).Any(t => t != _table))
+            {
+                refusal = "A table cannot overlap another table.";
+            }
             return refusal == null
                 ? new CommandResult(true, CommandActions.None, Worksheet, null)
                 : new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
@@ -105,13 +146,26 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override void SaveUndoStateCore()
         {
+            if (_kind == Kind.Create)
+            {
+                // A header row put in above the range moves the cells below it down one row.
+                int row2 = _hasHeaders ? _range.Row2 : Math.Max(_range.Row2, (Worksheet.Xl.LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
+                _saved = new CellSnapshot(Worksheet, new Reference(_range.Row, _range.Column, row2, _range.Column2));
+                return;
+            }
+            _oldReference = _table.Reference;
             if (_kind == Kind.Move)
             {
                 base.SaveUndoStateCore();
                 return;
             }
+            if (_kind == Kind.Resize)
+            {
+                // The new columns' header cells are given names.
+                _saved = new CellSnapshot(Worksheet, _oldReference.Union(_range.Row, _range.Column, _range.Row2, _range.Column2));
+                return;
+            }
             _oldName = _table.Name;
-            _oldReference = _table.Reference;
             _oldStyle = _table.TableStyle;
             _oldOptions = Options(_table);
             if (_kind == Kind.Toggle)
@@ -126,7 +180,17 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 case Kind.Move:
                     base.ExecuteCore(ref commandResult, redo);
+                    // The shifted cells take the table's edges along; the table keeps its range.
+                    Cover(_oldReference);
                     return;
+                case Kind.Create:
+                    _table = Worksheet.Tables.Add(_range.Row, _range.Column, _range.Row2, _range.Column2, _hasHeaders);
+                    Redraw();
+                    break;
+                case Kind.Resize:
+                    Cover(_range);
+                    Redraw();
+                    break;
                 case Kind.Toggle:
                     Set(_action, _value);
                     break;
@@ -135,6 +199,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.ConvertToRange:
                     _table.Delete();
+                    Redraw();
                     break;
             }
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
@@ -145,7 +210,19 @@ namespace GrapeCity.Spreadsheet.Commands
             switch (_kind)
             {
                 case Kind.Move:
-                    return base.Undo(fireEvent);
+                    CommandResult result = base.Undo(fireEvent);
+                    Cover(_oldReference);
+                    return result;
+                case Kind.Create:
+                    _table.Delete();
+                    _saved.Restore();
+                    Redraw();
+                    break;
+                case Kind.Resize:
+                    Cover(_oldReference);
+                    _saved.Restore();
+                    Redraw();
+                    break;
                 case Kind.Toggle:
                     Set(_action, _oldValue);
                     break;
@@ -164,6 +241,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     _table.ShowTableStyleLastColumn = _oldOptions[5];
                     _table.ShowAutoFilterDropDown = _oldOptions[6];
                     _table.TableStyle = _oldStyle;
+                    Redraw();
                     break;
             }
             return new CommandResult(true, CommandActions.None, Worksheet, null);
@@ -184,6 +262,18 @@ namespace GrapeCity.Spreadsheet.Commands
                 .SelectMany(ws => ws.Tables.Cast<ITable>())
                 .Any(t => t != _table && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
             return taken ? "Another table already has this name." : null;
+        }
+
+        /// <summary>Makes the table cover the block.</summary>
+        private void Cover(Reference r)
+        {
+            _table.Xl.Resize(Worksheet.Xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1));
+        }
+
+        /// <summary>The view draws the sheet again, the table's cells and style where they now are.</summary>
+        private void Redraw()
+        {
+            Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
         }
 
         private static bool[] Options(Table t)

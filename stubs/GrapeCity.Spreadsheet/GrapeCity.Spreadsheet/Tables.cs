@@ -82,6 +82,9 @@ namespace GrapeCity.Spreadsheet
                 range = _sheet.Xl.Range(row + 1, column + 1, row2 + 2, column2 + 1);
             }
             var xl = range.CreateTable();
+            // ClosedXML may hand back a table removed from this place before (undone) and moved
+            // since with its cells: it is given the place asked for.
+            xl.Resize(range);
             var table = new Table(_sheet, xl);
             _wrappers[xl] = table;
             return table;
