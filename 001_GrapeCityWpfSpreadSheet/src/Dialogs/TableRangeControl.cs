@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
 using GrapeCity.Wpf.SpreadSheet.Controls;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
@@ -95,15 +96,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             {
                 return false;
             }
-            if (_table == null)
+            // The change runs through the command manager, so it marks the document changed and
+            // can be undone; a refused one shows its reason and the dialog stays open.
+            var command = _table == null ? new TableActionsCommand(range, _hasHeaders.IsChecked == true) : new TableActionsCommand(_table, range);
+            Workbook workbook = (Workbook)_spread.Workbook;
+            var result = workbook.WorkbookSet.CommandManager.Execute(command, workbook, true);
+            if (!result.Success)
             {
-                Value = range.CreateTable(_hasHeaders.IsChecked == true);
+                BuiltInCommands.ShowRefusal(result.CustomData?.ToString());
+                return false;
             }
-            else
-            {
-                _table.Resize(range);
-                Value = _table;
-            }
+            Value = command.Table;
             _spread.InvalidateLayout();
             return true;
         }
