@@ -704,6 +704,12 @@ namespace GrapeCity.Wpf.SpreadSheet
             get => _resizingTable;
             set => _resizingTable = value;
         }
+
+        /// <summary>
+        /// Gets or sets the table whose rows or columns were last selected from its edge; a drag of
+        /// that selection's border moves them inside the table.
+        /// </summary>
+        internal TableControl SelectedTableControl { get; set; }
         #endregion
 
         #region DocumentUri

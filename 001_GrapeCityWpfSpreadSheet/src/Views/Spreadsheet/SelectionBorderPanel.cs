@@ -115,6 +115,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         public InteractionConsumer GetConsumer(MouseButtonEventArgs e)
         {
             BelnoRex spread = _viewport.Spread;
+            // Table rows or columns selected from the table's edge move inside the table.
+            TableControl table = spread.SelectedTableControl;
+            if (table != null && table.IsSelected)
+            {
+                return new SelectionLayerConsumer(_viewport.SelectionLayer, new TableDragCellRangeAdapter(table, table.Selection));
+            }
             return new SelectionLayerConsumer(_viewport.SelectionLayer, new DragCellRangeAdapter(spread, spread._dragDropMode));
         }
 

@@ -6,29 +6,55 @@ using Size = System.Windows.Size;
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
     /// <summary>
-    /// While a table is being resized, shows the range it will cover as a dashed frame.
+    /// Holds a <see cref="TableControl"/> over each table of the sheet, which takes presses on the
+    /// table's edges and corner handle; while a table is being resized, shows the range it will
+    /// cover as a dashed frame.
     /// </summary>
     internal sealed class TableLayer : UILayer
     {
         public TableLayer(Viewport viewport) : base(viewport)
         {
-            IsHitTestVisible = false;
         }
 
         public override void Clear(int row, int column, int row2, int column2)
         {
+            Children.Clear();
             InvalidateVisual();
         }
 
         public override void Draw(PaintingContext context, int row, int column, int row2, int column2, Size availableSize)
         {
+            Children.Clear();
+            Worksheet worksheet = Worksheet;
+            if (worksheet != null)
+            {
+                foreach (ITable table in worksheet.Tables)
+                {
+                    Children.Add(new TableControl(Viewport, (Table)table));
+                }
+            }
             InvalidateVisual();
         }
 
         internal override void Refresh()
         {
-            InvalidateMeasure();
+            base.Refresh();
             InvalidateVisual();
+        }
+
+        /// <summary>
+        /// A table's control covers the table where it shows in the viewport; a table out of
+        /// sight puts it nowhere.
+        /// </summary>
+        protected override Size ArrangeOverride(Size finalSize)
+        {
+            foreach (TableControl control in Children)
+            {
+                Rect bounds = Spread.LayoutData.ConvertModelReferenceToViewReference(control.Source.Range, out Reference viewRange)
+                    ? Viewport.GetRangeBounds(viewRange, true) : Rect.Empty;
+                control.Arrange(bounds.IsEmpty ? new Rect() : bounds);
+            }
+            return finalSize;
         }
 
         protected override Size MeasureOverride(Size availableSize)

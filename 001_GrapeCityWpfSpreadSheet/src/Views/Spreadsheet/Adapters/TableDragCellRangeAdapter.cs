@@ -22,6 +22,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
             _isRow = isRow;
         }
 
+        /// <summary>
+        /// The drag of the table rows or columns selected from the table's edge.
+        /// </summary>
+        internal TableDragCellRangeAdapter(TableControl tableControl, TableSelectionAdapter adapter)
+            : base(adapter)
+        {
+            _tableControl = tableControl;
+            _isRow = adapter.IsRowSelection;
+        }
+
         internal override TableSelection TableSelection
         {
             get {
