@@ -85,7 +85,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         {
             Point p = hitTestParameters.HitPoint;
             Size size = RenderSize;
-            bool inside = p.X >= 0 && p.Y >= 0 && p.X <= size.Width && p.Y <= size.Height;
+            bool inside = p.X >= 0 && p.Y >= 0 && p.X < size.Width && p.Y < size.Height;
             return inside && (p.X <= EdgeSize || p.Y <= EdgeSize || IsOnHandle(p)) ? new PointHitTestResult(this, p) : null;
         }
 
