@@ -37,6 +37,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
 
         protected override void ProcessContinueCellSelecting(int modelRow, int modelColumn, int originalModelRow, int originalModelColumn, MousePositionOnCellPart mousePositionOnCell)
         {
+            // Escape ended the resize (with frozen panes it may cancel another pane's drag).
+            if (_spread.ResizingTable != _table)
+            {
+                return;
+            }
             Reference table = _table.Range;
             Reference range = _spread.TableResizingRange;
             // Outside the cells the frame stays; it keeps a row below the headers, as a table
@@ -49,6 +54,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
 
         protected override void ProcessStopCellSelecting(ConsumerInfo consumerInfo)
         {
+            if (_spread.ResizingTable != _table)
+            {
+                return;
+            }
             Reference range = _spread.TableResizingRange;
             _spread.ResetTableResizeState();
             if (range == _table.Range)
