@@ -38,6 +38,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private ITableStyle _oldStyle;
         private readonly Reference _range;
         private readonly bool _hasHeaders;
+        private readonly bool _inPlace;
         private CellSnapshot _saved;
 
         /// <summary>Shows (value true) or hides the table option.</summary>
@@ -86,6 +87,7 @@ namespace GrapeCity.Spreadsheet.Commands
         {
             _table = (Table)table;
             _kind = Kind.Move;
+            _inPlace = toIndex >= fromIndex && toIndex <= fromIndex + count;
         }
 
         /// <summary>
@@ -117,12 +119,18 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override CommandResult CanExecuteCore()
         {
-            if (_kind == Kind.Move)
-            {
-                return base.CanExecuteCore();
-            }
             string refusal = null;
-            if (Worksheet.ProtectContents)
+            if ((_kind == Kind.Move || _kind == Kind.Resize) && !_table.ShowHeaders)
+            {
+                // ClosedXML gives a table another range only while it shows its header row.
+                refusal = "A table without its header row can't be resized or have its rows or columns moved.";
+            }
+            else if (_kind == Kind.Move)
+            {
+                // Rows or columns dropped among themselves stay where they are.
+                return _inPlace ? new CommandResult(false, CommandActions.None, Worksheet, null) : base.CanExecuteCore();
+            }
+            else if (Worksheet.ProtectContents)
             {
                 refusal = "The table is on a protected sheet.";
             }

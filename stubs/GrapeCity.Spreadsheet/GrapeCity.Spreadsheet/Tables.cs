@@ -11,7 +11,8 @@ namespace GrapeCity.Spreadsheet
     public partial class Tables : ITables
     {
         private readonly Worksheet _sheet;
-        private readonly Dictionary<IXLTable, Table> _wrappers = new Dictionary<IXLTable, Table>();
+        // ClosedXML's tables compare by their range, which a resize changes: each keeps its wrapper.
+        private readonly Dictionary<IXLTable, Table> _wrappers = new Dictionary<IXLTable, Table>(ReferenceEqualityComparer.Instance);
 
         internal Tables(Worksheet sheet)
         {
