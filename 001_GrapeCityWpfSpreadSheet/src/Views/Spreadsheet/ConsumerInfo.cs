@@ -3,7 +3,7 @@ using System.Windows;
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
     /// <summary>
-    /// Where the mouse is during an interaction: the model cell under it (when the consumer asks for
+    /// Where the mouse is during an interaction: the view cell under it (when the consumer asks for
     /// cell positions), which quarter of that cell, and how far it moved since the press.
     /// </summary>
     internal sealed class ConsumerInfo
@@ -17,7 +17,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// The model row under the mouse; -1 when there is none.
+        /// The view row under the mouse (the new data row's index on that row); -1 when there is none.
         /// </summary>
         internal int CurrentRow { get; }
 

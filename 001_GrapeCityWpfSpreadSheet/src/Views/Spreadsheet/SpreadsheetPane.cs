@@ -830,38 +830,34 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// The model cell under the mouse and the distance moved since the press.
+        /// The view cell under the mouse and the distance moved since the press.
         /// </summary>
         private ConsumerInfo CreateInfo(InteractionConsumer consumer, MouseEventArgs e)
         {
             Point inPane = e.GetPosition(this);
             Vector moved = inPane - _pressPoint;
-            int modelRow = -1, modelColumn = -1;
+            int viewRow = -1, viewColumn = -1;
             MousePositionOnCellPart part = MousePositionOnCellPart.TopLeft;
             if (consumer.IsRequiredCellPosition)
             {
                 Point point = e.GetPosition(Viewport);
                 Viewport.GetCellLocation(point, out int row, out int column);
-                LayoutData layoutData = Spread.LayoutData;
                 if (row >= 0)
                 {
-                    modelRow = layoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(row);
+                    viewRow = row;
                 }
                 else if (column >= 0 && IsOnNewRow(point))
                 {
-                    modelRow = Viewport.NewRowIndex;
+                    viewRow = Viewport.NewRowIndex;
                 }
-                if (column >= 0)
-                {
-                    modelColumn = layoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(column);
-                }
+                viewColumn = column < 0 ? -1 : column;
                 if (row >= 0 && column >= 0)
                 {
                     Rect cell = Viewport.GetRangeBounds(new Reference(row, column, row, column), false);
                     part = ConsumerInfo.GetPart(cell, point);
                 }
             }
-            return new ConsumerInfo(modelRow, modelColumn, part, moved);
+            return new ConsumerInfo(viewRow, viewColumn, part, moved);
         }
 
         /// <summary>

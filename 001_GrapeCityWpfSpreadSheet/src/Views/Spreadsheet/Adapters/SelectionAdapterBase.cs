@@ -69,11 +69,24 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
             ModifierKeys modifiers = Keyboard.Modifiers;
             _isCtrlPress = (modifiers & ModifierKeys.Control) != 0;
             _isShiftPress = (modifiers & ModifierKeys.Shift) != 0;
-            _startCellSelectingRow = _lastHitRow = info.CurrentRow;
-            _startCellSelectingColumn = _lastHitColumn = info.CurrentColumn;
+            _startCellSelectingRow = _lastHitRow = ModelRow(info.CurrentRow);
+            _startCellSelectingColumn = _lastHitColumn = ModelColumn(info.CurrentColumn);
             _lastHistPositionOnCellPart = info.MousePositionOnCell;
             _isCellSelecting = true;
             OnAfterStartCellSelecting(info);
+        }
+
+        /// <summary>
+        /// The model row of a view row; the new data row's index and -1 stay as they are.
+        /// </summary>
+        private int ModelRow(int viewRow)
+        {
+            return viewRow < 0 || viewRow == Viewport.NewRowIndex ? viewRow : _spread.LayoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(viewRow);
+        }
+
+        private int ModelColumn(int viewColumn)
+        {
+            return viewColumn < 0 ? viewColumn : _spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(viewColumn);
         }
 
         protected virtual void OnAfterStartCellSelecting(ConsumerInfo info)
@@ -90,8 +103,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
             {
                 return;
             }
-            int row = info.CurrentRow;
-            int column = info.CurrentColumn;
+            int row = ModelRow(info.CurrentRow);
+            int column = ModelColumn(info.CurrentColumn);
             bool moved = row != _lastHitRow || column != _lastHitColumn
                 || (IsMiddleCellChangeMouseBehavior && info.MousePositionOnCell != _lastHistPositionOnCellPart);
             int originalRow = _lastHitRow;

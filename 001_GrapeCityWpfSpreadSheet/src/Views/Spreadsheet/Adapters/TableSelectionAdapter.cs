@@ -34,7 +34,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
 		protected override void OnAfterStartCellSelecting(ConsumerInfo info)
 		{
 			Worksheet sheet = Worksheet;
-			int index = _isRow ? info.CurrentRow : info.CurrentColumn;
+			int index = _isRow ? _startCellSelectingRow : _startCellSelectingColumn;
 			if (sheet == null || !Contains(index))
 			{
 				_isCellSelecting = false;

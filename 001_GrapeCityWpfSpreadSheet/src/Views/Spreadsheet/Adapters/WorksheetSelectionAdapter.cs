@@ -39,8 +39,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
         protected override void OnAfterStartCellSelecting(ConsumerInfo info)
         {
             Worksheet sheet = Worksheet;
-            int row = info.CurrentRow;
-            int column = info.CurrentColumn;
+            int row = _startCellSelectingRow;
+            int column = _startCellSelectingColumn;
             // On a header the active cell goes to the first cell of the row or column that the
             // pane shows, so the view stays where it is.
             if (sheet != null && _wholeColumns)
