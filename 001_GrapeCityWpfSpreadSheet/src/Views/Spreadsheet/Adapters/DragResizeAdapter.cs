@@ -250,9 +250,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                 else
                     hitRow = 0;
             }
-            else if (hitRow == int.MinValue)
+            // Off the cells (-1) the hit is taken as the first shown row or column.
+            else if (hitRow < 0)
                 hitRow = spread.LayoutData.GetRowLayoutModel(ViewportType.Cell).GetModelIndex(0);
-            if (_lastHitColumn == int.MinValue)
+            if (_lastHitColumn < 0)
                 _lastHitColumn = spread.LayoutData.GetColumnLayoutModel(ViewportType.Cell).GetModelIndex(0);
 
             var selectionItem = formulaSelectionItems[_selectionInfo.SelectionItemIndex];

@@ -62,12 +62,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                     }
                     fromIndex = sourceRange.Row;
                     // A drop on the lower half of a cell inserts after it. The next visible row is
-                    // looked up through view indexes so hidden rows are skipped.
+                    // looked up through view indexes so hidden rows are skipped; after the last shown
+                    // row, the row below it.
                     if (_lastHistPositionOnCellPart == MousePositionOnCellPart.BottomLeft || _lastHistPositionOnCellPart == MousePositionOnCellPart.BottomRight)
                     {
                         var rowModel = sp.LayoutData.GetRowLayoutModel(ViewportType.Cell);
                         var viewIndex = rowModel.GetViewIndex(currentRow);
-                        toIndex = rowModel.GetModelIndex(viewIndex + 1);
+                        toIndex = viewIndex + 1 < rowModel.Count ? rowModel.GetModelIndex(viewIndex + 1) : currentRow + 1;
                     }
                     else
                     {
@@ -83,12 +84,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                     }
                     fromIndex = sourceRange.Column;
                     // For columns, the right half of a cell means after it, again skipping hidden
-                    // columns.
+                    // columns; after the last shown column, the column right of it.
                     if (_lastHistPositionOnCellPart == MousePositionOnCellPart.BottomRight || _lastHistPositionOnCellPart == MousePositionOnCellPart.TopRight)
                     {
                         var colModel = sp.LayoutData.GetColumnLayoutModel(ViewportType.Cell);
                         var viewIndex = colModel.GetViewIndex(currentCol);
-                        toIndex = colModel.GetModelIndex(viewIndex + 1);
+                        toIndex = viewIndex + 1 < colModel.Count ? colModel.GetModelIndex(viewIndex + 1) : currentCol + 1;
                     }
                     else
                     {
