@@ -147,6 +147,11 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 refusal = "A table cannot overlap another table.";
             }
+            else if ((_kind == Kind.Create && _hasHeaders || _kind == Kind.Resize) && RepeatsHeader())
+            {
+                // ClosedXML names the columns after the header cells, and a name may not repeat.
+                refusal = "Two header cells hold the same name.";
+            }
             return refusal == null
                 ? new CommandResult(true, CommandActions.None, Worksheet, null)
                 : new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
@@ -156,8 +161,9 @@ namespace GrapeCity.Spreadsheet.Commands
         {
             if (_kind == Kind.Create)
             {
-                // A header row put in above the range moves the cells below it down one row.
-                int row2 = _hasHeaders ? _range.Row2 : Math.Max(_range.Row2, (Worksheet.Xl.LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
+                // A header row put in above the range (or a row ClosedXML puts below a lone header
+                // row) moves the cells below it down one row.
+                int row2 = _hasHeaders && _range.Row2 > _range.Row ? _range.Row2 : Math.Max(_range.Row2, (Worksheet.Xl.LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
                 _saved = new CellSnapshot(Worksheet, new Reference(_range.Row, _range.Column, row2, _range.Column2));
                 return;
             }
@@ -270,6 +276,13 @@ namespace GrapeCity.Spreadsheet.Commands
                 .SelectMany(ws => ws.Tables.Cast<ITable>())
                 .Any(t => t != _table && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
             return taken ? "Another table already has this name." : null;
+        }
+
+        /// <summary>Whether two cells of the range's first row hold the same text, in any case.</summary>
+        private bool RepeatsHeader()
+        {
+            return Worksheet.Xl.Range(_range.Row + 1, _range.Column + 1, _range.Row + 1, _range.Column2 + 1).CellsUsed()
+                .Select(c => c.GetString()).Where(n => n.Length > 0).GroupBy(n => n, StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1);
         }
 
         /// <summary>Makes the table cover the block.</summary>
