@@ -238,12 +238,13 @@ namespace GrapeCity.Spreadsheet.Commands
                 if (_copyStyle)
                 {
                     cells.CopyTo(target);
-                    // Cut or moved cells keep their formulas as they were, still naming the cells they named.
+                    // Cut or moved cells' formulas still name the cells they named: those moved with them where they went, the others where they are.
                     if (_action != Actions.Copy)
                     {
                         foreach (IXLCell cell in cells.CellsUsed(c => c.HasFormula))
                         {
-                            target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column).FormulaA1 = cell.FormulaA1;
+                            target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column).FormulaA1 =
+                                _source != Worksheet ? cell.FormulaA1 : FormatCondition.MoveReferences(cell.FormulaA1, row - from.Row, column - from.Column, _sourceRange);
                         }
                     }
                 }

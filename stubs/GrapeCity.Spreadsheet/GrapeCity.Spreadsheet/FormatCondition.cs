@@ -241,8 +241,11 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        /// <summary>A formula with its relative references moved by rows and columns (validation rules move theirs so too).</summary>
-        internal static string MoveReferences(string formula, int rows, int columns)
+        /// <summary>
+        /// A formula with its relative references moved by rows and columns (validation rules move theirs so too); with a
+        /// moved block, its references to the block's cells are moved instead, relative or not, and the others stay.
+        /// </summary>
+        internal static string MoveReferences(string formula, int rows, int columns, Reference? moved = null)
         {
             return CellReferenceText.Replace(formula, m =>
             {
@@ -250,8 +253,11 @@ namespace GrapeCity.Spreadsheet
                 {
                     return m.Value;
                 }
-                int referenceColumn = XLHelper.GetColumnNumberFromLetter(m.Groups[2].Value) + (m.Groups[1].Length == 0 ? columns : 0);
-                int referenceRow = int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) + (m.Groups[3].Length == 0 ? rows : 0);
+                int column = XLHelper.GetColumnNumberFromLetter(m.Groups[2].Value);
+                int row = int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture);
+                bool inside = moved.HasValue && moved.Value.Contains(row - 1, column - 1);
+                int referenceColumn = column + (inside || !moved.HasValue && m.Groups[1].Length == 0 ? columns : 0);
+                int referenceRow = row + (inside || !moved.HasValue && m.Groups[3].Length == 0 ? rows : 0);
                 if (referenceColumn < 1 || referenceRow < 1)
                 {
                     return "#REF!";
