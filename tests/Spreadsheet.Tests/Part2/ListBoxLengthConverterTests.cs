@@ -27,7 +27,7 @@ namespace Spreadsheet.Tests.Part2
         {
             Assert.Equal(2.5, From("2.5*").Value);
             ListBoxLengthConverter converter = new ListBoxLengthConverter();
-            Assert.Equal("*", converter.ConvertTo(null, CultureInfo.InvariantCulture, From("1*"), typeof(string)));
+            Assert.Equal("*", converter.ConvertTo(null, CultureInfo.InvariantCulture, From(" * "), typeof(string)));
             Assert.Throws<NotSupportedException>(() => converter.ConvertTo(null, CultureInfo.InvariantCulture, From("1*"), typeof(int)));
         }
 

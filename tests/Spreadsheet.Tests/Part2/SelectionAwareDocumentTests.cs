@@ -22,6 +22,7 @@ namespace Spreadsheet.Tests.Part2
             string text = "1234";
             document.Insert(ref text);
             Assert.Equal("12/34", document.Text);
+            Assert.Equal(new CharPosition(2, 2), document.SelectionEnd);
             CharPosition start = new CharPosition(2, 0);
             document.SetSelection(start, start);
             new DeleteCommand().Execute(document, new OperationContext());

@@ -5,7 +5,6 @@ namespace Spreadsheet.Tests.Part3
 {
     public class ModelTreeManagerTests
     {
-
         [Fact]
         public void AnItemHasOneParent()
         {
