@@ -363,6 +363,10 @@ namespace DevComponents.WPF.Controls
 			// edit; the dialog result commits or clears instead.
 			if (!IsDialogWindowOpen && !IsKeyboardFocusWithin && IsEditing)
 			{
+				// A date picker reads its typed date as its box loses the logical focus, which WPF moves
+				// only after this; it is taken off the box first, so the commit sees the date.
+				if (e.OldFocus is DatePickerTextBox)
+					FocusManager.SetFocusedElement(FocusManager.GetFocusScope((DependencyObject)e.OldFocus), null);
 				_CommitPendingChanges(false);
 				IsEditing = false;
 			}
