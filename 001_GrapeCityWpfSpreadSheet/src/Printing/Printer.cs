@@ -144,7 +144,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
         /// <summary>
         /// The settings' area, else the sheet's print area, else its used cells. Whole rows or
         /// columns there (all the sheet's columns or rows, or -1 bounds) reach as far as the used
-        /// cells, and an area running to the sheet's last row or column ends at the used cells'.
+        /// cells, and an area running to the sheet's last row or column ends at the used cells' (at its
+        /// own first row or column when it starts past them, so it prints a page).
         /// </summary>
         internal static Reference GetPrintArea(Worksheet sheet, PrintSettings settings)
         {
@@ -166,12 +167,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Printing
             if (area.Row < 0 || area.Row2 < 0 || area.Row2 >= sheet.RowCount - 1)
             {
                 area.Row = area.Row <= 0 || area.Row2 < 0 ? used.Row : area.Row;
-                area.Row2 = used.Row2;
+                area.Row2 = Math.Max(area.Row, used.Row2);
             }
             if (area.Column < 0 || area.Column2 < 0 || area.Column2 >= sheet.ColumnCount - 1)
             {
                 area.Column = area.Column <= 0 || area.Column2 < 0 ? used.Column : area.Column;
-                area.Column2 = used.Column2;
+                area.Column2 = Math.Max(area.Column, used.Column2);
             }
             return area;
         }

@@ -52,6 +52,10 @@ namespace Spreadsheet.Tests.Part1
             Reference area = Printer.GetPrintArea(sheet, settings);
             Assert.Equal(new Reference(4, 1, 29, 1), area);
             Assert.Single(new PrintPagination(sheet, area).Pages);
+
+            // Starting below the used rows it keeps its first row: a page, as the print dialog needs one.
+            settings.PrintArea = new Reference(49, 1, Worksheet.MaxRowCount - 1, 1);
+            Assert.Equal(new Reference(49, 1, 49, 1), Printer.GetPrintArea(sheet, settings));
         }
 
         [Fact]
