@@ -152,6 +152,14 @@ namespace GrapeCity.Spreadsheet.Commands
                 // ClosedXML names the columns after the header cells, and a name may not repeat.
                 refusal = "Two header cells hold the same name.";
             }
+            else if (_kind == Kind.Create && CreatedRow2() >= Worksheet.RowCount)
+            {
+                refusal = "The table would reach past the sheet's last row.";
+            }
+            else if (_kind == Kind.Create && Worksheet.Xl.AutoFilter.IsEnabled && Worksheet.Xl.AutoFilter.Range.Intersects(Worksheet.Xl.Range(_range.Row + 1, _range.Column + 1, _range.Row2 + 1, _range.Column2 + 1)))
+            {
+                refusal = "A table cannot overlap the sheet's filter.";
+            }
             return refusal == null
                 ? new CommandResult(true, CommandActions.None, Worksheet, null)
                 : new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
@@ -161,10 +169,7 @@ namespace GrapeCity.Spreadsheet.Commands
         {
             if (_kind == Kind.Create)
             {
-                // A header row put in above the range (or a row ClosedXML puts below a lone header
-                // row) moves the cells below it down one row.
-                int row2 = _hasHeaders && _range.Row2 > _range.Row ? _range.Row2 : Math.Max(_range.Row2, (Worksheet.Xl.LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
-                _saved = new CellSnapshot(Worksheet, new Reference(_range.Row, _range.Column, row2, _range.Column2));
+                _saved = new CellSnapshot(Worksheet, new Reference(_range.Row, _range.Column, CreatedRow2(), _range.Column2));
                 return;
             }
             _oldReference = _table.Reference;
@@ -276,6 +281,15 @@ namespace GrapeCity.Spreadsheet.Commands
                 .SelectMany(ws => ws.Tables.Cast<ITable>())
                 .Any(t => t != _table && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
             return taken ? "Another table already has this name." : null;
+        }
+
+        /// <summary>
+        /// The last row a new table's cells reach: a header row put in above the range (or a row
+        /// ClosedXML puts below a lone header row) moves the cells below it down one row.
+        /// </summary>
+        private int CreatedRow2()
+        {
+            return _hasHeaders && _range.Row2 > _range.Row ? _range.Row2 : Math.Max(_range.Row2, (Worksheet.Xl.LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
         }
 
         /// <summary>Whether two cells of the range's first row hold the same text, in any case.</summary>
