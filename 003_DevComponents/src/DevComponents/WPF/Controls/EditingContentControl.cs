@@ -253,6 +253,12 @@ namespace DevComponents.WPF.Controls
 		{
             DefaultStyleKeyProperty.OverrideMetadata(typeof(EditingContentControl), 
                                                      new FrameworkPropertyMetadata(typeof(EditingContentControl)));
+            // A date picker keeps the Enter it reads its typed date on; the edit commits on it too.
+            EventManager.RegisterClassHandler(typeof(EditingContentControl), KeyDownEvent, new KeyEventHandler((s, e) =>
+            {
+                if (e.Handled && e.OriginalSource is DatePickerTextBox)
+                    ((EditingContentControl)s).OnKeyDown(e);
+            }), true);
 		}
 
         public override void OnApplyTemplate()
