@@ -285,11 +285,12 @@ namespace GrapeCity.Spreadsheet.Commands
 
         /// <summary>
         /// The last row a new table's cells reach: a header row put in above the range (or a row
-        /// ClosedXML puts below a lone header row) moves the cells below it down one row.
+        /// ClosedXML puts below a lone header row) moves the cells below it in its columns down one row.
         /// </summary>
         private int CreatedRow2()
         {
-            return _hasHeaders && _range.Row2 > _range.Row ? _range.Row2 : Math.Max(_range.Row2, (Worksheet.Xl.LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
+            return _hasHeaders && _range.Row2 > _range.Row ? _range.Row2 : Math.Max(_range.Row2,
+                (Worksheet.Xl.Range(1, _range.Column + 1, Worksheet.RowCount, _range.Column2 + 1).LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
         }
 
         /// <summary>Whether two cells of the range's first row hold the same text, in any case.</summary>
