@@ -114,15 +114,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         }
 
         /// <summary>
-        /// Over the fill handle the cursor shows a fill rather than a move.
-        /// </summary>
-        protected override void OnMouseMove(MouseEventArgs e)
-        {
-            base.OnMouseMove(e);
-            Cursor = IsOnFillIndicator(e.GetPosition(this)) ? Cursors.Cross : Cursors.SizeAll;
-        }
-
-        /// <summary>
         /// Only the frame's edges take the mouse; the cells inside stay clickable.
         /// </summary>
         protected override HitTestResult HitTestCore(PointHitTestParameters hitTestParameters)

@@ -19,11 +19,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
         {
         }
 
-        internal override Cursor GetCursor()
-        {
-            return Cursors.Cross;
-        }
-
         /// <summary>
         /// The cells a drag of the fill handle to the cell (row, column) fills: the rows below or
         /// above the source, or the columns right or left of it, up to that cell, on the side the
