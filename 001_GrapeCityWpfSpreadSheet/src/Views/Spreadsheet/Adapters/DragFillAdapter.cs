@@ -1,6 +1,4 @@
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
@@ -101,9 +99,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                 {
                     ((GrapeCity.Wpf.SpreadSheet.UI.WpfUIManager)worksheet.WorkbookSet.UIManager)?.OnSelectionChanged(worksheet);
                 }
-                else if (!string.IsNullOrEmpty(commandResult.CustomData as string))
+                else
                 {
-                    MessageBox.Show((string)commandResult.CustomData, GrapeCity.Wpf.SpreadSheet.UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    BuiltInCommands.ShowRefusal(commandResult.CustomData as string);
                 }
             }
             spread.InvalidateSelections(false);
