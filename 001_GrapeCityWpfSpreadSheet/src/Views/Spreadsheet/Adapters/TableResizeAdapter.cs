@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Input;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.Commands;
 
@@ -20,11 +19,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
             : base(spread)
         {
             _table = table;
-        }
-
-        internal override Cursor GetCursor()
-        {
-            return Cursors.SizeNWSE;
         }
 
         protected override void OnAfterStartCellSelecting(ConsumerInfo info)
