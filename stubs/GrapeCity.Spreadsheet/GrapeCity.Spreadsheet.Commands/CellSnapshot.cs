@@ -25,10 +25,16 @@ namespace GrapeCity.Spreadsheet.Commands
             IXLRange block = Block(_sheet.Xl);
             block.Unmerge();
             block.Clear();
-            Block(_copy.Worksheet(1)).CopyTo(block.FirstCell());
+            Block(Held).CopyTo(block.FirstCell());
             _sheet.Workbook?.OnCellsChanged();
             // The view draws the block again, as it was put back.
             _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, _area.Row, _area.Column, _area.Row2, _area.Column2, UI.ActionCategory.Data | UI.ActionCategory.Layout);
+        }
+
+        /// <summary>The sheet holding the copy, its cells at the block's own place.</summary>
+        internal IXLWorksheet Held
+        {
+            get { return _copy.Worksheet(1); }
         }
 
         private IXLRange Block(IXLWorksheet xl)

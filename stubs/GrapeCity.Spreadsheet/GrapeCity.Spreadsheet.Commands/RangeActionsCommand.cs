@@ -202,9 +202,7 @@ namespace GrapeCity.Spreadsheet.Commands
             IXLRange source = _source.Xl.Range(_sourceRange.Row + 1, _sourceRange.Column + 1, _sourceRange.Row2 + 1, _sourceRange.Column2 + 1);
             // The cells are held at their own place, so their formulas' references stay as they are
             // until they land.
-            var scratch = new XLWorkbook();
-            IXLWorksheet held = scratch.AddWorksheet("held");
-            source.CopyTo(held.Cell(_sourceRange.Row + 1, _sourceRange.Column + 1));
+            IXLWorksheet held = new CellSnapshot(_source, _sourceRange).Held;
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
             switch (_action.Value)
