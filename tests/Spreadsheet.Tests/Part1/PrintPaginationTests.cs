@@ -74,6 +74,14 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal((64.0, 20.0), (pagination.HeadingWidth, pagination.HeadingHeight));
             Assert.Equal(new Reference(0, 0, 46, 5), pagination.Pages[0]);
             Assert.Equal(new Reference(47, 0, 93, 5), pagination.Pages[1]);
+
+            // At 400% on an envelope the scale is lowered until the headings take half of the 275.52 pixels inside its margins.
+            sheet = Sheet(XLPaperSize.MonarchEnvelope);
+            sheet.PageSetup.PrintHeadings = true;
+            sheet.PageSetup.Zoom = 400;
+            pagination = new PrintPagination(sheet, Area);
+            Assert.Equal(275.52 / 128, pagination.Scale, 9);
+            Assert.NotEmpty(pagination.Pages);
         }
 
         [Fact]
