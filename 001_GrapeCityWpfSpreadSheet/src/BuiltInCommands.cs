@@ -209,9 +209,9 @@ namespace GrapeCity.Wpf.SpreadSheet
                 {
                     return;
                 }
-                sheet.View.GetActiveCell(out int row, out int column);
+                StartCell(s, out int row, out int column);
                 int page = Math.Max(1, Math.Min(viewport.Row2, rows.Count - 1) - Math.Max(viewport.Row, 0));
-                SelectCell(s, sheet, CellNavigation.PageStep(rows, Math.Max(row, 0), page, (Direction)p == Direction.Up), Math.Max(column, 0));
+                SelectCell(s, sheet, CellNavigation.PageStep(rows, row, page, (Direction)p == Direction.Up), column);
             });
 
         /// <summary>
@@ -229,8 +229,8 @@ namespace GrapeCity.Wpf.SpreadSheet
                 {
                     return;
                 }
-                sheet.View.GetActiveCell(out int row, out int column);
-                SelectCell(s, sheet, p is bool && (bool)p ? rows.GetModelIndex(0) : Math.Max(row, 0), columns.GetModelIndex(0));
+                StartCell(s, out int row, out int column);
+                SelectCell(s, sheet, p is bool && (bool)p ? rows.GetModelIndex(0) : row, columns.GetModelIndex(0));
             });
 
         /// <summary>
@@ -252,14 +252,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         {
             Worksheet sheet = spread.ActiveSheet;
             int row, column;
-            sheet.View.GetActiveCell(out row, out column);
-            row = Math.Max(row, 0);
-            column = Math.Max(column, 0);
-            if (spread.IsNewRowSelected)
-            {
-                row = Viewport.NewRowIndex;
-                column = spread._newRowAnchorColumn;
-            }
+            StartCell(spread, out row, out column);
             RangeReference next = spread.AdjustRangeReference(direction, new RangeReference(row, column, CellRelation.None), row, column, nextCell, false);
             if (next.IsEmpty())
             {
@@ -278,6 +271,22 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             SelectCell(spread, sheet, next.Row, next.Column);
             return true;
+        }
+
+        /// <summary>
+        /// The cell the moving keys start from: the active cell, or the anchor cell of the new data
+        /// row while that row is selected.
+        /// </summary>
+        private static void StartCell(BelnoRex spread, out int row, out int column)
+        {
+            spread.ActiveSheet.View.GetActiveCell(out row, out column);
+            row = Math.Max(row, 0);
+            column = Math.Max(column, 0);
+            if (spread.IsNewRowSelected)
+            {
+                row = Viewport.NewRowIndex;
+                column = spread._newRowAnchorColumn;
+            }
         }
 
         /// <summary>
@@ -347,10 +356,16 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// Leaves the active cell for the given one: the selection becomes that cell, the leave and
-        /// enter events are raised, and the selection is drawn again.
+        /// enter events are raised, and the selection is drawn again. A cell of the new data row
+        /// selects that row at the column, as an arrow key onto it does.
         /// </summary>
         private static void SelectCell(BelnoRex spread, Worksheet sheet, int row, int column)
         {
+            if (row == Viewport.NewRowIndex)
+            {
+                spread.SelectNewRow(column, column, column);
+                return;
+            }
             WorksheetView view = sheet.View;
             view.GetActiveCell(out int activeRow, out int activeColumn);
             if (spread.OnLeaveCell(activeRow, activeColumn, row, column))
@@ -373,9 +388,21 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         #region Clipboard and clearing
 
+        /// <summary>
+        /// Copies the selection; on the new data row, puts its anchor cell's text on the system
+        /// clipboard, which a paste then reads.
+        /// </summary>
         public static readonly SpreadCommand CopySelectedCells = new DelegateSpreadCommand("CopySelectedCells",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).Copy());
+            (p, s) =>
+            {
+                if (s.IsNewRowSelected)
+                {
+                    CopyNewRowCell(s);
+                    return;
+                }
+                Selection(s).Copy();
+            });
 
         /// <summary>
         /// Cuts the selection; on the new data row, puts its anchor cell's text on the system
@@ -387,21 +414,32 @@ namespace GrapeCity.Wpf.SpreadSheet
             {
                 if (s.IsNewRowSelected)
                 {
-                    s.StopClipboardCopyingWorksheet(true);
-                    try
+                    if (CopyNewRowCell(s))
                     {
-                        Clipboard.SetText(Convert.ToString(s.GetNewRowCellData(s._newRowAnchorColumn, false)?.Value));
+                        ClearNewRowCell(s);
                     }
-                    catch (System.Runtime.InteropServices.ExternalException)
-                    {
-                        // Another program holds the system clipboard: nothing is cut.
-                        return;
-                    }
-                    ClearNewRowCell(s);
                     return;
                 }
                 Selection(s).Cut();
             });
+
+        /// <summary>
+        /// Puts the text of the new data row's anchor cell on the system clipboard; false when
+        /// another program holds the clipboard, so nothing is copied.
+        /// </summary>
+        private static bool CopyNewRowCell(BelnoRex spread)
+        {
+            spread.StopClipboardCopyingWorksheet(true);
+            try
+            {
+                Clipboard.SetText(Convert.ToString(spread.GetNewRowCellData(spread._newRowAnchorColumn, false)?.Value));
+            }
+            catch (System.Runtime.InteropServices.ExternalException)
+            {
+                return false;
+            }
+            return true;
+        }
 
         /// <summary>
         /// Pastes at the active cell what the parameter names (a <see cref="ManipulationOptions"/>;
@@ -448,9 +486,21 @@ namespace GrapeCity.Wpf.SpreadSheet
             spread.ActiveSheet.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(null), null, true);
         }
 
+        /// <summary>
+        /// Clears everything from the selection (Ctrl+Backspace); on the new data row, its anchor
+        /// cell, as <see cref="Delete"/> does.
+        /// </summary>
         public static readonly SpreadCommand ClearAll = new DelegateSpreadCommand("ClearAll",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => ClearSelection(s, ManipulationOptions.All));
+            (p, s) =>
+            {
+                if (s.IsNewRowSelected)
+                {
+                    ClearNewRowCell(s);
+                    return;
+                }
+                ClearSelection(s, ManipulationOptions.All);
+            });
 
         public static readonly SpreadCommand ClearFormat = new DelegateSpreadCommand("ClearFormat",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
