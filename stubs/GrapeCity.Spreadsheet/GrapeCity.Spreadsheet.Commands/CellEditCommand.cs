@@ -1,5 +1,6 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
+using System.Linq;
 using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet.Commands
@@ -7,7 +8,7 @@ namespace GrapeCity.Spreadsheet.Commands
     /// <summary>
     /// Puts a value or a formula into one cell. Before it runs it keeps what the cell held (its
     /// formula, or else its value) and undo puts that back. On a protected sheet a locked cell
-    /// is refused and CustomData says why.
+    /// is refused, and so is a value repeating another header of the cell's table; CustomData says why.
     /// </summary>
     public sealed partial class CellEditCommand : Command
     {
@@ -40,7 +41,24 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
             }
+            if (!_isFormula && RepeatsHeader())
+            {
+                // ClosedXML names the table's columns after the values put into the header cells (not after formulas), and a name may not repeat.
+                return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "Two header cells hold the same name." };
+            }
             return base.CanExecuteCore();
+        }
+
+        /// <summary>Whether the cell is a shown header of a table and the value's text names another of its columns, in any case.</summary>
+        private bool RepeatsHeader()
+        {
+            Table table = Worksheet.Tables.Find(_row, _column);
+            if (table == null || !table.ShowHeaders || table.Reference.Row != _row)
+            {
+                return false;
+            }
+            string name = CellRange.ToCellValue(_value).ToString();
+            return table.Xl.Fields.Any(f => f.Index != _column - table.Reference.Column && string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
         }
 
         protected override void SaveUndoStateCore()
