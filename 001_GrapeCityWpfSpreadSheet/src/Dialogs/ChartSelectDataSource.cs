@@ -89,7 +89,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
         /// <summary>
         /// An empty data range keeps the chart's data; any other text must be a range of the
-        /// active sheet.
+        /// active sheet, which OK refuses when the chart can't read it (another sheet's).
         /// </summary>
         public bool ValidateValue()
         {
@@ -104,10 +104,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             }
             catch (Exception)
             {
-                MessageBox.Show(Resources.GetString("InvalidReference"), UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
-                _dataRange.Focus();
+                ShowInvalidReference();
                 return null;
             }
+        }
+
+        private void ShowInvalidReference()
+        {
+            MessageBox.Show(Resources.GetString("InvalidReference"), UI.ResourceManagers.Constants.DefaultDialogTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+            _dataRange.Focus();
         }
 
         public bool Execute()
@@ -119,7 +124,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 {
                     return false;
                 }
-                _chart.SetSourceData(range, _chart.PlotBy);
+                try
+                {
+                    _chart.SetSourceData(range, _chart.PlotBy);
+                }
+                catch (ArgumentException)
+                {
+                    ShowInvalidReference();
+                    return false;
+                }
             }
             Value = true;
             return true;

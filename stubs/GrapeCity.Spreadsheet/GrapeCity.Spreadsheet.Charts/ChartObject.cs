@@ -126,9 +126,16 @@ namespace GrapeCity.Spreadsheet.Charts
             }
         }
 
-        /// <summary>The series keep the type of the first series (the chart's type when it has none).</summary>
+        /// <summary>
+        /// The series keep the type of the first series (the chart's type when it has none). The
+        /// source is kept as cells of the chart's own sheet, so a range of another sheet is refused.
+        /// </summary>
         public void SetSourceData(IRange source, RowCol plotBy)
         {
+            if (source.Worksheet != WorksheetDrawing.Worksheet)
+            {
+                throw new ArgumentException("A chart reads its source from its own sheet.", nameof(source));
+            }
             ChartType type = _series.Count > 0 ? _series[0].ChartType : EmptyType;
             Source = new Reference(source.Row, source.Column, source.Row2, source.Column2);
             ReadSeries(plotBy, type);

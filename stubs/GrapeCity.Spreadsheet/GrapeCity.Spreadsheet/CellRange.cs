@@ -82,7 +82,8 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// A reference such as "B4:B10" or "C3", read relative to this block's first cell. Text
-        /// that is no reference of the sheet is refused (ArgumentException), a row past its end too.
+        /// that is no reference of the sheet is refused (ArgumentException), a row past its end too,
+        /// and so is one naming another sheet (ClosedXML reads past the sheet name).
         /// </summary>
         public IRange this[string reference]
         {
@@ -96,6 +97,10 @@ namespace GrapeCity.Spreadsheet
                 catch (OverflowException e)
                 {
                     throw new ArgumentException("'" + reference + "' is not a reference of the sheet.", nameof(reference), e);
+                }
+                if (reference.IndexOf('!') >= 0 && _sheet.Xl.Workbook.Range(reference)?.Worksheet != _sheet.Xl)
+                {
+                    throw new ArgumentException("'" + reference + "' is not a reference of the sheet.", nameof(reference));
                 }
                 return this[address.FirstAddress.RowNumber - 1, address.FirstAddress.ColumnNumber - 1,
                     address.LastAddress.RowNumber - 1, address.LastAddress.ColumnNumber - 1];
