@@ -9,7 +9,7 @@ namespace Fluent
     /// <summary>
     /// A ribbon button that opens its items (menu items, galleries) in a drop-down. A press on the
     /// template's PART_ToggleButton toggles the drop-down; a click on a menu item or a gallery item in
-    /// it closes it.
+    /// it closes it. An item that is no element is shown in a menu item made for it.
     /// </summary>
     [TemplatePart(Name = "PART_ToggleButton", Type = typeof(UIElement))]
     public class DropDownButton : ItemsControl, IDropDownControl
@@ -86,6 +86,13 @@ namespace Fluent
             {
                 _button.MouseLeftButtonDown += OnButtonMouseLeftButtonDown;
             }
+        }
+
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            // Elements (menu items, galleries, separators) stand in the drop-down themselves, as in
+            // any ItemsControl; another item gets a menu item, which takes ItemContainerStyle.
+            return new MenuItem();
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
