@@ -89,7 +89,10 @@ namespace GrapeCity.Spreadsheet.Data
             {
                 _worksheet.InsertRows(0, 1);
             }
-            _worksheet.RowCount++;
+            else
+            {
+                _worksheet.RowCount++;
+            }
             for (int column = 0; column < values.Length; column++)
             {
                 object value = values[column];

@@ -599,7 +599,10 @@ namespace GrapeCity.Spreadsheet
             WorkbookSet?.UIManager?.DataChanged(this, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
 
-        /// <summary>Inserts empty rows before row, moving the rows below (and their formulas' references) down.</summary>
+        /// <summary>
+        /// Inserts empty rows before row, moving the rows below (and their formulas' references) down;
+        /// the sheet's row count grows by them, up to the sheet's last row.
+        /// </summary>
         public void InsertRows(int row, int count)
         {
             if (Xl.IsProtected && !Xl.Protection.AllowedElements.HasFlag(XLSheetProtectionElements.InsertRows))
@@ -618,6 +621,7 @@ namespace GrapeCity.Spreadsheet
             {
                 Xl.Row(row).InsertRowsBelow(count);
             }
+            RowCount = Math.Min(RowCount + count, MaxRowCount);
             _workbook?.OnCellsChanged();
         }
 
