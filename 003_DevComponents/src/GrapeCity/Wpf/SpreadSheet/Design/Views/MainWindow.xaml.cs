@@ -197,6 +197,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         private void OnClosing(object sender, CancelEventArgs e)
         {
+            // A pending edit ends first, so the question and the save take the typed value; a
+            // refused entry keeps the window open.
+            if (!EndEditing())
+            {
+                e.Cancel = true;
+                return;
+            }
             DocumentManager.Instance.ConfirmClose(e);
         }
 
@@ -217,24 +224,33 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         {
             return (sender, e) =>
             {
-                BelnoRex spread = MainSpread;
-                try
-                {
-                    if (spread.IsEditing)
-                        BuiltInCommands.StopEditing.Execute(null, spread);
-
-                    if (BuiltInCommands.StopSheetTabEditing.CanExecute(false, spread))
-                        BuiltInCommands.StopSheetTabEditing.Execute(false, spread);
-                }
-                catch
-                {
-                    // As on the ribbon, the state left afterwards decides.
-                }
-                if (!spread.IsEditing && !BuiltInCommands.StopSheetTabEditing.CanExecute(false, spread))
+                if (EndEditing())
                 {
                     action(sender, e);
                 }
             };
+        }
+
+        /// <summary>
+        /// Ends a pending cell edit and sheet-tab rename, as the ribbon does before its File page
+        /// opens; false while either goes on (the entry was refused).
+        /// </summary>
+        internal bool EndEditing()
+        {
+            BelnoRex spread = MainSpread;
+            try
+            {
+                if (spread.IsEditing)
+                    BuiltInCommands.StopEditing.Execute(null, spread);
+
+                if (BuiltInCommands.StopSheetTabEditing.CanExecute(false, spread))
+                    BuiltInCommands.StopSheetTabEditing.Execute(false, spread);
+            }
+            catch
+            {
+                // As on the ribbon, the state left afterwards decides.
+            }
+            return !spread.IsEditing && !BuiltInCommands.StopSheetTabEditing.CanExecute(false, spread);
         }
 
         /// <summary>

@@ -1080,6 +1080,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         }
         internal void NewButton_Click(object sender, RoutedEventArgs e)
         {
+            // The Quick Access button comes here with a cell edit pending: it ends first, as the keys
+            // and the File page end it, and a refused entry leaves the document as it is.
+            if (!this.MainWindow.EndEditing())
+                return;
+
             DocumentManager.Instance.NewDocument();
 
             ((PrintBackstageTabItem)printItem.Content)?.ResetSettings();
@@ -1091,6 +1096,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         internal void OpenButton_Click(object sender, RoutedEventArgs e)
         {
+            // The Quick Access button comes here with a cell edit pending: it ends first, as the keys
+            // and the File page end it, and a refused entry leaves the document as it is.
+            if (!this.MainWindow.EndEditing())
+                return;
+
             DocumentManager.Instance.OpenPath(null, false);
 
             // The opened workbook brings its own styles, tables and charts. Style lists and
@@ -1103,6 +1113,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         internal void SaveButton_Click(object sender, RoutedEventArgs e)
         {
+            // The Quick Access button comes here with a cell edit pending: it ends first, as the keys
+            // and the File page end it, and a refused entry leaves the document as it is.
+            if (!this.MainWindow.EndEditing())
+                return;
+
             DocumentManager.Instance.Save(false);
         }
 
