@@ -37,7 +37,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override void SaveUndoStateCore()
         {
-            _saved = Worksheet.Xl.DataValidations.Select(v => (v, v.Ranges.Select(r => r.RangeAddress.ToString()).ToArray())).ToList();
+            _saved = SaveRules(Worksheet.Xl);
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -61,15 +61,27 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
-            Worksheet.Xl.DataValidations.Delete(v => true);
-            foreach (var saved in _saved)
-            {
-                saved.Rule.ClearRanges();
-                saved.Rule.AddRanges(saved.Addresses.Select(a => (IXLRange)Worksheet.Xl.Range(a)));
-                Worksheet.Xl.DataValidations.Add(saved.Rule);
-            }
+            RestoreRules(Worksheet.Xl, _saved);
             Changed();
             return new CommandResult(true, CommandActions.Select, Worksheet, _ranges);
+        }
+
+        /// <summary>The sheet's rules, each with the cells it is on.</summary>
+        internal static List<(IXLDataValidation Rule, string[] Addresses)> SaveRules(IXLWorksheet xl)
+        {
+            return xl.DataValidations.Select(v => (v, v.Ranges.Select(r => r.RangeAddress.ToString()).ToArray())).ToList();
+        }
+
+        /// <summary>Puts back the sheet's rules as they were saved, each on the cells it was on.</summary>
+        internal static void RestoreRules(IXLWorksheet xl, List<(IXLDataValidation Rule, string[] Addresses)> saved)
+        {
+            xl.DataValidations.Delete(v => true);
+            foreach (var rule in saved)
+            {
+                rule.Rule.ClearRanges();
+                rule.Rule.AddRanges(rule.Addresses.Select(a => (IXLRange)xl.Range(a)));
+                xl.DataValidations.Add(rule.Rule);
+            }
         }
 
         /// <summary>A block of cells; a missing row or column stands for all of them.</summary>

@@ -1,6 +1,7 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ClosedXML.Excel;
 using GrapeCity.Spreadsheet;
 
@@ -48,6 +49,8 @@ namespace GrapeCity.Spreadsheet.Commands
         private List<(Reference Range, ICellType CellType)> _savedCellTypes;
         private List<(Reference Range, ICellType CellType)> _savedSourceCellTypes;
         private List<KeyValuePair<Reference, GradientFillEffect>> _savedGradients;
+        private List<(IXLDataValidation Rule, string[] Addresses)> _savedRules;
+        private List<(IXLDataValidation Rule, string[] Addresses)> _savedSourceRules;
 
         public RangeActionsCommand(Worksheet sourceWorksheet, int sourceRow, int sourceColumn, int rowCount, int columnCount,
             Worksheet targetWorksheet, int targetRow, int targetColumn, ManipulationOptions options, Actions actions, bool copyStyle)
@@ -131,6 +134,8 @@ namespace GrapeCity.Spreadsheet.Commands
             _savedCellTypes = Worksheet.CopyCellTypes();
             _savedGradients = Worksheet.CopyGradients();
             _savedSourceCellTypes = _source != null ? _source.CopyCellTypes() : null;
+            _savedRules = DataValidationCommand.SaveRules(Worksheet.Xl);
+            _savedSourceRules = _savedSource != null ? DataValidationCommand.SaveRules(_source.Xl) : null;
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -171,6 +176,12 @@ namespace GrapeCity.Spreadsheet.Commands
         {
             _saved?.Restore();
             _savedSource?.Restore();
+            // The sheets' validation rules go back as they were, each on the cells it was on.
+            DataValidationCommand.RestoreRules(Worksheet.Xl, _savedRules);
+            if (_savedSourceRules != null)
+            {
+                DataValidationCommand.RestoreRules(_source.Xl, _savedSourceRules);
+            }
             // A copy, cut or move gives the target cells types and takes them from cut or moved cells; a clear takes what it names.
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move || (_clear & ManipulationOptions.CellType) != 0)
             {
@@ -203,6 +214,7 @@ namespace GrapeCity.Spreadsheet.Commands
             // The cells are held at their own place, so their formulas' references stay as they are
             // until they land.
             IXLWorksheet held = new CellSnapshot(_source, _sourceRange).Held;
+            List<(IXLDataValidation Rule, string[] Addresses)> sourceRules = DataValidationCommand.SaveRules(_source.Xl);
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
             switch (_action.Value)
@@ -229,6 +241,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     xl.Range(targetRow + 1, targetColumn + 1, targetRow + rows, targetColumn + 1).InsertColumnsBefore(columns);
                     break;
             }
+            List<(IXLDataValidation Rule, string[] Addresses)> rules = DataValidationCommand.SaveRules(xl);
             foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
             {
                 IXLRange cells = held.Range(from.Row + 1, from.Column + 1, from.Row2 + 1, from.Column2 + 1);
@@ -261,6 +274,13 @@ namespace GrapeCity.Spreadsheet.Commands
                         }
                     }
                 }
+            }
+            if (_copyStyle)
+            {
+                // ClosedXML's copy gives the target each rule of the source whole, moved with the cells:
+                // the rules go back as they were, and the cells take their rules where they land.
+                DataValidationCommand.RestoreRules(xl, rules);
+                LandRules(sourceRules, targetRow, targetColumn);
             }
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move)
             {
@@ -301,6 +321,61 @@ namespace GrapeCity.Spreadsheet.Commands
                     Math.Max(f.Row2, _sourceRange.Row2), Math.Max(f.Column2, _sourceRange.Column2));
             }
             return new Reference(targetRow, targetColumn, targetRow + rows - 1, targetColumn + columns - 1);
+        }
+
+        /// <summary>
+        /// Gives the cells where the source lands the validation rules of the cells they come from (the
+        /// source sheet's rules as they were before the cells left), in place of the rules they had; a rule's
+        /// formulas are moved with its first cell, so each cell checks as the cell it comes from did.
+        /// </summary>
+        private void LandRules(List<(IXLDataValidation Rule, string[] Addresses)> sourceRules, int targetRow, int targetColumn)
+        {
+            IXLWorksheet xl = Worksheet.Xl;
+            var landed = new Dictionary<IXLDataValidation, List<string>>();
+            foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
+            {
+                xl.Range(row + 1, column + 1, row + from.Row2 - from.Row + 1, column + from.Column2 - from.Column + 1).Clear(XLClearOptions.DataValidation);
+                foreach (var (rule, addresses) in sourceRules)
+                {
+                    foreach (string address in addresses)
+                    {
+                        IXLRangeAddress a = xl.Range(address).RangeAddress;
+                        int top = Math.Max(a.FirstAddress.RowNumber - 1, from.Row), left = Math.Max(a.FirstAddress.ColumnNumber - 1, from.Column);
+                        int bottom = Math.Min(a.LastAddress.RowNumber - 1, from.Row2), right = Math.Min(a.LastAddress.ColumnNumber - 1, from.Column2);
+                        if (top <= bottom && left <= right)
+                        {
+                            if (!landed.ContainsKey(rule))
+                            {
+                                landed[rule] = new List<string>();
+                            }
+                            landed[rule].Add(xl.Range(row + top - from.Row + 1, column + left - from.Column + 1, row + bottom - from.Row + 1, column + right - from.Column + 1).RangeAddress.ToString());
+                        }
+                    }
+                }
+            }
+            foreach (var (source, addresses) in sourceRules)
+            {
+                if (!landed.ContainsKey(source))
+                {
+                    continue;
+                }
+                IXLDataValidation rule = xl.Ranges(string.Join(",", landed[source])).CreateDataValidation();
+                var validation = new BuiltInDataValidation(Worksheet, source);
+                if (validation.Type != DataValidationType.List)
+                {
+                    // A list's source is read as it is for every cell; other formulas are moved for each.
+                    IXLAddress was = xl.Range(addresses[0]).RangeAddress.FirstAddress, now = rule.Ranges.First().RangeAddress.FirstAddress;
+                    validation.Formula1 = Moved(validation.Formula1, now.RowNumber - was.RowNumber, now.ColumnNumber - was.ColumnNumber);
+                    validation.Formula2 = Moved(validation.Formula2, now.RowNumber - was.RowNumber, now.ColumnNumber - was.ColumnNumber);
+                }
+                validation.CopyTo(rule);
+            }
+            xl.DataValidations.Delete(v => !v.Ranges.Any());
+        }
+
+        private static string Moved(string formula, int rows, int columns)
+        {
+            return formula != null && formula.StartsWith("=", StringComparison.Ordinal) ? "=" + FormatCondition.MoveReferences(formula.Substring(1), rows, columns) : formula;
         }
 
         /// <summary>
