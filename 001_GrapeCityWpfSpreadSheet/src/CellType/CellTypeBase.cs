@@ -62,27 +62,35 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             if (editor is System.Windows.Controls.TextBox textBox)
             {
-                string text = textBox.Text;
-                if (text.Length > 1 && text[0] == '=')
-                {
-                    return EditingData.FromFormula(text);
-                }
-                object value = Parse(text);
-                if (value is string && row >= 0 && column >= 0)
-                {
-                    // In a cell formatted as a percentage, a date or an amount, text that format
-                    // reads is kept as its value; General and text cells keep the text.
-                    NumberFormat format = worksheet.GetNumberFormat(row, column);
-                    string code = format.FormatCode;
-                    IFormatter formatter = format.GetFormatter(worksheet.WorkbookSet.Culture);
-                    if (!formatter.IsGeneral() && (code == null || code.IndexOf('@') < 0))
-                    {
-                        value = formatter.ParseText(text);
-                    }
-                }
-                return EditingData.FromValue(value);
+                return GetEditingValue(worksheet, row, column, textBox.Text);
             }
             return EditingData.Empty;
+        }
+
+        /// <summary>
+        /// Reads text typed into the cell (or picked for it): a formula when it starts with "=",
+        /// otherwise the value it parses to.
+        /// </summary>
+        internal EditingData GetEditingValue(Worksheet worksheet, int row, int column, string text)
+        {
+            if (text.Length > 1 && text[0] == '=')
+            {
+                return EditingData.FromFormula(text);
+            }
+            object value = Parse(text);
+            if (value is string && row >= 0 && column >= 0)
+            {
+                // In a cell formatted as a percentage, a date or an amount, text that format
+                // reads is kept as its value; General and text cells keep the text.
+                NumberFormat format = worksheet.GetNumberFormat(row, column);
+                string code = format.FormatCode;
+                IFormatter formatter = format.GetFormatter(worksheet.WorkbookSet.Culture);
+                if (!formatter.IsGeneral() && (code == null || code.IndexOf('@') < 0))
+                {
+                    value = formatter.ParseText(text);
+                }
+            }
+            return EditingData.FromValue(value);
         }
 
         /// <summary>

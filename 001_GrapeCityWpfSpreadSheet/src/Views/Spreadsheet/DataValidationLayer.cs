@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Spreadsheet.UI;
+using GrapeCity.Wpf.SpreadSheet.CellType;
 using Size = System.Windows.Size;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
@@ -281,7 +282,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                     var menuItem = new MenuItem { Header = new TextBlock { Text = item } };
                     menuItem.Click += (s, e) =>
                     {
-                        var result = spread.Workbook.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(item), spread.Workbook, true);
+                        // The item goes in as the same text typed into the cell would: a number as a number.
+                        Worksheet sheet = spread.ActiveSheet;
+                        sheet.View.GetActiveCell(out int row, out int column);
+                        CellTypeBase cellType = LayoutData.CreateCellDataFromModelIndexes(sheet, row, column, true)?.CellType ?? UniversalCellType.FromWorkbook(sheet.Workbook);
+                        EditingData data = cellType.GetEditingValue(sheet, row, column, item);
+                        var result = spread.Workbook.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(data.Value, data.Formula), spread.Workbook, true);
                         if (!result.Success && result.CustomData != null)
                         {
                             // A refused pick (a locked cell of a protected sheet) shows its reason, as a refused edit does.
