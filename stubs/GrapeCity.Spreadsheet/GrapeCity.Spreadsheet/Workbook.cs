@@ -336,9 +336,12 @@ namespace GrapeCity.Spreadsheet
                 return true;
             }
             var sheets = _worksheets.Cast<Worksheet>().ToList();
+            exportContext = exportContext ?? new ExportContext(this, null);
+            var exported = new System.Collections.Generic.List<(IXLCell Cell, XLCellValue Value, string Formula)>();
             try
             {
                 sheets.ForEach(XlConditionalFormats.Write);
+                Export(exportContext, exported);
                 // The host's extensions and cell types go into a part of their own, added to the
                 // package ClosedXML wrote. ClosedXML reads that package again when it next saves,
                 // so it stays open.
@@ -353,7 +356,7 @@ namespace GrapeCity.Spreadsheet
                         ? DocumentFormat.OpenXml.SpreadsheetDocumentType.MacroEnabledWorkbook
                         : DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook);
                 }
-                ExtensionPart.Write(this, package, exportContext ?? new ExportContext(this, null));
+                ExtensionPart.Write(this, package, exportContext);
                 package.Position = 0;
                 package.CopyTo(stream);
                 Workbooks.Saved(stream, this);
@@ -361,8 +364,48 @@ namespace GrapeCity.Spreadsheet
             finally
             {
                 sheets.ForEach(XlConditionalFormats.Clear);
+                foreach (var (cell, value, formula) in exported)
+                {
+                    if (formula != null)
+                    {
+                        cell.FormulaA1 = formula;
+                    }
+                    else
+                    {
+                        cell.Value = value;
+                    }
+                }
             }
             return true;
+        }
+
+        /// <summary>
+        /// Offers each value the sheets write to the cell exporter of the set's factory; a value it takes is
+        /// written as what it gives, put in the cell until the save is done (the cell's own content is kept in exported).
+        /// </summary>
+        private void Export(ExportContext context, System.Collections.Generic.List<(IXLCell Cell, XLCellValue Value, string Formula)> exported)
+        {
+            ICellExporter exporter = _workbookSet.Factory.GetCellExporter();
+            if (exporter == null)
+            {
+                return;
+            }
+            foreach (Worksheet sheet in _worksheets.Cast<Worksheet>())
+            {
+                exporter.Worksheet = sheet;
+                foreach (IXLCell cell in sheet.Xl.CellsUsed(XLCellsUsedOptions.Contents).ToList())
+                {
+                    int row = cell.Address.RowNumber - 1;
+                    int column = cell.Address.ColumnNumber - 1;
+                    var result = new GrapeCity.CalcEngine.CellValue();
+                    // ClosedXML numbers the cells' styles only as it writes them, so none is given.
+                    if (exporter.Export(context, row, column, sheet.GetValue(row, column), sheet.GetExpression(row, column), 0, result))
+                    {
+                        exported.Add((cell, cell.CachedValue, cell.HasFormula ? cell.FormulaA1 : null));
+                        cell.Value = CellRange.ToCellValue(result.Value);
+                    }
+                }
+            }
         }
 
         public bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext exportContext = null)
