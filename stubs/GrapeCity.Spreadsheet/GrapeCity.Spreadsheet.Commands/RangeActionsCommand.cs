@@ -9,9 +9,10 @@ namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
     /// Moves, copies, fills, merges or clears cells (clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
-    /// change (values, formulas, formats and merges, and the sheet's cell types and gradient fills) and undo puts that copy
-    /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. On a
-    /// protected sheet it refuses to change locked cells and says why in CustomData.
+    /// change (values, formulas, formats and merges, and the sheet's cell types, gradient fills and validation rules) and undo puts that copy
+    /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. Copied,
+    /// cut or moved cells take their validation rules only where they land. On a protected sheet it refuses to change locked
+    /// cells and says why in CustomData.
     /// </summary>
     public partial class RangeActionsCommand : Command
     {
