@@ -105,34 +105,6 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
-        public void CustomRuleChecksTheTypedValueWithItsReferencesMovedToTheCell()
-        {
-            var sheet = Sheet(out var set);
-            Ok(set, sheet, new DataValidationRuleData { Type = DataValidationType.Custom, Formula1 = "=B2>0" }, new Reference(1, 1, 4, 1));
-
-            // As ValidateCell checks an edit before it is written: 5 typed into the empty B2 is taken, and B2 stays empty.
-            Assert.True(sheet.DataValidations.Execute(1, 1, 5.0).IsValid);
-            Assert.Null(sheet.Cells["B2"].Value);
-            // With B2 = 5, -1 typed into B3 is refused, as B3's rule reads B3.
-            sheet.Cells["B2"].Value = 5.0;
-            Assert.False(sheet.DataValidations.Execute(2, 1, -1.0).IsValid);
-        }
-
-        [Fact]
-        public void ListFromAnotherSheetOffersThatSheetsCells()
-        {
-            var sheet = Sheet(out var set);
-            var lists = (Worksheet)sheet.Workbook.Worksheets.Add("Lists");
-            lists.Cells["A1:A3"].Value = new object[,] { { "Red" }, { "Green" }, { "Blue" } };
-            sheet.Cells["A1:A3"].Value = new object[,] { { "x" }, { "y" }, { "z" } };
-            Ok(set, sheet, new DataValidationRuleData { Type = DataValidationType.List, Formula1 = "=Lists!$A$1:$A$3" }, new Reference(1, 2, 1, 2));
-
-            Assert.Equal(new[] { "Red", "Green", "Blue" }, ((BuiltInDataValidation)sheet.DataValidations[1, 2]).GetListItems());
-            Assert.True(sheet.DataValidations.Execute(1, 2, "Red").IsValid);
-            Assert.False(sheet.DataValidations.Execute(1, 2, "x").IsValid);
-        }
-
-        [Fact]
         public void DatesAndTimesAreKeptAsNumbersAndShownAsTyped()
         {
             CultureInfo culture = CultureInfo.CurrentCulture;

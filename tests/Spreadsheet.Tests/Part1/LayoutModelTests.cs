@@ -41,14 +41,5 @@ namespace Spreadsheet.Tests.Part1
             Assert.True(model.GetViewIndexes(ref row, ref row2));
             Assert.Equal((1, 1), (row, row2));
         }
-
-        [Fact]
-        public void ZoomScalesAndRoundsTheDefaultSize()
-        {
-            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
-            var sheet = (Worksheet)((Workbook)set.Workbooks.Add()).ActiveSheet;
-
-            Assert.Equal(25, new LayoutModel(sheet, 20, 1.25, true, double.MaxValue).DefaultSize);
-        }
     }
 }

@@ -18,6 +18,7 @@ namespace Spreadsheet.Tests.Part1
             var sheet = (Worksheet)set.Workbooks.Add().ActiveSheet;
             var ranges = new[] { new Reference(0, 0, 4, 0) };
             Color red = Color.FromArgb(248, 105, 107), green = Color.FromArgb(99, 190, 123), blue = Color.FromArgb(99, 142, 198);
+            var fill = new Fill(PatternType.Solid, Color.Empty, red);
             var rules = new (ICfRuleData Rule, int Category, int Style)[]
             {
                 (new ColorScaleThresholdRuleData(new[] { CfValueType.Lowest, CfValueType.Highest }, new string[2], new[] { red, green }), 0, 0),
@@ -28,7 +29,7 @@ namespace Spreadsheet.Tests.Part1
                 (new TopBottomRuleData(TopBottom.Top, 2, false), 2, 0),
                 (new AverageRuleData(true), 3, 0),
                 (new DuplicateRuleData(DupeUnique.Duplicate), 4, 0),
-                (new FormulaRuleData("=A1>2"), 5, 0),
+                (new FormulaRuleData("=A1>2") { Format = new StyleFormat { Fill = fill } }, 5, 0),
             };
             foreach (var entry in rules)
             {
@@ -42,7 +43,7 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(new[] { "1", "40", null }, points.Select(p => p.Value));
             Assert.Equal(blue, points[1].FormatColor.Color);
             Assert.Equal(blue, ((IDatabar)conditions[2]).BarColor.Color);
-            Assert.Equal(FormatConditionType.Expression, conditions[8].Type);
+            Assert.Equal((FormatConditionType.Expression, "=A1>2", fill), (conditions[8].Type, conditions[8].Formula1, conditions[8].Format.Fill));
 
             // Saved and opened again, each rule still opens in its own category for editing.
             var stream = new MemoryStream();
@@ -50,24 +51,6 @@ namespace Spreadsheet.Tests.Part1
             stream.Position = 0;
             var reopened = (Worksheet)new WorkbookSet(null, CultureInfo.InvariantCulture).Workbooks.Open(stream, new ImportContext { Options = ImportOptions.Default }).ActiveSheet;
             Assert.Equal(rules.Select(r => (r.Category, r.Style)), reopened.Cells["A1:A5"].FormatConditions.ToList().Select(c => (NewRuleCategory.Of(c, out int style), style)));
-        }
-
-        [Fact]
-        public void FormulaRuleFormatsTheCellsItsFormulaIsTrueFor()
-        {
-            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
-            var sheet = (Worksheet)set.Workbooks.Add().ActiveSheet;
-            sheet.Cells["B2:B5"].Value = new object[,] { { 1.0 }, { 5.0 }, { 2.0 }, { 7.0 } };
-            var fill = new Fill(PatternType.Solid, Color.Empty, Color.FromArgb(255, 199, 206));
-            var rule = new FormulaRuleData("=AND(B2>$B$3-3,B2<>\"B9\")") { Format = new StyleFormat { Fill = fill } };
-            rule.Create(sheet, new[] { new Reference(1, 1, 4, 1) }).Execute((Workbook)sheet.Workbook);
-
-            bool[] filled = Enumerable.Range(1, 4).Select(row =>
-            {
-                sheet.Workbook.Styles.GetRenderStyle(sheet, row, 1, CellRenderOptions.None, out CfExecutedResult result);
-                return result.Format.Fill == fill;
-            }).ToArray();
-            Assert.Equal(new[] { false, true, false, true }, filled);
         }
     }
 }

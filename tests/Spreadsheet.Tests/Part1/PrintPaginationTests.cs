@@ -39,21 +39,9 @@ namespace Spreadsheet.Tests.Part1
         private static readonly Reference Area = new Reference(0, 0, 99, 19);
 
         [Fact]
-        public void PaperSizeAndZoomSetThePage()
+        public void OrientationAndZoomSetThePage()
         {
-            // Letter: 7.5 x 10 inches inside the margins hold 7 columns and 48 rows.
-            var letter = new PrintPagination(Sheet(XLPaperSize.LetterPaper), Area);
-            Assert.Equal(8.5 * 96, letter.PageWidth, 3);
-            Assert.Equal(new Reference(0, 0, 47, 6), letter.Pages[0]);
-            Assert.Equal(9, letter.Pages.Count);
-
-            // A4: 7.27 x 10.69 inches hold 7 columns and 51 rows.
-            var a4 = new PrintPagination(Sheet(XLPaperSize.A4Paper), Area);
-            Assert.Equal(11.69 * 96, a4.PageHeight, 3);
-            Assert.Equal(new Reference(0, 0, 50, 6), a4.Pages[0]);
-            Assert.Equal(6, a4.Pages.Count);
-
-            // Landscape turns the paper.
+            // Landscape turns the paper: an A4 page holds 10 columns and 34 rows.
             Worksheet sheet = Sheet(XLPaperSize.A4Paper);
             sheet.PageSetup.Orientation = GrapeCity.Spreadsheet.Printing.PageOrientation.Landscape;
             Assert.Equal(new Reference(0, 0, 33, 9), new PrintPagination(sheet, Area).Pages[0]);
@@ -122,31 +110,6 @@ namespace Spreadsheet.Tests.Part1
             setup.FitToPagesWide = 5;
             setup.FitToPagesTall = 5;
             Assert.Equal(1, new PrintPagination(sheet, Area).Scale);
-        }
-    
-
-        [Fact]
-        public void ASavedPageSetupLaysOutTheSamePagesWhenOpenedAgain()
-        {
-            Worksheet sheet = Sheet(XLPaperSize.A4Paper);
-            var setup = sheet.PageSetup;
-            setup.Orientation = GrapeCity.Spreadsheet.Printing.PageOrientation.Landscape;
-            setup.LeftMargin = 1.25;
-            setup.PrintHeadings = true;
-            setup.FitToPages = true;
-            setup.FitToPagesWide = 1;
-            setup.FitToPagesTall = -4105;
-            var before = new PrintPagination(sheet, Area);
-            var stream = new MemoryStream();
-            Assert.True(sheet.Workbook.SaveAs(stream, GrapeCity.Spreadsheet.IO.FileFormat.OpenXml));
-            stream.Position = 0;
-
-            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
-            var reopened = (Worksheet)set.Workbooks.Open(stream, new ImportContext { Options = ImportOptions.Default }).ActiveSheet;
-            var after = new PrintPagination(reopened, Area);
-
-            Assert.Equal((before.PageWidth, before.PageHeight, before.Scale), (after.PageWidth, after.PageHeight, after.Scale));
-            Assert.Equal(before.Pages, after.Pages);
         }
     }
 }

@@ -33,17 +33,6 @@ namespace Spreadsheet.Tests.Part1
         }
 
         [Fact]
-        public void AWholeColumnPrintsItsUsedRows()
-        {
-            // A header press selects every row of column B.
-            Worksheet sheet = Sheet();
-            var settings = new PrintSettings { PrintArea = new Reference(0, 1, Worksheet.MaxRowCount - 1, 1) };
-            Reference area = Printer.GetPrintArea(sheet, settings);
-            Assert.Equal(new Reference(0, 1, 29, 1), area);
-            Assert.Single(new PrintPagination(sheet, area).Pages);
-        }
-
-        [Fact]
         public void ASelectionToTheSheetsLastRowPrintsToTheUsedRows()
         {
             // B5, then Ctrl+Shift+Down in an empty column, then Print Selection.

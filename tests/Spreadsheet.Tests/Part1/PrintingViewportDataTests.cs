@@ -46,18 +46,18 @@ namespace Spreadsheet.Tests.Part1
         public void ErrorsPrintAsThePageSetupSays_CentredWhenReplaced()
         {
             CellData dash = PrintingViewportData.RefineCellData(Cell(CalcError.Division0), 2, 2, PrintData(PrintErrors.Dash));
-            Assert.Equal("--", dash.CellValue);
+            Assert.Equal("--", dash.Value);
             Assert.Equal(HorizontalAlignment.Center, dash.CellFormat.Format.Alignment.HAlignment);
 
-            Assert.Null(PrintingViewportData.RefineCellData(Cell(CalcError.Value), 2, 2, PrintData(PrintErrors.Blank)).CellValue);
-            Assert.Same(CalcError.NotAvailable, PrintingViewportData.RefineCellData(Cell(CalcError.Reference), 2, 2, PrintData(PrintErrors.NA)).CellValue);
+            Assert.Null(PrintingViewportData.RefineCellData(Cell(CalcError.Value), 2, 2, PrintData(PrintErrors.Blank)).Value);
+            Assert.Same(CalcError.NotAvailable, PrintingViewportData.RefineCellData(Cell(CalcError.Reference), 2, 2, PrintData(PrintErrors.NA)).Value);
 
             CellData shown = PrintingViewportData.RefineCellData(Cell(CalcError.Division0), 2, 2, PrintData(PrintErrors.Displayed));
-            Assert.Same(CalcError.Division0, shown.CellValue);
+            Assert.Same(CalcError.Division0, shown.Value);
             Assert.Equal(HorizontalAlignment.General, shown.CellFormat.Format.Alignment.HAlignment);
 
             CellData number = PrintingViewportData.RefineCellData(Cell(5.0), 2, 2, PrintData(PrintErrors.Dash));
-            Assert.Equal(5.0, number.CellValue);
+            Assert.Equal(5.0, number.Value);
             Assert.Equal(HorizontalAlignment.General, number.CellFormat.Format.Alignment.HAlignment);
         }
 

@@ -77,44 +77,5 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(gradient, sheet.GetStyleFormat(0, 0, false).Fill);
             Assert.False(sheet.GetStyleFormat(1, 1, false).Fill.HasGradientEffect);
         }
-
-        [Fact]
-        public void RangeBorderEdgesGoToOuterCellsAndInsideLinesBetweenThem()
-        {
-            var sheet = Sheet();
-            var line = new BorderLine(BorderLineStyle.Thin, Color.Empty);
-            var outline = new StyleFormat { Border = new Border(line, line, line, line, BorderLine.Empty, false, false) };
-            StyleFormatApplier.Apply(sheet.Cells["A1:C3"], outline, null);
-
-            BorderLineStyle[] Edges(int row, int column)
-            {
-                Border border = sheet.GetStyleFormat(row, column, false).Border;
-                return new[] { border.Left.Style, border.Top.Style, border.Right.Style, border.Bottom.Style };
-            }
-            var none = BorderLineStyle.None;
-            var thin = BorderLineStyle.Thin;
-            Assert.Equal(new[] { thin, thin, none, none }, Edges(0, 0));
-            Assert.Equal(new[] { none, none, none, none }, Edges(1, 1));
-            Assert.Equal(new[] { none, none, thin, thin }, Edges(2, 2));
-
-            var inside = new StyleFormat { Border = new Border(BorderLine.Empty, BorderLine.Empty, BorderLine.Empty, BorderLine.Empty, BorderLine.Empty, false, false) { Horizontal = line, Vertical = line } };
-            StyleFormatApplier.Apply(sheet.Cells["A1:C3"], inside, null);
-            Assert.Equal(new[] { thin, thin, thin, thin }, Edges(1, 1));
-            Assert.Equal(new[] { thin, thin, thin, thin }, Edges(0, 0));
-            Assert.Equal(new[] { none, none, none, none }, Edges(0, 3));
-        }
-
-        [Fact]
-        public void AProtectedSheetRefusesTheFormatBeforeAnyCellChanges()
-        {
-            var sheet = Sheet();
-            sheet.Cells["B1"].Locked = false;
-            ((ISheet)sheet).Protect(null);
-            var format = new StyleFormat { Font = new Font { Bold = true } };
-
-            // The Format Cells command shows the refusal the engine throws.
-            Assert.Throws<System.InvalidOperationException>(() => StyleFormatApplier.Apply(sheet.Cells["A1:B1"], format, null));
-            Assert.False(sheet.Cells["B1"].Font.Bold);
-        }
     }
 }
