@@ -56,11 +56,6 @@ namespace GrapeCity.Wpf.SpreadSheet
         public CfExecutedResult CellFormat => CellFormatInternal;
 
         /// <summary>
-        /// Gets the cell's value.
-        /// </summary>
-        public object CellValue => Value;
-
-        /// <summary>
         /// Gets the cell type of the cell's number format, or null for the default one.
         /// </summary>
         public CellTypeBase CellType => CellFormatInternal.Format.NumberFormat.CellType as CellTypeBase;

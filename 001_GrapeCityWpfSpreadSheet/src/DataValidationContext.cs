@@ -15,7 +15,6 @@ namespace GrapeCity.Wpf.SpreadSheet
 	public sealed class DataValidationContext : INotifyPropertyChanged
 	{
 		private bool _isEditError;
-		private bool _isInvalid;
 		private bool _isFocused;
 		private string _editingErrorException;
 
@@ -38,7 +37,6 @@ namespace GrapeCity.Wpf.SpreadSheet
 			Column = column;
 			DataValidation = validation;
 			_isEditError = isEditError;
-			_isInvalid = isInvalid;
 			_isFocused = isFocused;
 		}
 
@@ -59,13 +57,6 @@ namespace GrapeCity.Wpf.SpreadSheet
 		{
 			get => _isEditError;
 			internal set => Set(ref _isEditError, value, nameof(IsEditError));
-		}
-
-		/// <summary>Gets whether the cell's value is invalid.</summary>
-		public bool IsInvalid
-		{
-			get => _isInvalid;
-			internal set => Set(ref _isInvalid, value, nameof(IsInvalid));
 		}
 
 		/// <summary>Gets whether the cell is the one the user is on.</summary>

@@ -29,11 +29,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             ExitOnLastChar = owner.ExitOnLastChar;
         }
 
-        internal GcMask Owner
-        {
-            get { return _owner; }
-        }
-
         internal override FieldCollection Fields
         {
             get { return _owner.Fields; }

@@ -213,10 +213,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
         }
 
-        void IExtension<Styles>.Detach(Styles owner)
-        {
-        }
-
         bool IExtension<Styles>.IsRequiredExport(ExportContext context, Guid key)
         {
             return IsRequiredExport();

@@ -148,10 +148,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
         }
 
-        public void Detach(Styles owner)
-        {
-        }
-
         public void ExportExtensionData(XmlWriter writer, ExportContext context, IExtensibleObject<Styles> extensibleObject, Guid key)
         {
         }

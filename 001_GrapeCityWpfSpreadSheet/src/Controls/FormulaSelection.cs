@@ -16,11 +16,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             VerticalContentAlignment = System.Windows.VerticalAlignment.Center;
         }
 
-        internal bool IsFormula
-        {
-            get { return Text != null && Text.StartsWith("="); }
-        }
-
         protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
         {
             base.OnGotKeyboardFocus(e);

@@ -83,8 +83,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
 		/// <summary>Set when the end dot would sit where a nested group draws its own.</summary>
 		internal bool HideDot { get; set; }
 
-		internal Outline Owner => _owner;
-
 		/// <summary>Whether the group belongs to the column outline (laid out left to right).</summary>
 		internal bool IsHorizontalOutline() => _horizontal;
 

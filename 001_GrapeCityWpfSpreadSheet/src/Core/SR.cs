@@ -45,14 +45,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Core
         }
 
         /// <summary>
-        /// The text for <paramref name="name"/> with the arguments put into its placeholders.
-        /// </summary>
-        public static string GetString(string name, params object[] args)
-        {
-            return string.Format(CultureInfo.CurrentCulture, GetString(name), args);
-        }
-
-        /// <summary>
         /// Loads the image at the pack URI, preferring a copy in a folder named after the culture
         /// (or its parents) beside the file; a null culture means the current UI culture.
         /// </summary>

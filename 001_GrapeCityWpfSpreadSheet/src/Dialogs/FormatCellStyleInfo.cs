@@ -14,8 +14,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal StyleFormat _styleFormat;
         private readonly StyleFormat _changedFormat = new StyleFormat();
         private readonly Workbook _workbook;
-        private readonly IRange _range;
-        private readonly object _cellValue;
         private bool? _isMergedCell;
 
         /// <summary>
@@ -24,9 +22,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         internal FormatCellStyleInfo(Workbook workbook, IRange range, StyleFormat styleFormat, bool isDifferential, object cellValue)
         {
             _workbook = workbook;
-            _range = range;
             _styleFormat = styleFormat;
-            _cellValue = cellValue ?? (range != null ? range.Value : null);
             if (range != null)
             {
                 _isMergedCell = range.MergeCells;
@@ -37,19 +33,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 border.Bottom = sheet.GetStyleFormat(range.Row2, range.Column, true).Border.Bottom;
                 _styleFormat.Border = border;
             }
-        }
-
-        internal IRange Range
-        {
-            get { return _range; }
-        }
-
-        /// <summary>
-        /// The value of the first selected cell, shown formatted as the number sample.
-        /// </summary>
-        internal object CellValue
-        {
-            get { return _cellValue; }
         }
 
         internal StyleFormat GetStyleFormat()

@@ -16,11 +16,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             _spread = spread;
         }
 
-        internal BelnoRex Spread
-        {
-            get { return _spread; }
-        }
-
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);

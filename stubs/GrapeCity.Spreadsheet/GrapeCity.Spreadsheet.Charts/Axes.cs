@@ -18,11 +18,6 @@ namespace GrapeCity.Spreadsheet.Charts
             get { return _items.Count; }
         }
 
-        public Axis this[AxisType type]
-        {
-            get { return this[type, AxisGroup.Primary]; }
-        }
-
         public Axis this[AxisType type, AxisGroup group]
         {
             get { return _items.Find(a => a.Type == type && a.Group == group); }

@@ -10,8 +10,6 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         bool Stroke { get; set; }
 
-        void ArcTo(double radiusX, double radiusY, double startAngle, double swingAngle);
-
         void Close();
 
         void CubicBezierTo(Point control1, Point control2, Point end);

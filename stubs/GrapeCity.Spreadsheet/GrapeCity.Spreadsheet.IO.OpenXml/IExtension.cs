@@ -12,8 +12,6 @@ namespace GrapeCity.Spreadsheet.IO.OpenXml
 
         void Attach(T owner);
 
-        void Detach(T owner);
-
         bool IsRequiredExport(ExportContext context, Guid key);
 
         void ExportExtensionData(XmlWriter writer, ExportContext context, IExtensibleObject<T> extensibleObject, Guid key);

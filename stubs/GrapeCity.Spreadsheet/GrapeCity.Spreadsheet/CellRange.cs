@@ -586,10 +586,6 @@ namespace GrapeCity.Spreadsheet
                 _sheet.SetStyleName(new Reference(area._row, area._column, area._row2, area._column2), style.Name);
             }
         }
-        public void ApplyStyle(BuiltInStyle builtInStyle)
-        {
-            ApplyStyle(BuiltInStyles.NameOf(builtInStyle));
-        }
         #endregion
 
         #region Shape

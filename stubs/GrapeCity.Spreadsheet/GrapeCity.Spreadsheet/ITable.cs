@@ -31,8 +31,5 @@ namespace GrapeCity.Spreadsheet
         bool ShowAutoFilter { get; }
 
         ITableStyle TableStyle { get; set; }
-
-        /// <summary>Makes the table cover another block with the same first row.</summary>
-        void Resize(IRange range);
     }
 }

@@ -24,8 +24,6 @@ namespace GrapeCity.Spreadsheet
 
         bool SaveAs(Stream stream, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null);
 
-        bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext context = null);
-
         GrapeCity.Core.Theme Theme { get; set; }
 
         /// <summary>Takes over a copy of another theme.</summary>

@@ -136,12 +136,6 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        public void Resize(IRange range)
-        {
-            _sheet.CheckFormatEditable();
-            _xl.Resize(_sheet.Xl.Range(range.Row + 1, range.Column + 1, range.Row2 + 1, range.Column2 + 1));
-        }
-
         public void Delete()
         {
             _sheet.Tables.Remove(this);

@@ -365,20 +365,6 @@ namespace GrapeCity.Spreadsheet
             return true;
         }
 
-        public bool SaveAs(string filename, FileFormat fileFormat, Encoding encoding = null, ExportContext exportContext = null)
-        {
-            using (var stream = File.Create(filename))
-            {
-                var saved = SaveAs(stream, fileFormat, encoding, exportContext);
-                if (saved)
-                {
-                    Name = Path.GetFileName(filename);
-                    FullName = Path.GetFullPath(filename);
-                }
-                return saved;
-            }
-        }
-
         private void WriteCsv(Stream stream, Encoding encoding)
         {
             var sheet = _activeSheet;

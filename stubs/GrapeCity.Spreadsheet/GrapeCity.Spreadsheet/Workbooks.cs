@@ -30,11 +30,6 @@ namespace GrapeCity.Spreadsheet
             get { return _items.Count; }
         }
 
-        public IWorkbook this[int index]
-        {
-            get { return _items[index]; }
-        }
-
         public IWorkbook this[string name]
         {
             get { return _items.Find(w => string.Equals(w.Name, name, StringComparison.OrdinalIgnoreCase)); }

@@ -16,19 +16,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         internal const double ADJUST_SCALE = 100000d;
 
         private readonly AdjustHandle _handle;
-        private readonly int _index;
         private double _value;
 
         internal AdjustHandleAdorner(ShapeAdorner shapeAdorner, AdjustHandle handle, int index)
             : base(shapeAdorner)
         {
             _handle = handle;
-            _index = index;
             _value = handle.Value;
             Cursor = Cursors.Arrow;
         }
-
-        internal int Index => _index;
 
         /// <summary>
         /// The distance from the left edge at which a value lies on a shape the given width wide;

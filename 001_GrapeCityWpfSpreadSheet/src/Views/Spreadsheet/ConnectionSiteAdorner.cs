@@ -18,8 +18,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             _index = index;
         }
 
-        internal int Index => _index;
-
         /// <summary>
         /// The shape's site with this index; null once the shape no longer has it.
         /// </summary>

@@ -17,8 +17,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         {
         }
 
-        internal FrameworkElement EditingControl => _editor;
-
         /// <summary>
         /// Puts an editor over a view cell, replacing any earlier one.
         /// </summary>

@@ -534,8 +534,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             _isActive = paneRow == PaneRow && paneColumn == PaneColumn;
         }
 
-        internal bool IsActive => _isActive;
-
         internal override void RefreshVolatileCells()
         {
             Spread.WorkbookInternal.WorkbookSet.CalculationEngine.TriggerVolatileCells();

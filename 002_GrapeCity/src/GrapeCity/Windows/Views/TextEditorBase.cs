@@ -73,36 +73,6 @@ namespace GrapeCity.Windows.Views
 
         #region Events
 
-        public event EventHandler TextChanged
-        {
-            add { Events.AddHandler(TextChangedEventKey, value); }
-            remove { Events.RemoveHandler(TextChangedEventKey, value); }
-        }
-
-        public event TextChangingEventHandler TextChanging
-        {
-            add { Events.AddHandler(TextChangingEventKey, value); }
-            remove { Events.RemoveHandler(TextChangingEventKey, value); }
-        }
-
-        public event EventHandler SelectionChanged
-        {
-            add { Events.AddHandler(SelectionChangedEventKey, value); }
-            remove { Events.RemoveHandler(SelectionChangedEventKey, value); }
-        }
-
-        public event EventHandler<KeyExitEventArgs> KeyExit
-        {
-            add { Events.AddHandler(KeyExitEventKey, value); }
-            remove { Events.RemoveHandler(KeyExitEventKey, value); }
-        }
-
-        public event EventHandler EnabledChanged
-        {
-            add { Events.AddHandler(EnabledChangedEventKey, value); }
-            remove { Events.RemoveHandler(EnabledChangedEventKey, value); }
-        }
-
         protected virtual void OnTextChanged(EventArgs e)
         {
             EventHandler handler = (EventHandler)Events[TextChangedEventKey];
@@ -160,30 +130,6 @@ namespace GrapeCity.Windows.Views
                 handler(this, e);
             }
             UpdateSelectionVisual();
-        }
-
-        public event EventHandler InvalidInput
-        {
-            add { Events.AddHandler(InvalidInputEventKey, value); }
-            remove { Events.RemoveHandler(InvalidInputEventKey, value); }
-        }
-
-        public event EventHandler<EditStatusArgs> EditStatusChanged
-        {
-            add { Events.AddHandler(EditStatusChangedEventKey, value); }
-            remove { Events.RemoveHandler(EditStatusChangedEventKey, value); }
-        }
-
-        public event EventHandler ModifiedChanged
-        {
-            add { Events.AddHandler(ModifiedChangedEventKey, value); }
-            remove { Events.RemoveHandler(ModifiedChangedEventKey, value); }
-        }
-
-        public event EventHandler ReadOnlyChanged
-        {
-            add { Events.AddHandler(ReadOnlyChangedEventKey, value); }
-            remove { Events.RemoveHandler(ReadOnlyChangedEventKey, value); }
         }
 
         /// <summary>

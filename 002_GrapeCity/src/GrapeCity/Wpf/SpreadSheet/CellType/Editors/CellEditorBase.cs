@@ -14,9 +14,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     internal abstract class CellEditorBase : DependencyObject
     {
-        [ThreadStatic]
-        private static TextBox measureTextBox;
-
         // The control the box belongs to.
         internal GcCharMask _y;
         // Alignment of the character in the box.
@@ -38,21 +35,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal CharBoxState _fkc = CharBoxState.Normal;
         private Rect _contentBounds = Rect.Empty;
         private FrameworkElement[] _visuals;
-
-        /// <summary>
-        /// A text box (one for each thread) the boxes measure their font with.
-        /// </summary>
-        internal static TextBox MeasureTextBox
-        {
-            get
-            {
-                if (measureTextBox == null)
-                {
-                    measureTextBox = new TextBox();
-                }
-                return measureTextBox;
-            }
-        }
 
         /// <summary>
         /// The area inside the box's margin and padding, set when the box is arranged.

@@ -57,14 +57,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// Outside the calendar's MinDate..MaxDate.
-        /// </summary>
-        public bool IsOutOfRange
-        {
-            get { return _isOutOfRange; }
-        }
-
-        /// <summary>
         /// The day cannot be picked: it is blacked out or out of range.
         /// </summary>
         public bool IsDisabled

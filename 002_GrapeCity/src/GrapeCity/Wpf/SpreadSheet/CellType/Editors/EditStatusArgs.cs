@@ -3,20 +3,12 @@ using System;
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
-    /// Says whether the editor now inserts or overwrites.
+    /// Sent when the editor switches between inserting and overwriting.
     /// </summary>
     public class EditStatusArgs : EventArgs
     {
-        private readonly bool _isInsertMode;
-
         public EditStatusArgs(bool isInsertMode)
         {
-            _isInsertMode = isInsertMode;
-        }
-
-        public bool IsInsertMode
-        {
-            get { return _isInsertMode; }
         }
     }
 }

@@ -7,23 +7,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     public class FieldCollection : ObservableCollection<Field>
     {
-        private readonly object _owner;
-
         public FieldCollection()
         {
         }
 
         internal FieldCollection(object owner)
         {
-            _owner = owner;
-        }
-
-        /// <summary>
-        /// The field set that holds the collection.
-        /// </summary>
-        internal object Owner
-        {
-            get { return _owner; }
         }
 
         /// <summary>

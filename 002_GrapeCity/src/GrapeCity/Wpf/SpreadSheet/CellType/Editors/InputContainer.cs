@@ -19,8 +19,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         private bool _isSetTextInternal;
         private bool _isSelectInternal;
         private bool _isInputHandled;
-        private int _inputStartPosition;
-        private int _inputStartLength;
 
         /// <summary>
         /// Called from derived static constructors so this class's static state is set up first.
@@ -73,18 +71,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             get { return _isInputHandled; }
             set { _isInputHandled = value; }
-        }
-
-        internal int InputStartPosition
-        {
-            get { return _inputStartPosition; }
-            set { _inputStartPosition = value; }
-        }
-
-        internal int InputStartLength
-        {
-            get { return _inputStartLength; }
-            set { _inputStartLength = value; }
         }
 
         /// <summary>

@@ -477,14 +477,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
-    /// Where each field of a number editor stands among its fields.
+    /// Where the decimal part stands among the fields of a number editor.
     /// </summary>
     internal static class NumberFieldIndex
     {
-        public const int SignPrefix = 0;
-        public const int IntegerPart = 1;
-        public const int DecimalSeparator = 2;
         public const int DecimalPart = 3;
-        public const int SignSuffix = 4;
     }
 }

@@ -10,13 +10,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     internal class ValueChangedArgs<T> : EventArgs
     {
         private readonly DependencyProperty _property;
-        private readonly T _oldValue;
         private readonly T _newValue;
 
         public ValueChangedArgs(DependencyProperty property, T oldValue, T newValue)
         {
             _property = property;
-            _oldValue = oldValue;
             _newValue = newValue;
         }
 
@@ -25,14 +23,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get
             {
                 return _property;
-            }
-        }
-
-        public T OldValue
-        {
-            get
-            {
-                return _oldValue;
             }
         }
 
