@@ -46,9 +46,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
             // The view model's file commands and their keys (Ctrl+N, Ctrl+O, Ctrl+S, Ctrl+P) run
             // the File page's own actions; Print opens its Print page.
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.New, AfterEditing(ribbonView.NewButton_Click)));
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, AfterEditing(ribbonView.OpenButton_Click)));
-            CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, AfterEditing(ribbonView.SaveButton_Click), (sender, e) => e.CanExecute = ribbonView.SaveButton.IsEnabled));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.New, ribbonView.NewButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, ribbonView.OpenButton_Click));
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, ribbonView.SaveButton_Click, (sender, e) => e.CanExecute = ribbonView.SaveButton.IsEnabled));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.SaveAs, ribbonView.SaveAsButton_Click));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, ribbonView.ExitButton_Click));
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Print, AfterEditing((sender, e) =>

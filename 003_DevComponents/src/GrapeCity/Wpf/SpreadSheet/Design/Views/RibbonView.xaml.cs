@@ -1080,8 +1080,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         }
         internal void NewButton_Click(object sender, RoutedEventArgs e)
         {
-            // The Quick Access button comes here with a cell edit pending: it ends first, as the keys
-            // and the File page end it, and a refused entry leaves the document as it is.
+            // The keys and the Quick Access button come here with a cell edit pending: it ends first,
+            // as the File page ends it, and a refused entry leaves the document as it is.
             if (!this.MainWindow.EndEditing())
                 return;
 
@@ -1096,8 +1096,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         internal void OpenButton_Click(object sender, RoutedEventArgs e)
         {
-            // The Quick Access button comes here with a cell edit pending: it ends first, as the keys
-            // and the File page end it, and a refused entry leaves the document as it is.
+            // The keys and the Quick Access button come here with a cell edit pending: it ends first,
+            // as the File page ends it, and a refused entry leaves the document as it is.
             if (!this.MainWindow.EndEditing())
                 return;
 
@@ -1113,8 +1113,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         internal void SaveButton_Click(object sender, RoutedEventArgs e)
         {
-            // The Quick Access button comes here with a cell edit pending: it ends first, as the keys
-            // and the File page end it, and a refused entry leaves the document as it is.
+            // The keys and the Quick Access button come here with a cell edit pending: it ends first,
+            // as the File page ends it, and a refused entry leaves the document as it is.
             if (!this.MainWindow.EndEditing())
                 return;
 
