@@ -210,6 +210,11 @@ namespace GrapeCity.Wpf.SpreadSheet
                     return;
                 }
                 StartCell(s, out int row, out int column);
+                if (row == Viewport.NewRowIndex && (Direction)p == Direction.Down)
+                {
+                    // No row lies below the new data row: it stays selected.
+                    return;
+                }
                 int page = Math.Max(1, Math.Min(viewport.Row2, rows.Count - 1) - Math.Max(viewport.Row, 0));
                 SelectCell(s, sheet, CellNavigation.PageStep(rows, row, page, (Direction)p == Direction.Up), column);
             });

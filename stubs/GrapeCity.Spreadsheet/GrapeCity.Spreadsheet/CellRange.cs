@@ -83,7 +83,8 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// A reference such as "B4:B10" or "C3", read relative to this block's first cell. Text
         /// that is no reference of the sheet is refused (ArgumentException), a row past its end too,
-        /// and so is one naming another sheet (ClosedXML reads past the sheet name).
+        /// and so is one naming another sheet, or a defined name of another sheet's cells (ClosedXML
+        /// reads past the sheet name).
         /// </summary>
         public IRange this[string reference]
         {
@@ -98,7 +99,8 @@ namespace GrapeCity.Spreadsheet
                 {
                     throw new ArgumentException("'" + reference + "' is not a reference of the sheet.", nameof(reference), e);
                 }
-                if (reference.IndexOf('!') >= 0 && _sheet.Xl.Workbook.Range(reference)?.Worksheet != _sheet.Xl)
+                IXLRange named = _sheet.Xl.Workbook.Range(reference);
+                if (named != null ? named.Worksheet != _sheet.Xl : reference.IndexOf('!') >= 0)
                 {
                     throw new ArgumentException("'" + reference + "' is not a reference of the sheet.", nameof(reference));
                 }
