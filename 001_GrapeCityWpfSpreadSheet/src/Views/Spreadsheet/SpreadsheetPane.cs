@@ -470,8 +470,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             var result = worksheet.WorkbookSet.CommandManager.Execute(command, null, true);
             if (!result.Success && result.CustomData != null)
             {
-                // A refused edit (a locked cell of a protected sheet) shows its reason, as a
-                // refused clearing does.
+                // A refused edit (a locked cell of a protected sheet, a header repeating another
+                // of its table) shows its reason, as a refused clearing does.
                 BuiltInCommands.ShowRefusal(result.CustomData.ToString());
             }
             return StopEditingResult.Normal;

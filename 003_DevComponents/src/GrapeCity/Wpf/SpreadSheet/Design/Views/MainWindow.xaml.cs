@@ -40,9 +40,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // Edits, pastes, fills, formats, undo and redo, dialogs' changes, and sheets added or
             // renamed on the tabs, mark the document changed; moving the active cell does not.
             // The contextual tabs follow each change too (a table undone or turned back into a
-            // range takes its tab along), once the command has set its selection.
+            // range takes its tab along), once the command has set its selection. A selected chart
+            // refreshes its tab from its own changes (ShapeChanged), so a change of the cells
+            // leaves the user on the tab they picked.
             MainSpread.WorkbookChanged += (sender, e) => ribbonView.homeTabItem.SetDirty(true);
-            MainSpread.WorkbookChanged += (sender, e) => Dispatcher.BeginInvoke(new Action(() => ribbonView.UpdateContextualTabs(MainSpread)), DispatcherPriority.Background);
+            MainSpread.WorkbookChanged += (sender, e) => Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (MainSpread.Workbook.ActiveChart == null)
+                    ribbonView.UpdateContextualTabs(MainSpread);
+            }), DispatcherPriority.Background);
 
             // The view model's file commands and their keys (Ctrl+N, Ctrl+O, Ctrl+S, Ctrl+P) run
             // the File page's own actions; Print opens its Print page.
