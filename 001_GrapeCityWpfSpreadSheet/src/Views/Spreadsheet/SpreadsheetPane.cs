@@ -26,7 +26,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         private GrapeCity.Wpf.SpreadSheet.Controls.Outline _columnOutline;
         private InteractionConsumer _consumer;
         private Point _pressPoint;
-        private bool _isActive;
 
         internal SpreadsheetPane(BelnoRex spread, int paneRow, int paneColumn)
             : base(PaneType.Spreadsheet, spread)
@@ -521,17 +520,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         #region state and input
 
         /// <summary>
-        /// Marks whether this pane holds the active cell; the active pane takes the keyboard.
+        /// Called as the control takes the keyboard and as the selection is laid out. The pane keeps
+        /// no state of its own for it: the control finds the active pane from the sheet's layout.
         /// </summary>
         internal void UpdateActivePaneState()
         {
-            Worksheet worksheet = Spread.ActiveSheet;
-            if (worksheet == null)
-            {
-                return;
-            }
-            worksheet.LayoutManager.GetActivePane(out int paneRow, out int paneColumn);
-            _isActive = paneRow == PaneRow && paneColumn == PaneColumn;
         }
 
         internal override void RefreshVolatileCells()
