@@ -81,12 +81,31 @@ namespace GrapeCity.Wpf.SpreadSheet
         private static void ClearSelection(BelnoRex spread, ManipulationOptions options)
         {
             Worksheet sheet = spread.ActiveSheet;
-            var command = new RangeActionsCommand(sheet, BuiltInDialogs.SelectedRanges(spread), options);
+            Run(sheet, new RangeActionsCommand(sheet, BuiltInDialogs.SelectedRanges(spread), options));
+        }
+
+        /// <summary>
+        /// Makes a change (formats, a sort) to the selection through the workbook's command
+        /// manager, so it can be undone; a refused one shows its reason. False when refused.
+        /// </summary>
+        private static bool ChangeSelection(BelnoRex spread, Action<IRange> change)
+        {
+            Worksheet sheet = spread.ActiveSheet;
+            return Run(sheet, new StyleActionsCommand(sheet, BuiltInDialogs.SelectedRanges(spread), change));
+        }
+
+        /// <summary>
+        /// Runs a command on the sheet through the workbook's command manager, which tells the
+        /// control's host of the change; a refused one shows its reason. False when refused.
+        /// </summary>
+        internal static bool Run(Worksheet sheet, Command command)
+        {
             CommandResult result = sheet.WorkbookSet.CommandManager.Execute(command, sheet.Workbook);
             if (!result.Success && result.CustomData != null)
             {
                 ShowRefusal(result.CustomData.ToString());
             }
+            return result.Success;
         }
 
         #region Editing and moving
@@ -454,7 +473,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         public static readonly SpreadCommand ClearFormat = new DelegateSpreadCommand("ClearFormat",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).ClearFormats(), true);
+            (p, s) => ChangeSelection(s, range => range.ClearFormats()));
 
         #endregion
 
@@ -469,8 +488,9 @@ namespace GrapeCity.Wpf.SpreadSheet
             {
                 int row, column;
                 s.ActiveSheet.View.GetActiveCell(out row, out column);
-                Selection(s).Sort(new[] { new SortField(Math.Max(column, 0), (SortOrder)p) }, false, false);
-            }, true);
+                var fields = new[] { new SortField(Math.Max(column, 0), (SortOrder)p) };
+                ChangeSelection(s, range => range.Sort(fields, false, false));
+            });
 
         /// <summary>
         /// Whether the selection can take an auto filter (sort and filter need one area).
@@ -484,7 +504,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand ApplyFilterSelection = new DelegateSpreadCommand("ApplyFilterSelection",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).AutoFilter(), true);
+            (p, s) => Run(s.ActiveSheet, new RangeFilterCommand(s.ActiveSheet, BuiltInDialogs.SelectedRanges(s)[0])));
 
         public static readonly SpreadCommand ReApplySortFilterSelection = new DelegateSpreadCommand("ReApplySortFilterSelection",
             (p, s) => s.ActiveSheet != null && s.ActiveSheet.AutoFilter != null,
@@ -507,15 +527,15 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand FontCommand = new DelegateSpreadCommand("FontCommand",
             (p, s) => p != null && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => ApplyFormatValue(Selection(s), p), true);
+            (p, s) => ChangeSelection(s, range => ApplyFormatValue(range, p)));
 
         public static readonly SpreadCommand FontBoldCommand = new DelegateSpreadCommand("FontBoldCommand",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => { IRange range = Selection(s); range.Font.Bold = p is bool ? (bool)p : !(range.Font.Bold == true); }, true);
+            (p, s) => ChangeSelection(s, range => range.Font.Bold = p is bool ? (bool)p : !(range.Font.Bold == true)));
 
         public static readonly SpreadCommand FontItalicCommand = new DelegateSpreadCommand("FontItalicCommand",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => { IRange range = Selection(s); range.Font.Italic = p is bool ? (bool)p : !(range.Font.Italic == true); }, true);
+            (p, s) => ChangeSelection(s, range => range.Font.Italic = p is bool ? (bool)p : !(range.Font.Italic == true)));
 
         /// <summary>
         /// Sets the underline given (an <see cref="UnderlineStyle"/>), or switches a single
@@ -523,12 +543,11 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand FontUnderlineCommand = new DelegateSpreadCommand("FontUnderlineCommand",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) =>
+            (p, s) => ChangeSelection(s, range =>
             {
-                IRange range = Selection(s);
                 range.Font.Underline = p is UnderlineStyle ? (UnderlineStyle)p
                     : (range.Font.Underline == UnderlineStyle.None ? UnderlineStyle.Single : UnderlineStyle.None);
-            }, true);
+            }));
 
         /// <summary>
         /// The parameter is (spread, button, value, default): the alignment value is set when the
@@ -545,16 +564,18 @@ namespace GrapeCity.Wpf.SpreadSheet
                     var toggle = args.Item2 as System.Windows.Controls.Primitives.ToggleButton;
                     value = toggle == null || toggle.IsChecked == true ? args.Item3 : args.Item4;
                 }
-                IRange range = Selection(s);
-                if (value is GrapeCity.Spreadsheet.HorizontalAlignment)
+                ChangeSelection(s, range =>
                 {
-                    range.HorizontalAlignment = (GrapeCity.Spreadsheet.HorizontalAlignment)value;
-                }
-                else if (value is GrapeCity.Spreadsheet.VerticalAlignment)
-                {
-                    range.VerticalAlignment = (GrapeCity.Spreadsheet.VerticalAlignment)value;
-                }
-            }, true);
+                    if (value is GrapeCity.Spreadsheet.HorizontalAlignment)
+                    {
+                        range.HorizontalAlignment = (GrapeCity.Spreadsheet.HorizontalAlignment)value;
+                    }
+                    else if (value is GrapeCity.Spreadsheet.VerticalAlignment)
+                    {
+                        range.VerticalAlignment = (GrapeCity.Spreadsheet.VerticalAlignment)value;
+                    }
+                });
+            });
 
         /// <summary>
         /// Increases the indent by one (parameter true) or decreases it (false), between 0 and 15; a
@@ -562,20 +583,19 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand InsertIndent = new DelegateSpreadCommand("InsertIndent",
             (p, s) => p is bool && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) =>
+            (p, s) => ChangeSelection(s, range =>
             {
-                IRange range = Selection(s);
                 object current = range.IndentLevel;
                 int indent = current is int ? (int)current : 0;
                 range.IndentLevel = Math.Max(0, Math.Min(15, indent + ((bool)p ? 1 : -1)));
-            }, true);
+            }));
 
         /// <summary>
         /// Sets the number format given as a <see cref="NumberFormat"/> or a format code.
         /// </summary>
         public static readonly SpreadCommand NumberFormat = new DelegateSpreadCommand("NumberFormat",
             (p, s) => (p is GrapeCity.Spreadsheet.NumberFormat || p is string) && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).NumberFormat = p is string ? (string)p : ((GrapeCity.Spreadsheet.NumberFormat)p).FormatCode, true);
+            (p, s) => ChangeSelection(s, range => range.NumberFormat = p is string ? (string)p : ((GrapeCity.Spreadsheet.NumberFormat)p).FormatCode));
 
         /// <summary>
         /// Applies a built-in cell style (a <see cref="BuiltInStyle"/>, such as Percent or Comma), by
@@ -583,7 +603,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// </summary>
         public static readonly SpreadCommand ApplyBuiltInCellStyle = new DelegateSpreadCommand("ApplyBuiltInCellStyle",
             (p, s) => p is BuiltInStyle && s.ActiveSheet != null && !s.IsEditing,
-            (p, s) => Selection(s).ApplyStyle(((BuiltInStyle)p).ToString()), true);
+            (p, s) => Run(s.ActiveSheet, CellStyleCommand.Apply(s.ActiveSheet, BuiltInDialogs.SelectedRanges(s), ((BuiltInStyle)p).ToString())));
 
         /// <summary>
         /// Opens Format Cells for the selection. The parameter is (command, tab): the tab as a
@@ -615,9 +635,11 @@ namespace GrapeCity.Wpf.SpreadSheet
                 return;
             }
             var control = (FormatCellsControl)((DesignerDialog)dialog).DialogControl;
-            StyleFormatApplier.Apply(range, control.ChangedFormat, control.IsMergedCell);
+            if (!ChangeSelection(spread, cells => StyleFormatApplier.Apply(cells, control.ChangedFormat, control.IsMergedCell)))
+            {
+                return;
+            }
             spread.InvalidateLayout();
-            spread.OnWorkbookChanged();
             if (after != null && after.CanExecute(dialog.Value))
             {
                 after.Execute(dialog.Value);

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.Commands;
 
 namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 {
@@ -143,9 +144,21 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             return GetSortFields().Length > 0;
         }
 
+        /// <summary>
+        /// Sorts through the workbook's command manager, so the sort can be undone; a refused one
+        /// shows its reason and the dialog stays open.
+        /// </summary>
         public bool Execute()
         {
-            _range.Sort(GetSortFields(), _hasHeaders.IsChecked == true, _caseSensitive.IsChecked == true);
+            SortField[] fields = GetSortFields();
+            bool hasHeaders = _hasHeaders.IsChecked == true;
+            bool caseSensitive = _caseSensitive.IsChecked == true;
+            var sheet = (Worksheet)_range.Worksheet;
+            var block = new Reference(_range.Row, _range.Column, _range.Row + _range.RowCount - 1, _range.Column + _range.ColumnCount - 1);
+            if (!BuiltInCommands.Run(sheet, new StyleActionsCommand(sheet, new[] { block }, range => range.Sort(fields, hasHeaders, caseSensitive))))
+            {
+                return false;
+            }
             Value = true;
             return true;
         }

@@ -7,13 +7,16 @@ namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
     /// Sets one format option on the selected cells of a worksheet (the active cell when nothing
-    /// is selected); undo puts back what the cells looked like.
+    /// is selected), or makes a change (formats, a sort) to the ranges given; undo puts back what
+    /// the cells looked like, their gradient fills among it.
     /// </summary>
     public sealed partial class StyleActionsCommand : Command
     {
         private readonly bool? _value;
         private readonly FormatOption _option;
+        private readonly Action<IRange> _change;
         private readonly List<CellSnapshot> _saved = new List<CellSnapshot>();
+        private List<KeyValuePair<Reference, GradientFillEffect>> _savedGradients;
         private Reference[] _ranges;
 
         /// <summary>value true turns the option on; false or null turns it off.</summary>
@@ -24,11 +27,25 @@ namespace GrapeCity.Spreadsheet.Commands
             _option = option;
         }
 
+        /// <summary>
+        /// Makes the change to the ranges as one range. The change's own refusal (a protected
+        /// sheet, a locked cell) puts the cells back and fails the command, its reason in CustomData.
+        /// </summary>
+        public StyleActionsCommand(Worksheet worksheet, Reference[] ranges, Action<IRange> change)
+            : base(worksheet)
+        {
+            _ranges = ranges;
+            _change = change;
+        }
+
         protected override CommandResult CanExecuteCore()
         {
             try
             {
-                Worksheet.CheckFormatEditable();
+                if (_change == null)
+                {
+                    Worksheet.CheckFormatEditable();
+                }
             }
             catch (InvalidOperationException e)
             {
@@ -39,7 +56,10 @@ namespace GrapeCity.Spreadsheet.Commands
 
         protected override void SaveUndoStateCore()
         {
-            _ranges = Worksheet.View.GetSelections(true);
+            if (_change == null)
+            {
+                _ranges = Worksheet.View.GetSelections(true);
+            }
             if (_ranges == null || _ranges.Length == 0)
             {
                 Worksheet.View.GetActiveCell(out int row, out int column);
@@ -50,18 +70,35 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 _saved.Add(new CellSnapshot(Worksheet, r));
             }
+            _savedGradients = Worksheet.CopyGradients();
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
         {
-            foreach (Reference r in _ranges)
+            if (_change != null)
             {
-                IRange range = Worksheet.Range(r.Row, r.Column, r.Row2, r.Column2);
-                switch (_option)
+                try
                 {
-                    case FormatOption.WrapText:
-                        range.WrapText = _value == true;
-                        break;
+                    _change(Worksheet.Range(_ranges));
+                }
+                catch (InvalidOperationException e)
+                {
+                    Undo();
+                    commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
+                    return;
+                }
+            }
+            else
+            {
+                foreach (Reference r in _ranges)
+                {
+                    IRange range = Worksheet.Range(r.Row, r.Column, r.Row2, r.Column2);
+                    switch (_option)
+                    {
+                        case FormatOption.WrapText:
+                            range.WrapText = _value == true;
+                            break;
+                    }
                 }
             }
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout };
@@ -72,6 +109,10 @@ namespace GrapeCity.Spreadsheet.Commands
             foreach (CellSnapshot s in _saved)
             {
                 s.Restore();
+            }
+            foreach (Reference r in _ranges)
+            {
+                Worksheet.RestoreGradients(r, _savedGradients);
             }
             return new CommandResult(true, CommandActions.None, Worksheet, null);
         }

@@ -9,8 +9,9 @@ namespace GrapeCity.Spreadsheet
     /// filters it to the values set in Values or, with another Operator, by Criteria1 and
     /// Criteria2; made with clear, shows the column's rows again; made with a sort order, sorts
     /// the filter's rows by the column (by a color when Operator is CellColor or FontColor and
-    /// Criteria1 the color). Undo puts back the column's criterion, or the cells and sort as they
-    /// were. Refused on a protected sheet.
+    /// Criteria1 the color). Made with a range, turns the sheet's filter on or off. Undo puts back
+    /// the column's criterion, or the cells and sort as they were, or the filter as it was.
+    /// Refused on a protected sheet.
     /// </summary>
     public partial class RangeFilterCommand : Command
     {
@@ -23,6 +24,9 @@ namespace GrapeCity.Spreadsheet
         private CellSnapshot _oldCells;
         private bool _oldSortSet;
         private SortField _oldSort;
+        private readonly Reference? _filterRange;
+        private Reference _oldRange;
+        private ColumnFilter[] _oldFilters;
 
         public RangeFilterCommand(AutoFilter autoFilter, int columnIndex, bool clear)
             : base(autoFilter.Worksheet)
@@ -38,6 +42,16 @@ namespace GrapeCity.Spreadsheet
         {
             _sortOrder = sortOrder;
             _caseSensitive = caseSensitive;
+        }
+
+        /// <summary>
+        /// Turns the sheet's filter on over the range (over the current region of a single cell),
+        /// or off when the sheet has one.
+        /// </summary>
+        public RangeFilterCommand(Worksheet worksheet, Reference range)
+            : base(worksheet)
+        {
+            _filterRange = range;
         }
 
         /// <summary>The values the column is to show (as the cells show them).</summary>
@@ -67,7 +81,22 @@ namespace GrapeCity.Spreadsheet
 
         protected override void SaveUndoStateCore()
         {
-            if (_sortOrder.HasValue)
+            if (_filterRange.HasValue)
+            {
+                // The criteria and sort of the filter there was, which turning it off drops.
+                AutoFilter filter = Worksheet.AutoFilter;
+                if (filter != null)
+                {
+                    _oldRange = filter.Range;
+                    _oldFilters = new ColumnFilter[_oldRange.Column2 - _oldRange.Column + 1];
+                    for (int i = 0; i < _oldFilters.Length; i++)
+                    {
+                        _oldFilters[i] = filter.GetColumnFilter(i);
+                    }
+                    filter.GetSortState(out _oldSortSet, out _oldSort);
+                }
+            }
+            else if (_sortOrder.HasValue)
             {
                 Reference range = _autoFilter.Range;
                 _oldCells = range.Row < range.Row2 ? new CellSnapshot(Worksheet, new Reference(range.Row + 1, range.Column, range.Row2, range.Column2)) : null;
@@ -81,7 +110,11 @@ namespace GrapeCity.Spreadsheet
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
         {
-            if (_sortOrder.HasValue)
+            if (_filterRange.HasValue)
+            {
+                Worksheet.Range(_filterRange.Value).AutoFilter();
+            }
+            else if (_sortOrder.HasValue)
             {
                 _autoFilter.SortRows(_columnIndex, _sortOrder.Value, _caseSensitive, Operator, Criteria1);
             }
@@ -98,7 +131,20 @@ namespace GrapeCity.Spreadsheet
 
         public override CommandResult Undo(bool fireEvent = true)
         {
-            if (_sortOrder.HasValue)
+            if (_filterRange.HasValue)
+            {
+                // The filter turned on goes; one turned off comes back over its block, with its criteria and sort.
+                Worksheet.Range(_oldFilters == null ? _filterRange.Value : _oldRange).AutoFilter();
+                for (int i = 0; _oldFilters != null && i < _oldFilters.Length; i++)
+                {
+                    if (_oldFilters[i] != null)
+                    {
+                        Worksheet.AutoFilter.SetColumnFilter(i, _oldFilters[i]);
+                    }
+                }
+                Worksheet.AutoFilter?.SetSortState(_oldSortSet, _oldSort);
+            }
+            else if (_sortOrder.HasValue)
             {
                 _oldCells?.Restore();
                 _autoFilter.SetSortState(_oldSortSet, _oldSort);
