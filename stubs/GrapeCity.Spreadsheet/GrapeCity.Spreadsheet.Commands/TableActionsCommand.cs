@@ -1,7 +1,10 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using ClosedXML.Excel;
 using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet.Commands
@@ -9,7 +12,8 @@ namespace GrapeCity.Spreadsheet.Commands
     /// <summary>
     /// Changes a table: shows or hides one of its options, renames it, turns it back into a
     /// plain range, moves rows or columns inside it, makes a table of a range or gives a table
-    /// another range. Undo puts back the option, the name, the cells or the table as it was.
+    /// another range. Undo puts back the option, the name, the cells (and the formulas a move
+    /// changed elsewhere) or the table as it was.
     /// </summary>
     public sealed partial class TableActionsCommand : RangeActionsCommand
     {
@@ -26,6 +30,9 @@ namespace GrapeCity.Spreadsheet.Commands
         private static readonly Regex NamePattern = new Regex(@"^[A-Za-z_\\][A-Za-z0-9_.\\]*$");
         private static readonly Regex CellPattern = new Regex(@"^([A-Za-z]{1,3}[0-9]+|[Rr][0-9]*[Cc][0-9]*)$");
 
+        /// <summary>A cell or block of cells a formula names, outside quoted text and not another sheet's or a function's name.</summary>
+        private static readonly Regex ReferenceText = new Regex(@"""[^""]*""|(?<![A-Za-z0-9_.!$:])\$?([A-Za-z]{1,3})\$?(\d{1,7})(?::\$?([A-Za-z]{1,3})\$?(\d{1,7}))?(?![A-Za-z0-9_(!:])");
+
         private readonly Kind _kind;
         private readonly TableActions _action;
         private readonly bool _value;
@@ -39,7 +46,12 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly Reference _range;
         private readonly bool _hasHeaders;
         private readonly bool _inPlace;
+        private readonly int _from;
+        private readonly int _to;
+        private readonly int _count;
+        private readonly bool _isRow;
         private CellSnapshot _saved;
+        private List<(int Row, int Column, string Formula)> _followed;
 
         /// <summary>Shows (value true) or hides the table option.</summary>
         public TableActionsCommand(ITable table, TableActions action, bool value)
@@ -70,7 +82,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         /// <summary>
         /// Moves count rows (isRow) or columns of the table from fromIndex to before toIndex,
-        /// indexes being sheet rows or columns; only the table's own cells shift.
+        /// indexes being sheet rows or columns; only the table's own cells between them change places.
         /// </summary>
         public TableActionsCommand(ITable table, int fromIndex, int toIndex, int count, bool isRow, ManipulationOptions options, Actions action)
             : base((Worksheet)table.Worksheet,
@@ -88,6 +100,10 @@ namespace GrapeCity.Spreadsheet.Commands
             _table = (Table)table;
             _kind = Kind.Move;
             _inPlace = toIndex >= fromIndex && toIndex <= fromIndex + count;
+            _from = fromIndex;
+            _to = toIndex;
+            _count = count;
+            _isRow = isRow;
         }
 
         /// <summary>
@@ -198,9 +214,12 @@ namespace GrapeCity.Spreadsheet.Commands
             switch (_kind)
             {
                 case Kind.Move:
-                    base.ExecuteCore(ref commandResult, redo);
-                    // The shifted cells take the table's edges along; the table keeps its range.
+                    Reference moved = Reorder();
+                    // The header cells put back in another order name the table's columns again.
                     Cover(_oldReference);
+                    Worksheet.Workbook?.OnCellsChanged();
+                    Redraw();
+                    commandResult = new CommandResult(true, CommandActions.Select, Worksheet, new[] { moved }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.Layout };
                     return;
                 case Kind.Create:
                     _table = Worksheet.Tables.Add(_range.Row, _range.Column, _range.Row2, _range.Column2, _hasHeaders);
@@ -230,7 +249,13 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 case Kind.Move:
                     CommandResult result = base.Undo(fireEvent);
+                    foreach (var (row, column, formula) in _followed)
+                    {
+                        Worksheet.Xl.Cell(row + 1, column + 1).FormulaA1 = formula;
+                    }
                     Cover(_oldReference);
+                    Worksheet.Workbook?.OnCellsChanged();
+                    Redraw();
                     return result;
                 case Kind.Create:
                     _table.Delete();
@@ -298,6 +323,106 @@ namespace GrapeCity.Spreadsheet.Commands
         {
             return Worksheet.Xl.Range(_range.Row + 1, _range.Column + 1, _range.Row + 1, _range.Column2 + 1).CellsUsed()
                 .Select(c => c.GetString()).Where(n => n.Length > 0).GroupBy(n => n, StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1);
+        }
+
+        /// <summary>
+        /// Moves the rows or columns inside the table's block, the ones they pass over taking their
+        /// place; no other cell moves. A formula anywhere on the sheet that names cells all moved, or
+        /// all passed over, follows them, so one over a whole column of the table keeps its range; the
+        /// formulas changed outside the block are kept for undo. Gives the block moved.
+        /// </summary>
+        private Reference Reorder()
+        {
+            int end = _from + _count;
+            var moves = new[]
+            {
+                Move(_from, end - 1, _to < _from ? _to - _from : _to - end),
+                _to < _from ? Move(_to, _from - 1, _count) : Move(end, _to - 1, -_count)
+            };
+            Reference span = Lines(Math.Min(_from, _to), Math.Max(end, _to) - 1);
+            IXLWorksheet xl = Worksheet.Xl;
+            // Each block is held whole at its own place, so its formulas' references stay as they are until it lands.
+            IXLWorksheet[] held = moves.Select(m => Hold(m.Block)).ToArray();
+            _followed = new List<(int Row, int Column, string Formula)>();
+            foreach (IXLCell cell in xl.CellsUsed(c => c.HasFormula).ToList())
+            {
+                int row = cell.Address.RowNumber - 1, column = cell.Address.ColumnNumber - 1;
+                string formula = Follow(cell.FormulaA1, moves);
+                if (!span.Contains(row, column) && formula != cell.FormulaA1)
+                {
+                    _followed.Add((row, column, cell.FormulaA1));
+                    cell.FormulaA1 = formula;
+                }
+            }
+            xl.Range(span.Row + 1, span.Column + 1, span.Row2 + 1, span.Column2 + 1).Clear();
+            for (int i = 0; i < moves.Length; i++)
+            {
+                var (block, rows, columns) = moves[i];
+                IXLRange cells = held[i].Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1);
+                IXLCell target = xl.Cell(block.Row + rows + 1, block.Column + columns + 1);
+                cells.CopyTo(target);
+                foreach (IXLCell cell in cells.CellsUsed(c => c.HasFormula))
+                {
+                    target.CellBelow(cell.Address.RowNumber - 1 - block.Row).CellRight(cell.Address.ColumnNumber - 1 - block.Column).FormulaA1 = Follow(cell.FormulaA1, moves);
+                }
+            }
+            Reference moved = moves[0].Block;
+            moved.Offset(moves[0].Rows, moves[0].Columns);
+            return moved;
+        }
+
+        /// <summary>
+        /// A copy of the block at its own place. ClosedXML copies a conditional format or validation
+        /// rule whole, its range moved, so the copy keeps only the parts of them within the block.
+        /// </summary>
+        private IXLWorksheet Hold(Reference block)
+        {
+            IXLWorksheet held = new CellSnapshot(Worksheet, block).Held;
+            IXLRange cells = held.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1);
+            foreach (IXLDataValidation rule in held.DataValidations.ToList())
+            {
+                var inside = rule.Ranges.Select(r => r.RangeAddress.Intersection(cells.RangeAddress)).Where(a => a.IsValid).Select(a => held.Range(a)).ToList();
+                rule.ClearRanges();
+                rule.AddRanges(inside);
+            }
+            return held;
+        }
+
+        /// <summary>The table's rows (or columns) from first to last, as a block.</summary>
+        private Reference Lines(int first, int last)
+        {
+            Reference t = _oldReference;
+            return _isRow ? new Reference(first, t.Column, last, t.Column2) : new Reference(t.Row, first, t.Row2, last);
+        }
+
+        /// <summary>The table's rows (or columns) from first to last, with the rows (or columns) they move by.</summary>
+        private (Reference Block, int Rows, int Columns) Move(int first, int last, int by)
+        {
+            return (Lines(first, last), _isRow ? by : 0, _isRow ? 0 : by);
+        }
+
+        /// <summary>The formula with each cell or block it names that lies all in one moved block moved with it.</summary>
+        private string Follow(string formula, (Reference Block, int Rows, int Columns)[] moves)
+        {
+            return ReferenceText.Replace(formula, m =>
+            {
+                if (!m.Groups[1].Success)
+                {
+                    return m.Value;
+                }
+                int column = XLHelper.GetColumnNumberFromLetter(m.Groups[1].Value) - 1;
+                int row = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - 1;
+                int column2 = m.Groups[3].Success ? XLHelper.GetColumnNumberFromLetter(m.Groups[3].Value) - 1 : column;
+                int row2 = m.Groups[3].Success ? int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) - 1 : row;
+                foreach (var (block, rows, columns) in moves)
+                {
+                    if (block.Contains(row, column, row2, column2))
+                    {
+                        return FormatCondition.MoveReferences(m.Value, rows, columns, block);
+                    }
+                }
+                return m.Value;
+            });
         }
 
         /// <summary>Makes the table cover the block.</summary>
