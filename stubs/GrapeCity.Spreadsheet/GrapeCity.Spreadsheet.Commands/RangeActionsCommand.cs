@@ -215,6 +215,9 @@ namespace GrapeCity.Spreadsheet.Commands
             // The cells are held at their own place, so their formulas' references stay as they are
             // until they land.
             IXLWorksheet held = new CellSnapshot(_source, _sourceRange).Held;
+            // ClosedXML's copy would give the target each rule of the source whole, moved with the cells (off
+            // the sheet for cells that go up or left past its start): the cells take their rules where they land.
+            held.DataValidations.Delete(v => true);
             List<(IXLDataValidation Rule, string[] Addresses)> sourceRules = DataValidationCommand.SaveRules(_source.Xl);
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
@@ -242,7 +245,6 @@ namespace GrapeCity.Spreadsheet.Commands
                     xl.Range(targetRow + 1, targetColumn + 1, targetRow + rows, targetColumn + 1).InsertColumnsBefore(columns);
                     break;
             }
-            List<(IXLDataValidation Rule, string[] Addresses)> rules = DataValidationCommand.SaveRules(xl);
             foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
             {
                 IXLRange cells = held.Range(from.Row + 1, from.Column + 1, from.Row2 + 1, from.Column2 + 1);
@@ -278,9 +280,6 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             if (_copyStyle)
             {
-                // ClosedXML's copy gives the target each rule of the source whole, moved with the cells:
-                // the rules go back as they were, and the cells take their rules where they land.
-                DataValidationCommand.RestoreRules(xl, rules);
                 LandRules(sourceRules, targetRow, targetColumn);
             }
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move)

@@ -18,30 +18,28 @@ namespace Spreadsheet.Tests.Part1
         {
             var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
             var sheet = (Worksheet)set.Workbooks.Add().ActiveSheet;
-            sheet.Cells["B2"].Value = 2;
+            sheet.Cells["B5"].Value = 2;
+            sheet.Cells["B6"].Value = "b";
             var rule = new DataValidationRuleData { Type = DataValidationType.WholeNumber, Operator = DataValidationOperator.Between, Formula1 = "1", Formula2 = "3" };
             Assert.True(set.CommandManager.Execute(rule.Create(sheet, new[] { new Reference(1, 1, 4, 1) }), sheet.Workbook, true).Success);
 
-            // Within B2 the handle fills nothing; let go over D3 (two columns right, which count more than
-            // the row down), it fills C2:D2, and only there do the filled cells take B2's rule.
-            var b2 = new Reference(1, 1, 1, 1);
-            Assert.Equal(Reference.Empty, DragFillAdapter.FillRange(b2, 1, 1));
-            var fillCommand = new RangeActionsCommand(sheet, b2, DragFillAdapter.FillRange(b2, 2, 3));
+            // Within B5:B6 the handle fills nothing; let go over B2, it fills B2:B4 upward, ending with B6 next
+            // to B5, and only B3, filled from B5, takes its rule; B2 and B4 take B6's none in place of theirs.
+            var b5b6 = new Reference(4, 1, 5, 1);
+            Assert.Equal(Reference.Empty, DragFillAdapter.FillRange(b5b6, 5, 1));
+            var fillCommand = new RangeActionsCommand(sheet, b5b6, DragFillAdapter.FillRange(b5b6, 1, 1));
             fillCommand.IsUIAction = true;
             Assert.True(set.CommandManager.Execute(fillCommand, sheet.Workbook).Success);
-            Assert.Equal(2.0, sheet.Cells["D2"].Value);
-            Assert.Null(sheet.Cells["D3"].Value);
-            Assert.False(sheet.DataValidations.Execute(1, 2, 9.0).IsValid);
-            Assert.False(sheet.DataValidations.Execute(1, 3, 9.0).IsValid);
-            Assert.Null(sheet.DataValidations[2, 2]);
-            Assert.Null(sheet.DataValidations[4, 3]);
+            Assert.Equal(new object[] { "b", 2.0, "b" }, new[] { sheet.Cells["B2"].Value, sheet.Cells["B3"].Value, sheet.Cells["B4"].Value });
+            Assert.False(sheet.DataValidations.Execute(2, 1, 9.0).IsValid);
+            Assert.Null(sheet.DataValidations[1, 1]);
+            Assert.Null(sheet.DataValidations[3, 1]);
 
-            // Undo empties C2:D2 and takes the rule from them; B2:B5 keep theirs.
+            // Undo empties B2:B4 and puts the rule back on B2:B5.
             Assert.True(set.CommandManager.Undo().Success);
-            Assert.Null(sheet.Cells["D2"].Value);
-            Assert.Null(sheet.DataValidations[1, 2]);
-            Assert.Null(sheet.DataValidations[1, 3]);
-            Assert.False(sheet.DataValidations.Execute(4, 1, 9.0).IsValid);
+            Assert.Null(sheet.Cells["B3"].Value);
+            Assert.False(sheet.DataValidations.Execute(1, 1, 9.0).IsValid);
+            Assert.False(sheet.DataValidations.Execute(3, 1, 9.0).IsValid);
         }
     }
 }
