@@ -284,14 +284,9 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             // Enter from the last bound row steps onto the bound sheet's new data row, and Tab
             // moves along it. Enter on the filled new row adds it, and the next new row follows.
-            if (next.Row == Viewport.NewRowIndex)
+            if (next.Row == Viewport.NewRowIndex && spread.IsNewRowSelected && direction == Direction.Down)
             {
-                if (spread.IsNewRowSelected && direction == Direction.Down)
-                {
-                    spread.CommitNewRow();
-                }
-                spread.SelectNewRow(next.Column, next.Column, next.Column);
-                return true;
+                spread.CommitNewRow();
             }
             SelectCell(spread, sheet, next.Row, next.Column);
             return true;
@@ -381,7 +376,7 @@ namespace GrapeCity.Wpf.SpreadSheet
         /// <summary>
         /// Leaves the active cell for the given one: the selection becomes that cell, the leave and
         /// enter events are raised, and the selection is drawn again. A cell of the new data row
-        /// selects that row at the column, as an arrow key onto it does.
+        /// selects that row at the column.
         /// </summary>
         private static void SelectCell(BelnoRex spread, Worksheet sheet, int row, int column)
         {

@@ -172,11 +172,11 @@ namespace GrapeCity.Windows.Views
         }
 
         /// <summary>
-        /// Reports the insert or overwrite state after it changed.
+        /// Reports that the editor switched between inserting and overwriting.
         /// </summary>
         protected void ChangeEditStatus(bool isInsertMode)
         {
-            OnEditStatusChanged(new EditStatusArgs(isInsertMode));
+            OnEditStatusChanged(new EditStatusArgs());
         }
 
         internal void RaiseEnabledChanged(EventArgs e)

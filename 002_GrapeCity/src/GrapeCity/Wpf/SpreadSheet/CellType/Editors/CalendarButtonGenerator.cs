@@ -33,7 +33,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 text = YearHeaderStr.GetText(range.Start.Year, 1, YearHeaderFormat, mode, false) + "-" + YearHeaderStr.GetText(range.End.Year, 1, YearHeaderFormat, mode, false);
             }
-            return new HeaderInfo(text, range.Start, range.End);
+            return new HeaderInfo(text);
         }
 
         /// <summary>

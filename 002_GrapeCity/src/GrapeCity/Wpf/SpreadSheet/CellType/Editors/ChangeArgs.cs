@@ -7,8 +7,5 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     internal class ChangeArgs : EventArgs
     {
-        public ChangeArgs(object oldValue, object newValue)
-        {
-        }
     }
 }

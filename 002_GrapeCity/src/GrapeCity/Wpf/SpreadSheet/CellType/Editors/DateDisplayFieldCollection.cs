@@ -9,7 +9,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     public class DateDisplayFieldCollection : FieldCollection
     {
         public DateDisplayFieldCollection(DateDisplayFieldSet owner)
-            : base(owner)
         {
         }
 

@@ -5,8 +5,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     public class DateFieldCollection : FieldCollection
     {
-        public DateFieldCollection(DateFieldSet owner)
-            : base(owner)
+        public DateFieldCollection()
         {
         }
     }

@@ -13,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public DateFieldSet()
         {
-            _fields = new DateFieldCollection(this);
+            _fields = new DateFieldCollection();
         }
 
         /// <summary>

@@ -23,9 +23,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public HeaderInfo GenerateHeaderInfo(DateTime date)
         {
-            DateRange range = CalendarHelper.GetPeriodRange(date.Date, CalendarLevel._acn);
             string text = MonthHeaderStr.GetText(date.Year, date.Month, HeaderFormat);
-            return new HeaderInfo(text, range.Start, range.End);
+            return new HeaderInfo(text);
         }
 
         /// <summary>

@@ -7,8 +7,5 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// </summary>
     public class EditStatusArgs : EventArgs
     {
-        public EditStatusArgs(bool isInsertMode)
-        {
-        }
     }
 }

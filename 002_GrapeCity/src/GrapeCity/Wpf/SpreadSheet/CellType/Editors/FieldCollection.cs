@@ -11,10 +11,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
         }
 
-        internal FieldCollection(object owner)
-        {
-        }
-
         /// <summary>
         /// The first field of the given type, or null.
         /// </summary>

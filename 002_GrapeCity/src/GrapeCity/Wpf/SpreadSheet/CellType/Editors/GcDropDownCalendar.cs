@@ -215,12 +215,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 CalendarHelper.ClampDate(this, ref date);
                 if (_displayedDate != date)
                 {
-                    DateTime old = _displayedDate;
                     _displayedDate = date;
                     EventHandler<ChangeArgs> handler = DisplayDateChanged;
                     if (handler != null)
                     {
-                        handler(this, new ChangeArgs(old, date));
+                        handler(this, new ChangeArgs());
                     }
                 }
             }
@@ -654,7 +653,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             EventHandler<ValueChangedArgs<Style>> handler = calendar.StyleChanged;
             if (handler != null)
             {
-                handler(calendar, new ValueChangedArgs<Style>(e.Property, e.OldValue as Style, e.NewValue as Style));
+                handler(calendar, new ValueChangedArgs<Style>(e.Property, e.NewValue as Style));
             }
         }
 

@@ -63,7 +63,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public GcMask()
         {
-            _fields = new FieldCollection(this);
+            _fields = new FieldCollection();
             _editor = new MaskEditor(this);
             _fields.CollectionChanged += OnFieldsChanged;
         }

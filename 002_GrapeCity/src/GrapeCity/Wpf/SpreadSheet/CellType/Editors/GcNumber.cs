@@ -581,7 +581,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         public NumberFieldSet()
         {
-            _fields = new NumberFieldCollection(this);
+            _fields = new NumberFieldCollection();
             _fields.Add(new NumberSignPrefixField());
             _fields.Add(new NumberIntegerPartField());
             _fields.Add(new NumberDecimalSeparatorField());
@@ -619,7 +619,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public NumberDisplayFieldSet()
         {
-            _fields = new NumberDisplayFieldCollection(this);
+            _fields = new NumberDisplayFieldCollection();
         }
 
         internal NumberDisplayFieldCollection FieldsInternal

@@ -1,5 +1,3 @@
-using System;
-
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
     /// <summary>
@@ -9,7 +7,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     {
         private readonly string _text;
 
-        public HeaderInfo(string text, DateTime startDate, DateTime endDate)
+        public HeaderInfo(string text)
         {
             _text = text ?? string.Empty;
         }

@@ -10,11 +10,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
         }
 
-        internal NumberFieldCollection(object owner)
-            : base(owner)
-        {
-        }
-
         internal NumberSignPrefixField SignPrefix
         {
             get { return GetField<NumberSignPrefixField>(); }
@@ -47,11 +42,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     public class NumberDisplayFieldCollection : FieldCollection
     {
         public NumberDisplayFieldCollection()
-        {
-        }
-
-        internal NumberDisplayFieldCollection(object owner)
-            : base(owner)
         {
         }
     }

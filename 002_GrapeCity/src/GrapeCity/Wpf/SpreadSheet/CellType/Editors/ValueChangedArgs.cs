@@ -12,7 +12,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         private readonly DependencyProperty _property;
         private readonly T _newValue;
 
-        public ValueChangedArgs(DependencyProperty property, T oldValue, T newValue)
+        public ValueChangedArgs(DependencyProperty property, T newValue)
         {
             _property = property;
             _newValue = newValue;
