@@ -212,12 +212,7 @@ namespace GrapeCity.Spreadsheet.Commands
             int rows = _sourceRange.Row2 - _sourceRange.Row + 1;
             int columns = _sourceRange.Column2 - _sourceRange.Column + 1;
             IXLRange source = _source.Xl.Range(_sourceRange.Row + 1, _sourceRange.Column + 1, _sourceRange.Row2 + 1, _sourceRange.Column2 + 1);
-            // The cells are held at their own place, so their formulas' references stay as they are
-            // until they land.
-            IXLWorksheet held = new CellSnapshot(_source, _sourceRange).Held;
-            // ClosedXML's copy would give the target each rule of the source whole, moved with the cells (off
-            // the sheet for cells that go up or left past its start): the cells take their rules where they land.
-            held.DataValidations.Delete(v => true);
+            IXLWorksheet held = Hold(_source, _sourceRange);
             List<(IXLDataValidation Rule, string[] Addresses)> sourceRules = DataValidationCommand.SaveRules(_source.Xl);
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
@@ -280,7 +275,7 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             if (_copyStyle)
             {
-                LandRules(sourceRules, targetRow, targetColumn);
+                LandRules(sourceRules, Blocks(targetRow, targetColumn));
             }
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move)
             {
@@ -324,15 +319,28 @@ namespace GrapeCity.Spreadsheet.Commands
         }
 
         /// <summary>
-        /// Gives the cells where the source lands the validation rules of the cells they come from (the
+        /// A copy of the block held at its own place, so its formulas' references stay as they are until it
+        /// lands. ClosedXML's copy would give the target each rule of the source whole, moved with the cells (off
+        /// the sheet for cells that go up or left past its start): the copy keeps no rules, and the cells take
+        /// theirs where they land (<see cref="LandRules"/>).
+        /// </summary>
+        internal static IXLWorksheet Hold(Worksheet sheet, Reference block)
+        {
+            IXLWorksheet held = new CellSnapshot(sheet, block).Held;
+            held.DataValidations.Delete(v => true);
+            return held;
+        }
+
+        /// <summary>
+        /// Gives the cells where each block lands the validation rules of the cells they come from (the
         /// source sheet's rules as they were before the cells left), in place of the rules they had; a rule's
         /// formulas are moved with its first cell, so each cell checks as the cell it comes from did.
         /// </summary>
-        private void LandRules(List<(IXLDataValidation Rule, string[] Addresses)> sourceRules, int targetRow, int targetColumn)
+        internal void LandRules(List<(IXLDataValidation Rule, string[] Addresses)> sourceRules, IEnumerable<(Reference From, int Row, int Column)> blocks)
         {
             IXLWorksheet xl = Worksheet.Xl;
             var landed = new Dictionary<IXLDataValidation, List<string>>();
-            foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
+            foreach (var (from, row, column) in blocks)
             {
                 xl.Range(row + 1, column + 1, row + from.Row2 - from.Row + 1, column + from.Column2 - from.Column + 1).Clear(XLClearOptions.DataValidation);
                 foreach (var (rule, addresses) in sourceRules)

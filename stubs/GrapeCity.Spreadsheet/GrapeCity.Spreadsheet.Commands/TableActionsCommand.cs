@@ -141,6 +141,12 @@ namespace GrapeCity.Spreadsheet.Commands
                 // ClosedXML gives a table another range only while it shows its header row.
                 refusal = "A table without its header row can't be resized or have its rows or columns moved.";
             }
+            else if (_kind == Kind.Move && _isRow && !_inPlace && Math.Min(_from, _to) == _table.Reference.Row
+                && RepeatsHeader(new Reference(_to < _from ? _from : _from + _count, _table.Reference.Column, _table.Reference.Row2, _table.Reference.Column2)))
+            {
+                // The row that comes to the table's top names its columns, and a name may not repeat.
+                refusal = "Two header cells hold the same name.";
+            }
             else if (_kind == Kind.Move)
             {
                 // Rows or columns dropped among themselves stay where they are.
@@ -163,7 +169,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 refusal = "A table cannot overlap another table.";
             }
-            else if ((_kind == Kind.Create && _hasHeaders || _kind == Kind.Resize) && RepeatsHeader())
+            else if ((_kind == Kind.Create && _hasHeaders || _kind == Kind.Resize) && RepeatsHeader(_range))
             {
                 // ClosedXML names the columns after the header cells, and a name may not repeat.
                 refusal = "Two header cells hold the same name.";
@@ -318,10 +324,10 @@ namespace GrapeCity.Spreadsheet.Commands
                 (Worksheet.Xl.Range(1, _range.Column + 1, Worksheet.RowCount, _range.Column2 + 1).LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
         }
 
-        /// <summary>Whether two cells of the range's first row hold the same text, in any case.</summary>
-        private bool RepeatsHeader()
+        /// <summary>Whether two cells of the block's first row hold the same text, in any case.</summary>
+        private bool RepeatsHeader(Reference r)
         {
-            return Worksheet.Xl.Range(_range.Row + 1, _range.Column + 1, _range.Row + 1, _range.Column2 + 1).CellsUsed()
+            return Worksheet.Xl.Range(r.Row + 1, r.Column + 1, r.Row + 1, r.Column2 + 1).CellsUsed()
                 .Select(c => c.GetString()).Where(n => n.Length > 0).GroupBy(n => n, StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1);
         }
 
@@ -342,7 +348,8 @@ namespace GrapeCity.Spreadsheet.Commands
             Reference span = Lines(Math.Min(_from, _to), Math.Max(end, _to) - 1);
             IXLWorksheet xl = Worksheet.Xl;
             // Each block is held whole at its own place, so its formulas' references stay as they are until it lands.
-            IXLWorksheet[] held = moves.Select(m => Hold(m.Block)).ToArray();
+            IXLWorksheet[] held = moves.Select(m => Hold(Worksheet, m.Block)).ToArray();
+            List<(IXLDataValidation Rule, string[] Addresses)> rules = DataValidationCommand.SaveRules(xl);
             _followed = new List<(int Row, int Column, string Formula)>();
             foreach (IXLCell cell in xl.CellsUsed(c => c.HasFormula).ToList())
             {
@@ -366,26 +373,10 @@ namespace GrapeCity.Spreadsheet.Commands
                     target.CellBelow(cell.Address.RowNumber - 1 - block.Row).CellRight(cell.Address.ColumnNumber - 1 - block.Column).FormulaA1 = Follow(cell.FormulaA1, moves);
                 }
             }
+            LandRules(rules, moves.Select(m => (m.Block, m.Block.Row + m.Rows, m.Block.Column + m.Columns)));
             Reference moved = moves[0].Block;
             moved.Offset(moves[0].Rows, moves[0].Columns);
             return moved;
-        }
-
-        /// <summary>
-        /// A copy of the block at its own place. ClosedXML copies a conditional format or validation
-        /// rule whole, its range moved, so the copy keeps only the parts of them within the block.
-        /// </summary>
-        private IXLWorksheet Hold(Reference block)
-        {
-            IXLWorksheet held = new CellSnapshot(Worksheet, block).Held;
-            IXLRange cells = held.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1);
-            foreach (IXLDataValidation rule in held.DataValidations.ToList())
-            {
-                var inside = rule.Ranges.Select(r => r.RangeAddress.Intersection(cells.RangeAddress)).Where(a => a.IsValid).Select(a => held.Range(a)).ToList();
-                rule.ClearRanges();
-                rule.AddRanges(inside);
-            }
-            return held;
         }
 
         /// <summary>The table's rows (or columns) from first to last, as a block.</summary>
