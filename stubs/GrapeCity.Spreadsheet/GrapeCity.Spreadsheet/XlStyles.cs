@@ -268,6 +268,10 @@ namespace GrapeCity.Spreadsheet
             {
                 return;
             }
+            // ClosedXML skips a pattern equal to the one last set on the same block, though its
+            // cells may have had another since (undo, Clear Formats, a fill of some of them):
+            // another pattern first makes every cell take the one set below.
+            target.PatternType = fill.IsNoFill() ? XLFillPatternValues.Solid : XLFillPatternValues.None;
             if (fill.IsNoFill())
             {
                 target.PatternType = XLFillPatternValues.None;
