@@ -363,6 +363,13 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             foreach (var (source, addresses) in sourceRules)
             {
+                // A rule that lost its first cell here (formulas are read from it) goes anew on the cells it kept too.
+                if (_source == Worksheet && source.Ranges.Any() && source.Ranges.First().RangeAddress.FirstAddress.ToString() != xl.Range(addresses[0]).RangeAddress.FirstAddress.ToString())
+                {
+                    landed[source] = landed.ContainsKey(source) ? landed[source] : new List<string>();
+                    landed[source].AddRange(source.Ranges.Select(r => r.RangeAddress.ToString()));
+                    source.ClearRanges();
+                }
                 if (!landed.ContainsKey(source))
                 {
                     continue;
