@@ -25,7 +25,7 @@ namespace GrapeCity.Spreadsheet.Commands
             IXLRange block = Block(_sheet.Xl);
             block.Unmerge();
             block.Clear();
-            Block(Held).CopyTo(block.FirstCell());
+            RangeActionsCommand.LandTotals(Block(Held).CopyTo(block.FirstCell()));
             _sheet.Workbook?.OnCellsChanged();
             // The view draws the block again, as it was put back.
             _sheet.WorkbookSet?.UIManager?.DataChanged(_sheet, _area.Row, _area.Column, _area.Row2, _area.Column2, UI.ActionCategory.Data | UI.ActionCategory.Layout);

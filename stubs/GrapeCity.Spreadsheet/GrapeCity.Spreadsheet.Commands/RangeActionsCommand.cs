@@ -246,7 +246,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 IXLCell target = xl.Cell(row + 1, column + 1);
                 if (_copyStyle)
                 {
-                    cells.CopyTo(target);
+                    LandTotals(cells.CopyTo(target));
                     // Cut or moved cells' formulas still name the cells they named: those moved with them where they went, the others where they are.
                     if (_action != Actions.Copy)
                     {
@@ -329,6 +329,22 @@ namespace GrapeCity.Spreadsheet.Commands
             IXLWorksheet held = new CellSnapshot(sheet, block).Held;
             held.DataValidations.Delete(v => true);
             return held;
+        }
+
+        /// <summary>
+        /// Puts each cell that landed in a table's totals row there again, as a typed one is: ClosedXML keeps a
+        /// value there as its column's totals row label too, which its copy leaves as it was. It can't save the
+        /// sheet while a value there has none, and a label left over an emptied cell comes back when the file is opened.
+        /// </summary>
+        internal static void LandTotals(IXLRange landed)
+        {
+            foreach (IXLTable table in landed.Worksheet.Tables.Where(t => t.ShowTotalsRow))
+            {
+                foreach (IXLCell cell in table.TotalsRow().Cells(c => !c.HasFormula && landed.Contains(c)).ToList())
+                {
+                    cell.Value = cell.Value;
+                }
+            }
         }
 
         /// <summary>

@@ -223,6 +223,8 @@ namespace GrapeCity.Spreadsheet.Commands
                     Reference moved = Reorder();
                     // The header cells put back in another order name the table's columns again.
                     Cover(_oldReference);
+                    // The totals row's labels then follow its cells, the columns being named again.
+                    LandTotals(_table.Xl);
                     Worksheet.Workbook?.OnCellsChanged();
                     Redraw();
                     commandResult = new CommandResult(true, CommandActions.Select, Worksheet, new[] { moved }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.Layout };
@@ -260,6 +262,7 @@ namespace GrapeCity.Spreadsheet.Commands
                         Worksheet.Xl.Cell(row + 1, column + 1).FormulaA1 = formula;
                     }
                     Cover(_oldReference);
+                    LandTotals(_table.Xl);
                     Worksheet.Workbook?.OnCellsChanged();
                     Redraw();
                     return result;
