@@ -1,14 +1,16 @@
 using System;
 using System.Windows;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet;
 using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 /// <summary>
 /// For a group of alignment toggle buttons: the parameter is a Tuple of the spread, the button,
-/// the value the button stands for and the group's default. A button that is checked applies its
-/// value; unchecking it goes back to the default.
+/// the value the button stands for and the group's default. A click applies the button's value, or
+/// the default when the active cell already has that value. It is read from the cell, not the
+/// toggle: the ribbon leaves all three toggles indeterminate for any other alignment (General, for
+/// one), and a click flips an indeterminate toggle to unchecked.
 /// </summary>
 internal class GroupToggleButtonCommand : ICommand
 {
@@ -44,7 +46,14 @@ internal class GroupToggleButtonCommand : ICommand
 
     private static object ValueOf(Tuple<UIElement, UIElement, object, object> args)
     {
-        var button = args.Item2 as ToggleButton;
-        return button == null || button.IsChecked == true ? args.Item3 : args.Item4;
+        var sheet = ((BelnoRex)args.Item1).Workbook.ActiveSheet as Worksheet;
+        IRange cell = sheet?.ActiveCell;
+        if (cell == null)
+        {
+            return args.Item3;
+        }
+        Alignment alignment = sheet.GetStyleFormat(cell.Row, cell.Column, false).Alignment;
+        object current = args.Item3 is GrapeCity.Spreadsheet.HorizontalAlignment ? (object)alignment.HAlignment : alignment.VAlignment;
+        return Equals(current, args.Item3) ? args.Item4 : args.Item3;
     }
 }

@@ -6,8 +6,8 @@ using GrapeCity.Wpf.SpreadSheet.UI.Commands;
 
 /// <summary>
 /// Raises a spread command with a value on one fixed target. A Tuple of element and argument is
-/// unwrapped to its argument. With focusTarget the target takes the keyboard focus afterwards, so
-/// typing goes on in the sheet.
+/// unwrapped to its argument; a value the command refuses runs nothing. With focusTarget the
+/// target takes the keyboard focus afterwards, so typing goes on in the sheet.
 /// </summary>
 internal class ValueCommand : ICommand
 {
@@ -35,7 +35,9 @@ internal class ValueCommand : ICommand
 
     public void Execute(object parameter)
     {
-        if (target == null)
+        // Callers run it without asking CanExecute (a combo box's Enter on a typed or empty text
+        // gives null), so a command that refuses the value is skipped here.
+        if (!CanExecute(parameter))
         {
             return;
         }

@@ -1092,6 +1092,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             tableTabItem.RefreshTableStyles();
             // A new document leaves any error state, so the tabs are enabled again.
             SetTabsEnabled(true);
+            // As after Open: the contextual tabs follow the new workbook, so no Table tab stays.
+            UpdateContextualTabs(MainSpread);
         }
 
         internal void OpenButton_Click(object sender, RoutedEventArgs e)
