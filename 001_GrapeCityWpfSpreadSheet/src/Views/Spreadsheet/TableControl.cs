@@ -46,16 +46,22 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         internal TableSelectionAdapter Selection { get; private set; }
 
         /// <summary>
-        /// Whether the table is still one of the active sheet's and the sheet's selection is still
-        /// the table rows or columns selected from its edge.
+        /// Whether the table is still one of the active sheet's and the sheet's one selection spans
+        /// whole rows (or columns, as selected from its edge) of the table, such as the block a move
+        /// or its undo selects.
         /// </summary>
         internal bool IsSelected
         {
             get
             {
                 Worksheet sheet = _viewport.Spread.ActiveSheet;
-                return Selection != null && sheet.Tables.Contains(Source)
-                    && sheet.View.SelectionCount == 1 && sheet.View.GetSelection(0) == Selection.TableRange;
+                if (Selection == null || !sheet.Tables.Contains(Source) || sheet.View.SelectionCount != 1)
+                    return false;
+                Reference range = sheet.View.GetSelection(0);
+                Reference table = Source.Range;
+                return table.Contains(range) && (Selection.IsRowSelection
+                    ? range.Column == table.Column && range.Column2 == table.Column2
+                    : range.Row == table.Row && range.Row2 == table.Row2);
             }
         }
 
