@@ -161,8 +161,8 @@ namespace GrapeCity.Spreadsheet
             {
                 case FormatConditionType.CellValue:
                 {
-                    double? a = Number(Formula1);
-                    double? b = Number(Formula2);
+                    double? a = Operand(Formula1, row, column);
+                    double? b = Operator == FormatConditionOperator.Between ? Operand(Formula2, row, column) : null;
                     if (!v.IsUnifiedNumber || a == null)
                     {
                         return Operator == FormatConditionOperator.EqualTo && !v.IsBlank && string.Equals(v.ToString(), (Formula1 ?? "").Trim('=', '"'), StringComparison.OrdinalIgnoreCase);
@@ -229,15 +229,39 @@ namespace GrapeCity.Spreadsheet
         /// </summary>
         private bool IsTrue(int row, int column)
         {
-            string formula = MoveReferences((Formula1 ?? string.Empty).TrimStart('='), row - _ranges[0].Row, column - _ranges[0].Column);
+            XLCellValue result = Evaluate(Formula1, row, column);
+            return result.IsBoolean ? result.GetBoolean() : result.IsNumber && result.GetNumber() != 0;
+        }
+
+        /// <summary>
+        /// A cell-value rule's operand for the cell: a number as it is, anything else (=$B$3, =B3, =Sheet2!$B$3)
+        /// worked out for the cell as a formula rule's formula is; null when that gives no number.
+        /// </summary>
+        private double? Operand(string text, int row, int column)
+        {
+            double? number = Number(text);
+            if (number != null || text == null)
+            {
+                return number;
+            }
+            XLCellValue result = Evaluate(text, row, column);
+            return result.IsUnifiedNumber ? result.GetUnifiedNumber() : (double?)null;
+        }
+
+        /// <summary>
+        /// A formula written for the first cell of the first block, its relative references moved to the cell,
+        /// as ClosedXML works it out there (an error when it can't).
+        /// </summary>
+        private XLCellValue Evaluate(string text, int row, int column)
+        {
+            string formula = MoveReferences((text ?? string.Empty).TrimStart('='), row - _ranges[0].Row, column - _ranges[0].Column);
             try
             {
-                XLCellValue result = _sheet.Xl.Evaluate(formula, _sheet.Xl.Cell(row + 1, column + 1).Address.ToString());
-                return result.IsBoolean ? result.GetBoolean() : result.IsNumber && result.GetNumber() != 0;
+                return _sheet.Xl.Evaluate(formula, _sheet.Xl.Cell(row + 1, column + 1).Address.ToString());
             }
             catch (Exception)
             {
-                return false;
+                return XLError.IncompatibleValue;
             }
         }
 

@@ -1,0 +1,41 @@
+using System.Globalization;
+using GrapeCity.Spreadsheet;
+using GrapeCity.Wpf.SpreadSheet.Dialogs;
+using Xunit;
+
+namespace Spreadsheet.Tests.Part1
+{
+    public class ConditionalCellOperandTests
+    {
+        [Fact]
+        public void ACellValueRuleComparedWithACellReddensTheCellsItHolds()
+        {
+            var set = new WorkbookSet(null, CultureInfo.InvariantCulture);
+            var sheet = (Worksheet)set.Workbooks.Add().ActiveSheet;
+            var workbook = (Workbook)sheet.Workbook;
+            sheet.Cells["B3"].Value = 2.0;
+            sheet.Cells["B4"].Value = 6.0;
+            sheet.Cells["H1"].Value = 5.0;
+            sheet.Cells["H2"].Value = 1.0;
+            sheet.Cells["J1"].Value = 5.0;
+            sheet.Cells["J2"].Value = 7.0;
+            var red = new Fill(PatternType.Solid, Color.Empty, Color.FromArgb(255, 0, 0));
+
+            // Greater Than =$B$3 on H1:H2, and Between 4 and =$B$4 on J1:J2, as the Highlight Cells dialogs build them on OK.
+            new CellValueRuleData(FormatConditionType.CellValue) { Operator = FormatConditionOperator.GreaterThan, Formula1 = "=$B$3", Format = new StyleFormat { Fill = red } }
+                .Create(sheet, new[] { new Reference(0, 7, 1, 7) }).Execute(workbook);
+            new CellValueRuleData(FormatConditionType.CellValue) { Operator = FormatConditionOperator.Between, Formula1 = "4", Formula2 = "=$B$4", Format = new StyleFormat { Fill = red } }
+                .Create(sheet, new[] { new Reference(0, 9, 1, 9) }).Execute(workbook);
+
+            bool Red(int row, int column)
+            {
+                workbook.Styles.GetRenderStyle(sheet, row, column, CellRenderOptions.None, out CfExecutedResult result);
+                return result.Format.Fill == red;
+            }
+            Assert.True(Red(0, 7));
+            Assert.False(Red(1, 7));
+            Assert.True(Red(0, 9));
+            Assert.False(Red(1, 9));
+        }
+    }
+}
