@@ -55,7 +55,13 @@ namespace GrapeCity.Spreadsheet
                 case XLAllowedValues.TextLength:
                     return Compare(Convert.ToString(value, CultureInfo.CurrentCulture).Length, rule);
                 case XLAllowedValues.List:
-                    return ListItems(rule.Value).Any(item => string.Equals(item, Convert.ToString(value, CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase));
+                {
+                    // A pick goes in as its text typed would ("01" as 1, "1,000.00" as 1000, a date shown 1/5/2024 as
+                    // that date), so a value equal to an item, or to a source cell's value, as a number or date passes too.
+                    double? n = Number(value);
+                    return ListItems(rule.Value).Any(item => string.Equals(item, Convert.ToString(value, CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase))
+                        || (n != null && ListItems(rule.Value, c => CellRange.ToObject(c.Value)).Any(item => Number(item) == n));
+                }
                 case XLAllowedValues.Custom:
                 {
                     // Worked out with the typed value in the cell, which is then put back as it was.
@@ -126,9 +132,15 @@ namespace GrapeCity.Spreadsheet
         /// </summary>
         internal string[] ListItems(string source)
         {
+            return ListItems(source, c => c.GetFormattedString()).Cast<string>().ToArray();
+        }
+
+        /// <summary>The items of a list rule as above, a source cell's item read from it by read.</summary>
+        private object[] ListItems(string source, Func<IXLCell, object> read)
+        {
             if (string.IsNullOrEmpty(source))
             {
-                return new string[0];
+                return new object[0];
             }
             string text = BuiltInDataValidation.ToFormula(source).Trim('"');
             if (text.StartsWith("=", StringComparison.Ordinal))
@@ -138,14 +150,14 @@ namespace GrapeCity.Spreadsheet
                     string reference = text.Substring(1).Replace("$", string.Empty);
                     IXLWorksheet xl = _validation.Worksheet.Xl;
                     IXLRange range = xl.Workbook.Range(reference) ?? (reference.IndexOf('!') < 0 ? xl.Range(reference) : null);
-                    return range == null ? new string[0] : range.Cells().Select(c => c.GetFormattedString()).ToArray();
+                    return range == null ? new object[0] : range.Cells().Select(read).ToArray();
                 }
                 catch (ArgumentException)
                 {
-                    return new string[0];
+                    return new object[0];
                 }
             }
-            return text.Split(',').Select(s => s.Trim()).ToArray();
+            return text.Split(',').Select(s => (object)s.Trim()).ToArray();
         }
 
         private static double? Number(object value)

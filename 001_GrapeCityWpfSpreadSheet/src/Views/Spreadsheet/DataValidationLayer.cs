@@ -287,7 +287,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                         sheet.View.GetActiveCell(out int row, out int column);
                         CellTypeBase cellType = LayoutData.CreateCellDataFromModelIndexes(sheet, row, column, true)?.CellType ?? UniversalCellType.FromWorkbook(sheet.Workbook);
                         EditingData data = cellType.GetEditingValue(sheet, row, column, item);
-                        var result = spread.Workbook.WorkbookSet.CommandManager.Execute(spread.CreateCellEditCommand(data.Value, data.Formula), spread.Workbook, true);
+                        var command = spread.CreateCellEditCommand(data.Value, data.Formula);
+                        if (command == null)
+                        {
+                            // Cancelled on the refusal: the cell stays as it was.
+                            return;
+                        }
+                        var result = spread.Workbook.WorkbookSet.CommandManager.Execute(command, spread.Workbook, true);
                         if (!result.Success && result.CustomData != null)
                         {
                             // A refused pick (a locked cell of a protected sheet) shows its reason, as a refused edit does.
