@@ -1,6 +1,7 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
-using System.Linq;
+using System.Collections.Generic;
+using ClosedXML.Excel;
 using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet.Commands
@@ -41,24 +42,42 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
             }
-            if (!_isFormula && RepeatsHeader())
+            string refusal = _isFormula ? null : RepeatsHeader(Worksheet, new Dictionary<(int Row, int Column), object> { [(_row, _column)] = _value }, true);
+            if (refusal != null)
             {
-                // ClosedXML names the table's columns after the values put into the header cells (not after formulas), and a name may not repeat.
-                return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "Two header cells hold the same name." };
+                return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
             }
             return base.CanExecuteCore();
         }
 
-        /// <summary>Whether the cell is a shown header of a table and the value's text names another of its columns, in any case.</summary>
-        private bool RepeatsHeader()
+        /// <summary>
+        /// Why values put into cells of the sheet (by row and column; a formula's cell given none) can't go there, or
+        /// null: a shown header cell of a table may not take the text another of its header cells holds then, in any
+        /// case. ClosedXML names the table's columns after the values put into the header cells (not after formulas)
+        /// and, when they are put in one by one (oneByOne), refuses one repeating a name it keeps for another column
+        /// (which a copy into the header cell leaves as it was).
+        /// </summary>
+        internal static string RepeatsHeader(Worksheet sheet, IDictionary<(int Row, int Column), object> values, bool oneByOne)
         {
-            Table table = Worksheet.Tables.Find(_row, _column);
-            if (table == null || !table.ShowHeaders || table.Reference.Row != _row)
+            foreach (var entry in values)
             {
-                return false;
+                Table table = sheet.Tables.Find(entry.Key.Row, entry.Key.Column);
+                string name = CellRange.ToCellValue(entry.Value).ToString();
+                if (table == null || !table.ShowHeaders || table.Reference.Row != entry.Key.Row || name.Length == 0)
+                {
+                    continue;
+                }
+                foreach (IXLTableField field in table.Xl.Fields)
+                {
+                    int column = table.Reference.Column + field.Index;
+                    string held = values.TryGetValue((entry.Key.Row, column), out object value) ? CellRange.ToCellValue(value).ToString() : sheet.Xl.Cell(entry.Key.Row + 1, column + 1).GetString();
+                    if (column != entry.Key.Column && (string.Equals(held, name, StringComparison.OrdinalIgnoreCase) || oneByOne && string.Equals(field.Name, name, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        return "Two header cells hold the same name.";
+                    }
+                }
             }
-            string name = CellRange.ToCellValue(_value).ToString();
-            return table.Xl.Fields.Any(f => f.Index != _column - table.Reference.Column && string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
+            return null;
         }
 
         protected override void SaveUndoStateCore()

@@ -1,7 +1,9 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 using GrapeCity.Spreadsheet;
 
@@ -11,8 +13,9 @@ namespace GrapeCity.Spreadsheet.Commands
     /// Moves, copies, fills, merges or clears cells (clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
     /// change (values, formulas, formats and merges, and the sheet's cell types, gradient fills and validation rules) and undo puts that copy
     /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. Copied,
-    /// cut or moved cells take their validation rules only where they land. On a protected sheet it refuses to change locked
-    /// cells and says why in CustomData.
+    /// cut or moved cells take their validation rules only where they land, and the workbook's formulas naming cut or moved
+    /// cells follow them. On a protected sheet it refuses to change locked cells, and it refuses to leave two header cells of
+    /// a table holding the same name; it says why in CustomData.
     /// </summary>
     public partial class RangeActionsCommand : Command
     {
@@ -52,6 +55,10 @@ namespace GrapeCity.Spreadsheet.Commands
         private List<KeyValuePair<Reference, GradientFillEffect>> _savedGradients;
         private List<(IXLDataValidation Rule, string[] Addresses)> _savedRules;
         private List<(IXLDataValidation Rule, string[] Addresses)> _savedSourceRules;
+        private List<(IXLWorksheet Sheet, int Row, int Column, string Formula)> _followed;
+
+        /// <summary>A cell or block a formula names, and the sheet it names it through, outside quoted text and not a function's name.</summary>
+        private static readonly Regex SheetReferenceText = new Regex(@"""[^""]*""|(?<![\w.!$:'])(?:(?<sheet>'(?:[^']|'')+'|[\w.]+)!)?(?<cells>\$?(?<c1>[A-Za-z]{1,3})\$?(?<r1>\d{1,7})(?::\$?(?<c2>[A-Za-z]{1,3})\$?(?<r2>\d{1,7}))?)(?![\w(!:])");
 
         public RangeActionsCommand(Worksheet sourceWorksheet, int sourceRow, int sourceColumn, int rowCount, int columnCount,
             Worksheet targetWorksheet, int targetRow, int targetColumn, ManipulationOptions options, Actions actions, bool copyStyle)
@@ -123,6 +130,12 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
             }
+            // ClosedXML's copy leaves a table's column named as it was, and a file whose header cells repeat a name can't be saved once opened again.
+            string refusal = _action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move ? CellEditCommand.RepeatsHeader(Worksheet, Headers(), !_copyStyle) : null;
+            if (refusal != null)
+            {
+                return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
+            }
             return base.CanExecuteCore();
         }
 
@@ -137,6 +150,7 @@ namespace GrapeCity.Spreadsheet.Commands
             _savedSourceCellTypes = _source != null ? _source.CopyCellTypes() : null;
             _savedRules = DataValidationCommand.SaveRules(Worksheet.Xl);
             _savedSourceRules = _savedSource != null ? DataValidationCommand.SaveRules(_source.Xl) : null;
+            _followed = new List<(IXLWorksheet Sheet, int Row, int Column, string Formula)>();
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -175,6 +189,11 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
+            // The formulas that followed cut or moved cells name them where they were again.
+            foreach (var (sheet, row, column, formula) in _followed)
+            {
+                sheet.Cell(row, column).FormulaA1 = formula;
+            }
             _saved?.Restore();
             _savedSource?.Restore();
             // The sheets' validation rules go back as they were, each on the cells it was on.
@@ -220,6 +239,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 case Actions.Cut:
                 case Actions.Move:
+                    Follow();
                     source.Unmerge();
                     source.Clear();
                     break;
@@ -316,6 +336,70 @@ namespace GrapeCity.Spreadsheet.Commands
                     Math.Max(f.Row2, _sourceRange.Row2), Math.Max(f.Column2, _sourceRange.Column2));
             }
             return new Reference(targetRow, targetColumn, targetRow + rows - 1, targetColumn + columns - 1);
+        }
+
+        /// <summary>
+        /// Makes each formula of the workbook outside the cut or moved block follow the cells it names that all lie
+        /// in the block (through the target sheet's name when they go to another sheet); the changed ones are kept for undo.
+        /// </summary>
+        private void Follow()
+        {
+            _followed = new List<(IXLWorksheet Sheet, int Row, int Column, string Formula)>();
+            foreach (IXLCell cell in _source.Xl.Workbook.Worksheets.SelectMany(s => s.CellsUsed(c => c.HasFormula)).ToList())
+            {
+                if (cell.Worksheet == _source.Xl && _sourceRange.Contains(cell.Address.RowNumber - 1, cell.Address.ColumnNumber - 1))
+                {
+                    continue;
+                }
+                string formula = SheetReferenceText.Replace(cell.FormulaA1, m =>
+                {
+                    Group sheet = m.Groups["sheet"];
+                    if (!m.Groups["cells"].Success || !string.Equals(sheet.Success ? sheet.Value.Trim('\'').Replace("''", "'") : cell.Worksheet.Name, _source.Xl.Name, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return m.Value;
+                    }
+                    int column = XLHelper.GetColumnNumberFromLetter(m.Groups["c1"].Value) - 1, row = int.Parse(m.Groups["r1"].Value, CultureInfo.InvariantCulture) - 1;
+                    int column2 = m.Groups["c2"].Success ? XLHelper.GetColumnNumberFromLetter(m.Groups["c2"].Value) - 1 : column;
+                    int row2 = m.Groups["r2"].Success ? int.Parse(m.Groups["r2"].Value, CultureInfo.InvariantCulture) - 1 : row;
+                    if (!_sourceRange.Contains(row, column, row2, column2))
+                    {
+                        return m.Value;
+                    }
+                    return (_source == Worksheet ? m.Value.Substring(0, m.Groups["cells"].Index - m.Index) : "'" + Worksheet.Xl.Name.Replace("'", "''") + "'!")
+                        + FormatCondition.MoveReferences(m.Groups["cells"].Value, _targetRow - _sourceRange.Row, _targetColumn - _sourceRange.Column, _sourceRange);
+                });
+                if (formula != cell.FormulaA1)
+                {
+                    _followed.Add((cell.Worksheet, cell.Address.RowNumber, cell.Address.ColumnNumber, cell.FormulaA1));
+                    cell.FormulaA1 = formula;
+                }
+            }
+        }
+
+        /// <summary>
+        /// What a copy, cut or move puts into the header cells of the sheet's tables, by row and column: the value
+        /// landing there (none for a formula), or none where a cut or moved cell leaves.
+        /// </summary>
+        private Dictionary<(int Row, int Column), object> Headers()
+        {
+            var values = new Dictionary<(int Row, int Column), object>();
+            foreach (Table table in Worksheet.Tables.Cast<Table>().Where(t => t.ShowHeaders))
+            {
+                int top = table.Reference.Row;
+                for (int column = table.Reference.Column; column <= table.Reference.Column2; column++)
+                {
+                    if (_action != Actions.Copy && _source == Worksheet && _sourceRange.Contains(top, column))
+                    {
+                        values[(top, column)] = null;
+                    }
+                    foreach (var (from, row, left) in Blocks(_targetRow, _targetColumn).Where(b => b.From.Contains(b.From.Row + top - b.Row, b.From.Column + column - b.Column)))
+                    {
+                        IXLCell cell = _source.Xl.Cell(from.Row + top - row + 1, from.Column + column - left + 1);
+                        values[(top, column)] = cell.HasFormula ? null : (object)cell.Value;
+                    }
+                }
+            }
+            return values;
         }
 
         /// <summary>
