@@ -132,7 +132,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             {
                 return new SelectionLayerConsumer(_viewport.SelectionLayer, new DragFillAdapter(spread));
             }
-            // Table rows or columns selected from the table's edge move inside the table.
+            // Table rows or columns selected from the table's edge, or any selection spanning whole ones
+            // of that table (the block a move or its undo selects), move inside the table.
             TableControl table = spread.SelectedTableControl;
             if (table != null && table.IsSelected)
             {

@@ -15,8 +15,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
         private TableControl _tableControl;
 
         private bool _isRow;
-
-        private bool _isTableMove;
         public TableDragCellRangeAdapter(BelnoRex spread, TableControl tableControl, bool isRow) 
             : base(spread, DragDropMode.Range)
         {
@@ -104,25 +102,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
                 // UI action.
                 var command = new TableActionsCommand(tableControl.Source, fromIndex, toIndex, count, isRow, ManipulationOptions.All, RangeActionsCommand.Actions.Move);
                 command.IsUIAction = true;
-                _isTableMove = true;
                 return command;
             }
             else
             {
                 return base.CreateActionCommand(sourceRange, currentRow, currentCol, targetRow, targetColumn);
             }
-        }
-
-        /// <summary>
-        /// A table move selects the rows or columns where they went; they stay the table rows or
-        /// columns selected from its edge, so a drag of them moves them again.
-        /// </summary>
-        protected override void ProcessStopCellSelecting(ConsumerInfo consumerInfo)
-        {
-            base.ProcessStopCellSelecting(consumerInfo);
-            var view = Worksheet.View;
-            if (_isTableMove && view.SelectionCount == 1)
-                _tableControl.Selection.TableRange = view.GetSelection(0);
         }
 
         internal override object ConsumerObject

@@ -26,7 +26,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
 		}
 
 		/// <summary>The table rows or columns selected so far; empty before the first press.</summary>
-		internal Reference TableRange { get; set; }
+		internal Reference TableRange { get; private set; }
 
 		/// <summary>True when whole table rows are selected, false for columns.</summary>
 		internal bool IsRowSelection => _isRow;
