@@ -600,32 +600,21 @@ namespace GrapeCity.Wpf.SpreadSheet
             }));
 
         /// <summary>
-        /// The parameter is (spread, button, value, default): the alignment value is set when the
-        /// button is checked, the default when it is unchecked.
+        /// Sets the alignment given (a horizontal or a vertical one) on the selection.
         /// </summary>
         public static readonly SpreadCommand AlignCells = new DelegateSpreadCommand("AlignCells",
             (p, s) => s.ActiveSheet != null && !s.IsEditing,
-            (p, s) =>
+            (p, s) => ChangeSelection(s, range =>
             {
-                object value = p;
-                var args = p as Tuple<UIElement, UIElement, object, object>;
-                if (args != null)
+                if (p is GrapeCity.Spreadsheet.HorizontalAlignment)
                 {
-                    var toggle = args.Item2 as System.Windows.Controls.Primitives.ToggleButton;
-                    value = toggle == null || toggle.IsChecked == true ? args.Item3 : args.Item4;
+                    range.HorizontalAlignment = (GrapeCity.Spreadsheet.HorizontalAlignment)p;
                 }
-                ChangeSelection(s, range =>
+                else if (p is GrapeCity.Spreadsheet.VerticalAlignment)
                 {
-                    if (value is GrapeCity.Spreadsheet.HorizontalAlignment)
-                    {
-                        range.HorizontalAlignment = (GrapeCity.Spreadsheet.HorizontalAlignment)value;
-                    }
-                    else if (value is GrapeCity.Spreadsheet.VerticalAlignment)
-                    {
-                        range.VerticalAlignment = (GrapeCity.Spreadsheet.VerticalAlignment)value;
-                    }
-                });
-            });
+                    range.VerticalAlignment = (GrapeCity.Spreadsheet.VerticalAlignment)p;
+                }
+            }));
 
         /// <summary>
         /// Increases the indent by one (parameter true) or decreases it (false), between 0 and 15; a
