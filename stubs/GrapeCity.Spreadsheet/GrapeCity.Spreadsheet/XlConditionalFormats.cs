@@ -188,7 +188,7 @@ namespace GrapeCity.Spreadsheet
                     {
                         return null;
                     }
-                    c = new FormatCondition(sheet, ranges, FormatConditionType.CellValue) { Operator = op.Value, Formula1 = Value(xl, 1), Formula2 = Value(xl, 2) };
+                    c = new FormatCondition(sheet, ranges, FormatConditionType.CellValue) { Operator = op.Value, Formula1 = ReadOperand(xl, 1), Formula2 = ReadOperand(xl, 2) };
                     break;
                 case XLConditionalFormatType.ContainsText:
                     c = new FormatCondition(sheet, ranges, FormatConditionType.SpecificText) { Formula1 = Value(xl, 1) };
@@ -291,16 +291,28 @@ namespace GrapeCity.Spreadsheet
             return xl.Values.ContainsKey(key) ? xl.Values[key]?.Value : null;
         }
 
-        /// <summary>A rule value as ClosedXML takes it: a number or a formula as it is, other text quoted.</summary>
+        /// <summary>
+        /// A rule value as ClosedXML takes it: a number or quoted text as it is, a formula (=$B$3, =Sheet2!$B$3) with its
+        /// leading = (ClosedXML quotes a value without one as text), other text quoted.
+        /// </summary>
         private static string Operand(string text)
         {
+            bool formula = (text ?? string.Empty).StartsWith("=", StringComparison.Ordinal);
             text = (text ?? string.Empty).TrimStart('=');
             double number;
-            if (text.Length == 0 || double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) || text.StartsWith("\"") || text.Contains("(") || Regex.IsMatch(text, @"^\$?[A-Za-z]+\$?\d+$"))
+            if (text.Length == 0 || double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) || text.StartsWith("\""))
             {
                 return text;
             }
-            return "\"" + text + "\"";
+            return formula || text.Contains("(") || Regex.IsMatch(text, @"^\$?[A-Za-z]+\$?\d+$") ? "=" + text : "\"" + text + "\"";
+        }
+
+        /// <summary>A rule value read back as written: a number or quoted text as it is, a formula with its leading = again.</summary>
+        private static string ReadOperand(IXLConditionalFormat xl, int key)
+        {
+            string text = Value(xl, key);
+            double number;
+            return string.IsNullOrEmpty(text) || text.StartsWith("\"") || double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? text : "=" + text;
         }
 
         private static FormatConditionOperator? ToOperator(XLCFOperator op)

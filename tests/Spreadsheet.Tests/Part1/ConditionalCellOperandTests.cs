@@ -1,5 +1,9 @@
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using GrapeCity.Spreadsheet;
+using GrapeCity.Spreadsheet.IO;
+using GrapeCity.Spreadsheet.IO.OpenXml;
 using GrapeCity.Wpf.SpreadSheet.Dialogs;
 using Xunit;
 
@@ -36,6 +40,15 @@ namespace Spreadsheet.Tests.Part1
             Assert.False(Red(1, 7));
             Assert.True(Red(0, 9));
             Assert.False(Red(1, 9));
+
+            // Saved and opened again, the operands are still formulas and redden the same cells.
+            var stream = new MemoryStream();
+            Assert.True(workbook.SaveAs(stream, FileFormat.OpenXml));
+            stream.Position = 0;
+            workbook = (Workbook)new WorkbookSet(null, CultureInfo.InvariantCulture).Workbooks.Open(stream, new ImportContext { Options = ImportOptions.Default });
+            sheet = (Worksheet)workbook.ActiveSheet;
+            Assert.Equal(("=$B$3", "4", "=$B$4"), (sheet.Cells["H1"].FormatConditions.Single().Formula1, sheet.Cells["J1"].FormatConditions.Single().Formula1, sheet.Cells["J1"].FormatConditions.Single().Formula2));
+            Assert.Equal((true, false, true, false), (Red(0, 7), Red(1, 7), Red(0, 9), Red(1, 9)));
         }
     }
 }

@@ -288,9 +288,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                         CellTypeBase cellType = LayoutData.CreateCellDataFromModelIndexes(sheet, row, column, true)?.CellType ?? UniversalCellType.FromWorkbook(sheet.Workbook);
                         EditingData data = cellType.GetEditingValue(sheet, row, column, item);
                         var command = spread.CreateCellEditCommand(data.Value, data.Formula);
-                        if (command == null)
+                        if (command == null || ReferenceEquals(command, CellTypeBase.CancelCommand))
                         {
-                            // Cancelled on the refusal: the cell stays as it was.
+                            // Cancelled or retried on the refusal: the cell stays as it was, with nothing to undo.
                             return;
                         }
                         var result = spread.Workbook.WorkbookSet.CommandManager.Execute(command, spread.Workbook, true);
