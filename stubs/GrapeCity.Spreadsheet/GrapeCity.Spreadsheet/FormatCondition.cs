@@ -165,7 +165,9 @@ namespace GrapeCity.Spreadsheet
                     double? b = Operator == FormatConditionOperator.Between ? Operand(Formula2, row, column) : null;
                     if (!v.IsUnifiedNumber || a == null)
                     {
-                        return Operator == FormatConditionOperator.EqualTo && !v.IsBlank && string.Equals(v.ToString(), (Formula1 ?? "").Trim('=', '"'), StringComparison.OrdinalIgnoreCase);
+                        // A formula operand (=$C$1) is compared by the text it gives for the cell, other text as written.
+                        string text = a == null && Number(Formula1) == null && (Formula1 ?? "").StartsWith("=") ? Evaluate(Formula1, row, column).ToString() : (Formula1 ?? "").Trim('=', '"');
+                        return Operator == FormatConditionOperator.EqualTo && !v.IsBlank && string.Equals(v.ToString(), text, StringComparison.OrdinalIgnoreCase);
                     }
                     switch (Operator)
                     {
