@@ -118,12 +118,18 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     old.Delete();
                 }
+                RedrawStyled();
                 commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
                 return;
             }
             foreach (Reference r in _ranges)
             {
                 Worksheet.Range(r.Row, r.Column, r.Row2, r.Column2).ApplyStyle(_styleName);
+            }
+            // The view draws the cells again in their new style, as undo does.
+            foreach (Reference r in _ranges)
+            {
+                CellSnapshot.Redraw(Worksheet, r);
             }
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, _ranges) { ActionCategory = UI.ActionCategory.Layout };
         }
@@ -143,6 +149,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     added.Delete();
                 }
+                RedrawStyled();
                 return new CommandResult(true, CommandActions.None, Worksheet, null);
             }
             foreach (CellSnapshot s in _saved)
@@ -151,6 +158,21 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             Worksheet.RestoreStyleNames(_savedStyleNames);
             return new CommandResult(true, CommandActions.Select, Worksheet, _ranges);
+        }
+
+        /// <summary>Has the view draw again the cells of every sheet that use the changed style, under its old or new name.</summary>
+        private void RedrawStyled()
+        {
+            foreach (Worksheet sheet in _workbook.Worksheets)
+            {
+                foreach ((Reference range, string name) in sheet.CopyStyleNames())
+                {
+                    if (name == _styleName || name == _originalName)
+                    {
+                        CellSnapshot.Redraw(sheet, range);
+                    }
+                }
+            }
         }
 
         private static IncludeStyle Included(Style style)

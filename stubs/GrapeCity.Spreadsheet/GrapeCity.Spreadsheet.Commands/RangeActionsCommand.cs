@@ -175,6 +175,14 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
+            // The gradients a clear took go back before the cells, whose Restore has the view draw them again.
+            if ((_clear & ManipulationOptions.Formatting) != 0)
+            {
+                foreach (Reference r in _ranges)
+                {
+                    Worksheet.RestoreGradients(r, _savedGradients);
+                }
+            }
             _saved?.Restore();
             _savedSource?.Restore();
             // The sheets' validation rules go back as they were, each on the cells it was on.
@@ -194,13 +202,6 @@ namespace GrapeCity.Spreadsheet.Commands
             if (_action == Actions.Cut || _action == Actions.Move)
             {
                 _source.RestoreCellTypes(_sourceRange, _savedSourceCellTypes);
-            }
-            if ((_clear & ManipulationOptions.Formatting) != 0)
-            {
-                foreach (Reference r in _ranges)
-                {
-                    Worksheet.RestoreGradients(r, _savedGradients);
-                }
             }
             // An undone paste selects the block it had filled; a move, cut or fill, the block the cells went back to or came from.
             Reference selection = !_action.HasValue ? _ranges[0] : _action == Actions.Copy && !_fill.HasValue ? new List<Reference>(Changed())[0] : _sourceRange;

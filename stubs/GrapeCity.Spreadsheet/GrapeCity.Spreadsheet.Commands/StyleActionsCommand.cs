@@ -101,18 +101,24 @@ namespace GrapeCity.Spreadsheet.Commands
                     }
                 }
             }
+            // The view draws the changed cells again, as undo does.
+            foreach (Reference r in _ranges)
+            {
+                CellSnapshot.Redraw(Worksheet, r);
+            }
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout };
         }
 
         public override CommandResult Undo(bool fireEvent = true)
         {
-            foreach (CellSnapshot s in _saved)
-            {
-                s.Restore();
-            }
+            // The gradients go back before the cells, whose Restore has the view draw them again.
             foreach (Reference r in _ranges)
             {
                 Worksheet.RestoreGradients(r, _savedGradients);
+            }
+            foreach (CellSnapshot s in _saved)
+            {
+                s.Restore();
             }
             return new CommandResult(true, CommandActions.None, Worksheet, null);
         }

@@ -127,6 +127,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     table.Xl.Theme = ClosedXML.Excel.XLTableTheme.None;
                 }
                 table.TableStyle = style;
+                CellSnapshot.Redraw((Worksheet)table.Worksheet, table.Reference);
             }
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout };
         }
@@ -149,6 +150,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     _tables[i].Xl.Theme = ClosedXML.Excel.XLTableTheme.None;
                 }
                 _tables[i].TableStyle = _oldStyles[i];
+                CellSnapshot.Redraw((Worksheet)_tables[i].Worksheet, _tables[i].Reference);
             }
             return new CommandResult(true, CommandActions.None, Worksheet, null);
         }

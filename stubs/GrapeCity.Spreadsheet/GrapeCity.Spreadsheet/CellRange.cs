@@ -298,6 +298,20 @@ namespace GrapeCity.Spreadsheet
             }
             _sheet.CheckFormatEditable();
             XlRange.Clear(XLClearOptions.AllFormats);
+            // Whole columns, rows or the sheet give up their own style too.
+            IXLStyle normal = _sheet.Xl.Workbook.Style;
+            if (AllRows && AllColumns)
+            {
+                _sheet.Xl.Style = normal;
+            }
+            else if (AllRows)
+            {
+                _sheet.Xl.Columns(_column + 1, _column2 + 1).Style = normal;
+            }
+            else if (AllColumns)
+            {
+                _sheet.Xl.Rows(_row + 1, _row2 + 1).Style = normal;
+            }
             _sheet.SetGradient(new Reference(_row, _column, _row2, _column2), null);
         }
 
@@ -491,7 +505,40 @@ namespace GrapeCity.Spreadsheet
                 return;
             }
             _sheet.CheckFormatEditable();
-            change(XlRange.Style);
+            change(XlStyle);
+        }
+
+        /// <summary>True when the block runs over every row of the sheet (whole columns).</summary>
+        internal bool AllRows
+        {
+            get { return _row == 0 && _row2 >= _sheet.RowCount - 1; }
+        }
+
+        /// <summary>True when the block runs over every column of the sheet (whole rows).</summary>
+        internal bool AllColumns
+        {
+            get { return _column == 0 && _column2 >= _sheet.ColumnCount - 1; }
+        }
+
+        /// <summary>
+        /// The block's style. Whole columns, whole rows or the whole sheet are styled as
+        /// ClosedXML's columns, rows or sheet, which style the cells they have and those made
+        /// later, where a range would make every cell of the block.
+        /// </summary>
+        internal IXLStyle XlStyle
+        {
+            get
+            {
+                if (AllRows && AllColumns)
+                {
+                    return _sheet.Xl.Style;
+                }
+                if (AllRows)
+                {
+                    return _sheet.Xl.Columns(_column + 1, _column2 + 1).Style;
+                }
+                return AllColumns ? _sheet.Xl.Rows(_row + 1, _row2 + 1).Style : XlRange.Style;
+            }
         }
 
         public IFont Font

@@ -28,7 +28,8 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// The edges go to the cells along each side of every block, the inside lines between its
-        /// cells, and the diagonals to every cell.
+        /// cells, and the diagonals to every cell. The inside lines go first, so the edges given
+        /// win on whole columns or rows, whose inside lines reach their edges (see SetLine).
         /// </summary>
         public void ApplyBorder(Border border)
         {
@@ -39,12 +40,12 @@ namespace GrapeCity.Spreadsheet
                     SetLine(area, BordersIndex.DiagonalUp, border.DiagonalUp ? border.Diagonal : BorderLine.NoLine);
                     SetLine(area, BordersIndex.DiagonalDown, border.DiagonalDown ? border.Diagonal : BorderLine.NoLine);
                 }
+                SetLine(area, BordersIndex.InsideHorizontal, border.Horizontal);
+                SetLine(area, BordersIndex.InsideVertical, border.Vertical);
                 SetLine(area, BordersIndex.EdgeLeft, border.Left);
                 SetLine(area, BordersIndex.EdgeTop, border.Top);
                 SetLine(area, BordersIndex.EdgeRight, border.Right);
                 SetLine(area, BordersIndex.EdgeBottom, border.Bottom);
-                SetLine(area, BordersIndex.InsideHorizontal, border.Horizontal);
-                SetLine(area, BordersIndex.InsideVertical, border.Vertical);
             }
         }
 
@@ -74,18 +75,21 @@ namespace GrapeCity.Spreadsheet
                 case BordersIndex.EdgeBottom:
                     Set(area[last, 0, last, lastColumn], index, line);
                     break;
+                // Whole columns (rows) keep one style for all their rows (columns), so their inside
+                // lines go to the top and bottom (left and right) of every row (column), the sheet's
+                // edges among them, where every row but one would make each cell of the block.
                 case BordersIndex.InsideHorizontal:
                     if (last > 0)
                     {
-                        Set(area[0, 0, last - 1, lastColumn], BordersIndex.EdgeBottom, line);
-                        Set(area[1, 0, last, lastColumn], BordersIndex.EdgeTop, line);
+                        Set(area[0, 0, area.AllRows ? last : last - 1, lastColumn], BordersIndex.EdgeBottom, line);
+                        Set(area[area.AllRows ? 0 : 1, 0, last, lastColumn], BordersIndex.EdgeTop, line);
                     }
                     break;
                 case BordersIndex.InsideVertical:
                     if (lastColumn > 0)
                     {
-                        Set(area[0, 0, last, lastColumn - 1], BordersIndex.EdgeRight, line);
-                        Set(area[0, 1, last, lastColumn], BordersIndex.EdgeLeft, line);
+                        Set(area[0, 0, last, area.AllColumns ? lastColumn : lastColumn - 1], BordersIndex.EdgeRight, line);
+                        Set(area[0, area.AllColumns ? 0 : 1, last, lastColumn], BordersIndex.EdgeLeft, line);
                     }
                     break;
                 default:

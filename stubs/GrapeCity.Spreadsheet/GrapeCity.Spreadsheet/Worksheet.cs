@@ -794,7 +794,7 @@ namespace GrapeCity.Spreadsheet
                 if (entry.Name == style.Name)
                 {
                     var r = entry.Range;
-                    XlStyles.Apply(style.Format, Xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1).Style);
+                    XlStyles.Apply(style.Format, new CellRange(this, r.Row, r.Column, r.Row2, r.Column2).XlStyle);
                 }
             }
         }
