@@ -42,7 +42,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
             }
-            string refusal = _isFormula ? null : RepeatsHeader(Worksheet, new Dictionary<(int Row, int Column), object> { [(_row, _column)] = _value }, true);
+            string refusal = _isFormula ? null : RepeatsHeader(Worksheet, new Dictionary<(int Row, int Column), object> { [(_row, _column)] = _value });
             if (refusal != null)
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
@@ -53,11 +53,11 @@ namespace GrapeCity.Spreadsheet.Commands
         /// <summary>
         /// Why values put into cells of the sheet (by row and column; a formula's cell given none) can't go there, or
         /// null: a shown header cell of a table may not take the text another of its header cells holds then, in any
-        /// case. ClosedXML names the table's columns after the values put into the header cells (not after formulas)
-        /// and, when they are put in one by one (oneByOne), refuses one repeating a name it keeps for another column
-        /// (which a copy into the header cell leaves as it was).
+        /// case, nor the name ClosedXML keeps for another column. ClosedXML names the table's columns after the values
+        /// put into the header cells one by one (not after formulas) and refuses one repeating a name it keeps for
+        /// another column; a copy into a header cell leaves the name as it was, and a later edit or undo there renames it.
         /// </summary>
-        internal static string RepeatsHeader(Worksheet sheet, IDictionary<(int Row, int Column), object> values, bool oneByOne)
+        internal static string RepeatsHeader(Worksheet sheet, IDictionary<(int Row, int Column), object> values)
         {
             foreach (var entry in values)
             {
@@ -71,7 +71,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     int column = table.Reference.Column + field.Index;
                     string held = values.TryGetValue((entry.Key.Row, column), out object value) ? CellRange.ToCellValue(value).ToString() : sheet.Xl.Cell(entry.Key.Row + 1, column + 1).GetString();
-                    if (column != entry.Key.Column && (string.Equals(held, name, StringComparison.OrdinalIgnoreCase) || oneByOne && string.Equals(field.Name, name, StringComparison.OrdinalIgnoreCase)))
+                    if (column != entry.Key.Column && (string.Equals(held, name, StringComparison.OrdinalIgnoreCase) || string.Equals(field.Name, name, StringComparison.OrdinalIgnoreCase)))
                     {
                         return "Two header cells hold the same name.";
                     }

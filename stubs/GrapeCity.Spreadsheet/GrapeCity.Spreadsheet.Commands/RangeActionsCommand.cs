@@ -130,8 +130,9 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
             }
-            // ClosedXML's copy leaves a table's column named as it was, and a file whose header cells repeat a name can't be saved once opened again.
-            string refusal = _action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move ? CellEditCommand.RepeatsHeader(Worksheet, Headers(), !_copyStyle) : null;
+            // ClosedXML's copy leaves a table's column named as it was: a file whose header cells repeat a name can't be saved once opened
+            // again, and a name left for a column whose header cell went elsewhere (cut A1 onto B1) fails the undo of a later edit there.
+            string refusal = _action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move ? CellEditCommand.RepeatsHeader(Worksheet, Headers()) : null;
             if (refusal != null)
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
@@ -267,13 +268,14 @@ namespace GrapeCity.Spreadsheet.Commands
                 if (_copyStyle)
                 {
                     LandTotals(cells.CopyTo(target));
-                    // Cut or moved cells' formulas still name the cells they named: those moved with them where they went, the others where they are.
+                    // Cut or moved cells' formulas still name the cells they named: those moved with them where they went, the
+                    // others where they are (onto another sheet, the text naming the others stays as it was).
                     if (_action != Actions.Copy)
                     {
                         foreach (IXLCell cell in cells.CellsUsed(c => c.HasFormula))
                         {
                             target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column).FormulaA1 =
-                                _source != Worksheet ? cell.FormulaA1 : FormatCondition.MoveReferences(cell.FormulaA1, row - from.Row, column - from.Column, _sourceRange);
+                                FormatCondition.MoveReferences(cell.FormulaA1, row - from.Row, column - from.Column, _sourceRange);
                         }
                     }
                 }

@@ -558,7 +558,7 @@ namespace GrapeCity.Spreadsheet
                     headers[(toRow + r, toColumn + c)] = source.HasFormula && (options & ManipulationOptions.Formulas) != 0 ? null : (object)source.Value;
                 }
             }
-            string refusal = Commands.CellEditCommand.RepeatsHeader(destination, headers, true);
+            string refusal = Commands.CellEditCommand.RepeatsHeader(destination, headers);
             if (refusal != null)
             {
                 throw new InvalidOperationException(refusal);
