@@ -166,7 +166,7 @@ namespace GrapeCity.Spreadsheet
                     if (!v.IsUnifiedNumber || a == null)
                     {
                         // A formula operand (=$C$1) is compared by the text it gives for the cell, other text as written.
-                        string text = a == null && Number(Formula1) == null && (Formula1 ?? "").StartsWith("=") ? Evaluate(Formula1, row, column).ToString() : (Formula1 ?? "").Trim('=', '"');
+                        string text = Number(Formula1) == null && (Formula1 ?? "").StartsWith("=") ? Evaluate(Formula1, row, column).ToString() : (Formula1 ?? "").Trim('=', '"');
                         return Operator == FormatConditionOperator.EqualTo && !v.IsBlank && string.Equals(v.ToString(), text, StringComparison.OrdinalIgnoreCase);
                     }
                     switch (Operator)
