@@ -194,21 +194,13 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 sheet.Cell(row, column).FormulaA1 = formula;
             }
-            // The gradients a clear took go back before the cells, whose Restore has the view draw them again.
+            // The gradients a clear took and the cell types (which draw a cell too) go back before the cells, whose Restore has the view draw them again.
             if ((_clear & ManipulationOptions.Formatting) != 0)
             {
                 foreach (Reference r in _ranges)
                 {
                     Worksheet.RestoreGradients(r, _savedGradients);
                 }
-            }
-            _saved?.Restore();
-            _savedSource?.Restore();
-            // The sheets' validation rules go back as they were, each on the cells it was on.
-            DataValidationCommand.RestoreRules(Worksheet.Xl, _savedRules);
-            if (_savedSourceRules != null)
-            {
-                DataValidationCommand.RestoreRules(_source.Xl, _savedSourceRules);
             }
             // A copy, cut or move gives the target cells types and takes them from cut or moved cells; a clear takes what it names.
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move || (_clear & ManipulationOptions.CellType) != 0)
@@ -221,6 +213,14 @@ namespace GrapeCity.Spreadsheet.Commands
             if (_action == Actions.Cut || _action == Actions.Move)
             {
                 _source.RestoreCellTypes(_sourceRange, _savedSourceCellTypes);
+            }
+            _saved?.Restore();
+            _savedSource?.Restore();
+            // The sheets' validation rules go back as they were, each on the cells it was on.
+            DataValidationCommand.RestoreRules(Worksheet.Xl, _savedRules);
+            if (_savedSourceRules != null)
+            {
+                DataValidationCommand.RestoreRules(_source.Xl, _savedSourceRules);
             }
             // An undone paste selects the block it had filled; a move, cut or fill, the block the cells went back to or came from.
             Reference selection = !_action.HasValue ? _ranges[0] : _action == Actions.Copy && !_fill.HasValue ? new List<Reference>(Changed())[0] : _sourceRange;
@@ -552,6 +552,7 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             if ((_clear & ManipulationOptions.Formatting) != 0)
             {
+                new CellRange(Worksheet, r.Row, r.Column, r.Row2, r.Column2).ClearWholeStyle();
                 Worksheet.SetGradient(r, null);
             }
             if ((_clear & ManipulationOptions.CellType) != 0)

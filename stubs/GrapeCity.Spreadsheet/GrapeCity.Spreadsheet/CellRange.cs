@@ -175,7 +175,7 @@ namespace GrapeCity.Spreadsheet
             get { return _sheet.Xl.Cell(_row + 1, _column + 1); }
         }
 
-        private IXLRange XlRange
+        internal IXLRange XlRange
         {
             get { return _sheet.Xl.Range(_row + 1, _column + 1, _row2 + 1, _column2 + 1); }
         }
@@ -298,7 +298,13 @@ namespace GrapeCity.Spreadsheet
             }
             _sheet.CheckFormatEditable();
             XlRange.Clear(XLClearOptions.AllFormats);
-            // Whole columns, rows or the sheet give up their own style too.
+            ClearWholeStyle();
+            _sheet.SetGradient(new Reference(_row, _column, _row2, _column2), null);
+        }
+
+        /// <summary>Whole columns, rows or the sheet give up their own style too (Clear Formats, Clear All).</summary>
+        internal void ClearWholeStyle()
+        {
             IXLStyle normal = _sheet.Xl.Workbook.Style;
             if (AllRows && AllColumns)
             {
@@ -312,7 +318,6 @@ namespace GrapeCity.Spreadsheet
             {
                 _sheet.Xl.Rows(_row + 1, _row2 + 1).Style = normal;
             }
-            _sheet.SetGradient(new Reference(_row, _column, _row2, _column2), null);
         }
 
         public void Copy()
