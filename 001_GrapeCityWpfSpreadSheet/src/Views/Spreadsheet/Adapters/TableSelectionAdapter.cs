@@ -6,8 +6,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
 	/// <summary>
 	/// Selecting whole rows or whole columns of a table from the table's edge: a press selects
 	/// the table row (or column) under the mouse, dragging stretches the selection over more of
-	/// them, never past the table. <see cref="TableRange"/> is the part selected, which a drag of
-	/// its border then moves (see <see cref="DragCellRangeAdapter"/>).
+	/// them, never past the table. <see cref="TableRange"/> is the part selected; a drag of the border
+	/// of any selection spanning whole ones of the table then moves them (see <see cref="TableControl.IsSelected"/>).
 	/// </summary>
 	internal sealed class TableSelectionAdapter : SelectionAdapterBase
 	{
