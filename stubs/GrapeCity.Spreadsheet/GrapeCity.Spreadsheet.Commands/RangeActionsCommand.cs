@@ -606,7 +606,7 @@ namespace GrapeCity.Spreadsheet.Commands
         {
             if (!area.IsEmpty())
             {
-                sheet.WorkbookSet?.UIManager?.DataChanged(sheet, area.Row, area.Column, area.Row2, area.Column2, UI.ActionCategory.Data | UI.ActionCategory.Layout);
+                CellSnapshot.Redraw(sheet, area);
             }
         }
 
