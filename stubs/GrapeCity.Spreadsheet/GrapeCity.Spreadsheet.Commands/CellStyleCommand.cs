@@ -8,7 +8,7 @@ namespace GrapeCity.Spreadsheet.Commands
     /// <summary>
     /// Gives cells a named cell style, or changes a named style (its format and which parts of
     /// it cells take) so that the cells using it change too. Undo puts back the cells, or the
-    /// style as it was.
+    /// style as it was and the cells using it.
     /// </summary>
     public sealed partial class CellStyleCommand : Command
     {
@@ -96,6 +96,12 @@ namespace GrapeCity.Spreadsheet.Commands
                 _oldFormat = old == null ? null : old.Format.Clone();
                 _oldInclude = old == null ? IncludeStyle.None : Included(old);
                 _created = _workbook.Styles[_styleName] == null;
+                // The style's format writes back only the parts it sets, so undo puts back a copy of the cells using it.
+                _saved.Clear();
+                foreach ((Worksheet sheet, Reference range) in Styled())
+                {
+                    _saved.Add(new CellSnapshot(sheet, range));
+                }
                 return;
             }
             _saved.Clear();
@@ -118,7 +124,10 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     old.Delete();
                 }
-                RedrawStyled();
+                foreach ((Worksheet sheet, Reference range) in Styled())
+                {
+                    CellSnapshot.Redraw(sheet, range);
+                }
                 commandResult = new CommandResult(true, CommandActions.None, Worksheet, null);
                 return;
             }
@@ -149,7 +158,10 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     added.Delete();
                 }
-                RedrawStyled();
+                foreach (CellSnapshot s in _saved)
+                {
+                    s.Restore();
+                }
                 return new CommandResult(true, CommandActions.None, Worksheet, null);
             }
             foreach (CellSnapshot s in _saved)
@@ -160,8 +172,8 @@ namespace GrapeCity.Spreadsheet.Commands
             return new CommandResult(true, CommandActions.Select, Worksheet, _ranges);
         }
 
-        /// <summary>Has the view draw again the cells of every sheet that use the changed style, under its old or new name.</summary>
-        private void RedrawStyled()
+        /// <summary>The cells of every sheet that use the changed style, under its old or new name.</summary>
+        private IEnumerable<(Worksheet Sheet, Reference Range)> Styled()
         {
             foreach (Worksheet sheet in _workbook.Worksheets)
             {
@@ -169,7 +181,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     if (name == _styleName || name == _originalName)
                     {
-                        CellSnapshot.Redraw(sheet, range);
+                        yield return (sheet, range);
                     }
                 }
             }

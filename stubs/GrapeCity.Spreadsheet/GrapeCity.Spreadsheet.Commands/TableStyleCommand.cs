@@ -201,6 +201,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 _workbook.DefaultTableStyle = _defined;
             }
+            RedrawTables();
         }
 
         private void UndoDefine()
@@ -224,6 +225,22 @@ namespace GrapeCity.Spreadsheet.Commands
                 _defined.Name = _styleName;
             }
             _workbook.DefaultTableStyle = _oldDefault;
+            RedrawTables();
+        }
+
+        /// <summary>Has the view draw again the cells of each table that uses the defined style, as a pick does.</summary>
+        private void RedrawTables()
+        {
+            foreach (Worksheet sheet in _workbook.Worksheets)
+            {
+                foreach (Table table in sheet.Tables)
+                {
+                    if (table.TableStyle == _defined)
+                    {
+                        CellSnapshot.Redraw(sheet, table.Reference);
+                    }
+                }
+            }
         }
     }
 }
