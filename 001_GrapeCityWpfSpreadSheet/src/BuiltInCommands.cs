@@ -570,13 +570,13 @@ namespace GrapeCity.Wpf.SpreadSheet
 
         /// <summary>
         /// Applies one formatting value to the selection: a font name (string), a font size
-        /// (double), a font colour (<see cref="Color"/>), a fill (<see cref="Fill"/>), a border
+        /// (double, 1 to 409: the font size box's Enter and Tab send another as it stands, which is refused), a font colour (<see cref="Color"/>), a fill (<see cref="Fill"/>), a border
         /// (<see cref="Border"/>), or a border category as (name, value): a Border, or the line
         /// styles of diagonal down, diagonal up, top, right, bottom, left, inside horizontal and
         /// inside vertical, where None leaves that line as it is.
         /// </summary>
         public static readonly SpreadCommand FontCommand = new DelegateSpreadCommand("FontCommand",
-            (p, s) => p != null && s.ActiveSheet != null && !s.IsEditing,
+            (p, s) => p != null && !(p is double && ((double)p < 1 || (double)p > 409)) && s.ActiveSheet != null && !s.IsEditing,
             (p, s) => ChangeSelection(s, range => ApplyFormatValue(range, p)));
 
         public static readonly SpreadCommand FontBoldCommand = new DelegateSpreadCommand("FontBoldCommand",

@@ -36,11 +36,11 @@ internal class GroupToggleButtonCommand : ICommand
 
     public void Execute(object parameter)
     {
-        var args = parameter as Tuple<UIElement, UIElement, object, object>;
-        var spread = args?.Item1 as BelnoRex;
-        if (spread != null)
+        // As a ValueCommand: a command that refuses (a cell being edited) runs nothing.
+        if (CanExecute(parameter))
         {
-            command.Execute(ValueOf(args), spread);
+            var args = (Tuple<UIElement, UIElement, object, object>)parameter;
+            command.Execute(ValueOf(args), (BelnoRex)args.Item1);
         }
     }
 
