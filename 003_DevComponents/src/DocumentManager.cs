@@ -253,6 +253,8 @@ class DocumentManager
             {
                 OpenFile(path, skipHistory, isTemplateOpen);
             }
+            // As after File → Open: the contextual tabs follow the loaded workbook's tables and charts.
+            owner?.ribbonView.UpdateContextualTabs(owner.MainSpread);
 
         }
     }
