@@ -10,7 +10,7 @@ using GrapeCity.Spreadsheet;
 namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
-    /// Moves, copies, fills, merges or clears cells (clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
+    /// Moves, copies, fills, merges or clears cells (copying or clearing what the manipulation options name). Before it runs it keeps a copy of every cell it may
     /// change (values, formulas, formats and merges, and the sheet's cell types, gradient fills and validation rules) and undo puts that copy
     /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. Copied,
     /// cut or moved cells take their validation rules only where they land, and the workbook's formulas naming cut or moved
@@ -43,6 +43,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly int _targetRow;
         private readonly int _targetColumn;
         private readonly Actions? _action;
+        private readonly ManipulationOptions _options;
         private readonly bool _copyStyle;
         private readonly Reference[] _ranges;
         private readonly MergeOption _merge;
@@ -69,6 +70,7 @@ namespace GrapeCity.Spreadsheet.Commands
             _targetRow = targetRow;
             _targetColumn = targetColumn;
             _action = actions;
+            _options = options;
             _copyStyle = copyStyle;
         }
 
@@ -235,6 +237,8 @@ namespace GrapeCity.Spreadsheet.Commands
             IXLRange source = _source.Xl.Range(_sourceRange.Row + 1, _sourceRange.Column + 1, _sourceRange.Row2 + 1, _sourceRange.Column2 + 1);
             IXLWorksheet held = Hold(_source, _sourceRange);
             List<(IXLDataValidation Rule, string[] Addresses)> sourceRules = DataValidationCommand.SaveRules(_source.Xl);
+            // The formulas' results (as the cells show them), for a paste of values, read before a cut empties their cells.
+            Dictionary<(int, int), XLCellValue> results = source.CellsUsed(c => c.HasFormula).ToDictionary(c => (c.Address.RowNumber, c.Address.ColumnNumber), c => _source.ValueOf(c));
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
             switch (_action.Value)
@@ -266,7 +270,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 IXLRange cells = held.Range(from.Row + 1, from.Column + 1, from.Row2 + 1, from.Column2 + 1);
                 IXLCell target = xl.Cell(row + 1, column + 1);
-                if (_copyStyle)
+                if (_copyStyle && _options == ManipulationOptions.All)
                 {
                     LandTotals(cells.CopyTo(target));
                     // Cut or moved cells' formulas still name the cells they named: those moved with them where they went, the
@@ -282,21 +286,35 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
                 else
                 {
+                    // Only what the options name lands (text from the system clipboard brings no formats): a formula, its references
+                    // moved as a whole copy or cut moves them, or, without Formulas, its value as it was before a cut.
                     foreach (IXLCell cell in cells.Cells())
                     {
                         IXLCell to = target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column);
-                        if (cell.HasFormula)
+                        if ((_options & (ManipulationOptions.Value | ManipulationOptions.Formulas)) != 0)
                         {
-                            to.FormulaA1 = cell.FormulaA1;
+                            if (cell.HasFormula && (_options & ManipulationOptions.Formulas) != 0)
+                            {
+                                to.FormulaA1 = !_copyStyle ? cell.FormulaA1 : FormatCondition.MoveReferences(cell.FormulaA1, row - from.Row, column - from.Column,
+                                    _action == Actions.Copy ? (Reference?)null : _sourceRange);
+                            }
+                            else
+                            {
+                                to.Value = cell.HasFormula ? results[(cell.Address.RowNumber, cell.Address.ColumnNumber)] : cell.Value;
+                            }
                         }
-                        else
+                        if (_copyStyle && (_options & ManipulationOptions.Formatting) != 0)
                         {
-                            to.Value = cell.Value;
+                            to.Style = cell.Style;
+                        }
+                        else if (_copyStyle && (_options & ManipulationOptions.NumberFormat) != 0)
+                        {
+                            to.Style.NumberFormat.Format = XlStyles.GetFormatCode(cell.Style.NumberFormat);
                         }
                     }
                 }
             }
-            if (_copyStyle)
+            if (_copyStyle && _options == ManipulationOptions.All)
             {
                 LandRules(sourceRules, Blocks(targetRow, targetColumn));
             }
@@ -323,7 +341,7 @@ namespace GrapeCity.Spreadsheet.Commands
                         for (int c = from.Column; c <= from.Column2; c++)
                         {
                             ICellType cellType = cellTypes[r - _sourceRange.Row, c - _sourceRange.Column];
-                            if (cellType != null)
+                            if (cellType != null && (_options & ManipulationOptions.CellType) != 0)
                             {
                                 Worksheet.SetCellType(new Reference(row + r - from.Row, column + c - from.Column, row + r - from.Row, column + c - from.Column), cellType);
                             }
@@ -395,10 +413,11 @@ namespace GrapeCity.Spreadsheet.Commands
                     {
                         values[(top, column)] = null;
                     }
-                    foreach (var (from, row, left) in Blocks(_targetRow, _targetColumn).Where(b => b.From.Contains(b.From.Row + top - b.Row, b.From.Column + column - b.Column)))
+                    foreach (var (from, row, left) in Blocks(_targetRow, _targetColumn).Where(b => (_options & (ManipulationOptions.Value | ManipulationOptions.Formulas)) != 0
+                        && b.From.Contains(b.From.Row + top - b.Row, b.From.Column + column - b.Column)))
                     {
                         IXLCell cell = _source.Xl.Cell(from.Row + top - row + 1, from.Column + column - left + 1);
-                        values[(top, column)] = cell.HasFormula ? null : (object)cell.Value;
+                        values[(top, column)] = cell.HasFormula && (_options & ManipulationOptions.Formulas) != 0 ? null : (object)_source.ValueOf(cell);
                     }
                 }
             }

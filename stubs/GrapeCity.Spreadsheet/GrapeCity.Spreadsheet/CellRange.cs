@@ -370,7 +370,8 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Copies the clipboard block here; a cut block is cleared at its source afterwards. With
+        /// Copies what the options name of the clipboard block here, as one command; a cut block is
+        /// cleared at its source by it, the formulas naming the block following it. With
         /// nothing copied in the workbooks, or other text put on the system clipboard since (by
         /// another program), the system clipboard's text is pasted, read as the new data row reads it.
         /// </summary>
@@ -401,31 +402,17 @@ namespace GrapeCity.Spreadsheet
                 }
                 block = new Reference(row, column, row + rowCount - 1, column + columnCount - 1);
             }
-            if (options == ManipulationOptions.All)
+            // A paste runs as a command, so it is drawn and can be undone; a refused one throws as the
+            // other changes do. Text from the system clipboard brings no formats.
+            var command = new Commands.RangeActionsCommand(source, block.Row, block.Column, block.RowCount, block.ColumnCount, _sheet, _row, _column,
+                options, cut ? Commands.RangeActionsCommand.Actions.Cut : Commands.RangeActionsCommand.Actions.Copy, set.ClipboardSheet != null);
+            var result = set.CommandManager.Execute(command, _sheet.Workbook);
+            if (!result.Success)
             {
-                // A whole paste runs as a command, so it is drawn and can be undone; a refused one
-                // throws as the other changes do. Text from the system clipboard brings no formats.
-                var command = new Commands.RangeActionsCommand(source, block.Row, block.Column, block.RowCount, block.ColumnCount, _sheet, _row, _column,
-                    options, cut ? Commands.RangeActionsCommand.Actions.Cut : Commands.RangeActionsCommand.Actions.Copy, set.ClipboardSheet != null);
-                var result = set.CommandManager.Execute(command, _sheet.Workbook);
-                if (!result.Success)
-                {
-                    throw new InvalidOperationException(result.CustomData as string);
-                }
-                if (cut)
-                {
-                    set.ClearClipboard();
-                }
-                return;
+                throw new InvalidOperationException(result.CustomData as string);
             }
-            source.Copy(block.Row, block.Column, _row, _column, block.RowCount, block.ColumnCount, options, _sheet);
             if (cut)
             {
-                var moved = new Reference(_row, _column, _row + block.RowCount - 1, _column + block.ColumnCount - 1);
-                if (source != _sheet || !moved.IsIntersected(block))
-                {
-                    source.Xl.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1).Clear();
-                }
                 set.ClearClipboard();
             }
         }
