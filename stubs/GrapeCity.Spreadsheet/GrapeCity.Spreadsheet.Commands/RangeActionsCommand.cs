@@ -291,7 +291,7 @@ namespace GrapeCity.Spreadsheet.Commands
                         }
                         else
                         {
-                            to.Value = cell.Value;
+                            CellRange.SetValue(to, cell.Value);
                         }
                     }
                 }

@@ -198,7 +198,7 @@ namespace GrapeCity.Spreadsheet
                     {
                         for (int c = 0; c < columns; c++)
                         {
-                            _sheet.Xl.Cell(_row + r + 1, _column + c + 1).Value = ToCellValue(values[r, c]);
+                            SetValue(_sheet.Xl.Cell(_row + r + 1, _column + c + 1), ToCellValue(values[r, c]));
                             if (IsKeptValue(values[r, c]))
                             {
                                 _sheet.KeepValue(new Reference(_row + r, _column + c, _row + r, _column + c), values[r, c]);
@@ -208,7 +208,10 @@ namespace GrapeCity.Spreadsheet
                 }
                 else
                 {
-                    XlRange.Value = ToCellValue(value);
+                    foreach (IXLCell cell in XlRange.Cells())
+                    {
+                        SetValue(cell, ToCellValue(value));
+                    }
                     if (IsKeptValue(value))
                     {
                         _sheet.KeepValue(new Reference(_row, _column, _row2, _column2), value);
@@ -750,6 +753,23 @@ namespace GrapeCity.Spreadsheet
         private static bool IsKeptValue(object value)
         {
             return value != null && !(value is IConvertible || value is XLCellValue || value is GrapeCity.CalcEngine.CalcError || value is TimeSpan);
+        }
+
+        /// <summary>
+        /// Puts a value into a cell. A blank (or empty text) put into a shown header cell of a table empties it as
+        /// Delete does, its column keeping its name: ClosedXML names the column after a value put there, and throws
+        /// on a second empty name.
+        /// </summary>
+        internal static void SetValue(IXLCell cell, XLCellValue value)
+        {
+            if ((value.IsBlank || value.IsText && value.GetText().Length == 0) && cell.Worksheet.Tables.Any(t => t.ShowHeaderRow && t.HeadersRow().Contains(cell)))
+            {
+                cell.Clear(XLClearOptions.Contents);
+            }
+            else
+            {
+                cell.Value = value;
+            }
         }
 
         internal static XLCellValue ToCellValue(object value)

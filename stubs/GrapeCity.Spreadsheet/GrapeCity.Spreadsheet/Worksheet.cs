@@ -577,7 +577,7 @@ namespace GrapeCity.Spreadsheet
                         }
                         else
                         {
-                            target.Value = source.Value;
+                            CellRange.SetValue(target, source.Value);
                         }
                     }
                     if ((options & ManipulationOptions.Formatting) != 0)

@@ -23,7 +23,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
         }
 
         /// <summary>
-        /// The drag of the table rows or columns selected from the table's edge.
+        /// The drag of the table rows or columns selected from the table's edge, or of any one selection
+        /// spanning whole rows (or columns) of the table, such as the block a move or its undo selects; the
+        /// table's last edge selection tells rows from columns.
         /// </summary>
         internal TableDragCellRangeAdapter(TableControl tableControl, TableSelectionAdapter adapter)
             : base(adapter)
