@@ -300,7 +300,7 @@ namespace GrapeCity.Spreadsheet.Commands
                             }
                             else
                             {
-                                to.Value = cell.HasFormula ? results[(cell.Address.RowNumber, cell.Address.ColumnNumber)] : cell.Value;
+                                CellRange.SetValue(to, cell.HasFormula ? results[(cell.Address.RowNumber, cell.Address.ColumnNumber)] : cell.Value);
                             }
                         }
                         if (_copyStyle && (_options & ManipulationOptions.Formatting) != 0)
