@@ -14,8 +14,9 @@ namespace GrapeCity.Spreadsheet.Commands
     /// change (values, formulas, formats and merges, and the sheet's cell types, gradient fills and validation rules) and undo puts that copy
     /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. Copied,
     /// cut or moved cells take their validation rules only where they land, and the workbook's formulas naming cut or moved
-    /// cells follow them. On a protected sheet it refuses to change locked cells, and it refuses to leave two header cells of
-    /// a table holding the same name; it says why in CustomData.
+    /// cells follow them; a cut or move on one sheet takes the tables it holds whole along. On a protected sheet it refuses to
+    /// change locked cells, and it refuses to leave two header cells of a table holding the same name or to take a table where
+    /// it can't go; it says why in CustomData.
     /// </summary>
     public partial class RangeActionsCommand : Command
     {
@@ -56,6 +57,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private List<(IXLDataValidation Rule, string[] Addresses)> _savedRules;
         private List<(IXLDataValidation Rule, string[] Addresses)> _savedSourceRules;
         private List<(IXLWorksheet Sheet, int Row, int Column, string Formula)> _followed;
+        private List<(Table Table, Reference From)> _movedTables;
 
         /// <summary>A cell or block a formula names, and the sheet it names it through, outside quoted text and not a function's name.</summary>
         private static readonly Regex SheetReferenceText = new Regex(@"""[^""]*""|(?<![\w.!$:'])(?:(?<sheet>'(?:[^']|'')+'|[\w.]+)!)?(?<cells>\$?(?<c1>[A-Za-z]{1,3})\$?(?<r1>\d{1,7})(?::\$?(?<c2>[A-Za-z]{1,3})\$?(?<r2>\d{1,7}))?)(?![\w(!:])");
@@ -133,6 +135,20 @@ namespace GrapeCity.Spreadsheet.Commands
             // ClosedXML's copy leaves a table's column named as it was: a file whose header cells repeat a name can't be saved once opened
             // again, and a name left for a column whose header cell went elsewhere (cut A1 onto B1) fails the undo of a later edit there.
             string refusal = _action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move ? CellEditCommand.RepeatsHeader(Worksheet, Headers()) : null;
+            foreach (Table table in refusal == null ? MovedTables() : new Table[0])
+            {
+                // A table the cut or move takes along keeps to the rules of a table's place (see TableActionsCommand).
+                Reference to = Moved(table.Reference);
+                refusal = !table.ShowHeaders ? "A table without its header row can't be moved."
+                    : table.ShowTotals && to.Row2 != table.Reference.Row2 ? "A table showing its totals row can't be moved to other rows."
+                    : Worksheet.Tables.Query(to.Row, to.Column, to.Row2, to.Column2).Any(t => !_sourceRange.Contains(t.Reference)) ? "A table cannot overlap another table."
+                    : Worksheet.Xl.AutoFilter.IsEnabled && Worksheet.Xl.AutoFilter.Range.Intersects(Worksheet.Xl.Range(to.Row + 1, to.Column + 1, to.Row2 + 1, to.Column2 + 1)) ? "A table cannot overlap the sheet's filter."
+                    : null;
+                if (refusal != null)
+                {
+                    break;
+                }
+            }
             if (refusal != null)
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
@@ -215,6 +231,11 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 _source.RestoreCellTypes(_sourceRange, _savedSourceCellTypes);
             }
+            // The tables a cut or move took along go back before their cells.
+            if (_movedTables != null)
+            {
+                Place(_movedTables);
+            }
             _saved?.Restore();
             _savedSource?.Restore();
             // The sheets' validation rules go back as they were, each on the cells it was on.
@@ -244,6 +265,9 @@ namespace GrapeCity.Spreadsheet.Commands
                     Follow();
                     source.Unmerge();
                     source.Clear();
+                    // The tables the block holds whole go along with it, before their cells land there.
+                    _movedTables = MovedTables().Select(t => (t, t.Reference)).ToList();
+                    Place(_movedTables.Select(t => (t.Table, Moved(t.From))).ToList());
                     break;
                 case Actions.InsertSplitOverRow:
                     source.Delete(XLShiftDeletedCells.ShiftCellsUp);
@@ -379,14 +403,68 @@ namespace GrapeCity.Spreadsheet.Commands
             }
         }
 
+        /// <summary>The tables a cut or move takes along: those it holds whole, when it stays on their sheet.</summary>
+        private Table[] MovedTables()
+        {
+            return (_action == Actions.Cut || _action == Actions.Move) && _source == Worksheet
+                ? Worksheet.Tables.Query(_sourceRange.Row, _sourceRange.Column, _sourceRange.Row2, _sourceRange.Column2).Where(t => _sourceRange.Contains(t.Reference)).ToArray()
+                : new Table[0];
+        }
+
+        /// <summary>Where a block of the source lands.</summary>
+        private Reference Moved(Reference block)
+        {
+            block.Offset(_targetRow - _sourceRange.Row, _targetColumn - _sourceRange.Column);
+            return block;
+        }
+
         /// <summary>
-        /// What a copy, cut or move puts into the header cells of the sheet's tables, by row and column: the value
-        /// landing there (none for a formula), or none where a cut or moved cell leaves.
+        /// Gives each table the block its cells are about to land in (or go back to), its name, style, options and filter
+        /// kept, and has the view lay the tables out again. ClosedXML's resize keeps a column whose name it reads again
+        /// in the header row with the cells it had before, from which it writes the totals row (the save then fails):
+        /// so the header cells first hold names no column has (which renames a column of a table still to move whose
+        /// header cell is there), and the new columns then take the old ones' names and totals, all read before.
+        /// </summary>
+        private void Place(List<(Table Table, Reference Block)> tables)
+        {
+            var fields = tables.Select(t => t.Table.Xl).Select(xl => xl.Fields.Select(f => (f.Name, Function: xl.ShowTotalsRow ? f.TotalsRowFunction : XLTotalsRowFunction.None,
+                Formula: xl.ShowTotalsRow && f.TotalsRowFunction == XLTotalsRowFunction.Custom ? f.TotalsRowFormulaA1 : null)).ToList()).ToList();
+            for (int i = 0; i < tables.Count; i++)
+            {
+                var (table, block) = tables[i];
+                IXLTable xl = table.Xl;
+                for (int column = block.Column; column <= block.Column2; column++)
+                {
+                    Worksheet.Xl.Cell(block.Row + 1, column + 1).Value = Guid.NewGuid().ToString("N");
+                }
+                Action<AutoFilter> filter = table.AutoFilter?.Move(block.Column - table.Reference.Column);
+                xl.Resize(Worksheet.Xl.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1));
+                filter?.Invoke(table.AutoFilter);
+                foreach (IXLTableField field in xl.Fields)
+                {
+                    var (name, function, formula) = fields[i][field.Index];
+                    field.Name = name;
+                    if (function == XLTotalsRowFunction.Custom)
+                    {
+                        field.TotalsRowFormulaA1 = formula;
+                    }
+                    else if (function != XLTotalsRowFunction.None)
+                    {
+                        field.TotalsRowFunction = function;
+                    }
+                }
+            }
+            Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
+        }
+
+        /// <summary>
+        /// What a copy, cut or move puts into the header cells of the sheet's tables (but those it takes along), by row and
+        /// column: the value landing there (none for a formula), or none where a cut or moved cell leaves.
         /// </summary>
         private Dictionary<(int Row, int Column), object> Headers()
         {
             var values = new Dictionary<(int Row, int Column), object>();
-            foreach (Table table in Worksheet.Tables.Cast<Table>().Where(t => t.ShowHeaders))
+            foreach (Table table in Worksheet.Tables.Cast<Table>().Where(t => t.ShowHeaders).Except(MovedTables()))
             {
                 int top = table.Reference.Row;
                 for (int column = table.Reference.Column; column <= table.Reference.Column2; column++)

@@ -124,6 +124,20 @@ namespace GrapeCity.Spreadsheet
             return state;
         }
 
+        /// <summary>
+        /// Keeps the criteria and sort of a table's filter when the table moves by the columns given with its cells:
+        /// called before the move, it gives back what to call on the table's filter read again after it.
+        /// </summary>
+        internal Action<AutoFilter> Move(int columns)
+        {
+            State state = GetState();
+            return moved =>
+            {
+                state.Address = moved.Xl.Range?.RangeAddress.ToString();
+                state.SortField = state.SortField == null ? null : new SortField(state.SortField.Column + columns, state.SortField.Order);
+            };
+        }
+
         internal ColumnFilter GetColumnFilter(int index)
         {
             return GetState().Columns.TryGetValue(index, out ColumnFilter filter) ? filter : null;
