@@ -236,8 +236,8 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// A cell-value rule's operand for the cell: a number as it is, anything else (=$B$3, =B3, =Sheet2!$B$3)
-        /// worked out for the cell as a formula rule's formula is; null when that gives no number.
+        /// A cell-value rule's operand for the cell: text starting with = (=$B$3, =B3, =Sheet2!$B$3) worked out
+        /// for the cell as a formula rule's formula is, other text the number it types as; null when that gives no number.
         /// </summary>
         private double? Operand(string text, int row, int column)
         {
@@ -246,8 +246,22 @@ namespace GrapeCity.Spreadsheet
             {
                 return number;
             }
+            if (!text.StartsWith("=", StringComparison.Ordinal))
+            {
+                return TypedNumber(text);
+            }
             XLCellValue result = Evaluate(text, row, column);
             return result.IsUnifiedNumber ? result.GetUnifiedNumber() : (double?)null;
+        }
+
+        /// <summary>
+        /// The number an operand that is no formula types as in the workbook's culture, read as text typed into
+        /// a General cell is (a number, a date, a time, a percentage), or null (text).
+        /// </summary>
+        internal double? TypedNumber(string text)
+        {
+            object typed = NumberFormat.General.GetFormatter(_sheet.WorkbookSet?.Culture).ParseText(text);
+            return typed is DateTime date ? date.ToOADate() : typed is TimeSpan time ? time.TotalDays : typed as double?;
         }
 
         /// <summary>

@@ -79,10 +79,10 @@ namespace GrapeCity.Spreadsheet
             switch (c.Type)
             {
                 case FormatConditionType.CellValue:
-                    string a = Operand(c.Formula1);
+                    string a = Operand(c, c.Formula1);
                     switch (c.Operator)
                     {
-                        case FormatConditionOperator.Between: return xl.WhenBetween(a, Operand(c.Formula2));
+                        case FormatConditionOperator.Between: return xl.WhenBetween(a, Operand(c, c.Formula2));
                         case FormatConditionOperator.GreaterThan: return xl.WhenGreaterThan(a);
                         case FormatConditionOperator.GreaterThanOrEqualTo: return xl.WhenEqualOrGreaterThan(a);
                         case FormatConditionOperator.LessThan: return xl.WhenLessThan(a);
@@ -293,9 +293,10 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// A rule value as ClosedXML takes it: a number or quoted text as it is, a formula (=$B$3, =Sheet2!$B$3) with its
-        /// leading = (ClosedXML quotes a value without one as text), other text quoted.
+        /// leading = (ClosedXML quotes a value without one as text), other text as the number it types as (a date, a
+        /// percentage) or else quoted.
         /// </summary>
-        private static string Operand(string text)
+        private static string Operand(FormatCondition c, string text)
         {
             bool formula = (text ?? string.Empty).StartsWith("=", StringComparison.Ordinal);
             text = (text ?? string.Empty).TrimStart('=');
@@ -304,7 +305,12 @@ namespace GrapeCity.Spreadsheet
             {
                 return text;
             }
-            return formula || text.Contains("(") || Regex.IsMatch(text, @"^\$?[A-Za-z]+\$?\d+$") ? "=" + text : "\"" + text + "\"";
+            if (formula)
+            {
+                return "=" + text;
+            }
+            double? typed = c.TypedNumber(text);
+            return typed != null ? typed.Value.ToString(CultureInfo.InvariantCulture) : "\"" + text + "\"";
         }
 
         /// <summary>A rule value read back as written: a number or quoted text as it is, a formula with its leading = again.</summary>

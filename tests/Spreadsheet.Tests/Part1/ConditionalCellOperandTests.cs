@@ -50,5 +50,36 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(("=$B$3", "4", "=$B$4"), (sheet.Cells["H1"].FormatConditions.Single().Formula1, sheet.Cells["J1"].FormatConditions.Single().Formula1, sheet.Cells["J1"].FormatConditions.Single().Formula2));
             Assert.Equal((true, false, true, false), (Red(0, 7), Red(1, 7), Red(0, 9), Red(1, 9)));
         }
+
+        [Fact]
+        public void ACellValueRuleComparedWithATypedDateComparesTheDate()
+        {
+            var set = new WorkbookSet(null, new CultureInfo("en-US"));
+            var sheet = (Worksheet)set.Workbooks.Add().ActiveSheet;
+            var workbook = (Workbook)sheet.Workbook;
+            sheet.Cells["H1"].Value = new System.DateTime(2023, 12, 1);
+            sheet.Cells["H2"].Value = new System.DateTime(2024, 2, 1);
+            var red = new Fill(PatternType.Solid, Color.Empty, Color.FromArgb(255, 0, 0));
+
+            // Greater Than 1/5/2024 on H1:H2, typed in the Highlight Cells dialog: the date, not 1 / 5 / 2024.
+            new CellValueRuleData(FormatConditionType.CellValue) { Operator = FormatConditionOperator.GreaterThan, Formula1 = "1/5/2024", Format = new StyleFormat { Fill = red } }
+                .Create(sheet, new[] { new Reference(0, 7, 1, 7) }).Execute(workbook);
+
+            bool Red(int row)
+            {
+                workbook.Styles.GetRenderStyle(sheet, row, 7, CellRenderOptions.None, out CfExecutedResult result);
+                return result.Format.Fill == red;
+            }
+            Assert.Equal((false, true), (Red(0), Red(1)));
+
+            // Saved as the date's number, it reddens the same cell after opening again.
+            var stream = new MemoryStream();
+            Assert.True(workbook.SaveAs(stream, FileFormat.OpenXml));
+            stream.Position = 0;
+            workbook = (Workbook)new WorkbookSet(null, new CultureInfo("en-US")).Workbooks.Open(stream, new ImportContext { Options = ImportOptions.Default });
+            sheet = (Worksheet)workbook.ActiveSheet;
+            Assert.Equal("45296", sheet.Cells["H1"].FormatConditions.Single().Formula1);
+            Assert.Equal((false, true), (Red(0), Red(1)));
+        }
     }
 }
