@@ -898,7 +898,12 @@ namespace GrapeCity.Wpf.SpreadSheet {
 		/// <param name="formula">指示公式或简单文本。如果指定了简单文本，使用数组常数，否则认为是公式。</param>
 		public Command CreateCellEditCommand(object value, string formula = null) {
 			// A non-empty formula string wins over value. Null or empty uses value.
-			var data = string.IsNullOrEmpty(formula) ? EditingData.FromValue(value) : EditingData.FromFormula(formula);
+			return CreateCellEditCommand(string.IsNullOrEmpty(formula) ? EditingData.FromValue(value) : EditingData.FromFormula(formula));
+		}
+		/// <summary>
+		/// Creates the cell edit command of an edit read from text, with the number format the text implied.
+		/// </summary>
+		internal Command CreateCellEditCommand(EditingData data) {
 			int column;
 			// When the new row is selected, the edit goes to the anchor column of the new row, not
 			// the sheet's active cell.

@@ -69,7 +69,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         /// <summary>
         /// Reads text typed into the cell (or picked for it): a formula when it starts with "=",
-        /// otherwise the value it parses to.
+        /// otherwise the value it parses to, with the number format it implies in a General cell.
         /// </summary>
         internal EditingData GetEditingValue(Worksheet worksheet, int row, int column, string text)
         {
@@ -78,10 +78,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 return EditingData.FromFormula(text);
             }
             object value = Parse(text);
+            int numberFormatId = 0;
             if (value is string && row >= 0 && column >= 0)
             {
                 // In a cell formatted as a percentage, a date or an amount, text that format
-                // reads is kept as its value; General and text cells keep the text.
+                // reads is kept as its value; text cells keep the text.
                 NumberFormat format = worksheet.GetNumberFormat(row, column);
                 string code = format.FormatCode;
                 IFormatter formatter = format.GetFormatter(worksheet.WorkbookSet.Culture);
@@ -89,8 +90,43 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 {
                     value = formatter.ParseText(text);
                 }
+                else if (formatter.IsGeneral() && this is UniversalCellType)
+                {
+                    // A General cell keeps a date, a time or a percentage as its value, and takes
+                    // the format that shows it as typed; other text stays text.
+                    object typed = formatter.ParseText(text);
+                    numberFormatId = TypedNumberFormatId(typed, text, worksheet.WorkbookSet.Culture);
+                    if (numberFormatId != 0)
+                    {
+                        value = typed;
+                    }
+                }
             }
-            return EditingData.FromValue(value);
+            EditingData data = EditingData.FromValue(value);
+            data.NumberFormatId = numberFormatId;
+            return data;
+        }
+
+        /// <summary>
+        /// The built-in number format that shows a value read from typed text as typed: a short date
+        /// (with the time when it has one), h:mm or h:mm:ss for a time, 0% or 0.00% for a percentage;
+        /// 0 for anything else.
+        /// </summary>
+        private static int TypedNumberFormatId(object value, string text, CultureInfo culture)
+        {
+            if (value is DateTime date)
+            {
+                return date.TimeOfDay == TimeSpan.Zero ? 14 : 22;
+            }
+            if (value is TimeSpan time)
+            {
+                return time.Seconds == 0 ? 20 : 21;
+            }
+            if (value is double && text.Trim().EndsWith("%", StringComparison.Ordinal))
+            {
+                return text.Contains(culture.NumberFormat.PercentDecimalSeparator) ? 10 : 9;
+            }
+            return 0;
         }
 
         /// <summary>
@@ -240,7 +276,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         /// <summary>
         /// Makes the command that puts an edit into a cell: the formula when the edit has one,
-        /// otherwise the value. A value the data validation rejects for a retry gives
+        /// otherwise the value with the number format the typing implied. A value the data validation rejects for a retry gives
         /// <see cref="CancelCommand"/> (editing goes on); one cancelled in its box gives null (the
         /// edit is dropped and the cell stays as it was).
         /// </summary>
@@ -262,7 +298,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             {
                 return new CellEditCommand(worksheet, row, column, data.Formula, true, arrayFormula);
             }
-            return new CellEditCommand(worksheet, row, column, data.Value, false, false);
+            return new CellEditCommand(worksheet, row, column, data.Value, false, false) { NumberFormatId = data.NumberFormatId };
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
     /// Puts a value or a formula into one cell. Before it runs it keeps what the cell held (its
-    /// formula, or else its value) and undo puts that back. On a protected sheet a locked cell
+    /// formula, or else its value, and its number format) and undo puts that back. On a protected sheet a locked cell
     /// is refused, and so is a value repeating another header of the cell's table; CustomData says why.
     /// </summary>
     public sealed partial class CellEditCommand : Command
@@ -20,6 +20,8 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly bool _arrayFormula;
         private string _oldFormula;
         private object _oldValue;
+        private int _oldNumberFormatId;
+        private string _oldNumberFormat;
 
         /// <summary>With isFormula the value is the formula text ("=..."); arrayFormula enters it as an array formula.</summary>
         public CellEditCommand(Worksheet worksheet, int row, int column, object value, bool isFormula, bool arrayFormula)
@@ -31,6 +33,12 @@ namespace GrapeCity.Spreadsheet.Commands
             _isFormula = isFormula;
             _arrayFormula = arrayFormula;
         }
+
+        /// <summary>
+        /// The built-in number format a typed value implies (a date's, a time's, a percentage's), which the
+        /// cell takes with the value; 0 leaves the cell's format as it is.
+        /// </summary>
+        public int NumberFormatId { get; set; }
 
         protected override CommandResult CanExecuteCore()
         {
@@ -86,6 +94,9 @@ namespace GrapeCity.Spreadsheet.Commands
             string formula = cell.Formula;
             _oldFormula = formula != null && formula.StartsWith("=", StringComparison.Ordinal) ? formula : null;
             _oldValue = _oldFormula == null ? cell.Value : null;
+            IXLNumberFormat format = Worksheet.Xl.Cell(_row + 1, _column + 1).Style.NumberFormat;
+            _oldNumberFormatId = format.NumberFormatId;
+            _oldNumberFormat = format.Format;
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -108,6 +119,10 @@ namespace GrapeCity.Spreadsheet.Commands
             else
             {
                 cell.Value = _value;
+                if (NumberFormatId != 0)
+                {
+                    Worksheet.Xl.Cell(_row + 1, _column + 1).Style.NumberFormat.NumberFormatId = NumberFormatId;
+                }
             }
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, new[] { new Reference(_row, _column, _row, _column) }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.InvalidateFormula };
         }
@@ -175,6 +190,19 @@ namespace GrapeCity.Spreadsheet.Commands
             else
             {
                 cell.Value = _oldValue;
+            }
+            // The number format comes back too: the one the edit gave, or the one ClosedXML gives a General cell taking a date.
+            IXLNumberFormat format = Worksheet.Xl.Cell(_row + 1, _column + 1).Style.NumberFormat;
+            if (format.NumberFormatId != _oldNumberFormatId || format.Format != _oldNumberFormat)
+            {
+                if (string.IsNullOrEmpty(_oldNumberFormat))
+                {
+                    format.NumberFormatId = _oldNumberFormatId;
+                }
+                else
+                {
+                    format.Format = _oldNumberFormat;
+                }
             }
             return new CommandResult(true, CommandActions.Select, Worksheet, new[] { new Reference(_row, _column, _row, _column) });
         }

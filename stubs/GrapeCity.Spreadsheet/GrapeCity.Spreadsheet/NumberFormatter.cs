@@ -173,9 +173,10 @@ namespace GrapeCity.Spreadsheet
             return Build(value, 0, DisplayValueStyle.ConvertedToNumber, options);
         }
 
+        /// <summary>A time as the part of a day it is, as the file keeps it, so h:mm shows it too (not only [h]:mm).</summary>
         public FormatResult Format(TimeSpan value, FormatOptions options)
         {
-            return Build(value, 0, DisplayValueStyle.ConvertedToNumber, options);
+            return Format(value.TotalDays, options);
         }
 
         private FormatResult Build(object value, int sectionIndex, DisplayValueStyle style, FormatOptions options)
@@ -254,7 +255,7 @@ namespace GrapeCity.Spreadsheet
             return ParseText(text) is not string;
         }
 
-        /// <summary>Reads typed text as a number, percentage, date or logical value; other text stays text.</summary>
+        /// <summary>Reads typed text as a number, percentage, date, time of day or logical value; other text stays text.</summary>
         public object ParseText(string text)
         {
             if (string.IsNullOrEmpty(text))
@@ -274,9 +275,10 @@ namespace GrapeCity.Spreadsheet
             {
                 return flag;
             }
-            if (DateTime.TryParse(trimmed, _culture, DateTimeStyles.None, out DateTime date))
+            if (DateTime.TryParse(trimmed, _culture, DateTimeStyles.NoCurrentDateDefault, out DateTime date))
             {
-                return date;
+                // A time alone is a time of day, with no date.
+                return date.Date == DateTime.MinValue ? date.TimeOfDay : date;
             }
             return text;
         }

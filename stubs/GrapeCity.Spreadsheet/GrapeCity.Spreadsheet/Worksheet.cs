@@ -460,9 +460,10 @@ namespace GrapeCity.Spreadsheet
             return Xl.Cell(row + 1, column + 1).GetFormattedString();
         }
 
+        /// <summary>The cell's number format (a built-in one by its code) and cell type.</summary>
         public NumberFormat GetNumberFormat(int row, int column)
         {
-            return new NumberFormat(new CellRange(this, row, column, row, column).NumberFormat) { CellType = GetCellType(row, column) };
+            return new NumberFormat(XlStyles.GetFormatCode(new CellRange(this, row, column, row, column).FirstStyle.NumberFormat)) { CellType = GetCellType(row, column) };
         }
 
         /// <summary>The block an array formula at the cell fills, or Empty.</summary>

@@ -282,12 +282,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                     var menuItem = new MenuItem { Header = new TextBlock { Text = item } };
                     menuItem.Click += (s, e) =>
                     {
-                        // The item goes in as the same text typed into the cell would: a number as a number.
+                        // The item goes in as the same text typed into the cell would: a number as a number, a date with its format.
                         Worksheet sheet = spread.ActiveSheet;
                         sheet.View.GetActiveCell(out int row, out int column);
                         CellTypeBase cellType = LayoutData.CreateCellDataFromModelIndexes(sheet, row, column, true)?.CellType ?? UniversalCellType.FromWorkbook(sheet.Workbook);
                         EditingData data = cellType.GetEditingValue(sheet, row, column, item);
-                        var command = spread.CreateCellEditCommand(data.Value, data.Formula);
+                        var command = spread.CreateCellEditCommand(data);
                         if (command == null || ReferenceEquals(command, CellTypeBase.CancelCommand))
                         {
                             // Cancelled or retried on the refusal: the cell stays as it was, with nothing to undo.
