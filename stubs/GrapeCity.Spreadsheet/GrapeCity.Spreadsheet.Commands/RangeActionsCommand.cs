@@ -320,7 +320,7 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move)
             {
-                // The cells keep their cell types where they land; cut or moved cells leave theirs
+                // The cells keep their cell types where they land, when the options name them; cut or moved cells leave theirs
                 // behind them. All are read before any is written, as the blocks may overlap.
                 var cellTypes = new ICellType[rows, columns];
                 for (int r = 0; r < rows; r++)
