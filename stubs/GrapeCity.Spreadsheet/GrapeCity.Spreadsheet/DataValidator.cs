@@ -71,7 +71,7 @@ namespace GrapeCity.Spreadsheet
                     string formula = cell.HasFormula ? cell.FormulaA1 : null;
                     cell.Value = CellRange.ToCellValue(value);
                     object result = Evaluate(rule.Value);
-                    cell.Value = old;
+                    CellRange.SetValue(cell, old);
                     if (formula != null)
                     {
                         cell.FormulaA1 = formula;

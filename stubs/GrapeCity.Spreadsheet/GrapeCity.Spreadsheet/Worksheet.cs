@@ -236,7 +236,7 @@ namespace GrapeCity.Spreadsheet
             foreach (var other in others.Where(o => !o.Key.CachedValue.Equals(o.Value)))
             {
                 string formula = other.Key.FormulaA1;
-                other.Key.Value = other.Value;
+                CellRange.SetValue(other.Key, other.Value);
                 other.Key.FormulaA1 = formula;
             }
         }
