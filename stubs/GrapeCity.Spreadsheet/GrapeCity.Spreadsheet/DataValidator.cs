@@ -57,10 +57,12 @@ namespace GrapeCity.Spreadsheet
                 case XLAllowedValues.List:
                 {
                     // A pick goes in as its text typed would ("01" as 1, "1,000.00" as 1000, a date shown 1/5/2024 as
-                    // that date), so a value equal to an item, or to a source cell's value, as a number or date passes too.
+                    // that date, 10% as 0.1, 9:30 as a time), so a value equal to an item read so, or to a source cell's
+                    // value, as a number, date, time or percentage passes too.
                     double? n = Number(value);
+                    IFormatter typed = NumberFormat.General.GetFormatter(_validation.Worksheet.WorkbookSet?.Culture);
                     return ListItems(rule.Value).Any(item => string.Equals(item, Convert.ToString(value, CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase))
-                        || (n != null && ListItems(rule.Value, c => CellRange.ToObject(c.Value)).Any(item => Number(item) == n));
+                        || (n != null && ListItems(rule.Value, c => CellRange.ToObject(c.Value)).Any(item => Number(item is string text ? typed.ParseText(text) : item) == n));
                 }
                 case XLAllowedValues.Custom:
                 {
