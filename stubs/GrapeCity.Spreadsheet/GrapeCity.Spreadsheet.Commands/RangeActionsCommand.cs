@@ -240,6 +240,7 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             _saved?.Restore();
             _savedSource?.Restore();
+            Refilter(true);
             // The sheets' validation rules go back as they were, each on the cells it was on.
             DataValidationCommand.RestoreRules(Worksheet.Xl, _savedRules);
             if (_savedSourceRules != null)
@@ -373,6 +374,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     }
                 }
             }
+            Refilter(false);
             // A fill selects the source with the block it filled.
             if (_fill.HasValue)
             {
@@ -473,6 +475,21 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
             }
             Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
+        }
+
+        /// <summary>
+        /// Has each filtering table a cut or move took along (or, back, put back) filter its rows where it now stands, its
+        /// cells there, and shows again the rows it hid where it stood. A filter filtering nothing leaves the rows as they are.
+        /// </summary>
+        private void Refilter(bool back)
+        {
+            foreach (var (table, from) in (_movedTables ?? new List<(Table Table, Reference From)>()).Where(t => t.Table.AutoFilter != null
+                && Enumerable.Range(0, t.From.ColumnCount).Any(i => t.Table.AutoFilter[i].ActiveFilter != null)))
+            {
+                Reference left = back ? Moved(from) : from;
+                Worksheet.Xl.Rows(left.Row + 2, left.Row2 + 1).Unhide();
+                table.AutoFilter.ApplyFilter();
+            }
         }
 
         /// <summary>
