@@ -474,7 +474,10 @@ namespace GrapeCity.Spreadsheet.Commands
                     }
                 }
             }
-            Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
+            if (tables.Count > 0)
+            {
+                Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
+            }
         }
 
         /// <summary>
