@@ -745,16 +745,25 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// Puts a value into a cell. A blank (or empty text) put into a shown header cell of a table empties it as
         /// Delete does, its column keeping its name: ClosedXML names the column after a value put there, and throws
-        /// on a second empty name.
+        /// on a second empty name. A value there repeating the name of another of its columns (in any case) goes in
+        /// as that text followed by the lowest number from 2 that no other column is named, which names the column:
+        /// ClosedXML throws on a repeated name, and a file whose header cells repeat a text can't be read back.
         /// </summary>
         internal static void SetValue(IXLCell cell, XLCellValue value)
         {
-            if ((value.IsBlank || value.IsText && value.GetText().Length == 0) && cell.Worksheet.Tables.Any(t => t.ShowHeaderRow && t.HeadersRow().Contains(cell)))
+            IXLTable table = cell.Worksheet.Tables.FirstOrDefault(t => t.ShowHeaderRow && t.HeadersRow().Contains(cell));
+            if ((value.IsBlank || value.IsText && value.GetText().Length == 0) && table != null)
             {
                 cell.Clear(XLClearOptions.Contents);
             }
             else
             {
+                string name = value.ToString(System.Globalization.CultureInfo.CurrentCulture);
+                for (int n = 2; table != null && table.Fields.Any(f => f.Index != cell.Address.ColumnNumber - table.RangeAddress.FirstAddress.ColumnNumber
+                    && string.Equals(f.Name, value.ToString(System.Globalization.CultureInfo.CurrentCulture), StringComparison.CurrentCultureIgnoreCase)); n++)
+                {
+                    value = name + n;
+                }
                 cell.Value = value;
             }
         }

@@ -64,12 +64,13 @@ namespace GrapeCity.Spreadsheet
                 }
                 case XLAllowedValues.Custom:
                 {
-                    // Worked out with the typed value in the cell, which is then put back as it was.
+                    // Worked out with the typed value in the cell (a header cell takes it as CellRange.SetValue puts it there),
+                    // which is then put back as it was.
                     IXLCell cell = _validation.Worksheet.Xl.Cell(row + 1, column + 1);
                     IXLStyle style = cell.Style;
                     XLCellValue old = cell.CachedValue;
                     string formula = cell.HasFormula ? cell.FormulaA1 : null;
-                    cell.Value = CellRange.ToCellValue(value);
+                    CellRange.SetValue(cell, CellRange.ToCellValue(value));
                     object result = Evaluate(rule.Value);
                     CellRange.SetValue(cell, old);
                     if (formula != null)
