@@ -15,8 +15,8 @@ namespace GrapeCity.Spreadsheet.Commands
     /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. Copied,
     /// cut or moved cells take their validation rules only where they land, and the workbook's formulas naming cut or moved
     /// cells follow them; a cut or move on one sheet takes the tables it holds whole along. On a protected sheet it refuses to
-    /// change locked cells, and it refuses to leave two header cells of a table holding the same name or to take a table where
-    /// it can't go; it says why in CustomData.
+    /// change locked cells, and it refuses to land cells past the sheet's last row or column, to leave two header cells of a
+    /// table holding the same name or to take a table where it can't go; it says why in CustomData.
     /// </summary>
     public partial class RangeActionsCommand : Command
     {
@@ -123,6 +123,11 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 foreach (Reference r in Changed())
                 {
+                    // A block a copy, cut or move would land past the sheet's last row or column has no cells to land in.
+                    if ((_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move) && (r.Row2 >= Worksheet.RowCount || r.Column2 >= Worksheet.ColumnCount))
+                    {
+                        return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The cells would reach past the sheet's last row or column." };
+                    }
                     Worksheet.CheckCellsEditable(r.Row, r.Column, r.Row2, r.Column2);
                 }
                 if (_action == Actions.Cut || _action == Actions.Move || _fill.HasValue)
