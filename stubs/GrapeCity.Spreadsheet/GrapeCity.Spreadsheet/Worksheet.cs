@@ -578,7 +578,7 @@ namespace GrapeCity.Spreadsheet
                         }
                         else
                         {
-                            CellRange.SetValue(target, source.Value);
+                            target.Value = source.Value;
                         }
                     }
                     if ((options & ManipulationOptions.Formatting) != 0)
