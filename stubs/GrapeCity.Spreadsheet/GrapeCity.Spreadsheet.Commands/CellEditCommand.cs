@@ -79,7 +79,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     int column = table.Reference.Column + field.Index;
                     string held = values.TryGetValue((entry.Key.Row, column), out object value) ? CellRange.ToCellValue(value).ToString() : sheet.Xl.Cell(entry.Key.Row + 1, column + 1).GetString();
-                    if (column != entry.Key.Column && (string.Equals(held, name, StringComparison.OrdinalIgnoreCase) || string.Equals(field.Name, name, StringComparison.OrdinalIgnoreCase)))
+                    if (column != entry.Key.Column && (string.Equals(held, name, StringComparison.CurrentCultureIgnoreCase) || string.Equals(field.Name, name, StringComparison.CurrentCultureIgnoreCase)))
                     {
                         return "Two header cells hold the same name.";
                     }
