@@ -67,13 +67,20 @@ namespace GrapeCity.Spreadsheet
                 case XLAllowedValues.Custom:
                 {
                     // Worked out with the typed value in the cell (a header cell takes it as CellRange.SetValue puts it there),
-                    // which is then put back as it was.
+                    // which is then put back as it was; a header cell's column, which the value renames, takes its name back
+                    // before an emptied cell is emptied again.
                     IXLCell cell = _validation.Worksheet.Xl.Cell(row + 1, column + 1);
                     IXLStyle style = cell.Style;
                     XLCellValue old = cell.CachedValue;
                     string formula = cell.HasFormula ? cell.FormulaA1 : null;
+                    string name = cell.Worksheet.Tables.Where(t => t.ShowHeaderRow && t.HeadersRow().Contains(cell))
+                        .Select(t => t.Field(cell.Address.ColumnNumber - t.RangeAddress.FirstAddress.ColumnNumber).Name).FirstOrDefault();
                     CellRange.SetValue(cell, CellRange.ToCellValue(value));
                     object result = Evaluate(rule.Value);
+                    if (name != null)
+                    {
+                        CellRange.SetValue(cell, name);
+                    }
                     CellRange.SetValue(cell, old);
                     if (formula != null)
                     {
