@@ -253,7 +253,9 @@ class DocumentManager
             {
                 OpenFile(path, skipHistory, isTemplateOpen);
             }
-            // As after File → Open: the contextual tabs follow the loaded workbook's tables and charts.
+            // As after File → Open: the Table tab's styles and the contextual tabs follow the loaded
+            // workbook's table styles, tables and charts.
+            owner?.ribbonView.tableTabItem.RefreshTableStyles();
             owner?.ribbonView.UpdateContextualTabs(owner.MainSpread);
 
         }
