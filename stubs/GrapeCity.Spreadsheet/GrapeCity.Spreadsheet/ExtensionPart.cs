@@ -15,7 +15,8 @@ namespace GrapeCity.Spreadsheet
     /// Keeps what the host adds to a workbook in a custom XML part of the package: the workbook's
     /// and the styles' extensions, and each worksheet's cell types, each written and read by the
     /// extension itself (a cell type is the styles' extension of its key, made on open by
-    /// <see cref="Styles.CreateExtension"/>), and its charts, which ClosedXML does not write.
+    /// <see cref="Styles.CreateExtension"/>), and its charts and custom table styles (with the
+    /// tables using them and the default style), which ClosedXML does not write.
     /// ClosedXML writes and reads everything else.
     /// </summary>
     internal static class ExtensionPart
@@ -70,6 +71,8 @@ namespace GrapeCity.Spreadsheet
                 }
             }
             writer.WriteEndElement();
+            new XElement("tableStyles", new XAttribute("default", workbook.DefaultTableStyle.Name),
+                workbook.TableStyles.Cast<TableStyle>().Where(s => !s.BuiltIn).Select(s => s.ToXml())).WriteTo(writer);
             foreach (Worksheet sheet in workbook.Worksheets)
             {
                 writer.WriteStartElement("sheet");
@@ -99,6 +102,13 @@ namespace GrapeCity.Spreadsheet
                     writer.WriteEndElement();
                 }
                 sheet.Drawing.ChartsToXml().ForEach(chart => chart.WriteTo(writer));
+                foreach (ITable table in sheet.Tables)
+                {
+                    if (table.TableStyle != null && !table.TableStyle.BuiltIn)
+                    {
+                        new XElement("table", new XAttribute("name", table.Name), new XAttribute("style", table.TableStyle.Name)).WriteTo(writer);
+                    }
+                }
                 writer.WriteEndElement();
             }
             writer.WriteEndElement();
@@ -133,6 +143,14 @@ namespace GrapeCity.Spreadsheet
                                 break;
                             case "styles":
                                 ReadExtensions(reader, packagePart, context, (IExtensibleObject<Styles>)workbook.Styles, key => workbook.Styles.CreateExtensionFor(reader, context, key));
+                                break;
+                            case "tableStyles":
+                                using (var list = reader.ReadSubtree())
+                                {
+                                    XElement styles = XElement.Load(list);
+                                    styles.Elements("tableStyle").ToList().ForEach(workbook.TableStyles.ReadStyle);
+                                    workbook.DefaultTableStyle = workbook.TableStyles[(string)styles.Attribute("default")];
+                                }
                                 break;
                             case "sheet":
                                 ReadCellTypes(reader, packagePart, context, workbook, workbook.Worksheets[reader.GetAttribute("name")]);
@@ -176,7 +194,8 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// Makes each cell type through the styles' extension of its key, lets it read its data and
         /// gives it to its range again, in the order written; one the host cannot make is left out,
-        /// and an entry with no key clears its range again. The sheet's charts are put back too.
+        /// and an entry with no key clears its range again. The sheet's charts are put back too, and
+        /// its tables' custom styles.
         /// </summary>
         private static void ReadCellTypes(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, Workbook workbook, Worksheet sheet)
         {
@@ -191,6 +210,11 @@ namespace GrapeCity.Spreadsheet
                         {
                             sheet.Drawing.ReadChart(XElement.Load(chart));
                         }
+                        continue;
+                    }
+                    if (sheet != null && list.NodeType == XmlNodeType.Element && list.LocalName == "table")
+                    {
+                        sheet.Tables[list.GetAttribute("name")].TableStyle = workbook.TableStyles[list.GetAttribute("style")];
                         continue;
                     }
                     if (sheet == null || list.NodeType != XmlNodeType.Element || list.LocalName != "cellType")

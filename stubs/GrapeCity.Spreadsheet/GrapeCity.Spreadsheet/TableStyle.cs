@@ -1,5 +1,7 @@
 // Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 using System;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace GrapeCity.Spreadsheet
 {
@@ -40,6 +42,13 @@ namespace GrapeCity.Spreadsheet
         public TableStyle Clone(Workbook workbook)
         {
             return new TableStyle(workbook.TableStyles, Name, BuiltIn, new TableStyleElements(TableStyleElements));
+        }
+
+        /// <summary>The custom style as the workbook's extension part keeps it: its name and the elements it sets.</summary>
+        internal XElement ToXml()
+        {
+            return new XElement("tableStyle", new XAttribute("name", Name),
+                TableStyleElements.Cast<TableStyleElement>().Where(e => e.HasFormat || e.StripeSize != 1).Select(e => e.ToXml()));
         }
 
         public ITableStyle Duplicate(string newName)

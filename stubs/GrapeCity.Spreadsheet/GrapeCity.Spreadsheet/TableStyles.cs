@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace GrapeCity.Spreadsheet
 {
@@ -51,6 +52,17 @@ namespace GrapeCity.Spreadsheet
                 throw new ArgumentException("A table style named '" + style.Name + "' already exists.");
             }
             _items.Add(style);
+        }
+
+        /// <summary>Adds again a custom style the extension part kept, from what <see cref="TableStyle.ToXml"/> wrote.</summary>
+        internal void ReadStyle(XElement element)
+        {
+            var style = new TableStyle(this, (string)element.Attribute("name"), false);
+            foreach (XElement e in element.Elements("element"))
+            {
+                style[Enum.Parse<TableStyleElementType>((string)e.Attribute("type"))].ReadXml(e);
+            }
+            Add(style);
         }
 
         internal void Remove(TableStyle style)
