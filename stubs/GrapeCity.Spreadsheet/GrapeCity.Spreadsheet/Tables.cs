@@ -88,6 +88,8 @@ namespace GrapeCity.Spreadsheet
             xl.Resize(range);
             var table = new Table(_sheet, xl);
             _wrappers[xl] = table;
+            // A new table takes the workbook's default table style.
+            table.TableStyle = _sheet.Workbook?.DefaultTableStyle;
             return table;
         }
 

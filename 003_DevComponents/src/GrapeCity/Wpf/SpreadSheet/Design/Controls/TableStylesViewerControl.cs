@@ -15,8 +15,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
     /// <summary>
     /// The table style gallery of the Table tab: one entry per table style of the workbook, in the
     /// workbook's order, so SelectedIndex indexes the workbook's TableStyles. Clicking an entry
-    /// raises OnItemExecute with PopupAction.Apply as sender; its context menu raises the other
-    /// actions. The _isOn* flags hold the options of the table the gallery was opened for.
+    /// raises OnItemExecute with PopupAction.Choice0 as sender (apply, keeping the cells' formats);
+    /// its context menu raises the other actions. The _isOn* flags hold the options of the table
+    /// the gallery was opened for.
     /// </summary>
     internal class TableStylesViewerControl : UserControl
     {
@@ -60,9 +61,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                 int index = styleNames.Count;
                 styleNames.Add(style.Name);
                 var item = new ToggleButton { Content = new TableStyleItem(style.Name), Width = 60, Height = 44, Margin = new Thickness(2), ToolTip = style.Name };
-                item.Click += (s, e) => Execute(index, PopupAction.Apply);
+                item.Click += (s, e) => Execute(index, PopupAction.Choice0);
                 item.ContextMenu = HomeRibbonTabItem.CreateNamedStyleContextMenu(OnMenuItemClick, true);
-                item.ContextMenuOpening += (s, e) => SetSelectedIndex(index);
+                // A built-in style can't be deleted: its menu's Delete is disabled when the menu opens.
+                var deleteMenu = HomeRibbonTabItem.deleteMenu;
+                item.ContextMenuOpening += (s, e) => { SetSelectedIndex(index); deleteMenu.IsEnabled = !style.BuiltIn; };
                 panel.Children.Add(item);
             }
             SetSelectedIndex(selectedName == null ? -1 : styleNames.IndexOf(selectedName));
@@ -132,7 +135,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                 case Key.Enter:
                     if (selectedIndex >= 0)
                     {
-                        Execute(selectedIndex, PopupAction.Apply);
+                        Execute(selectedIndex, PopupAction.Choice0);
                         e.Handled = true;
                     }
                     return;

@@ -1347,7 +1347,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
     /// These are static, so the menu built most recently by any instance overwrites them.
     /// setAsDefaultMenu changes only when a table-style menu is built.
     /// </summary>
-    static System.Windows.Controls.MenuItem deleteMenu;
+    internal static System.Windows.Controls.MenuItem deleteMenu;
     static System.Windows.Controls.MenuItem setAsDefaultMenu;
 
     /// <summary>

@@ -146,7 +146,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             grpTableStyles.IsDropDownOpen = false;
             // The style is picked by the viewer's SelectedIndex into the workbook's TableStyles.
             // The viewer list must therefore stay in the same order as that collection, which is
-            // why it is resynchronized after every change.
+            // why it is resynchronized after every change and each time the drop-down opens.
             var tableStyle = MainWindow.MainSpread.Workbook.TableStyles[tableStylesViewerControl.SelectedIndex];
 
             // The sender here is a PopupAction value, not a control.
@@ -172,7 +172,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                     // A null style is passed to the command as an empty name.
                     string styleName = tableStyle != null ? tableStyle.Name : string.Empty;
                         
-                    // Choice0 runs TableStyleCommand.Apply and PopupAction.Apply runs
+                    // Choice0 (a click on an entry, or the menu's Maintain) runs
+                    // TableStyleCommand.Apply and PopupAction.Apply (the menu's Apply) runs
                     // TableStyleCommand.Replace.
                     var command = (PopupAction)sender == PopupAction.Choice0 ? TableStyleCommand.Apply(tables.ToArray(), styleName) : TableStyleCommand.Replace(tables.ToArray(), styleName);
 
@@ -807,6 +808,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// </summary>
         private void btnTableStyle_DropDownOpened(object sender, EventArgs e)
         {
+            // The workbook's styles are listed anew, so a style an undo took away is gone.
+            RefreshTableStyles();
             var sheet = (Worksheet)MainWindow.MainSpread.Workbook.ActiveSheet;
             var selections = sheet.View.GetSelections();
             ITable? table = null;
