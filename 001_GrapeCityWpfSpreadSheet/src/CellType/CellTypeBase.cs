@@ -69,7 +69,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         /// <summary>
         /// Reads text typed into the cell (or picked for it): a formula when it starts with "=",
-        /// otherwise the value it parses to, with the number format it implies in a General cell.
+        /// otherwise the value it parses to, with the number format it implies in a General cell;
+        /// a cell formatted as Text takes the text as typed.
         /// </summary>
         internal EditingData GetEditingValue(Worksheet worksheet, int row, int column, string text)
         {
@@ -79,10 +80,15 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             object value = Parse(text);
             int numberFormatId = 0;
-            if (value is string && row >= 0 && column >= 0)
+            if (value != null && row >= 0 && column >= 0 && worksheet.GetNumberFormat(row, column).FormatCode == "@")
+            {
+                // A cell formatted as Text keeps what is typed, as text.
+                value = text;
+            }
+            else if (value is string && row >= 0 && column >= 0)
             {
                 // In a cell formatted as a percentage, a date or an amount, text that format
-                // reads is kept as its value; text cells keep the text.
+                // reads is kept as its value.
                 NumberFormat format = worksheet.GetNumberFormat(row, column);
                 string code = format.FormatCode;
                 IFormatter formatter = format.GetFormatter(worksheet.WorkbookSet.Culture);

@@ -275,12 +275,39 @@ namespace GrapeCity.Spreadsheet
             {
                 return flag;
             }
-            if (DateTime.TryParse(trimmed, _culture, DateTimeStyles.NoCurrentDateDefault, out DateTime date))
+            if (DateTime.TryParseExact(trimmed, DateTimePatterns(), _culture, DateTimeStyles.NoCurrentDateDefault, out DateTime date))
             {
-                // A time alone is a time of day, with no date.
-                return date.Date == DateTime.MinValue ? date.TimeOfDay : date;
+                // A time alone is a time of day, with no date; a year before 1900 is no date.
+                return date.Date == DateTime.MinValue ? date.TimeOfDay : date.Year >= 1900 ? date : text;
             }
             return text;
+        }
+
+        /// <summary>
+        /// The forms a date or time is typed in, in the culture: day, month and year in its short date's order
+        /// with its date separator or "-" (the year may be left out, or come first), the month by name,
+        /// hours and minutes with seconds and AM/PM by its time separator, a date with a time; no time-zone offset.
+        /// </summary>
+        private string[] DateTimePatterns()
+        {
+            string order = new string(_culture.DateTimeFormat.ShortDatePattern.Where(c => c == 'd' || c == 'M' || c == 'y').Distinct().ToArray());
+            var times = new[] { "H:mm", "H:mm:ss", "h:mm tt", "h:mm:ss tt" };
+            var dates = new List<string>();
+            foreach (string separator in new[] { "/", "-" })
+            {
+                foreach (string year in new[] { "yyyy", "y" })
+                {
+                    dates.Add(string.Join(separator, order.Select(c => c == 'y' ? year : c.ToString())));
+                }
+                dates.Add("yyyy" + separator + "M" + separator + "d");
+            }
+            var patterns = dates.Concat(times).Concat(dates.SelectMany(d => times.Select(t => d + " " + t))).ToList();
+            patterns.AddRange(new[] { "/", "-" }.Select(separator => string.Join(separator, order.Where(c => c != 'y').Select(c => c.ToString()))));
+            foreach (string month in new[] { "MMM", "MMMM" })
+            {
+                patterns.AddRange(new[] { month + " yyyy", month + " d, yyyy", "d " + month + " yyyy", "d-" + month + "-yyyy", "d-" + month + "-y", "d-" + month });
+            }
+            return patterns.ToArray();
         }
 
         public bool IsGeneral()

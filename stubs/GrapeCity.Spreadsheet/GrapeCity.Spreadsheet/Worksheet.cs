@@ -542,28 +542,12 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Copies a block (contents and formats, as options say) to another place, in this sheet
-        /// or another. Values that would leave two header cells of a table holding the same name are refused.
+        /// or another.
         /// </summary>
         public void Copy(int fromRow, int fromColumn, int toRow, int toColumn, int rowCount, int columnCount, ManipulationOptions options, Worksheet destination = null)
         {
             destination = destination ?? this;
             destination.CheckCellsEditable(toRow, toColumn, toRow + rowCount - 1, toColumn + columnCount - 1);
-            // ClosedXML names a table's column after each value put into its header cell and throws on a name it keeps for another.
-            var headers = new Dictionary<(int Row, int Column), object>();
-            foreach (Table table in destination.Tables.Cast<Table>().Where(t => t.ShowHeaders && (options & (ManipulationOptions.Value | ManipulationOptions.Formulas)) != 0))
-            {
-                int r = table.Reference.Row - toRow;
-                for (int c = Math.Max(0, table.Reference.Column - toColumn); r >= 0 && r < rowCount && c < columnCount && toColumn + c <= table.Reference.Column2; c++)
-                {
-                    var source = Xl.Cell(fromRow + r + 1, fromColumn + c + 1);
-                    headers[(toRow + r, toColumn + c)] = source.HasFormula && (options & ManipulationOptions.Formulas) != 0 ? null : (object)source.Value;
-                }
-            }
-            string refusal = Commands.CellEditCommand.RepeatsHeader(destination, headers);
-            if (refusal != null)
-            {
-                throw new InvalidOperationException(refusal);
-            }
             for (int r = 0; r < rowCount; r++)
             {
                 for (int c = 0; c < columnCount; c++)
@@ -584,10 +568,6 @@ namespace GrapeCity.Spreadsheet
                     if ((options & ManipulationOptions.Formatting) != 0)
                     {
                         target.Style = source.Style;
-                    }
-                    else if ((options & ManipulationOptions.NumberFormat) != 0)
-                    {
-                        target.Style.NumberFormat.Format = XlStyles.GetFormatCode(source.Style.NumberFormat);
                     }
                     if ((options & ManipulationOptions.CellType) != 0)
                     {
