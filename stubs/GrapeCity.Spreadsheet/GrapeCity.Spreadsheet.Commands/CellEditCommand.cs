@@ -63,7 +63,7 @@ namespace GrapeCity.Spreadsheet.Commands
         /// null: a shown header cell of a table may not take the text another of its header cells holds then, in any
         /// case, nor the name ClosedXML keeps for another column. ClosedXML names the table's columns after the values
         /// put into the header cells one by one (not after formulas) and refuses one repeating a name it keeps for
-        /// another column; a copy into a header cell leaves the name as it was, and a later edit or undo there renames it.
+        /// another column; a copy of text into a header cell leaves the name as it was, and a later edit or undo there renames it.
         /// </summary>
         internal static string RepeatsHeader(Worksheet sheet, IDictionary<(int Row, int Column), object> values)
         {
@@ -118,11 +118,12 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             else
             {
-                cell.Value = _value;
+                // The format first: a header cell of a table takes the value as the text it then shows.
                 if (NumberFormatId != 0)
                 {
                     Worksheet.Xl.Cell(_row + 1, _column + 1).Style.NumberFormat.NumberFormatId = NumberFormatId;
                 }
+                cell.Value = _value;
             }
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, new[] { new Reference(_row, _column, _row, _column) }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.InvalidateFormula };
         }

@@ -302,7 +302,9 @@ namespace GrapeCity.Spreadsheet.Commands
                 IXLCell target = xl.Cell(row + 1, column + 1);
                 if (_copyStyle && _options == ManipulationOptions.All)
                 {
-                    LandTotals(cells.CopyTo(target));
+                    IXLRange landed = cells.CopyTo(target);
+                    LandTotals(landed);
+                    LandHeaders(landed);
                     // Cut or moved cells' formulas still name the cells they named: those moved with them where they went, the
                     // others where they are (onto another sheet, the text naming the others stays as it was).
                     if (_action != Actions.Copy)
@@ -321,6 +323,15 @@ namespace GrapeCity.Spreadsheet.Commands
                     foreach (IXLCell cell in cells.Cells())
                     {
                         IXLCell to = target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column);
+                        // The format first: a header cell of a table takes a value as the text it then shows.
+                        if (_copyStyle && (_options & ManipulationOptions.Formatting) != 0)
+                        {
+                            to.Style = cell.Style;
+                        }
+                        else if (_copyStyle && (_options & ManipulationOptions.NumberFormat) != 0)
+                        {
+                            to.Style.NumberFormat.Format = XlStyles.GetFormatCode(cell.Style.NumberFormat);
+                        }
                         if ((_options & (ManipulationOptions.Value | ManipulationOptions.Formulas)) != 0)
                         {
                             if (cell.HasFormula && (_options & ManipulationOptions.Formulas) != 0)
@@ -332,14 +343,6 @@ namespace GrapeCity.Spreadsheet.Commands
                             {
                                 CellRange.SetValue(to, cell.HasFormula ? results[(cell.Address.RowNumber, cell.Address.ColumnNumber)] : cell.Value);
                             }
-                        }
-                        if (_copyStyle && (_options & ManipulationOptions.Formatting) != 0)
-                        {
-                            to.Style = cell.Style;
-                        }
-                        else if (_copyStyle && (_options & ManipulationOptions.NumberFormat) != 0)
-                        {
-                            to.Style.NumberFormat.Format = XlStyles.GetFormatCode(cell.Style.NumberFormat);
                         }
                     }
                 }
@@ -552,6 +555,22 @@ namespace GrapeCity.Spreadsheet.Commands
                 foreach (IXLCell cell in table.TotalsRow().Cells(c => !c.HasFormula && landed.Contains(c)).ToList())
                 {
                     cell.Value = cell.Value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Puts each value other than text (formulas aside) that landed in a shown header cell of a table there again as
+        /// CellRange.SetValue puts one, as the text the cell shows, which names the column: ClosedXML's copy leaves the raw
+        /// value there and the column's name as it was, and the saved file names the column after the raw value.
+        /// </summary>
+        internal static void LandHeaders(IXLRange landed)
+        {
+            foreach (IXLTable table in landed.Worksheet.Tables.Where(t => t.ShowHeaderRow))
+            {
+                foreach (IXLCell cell in table.HeadersRow().Cells(c => !c.HasFormula && !c.Value.IsText && !c.Value.IsBlank && landed.Contains(c)).ToList())
+                {
+                    CellRange.SetValue(cell, cell.Value);
                 }
             }
         }

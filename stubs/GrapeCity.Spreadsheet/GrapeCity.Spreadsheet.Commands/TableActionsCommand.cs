@@ -327,11 +327,11 @@ namespace GrapeCity.Spreadsheet.Commands
                 (Worksheet.Xl.Range(1, _range.Column + 1, Worksheet.RowCount, _range.Column2 + 1).LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
         }
 
-        /// <summary>Whether two cells of the block's first row hold the same text, in any case.</summary>
+        /// <summary>Whether two cells of the block's first row hold the same text (a value's as a header cell takes it), in any case.</summary>
         private bool RepeatsHeader(Reference r)
         {
             return Worksheet.Xl.Range(r.Row + 1, r.Column + 1, r.Row + 1, r.Column2 + 1).CellsUsed()
-                .Select(c => c.GetString()).Where(n => n.Length > 0).GroupBy(n => n, StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1);
+                .Select(c => c.HasFormula ? c.GetString() : CellRange.HeaderValue(c, c.Value).ToString()).Where(n => n.Length > 0).GroupBy(n => n, StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1);
         }
 
         /// <summary>

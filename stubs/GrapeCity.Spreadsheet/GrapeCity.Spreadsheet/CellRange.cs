@@ -745,9 +745,11 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// Puts a value into a cell. A blank (or empty text) put into a shown header cell of a table empties it as
         /// Delete does, its column keeping its name: ClosedXML names the column after a value put there, and throws
-        /// on a second empty name. A value there repeating the name of another of its columns (in any case) goes in
-        /// as that text followed by the lowest number from 2 that no other column is named, which names the column:
-        /// ClosedXML throws on a repeated name, and a file whose header cells repeat a text can't be read back.
+        /// on a second empty name. Any other value goes in there as the text the cell shows (<see cref="HeaderValue"/>),
+        /// which names the column: ClosedXML would name it after the raw value (1/5/2024 12:00:00 AM). A value there
+        /// repeating the name of another of its columns (in any case) goes in as that text followed by the lowest number
+        /// from 2 that no other column is named, which names the column: ClosedXML throws on a repeated name, and a file
+        /// whose header cells repeat a text can't be read back.
         /// </summary>
         internal static void SetValue(IXLCell cell, XLCellValue value)
         {
@@ -758,6 +760,10 @@ namespace GrapeCity.Spreadsheet
             }
             else
             {
+                if (table != null)
+                {
+                    value = HeaderValue(cell, value);
+                }
                 string name = value.ToString(System.Globalization.CultureInfo.CurrentCulture);
                 for (int n = 2; table != null && table.Fields.Any(f => f.Index != cell.Address.ColumnNumber - table.RangeAddress.FirstAddress.ColumnNumber
                     && string.Equals(f.Name, value.ToString(System.Globalization.CultureInfo.CurrentCulture), StringComparison.CurrentCultureIgnoreCase)); n++)
@@ -766,6 +772,26 @@ namespace GrapeCity.Spreadsheet
                 }
                 cell.Value = value;
             }
+        }
+
+        /// <summary>
+        /// What a table's header cell holds for a value: text as it is, any other value as the text the cell shows it as by
+        /// its number format, in the current culture (ClosedXML's too); in a General cell a date or a time shows by the format
+        /// ClosedXML gives a General cell taking one (m/d/yyyy, m/d/yyyy h:mm with a time of day, [h]:mm:ss).
+        /// </summary>
+        internal static XLCellValue HeaderValue(IXLCell cell, XLCellValue value)
+        {
+            if (value.IsBlank || value.IsText)
+            {
+                return value;
+            }
+            string code = XlStyles.GetFormatCode(cell.Style.NumberFormat);
+            if (code == "General" && (value.IsDateTime || value.IsTimeSpan))
+            {
+                code = XlStyles.BuiltInFormat(value.IsTimeSpan ? 46 : value.GetDateTime().TimeOfDay == TimeSpan.Zero ? 14 : 22);
+            }
+            return new NumberFormat(code).GetFormatter(System.Globalization.CultureInfo.CurrentCulture)
+                .Format(ToObject(value), cell.Worksheet.Workbook.Use1904DateSystem ? FormatOptions.Date1904Mode : FormatOptions.None).Text;
         }
 
         internal static XLCellValue ToCellValue(object value)

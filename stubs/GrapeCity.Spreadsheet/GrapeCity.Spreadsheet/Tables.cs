@@ -67,7 +67,10 @@ namespace GrapeCity.Spreadsheet
             return Items.FirstOrDefault(t => t.Reference.Contains(row, column));
         }
 
-        /// <summary>Makes a table of the block; without headers a header row is inserted above it.</summary>
+        /// <summary>
+        /// Makes a table of the block; without headers a header row is inserted above it. The header row's values
+        /// become the text their cells show (<see cref="CellRange.HeaderValue"/>), which names the columns.
+        /// </summary>
         public Table Add(int row, int column, int row2, int column2, bool hasHeaders)
         {
             if (!IsAvailable(row, column, row2, column2))
@@ -81,6 +84,10 @@ namespace GrapeCity.Spreadsheet
                 // A header row is put above the data, which moves down one row.
                 range.InsertRowsAbove(1);
                 range = _sheet.Xl.Range(row + 1, column + 1, row2 + 2, column2 + 1);
+            }
+            foreach (IXLCell cell in range.FirstRow().CellsUsed(c => !c.HasFormula && !c.Value.IsText))
+            {
+                cell.Value = CellRange.HeaderValue(cell, cell.Value);
             }
             var xl = range.CreateTable();
             // ClosedXML may hand back a table removed from this place before (undone) and moved

@@ -9,7 +9,7 @@ namespace GrapeCity.Spreadsheet
     internal static partial class XlStyles
     {
         /// <summary>Format codes of the built-in number format ids.</summary>
-        private static string BuiltInFormat(int id)
+        internal static string BuiltInFormat(int id)
         {
             switch (id)
             {
