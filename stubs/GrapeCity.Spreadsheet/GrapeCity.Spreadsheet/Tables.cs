@@ -85,10 +85,7 @@ namespace GrapeCity.Spreadsheet
                 range.InsertRowsAbove(1);
                 range = _sheet.Xl.Range(row + 1, column + 1, row2 + 2, column2 + 1);
             }
-            foreach (IXLCell cell in range.FirstRow().CellsUsed(c => !c.HasFormula && !c.Value.IsText))
-            {
-                cell.Value = CellRange.HeaderValue(cell, cell.Value);
-            }
+            ShowAsText(range.FirstRow());
             var xl = range.CreateTable();
             // ClosedXML may hand back a table removed from this place before (undone) and moved
             // since with its cells: it is given the place asked for.
@@ -96,6 +93,18 @@ namespace GrapeCity.Spreadsheet
             var table = new Table(_sheet, xl);
             _wrappers[xl] = table;
             return table;
+        }
+
+        /// <summary>
+        /// Puts the values of a header row that will name a table's columns in as the text their cells show (formulas
+        /// aside), but in cells a table holds already.
+        /// </summary>
+        internal static void ShowAsText(IXLRangeRow headers)
+        {
+            foreach (IXLCell cell in headers.CellsUsed(c => !c.HasFormula && !c.Value.IsText && !c.Worksheet.Tables.Any(t => t.Contains(c))).ToList())
+            {
+                cell.Value = CellRange.HeaderValue(cell, cell.Value);
+            }
         }
 
         internal void Remove(Table table)
