@@ -67,7 +67,10 @@ namespace GrapeCity.Spreadsheet
             return Items.FirstOrDefault(t => t.Reference.Contains(row, column));
         }
 
-        /// <summary>Makes a table of the block; without headers a header row is inserted above it.</summary>
+        /// <summary>
+        /// Makes a table of the block; without headers a header row is inserted above it. The header row's values
+        /// become the text their cells show (<see cref="CellRange.HeaderValue"/>), which names the columns.
+        /// </summary>
         public Table Add(int row, int column, int row2, int column2, bool hasHeaders)
         {
             if (!IsAvailable(row, column, row2, column2))
@@ -82,6 +85,7 @@ namespace GrapeCity.Spreadsheet
                 range.InsertRowsAbove(1);
                 range = _sheet.Xl.Range(row + 1, column + 1, row2 + 2, column2 + 1);
             }
+            ShowAsText(range.FirstRow());
             var xl = range.CreateTable();
             // ClosedXML may hand back a table removed from this place before (undone) and moved
             // since with its cells: it is given the place asked for.
@@ -91,6 +95,18 @@ namespace GrapeCity.Spreadsheet
             // A new table takes the workbook's default table style.
             table.TableStyle = _sheet.Workbook?.DefaultTableStyle;
             return table;
+        }
+
+        /// <summary>
+        /// Puts the values of a header row that will name a table's columns in as the text their cells show (formulas
+        /// aside), but in cells a table holds already.
+        /// </summary>
+        internal static void ShowAsText(IXLRangeRow headers)
+        {
+            foreach (IXLCell cell in headers.CellsUsed(c => !c.HasFormula && !c.Value.IsText && !c.Worksheet.Tables.Any(t => t.Contains(c))).ToList())
+            {
+                cell.Value = CellRange.HeaderValue(cell, cell.Value);
+            }
         }
 
         internal void Remove(Table table)
