@@ -14,7 +14,7 @@ namespace GrapeCity.Spreadsheet.Commands
     /// change (values, formulas, formats and merges, and the sheet's cell types, gradient fills and validation rules) and undo puts that copy
     /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. Copied,
     /// cut or moved cells take their validation rules only where they land, and the workbook's formulas naming cut or moved
-    /// cells follow them; a cut or move on one sheet takes the tables it holds whole along. On a protected sheet it refuses to
+    /// cells follow them; a cut or move takes the tables it holds whole along. On a protected sheet it refuses to
     /// change locked cells, and it refuses to land cells past the sheet's last row or column, to leave two header cells of a
     /// table holding the same name or to take a table where it can't go; it says why in CustomData.
     /// </summary>
@@ -142,13 +142,14 @@ namespace GrapeCity.Spreadsheet.Commands
             // ClosedXML's copy leaves a table's column named as it was: a file whose header cells repeat a name can't be saved once opened
             // again, and a name left for a column whose header cell went elsewhere (cut A1 onto B1) fails the undo of a later edit there.
             string refusal = _action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move ? CellEditCommand.RepeatsHeader(Worksheet, Headers()) : null;
-            foreach (Table table in refusal == null ? MovedTables() : new Table[0])
+            Table[] moved = refusal == null ? MovedTables() : new Table[0];
+            foreach (Table table in moved)
             {
                 // A table the cut or move takes along keeps to the rules of a table's place (see TableActionsCommand).
                 Reference to = Moved(table.Reference);
                 refusal = !table.ShowHeaders ? "A table without its header row can't be moved."
                     : table.ShowTotals && to.Row2 != table.Reference.Row2 ? "A table showing its totals row can't be moved to other rows."
-                    : Worksheet.Tables.Query(to.Row, to.Column, to.Row2, to.Column2).Any(t => !_sourceRange.Contains(t.Reference)) ? "A table cannot overlap another table."
+                    : Worksheet.Tables.Query(to.Row, to.Column, to.Row2, to.Column2).Any(t => !moved.Contains(t)) ? "A table cannot overlap another table."
                     : Worksheet.Xl.AutoFilter.IsEnabled && Worksheet.Xl.AutoFilter.Range.Intersects(Worksheet.Xl.Range(to.Row + 1, to.Column + 1, to.Row2 + 1, to.Column2 + 1)) ? "A table cannot overlap the sheet's filter."
                     : null;
                 if (refusal != null)
@@ -241,7 +242,7 @@ namespace GrapeCity.Spreadsheet.Commands
             // The tables a cut or move took along go back before their cells.
             if (_movedTables != null)
             {
-                Place(_movedTables);
+                Place(_movedTables, _source);
             }
             _saved?.Restore();
             _savedSource?.Restore();
@@ -277,7 +278,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     source.Clear();
                     // The tables the block holds whole go along with it, before their cells land there.
                     _movedTables = MovedTables().Select(t => (t, t.Reference)).ToList();
-                    Place(_movedTables.Select(t => (t.Table, Moved(t.From))).ToList());
+                    Place(_movedTables.Select(t => (t.Table, Moved(t.From))).ToList(), Worksheet);
                     break;
                 case Actions.InsertSplitOverRow:
                     source.Delete(XLShiftDeletedCells.ShiftCellsUp);
@@ -428,11 +429,11 @@ namespace GrapeCity.Spreadsheet.Commands
             }
         }
 
-        /// <summary>The tables a cut or move takes along: those it holds whole, when it stays on their sheet.</summary>
+        /// <summary>The tables a cut or move takes along: those it holds whole.</summary>
         private Table[] MovedTables()
         {
-            return (_action == Actions.Cut || _action == Actions.Move) && _source == Worksheet
-                ? Worksheet.Tables.Query(_sourceRange.Row, _sourceRange.Column, _sourceRange.Row2, _sourceRange.Column2).Where(t => _sourceRange.Contains(t.Reference)).ToArray()
+            return _action == Actions.Cut || _action == Actions.Move
+                ? _source.Tables.Query(_sourceRange.Row, _sourceRange.Column, _sourceRange.Row2, _sourceRange.Column2).Where(t => _sourceRange.Contains(t.Reference)).ToArray()
                 : new Table[0];
         }
 
@@ -444,28 +445,36 @@ namespace GrapeCity.Spreadsheet.Commands
         }
 
         /// <summary>
-        /// Gives each table the block its cells are about to land in (or go back to), its name, style, options and filter
-        /// kept, and has the view lay the tables out again. ClosedXML's resize keeps a column whose name it reads again
+        /// Gives each table the block of the sheet its cells are about to land in (or go back to), its name, style, options and
+        /// filter kept (on another sheet it is made again there, see <see cref="Tables.Take"/>), and has the view lay the tables
+        /// out again. ClosedXML's resize keeps a column whose name it reads again
         /// in the header row with the cells it had before, from which it writes the totals row (the save then fails):
         /// so the header cells first hold names no column has (which renames a column of a table still to move whose
         /// header cell is there), and the new columns then take the old ones' names and totals, all read before.
         /// </summary>
-        private void Place(List<(Table Table, Reference Block)> tables)
+        private void Place(List<(Table Table, Reference Block)> tables, Worksheet sheet)
         {
             var fields = tables.Select(t => t.Table.Xl).Select(xl => xl.Fields.Select(f => (f.Name, Function: xl.ShowTotalsRow ? f.TotalsRowFunction : XLTotalsRowFunction.None,
                 Formula: xl.ShowTotalsRow && f.TotalsRowFunction == XLTotalsRowFunction.Custom ? f.TotalsRowFormulaA1 : null)).ToList()).ToList();
             for (int i = 0; i < tables.Count; i++)
             {
                 var (table, block) = tables[i];
-                IXLTable xl = table.Xl;
                 for (int column = block.Column; column <= block.Column2; column++)
                 {
-                    Worksheet.Xl.Cell(block.Row + 1, column + 1).Value = Guid.NewGuid().ToString("N");
+                    sheet.Xl.Cell(block.Row + 1, column + 1).Value = Guid.NewGuid().ToString("N");
                 }
                 Action<AutoFilter> filter = table.AutoFilter?.Move(block.Column - table.Reference.Column);
-                xl.Resize(Worksheet.Xl.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1));
+                IXLRange range = sheet.Xl.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1);
+                if (table.Worksheet == sheet)
+                {
+                    table.Xl.Resize(range);
+                }
+                else
+                {
+                    sheet.Tables.Take(table, range);
+                }
                 filter?.Invoke(table.AutoFilter);
-                foreach (IXLTableField field in xl.Fields)
+                foreach (IXLTableField field in table.Xl.Fields)
                 {
                     var (name, function, formula) = fields[i][field.Index];
                     field.Name = name;
@@ -479,9 +488,9 @@ namespace GrapeCity.Spreadsheet.Commands
                     }
                 }
             }
-            if (tables.Count > 0)
+            foreach (Worksheet changed in tables.Count > 0 ? new[] { Worksheet, _source }.Distinct() : new Worksheet[0])
             {
-                Worksheet.WorkbookSet?.UIManager?.DataChanged(Worksheet, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
+                changed.WorkbookSet?.UIManager?.DataChanged(changed, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
             }
         }
 
@@ -495,7 +504,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 && Enumerable.Range(0, t.From.ColumnCount).Any(i => t.Table.AutoFilter[i].ActiveFilter != null)))
             {
                 Reference left = back ? Moved(from) : from;
-                Worksheet.Xl.Rows(left.Row + 2, left.Row2 + 1).Unhide();
+                (back ? Worksheet : _source).Xl.Rows(left.Row + 2, left.Row2 + 1).Unhide();
                 table.AutoFilter.ApplyFilter();
             }
         }

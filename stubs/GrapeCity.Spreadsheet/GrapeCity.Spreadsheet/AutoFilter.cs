@@ -126,15 +126,19 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Keeps the criteria and sort of a table's filter when the table moves by the columns given with its cells:
-        /// called before the move, it gives back what to call on the table's filter read again after it.
+        /// called before the move, it gives back what to call on the table's filter read again after it. A table made
+        /// again on another sheet has a filter of its own, which takes them (the sort read from the file too).
         /// </summary>
         internal Action<AutoFilter> Move(int columns)
         {
             State state = GetState();
+            SortField sorted = Sort == null ? null : ((ISort)Sort).SortFields[0];
             return moved =>
             {
+                States.AddOrUpdate(moved.Xl, state);
                 state.Address = moved.Xl.Range?.RangeAddress.ToString();
-                state.SortField = state.SortField == null ? null : new SortField(state.SortField.Column + columns, state.SortField.Order);
+                state.SortSet |= sorted != null;
+                state.SortField = sorted == null ? null : new SortField(sorted.Column + columns, sorted.Order);
             };
         }
 

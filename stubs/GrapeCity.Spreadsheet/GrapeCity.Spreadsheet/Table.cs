@@ -6,8 +6,8 @@ namespace GrapeCity.Spreadsheet
     /// <summary>A table kept as a ClosedXML table, so it is saved with the workbook.</summary>
     public partial class Table : ITable
     {
-        private readonly Worksheet _sheet;
-        private readonly IXLTable _xl;
+        private Worksheet _sheet;
+        private IXLTable _xl;
         private ITableStyle _tableStyle;
 
         internal Table(Worksheet sheet, IXLTable xl)
@@ -19,6 +19,13 @@ namespace GrapeCity.Spreadsheet
         internal IXLTable Xl
         {
             get { return _xl; }
+        }
+
+        /// <summary>Has the table stand on another sheet as the ClosedXML table made for it there (see <see cref="Tables.Take"/>).</summary>
+        internal void MoveTo(Worksheet sheet, IXLTable xl)
+        {
+            _sheet = sheet;
+            _xl = xl;
         }
 
         public string Name

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using ClosedXML.Excel;
 
 namespace GrapeCity.Spreadsheet
@@ -89,6 +90,37 @@ namespace GrapeCity.Spreadsheet
             var table = new Table(_sheet, xl);
             _wrappers[xl] = table;
             return table;
+        }
+
+        /// <summary>
+        /// Takes a table of another sheet onto the range here, the table itself kept (so what holds it, and the custom style it keeps, go along): ClosedXML
+        /// can't move a table between sheets, so it is made again here under its name (which the workbook's tables share:
+        /// it leaves its sheet first) with its options and built-in style; the columns' names and totals are the caller's
+        /// to give.
+        /// </summary>
+        internal void Take(Table table, IXLRange range)
+        {
+            IXLTable from = table.Xl;
+            ((Worksheet)table.Worksheet).Tables._wrappers.Remove(from);
+            from.Worksheet.Tables.Remove(from.Name);
+            var xl = range.CreateTable(from.Name);
+            // As in Add, ClosedXML may hand back a table removed from here before: it is given the place asked for.
+            xl.Resize(range);
+            // As ClosedXML's own copy of a table to another sheet (IXLTable.CopyTo) does, the totals row is shown over the range's
+            // last row (showing it inserts a row, shifting the cells below; set again, it only lays the filter out) and a table
+            // handed back keeps no part of an earlier save, which a save since may have dropped (the next one would fail).
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            xl.GetType().GetField("_showTotalsRow", flags).SetValue(xl, from.ShowTotalsRow);
+            xl.GetType().GetProperty("RelId", flags).SetValue(xl, null);
+            xl.ShowTotalsRow = from.ShowTotalsRow;
+            xl.ShowRowStripes = from.ShowRowStripes;
+            xl.ShowColumnStripes = from.ShowColumnStripes;
+            xl.EmphasizeFirstColumn = from.EmphasizeFirstColumn;
+            xl.EmphasizeLastColumn = from.EmphasizeLastColumn;
+            xl.ShowAutoFilter = from.ShowAutoFilter;
+            xl.Theme = from.Theme;
+            table.MoveTo(_sheet, xl);
+            _wrappers[xl] = table;
         }
 
         internal void Remove(Table table)
