@@ -50,7 +50,10 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
             }
-            string refusal = _isFormula ? null : RepeatsHeader(Worksheet, new Dictionary<(int Row, int Column), object> { [(_row, _column)] = _value });
+            string refusal = _isFormula ? null : RepeatsHeader(Worksheet, new Dictionary<(int Row, int Column), object>
+            {
+                [(_row, _column)] = CellRange.HeaderValue(Worksheet.Xl.Cell(_row + 1, _column + 1), CellRange.ToCellValue(_value), NumberFormatId)
+            });
             if (refusal != null)
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
@@ -59,7 +62,8 @@ namespace GrapeCity.Spreadsheet.Commands
         }
 
         /// <summary>
-        /// Why values put into cells of the sheet (by row and column; a formula's cell given none) can't go there, or
+        /// Why values put into cells of the sheet (by row and column, each as the text a header cell takes it as; a formula's
+        /// cell given none) can't go there, or
         /// null: a shown header cell of a table may not take the text another of its header cells holds then, in any
         /// case, nor the name ClosedXML keeps for another column. ClosedXML names the table's columns after the values
         /// put into the header cells one by one (not after formulas) and refuses one repeating a name it keeps for

@@ -523,7 +523,9 @@ namespace GrapeCity.Spreadsheet.Commands
                         && b.From.Contains(b.From.Row + top - b.Row, b.From.Column + column - b.Column)))
                     {
                         IXLCell cell = _source.Xl.Cell(from.Row + top - row + 1, from.Column + column - left + 1);
-                        values[(top, column)] = cell.HasFormula && (_options & ManipulationOptions.Formulas) != 0 ? null : (object)_source.ValueOf(cell);
+                        // A value as the text a header cell takes it as, by the number format the cell then has.
+                        values[(top, column)] = cell.HasFormula && (_options & ManipulationOptions.Formulas) != 0 ? null : (object)CellRange.HeaderValue(
+                            _copyStyle && (_options & (ManipulationOptions.Formatting | ManipulationOptions.NumberFormat)) != 0 ? cell : Worksheet.Xl.Cell(top + 1, column + 1), _source.ValueOf(cell));
                     }
                 }
             }

@@ -419,7 +419,7 @@ namespace GrapeCity.Spreadsheet.Commands
             });
         }
 
-        /// <summary>Makes the table cover the block, the values in its header row naming new columns by the text they show.</summary>
+        /// <summary>Makes the table cover the block, the values in its header row naming its columns by the text they show.</summary>
         private void Cover(Reference r)
         {
             Tables.ShowAsText(Worksheet.Xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1).FirstRow());

@@ -777,15 +777,16 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// What a table's header cell holds for a value: text as it is, any other value as the text the cell shows it as by
         /// its number format, in the current culture (ClosedXML's too); in a General cell a date or a time shows by the format
-        /// ClosedXML gives a General cell taking one (m/d/yyyy, m/d/yyyy h:mm with a time of day, [h]:mm:ss).
+        /// ClosedXML gives a General cell taking one (m/d/yyyy, m/d/yyyy h:mm with a time of day, [h]:mm:ss). A number format
+        /// id other than 0 is the built-in format an edit gives the cell with the value.
         /// </summary>
-        internal static XLCellValue HeaderValue(IXLCell cell, XLCellValue value)
+        internal static XLCellValue HeaderValue(IXLCell cell, XLCellValue value, int numberFormatId = 0)
         {
             if (value.IsBlank || value.IsText)
             {
                 return value;
             }
-            string code = XlStyles.GetFormatCode(cell.Style.NumberFormat);
+            string code = numberFormatId != 0 ? XlStyles.BuiltInFormat(numberFormatId) : XlStyles.GetFormatCode(cell.Style.NumberFormat);
             if (code == "General" && (value.IsDateTime || value.IsTimeSpan))
             {
                 code = XlStyles.BuiltInFormat(value.IsTimeSpan ? 46 : value.GetDateTime().TimeOfDay == TimeSpan.Zero ? 14 : 22);

@@ -99,11 +99,11 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Puts the values of a header row that will name a table's columns in as the text their cells show (formulas
-        /// aside), but in cells a table holds already.
+        /// aside).
         /// </summary>
         internal static void ShowAsText(IXLRangeRow headers)
         {
-            foreach (IXLCell cell in headers.CellsUsed(c => !c.HasFormula && !c.Value.IsText && !c.Worksheet.Tables.Any(t => t.Contains(c))).ToList())
+            foreach (IXLCell cell in headers.CellsUsed(c => !c.HasFormula && !c.Value.IsText).ToList())
             {
                 cell.Value = CellRange.HeaderValue(cell, cell.Value);
             }
