@@ -195,9 +195,10 @@ namespace GrapeCity.Spreadsheet
             get { return _tableStyles ?? (_tableStyles = new TableStyles()); }
         }
 
+        /// <summary>The style a new table takes: Medium 2 unless another is set and still listed (not deleted since).</summary>
         public ITableStyle DefaultTableStyle
         {
-            get { return _defaultTableStyle ?? TableStyles["TableStyleMedium2"]; }
+            get { return TableStyles.Contains(_defaultTableStyle) ? _defaultTableStyle : TableStyles["TableStyleMedium2"]; }
             set { _defaultTableStyle = value; }
         }
 

@@ -113,7 +113,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
         /// </summary>
         public void CheckThemeShortcut(object sender, KeyEventArgs e)
         {
-            if (styleNames.Count == 0)
+            if (styleNames.Count == 0 || !IsVisible)
             {
                 return;
             }
