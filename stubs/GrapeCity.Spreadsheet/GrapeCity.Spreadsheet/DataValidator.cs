@@ -183,16 +183,13 @@ namespace GrapeCity.Spreadsheet
             }
             if (value is string)
             {
-                DateTime date;
                 if (double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) || double.TryParse((string)value, NumberStyles.Float, CultureInfo.CurrentCulture, out d))
                 {
                     return d;
                 }
-                if (DateTime.TryParse((string)value, CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
-                {
-                    return date.ToOADate();
-                }
-                return null;
+                // Text is a date or a time only in the culture's own forms, as typed text is read (8:00-9:00 is none).
+                object typed = NumberFormat.General.GetFormatter(CultureInfo.CurrentCulture).ParseText((string)value);
+                return typed is DateTime || typed is TimeSpan ? Number(typed) : null;
             }
             if (value is IConvertible && !(value is bool))
             {

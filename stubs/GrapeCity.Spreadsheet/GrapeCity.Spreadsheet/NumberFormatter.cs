@@ -286,12 +286,14 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// The forms a date or time is typed in, in the culture: day, month and year in its short date's order
         /// with its date separator or "-" (the year may be left out, or come first), the month by name,
-        /// hours and minutes with seconds and AM/PM by its time separator, a date with a time; no time-zone offset.
+        /// hours and minutes with seconds and AM/PM by its time separator, its own short date and times, a date with a time;
+        /// no time-zone offset.
         /// </summary>
         private string[] DateTimePatterns()
         {
-            string order = new string(_culture.DateTimeFormat.ShortDatePattern.Where(c => c == 'd' || c == 'M' || c == 'y').Distinct().ToArray());
-            var times = new[] { "H:mm", "H:mm:ss", "h:mm tt", "h:mm:ss tt" };
+            DateTimeFormatInfo info = _culture.DateTimeFormat;
+            string order = new string(info.ShortDatePattern.Where(c => c == 'd' || c == 'M' || c == 'y').Distinct().ToArray());
+            var times = new[] { "H:mm", "H:mm:ss", "h:mm tt", "h:mm:ss tt", info.ShortTimePattern, info.LongTimePattern };
             var dates = new List<string>();
             foreach (string separator in new[] { "/", "-" })
             {
@@ -301,6 +303,7 @@ namespace GrapeCity.Spreadsheet
                 }
                 dates.Add("yyyy" + separator + "M" + separator + "d");
             }
+            dates.Add(info.ShortDatePattern);
             var patterns = dates.Concat(times).Concat(dates.SelectMany(d => times.Select(t => d + " " + t))).ToList();
             patterns.AddRange(new[] { "/", "-" }.Select(separator => string.Join(separator, order.Where(c => c != 'y').Select(c => c.ToString()))));
             foreach (string month in new[] { "MMM", "MMMM" })
