@@ -89,8 +89,13 @@ namespace GrapeCity.Spreadsheet
             ShowAsText(range.FirstRow());
             var xl = range.CreateTable();
             // ClosedXML may hand back a table removed from this place before (undone) and moved
-            // since with its cells: it is given the place asked for.
+            // since with its cells: it is given the place asked for, its header row shown (ClosedXML
+            // resizes no table hiding it), and no part of an earlier save, which a save since may
+            // have dropped (the next one would fail).
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            xl.GetType().GetField("_showHeaderRow", flags).SetValue(xl, true);
             xl.Resize(range);
+            xl.GetType().GetProperty("RelId", flags).SetValue(xl, null);
             var table = new Table(_sheet, xl);
             _wrappers[xl] = table;
             // A new table takes the workbook's default table style.
@@ -122,12 +127,14 @@ namespace GrapeCity.Spreadsheet
             ((Worksheet)table.Worksheet).Tables._wrappers.Remove(from);
             from.Worksheet.Tables.Remove(from.Name);
             var xl = range.CreateTable(from.Name);
-            // As in Add, ClosedXML may hand back a table removed from here before: it is given the place asked for.
+            // As in Add, ClosedXML may hand back a table removed from here before: it is given the place asked for, its header
+            // row shown as the table's is.
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            xl.GetType().GetField("_showHeaderRow", flags).SetValue(xl, true);
             xl.Resize(range);
             // As ClosedXML's own copy of a table to another sheet (IXLTable.CopyTo) does, the totals row is shown over the range's
             // last row (showing it inserts a row, shifting the cells below; set again, it only lays the filter out) and a table
             // handed back keeps no part of an earlier save, which a save since may have dropped (the next one would fail).
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             xl.GetType().GetField("_showTotalsRow", flags).SetValue(xl, from.ShowTotalsRow);
             xl.GetType().GetProperty("RelId", flags).SetValue(xl, null);
             xl.ShowTotalsRow = from.ShowTotalsRow;
