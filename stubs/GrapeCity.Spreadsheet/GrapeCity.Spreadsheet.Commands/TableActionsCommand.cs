@@ -293,6 +293,11 @@ namespace GrapeCity.Spreadsheet.Commands
                     _table.ShowTableStyleFirstColumn = _oldOptions[4];
                     _table.ShowTableStyleLastColumn = _oldOptions[5];
                     _table.ShowAutoFilterDropDown = _oldOptions[6];
+                    // A table that had no style gets none back, not the default style Add gave it.
+                    if (_oldStyle == null)
+                    {
+                        _table.Xl.Theme = XLTableTheme.None;
+                    }
                     _table.TableStyle = _oldStyle;
                     Redraw();
                     break;
