@@ -287,7 +287,10 @@ namespace GrapeCity.Spreadsheet.Commands
                     _table = Worksheet.Tables.Add(r.Row, r.Column, r.Row2, r.Column2, true);
                     _table.Name = _oldName;
                     _table.ShowHeaders = _oldOptions[0];
-                    _table.ShowTotals = _oldOptions[1];
+                    // The totals row is shown over the block's last row, where it was (ClosedXML's setter would put one in below it),
+                    // its values kept as typed ones are.
+                    _table.Xl.GetType().GetField("_showTotalsRow", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(_table.Xl, _oldOptions[1]);
+                    LandTotals(_table.Xl);
                     _table.ShowTableStyleRowStripes = _oldOptions[2];
                     _table.ShowTableStyleColumnStripes = _oldOptions[3];
                     _table.ShowTableStyleFirstColumn = _oldOptions[4];

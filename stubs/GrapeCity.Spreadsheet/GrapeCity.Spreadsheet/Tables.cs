@@ -88,14 +88,19 @@ namespace GrapeCity.Spreadsheet
             }
             ShowAsText(range.FirstRow());
             var xl = range.CreateTable();
-            // ClosedXML may hand back a table removed from this place before (undone) and moved
-            // since with its cells: it is given the place asked for, its header row shown (ClosedXML
-            // resizes no table hiding it), and no part of an earlier save, which a save since may
-            // have dropped (the next one would fail).
+            // ClosedXML may hand back a table removed from this place before (undone, or turned into a
+            // range) and moved since with its cells: it is given the place asked for, its header row shown
+            // (ClosedXML resizes no table hiding it) and no totals row, a new table's options, and no part
+            // of an earlier save, which a save since may have dropped (the next one would fail).
             BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             xl.GetType().GetField("_showHeaderRow", flags).SetValue(xl, true);
+            xl.GetType().GetField("_showTotalsRow", flags).SetValue(xl, false);
             xl.Resize(range);
             xl.GetType().GetProperty("RelId", flags).SetValue(xl, null);
+            xl.ShowRowStripes = true;
+            xl.ShowColumnStripes = false;
+            xl.EmphasizeFirstColumn = false;
+            xl.EmphasizeLastColumn = false;
             var table = new Table(_sheet, xl);
             _wrappers[xl] = table;
             // A new table takes the workbook's default table style.
