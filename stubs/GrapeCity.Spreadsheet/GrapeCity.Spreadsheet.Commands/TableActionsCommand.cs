@@ -42,6 +42,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private string _oldName;
         private Reference _oldReference;
         private bool[] _oldOptions;
+        private string[] _oldNames;
         private ITableStyle _oldStyle;
         private readonly Reference _range;
         private readonly bool _hasHeaders;
@@ -209,6 +210,7 @@ namespace GrapeCity.Spreadsheet.Commands
             _oldName = _table.Name;
             _oldStyle = _table.TableStyle;
             _oldOptions = Options(_table);
+            _oldNames = _table.Xl.Fields.Select(f => f.Name).ToArray();
             if (_kind == Kind.Toggle)
             {
                 _oldValue = Get(_action);
@@ -284,9 +286,22 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.ConvertToRange:
                     Reference r = _oldReference;
+                    // A table that hid its header row comes back on its block with its columns' names in its first row, which is then
+                    // hidden over and given its cells back (ClosedXML's setter would clear that row and take it off the table).
+                    CellSnapshot first = _oldOptions[0] ? null : new CellSnapshot(Worksheet, new Reference(r.Row, r.Column, r.Row, r.Column2));
+                    for (int i = 0; first != null && i < _oldNames.Length; i++)
+                    {
+                        Worksheet.Xl.Cell(r.Row + 1, r.Column + i + 1).Value = _oldNames[i];
+                    }
                     _table = Worksheet.Tables.Add(r.Row, r.Column, r.Row2, r.Column2, true);
                     _table.Name = _oldName;
-                    _table.ShowHeaders = _oldOptions[0];
+                    _table.Xl.GetType().GetField("_showHeaderRow", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(_table.Xl, _oldOptions[0]);
+                    if (_table.Reference.Row2 > r.Row2)
+                    {
+                        // The row ClosedXML put below a lone first row (moving the cells below it down) goes again.
+                        Worksheet.Xl.Range(r.Row2 + 2, r.Column + 1, r.Row2 + 2, r.Column2 + 1).Delete(XLShiftDeletedCells.ShiftCellsUp);
+                    }
+                    first?.Restore();
                     // The totals row is shown over the block's last row, where it was (ClosedXML's setter would put one in below it),
                     // its values kept as typed ones are.
                     _table.Xl.GetType().GetField("_showTotalsRow", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(_table.Xl, _oldOptions[1]);
