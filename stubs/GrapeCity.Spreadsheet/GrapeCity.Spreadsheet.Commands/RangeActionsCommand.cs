@@ -581,7 +581,8 @@ namespace GrapeCity.Spreadsheet.Commands
         /// <summary>
         /// Puts each cell that landed in a table's totals row there again, as a typed one is: ClosedXML keeps a
         /// value there as its column's totals row label too, which its copy leaves as it was. It can't save the
-        /// sheet while a value there has none, and a label left over an emptied cell comes back when the file is opened.
+        /// sheet while a value there has none, and a label left over an emptied cell comes back when the file is opened;
+        /// a blank put there again is emptied after, as ClosedXML keeps it as empty text.
         /// </summary>
         internal static void LandTotals(IXLRange landed)
         {
@@ -589,7 +590,12 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 foreach (IXLCell cell in table.TotalsRow().Cells(c => !c.HasFormula && landed.Contains(c)).ToList())
                 {
+                    bool blank = cell.Value.IsBlank;
                     cell.Value = cell.Value;
+                    if (blank)
+                    {
+                        cell.Clear(XLClearOptions.Contents);
+                    }
                 }
             }
         }
