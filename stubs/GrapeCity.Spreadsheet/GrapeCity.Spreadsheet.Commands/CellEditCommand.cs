@@ -65,9 +65,9 @@ namespace GrapeCity.Spreadsheet.Commands
         /// Why values put into cells of the sheet (by row and column, each as the text a header cell takes it as; a formula's
         /// cell given none) can't go there, or
         /// null: a shown header cell of a table may not take the text another of its header cells holds then, in any
-        /// case, nor the name ClosedXML keeps for another column. ClosedXML names the table's columns after the values
-        /// put into the header cells one by one (not after formulas) and refuses one repeating a name it keeps for
-        /// another column; a copy of text into a header cell leaves the name as it was, and a later edit or undo there renames it.
+        /// case, nor the name ClosedXML keeps for another column that takes no name then. ClosedXML names the table's columns
+        /// after the values put into the header cells (not after formulas) and refuses one repeating a name it keeps for
+        /// another column; a blank or formula leaves the name as it was.
         /// </summary>
         internal static string RepeatsHeader(Worksheet sheet, IDictionary<(int Row, int Column), object> values)
         {
@@ -83,7 +83,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     int column = table.Reference.Column + field.Index;
                     string held = values.TryGetValue((entry.Key.Row, column), out object value) ? CellRange.ToCellValue(value).ToString() : sheet.Xl.Cell(entry.Key.Row + 1, column + 1).GetString();
-                    if (column != entry.Key.Column && (string.Equals(held, name, StringComparison.CurrentCultureIgnoreCase) || string.Equals(field.Name, name, StringComparison.CurrentCultureIgnoreCase)))
+                    if (column != entry.Key.Column && (string.Equals(held, name, StringComparison.CurrentCultureIgnoreCase) || (value == null || held.Length == 0) && string.Equals(field.Name, name, StringComparison.CurrentCultureIgnoreCase)))
                     {
                         return "Two header cells hold the same name.";
                     }

@@ -59,6 +59,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private List<(IXLDataValidation Rule, string[] Addresses)> _savedSourceRules;
         private List<(IXLWorksheet Sheet, int Row, int Column, string Formula)> _followed;
         private List<(Table Table, Reference From)> _movedTables;
+        private List<(string Table, int Index, string Name)> _named;
 
         /// <summary>A cell or block a formula names, and the sheet it names it through, outside quoted text and not a function's name.</summary>
         private static readonly Regex SheetReferenceText = new Regex(@"""[^""]*""|(?<![\w.!$:'])(?:(?<sheet>'(?:[^']|'')+'|[\w.]+)!)?(?<cells>\$?(?<c1>[A-Za-z]{1,3})\$?(?<r1>\d{1,7})(?::\$?(?<c2>[A-Za-z]{1,3})\$?(?<r2>\d{1,7}))?)(?![\w(!:])");
@@ -246,6 +247,11 @@ namespace GrapeCity.Spreadsheet.Commands
                 _movedTables = _movedTables.Select(t => ((Table)Worksheet.Tables[t.Table.Name] ?? t.Table, t.From)).ToList();
                 Place(_movedTables, _source);
             }
+            // The columns the command named take their names back (which ClosedXML writes in their header cells) before the cells go
+            // back: a header cell put back blank or holding a formula names none.
+            var named = (_named ?? new List<(string Table, int Index, string Name)>()).Select(n => (Field: ((Table)Worksheet.Tables[n.Table]).Xl.Field(n.Index), n.Name)).ToList();
+            named.ForEach(f => f.Field.Name = Guid.NewGuid().ToString("N"));
+            named.ForEach(f => f.Field.Name = f.Name);
             _saved?.Restore();
             _savedSource?.Restore();
             if (_saved != null)
@@ -277,6 +283,17 @@ namespace GrapeCity.Spreadsheet.Commands
             List<(IXLDataValidation Rule, string[] Addresses)> sourceRules = DataValidationCommand.SaveRules(_source.Xl);
             // The formulas' results (as the cells show them), for a paste of values, read before a cut empties their cells.
             Dictionary<(int, int), XLCellValue> results = source.CellsUsed(c => c.HasFormula).ToDictionary(c => (c.Address.RowNumber, c.Address.ColumnNumber), c => _source.ValueOf(c));
+            // The columns whose header cells take a name first take names no column has, as ClosedXML refuses a name another column
+            // still holds (two names swapping); their names are kept for undo.
+            _named = new List<(string Table, int Index, string Name)>();
+            foreach (var header in (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move ? Headers() : new Dictionary<(int Row, int Column), object>())
+                .Where(h => CellRange.ToCellValue(h.Value).ToString().Length > 0))
+            {
+                Table table = Worksheet.Tables.Find(header.Key.Row, header.Key.Column);
+                IXLTableField field = table.Xl.Field(header.Key.Column - table.Reference.Column);
+                _named.Add((table.Name, field.Index, field.Name));
+                field.Name = Guid.NewGuid().ToString("N");
+            }
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
             switch (_action.Value)
@@ -595,15 +612,15 @@ namespace GrapeCity.Spreadsheet.Commands
         }
 
         /// <summary>
-        /// Puts each value other than text (formulas aside) that landed in a shown header cell of a table there again as
-        /// CellRange.SetValue puts one, as the text the cell shows, which names the column: ClosedXML's copy leaves the raw
-        /// value there and the column's name as it was, and the saved file names the column after the raw value.
+        /// Puts each value (formulas aside) that landed in a shown header cell of a table there again as CellRange.SetValue
+        /// puts one, as the text the cell shows, which names the column: ClosedXML's copy leaves a raw value there and the
+        /// column's name as it was (text too), and the saved file names the column after the cell.
         /// </summary>
         internal static void LandHeaders(IXLRange landed)
         {
             foreach (IXLTable table in landed.Worksheet.Tables.Where(t => t.ShowHeaderRow))
             {
-                foreach (IXLCell cell in table.HeadersRow().Cells(c => !c.HasFormula && !c.Value.IsText && !c.Value.IsBlank && landed.Contains(c)).ToList())
+                foreach (IXLCell cell in table.HeadersRow().Cells(c => !c.HasFormula && !c.Value.IsBlank && landed.Contains(c)).ToList())
                 {
                     CellRange.SetValue(cell, cell.Value);
                 }
