@@ -240,11 +240,9 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 _source.RestoreCellTypes(_sourceRange, _savedSourceCellTypes);
             }
-            // The tables a cut or move took along go back before their cells, each as its sheet holds it now under its name (the undo of
-            // Convert to Range makes it anew).
+            // The tables a cut or move took along go back before their cells.
             if (_movedTables != null)
             {
-                _movedTables = _movedTables.Select(t => ((Table)Worksheet.Tables[t.Table.Name] ?? t.Table, t.From)).ToList();
                 Place(_movedTables, _source);
             }
             // The columns the command named take their names back (which ClosedXML writes in their header cells) before the cells go
@@ -254,14 +252,6 @@ namespace GrapeCity.Spreadsheet.Commands
             named.ForEach(f => f.Field.Name = f.Name);
             _saved?.Restore();
             _savedSource?.Restore();
-            if (_saved != null)
-            {
-                Rename(Worksheet, Area());
-            }
-            if (_savedSource != null)
-            {
-                Rename(_source, _sourceRange);
-            }
             Refilter(true);
             // The sheets' validation rules go back as they were, each on the cells it was on.
             DataValidationCommand.RestoreRules(Worksheet.Xl, _savedRules);
@@ -522,20 +512,6 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 changed.WorkbookSet?.UIManager?.DataChanged(changed, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
             }
-        }
-
-        /// <summary>
-        /// Names each column of the sheet's tables whose header cell in the block undo put back after the text the cell holds
-        /// again (as it shows it; formulas and blanks aside): the cells go back by copying, which leaves the names as the command
-        /// gave them. Each first takes a name no column has, as ClosedXML refuses a name another column still holds.
-        /// </summary>
-        private static void Rename(Worksheet sheet, Reference block)
-        {
-            var renamed = sheet.Xl.Tables.Where(t => t.ShowHeaderRow).SelectMany(t => t.HeadersRow().Cells(c => !c.HasFormula && block.Contains(c.Address.RowNumber - 1, c.Address.ColumnNumber - 1))
-                .Select(c => (Field: t.Field(c.Address.ColumnNumber - t.RangeAddress.FirstAddress.ColumnNumber), Name: CellRange.HeaderValue(c, c.Value).ToString())))
-                .Where(f => f.Name.Length > 0 && f.Field.Name != f.Name).ToList();
-            renamed.ForEach(f => f.Field.Name = Guid.NewGuid().ToString("N"));
-            renamed.ForEach(f => f.Field.Name = f.Name);
         }
 
         /// <summary>

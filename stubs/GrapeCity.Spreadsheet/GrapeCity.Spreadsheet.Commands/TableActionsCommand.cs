@@ -293,7 +293,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     {
                         Worksheet.Xl.Cell(r.Row + 1, r.Column + i + 1).Value = _oldNames[i];
                     }
-                    _table = Worksheet.Tables.Add(r.Row, r.Column, r.Row2, r.Column2, true);
+                    Worksheet.Tables.Keep(_table, Worksheet.Tables.Add(r.Row, r.Column, r.Row2, r.Column2, true));
                     _table.Name = _oldName;
                     _table.Xl.GetType().GetField("_showHeaderRow", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(_table.Xl, _oldOptions[0]);
                     if (_table.Reference.Row2 > r.Row2)

@@ -153,6 +153,16 @@ namespace GrapeCity.Spreadsheet
             _wrappers[xl] = table;
         }
 
+        /// <summary>
+        /// Has the table stand for the one made again where it was turned into a range (the undo of Convert to Range), so the commands
+        /// holding it for undo and redo (a toggle, resize, style or cut) change the table that is there.
+        /// </summary>
+        internal void Keep(Table table, Table made)
+        {
+            _wrappers[made.Xl] = table;
+            table.MoveTo(_sheet, made.Xl);
+        }
+
         internal void Remove(Table table)
         {
             _sheet.CheckFormatEditable();
