@@ -253,8 +253,9 @@ class DocumentManager
             {
                 OpenFile(path, skipHistory, isTemplateOpen);
             }
-            // As after File → Open: the Table tab's styles and the contextual tabs follow the loaded
-            // workbook's table styles, tables and charts.
+            // As after File → Open: the name box, the ribbon, the Table tab's styles and the contextual
+            // tabs follow the loaded workbook, its table styles, tables and charts.
+            owner?.UpdateWorkbookToWindow();
             owner?.ribbonView.tableTabItem.RefreshTableStyles();
             owner?.ribbonView.UpdateContextualTabs(owner.MainSpread);
 
