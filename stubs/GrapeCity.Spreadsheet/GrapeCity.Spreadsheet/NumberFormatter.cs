@@ -285,8 +285,8 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// The forms a date or time is typed in, in the culture: day, month and year in its short date's order
-        /// with its date separator or "-" (the year may be left out, or come first), the month by name,
-        /// hours and minutes with seconds and AM/PM by its time separator, its own short date and times, a date with a time;
+        /// with its date separator or "-" (the year may be left out, or come first), the month by name (with a day and no year too),
+        /// hours and minutes with seconds and AM/PM by its time separator, its own short and long date and times, a date with a time;
         /// no time-zone offset.
         /// </summary>
         private string[] DateTimePatterns()
@@ -308,8 +308,9 @@ namespace GrapeCity.Spreadsheet
             patterns.AddRange(new[] { "/", "-" }.Select(separator => string.Join(separator, order.Where(c => c != 'y').Select(c => c.ToString()))));
             foreach (string month in new[] { "MMM", "MMMM" })
             {
-                patterns.AddRange(new[] { month + " yyyy", month + " d, yyyy", "d " + month + " yyyy", "d-" + month + "-yyyy", "d-" + month + "-y", "d-" + month });
+                patterns.AddRange(new[] { month + " yyyy", month + " d, yyyy", "d " + month + " yyyy", "d-" + month + "-yyyy", "d-" + month + "-y", "d-" + month, month + " d", "d " + month });
             }
+            patterns.Add(info.LongDatePattern);
             return patterns.ToArray();
         }
 
