@@ -184,6 +184,10 @@ namespace GrapeCity.Spreadsheet
             string text;
             try
             {
+                if ((options & FormatOptions.EditFormula) != 0 && !(value is string) && !IsGeneral())
+                {
+                    return FormatResult.Create(EditText(value, sectionIndex, options), style, FormatColorEnum.NonUsed);
+                }
                 text = _format.IsValid ? _format.Format(value, _culture, (options & FormatOptions.Date1904Mode) != 0) : Convert.ToString(value, _culture);
             }
             catch (Exception)
@@ -236,6 +240,23 @@ namespace GrapeCity.Spreadsheet
                 repeatIndex = Math.Min(repeatIndex, text.Length);
             }
             return new FormatResult(text, style, ColorOf(section), repeatChar, repeatIndex, spaces.Where(p => p < text.Length).ToArray());
+        }
+
+        /// <summary>
+        /// A number or date as it would be typed, in the culture: a date (or a number from 0 in a date or time format) as its
+        /// short date, with its long time when it has a time (a time of day alone as its long time); any other number in full
+        /// (15 digits), without grouping or currency, times 100 with "%" in a percentage format.
+        /// </summary>
+        private string EditText(object value, int sectionIndex, FormatOptions options)
+        {
+            double number = value is DateTime date ? date.ToOADate() : (double)value;
+            if (value is DateTime || (ContainsDateTimeFormat() && number >= 0))
+            {
+                string time = BuiltInNumberFormats.GetPredefinedNumberFormat(PredefinedNumberFormats.Time, _culture, 0).FormatCode;
+                string code = number < 1 ? time : BuiltInNumberFormats.GetPredefinedNumberFormat(PredefinedNumberFormats.ShortDate, _culture, 0).FormatCode + (number % 1 != 0 ? " " + time : string.Empty);
+                return new ExcelNumberFormat.NumberFormat(code).Format(value, _culture, (options & FormatOptions.Date1904Mode) != 0);
+            }
+            return ContainsPercentage(sectionIndex) ? (number * 100).ToString("G15", _culture) + "%" : number.ToString("G15", _culture);
         }
 
         private static FormatColorEnum ColorOf(string section)

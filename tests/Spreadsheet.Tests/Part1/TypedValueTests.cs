@@ -25,5 +25,21 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal(("8:00-9:00", 0), (Typed(0, "8:00-9:00").Value, Typed(0, "8:00-9:00").NumberFormatId));
             Assert.Equal("02134", Typed(1, "02134").Value);
         }
+
+        [Fact]
+        public void AnAccountingCellsEditingTextReadsBackAsItsValue()
+        {
+            var sheet = (Worksheet)new WorkbookSet(null, new CultureInfo("en-US")).Workbooks.Add().ActiveSheet;
+            var workbook = (Workbook)sheet.Workbook;
+            sheet.Cells["A1"].Value = 1234.5;
+            sheet.Cells["A1"].NumberFormat = BuiltInNumberFormats.GetPredefinedNumberFormat(PredefinedNumberFormats.Accounting, workbook.WorkbookSet.Culture, 2).FormatCode;
+            // The text the control's editor starts with: the cell's formatter asked for the value as it would be typed.
+            workbook.Styles.GetRenderStyle(sheet, 0, 0, CellRenderOptions.None, out CfExecutedResult style);
+            string text = style.Format.GetFormatter(workbook, workbook.WorkbookSet.Culture).Format(sheet.GetValue(0, 0), workbook.FormatOptions | FormatOptions.EditFormula).Text;
+            CellTypeBase cellType = new UniversalCellType(workbook);
+            MethodInfo read = typeof(CellTypeBase).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).Single(m => m.Name == "GetEditingValue");
+
+            Assert.Equal(1234.5, ((EditingData)read.Invoke(cellType, new object[] { sheet, 0, 0, text })).Value);
+        }
     }
 }
