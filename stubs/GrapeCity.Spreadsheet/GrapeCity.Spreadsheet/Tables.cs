@@ -80,11 +80,21 @@ namespace GrapeCity.Spreadsheet
             }
             _sheet.CheckFormatEditable();
             var range = _sheet.Xl.Range(row + 1, column + 1, row2 + 1, column2 + 1);
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             if (!hasHeaders)
             {
                 // A header row is put above the data, which moves down one row.
                 range.InsertRowsAbove(1);
                 range = _sheet.Xl.Range(row + 1, column + 1, row2 + 2, column2 + 1);
+                // ClosedXML hands back the table it keeps for the block it was made on; one removed from here before (undone, or
+                // turned into a range) moved down with the data, and handed back it would name its columns after the data's first
+                // row, putting its values (and column names for its blanks) in there as text: it is forgotten.
+                object ranges = _sheet.Xl.GetType().GetField("_rangeRepository", flags).GetValue(_sheet.Xl);
+                var kept = (IDictionary)ranges.GetType().BaseType.BaseType.GetField("_storage", flags).GetValue(ranges);
+                foreach (object key in kept.Keys.Cast<object>().Where(k => ((WeakReference)kept[k]).Target is IXLTable && range.RangeAddress.Equals(k.GetType().GetProperty("RangeAddress").GetValue(k))).ToList())
+                {
+                    kept.Remove(key);
+                }
             }
             ShowAsText(range.FirstRow());
             var xl = range.CreateTable();
@@ -92,7 +102,6 @@ namespace GrapeCity.Spreadsheet
             // range) and moved since with its cells: it is given the place asked for, its header row shown
             // (ClosedXML resizes no table hiding it) and no totals row, a new table's options, and no part
             // of an earlier save, which a save since may have dropped (the next one would fail).
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             xl.GetType().GetField("_showHeaderRow", flags).SetValue(xl, true);
             xl.GetType().GetField("_showTotalsRow", flags).SetValue(xl, false);
             xl.Resize(range);
