@@ -80,28 +80,20 @@ namespace GrapeCity.Spreadsheet
             }
             _sheet.CheckFormatEditable();
             var range = _sheet.Xl.Range(row + 1, column + 1, row2 + 1, column2 + 1);
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             if (!hasHeaders)
             {
                 // A header row is put above the data, which moves down one row.
                 range.InsertRowsAbove(1);
                 range = _sheet.Xl.Range(row + 1, column + 1, row2 + 2, column2 + 1);
-                // ClosedXML hands back the table it keeps for the block it was made on; one removed from here before (undone, or
-                // turned into a range) moved down with the data, and handed back it would name its columns after the data's first
-                // row, putting its values (and column names for its blanks) in there as text: it is forgotten.
-                object ranges = _sheet.Xl.GetType().GetField("_rangeRepository", flags).GetValue(_sheet.Xl);
-                var kept = (IDictionary)ranges.GetType().BaseType.BaseType.GetField("_storage", flags).GetValue(ranges);
-                foreach (object key in kept.Keys.Cast<object>().Where(k => ((WeakReference)kept[k]).Target is IXLTable && range.RangeAddress.Equals(k.GetType().GetProperty("RangeAddress").GetValue(k))).ToList())
-                {
-                    kept.Remove(key);
-                }
             }
+            ForgetMoved();
             ShowAsText(range.FirstRow());
             var xl = range.CreateTable();
             // ClosedXML may hand back a table removed from this place before (undone, or turned into a
-            // range) and moved since with its cells: it is given the place asked for, its header row shown
+            // range) and not moved since: it is given the place asked for, its header row shown
             // (ClosedXML resizes no table hiding it) and no totals row, a new table's options, and no part
             // of an earlier save, which a save since may have dropped (the next one would fail).
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             xl.GetType().GetField("_showHeaderRow", flags).SetValue(xl, true);
             xl.GetType().GetField("_showTotalsRow", flags).SetValue(xl, false);
             xl.Resize(range);
@@ -130,6 +122,30 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
+        /// ClosedXML keeps each table under the block it was made on, also once moved (the moves go through what it keeps), and
+        /// hands it back for a table made there. One removed before (undone, turned into a range or cut away) and moved since
+        /// would name its columns after the row it now stands on, putting that row's values in there as text: it is forgotten.
+        /// One still on the sheet would leave its place: it is kept under the block it stands on.
+        /// </summary>
+        private void ForgetMoved()
+        {
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            object ranges = _sheet.Xl.GetType().GetField("_rangeRepository", flags).GetValue(_sheet.Xl);
+            var kept = (IDictionary)ranges.GetType().BaseType.BaseType.GetField("_storage", flags).GetValue(ranges);
+            foreach (object key in kept.Keys.Cast<object>().ToList())
+            {
+                if (((WeakReference)kept[key]).Target is IXLTable moved && !moved.RangeAddress.Equals(key.GetType().GetProperty("RangeAddress").GetValue(key)))
+                {
+                    kept.Remove(key);
+                    if (_sheet.Xl.Tables.Any(t => t == moved))
+                    {
+                        kept[Activator.CreateInstance(key.GetType(), key.GetType().GetProperty("RangeType").GetValue(key), moved.RangeAddress)] = new WeakReference(moved);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// Takes a table of another sheet onto the range here, the table itself kept (so what holds it, and the custom style it keeps, go along): ClosedXML
         /// can't move a table between sheets, so it is made again here under its name (which the workbook's tables share:
         /// it leaves its sheet first) with its options and built-in style; the columns' names and totals are the caller's
@@ -140,6 +156,7 @@ namespace GrapeCity.Spreadsheet
             IXLTable from = table.Xl;
             ((Worksheet)table.Worksheet).Tables._wrappers.Remove(from);
             from.Worksheet.Tables.Remove(from.Name);
+            ForgetMoved();
             var xl = range.CreateTable(from.Name);
             // As in Add, ClosedXML may hand back a table removed from here before: it is given the place asked for, its header
             // row shown as the table's is.
