@@ -153,9 +153,10 @@ namespace GrapeCity.Spreadsheet
             return Build(value, SectionFor(value), DisplayValueStyle.ConvertedToNumber, options);
         }
 
+        /// <summary>A text shows by the fourth section, if any; for editing (EditFormula) it is given as it would be typed.</summary>
         public FormatResult Format(string value, FormatOptions options)
         {
-            int index = _sections.Length >= 4 ? 3 : -1;
+            int index = _sections.Length >= 4 && (options & FormatOptions.EditFormula) == 0 ? 3 : -1;
             if (index < 0)
             {
                 return FormatResult.Create(value, DisplayValueStyle.Normal, FormatColorEnum.NonUsed);
@@ -168,8 +169,13 @@ namespace GrapeCity.Spreadsheet
             return FormatResult.Create(value ? "TRUE" : "FALSE", DisplayValueStyle.ForceRight, FormatColorEnum.NonUsed);
         }
 
+        /// <summary>A date shown in elapsed time ([h], [m], [s]) as its serial number, as the library counts elapsed time only from a number.</summary>
         public FormatResult Format(DateTime value, FormatOptions options)
         {
+            if ((options & FormatOptions.EditFormula) == 0 && System.Text.RegularExpressions.Regex.IsMatch(Section(0), @"\[(h+|m+|s+)\]", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+            {
+                return Format(((ClosedXML.Excel.XLCellValue)value).GetUnifiedNumber(), options);
+            }
             return Build(value, 0, DisplayValueStyle.ConvertedToNumber, options);
         }
 
