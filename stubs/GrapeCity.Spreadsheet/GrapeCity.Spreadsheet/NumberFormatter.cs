@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace GrapeCity.Spreadsheet
 {
@@ -153,10 +154,9 @@ namespace GrapeCity.Spreadsheet
             return Build(value, SectionFor(value), DisplayValueStyle.ConvertedToNumber, options);
         }
 
-        /// <summary>A text shows by the fourth section, if any; for editing (EditFormula) it is given as it would be typed.</summary>
         public FormatResult Format(string value, FormatOptions options)
         {
-            int index = _sections.Length >= 4 && (options & FormatOptions.EditFormula) == 0 ? 3 : -1;
+            int index = _sections.Length >= 4 ? 3 : -1;
             if (index < 0)
             {
                 return FormatResult.Create(value, DisplayValueStyle.Normal, FormatColorEnum.NonUsed);
@@ -172,7 +172,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>A date shown in elapsed time ([h], [m], [s]) as its serial number, as the library counts elapsed time only from a number.</summary>
         public FormatResult Format(DateTime value, FormatOptions options)
         {
-            if ((options & FormatOptions.EditFormula) == 0 && System.Text.RegularExpressions.Regex.IsMatch(Section(0), @"\[(h+|m+|s+)\]", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+            if ((options & FormatOptions.EditFormula) == 0 && Regex.IsMatch(Section(0), @"\[(h+|m+|s+)\]", RegexOptions.IgnoreCase))
             {
                 return Format(((ClosedXML.Excel.XLCellValue)value).GetUnifiedNumber(), options);
             }
