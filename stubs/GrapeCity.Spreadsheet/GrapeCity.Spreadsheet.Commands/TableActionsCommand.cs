@@ -232,7 +232,18 @@ namespace GrapeCity.Spreadsheet.Commands
                     commandResult = new CommandResult(true, CommandActions.Select, Worksheet, new[] { moved }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.Layout };
                     return;
                 case Kind.Create:
-                    _table = Worksheet.Tables.Add(_range.Row, _range.Column, _range.Row2, _range.Column2, _hasHeaders);
+                    Table made = Worksheet.Tables.Add(_range.Row, _range.Column, _range.Row2, _range.Column2, _hasHeaders);
+                    // A redo has the table made again stand for the one the commands done after it hold for their redo (a toggle,
+                    // rename, resize or style), with the style a new table takes.
+                    if (redo)
+                    {
+                        Worksheet.Tables.Keep(_table, made);
+                        _table.TableStyle = made.TableStyle;
+                    }
+                    else
+                    {
+                        _table = made;
+                    }
                     Redraw();
                     break;
                 case Kind.Resize:

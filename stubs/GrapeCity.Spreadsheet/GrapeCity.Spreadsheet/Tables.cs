@@ -86,22 +86,12 @@ namespace GrapeCity.Spreadsheet
                 range.InsertRowsAbove(1);
                 range = _sheet.Xl.Range(row + 1, column + 1, row2 + 2, column2 + 1);
             }
-            ForgetMoved();
+            ForgetRemoved();
             ShowAsText(range.FirstRow());
             var xl = range.CreateTable();
-            // ClosedXML may hand back a table removed from this place before (undone, or turned into a
-            // range) and not moved since: it is given the place asked for, its header row shown
-            // (ClosedXML resizes no table hiding it) and no totals row, a new table's options, and no part
-            // of an earlier save, which a save since may have dropped (the next one would fail).
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            xl.GetType().GetField("_showHeaderRow", flags).SetValue(xl, true);
-            xl.GetType().GetField("_showTotalsRow", flags).SetValue(xl, false);
+            // The columns are named now, from the header row (ClosedXML names them when first asked, which fails once the undo
+            // of Convert to Range has hidden that row).
             xl.Resize(range);
-            xl.GetType().GetProperty("RelId", flags).SetValue(xl, null);
-            xl.ShowRowStripes = true;
-            xl.ShowColumnStripes = false;
-            xl.EmphasizeFirstColumn = false;
-            xl.EmphasizeLastColumn = false;
             var table = new Table(_sheet, xl);
             _wrappers[xl] = table;
             // A new table takes the workbook's default table style.
@@ -123,23 +113,24 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// ClosedXML keeps each table under the block it was made on, also once moved (the moves go through what it keeps), and
-        /// hands it back for a table made there. One removed before (undone, turned into a range or cut away) and moved since
-        /// would name its columns after the row it now stands on, putting that row's values in there as text: it is forgotten.
-        /// One still on the sheet would leave its place: it is kept under the block it stands on.
+        /// hands it back for a table made there. One removed (undone, turned into a range or cut away) would come back under its
+        /// old name, and renamed it removes the sheet's table now called so; moved since, it would name its columns after the row
+        /// it now stands on, putting that row's values in there as text: it is forgotten. One still on the sheet that has moved
+        /// would leave its place: it is kept under the block it stands on.
         /// </summary>
-        private void ForgetMoved()
+        private void ForgetRemoved()
         {
             BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             object ranges = _sheet.Xl.GetType().GetField("_rangeRepository", flags).GetValue(_sheet.Xl);
             var kept = (IDictionary)ranges.GetType().BaseType.BaseType.GetField("_storage", flags).GetValue(ranges);
             foreach (object key in kept.Keys.Cast<object>().ToList())
             {
-                if (((WeakReference)kept[key]).Target is IXLTable moved && !moved.RangeAddress.Equals(key.GetType().GetProperty("RangeAddress").GetValue(key)))
+                if (((WeakReference)kept[key]).Target is IXLTable table && !(_sheet.Xl.Tables.Any(t => t == table) && table.RangeAddress.Equals(key.GetType().GetProperty("RangeAddress").GetValue(key))))
                 {
                     kept.Remove(key);
-                    if (_sheet.Xl.Tables.Any(t => t == moved))
+                    if (_sheet.Xl.Tables.Any(t => t == table))
                     {
-                        kept[Activator.CreateInstance(key.GetType(), key.GetType().GetProperty("RangeType").GetValue(key), moved.RangeAddress)] = new WeakReference(moved);
+                        kept[Activator.CreateInstance(key.GetType(), key.GetType().GetProperty("RangeType").GetValue(key), table.RangeAddress)] = new WeakReference(table);
                     }
                 }
             }
@@ -156,18 +147,12 @@ namespace GrapeCity.Spreadsheet
             IXLTable from = table.Xl;
             ((Worksheet)table.Worksheet).Tables._wrappers.Remove(from);
             from.Worksheet.Tables.Remove(from.Name);
-            ForgetMoved();
+            ForgetRemoved();
             var xl = range.CreateTable(from.Name);
-            // As in Add, ClosedXML may hand back a table removed from here before: it is given the place asked for, its header
-            // row shown as the table's is.
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            xl.GetType().GetField("_showHeaderRow", flags).SetValue(xl, true);
-            xl.Resize(range);
             // As ClosedXML's own copy of a table to another sheet (IXLTable.CopyTo) does, the totals row is shown over the range's
-            // last row (showing it inserts a row, shifting the cells below; set again, it only lays the filter out) and a table
-            // handed back keeps no part of an earlier save, which a save since may have dropped (the next one would fail).
+            // last row (showing it inserts a row, shifting the cells below; set again, it only lays the filter out).
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             xl.GetType().GetField("_showTotalsRow", flags).SetValue(xl, from.ShowTotalsRow);
-            xl.GetType().GetProperty("RelId", flags).SetValue(xl, null);
             xl.ShowTotalsRow = from.ShowTotalsRow;
             xl.ShowRowStripes = from.ShowRowStripes;
             xl.ShowColumnStripes = from.ShowColumnStripes;
@@ -180,8 +165,8 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Has the table stand for the one made again where it was turned into a range (the undo of Convert to Range), so the commands
-        /// holding it for undo and redo (a toggle, resize, style or cut) change the table that is there.
+        /// Has the table stand for the one made again where it was turned into a range (the undo of Convert to Range) or made before (the
+        /// redo of Create), so the commands holding it for undo and redo (a toggle, resize, style or cut) change the table that is there.
         /// </summary>
         internal void Keep(Table table, Table made)
         {
