@@ -154,9 +154,10 @@ namespace GrapeCity.Spreadsheet
             return Build(value, SectionFor(value), DisplayValueStyle.ConvertedToNumber, options);
         }
 
+        /// <summary>A text shows by the fourth section, if any; for editing (EditFormula) it is given as it would be typed.</summary>
         public FormatResult Format(string value, FormatOptions options)
         {
-            int index = _sections.Length >= 4 ? 3 : -1;
+            int index = _sections.Length >= 4 && (options & FormatOptions.EditFormula) == 0 ? 3 : -1;
             if (index < 0)
             {
                 return FormatResult.Create(value, DisplayValueStyle.Normal, FormatColorEnum.NonUsed);
