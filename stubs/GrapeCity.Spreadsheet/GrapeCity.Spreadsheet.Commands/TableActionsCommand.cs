@@ -109,7 +109,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         /// <summary>
         /// Makes a table of the range; without headers a header row is put in above it. Undo
-        /// takes the table away and puts the cells back.
+        /// takes the table and that row away and puts the cells back.
         /// </summary>
         public TableActionsCommand(IRange range, bool hasHeaders)
             : base((Worksheet)range.Worksheet)
@@ -281,6 +281,11 @@ namespace GrapeCity.Spreadsheet.Commands
                     return result;
                 case Kind.Create:
                     _table.Delete();
+                    if (!_hasHeaders)
+                    {
+                        // The header row put in goes again, moving back up what it moved down (the cells, the formulas naming them, tables).
+                        Worksheet.Xl.Range(_range.Row + 1, _range.Column + 1, _range.Row + 1, _range.Column2 + 1).Delete(XLShiftDeletedCells.ShiftCellsUp);
+                    }
                     _saved.Restore();
                     Redraw();
                     break;
