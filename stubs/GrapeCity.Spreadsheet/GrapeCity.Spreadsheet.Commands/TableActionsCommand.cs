@@ -183,6 +183,11 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 refusal = "A table cannot overlap the sheet's filter.";
             }
+            else if (_kind == Kind.Create && !_hasHeaders && Worksheet.Tables.Query(_range.Row2 + 1, _range.Column, Worksheet.RowCount - 1, _range.Column2).Any(t => t.Reference.Column < _range.Column || t.Reference.Column2 > _range.Column2))
+            {
+                // The header row put in moves down only the block's columns, which would split a wider table below.
+                refusal = "The header row put in would move only part of a table below.";
+            }
             return refusal == null
                 ? new CommandResult(true, CommandActions.None, Worksheet, null)
                 : new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = refusal };
