@@ -109,7 +109,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         /// <summary>
         /// Makes a table of the range; without headers a header row is put in above it. Undo
-        /// takes the table and that row away and puts the cells back.
+        /// takes the table and the row put in away and puts the cells back.
         /// </summary>
         public TableActionsCommand(IRange range, bool hasHeaders)
             : base((Worksheet)range.Worksheet)
@@ -183,10 +183,10 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 refusal = "A table cannot overlap the sheet's filter.";
             }
-            else if (_kind == Kind.Create && !_hasHeaders && Worksheet.Tables.Query(_range.Row2 + 1, _range.Column, Worksheet.RowCount - 1, _range.Column2).Any(t => t.Reference.Column < _range.Column || t.Reference.Column2 > _range.Column2))
+            else if (_kind == Kind.Create && PutsRowIn() && Worksheet.Tables.Query(_range.Row2 + 1, _range.Column, Worksheet.RowCount - 1, _range.Column2).Any(t => t.Reference.Column < _range.Column || t.Reference.Column2 > _range.Column2))
             {
-                // The header row put in moves down only the block's columns, which would split a wider table below.
-                refusal = "The header row put in would move only part of a table below.";
+                // The row put in moves down only the block's columns, which would split a wider table below.
+                refusal = "The row put in would move only part of a table below.";
             }
             return refusal == null
                 ? new CommandResult(true, CommandActions.None, Worksheet, null)
@@ -286,10 +286,11 @@ namespace GrapeCity.Spreadsheet.Commands
                     return result;
                 case Kind.Create:
                     _table.Delete();
-                    if (!_hasHeaders)
+                    if (PutsRowIn())
                     {
-                        // The header row put in goes again, moving back up what it moved down (the cells, the formulas naming them, tables).
-                        Worksheet.Xl.Range(_range.Row + 1, _range.Column + 1, _range.Row + 1, _range.Column2 + 1).Delete(XLShiftDeletedCells.ShiftCellsUp);
+                        // The row put in goes again, moving back up what it moved down (the cells, the formulas naming them, tables).
+                        int put = _hasHeaders ? _range.Row + 2 : _range.Row + 1;
+                        Worksheet.Xl.Range(put, _range.Column + 1, put, _range.Column2 + 1).Delete(XLShiftDeletedCells.ShiftCellsUp);
                     }
                     _saved.Restore();
                     Redraw();
@@ -367,8 +368,14 @@ namespace GrapeCity.Spreadsheet.Commands
         /// </summary>
         private int CreatedRow2()
         {
-            return _hasHeaders && _range.Row2 > _range.Row ? _range.Row2 : Math.Max(_range.Row2,
+            return !PutsRowIn() ? _range.Row2 : Math.Max(_range.Row2,
                 (Worksheet.Xl.Range(1, _range.Column + 1, Worksheet.RowCount, _range.Column2 + 1).LastRowUsed()?.RowNumber() ?? 0) - 1) + 1;
+        }
+
+        /// <summary>Whether a new table puts a row in: a header row above the range, or one ClosedXML puts below a lone header row.</summary>
+        private bool PutsRowIn()
+        {
+            return !_hasHeaders || _range.Row2 == _range.Row;
         }
 
         /// <summary>Whether two cells of the block's first row hold the same text (a value's as a header cell takes it), in any case.</summary>
