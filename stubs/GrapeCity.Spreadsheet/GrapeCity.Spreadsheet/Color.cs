@@ -187,7 +187,8 @@ namespace GrapeCity.Spreadsheet
             switch (Type)
             {
                 case ColorType.Theme:
-                    return ToThemeColors() + (Tint != 0 ? " " + Tint : string.Empty);
+                    // The theme color's name alone: the parts use it as a resource key and show the tint themselves.
+                    return ToThemeColors().ToString();
                 case ColorType.Indexed:
                     return "Indexed " + Index;
                 case ColorType.Auto:
