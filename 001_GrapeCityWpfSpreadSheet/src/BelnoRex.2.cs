@@ -951,6 +951,8 @@ namespace GrapeCity.Wpf.SpreadSheet
             var workbookSet = this.WorkbookInternal.WorkbookSet;
             if (workbookSet.Workbooks.Count == 1)
             {
+                // Its undo history goes with the workbook closed here, as in the branch below.
+                workbookSet.CommandManager.Clear();
                 workbookSet.BeginUpdate();
                 this.SharedObjects.Clear();
                 var calcFeatures = workbookSet.CalculationEngine.CalcFeatures;

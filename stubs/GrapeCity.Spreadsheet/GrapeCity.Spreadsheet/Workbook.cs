@@ -416,7 +416,9 @@ namespace GrapeCity.Spreadsheet
             var used = sheet?.Xl.RangeUsed();
             if (used != null)
             {
-                foreach (var row in used.Rows())
+                // From A1, so each value keeps its row and column in the file.
+                var last = used.RangeAddress.LastAddress;
+                foreach (var row in sheet.Xl.Range(1, 1, last.RowNumber, last.ColumnNumber).Rows())
                 {
                     writer.WriteLine(string.Join(",", row.Cells().Select(c => CsvField(c.GetFormattedString()))));
                 }
