@@ -187,7 +187,7 @@ namespace GrapeCity.Spreadsheet
             switch (Type)
             {
                 case ColorType.Theme:
-                    // The theme color's name alone: the parts use it as a resource key and show the tint themselves.
+                    // The theme color's name alone: the designer's cell style description looks it up as a resource key and shows the tint itself.
                     return ToThemeColors().ToString();
                 case ColorType.Indexed:
                     return "Indexed " + Index;
