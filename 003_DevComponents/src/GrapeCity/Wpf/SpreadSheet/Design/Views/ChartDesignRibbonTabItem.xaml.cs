@@ -2712,7 +2712,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 }
 
                 // handledEventsToo is true so palette clicks still arrive after the item has
-                // handled them.
+                // handled them. A rebuild (another workbook's theme) takes the earlier subscription
+                // off first, so one pick applies its palette once.
+                this.galChangeColors.RemoveHandler(GalleryItem.ClickEvent, new RoutedEventHandler(this.galChangeColors_Clicked));
                 this.galChangeColors.AddHandler(GalleryItem.ClickEvent, new RoutedEventHandler(this.galChangeColors_Clicked), true);
             }
 
