@@ -124,7 +124,8 @@ namespace GrapeCity.Spreadsheet
             }
             if ((_locks & WorkbookLocks.Structure) != 0)
             {
-                _xl.Unprotect(_lockPassword);
+                // ClosedXML takes no null password; no password is the empty one.
+                _xl.Unprotect(_lockPassword ?? string.Empty);
             }
             _locks = WorkbookLocks.None;
             _lockPassword = null;
