@@ -93,9 +93,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         /// </summary>
         internal Viewport Viewport { get; }
 
-        private double ColumnHeaderHeight => _columnHeader == null ? 0 : Spread.LayoutData.GetRowLayoutModel(ViewportType.ColumnHeader).TotalSize;
+        // A sheet that hides its headings (View tab, Headings) gives them no room.
+        private double ColumnHeaderHeight => _columnHeader == null || !Viewport.Worksheet.View.DisplayHeadings ? 0 : Spread.LayoutData.GetRowLayoutModel(ViewportType.ColumnHeader).TotalSize;
 
-        private double RowHeaderWidth => _rowHeader == null ? 0 : Spread.LayoutData.GetColumnLayoutModel(ViewportType.RowHeader).TotalSize;
+        private double RowHeaderWidth => _rowHeader == null || !Viewport.Worksheet.View.DisplayHeadings ? 0 : Spread.LayoutData.GetColumnLayoutModel(ViewportType.RowHeader).TotalSize;
 
         /// <summary>
         /// The width of the outline bar left of the row header: a button for each level and one
