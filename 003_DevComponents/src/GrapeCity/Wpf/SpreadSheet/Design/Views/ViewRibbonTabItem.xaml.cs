@@ -139,6 +139,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 DesignerCommands.FreezePanes.Execute(null, Spread);
                 btnSplit.IsChecked = false;
                 UpdateFreezeUI();
+                // The command only lays the panes out again; frozen or thawed panes are other
+                // panes, which the redraw in Changed builds.
+                Changed();
             }
         }
 
