@@ -22,9 +22,14 @@ namespace GrapeCity.Spreadsheet.Printing
 
         private bool _fitToPages;
 
+        // ClosedXML clears its scale when given page counts and its page counts when given a
+        // scale, so the scale is kept here and written to it only while fitting is off.
+        private int _zoom;
+
         internal PageSetup(IXLPageSetup xl)
         {
             _xl = xl;
+            _zoom = xl.Scale > 0 ? xl.Scale : 100;
             _fitToPages = xl.PagesWide > 0 || xl.PagesTall > 0;
             _pagesWide = xl.PagesWide > 0 ? xl.PagesWide : (xl.PagesTall > 0 ? Automatic : 1);
             _pagesTall = xl.PagesTall > 0 ? xl.PagesTall : (xl.PagesWide > 0 ? Automatic : 1);
@@ -87,8 +92,15 @@ namespace GrapeCity.Spreadsheet.Printing
 
         public int Zoom
         {
-            get { return _xl.Scale; }
-            set { _xl.Scale = value; }
+            get { return _zoom; }
+            set
+            {
+                _zoom = value;
+                if (!_fitToPages)
+                {
+                    _xl.Scale = value;
+                }
+            }
         }
 
         public bool FitToPages
@@ -99,6 +111,10 @@ namespace GrapeCity.Spreadsheet.Printing
                 _fitToPages = value;
                 _xl.PagesWide = value ? ToFile(_pagesWide) : 0;
                 _xl.PagesTall = value ? ToFile(_pagesTall) : 0;
+                if (!value)
+                {
+                    _xl.Scale = _zoom;
+                }
             }
         }
 

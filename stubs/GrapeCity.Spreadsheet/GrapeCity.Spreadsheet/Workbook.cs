@@ -356,6 +356,16 @@ namespace GrapeCity.Spreadsheet
                     document.ChangeDocumentType(fileFormat == FileFormat.OpenXmlMacroEnabled
                         ? DocumentFormat.OpenXml.SpreadsheetDocumentType.MacroEnabledWorkbook
                         : DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook);
+                    // ClosedXML marks a sheet fitted to pages but, in the package it reads again,
+                    // leaves the mark on a sheet no longer fitted, which a reader fits to one page.
+                    foreach (DocumentFormat.OpenXml.Spreadsheet.Sheet s in document.WorkbookPart.Workbook.Sheets)
+                    {
+                        var fit = (document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart)?.Worksheet.SheetProperties?.PageSetupProperties;
+                        if (fit != null && sheets.Any(w => w.Name == s.Name && !w.PageSetup.FitToPages))
+                        {
+                            fit.FitToPage = null;
+                        }
+                    }
                 }
                 ExtensionPart.Write(this, package, exportContext);
                 package.Position = 0;
