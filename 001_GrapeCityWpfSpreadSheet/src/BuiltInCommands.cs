@@ -710,7 +710,13 @@ namespace GrapeCity.Wpf.SpreadSheet
             }
             else if (value is Border)
             {
-                range.Borders.ApplyBorder((Border)value);
+                // No Border (Border.NoBorder, its edges only) takes the lines inside the block away too.
+                var border = (Border)value;
+                if (border == Border.NoBorder)
+                {
+                    border.Horizontal = border.Vertical = BorderLine.NoLine;
+                }
+                range.Borders.ApplyBorder(border);
             }
             else if (value is IList<BorderLineStyle>)
             {

@@ -7,7 +7,7 @@ using GrapeCity.Spreadsheet;
 namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
-    /// A copy of a block of cells (values, formulas, formats, merges) that can be put back over the block, which the view is then told to redraw.
+    /// A copy of a block of cells (values, formulas, formats, merges; the sheet's named cell styles with them) that can be put back over the block, which the view is then told to redraw.
     /// A block of whole columns, whole rows or the whole sheet also keeps the style of ClosedXML's columns, rows or sheet (see CellRange.SetStyle).
     /// </summary>
     internal sealed class CellSnapshot
@@ -16,11 +16,13 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly Reference _area;
         private readonly XLWorkbook _copy = new XLWorkbook();
         private readonly CellRange _whole;
+        private readonly List<(Reference Range, string Name)> _styleNames;
 
         internal CellSnapshot(Worksheet sheet, Reference area)
         {
             _sheet = sheet;
             _area = area;
+            _styleNames = sheet.CopyStyleNames();
             // The copy is held at the block's own place, so its formulas' references stay as they are.
             IXLWorksheet held = _copy.AddWorksheet("held");
             var range = new CellRange(sheet, new[] { area });
@@ -63,6 +65,7 @@ namespace GrapeCity.Spreadsheet.Commands
             block.Unmerge();
             block.Clear();
             RangeActionsCommand.LandTotals(Block(Held).CopyTo(block.FirstCell()));
+            _sheet.RestoreStyleNames(_styleNames);
             _sheet.Workbook?.OnCellsChanged();
             // The view draws the block again, as it was put back.
             Redraw(_sheet, _area);

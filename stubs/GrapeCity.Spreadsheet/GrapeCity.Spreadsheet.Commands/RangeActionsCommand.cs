@@ -731,6 +731,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 new CellRange(Worksheet, r.Row, r.Column, r.Row2, r.Column2).ClearWholeStyle();
                 Worksheet.SetGradient(r, null);
+                Worksheet.SetStyleName(r, "Normal");
             }
             if ((_clear & ManipulationOptions.CellType) != 0)
             {

@@ -302,6 +302,7 @@ namespace GrapeCity.Spreadsheet
             _sheet.CheckFormatEditable();
             XlRange.Clear(XLClearOptions.AllFormats);
             ClearWholeStyle();
+            _sheet.SetStyleName(new Reference(_row, _column, _row2, _column2), "Normal");
             _sheet.SetGradient(new Reference(_row, _column, _row2, _column2), null);
         }
 

@@ -808,9 +808,22 @@ namespace GrapeCity.Spreadsheet
             _styleNames.AddRange(styleNames);
         }
 
+        /// <summary>
+        /// Names the style of a block; a block named before keeps the name only for its cells outside it, so a changed
+        /// style (ReapplyStyle) reaches only the cells still using it.
+        /// </summary>
         internal void SetStyleName(Reference range, string name)
         {
-            _styleNames.RemoveAll(entry => range.Contains(entry.Range));
+            foreach (var (r, old) in _styleNames.Where(entry => entry.Range.IsIntersected(range)).ToList())
+            {
+                _styleNames.Remove((r, old));
+                int top = Math.Max(r.Row, range.Row), bottom = Math.Min(r.Row2, range.Row2);
+                foreach (Reference rest in new[] { new Reference(r.Row, r.Column, range.Row - 1, r.Column2), new Reference(range.Row2 + 1, r.Column, r.Row2, r.Column2),
+                    new Reference(top, r.Column, bottom, range.Column - 1), new Reference(top, range.Column2 + 1, bottom, r.Column2) }.Where(b => b.Row <= b.Row2 && b.Column <= b.Column2))
+                {
+                    _styleNames.Add((rest, old));
+                }
+            }
             _styleNames.Add((range, name));
         }
         #endregion
