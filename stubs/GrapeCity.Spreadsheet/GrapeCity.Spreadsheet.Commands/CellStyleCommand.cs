@@ -1,6 +1,7 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet.Commands
@@ -117,9 +118,17 @@ namespace GrapeCity.Spreadsheet.Commands
             if (_workbook != null)
             {
                 Styles styles = _workbook.Styles;
+                Style old = styles[_originalName] as Style;
+                // The cells using a style that goes under its new name keep it, and take its new format.
+                foreach (Worksheet sheet in _workbook.Worksheets)
+                {
+                    if (old != null && _originalName != _styleName && !old.BuiltIn)
+                    {
+                        sheet.RestoreStyleNames(sheet.CopyStyleNames().Select(e => (e.Range, e.Name == _originalName ? _styleName : e.Name)).ToList());
+                    }
+                }
                 styles.Modify(_styleName, _format, false);
                 Include((Style)styles[_styleName], _include);
-                Style old = styles[_originalName] as Style;
                 if (old != null && _originalName != _styleName && !old.BuiltIn)
                 {
                     old.Delete();
