@@ -21,19 +21,21 @@ namespace GrapeCity.Spreadsheet
         {
             get
             {
-                return _workbook.Xl.DefinedNames.TryGetValue(name, out IXLDefinedName defined) ? new Name(defined) : null;
+                return _workbook.Xl.DefinedNames.TryGetValue(name, out IXLDefinedName defined) ? new Name(_workbook, defined) : null;
             }
         }
 
-        /// <summary>Defines a name for a formula or reference text.</summary>
+        /// <summary>Defines a name for a formula or reference text; the formulas follow it.</summary>
         public IName Add(string name, string refersTo)
         {
-            return new Name(_workbook.Xl.DefinedNames.Add(name, refersTo.StartsWith("=") ? refersTo.Substring(1) : refersTo));
+            var added = new Name(_workbook, _workbook.Xl.DefinedNames.Add(name, refersTo.StartsWith("=") ? refersTo.Substring(1) : refersTo));
+            _workbook.OnCellsChanged();
+            return added;
         }
 
         public IEnumerator<IName> GetEnumerator()
         {
-            return _workbook.Xl.DefinedNames.Select(d => (IName)new Name(d)).GetEnumerator();
+            return _workbook.Xl.DefinedNames.Select(d => (IName)new Name(_workbook, d)).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -43,10 +45,12 @@ namespace GrapeCity.Spreadsheet
 
         private sealed class Name : IName
         {
+            private readonly Workbook _workbook;
             private readonly IXLDefinedName _defined;
 
-            internal Name(IXLDefinedName defined)
+            internal Name(Workbook workbook, IXLDefinedName defined)
             {
+                _workbook = workbook;
                 _defined = defined;
             }
 
@@ -63,6 +67,7 @@ namespace GrapeCity.Spreadsheet
             void IName.Delete()
             {
                 _defined.Delete();
+                _workbook.OnCellsChanged();
             }
         }
     }
