@@ -127,8 +127,10 @@ namespace GrapeCity.Spreadsheet.Commands
                         sheet.RestoreStyleNames(sheet.CopyStyleNames().Select(e => (e.Range, e.Name == _originalName ? _styleName : e.Name)).ToList());
                     }
                 }
-                styles.Modify(_styleName, _format, false);
+                // The style takes the parts it includes before its format reaches the cells using it.
+                if (styles[_styleName] == null) styles.Add(_styleName);
                 Include((Style)styles[_styleName], _include);
+                styles.Modify(_styleName, _format, false);
                 if (old != null && _originalName != _styleName && !old.BuiltIn)
                 {
                     old.Delete();

@@ -27,8 +27,25 @@ namespace GrapeCity.Spreadsheet
             Format = format;
         }
 
-        /// <summary>The format the style gives, limited to the parts it includes.</summary>
+        /// <summary>The format the style holds, every part of it.</summary>
         public StyleFormat Format { get; private set; }
+
+        /// <summary>The format the style gives cells, limited to the parts it includes.</summary>
+        internal StyleFormat IncludedFormat
+        {
+            get
+            {
+                var format = Format.Clone();
+                var empty = new StyleFormat();
+                if (!IncludeNumber) format.NumberFormat = empty.NumberFormat;
+                if (!IncludeFont) format.Font = empty.Font;
+                if (!IncludeAlignment) format.Alignment = empty.Alignment;
+                if (!IncludeBorder) format.Border = empty.Border;
+                if (!IncludePatterns) format.Fill = empty.Fill;
+                if (!IncludeProtection) format.Protection = empty.Protection;
+                return format;
+            }
+        }
 
         public IFont Font
         {
