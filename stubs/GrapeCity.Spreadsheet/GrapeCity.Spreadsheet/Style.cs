@@ -37,12 +37,30 @@ namespace GrapeCity.Spreadsheet
             {
                 var format = Format.Clone();
                 var empty = new StyleFormat();
-                if (!IncludeNumber) format.NumberFormat = empty.NumberFormat;
-                if (!IncludeFont) format.Font = empty.Font;
-                if (!IncludeAlignment) format.Alignment = empty.Alignment;
-                if (!IncludeBorder) format.Border = empty.Border;
-                if (!IncludePatterns) format.Fill = empty.Fill;
-                if (!IncludeProtection) format.Protection = empty.Protection;
+                if (!IncludeNumber)
+                {
+                    format.NumberFormat = empty.NumberFormat;
+                }
+                if (!IncludeFont)
+                {
+                    format.Font = empty.Font;
+                }
+                if (!IncludeAlignment)
+                {
+                    format.Alignment = empty.Alignment;
+                }
+                if (!IncludeBorder)
+                {
+                    format.Border = empty.Border;
+                }
+                if (!IncludePatterns)
+                {
+                    format.Fill = empty.Fill;
+                }
+                if (!IncludeProtection)
+                {
+                    format.Protection = empty.Protection;
+                }
                 return format;
             }
         }
