@@ -236,7 +236,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// A cell-value rule's operand for the cell: text starting with = (=$B$3, =B3, =Sheet2!$B$3) worked out
+        /// A cell-value rule's operand (an icon set's threshold, a colour scale's point too) for the cell: text starting with = (=$B$3, =B3, =Sheet2!$B$3) worked out
         /// for the cell as a formula rule's formula is, other text the number it types as; null when that gives no number.
         /// </summary>
         private double? Operand(string text, int row, int column)
@@ -325,7 +325,7 @@ namespace GrapeCity.Spreadsheet
             for (int i = 1; i < IconCriteria.Length; i++)
             {
                 IconCriterion c = IconCriteria[i];
-                double? t = Number(c.Value);
+                double? t = Operand(c.Value, row, column);
                 if (t == null)
                 {
                     continue;
@@ -392,7 +392,7 @@ namespace GrapeCity.Spreadsheet
             var points = new double[ColorScaleCriteria.Length];
             for (int i = 0; i < points.Length; i++)
             {
-                points[i] = PointOf(ColorScaleCriteria[i], i, points.Length, numbers);
+                points[i] = PointOf(ColorScaleCriteria[i], i, points.Length, numbers, row, column);
             }
             if (x <= points[0])
             {
@@ -416,11 +416,11 @@ namespace GrapeCity.Spreadsheet
         /// percent of the way from lowest to highest, or a percentile (the middle point's value
         /// defaults to the 50th percentile).
         /// </summary>
-        private static double PointOf(ColorScaleCriterion criterion, int index, int count, List<double> sorted)
+        private double PointOf(ColorScaleCriterion criterion, int index, int count, List<double> sorted, int row, int column)
         {
             double min = sorted[0];
             double max = sorted[sorted.Count - 1];
-            double? value = Number(criterion.Value);
+            double? value = Operand(criterion.Value, row, column);
             switch (criterion.Type)
             {
                 case CfValueType.Lowest:
@@ -428,6 +428,7 @@ namespace GrapeCity.Spreadsheet
                 case CfValueType.Highest:
                     return max;
                 case CfValueType.Number:
+                case CfValueType.Formula:
                     return value ?? min;
                 case CfValueType.Percent:
                     return min + ((max - min) * (value ?? 50) / 100);
