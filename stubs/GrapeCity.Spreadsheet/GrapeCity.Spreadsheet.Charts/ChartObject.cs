@@ -104,6 +104,11 @@ namespace GrapeCity.Spreadsheet.Charts
             }
             set
             {
+                // A stock type is refused (the type is kept) when the series are not its prices.
+                if (_series.Count > 0 && !UI.UIHelper.IsCompatibleSeriesCount(value, _series.Count))
+                {
+                    return;
+                }
                 EmptyType = value;
                 foreach (Series s in _series)
                 {

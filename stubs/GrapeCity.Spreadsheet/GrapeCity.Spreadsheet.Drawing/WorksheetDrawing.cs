@@ -64,7 +64,8 @@ namespace GrapeCity.Spreadsheet.Drawing
 
         /// <summary>
         /// Places a new chart. With fromSource its series are read from the selected cells (see
-        /// ChartSource); otherwise it starts without series.
+        /// ChartSource); otherwise it starts without series. A stock chart whose series are not
+        /// its prices is not placed: null.
         /// </summary>
         public ChartObject AddChart(ChartType chartType, double left, double top, double width, double height, bool fromSource)
         {
@@ -81,6 +82,10 @@ namespace GrapeCity.Spreadsheet.Drawing
             else
             {
                 chart.ReadSeries(RowCol.Undefined, chartType);
+                if (!UI.UIHelper.IsCompatibleSeriesCount(chartType, chart.SeriesList.Count))
+                {
+                    return null;
+                }
             }
             Add(new GraphicFrame(chart) { Name = chart.Name, Left = left, Top = top, Width = width, Height = height });
             return chart;
