@@ -128,7 +128,10 @@ namespace GrapeCity.Spreadsheet.Commands
                     }
                 }
                 // The style takes the parts it includes before its format reaches the cells using it.
-                if (styles[_styleName] == null) styles.Add(_styleName);
+                if (styles[_styleName] == null)
+                {
+                    styles.Add(_styleName);
+                }
                 Include((Style)styles[_styleName], _include);
                 styles.Modify(_styleName, _format, false);
                 if (old != null && _originalName != _styleName && !old.BuiltIn)
