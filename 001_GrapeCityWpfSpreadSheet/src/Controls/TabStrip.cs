@@ -222,7 +222,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             var sheet = (Worksheet)tab.Tag;
             _editor = new TextBox { Text = sheet.Name, MinWidth = 40 };
             _editor.KeyDown += Editor_KeyDown;
-            _editor.LostKeyboardFocus += (s, e) => StopTabEditing(false, false);
+            _editor.LostKeyboardFocus += (s, e) => _spread.StopSheetTabEditing(false, false);
             tab.Content = _editor;
             _editor.Loaded += (s, e) =>
             {
