@@ -128,7 +128,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
 
         /// <summary>
         /// "Number Filters": the comparisons, between, the top items (10 unless another count is
-        /// typed) and above or below the average.
+        /// typed, a whole number) and above or below the average.
         /// </summary>
         internal static void AddNumberFilter(Worksheet worksheet, AutoFilter autoFilter, FilterContextMenu menu, int columnIndex, string columnTitle, ColumnFilter filter, bool isChecked)
         {
@@ -139,7 +139,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                 AddInput(item, menu, pair.Item1, 1, v => Numbers(v, n => And(autoFilter, columnIndex, op + n[0], null)), worksheet);
             }
             AddInput(item, menu, "Between", 2, v => Numbers(v, n => And(autoFilter, columnIndex, ">=" + n[0], "<=" + n[1])), worksheet);
-            AddInput(item, menu, "Top10", 1, v => Numbers(v, n => Command(autoFilter, columnIndex, AutoFilterOperator.Top10Items, n[0], null)), worksheet, "10");
+            AddInput(item, menu, "Top10", 1, v => int.TryParse(v[0], NumberStyles.Integer | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out int count) ? Command(autoFilter, columnIndex, AutoFilterOperator.Top10Items, count, null) : null, worksheet, "10");
             foreach (AutoFilterOperator op in new[] { AutoFilterOperator.AboveAverage, AutoFilterOperator.BelowAverage })
             {
                 var average = new MenuItem { Header = Text(op.ToString()) };
