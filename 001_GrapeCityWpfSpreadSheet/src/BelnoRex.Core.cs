@@ -740,6 +740,11 @@ namespace GrapeCity.Wpf.SpreadSheet
             if (ControlsCreated)
             {
                 ForEachPane(pane => pane.Viewport.ShapesLayer?.Refresh());
+                // A removed object may have been the selected one, which hid the cell selection.
+                if (e.Type == GrapeCity.Spreadsheet.Drawing.ShapeChangeType.Delete)
+                {
+                    InvalidateSelections(false);
+                }
             }
             var drawing = e.Shape.Root.WorksheetDrawing;
             ShapeChanged?.Invoke(drawing == null ? null : drawing.Worksheet, e);
