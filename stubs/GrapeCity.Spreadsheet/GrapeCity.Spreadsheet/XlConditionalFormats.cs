@@ -224,7 +224,7 @@ namespace GrapeCity.Spreadsheet
                     c.ColorScaleCriteria = xl.ContentTypes.Select(pair => new ColorScaleCriterion
                     {
                         Type = ToValueType(pair.Value),
-                        Value = Threshold(Value(xl, pair.Key)),
+                        Value = ReadOperand(xl, pair.Key),
                     }).ToArray();
                     for (int i = 0; i < c.ColorScaleCriteria.Length; i++)
                     {
@@ -245,7 +245,7 @@ namespace GrapeCity.Spreadsheet
                     for (int i = 0; i < c.IconCriteria.Length && xl.ContentTypes.ContainsKey(i + 1); i++)
                     {
                         c.IconCriteria[i].Type = ToValueType(xl.ContentTypes[i + 1]);
-                        c.IconCriteria[i].Value = Threshold(Value(xl, i + 1));
+                        c.IconCriteria[i].Value = ReadOperand(xl, i + 1);
                         c.IconCriteria[i].Operator = xl.IconSetOperators.ContainsKey(i + 1) && xl.IconSetOperators[i + 1] == XLCFIconSetOperator.GreaterThan
                             ? FormatConditionOperator.GreaterThan
                             : FormatConditionOperator.GreaterThanOrEqualTo;
@@ -289,16 +289,6 @@ namespace GrapeCity.Spreadsheet
         private static string Value(IXLConditionalFormat xl, int key)
         {
             return xl.Values.ContainsKey(key) ? xl.Values[key]?.Value : null;
-        }
-
-        /// <summary>
-        /// An icon set's threshold or a colour scale's point as read: a number as it is, a formula (the file keeps it
-        /// without its =, $B$1) with its leading =, as the dialogs set it and the rule works it out.
-        /// </summary>
-        private static string Threshold(string value)
-        {
-            double number;
-            return value == null || value.StartsWith("=") || double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? value : "=" + value;
         }
 
         /// <summary>
