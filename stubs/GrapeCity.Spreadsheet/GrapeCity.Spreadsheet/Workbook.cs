@@ -124,8 +124,24 @@ namespace GrapeCity.Spreadsheet
             }
             if ((_locks & WorkbookLocks.Structure) != 0)
             {
-                // ClosedXML takes no null password; no password is the empty one.
-                _xl.Unprotect(_lockPassword ?? string.Empty);
+                if (_lockPassword == null && _xl.IsPasswordProtected)
+                {
+                    // Opened from a file: only ClosedXML knows the password, as a hash, and it
+                    // throws on a missing or wrong one, which leaves the structure protected.
+                    try
+                    {
+                        _xl.Unprotect(password ?? string.Empty);
+                    }
+                    catch (Exception e) when (e is InvalidOperationException || e is ArgumentException)
+                    {
+                        return false;
+                    }
+                }
+                else
+                {
+                    // ClosedXML takes no null password; no password is the empty one.
+                    _xl.Unprotect(_lockPassword ?? string.Empty);
+                }
             }
             _locks = WorkbookLocks.None;
             _lockPassword = null;

@@ -251,11 +251,13 @@ namespace GrapeCity.Spreadsheet
 
         public void Protect(string password)
         {
-            _password = string.IsNullOrEmpty(password) ? null : password;
             if (Xl.IsProtected)
             {
-                Xl.Unprotect();
+                // The protection is taken off with the password it was given; ClosedXML takes no
+                // null password, and no password is the empty one.
+                Xl.Unprotect(_password ?? string.Empty);
             }
+            _password = string.IsNullOrEmpty(password) ? null : password;
             Xl.Protect(_password);
         }
 
