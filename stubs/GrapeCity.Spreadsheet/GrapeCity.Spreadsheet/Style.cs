@@ -36,6 +36,13 @@ namespace GrapeCity.Spreadsheet
             get
             {
                 var format = Format.Clone();
+                if (BuiltIn && Name == "Normal")
+                {
+                    // Normal gives the workbook's normal format, with the parts it was given laid over it.
+                    var normal = _styles.NormalStyle;
+                    Styles.Composite(ref normal, ref format);
+                    format = normal;
+                }
                 var empty = new StyleFormat();
                 if (!IncludeNumber)
                 {
