@@ -10,9 +10,9 @@ using GrapeCity.Spreadsheet;
 namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
-    /// Changes a table: shows or hides one of its options, renames it, turns it back into a
+    /// Changes a table: shows or hides one of its options, renames it (with the formulas naming it), turns it back into a
     /// plain range, moves rows or columns inside it, makes a table of a range or gives a table
-    /// another range. Undo puts back the option, the name, the cells (and the formulas a move
+    /// another range. Undo puts back the option, the name (in those formulas too), the cells (and the formulas a move
     /// changed elsewhere) or the table as it was.
     /// </summary>
     public sealed partial class TableActionsCommand : RangeActionsCommand
@@ -260,6 +260,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.Rename:
                     _table.Name = _name;
+                    Rename(_oldName, _name);
                     break;
                 case Kind.ConvertToRange:
                     _table.Delete();
@@ -305,6 +306,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.Rename:
                     _table.Name = _oldName;
+                    Rename(_name, _oldName);
                     break;
                 case Kind.ConvertToRange:
                     Reference r = _oldReference;
@@ -360,6 +362,29 @@ namespace GrapeCity.Spreadsheet.Commands
                 .SelectMany(ws => ws.Tables.Cast<ITable>())
                 .Any(t => t != _table && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
             return taken ? "Another table already has this name." : null;
+        }
+
+        /// <summary>
+        /// The formulas of the workbook's cells that name the table (from[...], in any case, outside quoted text)
+        /// name it by its new name, and the workbook recalculates.
+        /// </summary>
+        private void Rename(string from, string to)
+        {
+            var named = new Regex(@"""[^""]*""|'[^']*'|(?<![A-Za-z0-9_.\\])" + Regex.Escape(from) + @"(?=\[)", RegexOptions.IgnoreCase);
+            foreach (IXLCell cell in Worksheet.Workbook.Xl.Worksheets.SelectMany(ws => ws.CellsUsed(c => c.HasFormula)).ToList())
+            {
+                string formula = named.Replace(cell.FormulaA1, m => m.Value[0] == '"' || m.Value[0] == '\'' ? m.Value : to);
+                if (formula != cell.FormulaA1 && cell.HasArrayFormula)
+                {
+                    // An array formula is given its new text over all its cells at once, or the cells would part.
+                    cell.Worksheet.Range(cell.FormulaReference).FormulaArrayA1 = formula;
+                }
+                else if (formula != cell.FormulaA1)
+                {
+                    cell.FormulaA1 = formula;
+                }
+            }
+            Worksheet.Workbook.OnCellsChanged();
         }
 
         /// <summary>
