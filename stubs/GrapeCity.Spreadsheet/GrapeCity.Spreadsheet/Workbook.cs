@@ -357,14 +357,16 @@ namespace GrapeCity.Spreadsheet
                     document.ChangeDocumentType(fileFormat == FileFormat.OpenXmlMacroEnabled
                         ? DocumentFormat.OpenXml.SpreadsheetDocumentType.MacroEnabledWorkbook
                         : DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook);
-                    // ClosedXML marks a sheet fitted to pages but, in the package it reads again,
-                    // leaves the mark on a sheet no longer fitted, which a reader fits to one page.
+                    // ClosedXML marks a sheet fitted to pages only where the package it reads again
+                    // has no such mark yet: it leaves the mark on a sheet no longer fitted, which a
+                    // reader fits to one page, and leaves an emptied mark on one fitted again.
                     foreach (DocumentFormat.OpenXml.Spreadsheet.Sheet s in document.WorkbookPart.Workbook.Sheets)
                     {
                         var fit = (document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart)?.Worksheet.SheetProperties?.PageSetupProperties;
-                        if (fit != null && sheets.Any(w => w.Name == s.Name && !w.PageSetup.FitToPages))
+                        Worksheet sheet = sheets.FirstOrDefault(w => w.Name == s.Name);
+                        if (fit != null && sheet != null)
                         {
-                            fit.FitToPage = null;
+                            fit.FitToPage = sheet.PageSetup.FitToPages ? true : null;
                         }
                     }
                 }
