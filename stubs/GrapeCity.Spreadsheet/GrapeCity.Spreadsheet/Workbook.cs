@@ -357,16 +357,17 @@ namespace GrapeCity.Spreadsheet
                     document.ChangeDocumentType(fileFormat == FileFormat.OpenXmlMacroEnabled
                         ? DocumentFormat.OpenXml.SpreadsheetDocumentType.MacroEnabledWorkbook
                         : DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook);
-                    // ClosedXML marks a sheet fitted to pages only where the package it reads again
-                    // has no such mark yet: it leaves the mark on a sheet no longer fitted, which a
-                    // reader fits to one page, and leaves an emptied mark on one fitted again.
+                    // ClosedXML marks a sheet fitted to pages (a page count given) only where the
+                    // package it reads again has no such mark yet: it leaves the mark on a sheet no
+                    // longer fitted, which a reader fits to one page, and leaves an emptied mark on
+                    // one fitted again, which then opens unfitted.
                     foreach (DocumentFormat.OpenXml.Spreadsheet.Sheet s in document.WorkbookPart.Workbook.Sheets)
                     {
                         var fit = (document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart)?.Worksheet.SheetProperties?.PageSetupProperties;
                         Worksheet sheet = sheets.FirstOrDefault(w => w.Name == s.Name);
                         if (fit != null && sheet != null)
                         {
-                            fit.FitToPage = sheet.PageSetup.FitToPages ? true : null;
+                            fit.FitToPage = sheet.Xl.PageSetup.PagesWide > 0 || sheet.Xl.PageSetup.PagesTall > 0 ? true : null;
                         }
                     }
                 }
