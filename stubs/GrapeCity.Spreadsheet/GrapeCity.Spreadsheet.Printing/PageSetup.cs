@@ -144,12 +144,15 @@ namespace GrapeCity.Spreadsheet.Printing
             }
         }
 
-        /// <summary>The block printed (the file's first print area); Empty prints the used range.</summary>
+        /// <summary>
+        /// The block printed (the file's first print area); Empty prints the used range. An area
+        /// whose cells were deleted or moved away (ClosedXML keeps it as #REF!) is none.
+        /// </summary>
         public Reference PrintArea
         {
             get
             {
-                IXLRange area = _xl.PrintAreas.FirstOrDefault();
+                IXLRange area = _xl.PrintAreas.FirstOrDefault(a => a.RangeAddress.IsValid);
                 if (area == null)
                 {
                     return Reference.Empty;

@@ -343,6 +343,8 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 sheets.ForEach(XlConditionalFormats.Write);
+                // A print area ClosedXML lost would be written as #REF!, which no reader opens.
+                sheets.Where(w => w.Xl.PageSetup.PrintAreas.Any(a => !a.RangeAddress.IsValid)).ToList().ForEach(w => w.PageSetup.PrintArea = w.PageSetup.PrintArea);
                 Export(exportContext, exported);
                 // The host's extensions and cell types go into a part of their own, added to the
                 // package ClosedXML wrote. ClosedXML reads that package again when it next saves,
