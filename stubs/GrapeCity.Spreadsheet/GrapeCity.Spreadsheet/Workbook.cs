@@ -359,6 +359,8 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 sheets.ForEach(XlConditionalFormats.Write);
+                // A print area ClosedXML lost would be written as #REF!, which no reader opens.
+                sheets.Where(w => w.Xl.PageSetup.PrintAreas.Any(a => !a.RangeAddress.IsValid)).ToList().ForEach(w => w.PageSetup.PrintArea = w.PageSetup.PrintArea);
                 Export(exportContext, exported);
                 // The host's extensions and cell types go into a part of their own, added to the
                 // package ClosedXML wrote. ClosedXML reads that package again when it next saves,
@@ -373,14 +375,17 @@ namespace GrapeCity.Spreadsheet
                     document.ChangeDocumentType(fileFormat == FileFormat.OpenXmlMacroEnabled
                         ? DocumentFormat.OpenXml.SpreadsheetDocumentType.MacroEnabledWorkbook
                         : DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook);
-                    // ClosedXML marks a sheet fitted to pages but, in the package it reads again,
-                    // leaves the mark on a sheet no longer fitted, which a reader fits to one page.
+                    // ClosedXML marks a sheet fitted to pages (a page count given) only where the
+                    // package it reads again has no such mark yet: it leaves the mark on a sheet no
+                    // longer fitted, which a reader fits to one page, and leaves an emptied mark on
+                    // one fitted again, which then opens unfitted.
                     foreach (DocumentFormat.OpenXml.Spreadsheet.Sheet s in document.WorkbookPart.Workbook.Sheets)
                     {
                         var fit = (document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart)?.Worksheet.SheetProperties?.PageSetupProperties;
-                        if (fit != null && sheets.Any(w => w.Name == s.Name && !w.PageSetup.FitToPages))
+                        Worksheet sheet = sheets.FirstOrDefault(w => w.Name == s.Name);
+                        if (fit != null && sheet != null)
                         {
-                            fit.FitToPage = null;
+                            fit.FitToPage = sheet.Xl.PageSetup.PagesWide > 0 || sheet.Xl.PageSetup.PagesTall > 0 ? true : null;
                         }
                     }
                 }
