@@ -32,6 +32,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 command.Worksheet = book.ActiveSheet;
             }
+            command.Worksheet?.Workbook?.KeepFormulaSheets();
             CommandResult result = command.Execute(false);
             if (result.Success && command.UndoSupport != UndoSupport.None)
             {
@@ -53,6 +54,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 return new CommandResult(false, CommandActions.None, null, null);
             }
             Command command = _undo.Pop();
+            command.Worksheet?.Workbook?.KeepFormulaSheets();
             CommandResult result = command.Undo();
             if (result.Success)
             {
@@ -70,6 +72,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 return new CommandResult(false, CommandActions.None, null, null);
             }
             Command command = _redo.Pop();
+            command.Worksheet?.Workbook?.KeepFormulaSheets();
             CommandResult result = command.Execute(true);
             if (result.Success)
             {
