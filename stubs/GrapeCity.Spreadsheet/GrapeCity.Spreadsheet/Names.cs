@@ -66,6 +66,8 @@ namespace GrapeCity.Spreadsheet
 
             void IName.Delete()
             {
+                // While the name still tells which sheet it reads (see Workbook.KeepFormulaSheets).
+                _workbook.KeepFormulaSheets();
                 _defined.Delete();
                 _workbook.OnCellsChanged();
             }

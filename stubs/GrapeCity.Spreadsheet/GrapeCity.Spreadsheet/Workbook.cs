@@ -332,18 +332,18 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// ClosedXML files the cells a formula reads under the sheet the formula names, and throws when it
-        /// takes away (overwrites, clears, shifts) a formula naming a sheet it never had (a typed =Nope!A1, or
-        /// a formula an undo puts back naming a sheet renamed since). A sheet of each such name, added and
+        /// takes away (overwrites, clears, shifts) a formula naming, itself or through a defined name, a sheet it
+        /// never had (a typed =Nope!A1, or a formula an undo puts back naming a sheet renamed since). A sheet of each such name, added and
         /// deleted again, leaves it that place; the formula still reads #REF!. The deletion turns the defined
         /// names naming such a sheet into #REF!, so they are given back what they named.
         /// </summary>
         internal void KeepFormulaSheets()
         {
-            var names = _xl.Worksheets.SelectMany(s => s.CellsUsed(c => c.HasFormula))
-                .SelectMany(c => System.Text.RegularExpressions.Regex.Matches(c.FormulaA1, @"'((?:[^']|'')+)'!|([\w.]+)!"))
+            var defined = _xl.DefinedNames.Concat(_xl.Worksheets.SelectMany(s => s.DefinedNames)).ToDictionary(d => d, d => d.RefersTo);
+            var names = _xl.Worksheets.SelectMany(s => s.CellsUsed(c => c.HasFormula)).Select(c => c.FormulaA1).Concat(defined.Values)
+                .SelectMany(f => System.Text.RegularExpressions.Regex.Matches(f, @"'((?:[^']|'')+)'!|([\w.]+)!"))
                 .Select(m => m.Groups[1].Success ? m.Groups[1].Value.Replace("''", "'") : m.Groups[2].Value)
                 .Where(n => !_xl.Worksheets.Contains(n)).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
-            var defined = _xl.DefinedNames.Concat(_xl.Worksheets.SelectMany(s => s.DefinedNames)).ToDictionary(d => d, d => d.RefersTo);
             foreach (string name in names)
             {
                 try
