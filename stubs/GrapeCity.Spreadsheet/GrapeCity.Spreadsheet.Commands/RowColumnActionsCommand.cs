@@ -1,6 +1,7 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ClosedXML.Excel;
 using GrapeCity.Spreadsheet;
 
@@ -242,11 +243,11 @@ namespace GrapeCity.Spreadsheet.Commands
                         yield return i;
                     break;
                 default:
-                    int last = _isColumn ? LastUsed(Worksheet.Xl.LastColumnUsed()?.ColumnNumber()) : LastUsed(Worksheet.Xl.LastRowUsed()?.RowNumber());
+                    // Every grouped row or column, also those past the used cells (grouped empty rows).
                     IXLWorksheet xl = Worksheet.Xl;
-                    for (int i = 0; i < last; i++)
-                        if (Level(xl, i) > 0)
-                            yield return i;
+                    foreach (int number in (_isColumn ? xl.Columns().Select(c => c.ColumnNumber()) : xl.Rows().Select(r => r.RowNumber())).ToList())
+                        if (Level(xl, number - 1) > 0)
+                            yield return number - 1;
                     break;
             }
         }
@@ -254,7 +255,9 @@ namespace GrapeCity.Spreadsheet.Commands
         /// <summary>
         /// The detail rows or columns of the group the summary at _start heads: the run next to it
         /// (before it when summaries follow their details, as Excel places them by default) whose
-        /// outline level is deeper than the summary's.
+        /// outline level is deeper than the summary's. A grouped row or column that heads no group
+        /// (the Data tab's Show and Hide Detail on the grouped rows themselves) gives the run of
+        /// the group it lies in.
         /// </summary>
         private List<int> Details(IXLWorksheet xl)
         {
@@ -266,12 +269,14 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 details.Add(i);
             }
+            if (details.Count == 0 && summaryLevel > 0)
+            {
+                int first = _start, last = _start, count = _isColumn ? Worksheet.ColumnCount : Worksheet.RowCount;
+                while (first > 0 && Level(xl, first - 1) >= summaryLevel) first--;
+                while (last + 1 < count && Level(xl, last + 1) >= summaryLevel) last++;
+                for (int i = first; i <= last; i++) details.Add(i);
+            }
             return details;
-        }
-
-        private static int LastUsed(int? number)
-        {
-            return number ?? 0;
         }
 
         private int First(Reference r)
