@@ -466,6 +466,15 @@ namespace GrapeCity.Spreadsheet
             else
             {
                 var range = RowCount == 1 && ColumnCount == 1 ? _sheet.Xl.Cell(_row + 1, _column + 1).CurrentRegion : XlRange;
+                if (AllRows || AllColumns)
+                {
+                    // Whole columns (rows) are filtered only down to the last used row (column), so
+                    // the empty rows below the data are not filtered and hidden.
+                    var used = _sheet.Xl.RangeUsed();
+                    int lastRow = AllRows ? Math.Max(_row + 1, used?.RangeAddress.LastAddress.RowNumber ?? 0) : _row2 + 1;
+                    int lastColumn = AllColumns ? Math.Max(_column + 1, used?.RangeAddress.LastAddress.ColumnNumber ?? 0) : _column2 + 1;
+                    range = _sheet.Xl.Range(_row + 1, _column + 1, lastRow, lastColumn);
+                }
                 range.SetAutoFilter();
             }
             // The filter buttons come or go.
