@@ -253,13 +253,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             return build(numbers);
         }
 
-        /// <summary>The typed texts as dates (current culture, time of day dropped), or null when one is not a date.</summary>
+        /// <summary>
+        /// The typed texts as dates (current culture, time of day dropped), or null when one is not a
+        /// date, is before the year 100 (it has no serial number) or is the last one (12/31/9999),
+        /// which has no next day to end its period.
+        /// </summary>
         private static RangeFilterCommand Dates(string[] texts, Func<DateTime[], RangeFilterCommand> build)
         {
             var dates = new DateTime[texts.Length];
             for (int i = 0; i < texts.Length; i++)
             {
-                if (!DateTime.TryParse(texts[i], CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime date))
+                if (!DateTime.TryParse(texts[i], CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime date) || date.Year < 100 || date.Date == DateTime.MaxValue.Date)
                 {
                     return null;
                 }

@@ -152,14 +152,17 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        /// <summary>The operand as a number (a date as its serial number); NaN when it is neither.</summary>
+        /// <summary>
+        /// The operand as a number (a date as its serial number; one before the year 100 has none);
+        /// NaN when it is neither.
+        /// </summary>
         private static bool TryOperandNumber(string operand, out double number)
         {
             if (double.TryParse(operand, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
             {
                 return true;
             }
-            if (DateTime.TryParse(operand, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
+            if (DateTime.TryParse(operand, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date) && date.Year >= 100)
             {
                 number = date.ToOADate();
                 return true;
