@@ -9,6 +9,8 @@ namespace GrapeCity.Spreadsheet.Charts
         Category,
         Value,
         Series,
-        Depth
+
+        /// <summary>The depth axis of a 3-D chart, which is its series axis: the parts name it both ways.</summary>
+        Depth = Series
     }
 }
