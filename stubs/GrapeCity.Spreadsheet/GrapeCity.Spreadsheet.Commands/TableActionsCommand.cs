@@ -257,6 +257,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.Toggle:
                     Set(_action, _value);
+                    Redraw();
                     break;
                 case Kind.Rename:
                     _table.Name = _name;
@@ -302,6 +303,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.Toggle:
                     Set(_action, _oldValue);
+                    Redraw();
                     break;
                 case Kind.Rename:
                     _table.Name = _oldName;
