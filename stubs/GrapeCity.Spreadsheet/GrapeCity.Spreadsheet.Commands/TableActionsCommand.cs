@@ -53,6 +53,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly bool _isRow;
         private CellSnapshot _saved;
         private List<(int Row, int Column, string Formula)> _followed;
+        private bool _headerRowPutIn;
 
         /// <summary>Shows (value true) or hides the table option.</summary>
         public TableActionsCommand(ITable table, TableActions action, bool value)
@@ -257,6 +258,9 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.Toggle:
                     Set(_action, _value);
+                    // Headers shown under a row that holds cells (or on the sheet's first row) go on a row ClosedXML puts in,
+                    // moving the table's cells down; undo takes that row out again.
+                    _headerRowPutIn = _action == TableActions.ToggleHeaderRow && _value && !_oldValue && _table.Reference.Row == _oldReference.Row;
                     Redraw();
                     break;
                 case Kind.Rename:
@@ -303,6 +307,11 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.Toggle:
                     Set(_action, _oldValue);
+                    if (_headerRowPutIn)
+                    {
+                        Reference put = _oldReference;
+                        Worksheet.Xl.Range(put.Row + 1, put.Column + 1, put.Row + 1, put.Column2 + 1).Delete(XLShiftDeletedCells.ShiftCellsUp);
+                    }
                     Redraw();
                     break;
                 case Kind.Rename:
