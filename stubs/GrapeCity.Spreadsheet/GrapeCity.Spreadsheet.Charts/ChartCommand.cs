@@ -275,6 +275,8 @@ namespace GrapeCity.Spreadsheet.Charts
             }
             else if (_added != null)
             {
+                // Taken off unselected, as a delete does, so a redo does not bring it back selected beside another object.
+                _added.Selected = false;
                 _added.Delete();
             }
             return new CommandResult(true, CommandActions.None, Worksheet, null);
