@@ -575,7 +575,18 @@ namespace GrapeCity.Spreadsheet
         public int IndentLevel
         {
             get { return FirstStyle.Alignment.Indent; }
-            set { SetStyle(style => style.Alignment.Indent = value); }
+            set
+            {
+                // ClosedXML refuses an indent on cells centred, filled or justified: those are indented as left-aligned cells.
+                SetStyle(style =>
+                {
+                    if (value > 0 && style.Alignment.Horizontal != XLAlignmentHorizontalValues.Right && style.Alignment.Horizontal != XLAlignmentHorizontalValues.Distributed)
+                    {
+                        style.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
+                    }
+                    style.Alignment.Indent = value;
+                });
+            }
         }
 
         public int Orientation
