@@ -99,7 +99,9 @@ namespace GrapeCity.Spreadsheet.Commands
         public RangeActionsCommand(Worksheet worksheet, Reference[] ranges, MergeOption option)
             : base(worksheet)
         {
-            _ranges = ranges;
+            // The ranges take in whole every merged cell they reach into (the active cell alone, when nothing is selected), as a
+            // selection does: a merge or unmerge then keeps them for undo.
+            _ranges = ranges.Select(r => worksheet.LayoutManager.FindMergedCell(r.Row, r.Column, r.Row2, r.Column2, out Reference whole) ? whole : r).ToArray();
             _merge = option;
         }
 
@@ -744,7 +746,11 @@ namespace GrapeCity.Spreadsheet.Commands
             switch (_merge)
             {
                 case MergeOption.Unmerge:
-                    range.Unmerge();
+                    // ClosedXML unmerges only a merged cell given exactly.
+                    foreach (IXLRange merged in range.Worksheet.MergedRanges.Where(m => m.Intersects(range)).ToList())
+                    {
+                        merged.Unmerge();
+                    }
                     break;
                 case MergeOption.Across:
                     foreach (IXLRangeRow row in range.Rows())
