@@ -68,7 +68,8 @@ namespace GrapeCity.Spreadsheet.Commands
             _saved.Clear();
             foreach (Reference r in _ranges)
             {
-                _saved.Add(new CellSnapshot(Worksheet, r));
+                // A merged cell the range reaches into is kept whole, as a change may unmerge it (Format Cells).
+                _saved.Add(new CellSnapshot(Worksheet, Worksheet.LayoutManager.FindMergedCell(r.Row, r.Column, r.Row2, r.Column2, out Reference whole) ? whole : r));
             }
             _savedGradients = Worksheet.CopyGradients();
         }

@@ -290,7 +290,11 @@ namespace GrapeCity.Spreadsheet
                 return;
             }
             _sheet.CheckFormatEditable();
-            XlRange.Unmerge();
+            // ClosedXML unmerges only a merged cell given exactly: every one the range meets is taken apart.
+            foreach (IXLRange merged in _sheet.Xl.MergedRanges.Where(m => m.Intersects(XlRange)).ToList())
+            {
+                merged.Unmerge();
+            }
         }
 
         public void ClearFormats()
