@@ -760,7 +760,10 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case MergeOption.MergeCenter:
                     range.Merge();
-                    range.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+                    // Whole columns, rows or the sheet are centred as ClosedXML's columns, rows or sheet (see CellRange.XlStyle):
+                    // styling the block would make every cell of it (seconds for a column, without end for the sheet).
+                    IXLAddress first = range.RangeAddress.FirstAddress, last = range.RangeAddress.LastAddress;
+                    new CellRange(Worksheet, first.RowNumber - 1, first.ColumnNumber - 1, last.RowNumber - 1, last.ColumnNumber - 1).XlStyle.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
                     break;
                 default:
                     range.Merge();
