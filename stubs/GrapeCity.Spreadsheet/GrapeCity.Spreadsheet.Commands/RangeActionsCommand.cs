@@ -58,6 +58,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private List<(IXLDataValidation Rule, string[] Addresses)> _savedRules;
         private List<(IXLDataValidation Rule, string[] Addresses)> _savedSourceRules;
         private List<(IXLWorksheet Sheet, int Row, int Column, string Formula)> _followed;
+        private List<(IXLDefinedName Name, string RefersTo)> _names;
         private List<(Table Table, Reference From)> _movedTables;
         private List<(string Table, int Index, string Name)> _named;
 
@@ -215,11 +216,12 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
-            // The formulas that followed cut or moved cells name them where they were again.
+            // The formulas and defined names that followed cut or moved cells name them where they were again.
             foreach (var (sheet, row, column, formula) in _followed)
             {
                 sheet.Cell(row, column).FormulaA1 = formula;
             }
+            _names?.ForEach(n => n.Name.RefersTo = n.RefersTo);
             // The gradients a clear took and the cell types (which draw a cell too) go back before the cells, whose Restore has the view draw them again.
             if ((_clear & ManipulationOptions.Formatting) != 0)
             {
@@ -286,6 +288,7 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
+            Action shifted = null;
             switch (_action.Value)
             {
                 case Actions.Cut:
@@ -298,6 +301,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     Place(_movedTables.Select(t => (t.Table, Moved(t.From))).ToList(), Worksheet);
                     break;
                 case Actions.InsertSplitOverRow:
+                    shifted = Shifted();
                     source.Delete(XLShiftDeletedCells.ShiftCellsUp);
                     if (targetRow > _sourceRange.Row)
                     {
@@ -306,6 +310,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     xl.Range(targetRow + 1, targetColumn + 1, targetRow + 1, targetColumn + columns).InsertRowsAbove(rows);
                     break;
                 case Actions.InsertSplitOverColumn:
+                    shifted = Shifted();
                     source.Delete(XLShiftDeletedCells.ShiftCellsLeft);
                     if (targetColumn > _sourceRange.Column)
                     {
@@ -314,6 +319,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     xl.Range(targetRow + 1, targetColumn + 1, targetRow + rows, targetColumn + 1).InsertColumnsBefore(columns);
                     break;
             }
+            shifted?.Invoke();
             foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
             {
                 IXLRange cells = held.Range(from.Row + 1, from.Column + 1, from.Row2 + 1, from.Column2 + 1);
@@ -329,8 +335,8 @@ namespace GrapeCity.Spreadsheet.Commands
                     {
                         foreach (IXLCell cell in cells.CellsUsed(c => c.HasFormula))
                         {
-                            target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column).FormulaA1 =
-                                FormatCondition.MoveReferences(cell.FormulaA1, row - from.Row, column - from.Column, _sourceRange);
+                            target.CellBelow(cell.Address.RowNumber - 1 - from.Row).CellRight(cell.Address.ColumnNumber - 1 - from.Column).FormulaA1 = shifted != null
+                                ? Follow(cell.FormulaA1, _source.Xl.Name) : FormatCondition.MoveReferences(cell.FormulaA1, row - from.Row, column - from.Column, _sourceRange);
                         }
                     }
                 }
@@ -447,6 +453,83 @@ namespace GrapeCity.Spreadsheet.Commands
                     cell.FormulaA1 = formula;
                 }
             }
+        }
+
+        /// <summary>
+        /// Where a row (column) of the sheet is after a move of rows (columns), done as rows put in at the target, the cells moved there
+        /// and the source taken out: a block's first (start) or last line on the source rows ends beside them, as ClosedXML's delete leaves it.
+        /// </summary>
+        private int Shift(int line, bool start)
+        {
+            bool isRow = _action == Actions.InsertSplitOverRow;
+            int first = isRow ? _sourceRange.Row : _sourceRange.Column, target = isRow ? _targetRow : _targetColumn;
+            int count = (isRow ? _sourceRange.Row2 : _sourceRange.Column2) - first + 1;
+            int inserted = line >= target ? line + count : line, from = target <= first ? first + count : first;
+            return inserted >= from + count ? inserted - count : inserted >= from ? (start ? from : from - 1) : inserted;
+        }
+
+        /// <summary>
+        /// Reads, before a move of rows (columns), each formula of the workbook outside the moved block and each defined name, and gives
+        /// what writes them again, after ClosedXML's delete and insert (which would leave a reference to the moved cells on the rows they
+        /// leave), as <see cref="Follow(string, string)"/> gives; the changed ones are kept for undo.
+        /// </summary>
+        private Action Shifted()
+        {
+            bool isRow = _action == Actions.InsertSplitOverRow;
+            _followed = new List<(IXLWorksheet Sheet, int Row, int Column, string Formula)>();
+            _names = new List<(IXLDefinedName Name, string RefersTo)>();
+            var formulas = _source.Xl.Workbook.Worksheets.SelectMany(s => s.CellsUsed(c => c.HasFormula)).Where(c => c.Worksheet != _source.Xl
+                || !_sourceRange.Contains(c.Address.RowNumber - 1, c.Address.ColumnNumber - 1)).Select(c => (c.Worksheet, Row: c.Address.RowNumber - 1, Column: c.Address.ColumnNumber - 1, c.FormulaA1)).ToList();
+            var names = _source.Xl.Workbook.DefinedNames.Concat(_source.Xl.Workbook.Worksheets.SelectMany(s => s.DefinedNames)).Select(n => (n, n.RefersTo)).ToList();
+            return () =>
+            {
+                foreach (var (sheet, row, column, formula) in formulas)
+                {
+                    bool here = sheet == _source.Xl;
+                    string followed = sheet.Cell((here && isRow ? Shift(row, true) : row) + 1, (here && !isRow ? Shift(column, true) : column) + 1).FormulaA1 = Follow(formula, sheet.Name);
+                    if (followed != formula)
+                    {
+                        _followed.Add((sheet, row + 1, column + 1, formula));
+                    }
+                }
+                foreach (var (name, refersTo) in names)
+                {
+                    if ((name.RefersTo = Follow(refersTo, null)) != refersTo)
+                    {
+                        _names.Add((name, refersTo));
+                    }
+                }
+            };
+        }
+
+        /// <summary>
+        /// The formula (of a cell of the sheet named, or a defined name) after a move of rows (columns): a cell or block of the source
+        /// sheet it names that lies all in the moved block moves with it, the ends of any other are shifted as <see cref="Shift"/> gives.
+        /// </summary>
+        private string Follow(string formula, string sheetName)
+        {
+            bool isRow = _action == Actions.InsertSplitOverRow;
+            return SheetReferenceText.Replace(formula, m =>
+            {
+                Group sheet = m.Groups["sheet"];
+                if (!m.Groups["cells"].Success || !string.Equals(sheet.Success ? sheet.Value.Trim('\'').Replace("''", "'") : sheetName, _source.Xl.Name, StringComparison.OrdinalIgnoreCase))
+                {
+                    return m.Value;
+                }
+                int column = XLHelper.GetColumnNumberFromLetter(m.Groups["c1"].Value) - 1, row = int.Parse(m.Groups["r1"].Value, CultureInfo.InvariantCulture) - 1;
+                int column2 = m.Groups["c2"].Success ? XLHelper.GetColumnNumberFromLetter(m.Groups["c2"].Value) - 1 : column;
+                int row2 = m.Groups["r2"].Success ? int.Parse(m.Groups["r2"].Value, CultureInfo.InvariantCulture) - 1 : row;
+                string before = m.Value.Substring(0, m.Groups["cells"].Index - m.Index);
+                if (_sourceRange.Contains(row, column, row2, column2))
+                {
+                    int first = isRow ? _sourceRange.Row : _sourceRange.Column, target = isRow ? _targetRow : _targetColumn;
+                    int by = (target > first ? target - (isRow ? _sourceRange.RowCount : _sourceRange.ColumnCount) : target) - first;
+                    return before + FormatCondition.MoveReferences(m.Groups["cells"].Value, isRow ? by : 0, isRow ? 0 : by, _sourceRange);
+                }
+                string[] ends = m.Groups["cells"].Value.Split(':');
+                string End(string end, int r, int c, bool start) => FormatCondition.MoveReferences(end, isRow ? Shift(r, start) - r : 0, isRow ? 0 : Shift(c, start) - c, new Reference(r, c, r, c));
+                return before + End(ends[0], row, column, true) + (ends.Length > 1 ? ":" + End(ends[1], row2, column2, false) : "");
+            });
         }
 
         /// <summary>The tables a cut or move takes along: those it holds whole.</summary>
