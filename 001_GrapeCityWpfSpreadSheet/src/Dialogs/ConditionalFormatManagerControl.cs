@@ -86,11 +86,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             var style = _spread.Workbook.WorkbookSet.CalculationEngine.ReferenceStyle;
             foreach (IFormatCondition condition in range.FormatConditions)
             {
+                IAreas areas = condition.AppliesTo.Areas;
+                var addresses = new string[areas.Count];
+                for (int i = 0; i < addresses.Length; i++)
+                {
+                    addresses[i] = areas[i].Address(true, true, style, false, null);
+                }
                 _rules.Items.Add(new RuleRow
                 {
                     Condition = condition,
                     Rule = Resources.GetString("Manager_Type_" + condition.Type) ?? condition.Type.ToString(),
-                    AppliesTo = "=" + condition.AppliesTo.Address(true, true, style, false, null),
+                    AppliesTo = "=" + string.Join(",", addresses),
                 });
             }
         }

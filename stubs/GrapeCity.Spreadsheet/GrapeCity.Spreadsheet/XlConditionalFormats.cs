@@ -232,7 +232,8 @@ namespace GrapeCity.Spreadsheet
                     }
                     return c;
                 case XLConditionalFormatType.DataBar:
-                    c = new FormatCondition(sheet, ranges, FormatConditionType.DataBar) { ShowBarOnly = xl.ShowBarOnly };
+                    // ClosedXML writes every data bar with a gradient fill and reads no fill type, so a file's bar is a gradient one.
+                    c = new FormatCondition(sheet, ranges, FormatConditionType.DataBar) { ShowBarOnly = xl.ShowBarOnly, BarFillType = DataBarFillType.Gradient };
                     c.BarColor.Color = XlStyles.ToColor(xl.Colors[1]);
                     return c;
                 case XLConditionalFormatType.IconSet:
