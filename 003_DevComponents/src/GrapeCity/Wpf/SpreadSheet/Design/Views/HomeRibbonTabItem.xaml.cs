@@ -1507,7 +1507,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
               if (ret)
               {
                 Spread.Workbook.WorkbookSet.CommandManager.Clear();
-                namedStyleViewControl.LoadStyles(Spread, false, name);
+                // A duplicate, or a style renamed in the dialog (gone under its old name), is listed once the gallery is
+                // built anew on its next opening.
+                if (type == StateKind.Kind2 || Spread.Workbook.Styles[name] == null)
+                {
+                  ResetNamedStyleRefresh();
+                }
+                else
+                {
+                  namedStyleViewControl.LoadStyles(Spread, false, name);
+                }
               }
             }
             break;
