@@ -84,6 +84,11 @@ namespace GrapeCity.Spreadsheet
                 throw new InvalidOperationException("The Normal style cannot be deleted.");
             }
             _items.Remove(style);
+            // Its cells keep their format under the Normal style, so a style added later under its name leaves them as they are.
+            foreach (Worksheet sheet in _workbook.Worksheets)
+            {
+                sheet.RestoreStyleNames(sheet.CopyStyleNames().Where(e => e.Name != style.Name).ToList());
+            }
         }
 
         /// <summary>How many built-in styles lead the collection; user styles follow.</summary>
