@@ -131,8 +131,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             this.acceptsCrLfCombo.SelectedItem = this.cellType.AcceptsCrLf;
             this.editModeCombo.SelectedItem = this.cellType.EditMode;
             // GcNumber works in decimal, so the double opacity is converted here and converted
-            // back on save.
-            this.selectionOpacity.Value = (decimal)this.cellType.SelectionOpacity;
+            // back on save; the NaN an empty box was saved as shows as an empty box again.
+            this.selectionOpacity.Value = double.IsNaN(this.cellType.SelectionOpacity) ? (decimal?)null : (decimal)this.cellType.SelectionOpacity;
             // A trimming value other than these three leaves every radio button unchecked.
             switch (cellType.TextTrimming)
             {
