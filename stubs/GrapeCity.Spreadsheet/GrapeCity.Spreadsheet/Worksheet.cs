@@ -632,7 +632,10 @@ namespace GrapeCity.Spreadsheet
             return range.CellsUsed(c => c.HasArrayFormula).Any();
         }
 
-        /// <summary>The format of a cell (with its cell type when includeCellType).</summary>
+        /// <summary>
+        /// The format of a cell; its number format carries the cell's type either way, as
+        /// GetNumberFormat's does (the designer's Cell Type buttons read it with includeCellType false).
+        /// </summary>
         public StyleFormat GetStyleFormat(int row, int column, bool includeCellType)
         {
             var format = XlStyles.ToStyleFormat(Xl.Cell(row + 1, column + 1).Style);
@@ -641,10 +644,7 @@ namespace GrapeCity.Spreadsheet
                 format.Fill = new Fill(GetGradient(row, column));
             }
             format.StyleName = GetStyleName(row, column);
-            if (includeCellType)
-            {
-                format.NumberFormat = new NumberFormat(format.NumberFormat.FormatCode) { CellType = GetCellType(row, column) };
-            }
+            format.NumberFormat = new NumberFormat(format.NumberFormat.FormatCode) { CellType = GetCellType(row, column) };
             return format;
         }
 
