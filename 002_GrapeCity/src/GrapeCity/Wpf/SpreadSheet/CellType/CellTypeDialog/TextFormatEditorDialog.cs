@@ -7,7 +7,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
     /// <summary>
     /// Edits a format string property (such as the characters a text cell accepts).
     /// <see cref="ApplySettings"/> writes the entered text into <see cref="PropertyValue"/>; empty
-    /// text gives null.
+    /// text stays empty (the page keeps its format only when the value is null), so clearing the box
+    /// takes the format away.
     /// </summary>
     [DesignTimeVisible(false)]
     internal class TextFormatEditorDialog : UserControl
@@ -55,7 +56,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             if (this.propertyValue != null)
             {
                 string text = this.formatTextBox.Text;
-                this.propertyValue.Value = string.IsNullOrEmpty(text) ? null : text;
+                this.propertyValue.Value = text;
             }
         }
     }
