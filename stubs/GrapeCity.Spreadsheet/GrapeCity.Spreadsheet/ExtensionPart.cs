@@ -15,8 +15,9 @@ namespace GrapeCity.Spreadsheet
     /// Keeps what the host adds to a workbook in a custom XML part of the package: the workbook's
     /// and the styles' extensions, and each worksheet's cell types, each written and read by the
     /// extension itself (a cell type is the styles' extension of its key, made on open by
-    /// <see cref="Styles.CreateExtension"/>), and its charts and custom table styles (with the
-    /// tables using them and the default style), which ClosedXML does not write.
+    /// <see cref="Styles.CreateExtension"/>), and its charts, custom table styles (with the
+    /// tables using them and the default style) and custom cell styles (with the cell style names
+    /// of each sheet's blocks), which ClosedXML does not write.
     /// ClosedXML writes and reads everything else.
     /// </summary>
     internal static class ExtensionPart
@@ -73,6 +74,7 @@ namespace GrapeCity.Spreadsheet
             writer.WriteEndElement();
             new XElement("tableStyles", new XAttribute("default", workbook.DefaultTableStyle.Name),
                 workbook.TableStyles.Cast<TableStyle>().Where(s => !s.BuiltIn).Select(s => s.ToXml())).WriteTo(writer);
+            new XElement("cellStyles", workbook.Styles.Cast<Style>().Where(s => !s.BuiltIn).Select(s => s.ToXml())).WriteTo(writer);
             foreach (Worksheet sheet in workbook.Worksheets)
             {
                 writer.WriteStartElement("sheet");
@@ -102,6 +104,11 @@ namespace GrapeCity.Spreadsheet
                     writer.WriteEndElement();
                 }
                 sheet.Drawing.ChartsToXml().ForEach(chart => chart.WriteTo(writer));
+                foreach ((Reference range, string name) in sheet.CopyStyleNames())
+                {
+                    new XElement("styleName", new XAttribute("name", name), new XAttribute("row", range.Row), new XAttribute("column", range.Column),
+                        new XAttribute("row2", range.Row2), new XAttribute("column2", range.Column2)).WriteTo(writer);
+                }
                 foreach (ITable table in sheet.Tables)
                 {
                     if (table.TableStyle != null && !table.TableStyle.BuiltIn)
@@ -152,6 +159,12 @@ namespace GrapeCity.Spreadsheet
                                     workbook.DefaultTableStyle = workbook.TableStyles[(string)styles.Attribute("default")];
                                 }
                                 break;
+                            case "cellStyles":
+                                using (var list = reader.ReadSubtree())
+                                {
+                                    XElement.Load(list).Elements("cellStyle").ToList().ForEach(workbook.Styles.ReadStyle);
+                                }
+                                break;
                             case "sheet":
                                 ReadCellTypes(reader, packagePart, context, workbook, workbook.Worksheets[reader.GetAttribute("name")]);
                                 break;
@@ -194,8 +207,8 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// Makes each cell type through the styles' extension of its key, lets it read its data and
         /// gives it to its range again, in the order written; one the host cannot make is left out,
-        /// and an entry with no key clears its range again. The sheet's charts are put back too, and
-        /// its tables' custom styles.
+        /// and an entry with no key clears its range again. The sheet's charts are put back too, its
+        /// tables' custom styles and the cell style names of its blocks.
         /// </summary>
         private static void ReadCellTypes(XmlReader reader, GrapeCity.IO.Packaging.PackagePart packagePart, ImportContext context, Workbook workbook, Worksheet sheet)
         {
@@ -215,6 +228,15 @@ namespace GrapeCity.Spreadsheet
                     if (sheet != null && list.NodeType == XmlNodeType.Element && list.LocalName == "table")
                     {
                         sheet.Tables[list.GetAttribute("name")].TableStyle = workbook.TableStyles[list.GetAttribute("style")];
+                        continue;
+                    }
+                    if (sheet != null && list.NodeType == XmlNodeType.Element && list.LocalName == "styleName")
+                    {
+                        sheet.SetStyleName(new Reference(
+                            int.Parse(list.GetAttribute("row"), CultureInfo.InvariantCulture),
+                            int.Parse(list.GetAttribute("column"), CultureInfo.InvariantCulture),
+                            int.Parse(list.GetAttribute("row2"), CultureInfo.InvariantCulture),
+                            int.Parse(list.GetAttribute("column2"), CultureInfo.InvariantCulture)), list.GetAttribute("name"));
                         continue;
                     }
                     if (sheet == null || list.NodeType != XmlNodeType.Element || list.LocalName != "cellType")

@@ -1,4 +1,6 @@
 // Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
+using System.Xml.Linq;
+
 namespace GrapeCity.Spreadsheet
 {
     /// <summary>A named style: a format and which of its parts it carries.</summary>
@@ -118,6 +120,16 @@ namespace GrapeCity.Spreadsheet
         public bool IncludePatterns { get; set; }
 
         public bool IncludeProtection { get; set; }
+
+        /// <summary>The custom style as the workbook's extension part keeps it: its name, the parts it includes and its format.</summary>
+        internal XElement ToXml()
+        {
+            return new XElement("cellStyle", new XAttribute("name", Name), new XAttribute("includeNumber", IncludeNumber), new XAttribute("includeFont", IncludeFont),
+                new XAttribute("includeAlignment", IncludeAlignment), new XAttribute("includeBorder", IncludeBorder), new XAttribute("includePatterns", IncludePatterns),
+                new XAttribute("includeProtection", IncludeProtection),
+                TableStyleElement.FieldsToXml("numberFormat", Format.NumberFormat), TableStyleElement.FieldsToXml("font", Format.Font), TableStyleElement.FieldsToXml("fill", Format.Fill),
+                TableStyleElement.FieldsToXml("border", Format.Border), TableStyleElement.FieldsToXml("alignment", Format.Alignment), TableStyleElement.FieldsToXml("protection", Format.Protection));
+        }
 
         public void Delete()
         {

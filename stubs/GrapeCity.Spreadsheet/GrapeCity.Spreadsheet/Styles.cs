@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using ClosedXML.Excel;
 using GrapeCity.Spreadsheet.IO.Exchangeable;
 using GrapeCity.Spreadsheet.IO.OpenXml;
@@ -75,6 +76,26 @@ namespace GrapeCity.Spreadsheet
             var style = new Style(this, name, false, format?.Clone() ?? new StyleFormat());
             _items.Add(style);
             return style;
+        }
+
+        /// <summary>Adds again a custom style the extension part kept, from what <see cref="Style.ToXml"/> wrote.</summary>
+        internal void ReadStyle(XElement element)
+        {
+            var style = (Style)Add((string)element.Attribute("name"), new StyleFormat
+            {
+                NumberFormat = (NumberFormat)TableStyleElement.FieldsFromXml(element.Element("numberFormat"), typeof(NumberFormat)),
+                Font = (Font)TableStyleElement.FieldsFromXml(element.Element("font"), typeof(Font)),
+                Fill = (Fill)TableStyleElement.FieldsFromXml(element.Element("fill"), typeof(Fill)),
+                Border = (Border)TableStyleElement.FieldsFromXml(element.Element("border"), typeof(Border)),
+                Alignment = (Alignment)TableStyleElement.FieldsFromXml(element.Element("alignment"), typeof(Alignment)),
+                Protection = (Protection)TableStyleElement.FieldsFromXml(element.Element("protection"), typeof(Protection)),
+            });
+            style.IncludeNumber = (bool)element.Attribute("includeNumber");
+            style.IncludeFont = (bool)element.Attribute("includeFont");
+            style.IncludeAlignment = (bool)element.Attribute("includeAlignment");
+            style.IncludeBorder = (bool)element.Attribute("includeBorder");
+            style.IncludePatterns = (bool)element.Attribute("includePatterns");
+            style.IncludeProtection = (bool)element.Attribute("includeProtection");
         }
 
         internal void Remove(Style style)

@@ -84,7 +84,7 @@ namespace GrapeCity.Spreadsheet
         /// them): a number, enum or text as an attribute, a colour, line or gradient as an element, an array's items
         /// as elements; a cell type is left out.
         /// </summary>
-        private static XElement FieldsToXml(string name, object value)
+        internal static XElement FieldsToXml(string name, object value)
         {
             var element = new XElement(name);
             if (value is Array array)
@@ -112,7 +112,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>A format part made again from what <see cref="FieldsToXml"/> wrote.</summary>
-        private static object FieldsFromXml(XElement element, Type type)
+        internal static object FieldsFromXml(XElement element, Type type)
         {
             if (type.IsArray)
             {
