@@ -142,6 +142,57 @@ namespace GrapeCity.Spreadsheet
             };
         }
 
+        /// <summary>
+        /// Puts the criteria set on the sheet's filter on its ClosedXML filter, for writing: values, custom criteria,
+        /// top items and above or below average. A color criterion has no form in ClosedXML's model and is left out.
+        /// </summary>
+        internal static void Write(Worksheet sheet)
+        {
+            AutoFilter filter = sheet.AutoFilter;
+            foreach (var pair in filter == null ? new Dictionary<int, ColumnFilter>() : filter.GetState().Columns)
+            {
+                if (pair.Value.Writable)
+                {
+                    pair.Value.Write(filter.Xl.Column(pair.Key + 1));
+                }
+            }
+        }
+
+        /// <summary>Takes the criteria Write put on the ClosedXML filter off it again, so only the engine's filter rows.</summary>
+        internal static void Clear(Worksheet sheet)
+        {
+            AutoFilter filter = sheet.AutoFilter;
+            foreach (int index in filter == null ? new List<int>() : filter.GetState().Columns.Where(p => p.Value.Writable).Select(p => p.Key).ToList())
+            {
+                filter.Xl.Column(index + 1).Clear(false);
+            }
+        }
+
+        /// <summary>
+        /// Takes the criteria of the sheets' filters in a file (those a ColumnFilter can hold) into the sheets'
+        /// filters, and off their ClosedXML filters, so the drop-down shows them and Reapply filters by them.
+        /// </summary>
+        internal static void Read(Workbook workbook, System.IO.Stream package)
+        {
+            using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(package, false))
+            {
+                foreach (var s in document.WorkbookPart.Workbook.Sheets.Elements<DocumentFormat.OpenXml.Spreadsheet.Sheet>())
+                {
+                    var xml = (document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart)?.Worksheet.GetFirstChild<DocumentFormat.OpenXml.Spreadsheet.AutoFilter>();
+                    AutoFilter filter = xml == null ? null : workbook.Worksheets[s.Name]?.AutoFilter;
+                    foreach (var column in filter == null ? Enumerable.Empty<DocumentFormat.OpenXml.Spreadsheet.FilterColumn>() : xml.Elements<DocumentFormat.OpenXml.Spreadsheet.FilterColumn>())
+                    {
+                        ColumnFilter read = ColumnFilter.Read(column);
+                        if (read != null)
+                        {
+                            filter.GetState().Columns[(int)column.ColumnId.Value] = read;
+                            filter.Xl.Column((int)column.ColumnId.Value + 1).Clear(false);
+                        }
+                    }
+                }
+            }
+        }
+
         internal ColumnFilter GetColumnFilter(int index)
         {
             return GetState().Columns.TryGetValue(index, out ColumnFilter filter) ? filter : null;
@@ -178,7 +229,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Shows the rows that pass ClosedXML's own criteria (as read from a file) and every
+        /// Shows the rows that pass ClosedXML's own criteria (those read from a file that no ColumnFilter holds) and every
         /// criterion set through the engine, hides the others, and tells the view to lay the
         /// rows out again.
         /// </summary>

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
+using Xml = DocumentFormat.OpenXml.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet
 {
@@ -87,6 +88,97 @@ namespace GrapeCity.Spreadsheet
                 }
             }
             return shown;
+        }
+
+        /// <summary>Whether ClosedXML's model can hold the criterion: not a color, nor a list of no values.</summary>
+        internal bool Writable
+        {
+            get { return Operator != AutoFilterOperator.CellColor && Operator != AutoFilterOperator.FontColor && (Operator != AutoFilterOperator.Values || Values?.Length > 0); }
+        }
+
+        /// <summary>Puts the criterion (a Writable one) on a column of a ClosedXML filter, for writing.</summary>
+        internal void Write(IXLFilterColumn column)
+        {
+            switch (Operator)
+            {
+                case AutoFilterOperator.Values:
+                    Array.ForEach(Values, v => column.AddFilter(v, false));
+                    break;
+                case AutoFilterOperator.And:
+                    var (op, value) = Criterion(Criteria1);
+                    IXLFilterConnector first = op == "<>" ? column.NotEqualTo(value, false) : op == ">" ? column.GreaterThan(value, false)
+                        : op == ">=" ? column.EqualOrGreaterThan(value, false) : op == "<" ? column.LessThan(value, false)
+                        : op == "<=" ? column.EqualOrLessThan(value, false) : column.EqualTo(value, false);
+                    if (Criteria2 != null)
+                    {
+                        (op, value) = Criterion(Criteria2);
+                        IXLCustomFilteredColumn and = first.And;
+                        switch (op)
+                        {
+                            case "<>": and.NotEqualTo(value, false); break;
+                            case ">": and.GreaterThan(value, false); break;
+                            case ">=": and.EqualOrGreaterThan(value, false); break;
+                            case "<": and.LessThan(value, false); break;
+                            case "<=": and.EqualOrLessThan(value, false); break;
+                            default: and.EqualTo(value, false); break;
+                        }
+                    }
+                    break;
+                case AutoFilterOperator.Top10Items:
+                    column.Top(Convert.ToInt32(Criteria1, CultureInfo.InvariantCulture), XLTopBottomType.Items, false);
+                    break;
+                case AutoFilterOperator.AboveAverage:
+                    column.AboveAverage(false);
+                    break;
+                case AutoFilterOperator.BelowAverage:
+                    column.BelowAverage(false);
+                    break;
+            }
+        }
+
+        /// <summary>The operator of a criterion (= when none is given) and its operand, a number where it reads as one.</summary>
+        private static (string, XLCellValue) Criterion(object criteria)
+        {
+            string text = Convert.ToString(criteria, CultureInfo.InvariantCulture) ?? string.Empty;
+            string op = Operators.FirstOrDefault(o => text.StartsWith(o, StringComparison.Ordinal)) ?? "=";
+            string operand = text.StartsWith(op, StringComparison.Ordinal) ? text.Substring(op.Length) : text;
+            return (op, double.TryParse(operand, NumberStyles.Float, CultureInfo.InvariantCulture, out double number) ? number : operand);
+        }
+
+        /// <summary>
+        /// The criterion of a file's filter column, or null for one a ColumnFilter can't hold (colors, date groups,
+        /// dynamic dates, either of two criteria, top or bottom percentages, bottom items).
+        /// </summary>
+        internal static ColumnFilter Read(Xml.FilterColumn xml)
+        {
+            if (xml.Filters != null && !xml.Filters.Elements<Xml.DateGroupItem>().Any())
+            {
+                var values = xml.Filters.Elements<Xml.Filter>().Select(f => f.Val?.Value ?? string.Empty);
+                return new ColumnFilter((xml.Filters.Blank?.Value == true ? values.Concat(new[] { string.Empty }) : values).ToArray());
+            }
+            var custom = xml.CustomFilters?.Elements<Xml.CustomFilter>().ToList();
+            if (custom != null && custom.Count > 0 && (custom.Count == 1 || xml.CustomFilters.And?.Value == true))
+            {
+                var ops = new Dictionary<Xml.FilterOperatorValues, string>
+                {
+                    { Xml.FilterOperatorValues.Equal, "=" }, { Xml.FilterOperatorValues.NotEqual, "<>" },
+                    { Xml.FilterOperatorValues.GreaterThan, ">" }, { Xml.FilterOperatorValues.GreaterThanOrEqual, ">=" },
+                    { Xml.FilterOperatorValues.LessThan, "<" }, { Xml.FilterOperatorValues.LessThanOrEqual, "<=" },
+                };
+                string[] criteria = custom.Select(c => ops[c.Operator?.Value ?? Xml.FilterOperatorValues.Equal] + c.Val?.Value).ToArray();
+                return new ColumnFilter(AutoFilterOperator.And, criteria[0], criteria.Length > 1 ? criteria[1] : null);
+            }
+            var top = xml.Top10;
+            if (top != null && top.Top?.Value != false && top.Percent?.Value != true)
+            {
+                return new ColumnFilter(AutoFilterOperator.Top10Items, (int)top.Val.Value, null);
+            }
+            var dynamic = xml.DynamicFilter?.Type?.Value;
+            if (dynamic == Xml.DynamicFilterValues.AboveAverage || dynamic == Xml.DynamicFilterValues.BelowAverage)
+            {
+                return new ColumnFilter(dynamic == Xml.DynamicFilterValues.AboveAverage ? AutoFilterOperator.AboveAverage : AutoFilterOperator.BelowAverage, null, null);
+            }
+            return null;
         }
 
         /// <summary>Whether a fill is the one asked for; every kind of "no fill" counts as the same.</summary>

@@ -390,6 +390,7 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 sheets.ForEach(XlConditionalFormats.Write);
+                sheets.ForEach(AutoFilter.Write);
                 // A print area ClosedXML lost would be written as #REF!, which no reader opens.
                 sheets.Where(w => w.Xl.PageSetup.PrintAreas.Any(a => !a.RangeAddress.IsValid)).ToList().ForEach(w => w.PageSetup.PrintArea = w.PageSetup.PrintArea);
                 Export(exportContext, exported);
@@ -428,6 +429,7 @@ namespace GrapeCity.Spreadsheet
             finally
             {
                 sheets.ForEach(XlConditionalFormats.Clear);
+                sheets.ForEach(AutoFilter.Clear);
                 foreach (var (cell, value, formula) in exported)
                 {
                     if (formula != null)

@@ -132,6 +132,7 @@ namespace GrapeCity.Spreadsheet
             var workbook = _workbookSet.Factory.CreateWorkbook(_workbookSet);
             workbook.Load(xl, context);
             ExtensionPart.Read(workbook, new MemoryStream(copy.ToArray()), context);
+            AutoFilter.Read(workbook, new MemoryStream(copy.ToArray()));
             _items.Add(workbook);
             return workbook;
         }
