@@ -8,8 +8,8 @@ namespace GrapeCity.Spreadsheet.Commands
 {
     /// <summary>
     /// Puts a value or a formula into one cell. Before it runs it keeps what the cell held (its
-    /// formula, or else its value, and its number format) and undo puts that back. On a protected sheet a locked cell
-    /// is refused, and so is a value repeating another header of the cell's table; CustomData says why.
+    /// formula, an array formula of the cell alone as one, or else its value, and its number format) and undo puts that back. On a protected sheet a locked cell
+    /// is refused, and so are a formula ClosedXML can't parse and a value repeating another header of the cell's table; CustomData says why.
     /// </summary>
     public sealed partial class CellEditCommand : Command
     {
@@ -19,6 +19,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly bool _isFormula;
         private readonly bool _arrayFormula;
         private string _oldFormula;
+        private bool _oldArrayFormula;
         private object _oldValue;
         private int _oldNumberFormatId;
         private string _oldNumberFormat;
@@ -49,6 +50,18 @@ namespace GrapeCity.Spreadsheet.Commands
             catch (InvalidOperationException e)
             {
                 return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
+            }
+            if (_isFormula)
+            {
+                // ClosedXML throws on a formula it can't parse (=SUM( ); such a formula is refused with its reason.
+                try
+                {
+                    ClosedXML.Parser.FormulaConverter.ToR1C1(Convert.ToString(_value).Substring(1), _row + 1, _column + 1);
+                }
+                catch (ClosedXML.Parser.ParsingException)
+                {
+                    return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The formula you typed contains an error." };
+                }
             }
             string refusal = _isFormula ? null : RepeatsHeader(Worksheet, new Dictionary<(int Row, int Column), object>
             {
@@ -98,6 +111,9 @@ namespace GrapeCity.Spreadsheet.Commands
             string formula = cell.Formula;
             _oldFormula = formula != null && formula.StartsWith("=", StringComparison.Ordinal) ? formula : null;
             _oldValue = _oldFormula == null ? cell.Value : null;
+            // An array formula of this cell alone (Ctrl+Shift+Enter) comes back as one.
+            IXLCell xlCell = Worksheet.Xl.Cell(_row + 1, _column + 1);
+            _oldArrayFormula = xlCell.HasArrayFormula && xlCell.FormulaReference.NumberOfCells == 1;
             IXLNumberFormat format = Worksheet.Xl.Cell(_row + 1, _column + 1).Style.NumberFormat;
             _oldNumberFormatId = format.NumberFormatId;
             _oldNumberFormat = format.Format;
@@ -106,28 +122,39 @@ namespace GrapeCity.Spreadsheet.Commands
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
         {
             IRange cell = Worksheet.Range(_row, _column, _row, _column);
-            if (_isFormula)
+            try
             {
-                string formula = Convert.ToString(_value);
-                if (_arrayFormula)
+                if (_isFormula)
                 {
-                    Worksheet.Xl.Range(_row + 1, _column + 1, _row + 1, _column + 1).FormulaArrayA1 = formula.TrimStart('=');
-                    Worksheet.Workbook?.OnCellsChanged();
+                    string formula = Convert.ToString(_value);
+                    if (_arrayFormula)
+                    {
+                        Worksheet.Xl.Range(_row + 1, _column + 1, _row + 1, _column + 1).FormulaArrayA1 = formula.TrimStart('=');
+                        Worksheet.Workbook?.OnCellsChanged();
+                    }
+                    else
+                    {
+                        cell.Formula = formula;
+                    }
+                    Worksheet.CalculateEntered(_row, _column);
                 }
                 else
                 {
-                    cell.Formula = formula;
+                    // The format first: a header cell of a table takes the value as the text it then shows.
+                    if (NumberFormatId != 0)
+                    {
+                        Worksheet.Xl.Cell(_row + 1, _column + 1).Style.NumberFormat.NumberFormatId = NumberFormatId;
+                    }
+                    cell.Value = _value;
                 }
-                Worksheet.CalculateEntered(_row, _column);
             }
-            else
+            catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
             {
-                // The format first: a header cell of a table takes the value as the text it then shows.
-                if (NumberFormatId != 0)
-                {
-                    Worksheet.Xl.Cell(_row + 1, _column + 1).Style.NumberFormat.NumberFormatId = NumberFormatId;
-                }
-                cell.Value = _value;
+                // ClosedXML can't calculate the workbook with it (a range intersection, a 3D reference, a
+                // number past a double's range) and would throw at every later change: the cell is put back.
+                Undo();
+                commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The workbook can't be calculated with this entry: " + e.Message };
+                return;
             }
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, new[] { new Reference(_row, _column, _row, _column) }) { ActionCategory = UI.ActionCategory.Data | UI.ActionCategory.InvalidateFormula };
         }
@@ -188,7 +215,12 @@ namespace GrapeCity.Spreadsheet.Commands
         public override CommandResult Undo(bool fireEvent = true)
         {
             IRange cell = Worksheet.Range(_row, _column, _row, _column);
-            if (_oldFormula != null)
+            if (_oldFormula != null && _oldArrayFormula)
+            {
+                Worksheet.Xl.Range(_row + 1, _column + 1, _row + 1, _column + 1).FormulaArrayA1 = _oldFormula.TrimStart('=');
+                Worksheet.Workbook?.OnCellsChanged();
+            }
+            else if (_oldFormula != null)
             {
                 cell.Formula = _oldFormula;
             }
