@@ -145,7 +145,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             {
                 return null;
             }
-            if (double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out double number))
+            // NaN, Infinity and a number past a double's range (1E+309) stay text: no cell holds them.
+            if (double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out double number) && double.IsFinite(number))
             {
                 return number;
             }

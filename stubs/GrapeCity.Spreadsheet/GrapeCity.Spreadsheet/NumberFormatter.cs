@@ -283,7 +283,8 @@ namespace GrapeCity.Spreadsheet
             return ParseText(text) is not string;
         }
 
-        /// <summary>Reads typed text as a number, percentage, date, time of day or logical value; other text stays text.</summary>
+        /// <summary>Reads typed text as a number, percentage, date, time of day or logical value; other text stays text,
+        /// NaN, Infinity and a number past a double's range (1E+309) among it, as no cell holds them.</summary>
         public object ParseText(string text)
         {
             if (string.IsNullOrEmpty(text))
@@ -291,11 +292,11 @@ namespace GrapeCity.Spreadsheet
                 return null;
             }
             var trimmed = text.Trim();
-            if (trimmed.EndsWith("%") && double.TryParse(trimmed.TrimEnd('%'), NumberStyles.Float | NumberStyles.AllowThousands, _culture, out double percent))
+            if (trimmed.EndsWith("%") && double.TryParse(trimmed.TrimEnd('%'), NumberStyles.Float | NumberStyles.AllowThousands, _culture, out double percent) && double.IsFinite(percent))
             {
                 return percent / 100;
             }
-            if (double.TryParse(trimmed, NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowCurrencySymbol | NumberStyles.AllowParentheses, _culture, out double number))
+            if (double.TryParse(trimmed, NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowCurrencySymbol | NumberStyles.AllowParentheses, _culture, out double number) && double.IsFinite(number))
             {
                 return number;
             }
