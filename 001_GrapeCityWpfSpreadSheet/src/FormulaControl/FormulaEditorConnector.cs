@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Media;
 using GrapeCity.CalcEngine;
 using GrapeCity.Spreadsheet;
@@ -196,7 +197,8 @@ namespace GrapeCity.Wpf.SpreadSheet.FormulaControl
             if (source != null && working != null && !ReferenceEquals(source, working))
             {
                 string name = source.Name;
-                bool quote = name.IndexOfAny(new[] { ' ', '\'', '-', '!', '(', ')' }) >= 0;
+                // A name with any character but letters, digits, _ and . (Sales&Costs, a+b), or starting with a digit, is quoted.
+                bool quote = char.IsDigit(name[0]) || !name.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
                 text = (quote ? "'" + name.Replace("'", "''") + "'" : name) + "!" + text;
             }
             return text;
