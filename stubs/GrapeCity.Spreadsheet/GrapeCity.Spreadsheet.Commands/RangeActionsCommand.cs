@@ -60,6 +60,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private List<(IXLWorksheet Sheet, int Row, int Column, string Formula)> _followed;
         private List<(IXLDefinedName Name, string RefersTo)> _names;
         private List<(Table Table, Reference From)> _movedTables;
+        private List<(Table Table, Reference From, List<(string Name, XLTotalsRowFunction Function, string Formula)> Fields)> _shiftedTables;
         private List<(string Table, int Index, string Name)> _named;
 
         /// <summary>A cell or block a formula names, and the sheet it names it through, outside quoted text and not a function's name.</summary>
@@ -180,6 +181,9 @@ namespace GrapeCity.Spreadsheet.Commands
             _savedRules = DataValidationCommand.SaveRules(Worksheet.Xl);
             _savedSourceRules = _savedSource != null ? DataValidationCommand.SaveRules(_source.Xl) : null;
             _followed = new List<(IXLWorksheet Sheet, int Row, int Column, string Formula)>();
+            // A move of rows (columns) takes lines out of the tables it passes and puts none in (ClosedXML's delete and insert): their blocks and columns are kept for undo.
+            _shiftedTables = _action == Actions.InsertSplitOverRow || _action == Actions.InsertSplitOverColumn
+                ? Worksheet.Tables.Cast<Table>().Select(t => (t, t.Reference, Fields(t.Xl))).ToList() : null;
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -218,6 +222,13 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
+            // The tables a move of rows (columns) cut short take their blocks back first, as ClosedXML's resize moves formulas and names
+            // (one whose every line it took out it leaves with no block, which it can't resize).
+            foreach (var (table, from, fields) in (_shiftedTables ?? new List<(Table, Reference, List<(string, XLTotalsRowFunction, string)>)>())
+                .Where(t => t.Table.Xl.RangeAddress.IsValid && !t.Table.Reference.Equals(t.From)))
+            {
+                Place(new List<(Table Table, Reference Block)> { (table, from) }, Worksheet, new[] { fields }.ToList());
+            }
             // The formulas and defined names that followed cut or moved cells name them where they were again.
             foreach (var (sheet, row, column, formula) in _followed)
             {
@@ -555,12 +566,11 @@ namespace GrapeCity.Spreadsheet.Commands
         /// out again. ClosedXML's resize keeps a column whose name it reads again
         /// in the header row with the cells it had before, from which it writes the totals row (the save then fails):
         /// so the header cells first hold names no column has (which renames a column of a table still to move whose
-        /// header cell is there), and the new columns then take the old ones' names and totals, all read before.
+        /// header cell is there), and the new columns then take the old ones' names and totals, all read before (or the fields given, kept before a move of rows cut the table short).
         /// </summary>
-        private void Place(List<(Table Table, Reference Block)> tables, Worksheet sheet)
+        private void Place(List<(Table Table, Reference Block)> tables, Worksheet sheet, List<List<(string Name, XLTotalsRowFunction Function, string Formula)>> fields = null)
         {
-            var fields = tables.Select(t => t.Table.Xl).Select(xl => xl.Fields.Select(f => (f.Name, Function: xl.ShowTotalsRow ? f.TotalsRowFunction : XLTotalsRowFunction.None,
-                Formula: xl.ShowTotalsRow && f.TotalsRowFunction == XLTotalsRowFunction.Custom ? f.TotalsRowFormulaA1 : null)).ToList()).ToList();
+            fields = fields ?? tables.Select(t => Fields(t.Table.Xl)).ToList();
             for (int i = 0; i < tables.Count; i++)
             {
                 var (table, block) = tables[i];
@@ -572,7 +582,11 @@ namespace GrapeCity.Spreadsheet.Commands
                 IXLRange range = sheet.Xl.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1);
                 if (table.Worksheet == sheet)
                 {
-                    table.Xl.Resize(range);
+                    // ClosedXML's resize of a table showing its totals row onto other rows puts rows in: the row goes off for it and comes back after.
+                    bool totals = table.Xl.ShowTotalsRow && block.Row2 != table.Reference.Row2;
+                    table.Xl.ShowTotalsRow = table.Xl.ShowTotalsRow && !totals;
+                    table.Xl.Resize(totals ? sheet.Xl.Range(block.Row + 1, block.Column + 1, block.Row2, block.Column2 + 1) : range);
+                    table.Xl.ShowTotalsRow = table.Xl.ShowTotalsRow || totals;
                 }
                 else
                 {
@@ -597,6 +611,13 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 changed.WorkbookSet?.UIManager?.DataChanged(changed, -1, -1, -1, -1, UI.ActionCategory.InvalidateAll);
             }
+        }
+
+        /// <summary>A table's columns' names and totals, which <see cref="Place"/> gives the columns again.</summary>
+        private static List<(string Name, XLTotalsRowFunction Function, string Formula)> Fields(IXLTable xl)
+        {
+            return xl.Fields.Select(f => (f.Name, Function: xl.ShowTotalsRow ? f.TotalsRowFunction : XLTotalsRowFunction.None,
+                Formula: xl.ShowTotalsRow && f.TotalsRowFunction == XLTotalsRowFunction.Custom ? f.TotalsRowFormulaA1 : null)).ToList();
         }
 
         /// <summary>
