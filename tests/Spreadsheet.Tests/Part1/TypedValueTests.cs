@@ -24,6 +24,8 @@ namespace Spreadsheet.Tests.Part1
             Assert.Equal((new DateTime(2024, 1, 5), 14), (Typed(0, "1/5/2024").Value, Typed(0, "1/5/2024").NumberFormatId));
             Assert.Equal(("8:00-9:00", 0), (Typed(0, "8:00-9:00").Value, Typed(0, "8:00-9:00").NumberFormatId));
             Assert.Equal("02134", Typed(1, "02134").Value);
+            // No cell holds NaN or a number past a double's range: such text stays text.
+            Assert.Equal(("NaN", "1E+309"), (Typed(0, "NaN").Value, Typed(0, "1E+309").Value));
         }
 
         [Fact]
