@@ -11,7 +11,8 @@ namespace GrapeCity.Spreadsheet.Commands
         /// Reads the text on the system clipboard (rows by line, cells by tab) into a scratch
         /// worksheet of a new workbook set with the sheet's culture, each cell entered as if
         /// typed. The scratch sheet is as large as the text; row and column give where its data
-        /// starts, the counts its size. Null when the clipboard holds no text (or can't be read).
+        /// starts, the counts its size. Null when the clipboard holds no text (or can't be read); a formula
+        /// ClosedXML can't parse or calculate throws InvalidOperationException with the reason.
         /// </summary>
         public static Worksheet LoadWorksheetFromClipboard_ReCheck(Worksheet worksheet, out int row, out int column, out int pasteRowCount, out int pasteColumnCount)
         {
@@ -34,7 +35,16 @@ namespace GrapeCity.Spreadsheet.Commands
                 pasteColumnCount = Math.Max(pasteColumnCount, cells.Length);
                 for (int c = 0; c < cells.Length; c++)
                 {
-                    if (cells[c].Length > 0)
+                    if (cells[c].Length > 1 && cells[c][0] == '=')
+                    {
+                        // Entered as a typed formula is, so one ClosedXML can't parse or calculate is refused with its reason.
+                        CommandResult result = set.CommandManager.Execute(new CellEditCommand(scratch, r, c, cells[c], true, false), scratch.Workbook);
+                        if (!result.Success)
+                        {
+                            throw new InvalidOperationException(result.CustomData as string);
+                        }
+                    }
+                    else if (cells[c].Length > 0)
                     {
                         scratch.Cells[r, c].Text = cells[c];
                     }

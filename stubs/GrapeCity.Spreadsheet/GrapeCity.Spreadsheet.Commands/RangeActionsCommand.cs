@@ -210,7 +210,17 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
                 selection = _ranges.Length > 0 ? _ranges[0] : Reference.Empty;
             }
-            Worksheet.Workbook?.OnCellsChanged();
+            try
+            {
+                Worksheet.Workbook?.OnCellsChanged();
+            }
+            catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
+            {
+                // ClosedXML can't calculate the workbook with a formula brought here (=A1^400 next to 10): the cells are put back, as a cell edit's are.
+                Undo();
+                commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The workbook can't be calculated with this entry: " + e.Message };
+                return;
+            }
             if (redo)
             {
                 // A redo is drawn again as its undo is: the blocks it changed.
