@@ -9,7 +9,7 @@ namespace GrapeCity.Spreadsheet.Commands
     /// <summary>
     /// Puts a value or a formula into one cell. Before it runs it keeps what the cell held (its
     /// formula, an array formula of the cell alone as one, or else its value, and its number format) and undo puts that back. On a protected sheet a locked cell
-    /// is refused, and so are a formula ClosedXML can't parse and a value repeating another header of the cell's table; CustomData says why.
+    /// is refused, and so are a formula ClosedXML can't parse or calculate and a value repeating another header of the cell's table; CustomData says why.
     /// </summary>
     public sealed partial class CellEditCommand : Command
     {
@@ -61,6 +61,24 @@ namespace GrapeCity.Spreadsheet.Commands
                 catch (ClosedXML.Parser.ParsingException)
                 {
                     return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The formula you typed contains an error." };
+                }
+                // ClosedXML can't calculate a range intersection, a 3D reference (a formula holding one keeps its last
+                // result, which a typed one lacks) or a number past a double's range; tried on empty sheets of the
+                // same names, such a formula is refused with its reason.
+                try
+                {
+                    using (var blank = new XLWorkbook())
+                    {
+                        foreach (IXLWorksheet sheet in Worksheet.Xl.Workbook.Worksheets)
+                        {
+                            blank.AddWorksheet(sheet.Name);
+                        }
+                        blank.Worksheet(Worksheet.Xl.Name).Evaluate(Convert.ToString(_value).Substring(1), Worksheet.Xl.Cell(_row + 1, _column + 1).Address.ToString());
+                    }
+                }
+                catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
+                {
+                    return new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The workbook can't be calculated with this entry: " + e.Message };
                 }
             }
             string refusal = _isFormula ? null : RepeatsHeader(Worksheet, new Dictionary<(int Row, int Column), object>
@@ -150,8 +168,8 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
             {
-                // ClosedXML can't calculate the workbook with it (a range intersection, a 3D reference, a
-                // number past a double's range) and would throw at every later change: the cell is put back.
+                // ClosedXML can't calculate the workbook with it (a number past a double's range) and would
+                // throw at every later change: the cell is put back.
                 Undo();
                 commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The workbook can't be calculated with this entry: " + e.Message };
                 return;

@@ -163,9 +163,10 @@ namespace GrapeCity.Spreadsheet
             {
                 _xl.RecalculateAllFormulas();
             }
-            catch (InvalidOperationException)
+            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
             {
-                // ClosedXML stops at a circular reference; the formulas before it keep their results.
+                // ClosedXML stops at a circular reference, or at a formula it can't calculate (a 3D reference,
+                // a range intersection); the formulas before it keep their results.
             }
             _workbookSet?.UIManager?.DataChanged(_activeSheet, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
@@ -325,6 +326,10 @@ namespace GrapeCity.Spreadsheet
                 catch (InvalidOperationException)
                 {
                     circular = true;
+                }
+                catch (NotImplementedException)
+                {
+                    // A formula ClosedXML can't calculate (a 3D reference, a range intersection) keeps its last result.
                 }
                 var ui = _workbookSet.UIManager;
                 if (ui == null)

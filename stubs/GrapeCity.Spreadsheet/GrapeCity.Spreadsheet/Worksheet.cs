@@ -194,7 +194,8 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// A cell's value; ClosedXML evaluates a formula as it is read, so under manual calculation a
         /// formula cell gives its last calculated result instead, until the workbook or sheet is calculated.
-        /// ClosedXML can't evaluate a formula while the workbook holds a circular reference; it gives its
+        /// ClosedXML can't evaluate a formula while the workbook holds a circular reference, or one it can't
+        /// calculate (a 3D reference, a range intersection, as a file made elsewhere may hold); it gives its
         /// last result then too.
         /// </summary>
         internal XLCellValue ValueOf(IXLCell cell)
@@ -203,7 +204,7 @@ namespace GrapeCity.Spreadsheet
             {
                 return cell.HasFormula && WorkbookSet?.CalculationEngine.Calculation == Calculation.Manual ? cell.CachedValue : cell.Value;
             }
-            catch (InvalidOperationException)
+            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
             {
                 return cell.CachedValue;
             }
@@ -229,9 +230,9 @@ namespace GrapeCity.Spreadsheet
             {
                 _ = entered.Value;
             }
-            catch (InvalidOperationException)
+            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
             {
-                // A formula in a circular reference has no result.
+                // A formula in a circular reference, or one ClosedXML can't calculate, has no result.
             }
             foreach (var other in others.Where(o => !o.Key.CachedValue.Equals(o.Value)))
             {
@@ -591,9 +592,10 @@ namespace GrapeCity.Spreadsheet
             {
                 Xl.RecalculateAllFormulas();
             }
-            catch (InvalidOperationException)
+            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
             {
-                // ClosedXML stops at a circular reference; the formulas before it keep their results.
+                // ClosedXML stops at a circular reference, or at a formula it can't calculate (a 3D reference,
+                // a range intersection); the formulas before it keep their results.
             }
             WorkbookSet?.UIManager?.DataChanged(this, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
