@@ -14,7 +14,7 @@ namespace GrapeCity.Spreadsheet.Commands
     /// change (values, formulas, formats and merges, and the sheet's cell types, gradient fills and validation rules) and undo puts that copy
     /// back; cell types and gradients only in the cells the command changed, so those given since to other cells stay. Copied,
     /// cut or moved cells take their validation rules only where they land, and the workbook's formulas naming cut or moved
-    /// cells follow them; a cut or move takes the tables it holds whole along. On a protected sheet it refuses to
+    /// cells follow them; a cut or move (of rows or columns too) takes the tables it holds whole along. On a protected sheet it refuses to
     /// change locked cells, and it refuses to land cells past the sheet's last row or column, to leave two header cells of a
     /// table holding the same name or to take a table where it can't go; it says why in CustomData.
     /// </summary>
@@ -147,12 +147,16 @@ namespace GrapeCity.Spreadsheet.Commands
             // ClosedXML's copy leaves a table's column named as it was: a file whose header cells repeat a name can't be saved once opened
             // again, and a name left for a column whose header cell went elsewhere (cut A1 onto B1) fails the undo of a later edit there.
             string refusal = _action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move ? CellEditCommand.RepeatsHeader(Worksheet, Headers()) : null;
-            Table[] moved = refusal == null ? MovedTables() : new Table[0];
+            bool isRow = _action == Actions.InsertSplitOverRow, shifted = isRow || _action == Actions.InsertSplitOverColumn;
+            Table[] moved = refusal == null ? MovedTables(shifted) : new Table[0];
             foreach (Table table in moved)
             {
-                // A table the cut or move takes along keeps to the rules of a table's place (see TableActionsCommand).
+                // A table the cut or move takes along keeps to the rules of a table's place (see TableActionsCommand); one a move of rows
+                // (columns) takes along can't land inside another table, which the rows (columns) put in there would widen.
                 Reference to = Moved(table.Reference);
                 refusal = !table.ShowHeaders ? "A table without its header row can't be moved."
+                    : shifted ? (Worksheet.Tables.Cast<Table>().Any(t => !moved.Contains(t) && (isRow ? t.Reference.Row < _targetRow && _targetRow <= t.Reference.Row2
+                        : t.Reference.Column < _targetColumn && _targetColumn <= t.Reference.Column2)) ? "A table cannot overlap another table." : null)
                     : table.ShowTotals && to.Row2 != table.Reference.Row2 ? "A table showing its totals row can't be moved to other rows."
                     : Worksheet.Tables.Query(to.Row, to.Column, to.Row2, to.Column2).Any(t => !moved.Contains(t)) ? "A table cannot overlap another table."
                     : Worksheet.Xl.AutoFilter.IsEnabled && Worksheet.Xl.AutoFilter.Range.Intersects(Worksheet.Xl.Range(to.Row + 1, to.Column + 1, to.Row2 + 1, to.Column2 + 1)) ? "A table cannot overlap the sheet's filter."
@@ -222,7 +226,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         public override CommandResult Undo(bool fireEvent = true)
         {
-            // The tables a move of rows (columns) cut short take their blocks back first, as ClosedXML's resize moves formulas and names
+            // The tables a move of rows (columns) cut short or took along take their blocks back first, as ClosedXML's resize moves formulas and names
             // (one whose every line it took out it leaves with no block, which it can't resize).
             foreach (var (table, from, fields) in (_shiftedTables ?? new List<(Table, Reference, List<(string, XLTotalsRowFunction, string)>)>())
                 .Where(t => t.Table.Xl.RangeAddress.IsValid && !t.Table.Reference.Equals(t.From)))
@@ -302,6 +306,9 @@ namespace GrapeCity.Spreadsheet.Commands
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
             Action shifted = null;
+            // The tables a move of rows (columns) holds whole go along with it, their columns and filter read before ClosedXML's delete leaves them with no block.
+            var taken = MovedTables(_action == Actions.InsertSplitOverRow || _action == Actions.InsertSplitOverColumn)
+                .Select(t => (Table: t, From: t.Reference, Fields: Fields(t.Xl), Filter: t.AutoFilter?.Move(Moved(t.Reference).Column - t.Reference.Column))).ToList();
             switch (_action.Value)
             {
                 case Actions.Cut:
@@ -333,6 +340,8 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
             }
             shifted?.Invoke();
+            Place(taken.Select(t => (t.Table, Moved(t.From))).ToList(), Worksheet, taken.Select(t => t.Fields).ToList());
+            taken.ForEach(t => t.Filter?.Invoke(t.Table.AutoFilter));
             foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
             {
                 IXLRange cells = held.Range(from.Row + 1, from.Column + 1, from.Row2 + 1, from.Column2 + 1);
@@ -484,7 +493,8 @@ namespace GrapeCity.Spreadsheet.Commands
         /// <summary>
         /// Reads, before a move of rows (columns), each formula of the workbook outside the moved block and each defined name, and gives
         /// what writes them again, after ClosedXML's delete and insert (which would leave a reference to the moved cells on the rows they
-        /// leave), as <see cref="Follow(string, string)"/> gives; the changed ones are kept for undo.
+        /// leave), as <see cref="Follow(string, string)"/> gives; the changed ones are kept for undo. Till then the names name a cell: ClosedXML's
+        /// delete of columns can't shift a name that names none (a constant).
         /// </summary>
         private Action Shifted()
         {
@@ -494,6 +504,7 @@ namespace GrapeCity.Spreadsheet.Commands
             var formulas = _source.Xl.Workbook.Worksheets.SelectMany(s => s.CellsUsed(c => c.HasFormula)).Where(c => c.Worksheet != _source.Xl
                 || !_sourceRange.Contains(c.Address.RowNumber - 1, c.Address.ColumnNumber - 1)).Select(c => (c.Worksheet, Row: c.Address.RowNumber - 1, Column: c.Address.ColumnNumber - 1, c.FormulaA1)).ToList();
             var names = _source.Xl.Workbook.DefinedNames.Concat(_source.Xl.Workbook.Worksheets.SelectMany(s => s.DefinedNames)).Select(n => (n, n.RefersTo)).ToList();
+            names.ForEach(n => n.n.RefersTo = "'" + _source.Xl.Name.Replace("'", "''") + "'!$A$1");
             return () =>
             {
                 foreach (var (sheet, row, column, formula) in formulas)
@@ -545,24 +556,26 @@ namespace GrapeCity.Spreadsheet.Commands
             });
         }
 
-        /// <summary>The tables a cut or move takes along: those it holds whole.</summary>
-        private Table[] MovedTables()
+        /// <summary>The tables a cut or move (or, shifted, a move of rows or columns) takes along: those it holds whole.</summary>
+        private Table[] MovedTables(bool shifted = false)
         {
-            return _action == Actions.Cut || _action == Actions.Move
+            return _action == Actions.Cut || _action == Actions.Move || shifted
                 ? _source.Tables.Query(_sourceRange.Row, _sourceRange.Column, _sourceRange.Row2, _sourceRange.Column2).Where(t => _sourceRange.Contains(t.Reference)).ToArray()
                 : new Table[0];
         }
 
-        /// <summary>Where a block of the source lands.</summary>
+        /// <summary>Where a block of the source lands (rows or columns moved down or right, their count nearer, as they are taken out first).</summary>
         private Reference Moved(Reference block)
         {
-            block.Offset(_targetRow - _sourceRange.Row, _targetColumn - _sourceRange.Column);
+            int rows = _action == Actions.InsertSplitOverRow && _targetRow > _sourceRange.Row ? _sourceRange.RowCount : 0;
+            int columns = _action == Actions.InsertSplitOverColumn && _targetColumn > _sourceRange.Column ? _sourceRange.ColumnCount : 0;
+            block.Offset(_targetRow - rows - _sourceRange.Row, _targetColumn - columns - _sourceRange.Column);
             return block;
         }
 
         /// <summary>
         /// Gives each table the block of the sheet its cells are about to land in (or go back to), its name, style, options and
-        /// filter kept (on another sheet it is made again there, see <see cref="Tables.Take"/>), and has the view lay the tables
+        /// filter kept (on another sheet, or left with no block by a move of rows or columns, it is made again there, see <see cref="Tables.Take"/>), and has the view lay the tables
         /// out again. ClosedXML's resize keeps a column whose name it reads again
         /// in the header row with the cells it had before, from which it writes the totals row (the save then fails):
         /// so the header cells first hold names no column has (which renames a column of a table still to move whose
@@ -578,9 +591,9 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     sheet.Xl.Cell(block.Row + 1, column + 1).Value = Guid.NewGuid().ToString("N");
                 }
-                Action<AutoFilter> filter = table.AutoFilter?.Move(block.Column - table.Reference.Column);
+                Action<AutoFilter> filter = table.Xl.RangeAddress.IsValid ? table.AutoFilter?.Move(block.Column - table.Reference.Column) : null;
                 IXLRange range = sheet.Xl.Range(block.Row + 1, block.Column + 1, block.Row2 + 1, block.Column2 + 1);
-                if (table.Worksheet == sheet)
+                if (table.Worksheet == sheet && table.Xl.RangeAddress.IsValid)
                 {
                     // ClosedXML's resize of a table showing its totals row onto other rows puts rows in: the row goes off for it and comes back after.
                     bool totals = table.Xl.ShowTotalsRow && block.Row2 != table.Reference.Row2;
