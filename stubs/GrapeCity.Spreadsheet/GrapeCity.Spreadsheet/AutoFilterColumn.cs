@@ -59,7 +59,7 @@ namespace GrapeCity.Spreadsheet
                 {
                     textCount++;
                 }
-                var text = cell.GetFormattedString();
+                var text = NumberFormatter.CellText(cell);
                 if (texts.Count < maximum && !texts.Contains(text))
                 {
                     texts.Add(text);

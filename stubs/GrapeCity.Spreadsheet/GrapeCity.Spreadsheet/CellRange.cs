@@ -249,7 +249,7 @@ namespace GrapeCity.Spreadsheet
 
         public string Text
         {
-            get { return First.GetFormattedString(); }
+            get { return NumberFormatter.CellText(First); }
             set { Formula = value; }
         }
 

@@ -65,7 +65,7 @@ namespace GrapeCity.Spreadsheet
                 switch (Operator)
                 {
                     case AutoFilterOperator.Values:
-                        shown[i] = values.Contains(cell.GetFormattedString());
+                        shown[i] = values.Contains(NumberFormatter.CellText(cell));
                         break;
                     case AutoFilterOperator.And:
                         shown[i] = Test(Criteria1, cell, number) && (Criteria2 == null || Test(Criteria2, cell, number));
@@ -222,7 +222,7 @@ namespace GrapeCity.Spreadsheet
             }
             else if (op == "=" || op == "<>")
             {
-                compared = Wildcard(operand).IsMatch(cell.GetFormattedString()) ? 0 : 1;
+                compared = Wildcard(operand).IsMatch(NumberFormatter.CellText(cell)) ? 0 : 1;
             }
             else if (!double.IsNaN(wanted) || !double.IsNaN(number))
             {
@@ -231,7 +231,7 @@ namespace GrapeCity.Spreadsheet
             }
             else
             {
-                compared = string.Compare(cell.GetFormattedString(), operand, StringComparison.CurrentCultureIgnoreCase);
+                compared = string.Compare(NumberFormatter.CellText(cell), operand, StringComparison.CurrentCultureIgnoreCase);
             }
             switch (op)
             {

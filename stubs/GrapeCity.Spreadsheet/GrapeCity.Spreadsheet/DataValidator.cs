@@ -142,7 +142,7 @@ namespace GrapeCity.Spreadsheet
         /// </summary>
         internal string[] ListItems(string source)
         {
-            return ListItems(source, c => c.GetFormattedString()).Cast<string>().ToArray();
+            return ListItems(source, c => NumberFormatter.CellText(c)).Cast<string>().ToArray();
         }
 
         /// <summary>The items of a list rule as above, a source cell's item read from it by read.</summary>

@@ -27,6 +27,22 @@ namespace GrapeCity.Spreadsheet
             _sections = SplitSections(_code);
         }
 
+        /// <summary>
+        /// A cell's value as its number format shows it, as ClosedXML gives it; a value the format
+        /// library throws on (zero in a scientific format) as plain text, as Format gives it.
+        /// </summary>
+        internal static string CellText(ClosedXML.Excel.IXLCell cell)
+        {
+            try
+            {
+                return cell.GetFormattedString();
+            }
+            catch (Exception)
+            {
+                return cell.Value.ToString(CultureInfo.CurrentCulture);
+            }
+        }
+
         public string FormatCode
         {
             get { return _code; }

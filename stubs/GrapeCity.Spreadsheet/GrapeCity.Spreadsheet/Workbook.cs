@@ -485,7 +485,7 @@ namespace GrapeCity.Spreadsheet
                 var last = used.RangeAddress.LastAddress;
                 foreach (var row in sheet.Xl.Range(1, 1, last.RowNumber, last.ColumnNumber).Rows())
                 {
-                    writer.WriteLine(string.Join(",", row.Cells().Select(c => CsvField(c.GetFormattedString()))));
+                    writer.WriteLine(string.Join(",", row.Cells().Select(c => CsvField(NumberFormatter.CellText(c)))));
                 }
             }
             writer.Flush();

@@ -422,7 +422,7 @@ namespace GrapeCity.Spreadsheet
         /// </summary>
         protected virtual int GetPreferredCellSize(int row, int column, ref CfExecutedResult cfResult, object cellValue, double fixedSize, bool preferHeight)
         {
-            var text = Xl.Cell(row + 1, column + 1).GetFormattedString();
+            var text = NumberFormatter.CellText(Xl.Cell(row + 1, column + 1));
             if (string.IsNullOrEmpty(text))
             {
                 return 0;
@@ -459,7 +459,7 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The cell's value as its number format shows it.</summary>
         public string GetFormattedValue(int row, int column)
         {
-            return Xl.Cell(row + 1, column + 1).GetFormattedString();
+            return NumberFormatter.CellText(Xl.Cell(row + 1, column + 1));
         }
 
         /// <summary>The cell's number format (a built-in one by its code) and cell type.</summary>
