@@ -627,7 +627,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
                string fontSize = fontSizeTextBox.Text;
                double selectedValue;
-               if (double.TryParse(fontSize, out selectedValue))
+               if (double.TryParse(fontSize, out selectedValue) && !double.IsNaN(selectedValue))
                {
                    int index = FontSizes.ToList<string>().IndexOf(fontSize);
                    // Typed sizes are clamped to the range 1 to 409. For example, 0.5 becomes 1 and
