@@ -54,6 +54,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private CellSnapshot _saved;
         private List<(int Row, int Column, string Formula)> _followed;
         private bool _headerRowPutIn;
+        private (XLTotalsRowFunction Function, string Formula)[] _oldTotals;
 
         /// <summary>Shows (value true) or hides the table option.</summary>
         public TableActionsCommand(ITable table, TableActions action, bool value)
@@ -204,6 +205,9 @@ namespace GrapeCity.Spreadsheet.Commands
             _oldReference = _table.Reference;
             if (_kind == Kind.Move)
             {
+                // The columns' totals, given back on undo: the cells put back land the totals row's labels while the columns are still in the
+                // moved order, and a label ClosedXML gives a column takes its function.
+                _oldTotals = _table.Xl.Fields.Select(f => _table.ShowTotals ? (f.TotalsRowFunction, f.TotalsRowFunction == XLTotalsRowFunction.Custom ? f.TotalsRowFormulaA1 : null) : (XLTotalsRowFunction.None, null)).ToArray();
                 base.SaveUndoStateCore();
                 return;
             }
@@ -286,6 +290,19 @@ namespace GrapeCity.Spreadsheet.Commands
                         Worksheet.Xl.Cell(row + 1, column + 1).FormulaA1 = formula;
                     }
                     Cover(_oldReference);
+                    // Each column's own function (or formula) again, the label the cells put back gave it gone.
+                    foreach (IXLTableField field in _table.Xl.Fields.Where(f => _oldTotals[f.Index].Function != XLTotalsRowFunction.None))
+                    {
+                        field.TotalsRowLabel = null;
+                        if (_oldTotals[field.Index].Function == XLTotalsRowFunction.Custom)
+                        {
+                            field.TotalsRowFormulaA1 = _oldTotals[field.Index].Formula;
+                        }
+                        else
+                        {
+                            field.TotalsRowFunction = _oldTotals[field.Index].Function;
+                        }
+                    }
                     LandTotals(_table.Xl);
                     Worksheet.Workbook?.OnCellsChanged();
                     Redraw();
