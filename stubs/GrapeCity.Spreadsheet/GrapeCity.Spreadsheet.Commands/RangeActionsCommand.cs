@@ -169,7 +169,7 @@ namespace GrapeCity.Spreadsheet.Commands
             // A move of rows that takes a table's header row out of it, or the totals row it shows anywhere, without the whole table leaves the
             // table with a block ClosedXML can't save, or its totals formula reading #REF! where it lands and undo a row short (see TableActionsCommand for rows moved within a table).
             Table cut = isRow && refusal == null ? _source.Tables.Query(_sourceRange.Row, _sourceRange.Column, _sourceRange.Row2, _sourceRange.Column2).FirstOrDefault(t => !moved.Contains(t)
-                && ((_targetRow < t.Reference.Row || _targetRow > t.Reference.Row2 + 1) && _sourceRange.Contains(t.Reference.Row, t.Reference.Column) || t.ShowTotals && _sourceRange.Contains(t.Reference.Row2, t.Reference.Column))) : null;
+                && (t.ShowHeaders && (_targetRow < t.Reference.Row || _targetRow > t.Reference.Row2 + 1) && _sourceRange.Contains(t.Reference.Row, t.Reference.Column) || t.ShowTotals && _sourceRange.Contains(t.Reference.Row2, t.Reference.Column))) : null;
             refusal = cut == null ? refusal : cut.ShowTotals && _sourceRange.Contains(cut.Reference.Row2, cut.Reference.Column) ? "A table showing its totals row can't be moved to other rows." : "A table without its header row can't be moved.";
             if (refusal != null)
             {
