@@ -156,6 +156,12 @@ namespace GrapeCity.Spreadsheet
                     pair.Value.Write(filter.Xl.Column(pair.Key + 1));
                 }
             }
+            // ClosedXML writes no column without a filter type (it throws), as one whose criterion was taken off is left: it goes.
+            var columns = filter == null ? null : (System.Collections.IDictionary)filter.Xl.GetType().GetField("_columns", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(filter.Xl);
+            foreach (int index in columns == null ? new List<int>() : columns.Keys.Cast<int>().Where(k => ((IXLFilterColumn)columns[k]).FilterType == XLFilterType.None).ToList())
+            {
+                columns.Remove(index);
+            }
         }
 
         /// <summary>Takes the criteria Write put on the ClosedXML filter off it again, so only the engine's filter rows.</summary>
