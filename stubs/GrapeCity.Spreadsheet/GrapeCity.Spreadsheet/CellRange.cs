@@ -654,7 +654,7 @@ namespace GrapeCity.Spreadsheet
             {
                 throw new ArgumentException("No style is named '" + styleName + "'.", nameof(styleName));
             }
-            SetStyle(xl => XlStyles.Apply(style.IncludedFormat, xl));
+            SetStyle(xl => XlStyles.Apply(style.IncludedFormat(true), xl));
             foreach (var area in AreaRanges)
             {
                 _sheet.SetStyleName(new Reference(area._row, area._column, area._row2, area._column2), style.Name);

@@ -32,46 +32,45 @@ namespace GrapeCity.Spreadsheet
         /// <summary>The format the style holds, every part of it.</summary>
         public StyleFormat Format { get; private set; }
 
-        /// <summary>The format the style gives cells, limited to the parts it includes.</summary>
-        internal StyleFormat IncludedFormat
+        /// <summary>
+        /// The format the style gives cells, limited to the parts it includes. Applied, Normal gives the workbook's normal
+        /// format with the parts it was given laid over it; given again to its cells after a change, only the parts it holds.
+        /// </summary>
+        internal StyleFormat IncludedFormat(bool applied)
         {
-            get
+            var format = Format.Clone();
+            if (applied && BuiltIn && Name == "Normal")
             {
-                var format = Format.Clone();
-                if (BuiltIn && Name == "Normal")
-                {
-                    // Normal gives the workbook's normal format, with the parts it was given laid over it.
-                    var normal = _styles.NormalStyle;
-                    Styles.Composite(ref normal, ref format);
-                    format = normal;
-                }
-                var empty = new StyleFormat();
-                if (!IncludeNumber)
-                {
-                    format.NumberFormat = empty.NumberFormat;
-                }
-                if (!IncludeFont)
-                {
-                    format.Font = empty.Font;
-                }
-                if (!IncludeAlignment)
-                {
-                    format.Alignment = empty.Alignment;
-                }
-                if (!IncludeBorder)
-                {
-                    format.Border = empty.Border;
-                }
-                if (!IncludePatterns)
-                {
-                    format.Fill = empty.Fill;
-                }
-                if (!IncludeProtection)
-                {
-                    format.Protection = empty.Protection;
-                }
-                return format;
+                var normal = _styles.NormalStyle;
+                Styles.Composite(ref normal, ref format);
+                format = normal;
             }
+            var empty = new StyleFormat();
+            if (!IncludeNumber)
+            {
+                format.NumberFormat = empty.NumberFormat;
+            }
+            if (!IncludeFont)
+            {
+                format.Font = empty.Font;
+            }
+            if (!IncludeAlignment)
+            {
+                format.Alignment = empty.Alignment;
+            }
+            if (!IncludeBorder)
+            {
+                format.Border = empty.Border;
+            }
+            if (!IncludePatterns)
+            {
+                format.Fill = empty.Fill;
+            }
+            if (!IncludeProtection)
+            {
+                format.Protection = empty.Protection;
+            }
+            return format;
         }
 
         public IFont Font

@@ -795,7 +795,7 @@ namespace GrapeCity.Spreadsheet
                 if (entry.Name == style.Name)
                 {
                     var r = entry.Range;
-                    XlStyles.Apply(style.IncludedFormat, new CellRange(this, r.Row, r.Column, r.Row2, r.Column2).XlStyle);
+                    XlStyles.Apply(style.IncludedFormat(false), new CellRange(this, r.Row, r.Column, r.Row2, r.Column2).XlStyle);
                 }
             }
         }
