@@ -135,6 +135,11 @@ namespace GrapeCity.Spreadsheet.Commands
                     }
                     Worksheet.CheckCellsEditable(r.Row, r.Column, r.Row2, r.Column2);
                 }
+                if ((_clear & (ManipulationOptions.Formatting | ManipulationOptions.NumberFormat)) != 0)
+                {
+                    // Clearing formats (Clear All) changes formats, which a protected sheet refuses as Clear Formats does.
+                    Worksheet.CheckFormatEditable();
+                }
                 if (_action == Actions.Cut || _action == Actions.Move || _fill.HasValue)
                 {
                     _source.CheckCellsEditable(_sourceRange.Row, _sourceRange.Column, _sourceRange.Row2, _sourceRange.Column2);
