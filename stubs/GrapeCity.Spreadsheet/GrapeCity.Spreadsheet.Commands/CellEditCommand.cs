@@ -169,7 +169,8 @@ namespace GrapeCity.Spreadsheet.Commands
             catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
             {
                 // ClosedXML can't calculate the workbook with it (a number past a double's range) and would
-                // throw at every later change: the cell is put back.
+                // throw at every later change: its calculation is finished and the cell put back.
+                Worksheet.Workbook?.FinishCalculation(new[] { Worksheet.Xl.Cell(_row + 1, _column + 1) });
                 Undo();
                 commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The workbook can't be calculated with this entry: " + e.Message };
                 return;

@@ -1,5 +1,6 @@
 // Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -329,7 +330,9 @@ namespace GrapeCity.Spreadsheet
                 }
                 catch (NotImplementedException)
                 {
-                    // A formula ClosedXML can't calculate (a 3D reference, a range intersection) keeps its last result.
+                    // A formula ClosedXML can't calculate (a 3D reference, a range intersection) keeps its last result, held
+                    // as that while the formulas after it calculate.
+                    circular = CalculateHolding(formulas);
                 }
                 var ui = _workbookSet.UIManager;
                 if (ui == null)
@@ -349,6 +352,81 @@ namespace GrapeCity.Spreadsheet
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// ClosedXML stops calculating at a formula it throws on and stays there, and throws at every later
+        /// recalculation once that formula is taken away: the given cells, that one among them, take a plain value's
+        /// formula, which puts them back in its chain, and the workbook is recalculated once, which finishes that round.
+        /// </summary>
+        internal void FinishCalculation(IEnumerable<IXLCell> cells)
+        {
+            foreach (IXLCell cell in cells.Where(c => c.HasFormula && !c.HasArrayFormula).ToList())
+            {
+                cell.FormulaA1 = "0";
+            }
+            try
+            {
+                _xl.RecalculateAllFormulas();
+            }
+            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
+            {
+                // A circular reference, or another formula ClosedXML can't calculate, ends the round as before.
+            }
+        }
+
+        /// <summary>
+        /// Recalculates with the formulas ClosedXML can't calculate (tried on empty sheets of the same names) held as
+        /// their last results (formulas, by cell), so the formulas after them calculate; true at a circular reference.
+        /// </summary>
+        private bool CalculateHolding(Dictionary<IXLCell, XLCellValue> formulas)
+        {
+            var held = new Dictionary<IXLCell, string>();
+            using (var blank = new XLWorkbook())
+            {
+                foreach (IXLWorksheet sheet in _xl.Worksheets)
+                {
+                    blank.AddWorksheet(sheet.Name);
+                }
+                foreach (IXLCell cell in formulas.Keys.Where(c => !c.HasArrayFormula))
+                {
+                    try
+                    {
+                        blank.Worksheet(cell.Worksheet.Name).Evaluate(cell.FormulaA1, cell.Address.ToString());
+                    }
+                    catch (NotImplementedException)
+                    {
+                        held[cell] = cell.FormulaA1;
+                    }
+                    catch (ArgumentException)
+                    {
+                        // On empty cells it may give NaN or infinity, which tells nothing of the workbook's values.
+                    }
+                }
+            }
+            FinishCalculation(held.Keys);
+            foreach (var cell in held)
+            {
+                CellRange.SetValue(cell.Key, formulas[cell.Key]);
+            }
+            bool circular = false;
+            try
+            {
+                _xl.RecalculateAllFormulas();
+            }
+            catch (InvalidOperationException)
+            {
+                circular = true;
+            }
+            catch (NotImplementedException)
+            {
+                // One more that the empty sheets calculate stops it as before.
+            }
+            foreach (var cell in held)
+            {
+                cell.Key.FormulaA1 = cell.Value;
+            }
+            return circular;
         }
 
         /// <summary>
