@@ -59,6 +59,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private List<(IXLDataValidation Rule, string[] Addresses)> _savedSourceRules;
         private List<(IXLWorksheet Sheet, int Row, int Column, string Formula)> _followed;
         private List<(IXLDefinedName Name, string RefersTo)> _names;
+        private Reference _printArea;
         private List<(Table Table, Reference From)> _movedTables;
         private List<(Table Table, Reference From, List<(string Name, XLTotalsRowFunction Function, string Formula)> Fields)> _shiftedTables;
         private List<(string Table, int Index, string Name)> _named;
@@ -193,6 +194,7 @@ namespace GrapeCity.Spreadsheet.Commands
             // A move of rows (columns) takes lines out of the tables it passes and puts none in (ClosedXML's delete and insert): their blocks and columns are kept for undo.
             _shiftedTables = _action == Actions.InsertSplitOverRow || _action == Actions.InsertSplitOverColumn
                 ? Worksheet.Tables.Cast<Table>().Select(t => (t, t.Reference, Fields(t.Xl))).ToList() : null;
+            _printArea = Worksheet.PageSetup.PrintArea;
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -254,6 +256,11 @@ namespace GrapeCity.Spreadsheet.Commands
                 sheet.Cell(row, column).FormulaA1 = formula;
             }
             _names?.ForEach(n => n.Name.RefersTo = n.RefersTo);
+            // The print area ClosedXML's delete of the moved rows (columns) cut short or lost.
+            if (_shiftedTables != null && !Worksheet.PageSetup.PrintArea.Equals(_printArea))
+            {
+                Worksheet.PageSetup.PrintArea = _printArea;
+            }
             // The gradients a clear took and the cell types (which draw a cell too) go back before the cells, whose Restore has the view draw them again.
             if ((_clear & ManipulationOptions.Formatting) != 0)
             {

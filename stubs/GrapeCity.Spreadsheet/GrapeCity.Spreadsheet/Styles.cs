@@ -81,6 +81,8 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Adds again a custom style the extension part kept, from what <see cref="Style.ToXml"/> wrote.</summary>
         internal void ReadStyle(XElement element)
         {
+            // A built-in style of that name had been deleted before the custom one was made under it.
+            (this[(string)element.Attribute("name")] as Style)?.Delete();
             var style = (Style)Add((string)element.Attribute("name"), new StyleFormat
             {
                 NumberFormat = (NumberFormat)TableStyleElement.FieldsFromXml(element.Element("numberFormat"), typeof(NumberFormat)),
