@@ -142,13 +142,23 @@ namespace GrapeCity.Spreadsheet
             };
         }
 
-        /// <summary>
-        /// Puts the criteria set on the sheet's filter on its ClosedXML filter, for writing: values, custom criteria,
-        /// top items and above or below average. A color criterion has no form in ClosedXML's model and is left out.
-        /// </summary>
+        /// <summary>The sheet's filter and those of its tables that show their buttons.</summary>
+        private static IEnumerable<AutoFilter> Filters(Worksheet sheet)
+        {
+            return new[] { sheet.AutoFilter }.Concat(sheet.Tables.OfType<Table>().Select(t => t.AutoFilter)).Where(f => f != null);
+        }
+
         internal static void Write(Worksheet sheet)
         {
-            AutoFilter filter = sheet.AutoFilter;
+            Filters(sheet).ToList().ForEach(Write);
+        }
+
+        /// <summary>
+        /// Puts the criteria set on a sheet's or table's filter on its ClosedXML filter, for writing: values, custom criteria,
+        /// top items and above or below average. A color criterion has no form in ClosedXML's model and is left out.
+        /// </summary>
+        private static void Write(AutoFilter filter)
+        {
             foreach (var pair in filter == null ? new Dictionary<int, ColumnFilter>() : filter.GetState().Columns)
             {
                 if (pair.Value.Writable)
@@ -164,10 +174,10 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        /// <summary>Takes the criteria Write put on the ClosedXML filter off it again, so only the engine's filter rows.</summary>
+        /// <summary>Takes the criteria Write put on the ClosedXML filters off them again, so only the engine's filters row.</summary>
         internal static void Clear(Worksheet sheet)
         {
-            AutoFilter filter = sheet.AutoFilter;
+            foreach (AutoFilter filter in Filters(sheet))
             foreach (int index in filter == null ? new List<int>() : filter.GetState().Columns.Where(p => p.Value.Writable).Select(p => p.Key).ToList())
             {
                 filter.Xl.Column(index + 1).Clear(false);
@@ -175,7 +185,7 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// Takes the criteria of the sheets' filters in a file (those a ColumnFilter can hold) into the sheets'
+        /// Takes the criteria of the sheets' and tables' filters in a file (those a ColumnFilter can hold) into those
         /// filters, and off their ClosedXML filters, so the drop-down shows them and Reapply filters by them.
         /// </summary>
         internal static void Read(Workbook workbook, System.IO.Stream package)
@@ -184,9 +194,12 @@ namespace GrapeCity.Spreadsheet
             {
                 foreach (var s in document.WorkbookPart.Workbook.Sheets.Elements<DocumentFormat.OpenXml.Spreadsheet.Sheet>())
                 {
-                    var xml = (document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart)?.Worksheet.GetFirstChild<DocumentFormat.OpenXml.Spreadsheet.AutoFilter>();
-                    AutoFilter filter = xml == null ? null : workbook.Worksheets[s.Name]?.AutoFilter;
-                    foreach (var column in filter == null ? Enumerable.Empty<DocumentFormat.OpenXml.Spreadsheet.FilterColumn>() : xml.Elements<DocumentFormat.OpenXml.Spreadsheet.FilterColumn>())
+                    var part = document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart;
+                    var sheet = part == null ? null : workbook.Worksheets[s.Name] as Worksheet;
+                    var filters = new List<(DocumentFormat.OpenXml.Spreadsheet.AutoFilter Xml, AutoFilter Filter)> { (part?.Worksheet.GetFirstChild<DocumentFormat.OpenXml.Spreadsheet.AutoFilter>(), sheet?.AutoFilter) };
+                    filters.AddRange(sheet == null ? Enumerable.Empty<(DocumentFormat.OpenXml.Spreadsheet.AutoFilter, AutoFilter)>() : part.TableDefinitionParts.Select(t => (t.Table.AutoFilter, (sheet.Tables[t.Table.Name?.Value] as Table)?.AutoFilter)));
+                    foreach (var (xml, filter) in filters.Where(f => f.Xml != null && f.Filter != null))
+                    foreach (var column in xml.Elements<DocumentFormat.OpenXml.Spreadsheet.FilterColumn>())
                     {
                         ColumnFilter read = ColumnFilter.Read(column);
                         if (read != null)
