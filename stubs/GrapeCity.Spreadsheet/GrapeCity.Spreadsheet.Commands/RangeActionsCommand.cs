@@ -335,6 +335,12 @@ namespace GrapeCity.Spreadsheet.Commands
             int targetRow = _targetRow;
             int targetColumn = _targetColumn;
             Action shifted = null;
+            // ClosedXML's delete of a merged cell's first row (column) loses it when it was merged again (as undo does): a move of rows (columns)
+            // takes apart the merged cells it doesn't hold whole and merges them again where Shift puts their ends.
+            bool isRow = _action == Actions.InsertSplitOverRow;
+            var merged = isRow || _action == Actions.InsertSplitOverColumn ? xl.MergedRanges.Select(m => m.RangeAddress).Select(a => new Reference(a.FirstAddress.RowNumber - 1,
+                a.FirstAddress.ColumnNumber - 1, a.LastAddress.RowNumber - 1, a.LastAddress.ColumnNumber - 1)).Where(m => !_sourceRange.Contains(m)).ToList() : new List<Reference>();
+            merged.ForEach(m => xl.Range(m.Row + 1, m.Column + 1, m.Row2 + 1, m.Column2 + 1).Unmerge());
             // The tables a move of rows (columns) holds whole go along with it, their columns and filter read before ClosedXML's delete leaves them with no block.
             var taken = MovedTables(_action == Actions.InsertSplitOverRow || _action == Actions.InsertSplitOverColumn)
                 .Select(t => (Table: t, From: t.Reference, Fields: Fields(t.Xl), Filter: t.AutoFilter?.Move(Moved(t.Reference).Column - t.Reference.Column))).ToList();
@@ -369,6 +375,15 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
             }
             shifted?.Invoke();
+            foreach (Reference m in merged)
+            {
+                int row = isRow ? Shift(m.Row, true) : m.Row, row2 = isRow ? Shift(m.Row2, false) : m.Row2;
+                int column = isRow ? m.Column : Shift(m.Column, true), column2 = isRow ? m.Column2 : Shift(m.Column2, false);
+                if (row < row2 || column < column2)
+                {
+                    xl.Range(row + 1, column + 1, row2 + 1, column2 + 1).Merge();
+                }
+            }
             Place(taken.Select(t => (t.Table, Moved(t.From))).ToList(), Worksheet, taken.Select(t => t.Fields).ToList());
             taken.ForEach(t => t.Filter?.Invoke(t.Table.AutoFilter));
             foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
@@ -942,7 +957,7 @@ namespace GrapeCity.Spreadsheet.Commands
         }
 
         /// <summary>
-        /// The block to keep for undo: every range merged, or the source and target together; an
+        /// The block to keep for undo: every range merged, or the source and target together, with the merged cells they reach into; an
         /// insert also shifts the cells after it, so the block runs on to the last cell in use.
         /// </summary>
         private Reference Area()
@@ -969,7 +984,8 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 column2 = Math.Max(column2, last.Address.ColumnNumber - 1);
             }
-            return new Reference(row, column, row2, column2);
+            // A merged cell the block reaches into is kept whole: landing cells there unmerges it.
+            return Worksheet.LayoutManager.FindMergedCell(row, column, row2, column2, out Reference whole) ? whole : new Reference(row, column, row2, column2);
         }
     }
 }
