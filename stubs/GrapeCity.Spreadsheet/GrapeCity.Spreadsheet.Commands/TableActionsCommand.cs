@@ -54,7 +54,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private CellSnapshot _saved;
         private List<(int Row, int Column, string Formula)> _followed;
         private bool _headerRowPutIn;
-        private (XLTotalsRowFunction Function, string Formula)[] _oldTotals;
+        private (XLTotalsRowFunction Function, string Formula, string Label)[] _oldTotals;
 
         /// <summary>Shows (value true) or hides the table option.</summary>
         public TableActionsCommand(ITable table, TableActions action, bool value)
@@ -207,7 +207,7 @@ namespace GrapeCity.Spreadsheet.Commands
             {
                 // The columns' totals, given back on undo: the cells put back land the totals row's labels while the columns are still in the
                 // moved order, and a label ClosedXML gives a column takes its function.
-                _oldTotals = _table.Xl.Fields.Select(f => _table.ShowTotals ? (f.TotalsRowFunction, f.TotalsRowFunction == XLTotalsRowFunction.Custom ? f.TotalsRowFormulaA1 : null) : (XLTotalsRowFunction.None, null)).ToArray();
+                _oldTotals = _table.Xl.Fields.Select(f => _table.ShowTotals ? (f.TotalsRowFunction, f.TotalsRowFunction == XLTotalsRowFunction.Custom ? f.TotalsRowFormulaA1 : null, f.TotalsRowLabel) : (XLTotalsRowFunction.None, null, null)).ToArray();
                 base.SaveUndoStateCore();
                 return;
             }
@@ -224,6 +224,9 @@ namespace GrapeCity.Spreadsheet.Commands
             if (_kind == Kind.Toggle)
             {
                 _oldValue = Get(_action);
+                // A totals row taken away leaves its cells empty when it is shown again; undo puts them back.
+                Reference r = _oldReference;
+                _saved = _action == TableActions.ToggleTotalRow && _oldValue ? new CellSnapshot(Worksheet, new Reference(r.Row2, r.Column, r.Row2, r.Column2)) : null;
             }
         }
 
@@ -303,6 +306,17 @@ namespace GrapeCity.Spreadsheet.Commands
                             field.TotalsRowFunction = _oldTotals[field.Index].Function;
                         }
                     }
+                    // A column without a function (a formula typed in its totals cell, or none) has its own label again, its cell's formula kept.
+                    foreach (IXLTableField field in _table.Xl.Fields.Where(f => _table.ShowTotals && _oldTotals[f.Index].Function == XLTotalsRowFunction.None && f.TotalsRowLabel != _oldTotals[f.Index].Label).ToList())
+                    {
+                        IXLCell cell = _table.Xl.TotalsRow().Cell(field.Index + 1);
+                        string formula = cell.HasFormula ? cell.FormulaA1 : null;
+                        field.TotalsRowLabel = _oldTotals[field.Index].Label;
+                        if (formula != null)
+                        {
+                            cell.FormulaA1 = formula;
+                        }
+                    }
                     LandTotals(_table.Xl);
                     Worksheet.Workbook?.OnCellsChanged();
                     Redraw();
@@ -325,6 +339,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
                 case Kind.Toggle:
                     Set(_action, _oldValue);
+                    _saved?.Restore();
                     if (_headerRowPutIn)
                     {
                         Reference put = _oldReference;

@@ -567,7 +567,19 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             #region Set Cell Type Button State
 
             ICellType cellType = style.NumberFormat.CellType;
-            
+            // Every toggle is reset to null first, so only the active cell's type shows checked (the toggles are no group).
+            // No branch sets General or RadioGroup to true.
+            this.homeTabItem.CellType_Button.IsChecked =
+                this.homeTabItem.CellType_CheckBox.IsChecked =
+                this.homeTabItem.CellType_ComboBox.IsChecked =
+                this.homeTabItem.CellType_DateTime.IsChecked =
+                this.homeTabItem.CellType_General.IsChecked =
+                this.homeTabItem.CellType_Image.IsChecked =
+                this.homeTabItem.CellType_Mask.IsChecked =
+                this.homeTabItem.CellType_Number.IsChecked =
+                this.homeTabItem.CellType_RadioGroup.IsChecked =
+                this.homeTabItem.CellType_TextBox.IsChecked = null;
+
             #region Use If [ else if ] for Type comparing.
             if (cellType is CellType.ButtonCellType)
             {
@@ -601,21 +613,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             else if (cellType is CellType.ImageCellType)
             {
                 this.homeTabItem.CellType_Image.IsChecked = true;
-            }
-            else
-            {
-                // No branch sets General or RadioGroup to true. They only take part in this reset
-                // to null.
-                this.homeTabItem.CellType_Button.IsChecked =
-                    this.homeTabItem.CellType_CheckBox.IsChecked =
-                    this.homeTabItem.CellType_ComboBox.IsChecked =
-                    this.homeTabItem.CellType_DateTime.IsChecked =
-                    this.homeTabItem.CellType_General.IsChecked =
-                    this.homeTabItem.CellType_Image.IsChecked =
-                    this.homeTabItem.CellType_Mask.IsChecked =
-                    this.homeTabItem.CellType_Number.IsChecked =
-                    this.homeTabItem.CellType_RadioGroup.IsChecked =
-                    this.homeTabItem.CellType_TextBox.IsChecked = null;
             }
             #endregion //Use If [ else if ] for Type comparing.
 
