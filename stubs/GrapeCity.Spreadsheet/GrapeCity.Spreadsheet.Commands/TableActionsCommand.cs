@@ -408,15 +408,16 @@ namespace GrapeCity.Spreadsheet.Commands
         }
 
         /// <summary>
-        /// The formulas of the workbook's cells that name the table (from[...], in any case, outside quoted text)
-        /// name it by its new name, and the workbook recalculates.
+        /// The formulas of the workbook's cells, and its defined names (of the workbook and of each sheet), that name the
+        /// table (from[...], in any case, outside quoted text) name it by its new name, and the workbook recalculates.
         /// </summary>
         private void Rename(string from, string to)
         {
             var named = new Regex(@"""[^""]*""|'[^']*'|(?<![A-Za-z0-9_.\\])" + Regex.Escape(from) + @"(?=\[)", RegexOptions.IgnoreCase);
+            MatchEvaluator rename = m => m.Value[0] == '"' || m.Value[0] == '\'' ? m.Value : to;
             foreach (IXLCell cell in Worksheet.Workbook.Xl.Worksheets.SelectMany(ws => ws.CellsUsed(c => c.HasFormula)).ToList())
             {
-                string formula = named.Replace(cell.FormulaA1, m => m.Value[0] == '"' || m.Value[0] == '\'' ? m.Value : to);
+                string formula = named.Replace(cell.FormulaA1, rename);
                 if (formula != cell.FormulaA1 && cell.HasArrayFormula)
                 {
                     // An array formula is given its new text over all its cells at once, or the cells would part.
@@ -425,6 +426,14 @@ namespace GrapeCity.Spreadsheet.Commands
                 else if (formula != cell.FormulaA1)
                 {
                     cell.FormulaA1 = formula;
+                }
+            }
+            foreach (IXLDefinedName name in Worksheet.Workbook.Xl.DefinedNames.Concat(Worksheet.Workbook.Xl.Worksheets.SelectMany(ws => ws.DefinedNames)).ToList())
+            {
+                string refersTo = named.Replace(name.RefersTo, rename);
+                if (refersTo != name.RefersTo)
+                {
+                    name.RefersTo = refersTo;
                 }
             }
             Worksheet.Workbook.OnCellsChanged();
