@@ -160,14 +160,19 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Recalculates every formula of the workbook, and the view shows the results.</summary>
         public void Calculate()
         {
+            var formulas = _xl.Worksheets.SelectMany(s => s.CellsUsed(c => c.HasFormula)).ToDictionary(c => c, c => c.CachedValue);
             try
             {
                 _xl.RecalculateAllFormulas();
             }
-            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
+            catch (InvalidOperationException)
             {
-                // ClosedXML stops at a circular reference, or at a formula it can't calculate (a 3D reference,
-                // a range intersection); the formulas before it keep their results.
+                // ClosedXML stops at a circular reference; the formulas before it keep their results.
+            }
+            catch (NotImplementedException)
+            {
+                // A formula it can't calculate (a 3D reference, a range intersection) is held as its last result, as after input.
+                CalculateHolding(formulas);
             }
             _workbookSet?.UIManager?.DataChanged(_activeSheet, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
@@ -357,9 +362,9 @@ namespace GrapeCity.Spreadsheet
         /// <summary>
         /// ClosedXML stops calculating at a formula it throws on and stays there, and throws at every later
         /// recalculation once that formula is taken away: the given cells, that one among them, take a plain value's
-        /// formula, which puts them back in its chain, and the workbook is recalculated once, which finishes that round.
+        /// formula, which puts them back in its chain, and the workbook (or the one sheet given) is recalculated once, which finishes that round.
         /// </summary>
-        internal void FinishCalculation(IEnumerable<IXLCell> cells)
+        internal void FinishCalculation(IEnumerable<IXLCell> cells, IXLWorksheet only = null)
         {
             foreach (IXLCell cell in cells.Where(c => c.HasFormula && !c.HasArrayFormula).ToList())
             {
@@ -367,9 +372,9 @@ namespace GrapeCity.Spreadsheet
             }
             try
             {
-                _xl.RecalculateAllFormulas();
+                Recalculate(only);
             }
-            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
+            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException || e is ArgumentException)
             {
                 // A circular reference, or another formula ClosedXML can't calculate, ends the round as before.
             }
@@ -377,9 +382,9 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Recalculates with the formulas ClosedXML can't calculate (tried on empty sheets of the same names) held as
-        /// their last results (formulas, by cell), so the formulas after them calculate; true at a circular reference.
+        /// their last results (formulas, by cell), so the formulas after them in the workbook (or the one sheet given) calculate; true at a circular reference.
         /// </summary>
-        private bool CalculateHolding(Dictionary<IXLCell, XLCellValue> formulas)
+        internal bool CalculateHolding(Dictionary<IXLCell, XLCellValue> formulas, IXLWorksheet only = null)
         {
             var held = new Dictionary<IXLCell, string>();
             using (var blank = new XLWorkbook())
@@ -404,7 +409,7 @@ namespace GrapeCity.Spreadsheet
                     }
                 }
             }
-            FinishCalculation(held.Keys);
+            FinishCalculation(held.Keys, only);
             foreach (var cell in held)
             {
                 CellRange.SetValue(cell.Key, formulas[cell.Key]);
@@ -412,7 +417,7 @@ namespace GrapeCity.Spreadsheet
             bool circular = false;
             try
             {
-                _xl.RecalculateAllFormulas();
+                Recalculate(only);
             }
             catch (InvalidOperationException)
             {
@@ -427,6 +432,19 @@ namespace GrapeCity.Spreadsheet
                 cell.Key.FormulaA1 = cell.Value;
             }
             return circular;
+        }
+
+        /// <summary>Recalculates the workbook, or the one sheet given.</summary>
+        private void Recalculate(IXLWorksheet only)
+        {
+            if (only == null)
+            {
+                _xl.RecalculateAllFormulas();
+            }
+            else
+            {
+                only.RecalculateAllFormulas();
+            }
         }
 
         /// <summary>

@@ -588,14 +588,19 @@ namespace GrapeCity.Spreadsheet
         /// <summary>Recalculates the sheet's formulas; those of the other sheets are left as they are.</summary>
         public void Calculate()
         {
+            var formulas = Xl.CellsUsed(c => c.HasFormula).ToDictionary(c => c, c => c.CachedValue);
             try
             {
                 Xl.RecalculateAllFormulas();
             }
-            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
+            catch (InvalidOperationException)
             {
-                // ClosedXML stops at a circular reference, or at a formula it can't calculate (a 3D reference,
-                // a range intersection); the formulas before it keep their results.
+                // ClosedXML stops at a circular reference; the formulas before it keep their results.
+            }
+            catch (NotImplementedException)
+            {
+                // A formula it can't calculate (a 3D reference, a range intersection) is held as its last result, as after input.
+                _workbook?.CalculateHolding(formulas, Xl);
             }
             WorkbookSet?.UIManager?.DataChanged(this, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
