@@ -1,7 +1,9 @@
 // Stands in for the spreadsheet engine, which cannot be had: only what the parts call.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 
 namespace GrapeCity.Spreadsheet
@@ -25,12 +27,35 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
-        /// <summary>Defines a name for a formula or reference text; the formulas follow it.</summary>
+        /// <summary>
+        /// Defines a name for a formula or reference text; the formulas follow it. A name reading itself, straight or through
+        /// other names, is refused (ArgumentException): ClosedXML would evaluate a formula using it without end.
+        /// </summary>
         public IName Add(string name, string refersTo)
         {
-            var added = new Name(_workbook, _workbook.Xl.DefinedNames.Add(name, refersTo.StartsWith("=") ? refersTo.Substring(1) : refersTo));
+            string formula = refersTo.StartsWith("=") ? refersTo.Substring(1) : refersTo;
+            if (Reads(formula, name, new HashSet<string>(StringComparer.OrdinalIgnoreCase)))
+            {
+                throw new ArgumentException("The name '" + name + "' refers to itself.");
+            }
+            var added = new Name(_workbook, _workbook.Xl.DefinedNames.Add(name, formula));
             _workbook.OnCellsChanged();
             return added;
+        }
+
+        /// <summary>True when the formula (its texts and sheet names aside) reads the name, or a defined name reading it.</summary>
+        private bool Reads(string formula, string name, HashSet<string> seen)
+        {
+            string plain = Regex.Replace(formula, "\"[^\"]*\"|'(?:[^']|'')*'!", string.Empty);
+            foreach (Match m in Regex.Matches(plain, @"(?<![\w.!$\\])[A-Za-z_\\][\w.\\]*(?![\w.\\]*[(!$])"))
+            {
+                if (string.Equals(m.Value, name, StringComparison.OrdinalIgnoreCase)
+                    || (seen.Add(m.Value) && _workbook.Xl.DefinedNames.TryGetValue(m.Value, out IXLDefinedName defined) && Reads(defined.RefersTo, name, seen)))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public IEnumerator<IName> GetEnumerator()
