@@ -279,7 +279,7 @@ namespace GrapeCity.Spreadsheet.Charts
                 for (int c = firstColumn; c <= src.Column2; c++)
                 {
                     string name = headerRow ? Text(sheet.GetValue(src.Row, c)) : null;
-                    series.Add(new Series(name, type, Math.Max(0, dataRows)) { Values = new Reference(firstRow, c, src.Row2, c) });
+                    series.Add(new Series(name, type, Math.Max(0, dataRows)) { Values = new Reference(firstRow, c, src.Row2, c), NameCell = headerRow ? new Reference(src.Row, c, src.Row, c) : Reference.Empty });
                 }
             }
             else
@@ -287,7 +287,7 @@ namespace GrapeCity.Spreadsheet.Charts
                 for (int r = firstRow; r <= src.Row2; r++)
                 {
                     string name = headerColumn ? Text(sheet.GetValue(r, src.Column)) : null;
-                    series.Add(new Series(name, type, Math.Max(0, dataColumns)) { Values = new Reference(r, firstColumn, r, src.Column2) });
+                    series.Add(new Series(name, type, Math.Max(0, dataColumns)) { Values = new Reference(r, firstColumn, r, src.Column2), NameCell = headerColumn ? new Reference(r, src.Column, r, src.Column) : Reference.Empty });
                 }
             }
             foreach (Series s in series)
@@ -352,7 +352,7 @@ namespace GrapeCity.Spreadsheet.Charts
             foreach (Series s in _series)
             {
                 var series = new XElement("series", s.Name == null ? null : new XAttribute("name", s.Name), new XAttribute("type", s.ChartType),
-                    new XAttribute("axis", s.AxisGroup), new XAttribute("points", s.Points.Count), new XAttribute("values", Join(s.Values)),
+                    new XAttribute("axis", s.AxisGroup), new XAttribute("points", s.Points.Count), new XAttribute("values", Join(s.Values)), new XAttribute("nameCell", Join(s.NameCell)),
                     new XAttribute("errorBar", s.ErrorBarType), new XAttribute("errorAmount", s.ErrorBarAmount),
                     new XAttribute("labels", s.DataLabels.Visible), new XAttribute("labelPosition", s.DataLabels.Position), new XAttribute("labelShape", s.DataLabels.Shape));
                 foreach (var pair in s.DataLabels.Own)
@@ -396,6 +396,7 @@ namespace GrapeCity.Spreadsheet.Charts
                 {
                     AxisGroup = Enum.Parse<AxisGroup>((string)e.Attribute("axis")),
                     Values = ReferenceOf(e, "values"),
+                    NameCell = e.Attribute("nameCell") == null ? Reference.Empty : ReferenceOf(e, "nameCell"),
                     ErrorBarType = Enum.Parse<ErrorBarType>((string)e.Attribute("errorBar")),
                     ErrorBarAmount = (int)e.Attribute("errorAmount"),
                     Owner = chart,
@@ -458,7 +459,7 @@ namespace GrapeCity.Spreadsheet.Charts
             return value is string s && s.Length > 0;
         }
 
-        private static string Text(object value)
+        internal static string Text(object value)
         {
             return value == null ? null : Convert.ToString(value, CultureInfo.CurrentCulture);
         }

@@ -4,16 +4,26 @@ namespace GrapeCity.Spreadsheet.Charts
     /// <summary>A series of a chart object.</summary>
     public partial class Series : ISeries
     {
+        private readonly string _name;
+
         internal Series(string name, ChartType chartType, int pointCount)
         {
-            Name = name;
+            _name = name;
+            NameCell = Reference.Empty;
             ChartType = chartType;
             Points = new Points(this, pointCount);
             DataLabels = new DataLabels();
             Visible = true;
         }
 
-        public string Name { get; }
+        /// <summary>The text of the heading cell that names the series, so it follows edits of that cell; the name it was read with when it has none.</summary>
+        public string Name
+        {
+            get { return NameCell.IsEmpty() || Owner == null ? _name : ChartObject.Text(Owner.WorksheetDrawing.Worksheet.GetValue(NameCell.Row, NameCell.Column)); }
+        }
+
+        /// <summary>The heading cell the series' name is read from; empty when the source has no heading.</summary>
+        internal Reference NameCell { get; set; }
 
         /// <summary>The chart the series belongs to.</summary>
         internal ChartObject Owner { get; set; }
