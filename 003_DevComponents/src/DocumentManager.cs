@@ -752,16 +752,17 @@ class DocumentManager
             var fileExtension = GetExtension(_path);
             result = SaveSpread(_path, fileExtension);
 
-            if (!IsTemplateMode)
+            // A failed save leaves the document's file, and the recent list, as they were.
+            if (result && !IsTemplateMode)
             {
                 currentExtension = fileExtension;
                 currentPath = _path;
             }
 
-            // The name as typed in the dialog is added to the recent list, which can lack the
-            // ".xlsx" that EnsureExtension appended.
-            RecentFileList2.AddFile(dialog.FileName);
-            
+            if (result)
+            {
+                RecentFileList2.AddFile(_path);
+            }
         }
         else
         {

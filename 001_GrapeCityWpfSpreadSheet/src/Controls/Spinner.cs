@@ -161,7 +161,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
             double parsed = 0;
             string text = _textBox.Text;
             bool empty = string.IsNullOrWhiteSpace(text);
-            if (empty || double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out parsed))
+            if (empty || (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out parsed) && !double.IsNaN(parsed)))
             {
                 _updatingText = true;
                 Value = empty ? (double?)null : parsed;

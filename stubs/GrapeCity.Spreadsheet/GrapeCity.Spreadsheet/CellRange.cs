@@ -82,9 +82,9 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// A reference such as "B4:B10" or "C3", read relative to this block's first cell. Text
-        /// that is no reference of the sheet is refused (ArgumentException), a row past its end too,
-        /// and so is one naming another sheet, or a defined name of another sheet's cells (ClosedXML
-        /// reads past the sheet name).
+        /// that is no reference of the sheet is refused (ArgumentException), a row past its end or an
+        /// end in row 0 (B2:A0) too, and so is one naming another sheet, or a defined name of another
+        /// sheet's cells (ClosedXML reads past the sheet name).
         /// </summary>
         public IRange this[string reference]
         {
@@ -100,7 +100,7 @@ namespace GrapeCity.Spreadsheet
                     throw new ArgumentException("'" + reference + "' is not a reference of the sheet.", nameof(reference), e);
                 }
                 IXLRange named = _sheet.Xl.Workbook.Range(reference);
-                if (named != null ? named.Worksheet != _sheet.Xl : reference.IndexOf('!') >= 0)
+                if (!address.IsValid || (named != null ? named.Worksheet != _sheet.Xl : reference.IndexOf('!') >= 0))
                 {
                     throw new ArgumentException("'" + reference + "' is not a reference of the sheet.", nameof(reference));
                 }
