@@ -1574,6 +1574,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
       // General and RadioGroup name no type, so the dialog opens with none chosen.
       ShowCellTypeDialog(type != null, type);
       var cellType = Spread.Workbook.ActiveSheet.Selection.CellType;
+      // Every toggle is reset to null (indeterminate) first, the one just clicked among them (its click checked it, and a
+      // cancelled dialog changes nothing), so only the selection's own type shows checked (the toggles are no group).
+      CellType_Button.IsChecked = CellType_CheckBox.IsChecked = CellType_TextBox.IsChecked = CellType_DateTime.IsChecked = CellType_ComboBox.IsChecked =
+        CellType_Number.IsChecked = CellType_Mask.IsChecked = CellType_Image.IsChecked = CellType_General.IsChecked = CellType_RadioGroup.IsChecked = null;
 
       if (cellType is CellType.ButtonCellType)
       {
@@ -1606,19 +1610,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
       else if (cellType is CellType.ImageCellType)
       {
         CellType_Image.IsChecked = true;
-      }
-      else
-      {
-        // When the selection's cell type is none of the eight, all eight toggles are set to null,
-        // the indeterminate state.
-        CellType_Button.IsChecked = null;
-        CellType_CheckBox.IsChecked = null;
-        CellType_TextBox.IsChecked = null;
-        CellType_DateTime.IsChecked = null;
-        CellType_ComboBox.IsChecked = null;
-        CellType_Number.IsChecked = null;
-        CellType_Mask.IsChecked = null;
-        CellType_Image.IsChecked = null;
       }
     }
 
