@@ -277,9 +277,9 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
             }
             // A copy, cut or move gives the target cells types and takes them from cut or moved cells; a clear takes what it names.
-            if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move || (_clear & ManipulationOptions.CellType) != 0)
+            if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move || (_clear & ManipulationOptions.CellType) != 0 || _shiftedTables != null)
             {
-                foreach (Reference r in Changed())
+                foreach (Reference r in _shiftedTables != null ? new[] { Passed() } : Changed())
                 {
                     Worksheet.RestoreCellTypes(r, _savedCellTypes);
                 }
@@ -375,6 +375,13 @@ namespace GrapeCity.Spreadsheet.Commands
                     break;
             }
             shifted?.Invoke();
+            if (shifted != null)
+            {
+                // The cell types and style names of the lines moved or passed go with their cells.
+                int first = isRow ? _sourceRange.Row : _sourceRange.Column, last = isRow ? _sourceRange.Row2 : _sourceRange.Column2;
+                int by = isRow ? Moved(_sourceRange).Row - _sourceRange.Row : Moved(_sourceRange).Column - _sourceRange.Column;
+                Worksheet.MoveLines(Passed(), isRow, i => i >= first && i <= last ? i + by : Shift(i, true));
+            }
             foreach (Reference m in merged)
             {
                 int row = isRow ? Shift(m.Row, true) : m.Row, row2 = isRow ? Shift(m.Row2, false) : m.Row2;
@@ -598,6 +605,14 @@ namespace GrapeCity.Spreadsheet.Commands
                 string End(string end, int r, int c, bool start) => FormatCondition.MoveReferences(end, isRow ? Shift(r, start) - r : 0, isRow ? 0 : Shift(c, start) - c, new Reference(r, c, r, c));
                 return before + End(ends[0], row, column, true) + (ends.Length > 1 ? ":" + End(ends[1], row2, column2, false) : "");
             });
+        }
+
+        /// <summary>The lines a move of rows (columns) shifts: the source's and those it passes, across the source's columns (rows).</summary>
+        private Reference Passed()
+        {
+            return _action == Actions.InsertSplitOverRow
+                ? new Reference(Math.Min(_sourceRange.Row, _targetRow), _sourceRange.Column, Math.Max(_sourceRange.Row2, _targetRow - 1), _sourceRange.Column2)
+                : new Reference(_sourceRange.Row, Math.Min(_sourceRange.Column, _targetColumn), _sourceRange.Row2, Math.Max(_sourceRange.Column2, _targetColumn - 1));
         }
 
         /// <summary>The tables a cut or move (or, shifted, a move of rows or columns) takes along: those it holds whole.</summary>

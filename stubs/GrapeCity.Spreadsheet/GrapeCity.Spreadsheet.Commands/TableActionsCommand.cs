@@ -505,6 +505,8 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
             }
             LandRules(rules, moves.Select(m => (m.Block, m.Block.Row + m.Rows, m.Block.Column + m.Columns)));
+            // The cell types and style names go with their cells.
+            Worksheet.MoveLines(span, _isRow, i => i + moves.Where(m => _isRow ? m.Block.Row <= i && i <= m.Block.Row2 : m.Block.Column <= i && i <= m.Block.Column2).Sum(m => m.Rows + m.Columns));
             Reference moved = moves[0].Block;
             moved.Offset(moves[0].Rows, moves[0].Columns);
             return moved;

@@ -779,6 +779,32 @@ namespace GrapeCity.Spreadsheet
             }
         }
 
+        /// <summary>
+        /// Gives the cell types and style names of the block's rows (columns) to the lines the given one takes each to, as a move
+        /// of rows (columns) takes their cells; all are read before any is written.
+        /// </summary>
+        internal void MoveLines(Reference block, bool isRow, Func<int, int> to)
+        {
+            var cellTypes = CopyCellTypes();
+            var styleNames = CopyStyleNames();
+            SetCellType(block, null);
+            SetStyleName(block, "Normal");
+            _styleNames.Remove((block, "Normal"));
+            for (int i = isRow ? block.Row : block.Column; i <= (isRow ? block.Row2 : block.Column2); i++)
+            {
+                Reference line = isRow ? new Reference(i, block.Column, i, block.Column2) : new Reference(block.Row, i, block.Row2, i);
+                int by = to(i) - i;
+                Reference Moved(Reference range)
+                {
+                    Reference part = range.IntersectWith(ref line);
+                    part.Offset(isRow ? by : 0, isRow ? 0 : by);
+                    return part;
+                }
+                cellTypes.Where(e => e.Range.IsIntersected(line)).ToList().ForEach(e => SetCellType(Moved(e.Range), e.CellType));
+                styleNames.Where(e => e.Range.IsIntersected(line)).ToList().ForEach(e => SetStyleName(Moved(e.Range), e.Name));
+            }
+        }
+
         /// <summary>The named style last applied to a block holding the cell; "Normal" when none was.</summary>
         internal string GetStyleName(int row, int column)
         {
