@@ -514,11 +514,18 @@ namespace GrapeCity.Spreadsheet
                     // one fitted again, which then opens unfitted.
                     foreach (DocumentFormat.OpenXml.Spreadsheet.Sheet s in document.WorkbookPart.Workbook.Sheets)
                     {
-                        var fit = (document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart)?.Worksheet.SheetProperties?.PageSetupProperties;
+                        var part = document.WorkbookPart.GetPartById(s.Id) as DocumentFormat.OpenXml.Packaging.WorksheetPart;
+                        var fit = part?.Worksheet.SheetProperties?.PageSetupProperties;
                         Worksheet sheet = sheets.FirstOrDefault(w => w.Name == s.Name);
                         if (fit != null && sheet != null)
                         {
                             fit.FitToPage = sheet.Xl.PageSetup.PagesWide > 0 || sheet.Xl.PageSetup.PagesTall > 0 ? true : null;
+                        }
+                        // ClosedXML writes each pane frozen; a split window, whose pane sizes it
+                        // doesn't keep, is left out rather than opening again as frozen panes.
+                        if (part != null && sheet != null && sheet.View.Split)
+                        {
+                            part.Worksheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.Pane>().ToList().ForEach(pane => pane.Remove());
                         }
                     }
                 }

@@ -55,6 +55,20 @@ namespace GrapeCity.Spreadsheet
                 if (_xl != null)
                 {
                     _xl.Name = value;
+                    // ClosedXML renames the sheet in cell formulas and defined names only; the
+                    // validation rules and conditional formats naming it are given the new name too.
+                    string renamed = "'" + value.Replace("'", "''") + "'!";
+                    Func<string, string> rename = f => f == null ? null : System.Text.RegularExpressions.Regex.Replace(f, @"'((?:[^']|'')+)'!|([\w.]+)!",
+                        m => string.Equals(m.Groups[1].Success ? m.Groups[1].Value.Replace("''", "'") : m.Groups[2].Value, _name, StringComparison.OrdinalIgnoreCase) ? renamed : m.Value);
+                    foreach (Worksheet sheet in _workbook?.Worksheets.Cast<Worksheet>() ?? new[] { this })
+                    {
+                        foreach (IXLDataValidation rule in sheet.Xl.DataValidations)
+                        {
+                            rule.MinValue = rename(rule.MinValue);
+                            rule.MaxValue = rename(rule.MaxValue);
+                        }
+                        sheet.FormatConditionList.ForEach(c => (c.Formula1, c.Formula2) = (rename(c.Formula1), rename(c.Formula2)));
+                    }
                 }
                 _name = value;
             }
