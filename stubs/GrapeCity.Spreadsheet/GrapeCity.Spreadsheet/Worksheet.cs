@@ -787,7 +787,11 @@ namespace GrapeCity.Spreadsheet
             return "Normal";
         }
 
-        /// <summary>Gives the cells that use a named style its (changed) format again.</summary>
+        /// <summary>
+        /// Gives the cells that use a named style its (changed) format again. A block of styled whole columns (rows) running
+        /// from above the middle of the sheet down to its last row (from left of the middle to its last column) gives it to
+        /// the columns' (rows') style, which its cells and those made later take; the cells above (left of) it keep theirs.
+        /// </summary>
         internal void ReapplyStyle(Style style)
         {
             foreach (var entry in _styleNames)
@@ -795,7 +799,21 @@ namespace GrapeCity.Spreadsheet
                 if (entry.Name == style.Name)
                 {
                     var r = entry.Range;
-                    XlStyles.Apply(style.IncludedFormat(false), new CellRange(this, r.Row, r.Column, r.Row2, r.Column2).XlStyle);
+                    bool down = r.Row > 0 && r.Row < RowCount / 2 && r.Row2 >= RowCount - 1
+                        && Xl.Columns().Count(c => c.ColumnNumber() > r.Column && c.ColumnNumber() <= r.Column2 + 1 && !c.Style.Equals(Xl.Style)) > r.Column2 - r.Column;
+                    bool right = !down && r.Column > 0 && r.Column < ColumnCount / 2 && r.Column2 >= ColumnCount - 1
+                        && Xl.Rows().Count(x => x.RowNumber() > r.Row && x.RowNumber() <= r.Row2 + 1 && !x.Style.Equals(Xl.Style)) > r.Row2 - r.Row;
+                    var kept = down || right ? Xl.Range(down ? 1 : r.Row + 1, right ? 1 : r.Column + 1, down ? r.Row : r.Row2 + 1, right ? r.Column : r.Column2 + 1).Cells().ToList() : new List<IXLCell>();
+                    IXLWorksheet held = kept.Count > 0 ? new XLWorkbook().AddWorksheet() : null;
+                    for (int i = 0; i < kept.Count; i++)
+                    {
+                        held.Cell(i + 1, 1).Style = kept[i].Style;
+                    }
+                    XlStyles.Apply(style.IncludedFormat(false), new CellRange(this, down ? 0 : r.Row, right ? 0 : r.Column, r.Row2, r.Column2).XlStyle);
+                    for (int i = 0; i < kept.Count; i++)
+                    {
+                        kept[i].Style = held.Cell(i + 1, 1).Style;
+                    }
                 }
             }
         }
