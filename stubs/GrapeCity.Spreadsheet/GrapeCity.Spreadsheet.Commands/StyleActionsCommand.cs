@@ -17,6 +17,7 @@ namespace GrapeCity.Spreadsheet.Commands
         private readonly Action<IRange> _change;
         private readonly List<CellSnapshot> _saved = new List<CellSnapshot>();
         private List<KeyValuePair<Reference, GradientFillEffect>> _savedGradients;
+        private List<(Reference Range, ICellType CellType)> _savedCellTypes;
         private Reference[] _ranges;
 
         /// <summary>value true turns the option on; false or null turns it off.</summary>
@@ -72,6 +73,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 _saved.Add(new CellSnapshot(Worksheet, Worksheet.LayoutManager.FindMergedCell(r.Row, r.Column, r.Row2, r.Column2, out Reference whole) ? whole : r));
             }
             _savedGradients = Worksheet.CopyGradients();
+            _savedCellTypes = Worksheet.CopyCellTypes();
         }
 
         protected override void ExecuteCore(ref CommandResult commandResult, bool redo)
@@ -116,6 +118,7 @@ namespace GrapeCity.Spreadsheet.Commands
             foreach (Reference r in _ranges)
             {
                 Worksheet.RestoreGradients(r, _savedGradients);
+                Worksheet.RestoreCellTypes(r, _savedCellTypes);
             }
             foreach (CellSnapshot s in _saved)
             {

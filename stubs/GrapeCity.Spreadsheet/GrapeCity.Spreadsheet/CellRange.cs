@@ -437,16 +437,38 @@ namespace GrapeCity.Spreadsheet
                 return;
             }
             _sheet.CheckCellsEditable(first, _column, _row2, _column2);
-            var range = _sheet.Xl.Range(first + 1, _column + 1, _row2 + 1, _column2 + 1);
+            // Only the used cells are sorted (ClosedXML takes minutes over whole rows), the blank rows and columns past them staying
+            // as they are; the rows are told apart by their cells' values and position-free formulas, so the cell types and style
+            // names kept beside the cells go with them.
+            IRange used = _sheet.UsedRange;
+            int last = Math.Min(_row2, used.Row + used.RowCount - 1);
+            int column2 = Math.Min(_column2, Math.Max(used.Column + used.ColumnCount - 1, sortFields.Max(f => f.Column)));
+            if (last < first || column2 < _column)
+            {
+                return;
+            }
+            var range = _sheet.Xl.Range(first + 1, _column + 1, last + 1, column2 + 1);
             range.SortColumns.Clear();
             foreach (var field in sortFields)
             {
-                if (field.Column >= _column && field.Column <= _column2)
+                if (field.Column >= _column && field.Column <= column2)
                 {
                     range.SortColumns.Add(field.Column - _column + 1, field.Order == SortOrder.Descending ? XLSortOrder.Descending : XLSortOrder.Ascending, true, caseSensitive);
                 }
             }
+            string Key(int row) => string.Join("\t", _sheet.Xl.Range(row + 1, _column + 1, row + 1, column2 + 1).CellsUsed()
+                .Select(c => c.Address.ColumnNumber + (c.HasFormula ? "=" + c.FormulaR1C1 : ":" + c.Value)));
+            var before = Enumerable.Range(first, last - first + 1).GroupBy(Key).ToDictionary(g => g.Key, g => new System.Collections.Generic.Queue<int>(g));
             range.Sort();
+            var to = new System.Collections.Generic.Dictionary<int, int>();
+            for (int row = first; row <= last; row++)
+            {
+                if (before.TryGetValue(Key(row), out var rows) && rows.Count > 0)
+                {
+                    to[rows.Dequeue()] = row;
+                }
+            }
+            _sheet.MoveLines(new Reference(first, _column, last, column2), true, row => to.TryGetValue(row, out int moved) ? moved : row);
             CellsChanged();
         }
 
