@@ -431,17 +431,20 @@ namespace GrapeCity.Spreadsheet
             {
                 return;
             }
-            int first = hasHeaders ? _row + 1 : _row;
-            if (first > _row2 || sortFields == null || sortFields.Length == 0)
+            // A table's shown header and totals rows the block holds stay where they are, as they do in the table's own sort.
+            Table table = _sheet.Tables.Find(_row, _column);
+            int first = hasHeaders || (table != null && table.ShowHeaders && table.Range.Row == _row) ? _row + 1 : _row;
+            int row2 = table != null && table.ShowTotals && table.Range.Row2 == _row2 ? _row2 - 1 : _row2;
+            if (first > row2 || sortFields == null || sortFields.Length == 0)
             {
                 return;
             }
-            _sheet.CheckCellsEditable(first, _column, _row2, _column2);
+            _sheet.CheckCellsEditable(first, _column, row2, _column2);
             // Only the used cells are sorted (ClosedXML takes minutes over whole rows), the blank rows and columns past them staying
             // as they are; the rows are told apart by their cells' values and position-free formulas, so the cell types and style
             // names kept beside the cells go with them.
             IRange used = _sheet.UsedRange;
-            int last = Math.Min(_row2, used.Row + used.RowCount - 1);
+            int last = Math.Min(row2, used.Row + used.RowCount - 1);
             int column2 = Math.Min(_column2, Math.Max(used.Column + used.ColumnCount - 1, sortFields.Max(f => f.Column)));
             if (last < first || column2 < _column)
             {
