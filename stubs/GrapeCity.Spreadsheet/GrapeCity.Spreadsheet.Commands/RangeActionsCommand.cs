@@ -446,7 +446,22 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             if (_copyStyle && _options == ManipulationOptions.All)
             {
-                LandRules(sourceRules, Blocks(targetRow, targetColumn));
+                // ClosedXML's delete of moved rows (columns) takes away every rule reaching into them: each rule goes back on all its
+                // cells, where the move puts them (the lines passed shifted by the moved count, the other cells where they are).
+                var blocks = Blocks(targetRow, targetColumn).ToList();
+                if (shifted != null)
+                {
+                    Reference s = _sourceRange, p = Passed();
+                    int n = isRow ? s.RowCount : s.ColumnCount, rowEnd = Worksheet.RowCount - 1, columnEnd = Worksheet.ColumnCount - 1;
+                    bool down = isRow ? _targetRow > s.Row : _targetColumn > s.Column;
+                    Reference between = isRow ? new Reference(down ? s.Row2 + 1 : p.Row, s.Column, down ? p.Row2 : s.Row - 1, s.Column2)
+                        : new Reference(s.Row, down ? s.Column2 + 1 : p.Column, s.Row2, down ? p.Column2 : s.Column - 1);
+                    blocks.Add((between, between.Row + (isRow ? (down ? -n : n) : 0), between.Column + (isRow ? 0 : (down ? -n : n))));
+                    blocks.AddRange(new[] { new Reference(0, 0, p.Row - 1, columnEnd), new Reference(p.Row2 + 1, 0, rowEnd, columnEnd),
+                        new Reference(p.Row, 0, p.Row2, p.Column - 1), new Reference(p.Row, p.Column2 + 1, p.Row2, columnEnd) }.Select(r => (r, r.Row, r.Column)));
+                    blocks.RemoveAll(b => b.From.Row > b.From.Row2 || b.From.Column > b.From.Column2);
+                }
+                LandRules(sourceRules, blocks);
             }
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move)
             {
