@@ -43,10 +43,10 @@ namespace GrapeCity.Spreadsheet
             return added;
         }
 
-        /// <summary>True when the formula (its texts and sheet names aside) reads the name, or a defined name reading it.</summary>
+        /// <summary>True when the formula (its texts, sheet names and table columns aside) reads the name, or a defined name reading it.</summary>
         private bool Reads(string formula, string name, HashSet<string> seen)
         {
-            string plain = Regex.Replace(formula, "\"[^\"]*\"|'(?:[^']|'')*'!", string.Empty);
+            string plain = Regex.Replace(formula, "\"[^\"]*\"|'(?:[^']|'')*'!|\\[[^\\]]*\\]", string.Empty);
             foreach (Match m in Regex.Matches(plain, @"(?<![\w.!$\\])[A-Za-z_\\][\w.\\]*(?![\w.\\]*[(!$])"))
             {
                 if (string.Equals(m.Value, name, StringComparison.OrdinalIgnoreCase)

@@ -427,9 +427,13 @@ namespace GrapeCity.Spreadsheet
             {
                 // One more that the empty sheets calculate stops it as before.
             }
-            foreach (var cell in held)
+            finally
             {
-                cell.Key.FormulaA1 = cell.Value;
+                // Also when a value refused (NaN) throws out of it: the held formulas are given back.
+                foreach (var cell in held)
+                {
+                    cell.Key.FormulaA1 = cell.Value;
+                }
             }
             return circular;
         }
