@@ -310,7 +310,10 @@ namespace GrapeCity.Spreadsheet
             _sheet.SetGradient(new Reference(_row, _column, _row2, _column2), null);
         }
 
-        /// <summary>Whole columns, rows or the sheet give up their own style too (Clear Formats, Clear All).</summary>
+        /// <summary>
+        /// Whole columns, rows or the sheet give up their own style too (Clear Formats, Clear All); the
+        /// other cleared cells that a styled sheet, column or row would still style get the normal one.
+        /// </summary>
         internal void ClearWholeStyle()
         {
             IXLStyle normal = _sheet.Xl.Workbook.Style;
@@ -325,6 +328,18 @@ namespace GrapeCity.Spreadsheet
             else if (AllColumns)
             {
                 _sheet.Xl.Rows(_row + 1, _row2 + 1).Style = normal;
+            }
+            else if (!_sheet.Xl.Style.Equals(normal))
+            {
+                XlRange.Style = normal;
+            }
+            foreach (int n in _sheet.Xl.Columns().Where(c => c.ColumnNumber() > _column && c.ColumnNumber() <= _column2 + 1 && !c.Style.Equals(normal)).Select(c => c.ColumnNumber()).ToList())
+            {
+                _sheet.Xl.Range(_row + 1, n, _row2 + 1, n).Style = normal;
+            }
+            foreach (int n in _sheet.Xl.Rows().Where(r => r.RowNumber() > _row && r.RowNumber() <= _row2 + 1 && !r.Style.Equals(normal)).Select(r => r.RowNumber()).ToList())
+            {
+                _sheet.Xl.Range(n, _column + 1, n, _column2 + 1).Style = normal;
             }
         }
 
