@@ -56,9 +56,9 @@ namespace GrapeCity.Spreadsheet
                 {
                     _xl.Name = value;
                     // ClosedXML renames the sheet in cell formulas and defined names only; the
-                    // validation rules and conditional formats naming it are given the new name too.
+                    // validation rules and conditional formats naming it are given the new name too (quoted text is left).
                     string renamed = "'" + value.Replace("'", "''") + "'!";
-                    Func<string, string> rename = f => f == null ? null : System.Text.RegularExpressions.Regex.Replace(f, @"'((?:[^']|'')+)'!|([\w.]+)!",
+                    Func<string, string> rename = f => f == null ? null : System.Text.RegularExpressions.Regex.Replace(f, @"""(?:[^""]|"""")*""|'((?:[^']|'')+)'!|([\w.]+)!",
                         m => string.Equals(m.Groups[1].Success ? m.Groups[1].Value.Replace("''", "'") : m.Groups[2].Value, _name, StringComparison.OrdinalIgnoreCase) ? renamed : m.Value);
                     foreach (Worksheet sheet in _workbook?.Worksheets.Cast<Worksheet>() ?? new[] { this })
                     {
