@@ -76,11 +76,10 @@ namespace GrapeCity.Spreadsheet.Commands
         internal static void RestoreRules(IXLWorksheet xl, List<(IXLDataValidation Rule, string[] Addresses)> saved)
         {
             xl.DataValidations.Delete(v => true);
-            foreach (var rule in saved)
+            // Each goes back as a new rule: ClosedXML's add takes away every range of a rule a move of rows (columns) has been through.
+            foreach (var rule in saved.Where(r => r.Addresses.Length > 0))
             {
-                rule.Rule.ClearRanges();
-                rule.Rule.AddRanges(rule.Addresses.Select(a => (IXLRange)xl.Range(a)));
-                xl.DataValidations.Add(rule.Rule);
+                new BuiltInDataValidation(null, rule.Rule).CopyTo(xl.Ranges(string.Join(",", rule.Addresses)).CreateDataValidation());
             }
         }
 
