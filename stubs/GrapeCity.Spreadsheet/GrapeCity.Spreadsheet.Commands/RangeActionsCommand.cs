@@ -465,8 +465,9 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             if (_action == Actions.Copy || _action == Actions.Cut || _action == Actions.Move)
             {
-                // The cells keep their cell types where they land, when the options name them; cut or moved cells leave theirs
-                // behind them. All are read before any is written, as the blocks may overlap.
+                // The cells keep their cell types where they land, when the options name them, and their style names, when their formats
+                // land; cut or moved cells leave theirs behind them. All are read before any is written, as the blocks may overlap.
+                var styleNames = _source.CopyStyleNames();
                 var cellTypes = new ICellType[rows, columns];
                 for (int r = 0; r < rows; r++)
                 {
@@ -478,9 +479,21 @@ namespace GrapeCity.Spreadsheet.Commands
                 if (_action != Actions.Copy)
                 {
                     _source.SetCellType(_sourceRange, null);
+                    _source.SetStyleName(_sourceRange, "Normal");
                 }
                 foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
                 {
+                    if (_copyStyle && (_options & ManipulationOptions.Formatting) != 0)
+                    {
+                        Worksheet.SetStyleName(new Reference(row, column, row + from.RowCount - 1, column + from.ColumnCount - 1), "Normal");
+                        Reference block = from;
+                        foreach (var (range, name) in styleNames.Where(e => e.Range.IsIntersected(block)))
+                        {
+                            Reference part = range.IntersectWith(ref block);
+                            part.Offset(row - from.Row, column - from.Column);
+                            Worksheet.SetStyleName(part, name);
+                        }
+                    }
                     for (int r = from.Row; r <= from.Row2; r++)
                     {
                         for (int c = from.Column; c <= from.Column2; c++)
