@@ -312,10 +312,14 @@ namespace GrapeCity.Spreadsheet
             });
             var held = new XLWorkbook().AddWorksheet("held");
             xl.Range(first + 1, range.Column + 1, range.Row2 + 1, range.Column2 + 1).CopyTo(held.Cell(1, 1));
+            int[] to = new int[positions.Length];
             for (int i = 0; i < positions.Length; i++)
             {
                 held.Range(positions[i] + 1, 1, positions[i] + 1, width).CopyTo(xl.Cell(first + i + 1, range.Column + 1));
+                to[positions[i]] = first + i;
             }
+            // The cell types and style names kept beside the cells go with their rows.
+            _sheet.MoveLines(new Reference(first, range.Column, range.Row2, range.Column2), true, row => to[row - first]);
             SetSortState(true, new SortField(column, order));
             _sheet.Workbook?.OnCellsChanged();
             Evaluate();

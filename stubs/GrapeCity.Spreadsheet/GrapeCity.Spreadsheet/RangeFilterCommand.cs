@@ -22,6 +22,7 @@ namespace GrapeCity.Spreadsheet
         private readonly bool _caseSensitive;
         private ColumnFilter _oldFilter;
         private CellSnapshot _oldCells;
+        private System.Collections.Generic.List<(Reference Range, ICellType CellType)> _oldCellTypes;
         private bool _oldSortSet;
         private SortField _oldSort;
         private readonly Reference? _filterRange;
@@ -101,6 +102,7 @@ namespace GrapeCity.Spreadsheet
                 Reference range = _autoFilter.Range;
                 _oldCells = range.Row < range.Row2 ? new CellSnapshot(Worksheet, new Reference(range.Row + 1, range.Column, range.Row2, range.Column2)) : null;
                 _autoFilter.GetSortState(out _oldSortSet, out _oldSort);
+                _oldCellTypes = Worksheet.CopyCellTypes();
             }
             else
             {
@@ -147,6 +149,7 @@ namespace GrapeCity.Spreadsheet
             else if (_sortOrder.HasValue)
             {
                 _oldCells?.Restore();
+                Worksheet.RestoreCellTypes(_autoFilter.Range, _oldCellTypes);
                 _autoFilter.SetSortState(_oldSortSet, _oldSort);
                 _autoFilter.ApplyFilter();
             }
