@@ -344,6 +344,12 @@ namespace GrapeCity.Spreadsheet.Commands
             // The tables a move of rows (columns) holds whole go along with it, their columns and filter read before ClosedXML's delete leaves them with no block.
             var taken = MovedTables(_action == Actions.InsertSplitOverRow || _action == Actions.InsertSplitOverColumn)
                 .Select(t => (Table: t, From: t.Reference, Fields: Fields(t.Xl), Filter: t.AutoFilter?.Move(Moved(t.Reference).Column - t.Reference.Column))).ToList();
+            // ClosedXML's insert above row 1 (before column A) leaves its index of the rules where they were, which its later clears and adds
+            // then miss (a redo kept a rule on part of its cells, another twice): a move of rows (columns) that lands each rule again on all its cells takes them off first.
+            if ((isRow || _action == Actions.InsertSplitOverColumn) && _copyStyle && _options == ManipulationOptions.All)
+            {
+                xl.DataValidations.ToList().ForEach(v => v.ClearRanges());
+            }
             switch (_action.Value)
             {
                 case Actions.Cut:
