@@ -531,6 +531,20 @@ namespace GrapeCity.Spreadsheet
                         {
                             part.Worksheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.Pane>().ToList().ForEach(pane => pane.Remove());
                         }
+                        // ClosedXML writes no result for a formula it can't calculate (held at its last result, as a 3D
+                        // reference is, or in a circular reference), nor for one it can't because of one: each gets the result it shows.
+                        var shown = sheet?.Xl.CellsUsed(c => c.NeedsRecalculation && !c.CachedValue.IsBlank).ToDictionary(c => c.Address.ToString(), c => c.CachedValue);
+                        if (part != null && shown?.Count > 0)
+                        {
+                            foreach (var c in part.Worksheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.Cell>().Where(c => shown.ContainsKey(c.CellReference)))
+                            {
+                                XLCellValue value = shown[c.CellReference];
+                                c.CellValue = new DocumentFormat.OpenXml.Spreadsheet.CellValue(value.IsUnifiedNumber ? value.GetUnifiedNumber().ToString(System.Globalization.CultureInfo.InvariantCulture)
+                                    : value.IsBoolean ? (value.GetBoolean() ? "1" : "0") : value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                c.DataType = value.IsBoolean ? DocumentFormat.OpenXml.Spreadsheet.CellValues.Boolean : value.IsText ? DocumentFormat.OpenXml.Spreadsheet.CellValues.String
+                                    : value.IsError ? DocumentFormat.OpenXml.Spreadsheet.CellValues.Error : null;
+                            }
+                        }
                     }
                 }
                 ExtensionPart.Write(this, package, exportContext);
