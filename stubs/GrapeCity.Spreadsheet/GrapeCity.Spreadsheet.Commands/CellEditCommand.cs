@@ -234,18 +234,27 @@ namespace GrapeCity.Spreadsheet.Commands
         public override CommandResult Undo(bool fireEvent = true)
         {
             IRange cell = Worksheet.Range(_row, _column, _row, _column);
-            if (_oldFormula != null && _oldArrayFormula)
+            try
             {
-                Worksheet.Xl.Range(_row + 1, _column + 1, _row + 1, _column + 1).FormulaArrayA1 = _oldFormula.TrimStart('=');
-                Worksheet.Workbook?.OnCellsChanged();
+                if (_oldFormula != null && _oldArrayFormula)
+                {
+                    Worksheet.Xl.Range(_row + 1, _column + 1, _row + 1, _column + 1).FormulaArrayA1 = _oldFormula.TrimStart('=');
+                    Worksheet.Workbook?.OnCellsChanged();
+                }
+                else if (_oldFormula != null)
+                {
+                    cell.Formula = _oldFormula;
+                }
+                else
+                {
+                    cell.Value = _oldValue;
+                }
             }
-            else if (_oldFormula != null)
+            catch (ArgumentException)
             {
-                cell.Formula = _oldFormula;
-            }
-            else
-            {
-                cell.Value = _oldValue;
+                // The workbook held a formula ClosedXML can't calculate (NaN: a file's =A1^0.5 with A1 -4) before the edit too:
+                // the cell is back, and the calculation is finished.
+                Worksheet.Workbook?.FinishCalculation(new IXLCell[0]);
             }
             // The number format comes back too: the one the edit gave, or the one ClosedXML gives a General cell taking a date.
             IXLNumberFormat format = Worksheet.Xl.Cell(_row + 1, _column + 1).Style.NumberFormat;

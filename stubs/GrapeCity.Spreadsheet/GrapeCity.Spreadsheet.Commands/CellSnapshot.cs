@@ -66,7 +66,15 @@ namespace GrapeCity.Spreadsheet.Commands
             block.Clear();
             RangeActionsCommand.LandTotals(Block(Held).CopyTo(block.FirstCell()));
             _sheet.RestoreStyleNames(_styleNames);
-            _sheet.Workbook?.OnCellsChanged();
+            try
+            {
+                _sheet.Workbook?.OnCellsChanged();
+            }
+            catch (System.ArgumentException)
+            {
+                // The workbook held a formula ClosedXML can't calculate (NaN) before the command too: the block is back, and the calculation is finished.
+                _sheet.Workbook?.FinishCalculation(new IXLCell[0]);
+            }
             // The view draws the block again, as it was put back.
             Redraw(_sheet, _area);
         }

@@ -1,6 +1,7 @@
 // Stands in for the spreadsheet engine, which can't be had: only the members the parts use.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Spreadsheet.Commands
@@ -30,7 +31,7 @@ namespace GrapeCity.Spreadsheet.Commands
 
         /// <summary>
         /// Makes the change to the ranges as one range. The change's own refusal (a protected
-        /// sheet, a locked cell) puts the cells back and fails the command, its reason in CustomData.
+        /// sheet, a locked cell), or a workbook ClosedXML can't calculate with it, puts the cells back and fails the command, its reason in CustomData.
         /// </summary>
         public StyleActionsCommand(Worksheet worksheet, Reference[] ranges, Action<IRange> change)
             : base(worksheet)
@@ -88,6 +89,14 @@ namespace GrapeCity.Spreadsheet.Commands
                 {
                     Undo();
                     commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = e.Message };
+                    return;
+                }
+                catch (ArgumentException e)
+                {
+                    // ClosedXML can't calculate the workbook with the cells so changed (a sort putting -1 under =A1^0.5): they are put back, as a cell edit's are.
+                    Worksheet.Workbook?.FinishCalculation(_ranges.SelectMany(r => Worksheet.Xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1).CellsUsed()));
+                    Undo();
+                    commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The workbook can't be calculated with this entry: " + e.Message };
                     return;
                 }
             }

@@ -209,8 +209,8 @@ namespace GrapeCity.Spreadsheet
         /// A cell's value; ClosedXML evaluates a formula as it is read, so under manual calculation a
         /// formula cell gives its last calculated result instead, until the workbook or sheet is calculated.
         /// ClosedXML can't evaluate a formula while the workbook holds a circular reference, or one it can't
-        /// calculate (a 3D reference, a range intersection, as a file made elsewhere may hold); it gives its
-        /// last result then too.
+        /// calculate (a 3D reference, a range intersection, as a file made elsewhere may hold, or one giving NaN:
+        /// a file's =A1^0.5 with A1 -4); it gives its last result then too.
         /// </summary>
         internal XLCellValue ValueOf(IXLCell cell)
         {
@@ -218,7 +218,7 @@ namespace GrapeCity.Spreadsheet
             {
                 return cell.HasFormula && WorkbookSet?.CalculationEngine.Calculation == Calculation.Manual ? cell.CachedValue : cell.Value;
             }
-            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException)
+            catch (Exception e) when (e is InvalidOperationException || e is NotImplementedException || e is ArgumentException)
             {
                 return cell.CachedValue;
             }
