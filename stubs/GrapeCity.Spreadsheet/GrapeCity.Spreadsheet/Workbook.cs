@@ -351,7 +351,9 @@ namespace GrapeCity.Spreadsheet
                 }
                 foreach (Worksheet sheet in _worksheets.Cast<Worksheet>())
                 {
-                    foreach (IXLCell cell in formulas.Keys.Where(c => c.Worksheet == sheet.Xl && !c.CachedValue.Equals(formulas[c])))
+                    // One this round left to calculate (ClosedXML went on past it, stopped there by the view's read of a NaN formula)
+                    // is drawn again too: read then, it gives its result.
+                    foreach (IXLCell cell in formulas.Keys.Where(c => c.Worksheet == sheet.Xl && (!c.CachedValue.Equals(formulas[c]) || c.NeedsRecalculation)))
                     {
                         ui.FormulaResultChanged(sheet, cell.Address.RowNumber - 1, cell.Address.ColumnNumber - 1);
                     }
