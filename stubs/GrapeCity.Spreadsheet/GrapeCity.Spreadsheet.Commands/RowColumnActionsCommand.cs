@@ -169,9 +169,25 @@ namespace GrapeCity.Spreadsheet.Commands
                     }
                     break;
             }
-            Worksheet.Workbook?.OnCellsChanged();
+            CellsChanged();
             LayoutChanged();
             commandResult = new CommandResult(true, CommandActions.None, Worksheet, null) { ActionCategory = UI.ActionCategory.Layout | UI.ActionCategory.InvalidateLayout };
+        }
+
+        /// <summary>
+        /// Recalculates (hidden rows change what SUBTOTAL gives). A formula ClosedXML can't calculate for its values (NaN: a file's
+        /// =A1^0.5 with A1 -4) stopping it was there before, as a size or outline makes none: the round is finished, as a refused entry's is.
+        /// </summary>
+        private void CellsChanged()
+        {
+            try
+            {
+                Worksheet.Workbook?.OnCellsChanged();
+            }
+            catch (ArgumentException)
+            {
+                Worksheet.Workbook?.FinishCalculation(new IXLCell[0]);
+            }
         }
 
         /// <summary>Tells the view that the rows or columns the command touched changed size or visibility.</summary>
@@ -211,7 +227,7 @@ namespace GrapeCity.Spreadsheet.Commands
                     if (s.Item3) r.Hide(); else r.Unhide();
                 }
             }
-            Worksheet.Workbook?.OnCellsChanged();
+            CellsChanged();
             LayoutChanged();
             return new CommandResult(true, CommandActions.None, Worksheet, null);
         }

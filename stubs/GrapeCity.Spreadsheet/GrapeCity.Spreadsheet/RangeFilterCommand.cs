@@ -118,7 +118,19 @@ namespace GrapeCity.Spreadsheet
             }
             else if (_sortOrder.HasValue)
             {
-                _autoFilter.SortRows(_columnIndex, _sortOrder.Value, _caseSensitive, Operator, Criteria1);
+                try
+                {
+                    _autoFilter.SortRows(_columnIndex, _sortOrder.Value, _caseSensitive, Operator, Criteria1);
+                }
+                catch (ArgumentException e)
+                {
+                    // ClosedXML can't calculate the workbook with the rows so sorted (-1 moved under =A2^0.5): they are put back, as Data → Sort's are.
+                    Reference range = _autoFilter.Range;
+                    Worksheet.Workbook?.FinishCalculation(Worksheet.Xl.Range(range.Row + 1, range.Column + 1, range.Row2 + 1, range.Column2 + 1).CellsUsed());
+                    Undo();
+                    commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The workbook can't be calculated with this entry: " + e.Message };
+                    return;
+                }
             }
             else if (_clear || (Operator == AutoFilterOperator.Values && Values == null))
             {
