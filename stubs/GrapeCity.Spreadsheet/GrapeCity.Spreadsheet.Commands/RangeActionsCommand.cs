@@ -487,31 +487,44 @@ namespace GrapeCity.Spreadsheet.Commands
                     _source.SetCellType(_sourceRange, null);
                     _source.SetStyleName(_sourceRange, "Normal");
                 }
+                // Each block's (each row's) parts are given together, so that the worksheet joins them.
+                var landedNames = new List<List<(Reference Range, string Name)>>();
+                var landedTypes = new List<List<(Reference Range, ICellType CellType)>>();
+                Reference area = Reference.Empty;
                 foreach (var (from, row, column) in Blocks(targetRow, targetColumn))
                 {
                     if (_copyStyle && (_options & ManipulationOptions.Formatting) != 0)
                     {
-                        Worksheet.SetStyleName(new Reference(row, column, row + from.RowCount - 1, column + from.ColumnCount - 1), "Normal");
+                        area = area.Union(row, column, row + from.RowCount - 1, column + from.ColumnCount - 1);
+                        var names = new List<(Reference Range, string Name)> { (new Reference(row, column, row + from.RowCount - 1, column + from.ColumnCount - 1), "Normal") };
                         Reference block = from;
                         foreach (var (range, name) in styleNames.Where(e => e.Range.IsIntersected(block)))
                         {
                             Reference part = range.IntersectWith(ref block);
                             part.Offset(row - from.Row, column - from.Column);
-                            Worksheet.SetStyleName(part, name);
+                            names.Add((part, name));
                         }
+                        landedNames.Add(names);
                     }
                     for (int r = from.Row; r <= from.Row2; r++)
                     {
+                        var types = new List<(Reference Range, ICellType CellType)>();
                         for (int c = from.Column; c <= from.Column2; c++)
                         {
                             ICellType cellType = cellTypes[r - _sourceRange.Row, c - _sourceRange.Column];
                             if (cellType != null && (_options & ManipulationOptions.CellType) != 0)
                             {
-                                Worksheet.SetCellType(new Reference(row + r - from.Row, column + c - from.Column, row + r - from.Row, column + c - from.Column), cellType);
+                                types.Add((new Reference(row + r - from.Row, column + c - from.Column, row + r - from.Row, column + c - from.Column), cellType));
                             }
                         }
+                        landedTypes.Add(types);
                     }
                 }
+                if (!area.IsEmpty())
+                {
+                    Worksheet.SetStyleNames(area, landedNames);
+                }
+                Worksheet.SetCellTypes(landedTypes);
             }
             Refilter(false);
             // A fill selects the source with the block it filled.

@@ -474,8 +474,9 @@ namespace GrapeCity.Spreadsheet
                     range.SortColumns.Add(field.Column - _column + 1, field.Order == SortOrder.Descending ? XLSortOrder.Descending : XLSortOrder.Ascending, true, caseSensitive);
                 }
             }
-            string Key(int row) => string.Join("\t", _sheet.Xl.Range(row + 1, _column + 1, row + 1, column2 + 1).CellsUsed()
-                .Select(c => c.Address.ColumnNumber + (c.HasFormula ? "=" + c.FormulaR1C1 : ":" + c.Value)));
+            // Cell by cell: a ClosedXML range a row, or their used cells, take far longer.
+            string Key(int row) => string.Join("\t", Enumerable.Range(_column + 1, column2 - _column + 1).Select(n => _sheet.Xl.Cell(row + 1, n))
+                .Where(c => !c.IsEmpty(XLCellsUsedOptions.AllContents)).Select(c => c.Address.ColumnNumber + (c.HasFormula ? "=" + c.FormulaR1C1 : ":" + c.Value)));
             var before = Enumerable.Range(first, last - first + 1).GroupBy(Key).ToDictionary(g => g.Key, g => new System.Collections.Generic.Queue<int>(g));
             range.Sort();
             var to = new System.Collections.Generic.Dictionary<int, int>();

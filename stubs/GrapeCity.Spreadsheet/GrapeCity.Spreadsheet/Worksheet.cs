@@ -801,22 +801,109 @@ namespace GrapeCity.Spreadsheet
         {
             var cellTypes = CopyCellTypes();
             var styleNames = CopyStyleNames();
-            SetCellType(block, null);
-            SetStyleName(block, "Normal");
-            _styleNames.Remove((block, "Normal"));
-            for (int i = isRow ? block.Row : block.Column; i <= (isRow ? block.Row2 : block.Column2); i++)
+            if (cellTypes.Exists(entry => entry.Range.IsIntersected(block)))
             {
-                Reference line = isRow ? new Reference(i, block.Column, i, block.Column2) : new Reference(block.Row, i, block.Row2, i);
-                int by = to(i) - i;
-                Reference Moved(Reference range)
-                {
-                    Reference part = range.IntersectWith(ref line);
-                    part.Offset(isRow ? by : 0, isRow ? 0 : by);
-                    return part;
-                }
-                cellTypes.Where(e => e.Range.IsIntersected(line)).ToList().ForEach(e => SetCellType(Moved(e.Range), e.CellType));
-                styleNames.Where(e => e.Range.IsIntersected(line)).ToList().ForEach(e => SetStyleName(Moved(e.Range), e.Name));
+                SetCellType(block, null);
             }
+            // Each line's parts, by the line they go to, in the order the lines and then their entries were read.
+            IEnumerable<List<(Reference Range, T Value)>> Lines<T>(List<(Reference Range, T Value)> entries)
+            {
+                var parts = new List<(int To, int From, int Entry, Reference Range, T Value)>();
+                for (int k = 0; k < entries.Count; k++)
+                {
+                    if (!entries[k].Range.IsIntersected(block))
+                    {
+                        continue;
+                    }
+                    Reference part = entries[k].Range.IntersectWith(ref block);
+                    for (int i = isRow ? part.Row : part.Column; i <= (isRow ? part.Row2 : part.Column2); i++)
+                    {
+                        int moved = to(i);
+                        parts.Add((moved, i, k, isRow ? new Reference(moved, part.Column, moved, part.Column2) : new Reference(part.Row, moved, part.Row2, moved), entries[k].Value));
+                    }
+                }
+                return parts.OrderBy(p => p.To).ThenBy(p => p.From).ThenBy(p => p.Entry).GroupBy(p => p.To).Select(g => g.Select(p => (p.Range, p.Value)).ToList());
+            }
+            SetCellTypes(Lines(cellTypes));
+            SetStyleNames(block, Lines(styleNames));
+        }
+
+        /// <summary>
+        /// Gives cells cell types as SetCellType would part after part, the blocks' parts given block by block (the blocks lie
+        /// apart), adjacent parts of a type joined; a part with no type meeting no other part of its block is left out, as its
+        /// cells are to have none already.
+        /// </summary>
+        internal void SetCellTypes(IEnumerable<List<(Reference Range, ICellType CellType)>> blocks)
+        {
+            foreach (var (range, cellType) in Join(blocks.Select(parts =>
+            {
+                var types = new List<(Reference Range, ICellType CellType)>();
+                parts.ForEach(p => { types.RemoveAll(entry => p.Range.Contains(entry.Range)); types.Add(p); });
+                return types;
+            })))
+            {
+                SetCellType(range, cellType);
+            }
+        }
+
+        /// <summary>
+        /// Names the styles of the area's cells as SetStyleName would part after part, the area's names taken first and the
+        /// blocks' parts given block by block (the blocks lie apart in the area), adjacent parts of a name joined.
+        /// </summary>
+        internal void SetStyleNames(Reference area, IEnumerable<List<(Reference Range, string Name)>> blocks)
+        {
+            SetStyleName(area, "Normal");
+            _styleNames.Remove((area, "Normal"));
+            _styleNames.AddRange(Join(blocks.Select(parts =>
+            {
+                var names = new List<(Reference Range, string Name)>();
+                parts.ForEach(p => NameStyle(names, p.Range, p.Name));
+                return names;
+            })));
+        }
+
+        /// <summary>
+        /// The blocks' parts, block after block, a part meeting no other of its block joined to one before it just above (left
+        /// of) it with the same value and columns (rows), short of the sheet's last row and column (ReapplyStyle tells blocks
+        /// reaching them apart); a null one meeting none is left out.
+        /// </summary>
+        private List<(Reference Range, T Value)> Join<T>(IEnumerable<List<(Reference Range, T Value)>> blocks)
+        {
+            var joined = new List<(Reference Range, T Value)>();
+            // Where a part joins an entry: (true, the row below it, its columns) or (false, the column right of it, its rows).
+            var ends = new Dictionary<(bool, int, int, int), int>();
+            foreach (var parts in blocks)
+            {
+                for (int i = 0; i < parts.Count; i++)
+                {
+                    var (r, value) = parts[i];
+                    if (Enumerable.Range(0, parts.Count).Any(j => j != i && parts[j].Range.IsIntersected(r)))
+                    {
+                        joined.Add(parts[i]);
+                        continue;
+                    }
+                    if (value == null)
+                    {
+                        continue;
+                    }
+                    bool Joins(int k) => Equals(joined[k].Value, value) && (joined[k].Range.Row2 + 1 == r.Row && joined[k].Range.Column == r.Column && joined[k].Range.Column2 == r.Column2
+                        || joined[k].Range.Column2 + 1 == r.Column && joined[k].Range.Row == r.Row && joined[k].Range.Row2 == r.Row2);
+                    if (r.Row2 < RowCount - 1 && r.Column2 < ColumnCount - 1
+                        && (ends.TryGetValue((true, r.Row, r.Column, r.Column2), out int at) && Joins(at) || ends.TryGetValue((false, r.Column, r.Row, r.Row2), out at) && Joins(at)))
+                    {
+                        r = joined[at].Range.Union(r.Row, r.Column, r.Row2, r.Column2);
+                        joined[at] = (r, value);
+                    }
+                    else
+                    {
+                        at = joined.Count;
+                        joined.Add((r, value));
+                    }
+                    ends[(true, r.Row2 + 1, r.Column, r.Column2)] = at;
+                    ends[(false, r.Column2 + 1, r.Row, r.Row2)] = at;
+                }
+            }
+            return joined;
         }
 
         /// <summary>The named style last applied to a block holding the cell; "Normal" when none was.</summary>
@@ -881,17 +968,22 @@ namespace GrapeCity.Spreadsheet
         /// </summary>
         internal void SetStyleName(Reference range, string name)
         {
-            foreach (var (r, old) in _styleNames.Where(entry => entry.Range.IsIntersected(range)).ToList())
+            NameStyle(_styleNames, range, name);
+        }
+
+        private static void NameStyle(List<(Reference Range, string Name)> styleNames, Reference range, string name)
+        {
+            foreach (var (r, old) in styleNames.Where(entry => entry.Range.IsIntersected(range)).ToList())
             {
-                _styleNames.Remove((r, old));
+                styleNames.Remove((r, old));
                 int top = Math.Max(r.Row, range.Row), bottom = Math.Min(r.Row2, range.Row2);
                 foreach (Reference rest in new[] { new Reference(r.Row, r.Column, range.Row - 1, r.Column2), new Reference(range.Row2 + 1, r.Column, r.Row2, r.Column2),
                     new Reference(top, r.Column, bottom, range.Column - 1), new Reference(top, range.Column2 + 1, bottom, r.Column2) }.Where(b => b.Row <= b.Row2 && b.Column <= b.Column2))
                 {
-                    _styleNames.Add((rest, old));
+                    styleNames.Add((rest, old));
                 }
             }
-            _styleNames.Add((range, name));
+            styleNames.Add((range, name));
         }
         #endregion
 
