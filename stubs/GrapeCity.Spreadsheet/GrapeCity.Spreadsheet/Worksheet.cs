@@ -616,6 +616,11 @@ namespace GrapeCity.Spreadsheet
                 // A formula it can't calculate (a 3D reference, a range intersection) is held as its last result, as after input.
                 _workbook?.CalculateHolding(formulas, Xl);
             }
+            catch (ArgumentException)
+            {
+                // One giving NaN (a file's =A1^0.5 with A1 -4) keeps its last result; the round is finished.
+                _workbook?.FinishCalculation(new IXLCell[0], Xl);
+            }
             WorkbookSet?.UIManager?.DataChanged(this, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
 
