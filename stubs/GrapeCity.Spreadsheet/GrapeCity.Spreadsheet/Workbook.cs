@@ -169,15 +169,11 @@ namespace GrapeCity.Spreadsheet
             {
                 // ClosedXML stops at a circular reference; the formulas before it keep their results.
             }
-            catch (NotImplementedException)
+            catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
             {
-                // A formula it can't calculate (a 3D reference, a range intersection) is held as its last result, as after input.
+                // A formula it can't calculate (a 3D reference, a range intersection) is held as its last result, and one
+                // giving NaN (a file's =A1^0.5 with A1 -4) as #NUM!, as after input.
                 CalculateHolding(formulas);
-            }
-            catch (ArgumentException)
-            {
-                // One giving NaN (a file's =A1^0.5 with A1 -4) keeps its last result; the round is finished.
-                FinishCalculation(new IXLCell[0]);
             }
             _workbookSet?.UIManager?.DataChanged(_activeSheet, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
@@ -332,16 +328,30 @@ namespace GrapeCity.Spreadsheet
                 bool circular = false;
                 try
                 {
-                    _xl.RecalculateAllFormulas();
+                    try
+                    {
+                        _xl.RecalculateAllFormulas();
+                    }
+                    catch (InvalidOperationException e) when (e.Data.Contains("Chain"))
+                    {
+                        // The formula it stopped at is gone: see below.
+                    }
+                    if (formulas.Keys.Any(c => c.NeedsRecalculation))
+                    {
+                        // ClosedXML goes on from where a read stopped it (at a formula giving NaN, in a circular reference), leaving the
+                        // formulas before, or throws once that formula is gone: a sheet added and deleted gives it a new chain.
+                        _xl.AddWorksheet().Delete();
+                        _xl.RecalculateAllFormulas();
+                    }
                 }
                 catch (InvalidOperationException)
                 {
                     circular = true;
                 }
-                catch (NotImplementedException)
+                catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
                 {
-                    // A formula ClosedXML can't calculate (a 3D reference, a range intersection) keeps its last result, held
-                    // as that while the formulas after it calculate.
+                    // A formula ClosedXML can't calculate (a 3D reference, a range intersection) keeps its last result, and one
+                    // giving NaN shows #NUM!, held as that while the formulas after it calculate.
                     circular = CalculateHolding(formulas);
                 }
                 var ui = _workbookSet.UIManager;
@@ -356,8 +366,8 @@ namespace GrapeCity.Spreadsheet
                 }
                 foreach (Worksheet sheet in _worksheets.Cast<Worksheet>())
                 {
-                    // One this round left to calculate (ClosedXML went on past it, stopped there by the view's read of a NaN formula)
-                    // is drawn again too: read then, it gives its result.
+                    // One this round left to calculate (a held formula, given back, and those reading it) is drawn again too: read
+                    // then, it gives its result.
                     foreach (IXLCell cell in formulas.Keys.Where(c => c.Worksheet == sheet.Xl && (!c.CachedValue.Equals(formulas[c]) || c.NeedsRecalculation)))
                     {
                         ui.FormulaResultChanged(sheet, cell.Address.RowNumber - 1, cell.Address.ColumnNumber - 1);
@@ -389,7 +399,7 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Recalculates with the formulas ClosedXML can't calculate (tried on empty sheets of the same names) held as
-        /// their last results (formulas, by cell), so the formulas after them in the workbook (or the one sheet given) calculate; true at a circular reference.
+        /// their last results (formulas, by cell), and those giving NaN as #NUM!, so the formulas after them in the workbook (or the one sheet given) calculate; true at a circular reference.
         /// </summary>
         internal bool CalculateHolding(Dictionary<IXLCell, XLCellValue> formulas, IXLWorksheet only = null)
         {
@@ -424,7 +434,43 @@ namespace GrapeCity.Spreadsheet
             bool circular = false;
             try
             {
-                Recalculate(only);
+                while (true)
+                {
+                    try
+                    {
+                        Recalculate(only);
+                        break;
+                    }
+                    catch (ArgumentException)
+                    {
+                        // ClosedXML stopped at a formula giving NaN or infinity (=A1^0.5 with A1 -4), what it reads calculated:
+                        // the formulas it had left are held at their last results and each tried on those values; one giving
+                        // NaN is held at #NUM!, as a spreadsheet shows it, the others take their formulas back.
+                        var waiting = formulas.Keys.Where(c => c.NeedsRecalculation && !c.HasArrayFormula && !held.ContainsKey(c)).ToDictionary(c => c, c => c.FormulaA1);
+                        FinishCalculation(waiting.Keys, only);
+                        foreach (var cell in waiting)
+                        {
+                            CellRange.SetValue(cell.Key, formulas[cell.Key]);
+                        }
+                        foreach (var cell in waiting)
+                        {
+                            try
+                            {
+                                cell.Key.Worksheet.Evaluate(cell.Value, cell.Key.Address.ToString());
+                                cell.Key.FormulaA1 = cell.Value;
+                            }
+                            catch (ArgumentException)
+                            {
+                                CellRange.SetValue(cell.Key, XLError.NumberInvalid);
+                                held[cell.Key] = cell.Value;
+                            }
+                        }
+                        if (!waiting.Keys.Any(held.ContainsKey))
+                        {
+                            break;
+                        }
+                    }
+                }
             }
             catch (InvalidOperationException)
             {

@@ -611,15 +611,11 @@ namespace GrapeCity.Spreadsheet
             {
                 // ClosedXML stops at a circular reference; the formulas before it keep their results.
             }
-            catch (NotImplementedException)
+            catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
             {
-                // A formula it can't calculate (a 3D reference, a range intersection) is held as its last result, as after input.
+                // A formula it can't calculate (a 3D reference, a range intersection) is held as its last result, and one
+                // giving NaN (a file's =A1^0.5 with A1 -4) as #NUM!, as after input.
                 _workbook?.CalculateHolding(formulas, Xl);
-            }
-            catch (ArgumentException)
-            {
-                // One giving NaN (a file's =A1^0.5 with A1 -4) keeps its last result; the round is finished.
-                _workbook?.FinishCalculation(new IXLCell[0], Xl);
             }
             WorkbookSet?.UIManager?.DataChanged(this, -1, -1, -1, -1, UI.ActionCategory.Data);
         }
