@@ -835,15 +835,15 @@ namespace GrapeCity.Spreadsheet
 
         /// <summary>
         /// Gives cells cell types as SetCellType would part after part, the blocks' parts given block by block (the blocks lie
-        /// apart), adjacent parts of a type joined; a part with no type meeting no other part of its block is left out, as its
-        /// cells are to have none already.
+        /// apart), each cut where a later one of its block lies over it and adjacent parts of a type joined; the cells with no
+        /// type are left out, as they are to have none already.
         /// </summary>
         internal void SetCellTypes(IEnumerable<List<(Reference Range, ICellType CellType)>> blocks)
         {
             foreach (var (range, cellType) in Join(blocks.Select(parts =>
             {
                 var types = new List<(Reference Range, ICellType CellType)>();
-                parts.ForEach(p => { types.RemoveAll(entry => p.Range.Contains(entry.Range)); types.Add(p); });
+                parts.ForEach(p => NameStyle(types, p.Range, p.CellType));
                 return types;
             })))
             {
@@ -868,9 +868,9 @@ namespace GrapeCity.Spreadsheet
         }
 
         /// <summary>
-        /// The blocks' parts, block after block, a part meeting no other of its block joined to one before it just above (left
-        /// of) it with the same value and columns (rows), short of the sheet's last row and column (ReapplyStyle tells blocks
-        /// reaching them apart); a null one meeting none is left out.
+        /// The blocks' parts (lying apart), block after block, each joined to one before it just above (left of) it with the
+        /// same value and columns (rows), short of the sheet's last row and column (ReapplyStyle tells blocks reaching them
+        /// apart); a null one is left out.
         /// </summary>
         private List<(Reference Range, T Value)> Join<T>(IEnumerable<List<(Reference Range, T Value)>> blocks)
         {
@@ -882,11 +882,6 @@ namespace GrapeCity.Spreadsheet
                 for (int i = 0; i < parts.Count; i++)
                 {
                     var (r, value) = parts[i];
-                    if (Enumerable.Range(0, parts.Count).Any(j => j != i && parts[j].Range.IsIntersected(r)))
-                    {
-                        joined.Add(parts[i]);
-                        continue;
-                    }
                     if (value == null)
                     {
                         continue;
@@ -976,7 +971,7 @@ namespace GrapeCity.Spreadsheet
             NameStyle(_styleNames, range, name);
         }
 
-        private static void NameStyle(List<(Reference Range, string Name)> styleNames, Reference range, string name)
+        private static void NameStyle<T>(List<(Reference Range, T Name)> styleNames, Reference range, T name)
         {
             foreach (var (r, old) in styleNames.Where(entry => entry.Range.IsIntersected(range)).ToList())
             {
