@@ -164,6 +164,13 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 _xl.RecalculateAllFormulas();
+                if (formulas.Keys.Any(c => c.NeedsRecalculation))
+                {
+                    // ClosedXML goes on from where a read stopped it (at a formula giving NaN, read by one entered under manual
+                    // calculation), leaving that formula: a sheet added and deleted gives it a new chain.
+                    _xl.AddWorksheet().Delete();
+                    _xl.RecalculateAllFormulas();
+                }
             }
             catch (InvalidOperationException)
             {
@@ -404,6 +411,7 @@ namespace GrapeCity.Spreadsheet
         internal bool CalculateHolding(Dictionary<IXLCell, XLCellValue> formulas, IXLWorksheet only = null)
         {
             var held = new Dictionary<IXLCell, string>();
+            var arrays = new Dictionary<IXLRange, string>();
             using (var blank = new XLWorkbook())
             {
                 foreach (IXLWorksheet sheet in _xl.Worksheets)
@@ -439,36 +447,54 @@ namespace GrapeCity.Spreadsheet
                     try
                     {
                         Recalculate(only);
-                        break;
-                    }
-                    catch (ArgumentException)
-                    {
-                        // ClosedXML stopped at a formula giving NaN or infinity (=A1^0.5 with A1 -4), what it reads calculated:
-                        // the formulas it had left are held at their last results and each tried on those values; one giving
-                        // NaN is held at #NUM!, as a spreadsheet shows it, the others take their formulas back.
-                        var waiting = formulas.Keys.Where(c => c.NeedsRecalculation && !c.HasArrayFormula && !held.ContainsKey(c)).ToDictionary(c => c, c => c.FormulaA1);
-                        FinishCalculation(waiting.Keys, only);
-                        foreach (var cell in waiting)
-                        {
-                            CellRange.SetValue(cell.Key, formulas[cell.Key]);
-                        }
-                        foreach (var cell in waiting)
-                        {
-                            try
-                            {
-                                cell.Key.Worksheet.Evaluate(cell.Value, cell.Key.Address.ToString());
-                                cell.Key.FormulaA1 = cell.Value;
-                            }
-                            catch (ArgumentException)
-                            {
-                                CellRange.SetValue(cell.Key, XLError.NumberInvalid);
-                                held[cell.Key] = cell.Value;
-                            }
-                        }
-                        if (!waiting.Keys.Any(held.ContainsKey))
+                        // ClosedXML goes on from after a formula giving NaN that it had stopped at, leaving that one to calculate.
+                        if (!formulas.Keys.Any(c => c.NeedsRecalculation && c.Worksheet == (only ?? c.Worksheet)))
                         {
                             break;
                         }
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
+                    // ClosedXML stopped at a formula giving NaN or infinity (=A1^0.5 with A1 -4), what it reads calculated:
+                    // the formulas it had left are held at their last results and each tried on those values; one giving
+                    // NaN is held at #NUM!, as a spreadsheet shows it, the others take their formulas back. An array formula
+                    // (Ctrl+Shift+Enter) giving NaN is held cell by cell as a plain one, and given back as an array after.
+                    foreach (IXLCell cell in formulas.Keys.Where(c => c.NeedsRecalculation && c.HasArrayFormula).ToList().Where(c => c.HasArrayFormula))
+                    {
+                        try
+                        {
+                            cell.Worksheet.Evaluate(cell.FormulaA1, cell.Address.ToString());
+                        }
+                        catch (ArgumentException)
+                        {
+                            IXLRange range = cell.Worksheet.Range(cell.FormulaReference);
+                            arrays[range] = cell.FormulaA1;
+                            range.FormulaA1 = arrays[range];
+                        }
+                    }
+                    var waiting = formulas.Keys.Where(c => c.NeedsRecalculation && !c.HasArrayFormula && !held.ContainsKey(c)).ToDictionary(c => c, c => c.FormulaA1);
+                    FinishCalculation(waiting.Keys, only);
+                    foreach (var cell in waiting)
+                    {
+                        CellRange.SetValue(cell.Key, formulas[cell.Key]);
+                    }
+                    foreach (var cell in waiting)
+                    {
+                        try
+                        {
+                            cell.Key.Worksheet.Evaluate(cell.Value, cell.Key.Address.ToString());
+                            cell.Key.FormulaA1 = cell.Value;
+                        }
+                        catch (ArgumentException)
+                        {
+                            CellRange.SetValue(cell.Key, XLError.NumberInvalid);
+                            held[cell.Key] = cell.Value;
+                        }
+                    }
+                    if (!waiting.Keys.Any(held.ContainsKey))
+                    {
+                        break;
                     }
                 }
             }
@@ -486,6 +512,10 @@ namespace GrapeCity.Spreadsheet
                 foreach (var cell in held)
                 {
                     cell.Key.FormulaA1 = cell.Value;
+                }
+                foreach (var array in arrays)
+                {
+                    array.Key.FormulaArrayA1 = array.Value;
                 }
             }
             return circular;

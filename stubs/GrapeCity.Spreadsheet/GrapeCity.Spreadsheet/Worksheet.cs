@@ -248,6 +248,22 @@ namespace GrapeCity.Spreadsheet
             {
                 // A formula in a circular reference, or one ClosedXML can't calculate, has no result.
             }
+            catch (ArgumentException)
+            {
+                // ClosedXML stopped at a formula giving NaN (this one, or one made so under manual calculation): this one is
+                // calculated alone, and shows #NUM! when it gives NaN.
+                string formula = entered.FormulaA1;
+                XLCellValue value = XLError.NumberInvalid;
+                try
+                {
+                    value = Xl.Evaluate(formula, entered.Address.ToString());
+                }
+                catch (ArgumentException)
+                {
+                }
+                CellRange.SetValue(entered, value);
+                entered.FormulaA1 = formula;
+            }
             foreach (var other in others.Where(o => !o.Key.CachedValue.Equals(o.Value)))
             {
                 string formula = other.Key.FormulaA1;
@@ -606,6 +622,12 @@ namespace GrapeCity.Spreadsheet
             try
             {
                 Xl.RecalculateAllFormulas();
+                if (formulas.Keys.Any(c => c.NeedsRecalculation))
+                {
+                    // A new chain, as at Calculate Now.
+                    Xl.Workbook.AddWorksheet().Delete();
+                    Xl.RecalculateAllFormulas();
+                }
             }
             catch (InvalidOperationException)
             {
