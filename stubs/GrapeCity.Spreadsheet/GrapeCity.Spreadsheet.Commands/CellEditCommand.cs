@@ -252,7 +252,7 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             catch (ArgumentException)
             {
-                // The workbook held a formula ClosedXML can't calculate (NaN: a file's =A1^0.5 with A1 -4) before the edit too:
+                // ClosedXML threw at the workbook's recalculation (which holds a formula giving NaN at #NUM! itself):
                 // the cell is back, and the calculation is finished.
                 Worksheet.Workbook?.FinishCalculation(new IXLCell[0]);
             }

@@ -72,7 +72,7 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             catch (System.ArgumentException)
             {
-                // The workbook held a formula ClosedXML can't calculate (NaN) before the command too: the block is back, and the calculation is finished.
+                // ClosedXML threw at the workbook's recalculation (which holds a formula giving NaN at #NUM! itself): the block is back, and the calculation is finished.
                 _sheet.Workbook?.FinishCalculation(new IXLCell[0]);
             }
             // The view draws the block again, as it was put back.

@@ -232,7 +232,7 @@ namespace GrapeCity.Spreadsheet.Commands
             }
             catch (Exception e) when (e is NotImplementedException || e is ArgumentException)
             {
-                // ClosedXML can't calculate the workbook with a formula brought here (=A1^400 next to 10): the cells are put back, as a cell edit's are.
+                // ClosedXML can't calculate the workbook with a formula brought here: the cells are put back, as a cell edit's are.
                 Reference area = Area();
                 Worksheet.Workbook?.FinishCalculation(xl.Range(area.Row + 1, area.Column + 1, area.Row2 + 1, area.Column2 + 1).CellsUsed());
                 Undo();

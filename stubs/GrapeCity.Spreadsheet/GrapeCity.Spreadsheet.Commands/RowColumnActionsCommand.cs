@@ -175,8 +175,8 @@ namespace GrapeCity.Spreadsheet.Commands
         }
 
         /// <summary>
-        /// Recalculates (hidden rows change what SUBTOTAL gives). A formula ClosedXML can't calculate for its values (NaN: a file's
-        /// =A1^0.5 with A1 -4) stopping it was there before, as a size or outline makes none: the round is finished, as a refused entry's is.
+        /// Recalculates (hidden rows change what SUBTOTAL gives). Should ClosedXML throw at the recalculation (which holds a formula
+        /// giving NaN at #NUM! itself), that was there before, as a size or outline makes none: the round is finished, as a refused entry's is.
         /// </summary>
         private void CellsChanged()
         {

@@ -93,7 +93,7 @@ namespace GrapeCity.Spreadsheet.Commands
                 }
                 catch (ArgumentException e)
                 {
-                    // ClosedXML can't calculate the workbook with the cells so changed (a sort putting -1 under =A1^0.5): they are put back, as a cell edit's are.
+                    // ClosedXML can't calculate the workbook with the cells so changed: they are put back, as a cell edit's are.
                     Worksheet.Workbook?.FinishCalculation(_ranges.SelectMany(r => Worksheet.Xl.Range(r.Row + 1, r.Column + 1, r.Row2 + 1, r.Column2 + 1).CellsUsed()));
                     Undo();
                     commandResult = new CommandResult(false, CommandActions.None, Worksheet, null) { CustomData = "The workbook can't be calculated with this entry: " + e.Message };

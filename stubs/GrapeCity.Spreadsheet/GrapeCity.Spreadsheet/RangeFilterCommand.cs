@@ -124,7 +124,7 @@ namespace GrapeCity.Spreadsheet
                 }
                 catch (ArgumentException e)
                 {
-                    // ClosedXML can't calculate the workbook with the rows so sorted (-1 moved under =A2^0.5): they are put back, as Data → Sort's are.
+                    // ClosedXML can't calculate the workbook with the rows so sorted: they are put back, as Data → Sort's are.
                     Reference range = _autoFilter.Range;
                     Worksheet.Workbook?.FinishCalculation(Worksheet.Xl.Range(range.Row + 1, range.Column + 1, range.Row2 + 1, range.Column2 + 1).CellsUsed());
                     Undo();
