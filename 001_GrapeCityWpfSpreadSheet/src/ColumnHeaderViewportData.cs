@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using GrapeCity.CalcEngine;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.UI;
@@ -7,6 +8,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 {
     internal sealed class ColumnHeaderViewportData : ViewportData
     {
+        private readonly ConditionalWeakTable<CellData, object> _scaledCells = new ConditionalWeakTable<CellData, object>();
         public ColumnHeaderViewportData(Worksheet worksheet, BelnoRex spread) : base(worksheet, spread, Reference.Empty)
         {
         }
@@ -82,6 +84,7 @@ namespace GrapeCity.Wpf.SpreadSheet
 
                     // Caching the caption cell keeps it from being rebuilt on every read.
                     base[row, column] = cellData;
+                    _scaledCells.GetValue(cellData, _ => null);
                 }
                 else if (cellData != null)
                 {
@@ -96,9 +99,10 @@ namespace GrapeCity.Wpf.SpreadSheet
                     }
 
                     int zoomScale = worksheet.Owner.View.ZoomScale;
-                    if (zoomScale != 100)
+                    if (zoomScale != 100 && !_scaledCells.TryGetValue(cellData, out _))
                     {
                         cellData.CellFormatInternal.Format.ScaleFont(zoomScale / 100d);
+                        _scaledCells.Add(cellData, null);
                     }
                 }
                 return cellData;
