@@ -1947,7 +1947,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls.Sheet
 			}
 
 			// The text is centred, so its origin is the middle of the rectangle.
-			drawingContext.DrawText(formattedText, new Point(textRect.X + textRect.Width / 2, y));
+			drawingContext?.DrawText(formattedText, new Point(textRect.X + textRect.Width / 2, y));
 		}
 
 		/// <summary>
