@@ -57,11 +57,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             FillEffectCategoryItem vertical = new FillEffectCategoryItem(resourceManager.GetString("rdVertical.Text"), FillEffectCategory.Vertical);
             FillEffectCategoryItem diagonalUp = new FillEffectCategoryItem(resourceManager.GetString("rdDiagonalup.Text"), FillEffectCategory.DiagonalUp);
             FillEffectCategoryItem diagonalDown = new FillEffectCategoryItem(resourceManager.GetString("rdDiagonaldown.Text"), FillEffectCategory.DiagonalDown);
+            FillEffectCategoryItem fromCenter = new FillEffectCategoryItem(resourceManager.GetString("rdFromCenter.Text"), FillEffectCategory.FromCenter);
 
             this.fillEffectsList.Items.Add(horizoantal);
             this.fillEffectsList.Items.Add(vertical);
             this.fillEffectsList.Items.Add(diagonalUp);
             this.fillEffectsList.Items.Add(diagonalDown);
+            this.fillEffectsList.Items.Add(fromCenter);
 
             // The galleries must be attached to the spreadsheet before colours are set on them.
             this.color1Combo.AttachSpread(_spread, false);
@@ -318,7 +320,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             FillEffectItem[] items = this.GetFillEffectItems(fillEffectCategory);
             // Replacing ItemsSource drops the old selection, so the index is read first. All
             // direction lists have three variants, so the same position carries over: variant 2 of
-            // Horizontal becomes variant 2 of Vertical.
+            // Horizontal becomes variant 2 of Vertical. A position past the end falls back to 0.
             int currentIndex = this.fillEffectsListBox.SelectedIndex;
             this.fillEffectsListBox.ItemsSource = items;
             int index = -1;
@@ -358,8 +360,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
         }
 
         /// <summary>
-        /// Horizontal, Vertical, DiagonalUp and DiagonalDown each give three variants. Any other
-        /// category gives null.
+        /// Horizontal, Vertical, DiagonalUp and DiagonalDown each give three variants, and
+        /// FromCenter gives one. Any other category gives null.
         /// </summary>
         private FillEffectItem[] GetFillEffectItems(FillEffectCategory fillEffectCategory)
         {
@@ -377,6 +379,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                     break;
                 case FillEffectCategory.DiagonalDown:
                     items = this.GetDiagonalDownFillEffects();
+                    break;
+                case FillEffectCategory.FromCenter:
+                    items = this.GetCenterFillEffects();
                     break;
             }
 
