@@ -47,7 +47,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
 
                 if (IsEnabled)
                 {
-                    this.grpOrientation.Foreground = this.orientationText.Foreground = new SolidColorBrush(Colors.Black);
+                    this.grpOrientation.Foreground = new SolidColorBrush(Colors.Black);
+                    this.orientationText.Foreground = new SolidColorBrush(this._isVIndent ? Colors.White : Colors.Black);
                 }
                 else
                 {
