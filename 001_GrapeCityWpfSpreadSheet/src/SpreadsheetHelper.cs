@@ -633,7 +633,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                     startPoint = new Point(0, 1);
                     endPoint = new Point(endPoint.X, 1 + endPoint.Y);
                     Point point;
-                    if (degree >= 315)
+                    if (degree <= 315)
                     {
                         point = FindIntersection(startPoint, endPoint,
                                                  new Point(0, 0), new Point(1, 0));
