@@ -71,11 +71,17 @@ namespace GrapeCity.Wpf.SpreadSheet.UI.Commands
 						var v = new CellValue();
 						v.SetValue(editingData.Value);
 						editingData.Value = CellEditCommand.TryCorrectValueByColumnType(sheet, v, dataManager.GetDataColumnType(m), editingData.OriginalTex, editingData.NumberFormatId);
-						spread.SetNewRowCellData(m, m, editingData);
+						if (sheet == spread.ActiveSheet)
+							spread.SetNewRowCellData(m, m, editingData);
+						else
+							SetNewRowCellData(spread, sheet, m, editingData);
 					}
 					else
 					{
-						spread.SetNewRowCellData(m, m, _editingData);
+						if (sheet == spread.ActiveSheet)
+							spread.SetNewRowCellData(m, m, _editingData);
+						else
+							SetNewRowCellData(spread, sheet, m, _editingData);
 					}
 				}
 			}
