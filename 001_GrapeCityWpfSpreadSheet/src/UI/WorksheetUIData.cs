@@ -28,6 +28,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
         internal int RowHeaderAutoLabelIndex;
         internal int MaxViewColumn;
         internal int MaxViewRow;
+        int _editingErrorRow = -1, _editingErrorColumn = -1;//編集エラーセルのモデル位置情報
 
 
         private WorksheetUIData(BelnoRex spread, Worksheet worksheet)
@@ -81,9 +82,9 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
                                 continue;
                             }
                             GrapeCity.Spreadsheet.DataValidation dataValidation = _worksheet.DataValidations[cell.Row, cell.Column];
-                            // The edit error, when there is one, is taken to be the last entry,
-                            // because AddInvalidEdtitingCell appends new cells at the end.
-                            if (i == len - 1 && _spread.isEditingError)
+                            // The edit error, when there is one, goes to the cell recorded by
+                            // AddInvalidEdtitingCell.
+                            if (_spread.isEditingError && cell.Row == _editingErrorRow && cell.Column == _editingErrorColumn)
                             {
                                 DataValidationContexts[i] = new DataValidationContext(_worksheet, cell.Row, cell.Column, _spread.editErrorException);
                             }
@@ -154,10 +155,16 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
                 for (int i = length - 1; i >= 0; i--)
                 {
                     var cell = cells[i];
-                    // The bounds are view indices, while the stored cells are model positions, so
-                    // this comparison holds only where the two coincide.
-                    if (rowMin <= cell.Row && cell.Row <= rowMax &&
-                        columnMin <= cell.Column && cell.Column <= columnMax)
+                    // The stored model positions are turned into view indices to match the bounds,
+                    // a hidden one as the bounds are, so it stays in a range that holds it.
+                    var cellRow = verticalLayout.GetViewIndex(cell.Row);
+                    var cellColumn = horizontalLayout.GetViewIndex(cell.Column);
+                    if (cellRow < 0)
+                        cellRow = ~cellRow;
+                    if (cellColumn < 0)
+                        cellColumn = ~cellColumn;
+                    if (rowMin <= cellRow && cellRow <= rowMax &&
+                        columnMin <= cellColumn && cellColumn <= columnMax)
                     {
                         if (remove)
                         {
@@ -203,7 +210,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
         {
             var array = _originUnprocessedInvalidCells;
             var length = array.Length;
-            if (DataValidationContexts != null)
+            if (DataValidationContexts != null && index < DataValidationContexts.Length)
             {
                 this.DataValidationContexts[index].IsFocused = false;
                 // Removing the cell that carried the edit error also clears the spread's error
@@ -265,8 +272,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
                 }
                 if (!found)
                 {
-                    // New cells are appended at the end, which InvalidCells relies on when it
-                    // picks the last entry as the edit-error cell.
+                    // New cells are appended at the end.
                     var newArray = new CellReference[length + 1];
                     Array.Copy(_originalCells, 0, newArray, 0, length);
                     newArray[length] = cell;
@@ -283,6 +289,8 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
             // The spread's edit-error state is set even when the cell was already present.
             _spread.editErrorException = directErrorMessage;
             _spread.isEditingError = true;
+            _editingErrorRow = row;
+            _editingErrorColumn = column;
         }
 
         private CellReference[] FilterInvalidCells(out CellReference[] modelInvalidCells)
