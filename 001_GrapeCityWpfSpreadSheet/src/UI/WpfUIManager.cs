@@ -478,7 +478,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
                                 if ((category & (ActionCategory.InvalidateSelections | ActionCategory.CommandActions | ActionCategory.InvalidateFormula)) != 0)
                                 {
                                     worksheet.View.GetActiveCell(out int activeRow, out int activeColumn);
-                                    if (IsRequiresUpdateFormulaBar(spread, category, activeRow, activeColumn, ref row, ref column, ref row, ref column2, ref isModelIndexes))
+                                    if (IsRequiresUpdateFormulaBar(spread, category, activeRow, activeColumn, ref row, ref column, ref row2, ref column2, ref isModelIndexes))
                                     {
                                         spread.SyncFormulaBar(worksheet, activeRow, activeColumn);
                                     }
@@ -505,7 +505,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
                                 if ((category & (ActionCategory.InvalidateSelections | ActionCategory.CommandActions | ActionCategory.InvalidateFormula)) != 0)
                                 {
                                     worksheet.View.GetActiveCell(out int activeRow, out int activeColumn);
-                                    if (IsRequiresUpdateFormulaBar(spread, category, activeRow, activeColumn, ref row, ref column, ref row, ref column2, ref isModelIndexes))
+                                    if (IsRequiresUpdateFormulaBar(spread, category, activeRow, activeColumn, ref row, ref column, ref row2, ref column2, ref isModelIndexes))
                                     {
                                         spread.Dispatcher.BeginInvoke(
                                             () => spread.SyncFormulaBar(worksheet, activeRow, activeColumn),
@@ -523,7 +523,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
 
                                 spread.InvalidateSelections(false);
                                 worksheet.View.GetActiveCell(out int activeRow, out int activeColumn);
-                                if (IsRequiresUpdateFormulaBar(spread, category, activeRow, activeColumn, ref row, ref column, ref row, ref column2, ref isModelIndexes))
+                                if (IsRequiresUpdateFormulaBar(spread, category, activeRow, activeColumn, ref row, ref column, ref row2, ref column2, ref isModelIndexes))
                                 {
                                     spread.SyncFormulaBar(worksheet, activeRow, activeColumn);
                                 }
