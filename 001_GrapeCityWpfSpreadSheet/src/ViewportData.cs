@@ -442,7 +442,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                 CellData cellData = originalViewDataRowData[mergedCells[i].Column];
                 if (cellData == null)
                 {
-                    cellData = CreateCellData(modelMergedCells[i].Row, modelMergedCells[i].Column);
+                    cellData = originalViewData.CreateCellData(modelMergedCells[i].Row, modelMergedCells[i].Column);
                     bool borderChanged = false;
 
                     Border cellBorder = cellData.CellFormat.Format.Border;
@@ -460,7 +460,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                             viewColumn = columnLayoutModel.GetModelIndex(~viewColumn);
                             if (viewColumn == modelMergedCells[i].Column2)
                             {
-                                CellData rightBorderCellData = CreateCellData(modelMergedCells[i].Row, viewColumn);
+                                CellData rightBorderCellData = originalViewData.CreateCellData(modelMergedCells[i].Row, viewColumn);
                                 cellBorder.Right = rightBorderCellData.CellFormatInternal.Format.Border.Right;
                             }
                         }
@@ -478,7 +478,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                             viewRow = rowLayoutModel.GetModelIndex(~viewRow);
                             if (viewRow == modelMergedCells[i].Row2)
                             {
-                                CellData bottomBorderCellData = CreateCellData(viewRow, modelMergedCells[i].Column);
+                                CellData bottomBorderCellData = originalViewData.CreateCellData(viewRow, modelMergedCells[i].Column);
                                 cellBorder.Bottom = bottomBorderCellData.CellFormatInternal.Format.Border.Bottom;
                             }
                         }
