@@ -191,6 +191,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views
             if (worksheet.Workbook.Styles.GetRenderStyle(worksheet, -1, colIndex, CellRenderOptions.None, out var ex))
                 worksheet.Workbook.Styles.Normalize(ref ex);
 
+            if (ex.Format.Font.ThemeFont != ThemeFont.None)
+                worksheet.Workbook.Theme.GetRenderFont(worksheet.Workbook, ref ex.Format);
+
             int zoomScale = worksheet.View.ZoomScale;
             // The font follows the view's ZoomScale at call time, not the Zoom captured at
             // construction.
