@@ -74,6 +74,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 // 30x30 shows it, 30x50 does not. Connectors and immovable shapes never show it.
                 if (Bounds.Width < MIN_SIZE_VISIBLE_MOVE_HANDLER
                     && Bounds.Height < MIN_SIZE_VISIBLE_MOVE_HANDLER
+                    && GcShape != null
                     && !GcShape.Connector
                     && GcShape.CanMove != GrapeCity.Spreadsheet.Drawing.Moving.None)
                 {
