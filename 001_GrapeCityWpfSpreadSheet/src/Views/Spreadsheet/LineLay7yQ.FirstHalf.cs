@@ -678,8 +678,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
      cellPresenter.GetBorderInformation(context);
     }
     // This indexes the row layout by RowIndex. The new-row presenter uses int.MaxValue - 1, which
-    // ArrangeOverride places separately.
-    children[i].Measure( new Size( availableSize.Width, rowLayoutModel[rowIndex].Size ) );
+    // has no layout entry, so its height comes from the spread settings, as in ArrangeOverride.
+    double rowHeight = rowIndex == int.MaxValue - 1
+     ? viewport.Spread.GetNewRowHeight( viewport.GetMajorWorksheet() )
+     : rowLayoutModel[rowIndex].Size;
+    children[i].Measure( new Size( availableSize.Width, rowHeight ) );
    }
 
    return availableSize;
