@@ -114,8 +114,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 int mergedCellLength = (newMergedCells != null ? newMergedCells.Length : 0) + (newAutoMergedCells != null ? newAutoMergedCells.Length : 0);
                 if (mergedCellLength == oldMergedCells.Count)
                 {
-                    // When regular merged cells exist, only they are compared here and the
-                    // auto-merged part is not checked.
+                    // When regular merged cells exist, they are compared first and then the
+                    // auto-merged part that follows them.
                     if(newMergedCells != null)
                     {
                         for (int i = 0; i < newMergedCells.Length; i++)
@@ -123,6 +123,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                             if (!oldMergedCells[i].Equals(newMergedCells[i]))
                             {
                                 goto UpdateContent;
+                            }
+                        }
+                        if (newAutoMergedCells != null)
+                        {
+                            for (int i = 0; i < newAutoMergedCells.Length; i++)
+                            {
+                                if (!newAutoMergedCells[i].Equals(oldMergedCells[newMergedCells.Length + i]))
+                                {
+                                    goto UpdateContent;
+                                }
                             }
                         }
                         InvalidateArrange();
