@@ -23,6 +23,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
 
         Brush _fillBrush;
         Rect _viewport;
+        bool _zigzagPositions;
 
         /// <summary>
         /// The front brush comes from the fill when fill is set, otherwise from the stroke pen;
@@ -55,6 +56,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
         /// </summary>
         internal void BuildMeshGeometry3D(List<Point3D> points, int[] triangleIndices)
         {
+            _zigzagPositions = false;
             var visualShape = _visualShape;
             _frondGeometry = new MeshGeometry3D();
             var viewport = _viewport.Size;
@@ -87,6 +89,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
         /// </summary>
         internal void BuildMeshGeometry3D(List<Point3D> outerPoints, List<Point3D> innerPoints, double depth)
         {
+            _zigzagPositions = innerPoints == null;
             var visualShape = _visualShape;
             _frondGeometry = new MeshGeometry3D();
             var viewport = _viewport.Size;
@@ -158,8 +161,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
                     {
                         var vector3D = new Vector3D(i, i + 1, i + 2);
                         AddTrianglesToGeometry(_frondGeometry, vector3D);
-                        vector3D = new Vector3D(i + 1, i + 3, i + 2);
-                        AddTrianglesToGeometry(_frondGeometry, vector3D);
+                        if (i + 3 < outerPoints.Count)
+                        {
+                            vector3D = new Vector3D(i + 1, i + 3, i + 2);
+                            AddTrianglesToGeometry(_frondGeometry, vector3D);
+                        }
                     }
                 }
             }
@@ -367,9 +373,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
 
             var actualthickness = thickness / 2;
             var geometry = new MeshGeometry3D();
-            // A horizontal segment divides by zero here, giving infinity and an angle of pi/2, so
-            // the offset becomes purely vertical. Two equal points give NaN.
-            var tan = Math.Abs(point1.X - point2.X) / Math.Abs(point1.Y - point2.Y);
+            // A vertical segment divides by zero here, giving infinity and an angle of pi/2, so
+            // the offset becomes purely horizontal. Two equal points give NaN.
+            var tan = Math.Abs(point1.Y - point2.Y) / Math.Abs(point1.X - point2.X);
             var arctan = Math.Atan(tan);
             var sin = actualthickness * Math.Sin(arctan);
             var cos = actualthickness * Math.Cos(arctan);
@@ -469,14 +475,20 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
                 edgeGeometries = new MeshGeometry3D[0];
                 for (int i = 0; i < maxPointsCount; i++)
                 {
-                    var point1 = meshGeometry.Positions[i];
-                    var point2 = (i == maxPointsCount - 1) ? meshGeometry.Positions[0] : meshGeometry.Positions[i + 1];
+                    int j = (i == maxPointsCount - 1) ? 0 : i + 1;
+                    var point1 = meshGeometry.Positions[_zigzagPositions ? OutlineIndex(i, maxPointsCount) : i];
+                    var point2 = meshGeometry.Positions[_zigzagPositions ? OutlineIndex(j, maxPointsCount) : j];
                     var oldLength = edgeGeometries.Length;
                     Array.Resize(ref edgeGeometries, oldLength + 1);
                     edgeGeometries[oldLength] = GenerateEdgeGeometries(point1, point2, edgeThickness);
 
                 }
             }
+        }
+
+        static int OutlineIndex(int i, int count)
+        {
+            return i < (count + 1) / 2 ? 2 * i : 2 * (count - 1 - i) + 1;
         }
 
         void AddTrianglesToGeometry(MeshGeometry3D meshGeometry3D, Vector3D vector3D)
