@@ -107,7 +107,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
 
                     var rad = FontAndDrawing.GeometryHelper.ToRadians(rotateAngle);
                     translateX = -(halfH - pathThickness) * Math.Cos(rad);
-                    translateY = -(halfV - pathThickness) * Math.Sin(rad);
+                    translateY = -(halfH - pathThickness) * Math.Sin(rad);
                     break;
                 case FontAndDrawing.ArrowheadStyle.Stealth:
                     halfV = paintingRect.Height / 2;
@@ -126,7 +126,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
                     rotatePoint = new Point(paintingRect.Width * 1 / 3, halfV);
 
                     translateX = -(paintingRect.Width * 2 / 3 - pathThickness) * Math.Cos(FontAndDrawing.GeometryHelper.ToRadians(rotateAngle));
-                    translateY = -(paintingRect.Height * 2 / 3 - pathThickness) * Math.Sin(FontAndDrawing.GeometryHelper.ToRadians(rotateAngle));
+                    translateY = -(paintingRect.Width * 2 / 3 - pathThickness) * Math.Sin(FontAndDrawing.GeometryHelper.ToRadians(rotateAngle));
                     break;
                 case FontAndDrawing.ArrowheadStyle.Diamond:
                     // The diamond and oval are centered on the end point with no extra shift.
