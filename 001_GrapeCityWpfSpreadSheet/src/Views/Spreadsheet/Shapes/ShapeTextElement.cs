@@ -161,10 +161,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
                 // Clip overflow: the current line would pass the bottom and there is a previous
                 // line. The previous line is redrawn as one trimmed FormattedText ending in an
                 // ellipsis. While measuring it simply stops here.
-                if (shouldStopAtLowestOverflow && System.Math.Round(lineYPos0, 1, System.MidpointRounding.AwayFromZero) > lowestYPos0 && lastTextLine != null)
+                if (shouldStopAtLowestOverflow && System.Math.Round(lineYPos0, 1, System.MidpointRounding.AwayFromZero) > lowestYPos0 && (lastTextLine != null || (drawingContext == null && lineStart > 0)))
                 {
                     if (drawingContext == null)
+                    {
+                        curTextLine.Dispose();
                         return geometries;
+                    }
                     int textLocation = 0;
                     TextRunProperties firstRunProperties = textParagraphProperties.DefaultTextRunProperties;
 
@@ -273,9 +276,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
                                 textRunBoundsRect.X += lineX;
                                 var tempTextLine = textFormatter.FormatLine(textRunTextSource, 0, textRunBoundsRect.Width, textParagraphProperties, null);
                                 var drawingGroup = new DrawingGroup();
-                                drawingContext = drawingGroup.Open();
-                                tempTextLine.Draw(drawingContext, textRunBoundsRect.Location, InvertAxes.None);
-                                drawingContext.Close();
+                                var groupContext = drawingGroup.Open();
+                                tempTextLine.Draw(groupContext, textRunBoundsRect.Location, InvertAxes.None);
+                                groupContext.Close();
 
                                 GeometryGroup accumulatedGeometry = null;
                                 CombineGeometryRecursive(drawingGroup, ref accumulatedGeometry);
@@ -322,13 +325,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
                 else
                     unionRect = Rect.Union(unionRect, cbBounds);
                 lineYPos = lineYPos0;
-                // Disposing before GetTextLineBreak and Length are read. When drawing with
-                // clipping the line is not disposed here, since it is still held as lastTextLine.
-                if (shouldDisposeTextLine)
-                    curTextLine.Dispose();
                 previousLineBreak = curTextLine.GetTextLineBreak();
 
                 lineStart += curTextLine.Length;
+                // Disposing after GetTextLineBreak and Length are read. When drawing with
+                // clipping the line is not disposed here, since it is still held as lastTextLine.
+                if (shouldDisposeTextLine)
+                    curTextLine.Dispose();
             } while (!shouldStop && lineStart < lineEnd);
 
             // Draws the last held line once the text runs out. This happens only on the clipping
