@@ -319,7 +319,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
             {
                 var targetPoints = pointCollections[i];
 
-                var newFigure = new PathFigure() { StartPoint = targetPoints[0] };
+                var newFigure = new PathFigure() { StartPoint = targetPoints[0], IsClosed = pathFigure.IsClosed };
                 int index = 1;
                 for (int j = 0, n = pathFigure.Segments.Count; j < n; j++)
                 {
