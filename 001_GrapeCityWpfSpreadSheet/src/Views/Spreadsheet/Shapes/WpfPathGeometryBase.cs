@@ -52,7 +52,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
                         if (startAngle >= 90 && startAngle < 270)
                             deltaY = -deltaY;
                     }
-                    else if (startAngle >= 270 || (startAngle >= 0 && startAngle < 90))
+                    else if (startAngle > 90 && startAngle <= 270)
                         deltaY = -deltaY;
 
                     this.LineTo(new Drawing.Point(this._lastX, this._lastY + deltaY));
@@ -92,7 +92,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
             this.NormalizeAngle(ref sweepAngle);
             // A full turn cannot be expressed as one ArcSegment, so a whole ellipse is added at
             // the center instead.
-            if (sweepAngle % 360 == 0)
+            if (sweepAngle % 360 == 0 && swingAngle != 0)
                 this.AddEllipse(new System.Windows.Point(orginX, orginY), radiusX, radiusY);
             else
                 this.AddArc(new Point(this._lastX, this._lastY), new WpfSize(radiusX, radiusY), 0, Math.Abs(swingAngle) > 180, swingAngle > 0 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise);
