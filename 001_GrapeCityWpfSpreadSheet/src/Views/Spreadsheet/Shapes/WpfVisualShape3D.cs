@@ -317,7 +317,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Shapes
                 {
                     // Only the first child of a group decides its opacity, so a group mixing solid
                     // and see-through parts is sorted by that first model alone.
-                    geometryModel3D = model3D.Children[0] as GeometryModel3D;
+                    geometryModel3D = model3D.Children.Count > 0 ? model3D.Children[0] as GeometryModel3D : null;
                 }
                 else
                 {
