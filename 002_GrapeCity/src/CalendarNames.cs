@@ -294,11 +294,13 @@ class CalendarNames
     {
         get
         {
+            System.Globalization.DateTimeFormatInfo format = DateTimeFormat;
             return this.firstDayOfWeek;
         }
 
         internal set
         {
+            System.Globalization.DateTimeFormatInfo format = DateTimeFormat;
             firstDayOfWeek = value;
         }
     }
@@ -307,11 +309,13 @@ class CalendarNames
     {
         get
         {
+            System.Globalization.DateTimeFormatInfo format = DateTimeFormat;
             return this.calendarWeekRule;
         }
 
         internal set
         {
+            System.Globalization.DateTimeFormatInfo format = DateTimeFormat;
             calendarWeekRule = value;
         }
     }
@@ -352,6 +356,7 @@ class CalendarNames
         set
         {
             culture = value;
+            dateTimeFormat = null;
         }
     }
     internal virtual System.Globalization.DateTimeFormatInfo DateTimeFormat
