@@ -56,7 +56,7 @@ internal class ComboBoxTextEditor : GcComboBox, IAllowDropDownElement, IAllowSpi
 	{
 		// Capture the text before the base template is applied, so ApplyText can push it back into
 		// whichever edit host the template supplies.
-		_initText = Text;
+		_initText = _initText ?? Text;
 		base.OnApplyTemplate();
 		var templateChild = GetTemplateChild("PART_EditHost");
 
