@@ -430,6 +430,11 @@ internal class DateRangeCollection : IList, ICollection, IEnumerable, IList<Syst
                 DateTime endDate = prev.End > curr.End ? prev.End : curr.End;
 
                 Ranges[i - 1] = new DateRange(startDate, endDate);
+                // The widened range may now overlap the next one, so that pair is checked again.
+                if (i < Ranges.Count)
+                {
+                    i++;
+                }
             }
         }
     }
