@@ -67,7 +67,7 @@ internal sealed class FractionPartSegment : AbstractSegment
         {
             if (this.ShowPromptChar)
                 return this.Digits;
-            return string.Empty;
+            return this.Digits;
         }
     }
 
