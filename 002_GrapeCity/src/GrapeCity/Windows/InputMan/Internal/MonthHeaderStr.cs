@@ -243,8 +243,8 @@ namespace GrapeCity.Windows.InputMan.Internal
 						}
 						break;
 					case ItemType.Month:
-						// A month outside 1 to 12 still reaches the name lookup with month - 1.
-						if (headerItem.Length <= 2)
+						// A month outside 1 to 12 is printed as a number.
+						if (headerItem.Length <= 2 || month < 1 || month > 12)
 						{
 							stringBuilder.AppendFormat("{0:d" + headerItem.Length.ToString() + "}", month);
 						}
