@@ -269,6 +269,10 @@ namespace GrapeCity.Windows.InputMan.Internal
 						{
 							stringBuilder.AppendFormat("{0:d" + headerItem.Length.ToString() + "}", month);
 						}
+						else if (month < 1 || month > 12)
+						{
+							stringBuilder.Append(month.ToString());
+						}
 						else if (headerItem.Length == 3)
 						{
 							stringBuilder.Append(calendar.AbbreviatedMonthGenitiveNames[month - 1]);
