@@ -21,9 +21,9 @@ namespace GrapeCity.Windows.Text.Filters
 		/// </summary>
 		public override bool Accepts(char ch)
 		{
-			// Small kana are accepted before the base check.
+			// Small kana are rejected before the base check.
 			if (CharCase.IsSmallKana(ch))
-				return true;
+				return false;
 			
 			return base.Accepts(ch);
 		}	
