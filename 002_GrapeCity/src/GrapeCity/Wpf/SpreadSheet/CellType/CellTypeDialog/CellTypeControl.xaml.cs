@@ -266,7 +266,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
         {
           // The selection is cloned only if it already has the same type as the button case;
           // otherwise a new default is built.
-          if (_celltypeForButton.Equals(GetCellType()))
+          if (cellTypeToChange == null)
+          {
+            _curCellType = null;
+          }
+          else if (_celltypeForButton.Equals(GetCellType()))
           {
             // A clone is edited so that Cancel leaves the selection's cell type untouched until
             // ValidateValue assigns it.
