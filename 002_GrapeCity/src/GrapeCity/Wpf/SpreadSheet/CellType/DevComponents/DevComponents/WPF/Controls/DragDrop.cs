@@ -110,7 +110,7 @@ namespace DevComponents.WPF.Controls
 
                 // The active handler is switched only when the new target can actually accept the
                 // drop at the current cursor position. The old handler is aborted first.
-                if(newHandler != _DragHandler.ActiveDropHandler && newHandler.CanDrop(newHandler.DropTarget.TrueCursorPosition()))
+                if(newHandler != null && newHandler != _DragHandler.ActiveDropHandler && newHandler.CanDrop(newHandler.DropTarget.TrueCursorPosition()))
                 {
                     _DragHandler.ActiveDropHandler.Abort();
                     _DragHandler.ActiveDropHandler = newHandler;
