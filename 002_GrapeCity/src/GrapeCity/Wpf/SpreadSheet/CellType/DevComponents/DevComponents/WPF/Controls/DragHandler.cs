@@ -199,15 +199,18 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.DevComponents.DevComponents.WPF.Con
             if (DragAdorner != null)
             {
                 w = Window.GetWindow(DragSource);
-                // The window temporarily accepts drops so its handlers can move the adorner over
-                // the whole window. Its earlier AllowDrop is restored afterwards.
-                dragAllowed = w.AllowDrop;
-                w.AllowDrop = true;
-                w.PreviewDragEnter += TopWindow_PreviewDrag;
-                w.PreviewDragOver += TopWindow_PreviewDrag;
-                w.DragLeave += TopWindow_DragLeave;
-                w.DragEnter += TopWindow_Drag;
-                w.DragOver += TopWindow_Drag;
+                if (w != null)
+                {
+                    // The window temporarily accepts drops so its handlers can move the adorner over
+                    // the whole window. Its earlier AllowDrop is restored afterwards.
+                    dragAllowed = w.AllowDrop;
+                    w.AllowDrop = true;
+                    w.PreviewDragEnter += TopWindow_PreviewDrag;
+                    w.PreviewDragOver += TopWindow_PreviewDrag;
+                    w.DragLeave += TopWindow_DragLeave;
+                    w.DragEnter += TopWindow_Drag;
+                    w.DragOver += TopWindow_Drag;
+                }
             }
 
             DataObject cellTypeData = new DataObject(DragDrop.DataFormat.Name, Data);
