@@ -172,6 +172,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 gsc = savedData.Item1;
                 location = savedData.Item2;
                 Tag = null;
+                if (gsc.IsEditing)
+                {
+                    e.Handled = true;
+                    return;
+                }
             }
             else
             {
@@ -191,6 +196,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             if (Command != null && Command.CanExecute(new CellCommandParameter(gsc.Workbook.ActiveSheet, location.Row, location.Column, CommandParameter)))
             {
                 Command.Execute(new CellCommandParameter(gsc.Workbook.ActiveSheet, location.Row, location.Column, CommandParameter));
+                ReleaseMouseCapture();
                 return;
             }
             if (location.Area == SpreadsheetAreas.Cells)
