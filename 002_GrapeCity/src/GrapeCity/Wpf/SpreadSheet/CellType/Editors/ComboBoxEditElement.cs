@@ -243,10 +243,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             if (editHost is Control)
                 EditHostBinder.InitTextBox(this, editHost as Control);
 
-            // A stored selection is replayed only when start plus length reaches at least the text
+            // A stored selection is replayed only when start plus length does not exceed the text
             // length. For example, with text "abc", start 1 and length 2 give 3, so it is
-            // restored; start 0 and length 1 do not.
-            if (Text != null && _selectionStart.HasValue && _selectionLength.HasValue && Text.Length <= _selectionLength.Value + _selectionStart.Value)
+            // restored; start 2 and length 2 do not.
+            if (Text != null && _selectionStart.HasValue && _selectionLength.HasValue && Text.Length >= _selectionLength.Value + _selectionStart.Value)
                 ((ITextEditor)this).Select(_selectionStart.Value, _selectionLength.Value);
 
             _dropDown = GetTemplateChild("PART_Popup") as DropDownWindow;
