@@ -116,12 +116,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         public static bool operator ==(ListBoxLength listBoxLength1, ListBoxLength listBoxLength2)
         {
-            return listBoxLength1.UnitType == listBoxLength2.UnitType && listBoxLength1.Value == listBoxLength2.Value && listBoxLength1.DesiredValue == listBoxLength2.DesiredValue && listBoxLength1.DisplayValue == listBoxLength2.DisplayValue;
+            return listBoxLength1.UnitType == listBoxLength2.UnitType && listBoxLength1.Value == listBoxLength2.Value && listBoxLength1.DesiredValue.Equals(listBoxLength2.DesiredValue) && listBoxLength1.DisplayValue.Equals(listBoxLength2.DisplayValue);
         }
 
         public static bool operator !=(ListBoxLength listBoxLength1, ListBoxLength listBoxLength2)
         {
-            return listBoxLength1.UnitType != listBoxLength2.UnitType || listBoxLength1.Value != listBoxLength2.Value || listBoxLength1.DesiredValue != listBoxLength2.DesiredValue || listBoxLength1.DisplayValue != listBoxLength2.DisplayValue;
+            return listBoxLength1.UnitType != listBoxLength2.UnitType || listBoxLength1.Value != listBoxLength2.Value || !listBoxLength1.DesiredValue.Equals(listBoxLength2.DesiredValue) || !listBoxLength1.DisplayValue.Equals(listBoxLength2.DisplayValue);
         }
 
         public bool Equals(ListBoxLength other)
