@@ -117,9 +117,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             if (d is MaskPatternField mask)
             {
                 BaseValueSource valueSource = DependencyPropertyHelper.GetValueSource(mask, PromptCharProperty).BaseValueSource;
-                // Values that are not local go through the edit host; local values and fields
-                // without a host set the segment directly.
-                if (mask.EditHost != null && !IsLocal(valueSource))
+                // Values go through the edit host when one exists; fields without a host set
+                // the segment directly.
+                if (mask.EditHost != null)
                 {
                     mask.EditHost.Execute(new OperationCallback((target, context) =>
                     {
