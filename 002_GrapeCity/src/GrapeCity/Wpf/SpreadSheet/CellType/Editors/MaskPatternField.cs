@@ -559,10 +559,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 {
                     StringBuilder builder = new StringBuilder(text);
                     // Selected positions not yet filled from input take the input character; the
-                    // loop stops at the end of the input.
+                    // loop stops at the end of the input or of the text.
                     for (int i = start; i < start + SelectionLength; i++)
                     {
-                        if (i >= UserInput.Length)
+                        if (i >= UserInput.Length || i >= builder.Length)
                         {
                             break;
                         }
