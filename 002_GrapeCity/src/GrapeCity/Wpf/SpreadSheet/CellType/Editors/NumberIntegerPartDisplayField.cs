@@ -381,23 +381,24 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             writer.WriteStartElement( IntegerPartTagName );
             writer.WriteAttributeString( "MinDigits", MinDigits.ToString( CultureInfo.InvariantCulture ) );
-            writer.WriteAttributeString( "GroupSeparator", GroupSeparator.ToString() );
+            writer.WriteAttributeString( "GroupSeparator", GroupSeparator == '\0' ? string.Empty : GroupSeparator.ToString() );
             if( GroupSizes.Count != 0 )
                 writer.WriteAttributeString( "GroupSizes", FormatGroupSizes( GroupSizes ) );
             writer.WriteEndElement();
         }
 
         /// <summary>
-        /// Sizes are joined with commas, and an item with no value leaves an empty slot. For
-        /// example, {3, empty, 2} becomes "3,,2".
+        /// Sizes are joined with commas, and an item with no value is skipped. For
+        /// example, {3, empty, 2} becomes "3,2".
         /// </summary>
         internal static string FormatGroupSizes( ObservableCollection<IntegerItem> groupSizes )
         {
             StringBuilder builder = new StringBuilder();
             foreach( var item in groupSizes )
             {
-                if( item.HasValue )
-                    builder.Append( item.Value.ToString( CultureInfo.InvariantCulture ) );
+                if( !item.HasValue )
+                    continue;
+                builder.Append( item.Value.ToString( CultureInfo.InvariantCulture ) );
                 builder.Append( ',' );
             }
 
@@ -455,7 +456,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                             MinDigits = int.Parse( reader.Value );
                             break;
                         case "GroupSeparator":
-                            GroupSeparator = reader.Value[ 0 ];
+                            GroupSeparator = reader.Value.Length == 0 ? '\0' : reader.Value[ 0 ];
                             break;
                         case "GroupSizes":
                             // Parsing fills the existing collection item by item, so
