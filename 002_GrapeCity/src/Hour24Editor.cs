@@ -141,10 +141,8 @@ internal class Hour24Editor : DateEntityBase
             case ValidateMode.Absolute:
                 if (!Use24HourClock)
                 {
-                    return this.Field.MaxValue;
+                    return this.Field.AbsoluteMaximum;
                 }
-                // This uses the absolute maximum, while the branch above uses the field's current
-                // MaxValue.
                 return this.Field.AbsoluteMaximum + 1;
             case ValidateMode.Default:
                 return MaxDefault;
