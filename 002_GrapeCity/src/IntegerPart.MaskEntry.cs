@@ -5,7 +5,7 @@ using GrapeCity.Windows.Text;
 
 /// <summary>
 /// Integer digits of a signed numeric value. Digits are kept without separators; Text adds grouping
-/// when prompts show.
+/// when prompts show or digits are held.
 /// </summary>
 internal sealed class IntegerPartSegment : AbstractSegment
 {
@@ -71,7 +71,7 @@ internal sealed class IntegerPartSegment : AbstractSegment
     {
         get
         {
-            if (this.ShowPromptChar)
+            if (this.ShowPromptChar || this._digits != null)
                 return SignedNumericEditor.InsertGroupSeparators(this.Digits, this.GroupSizes, this.GroupSeparator);
             return string.Empty;
         }
