@@ -177,7 +177,8 @@ internal class ListSorter
         {
             // The next operation is posted instead of run here, so it does not start inside this
             // completion callback.
-            new System.Threading.SynchronizationContext().Post(StartPendingOperation, null);
+            (ItemsControl != null ? ItemsControl.Dispatcher : System.Windows.Threading.Dispatcher.CurrentDispatcher)
+                .BeginInvoke(new Action(() => StartPendingOperation(null)));
         }
 
         SortOperation builder = sender as SortOperation;
