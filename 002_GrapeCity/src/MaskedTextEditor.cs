@@ -616,7 +616,7 @@ internal class MaskedTextEditor : TextEditorBase
                     if (this.ShouldRaiseTextChanging)
                     {
                         string newText;
-                        bool replace_ok = TryInsertText(0, Text.Length, editString, out newText);
+                        bool replace_ok = TryInsertText(0, this.CharBoxes.Count, editString, out newText);
                         if (replace_ok && newText != oldStr)
                         {
                             TextChangingEventArgs e = new TextChangingEventArgs(false, newText);
@@ -4511,10 +4511,12 @@ internal class MaskedTextEditor : TextEditorBase
                             if (i >= editor.CharBoxes.Count)
                             {
                                 forward = false;
+                                i = editor.CharBoxes.Count - 1;
                             }
                             if (i < 0)
                             {
                                 forward = true;
+                                i = 0;
                             }
                         }
                         end = start = editor.ResolveCharBoxIndex(i, CharMaskKind.Left);
