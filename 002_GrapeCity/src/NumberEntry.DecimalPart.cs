@@ -69,7 +69,7 @@ internal sealed partial class DecimalSeparatorSegment : AbstractSegment
                     return string.Empty;
                 return this.DecimalSeparator.ToString();
             }
-            return string.Empty;
+            return this.DecimalPointShown ? this.DecimalSeparator.ToString() : string.Empty;
         }
     }
 
