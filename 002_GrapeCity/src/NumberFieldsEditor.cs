@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Text;
 using System.Threading;
 using System.Windows;
@@ -369,7 +370,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
             // then as many fraction 9s as fit in the total digit budget. With 3 integer digits and
             // 2 fraction digits it is "999.99".
             string text = new string('9', this.NumberSegments.IntegerPart.MaxDigits) + "." + new string('9', Math.Min(SignedNumericEditor.MaxTotalDigits - this.NumberSegments.IntegerPart.MaxDigits, this.NumberSegments.FractionPart.MaxDigits));
-            if (!decimal.TryParse(text, out result))
+            if (!decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out result))
             {
                 // The fallback is decimal.MaxValue, built from all-ones bits with scale 0.
                 result = new decimal(-1, -1, -1, false, 0);
@@ -396,7 +397,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
         {
             decimal result;
             string text = new string('9', this.NumberSegments.IntegerPart.MaxDigits) + "." + new string('9', Math.Min(SignedNumericEditor.MaxTotalDigits - this.NumberSegments.IntegerPart.MaxDigits, this.NumberSegments.FractionPart.MaxDigits));
-            if (!decimal.TryParse(text, out result))
+            if (!decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out result))
             {
                 result = new decimal(-1, -1, -1, false, 0);
             }
@@ -428,7 +429,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
             // This mirrors MaxValue with a leading minus sign. With 3 integer digits and 2
             // fraction digits it is "-999.99".
             string text = "-" + new string('9', this.NumberSegments.IntegerPart.MaxDigits) + "." + new string('9', Math.Min(SignedNumericEditor.MaxTotalDigits - this.NumberSegments.IntegerPart.MaxDigits, this.NumberSegments.FractionPart.MaxDigits));
-            if (!decimal.TryParse(text, out result))
+            if (!decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out result))
             {
                 result = new decimal(-1, -1, -1, true, 0);
             }
@@ -453,7 +454,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
         {
             decimal result;
             string text = "-" + new string('9', this.NumberSegments.IntegerPart.MaxDigits) + "." + new string('9', Math.Min(SignedNumericEditor.MaxTotalDigits - this.NumberSegments.IntegerPart.MaxDigits, this.NumberSegments.FractionPart.MaxDigits));
-            if (!decimal.TryParse(text, out result))
+            if (!decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out result))
             {
                 result = new decimal(-1, -1, -1, true, 0);
             }
@@ -1621,7 +1622,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
     /// <summary>
     /// This pads value with trailing fraction zeros until it has as many fraction digits as the
     /// current value. With a current value of 1.250 and a value of 3.5, the result is 3.500. The
-    /// padding uses the text form, so ToString and TryParse use the current culture.
+    /// padding uses the text form, so ToString and TryParse use the invariant culture.
     /// </summary>
     internal decimal PadFractionDigits(decimal value)
     {
@@ -1630,16 +1631,16 @@ internal partial class NumberFieldsEditor : FieldsEditor
             decimal current = this.Value.Value;
             decimal valueFraction = value - decimal.Truncate(value);
             decimal currentFraction = current - decimal.Truncate(current);
-            string text = valueFraction.ToString().Replace(".", "");
+            string text = valueFraction.ToString(CultureInfo.InvariantCulture).Replace(".", "");
             text = text.Replace("-", "");
-            string text2 = currentFraction.ToString().Replace(".", "");
+            string text2 = currentFraction.ToString(CultureInfo.InvariantCulture).Replace(".", "");
             text2 = text2.Replace("-", "");
             if (text2.Length > text.Length)
             {
                 decimal result = 0m;
                 string text3 = string.Empty;
-                text3 = ((valueFraction == 0m) ? (value.ToString() + "." + new string('0', text2.Length - text.Length)) : (value.ToString() + new string('0', text2.Length - text.Length)));
-                if (decimal.TryParse(text3, out result))
+                text3 = ((valueFraction == 0m) ? (value.ToString(CultureInfo.InvariantCulture) + "." + new string('0', text2.Length - text.Length)) : (value.ToString(CultureInfo.InvariantCulture) + new string('0', text2.Length - text.Length)));
+                if (decimal.TryParse(text3, NumberStyles.Number, CultureInfo.InvariantCulture, out result))
                 {
                     return result;
                 }
