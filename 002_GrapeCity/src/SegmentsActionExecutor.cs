@@ -662,6 +662,7 @@ internal partial class SegmentActionExecutor : ISnapable, IUndoableEditor
     /// </summary>
     public OperationContext EndChange(CommandBase action, OperationContext context)
     {
+        bool resumed = false;
         try
         {
             action.Execute(this.Segments, context);
@@ -674,6 +675,7 @@ internal partial class SegmentActionExecutor : ISnapable, IUndoableEditor
             }
 
             Resume();
+            resumed = true;
 
             ApplyTextOverride(this.Segments.Text, context);
 
@@ -681,6 +683,11 @@ internal partial class SegmentActionExecutor : ISnapable, IUndoableEditor
         }
         finally
         {
+            if (!resumed)
+            {
+                Resume();
+            }
+
             if (_actionExecutingDisableCount <= 1)
             {
                 _actionExecutingDisableCount = 0;
