@@ -28,8 +28,7 @@ class ButtonCommandHelper
 
     /// <summary>
     /// The binding object is kept in the button's Tag, so this overwrites any other Tag value.
-    /// Setting a new command does not dispose the previous binding; only clearing the command to
-    /// null disposes it.
+    /// Setting a new command or clearing the command to null disposes the previous binding.
     /// </summary>
     private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
@@ -40,6 +39,10 @@ class ButtonCommandHelper
         {
             if (command != null)
             {
+                if (element.Tag is ButtonCommandHelper.ButtonCommandBinding previous)
+                {
+                    previous.Dispose();
+                }
                 element.Tag = new ButtonCommandHelper.ButtonCommandBinding(element, command);
             }
             else
