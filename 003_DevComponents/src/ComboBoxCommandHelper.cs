@@ -42,6 +42,11 @@ internal class ComboBoxCommandHelper
         {
             if (command != null)
             {
+                ComboBoxCommandBinding previous = fontSizeComboBox.Tag as ComboBoxCommandBinding;
+                if (previous != null)
+                {
+                    previous.Dispose();
+                }
                 fontSizeComboBox.Tag = new ComboBoxCommandBinding(fontSizeComboBox, command);
             }
             else
@@ -189,6 +194,10 @@ internal class ComboBoxCommandHelper
 
             _comboBox.RemoveHandler(Fluent.ComboBox.PreviewKeyDownEvent, new KeyEventHandler(OnPreviewKeyDown));
             _comboBox.DropDownClosed -= OnDropDownClosed;
+            _comboBox.DropDownOpened -= OnDropDownOpened;
+            _comboBox.LostKeyboardFocus -= OnLostKeyboardFocus;
+            _comboBox.GotKeyboardFocus -= OnGotKeyboardFocus;
+            _comboBox.ContextMenuOpening -= OnContextMenuOpening;
             _command.CanExecuteChanged -= _canExecuteChangedHandler;
             _canExecuteChangedHandler = null;
 
