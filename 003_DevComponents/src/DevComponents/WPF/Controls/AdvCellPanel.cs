@@ -20,6 +20,10 @@ namespace DevComponents.WPF.Controls
 
 		private bool measuring;
 
+		private ScrollViewer attachedScrollViewer;
+
+		private UIElement attachedTable;
+
 		internal AdvRowControl ParentRow
 		{
 			get
@@ -60,9 +64,48 @@ namespace DevComponents.WPF.Controls
 				// Horizontal scrolling moves the non-pinned cells relative to the pinned ones, so
 				// this panel needs to lay itself out again on each scroll.
 				scrollViewer.ScrollChanged += HandleScrollChanged;
+				attachedScrollViewer = scrollViewer;
 			}
 			DataContextChanged += HandleDataContextChanged;
 			((UIElement)ParentRow.ParentTable).AddHandler(ColumnPresenter.PinChangedEvent, (Delegate)new RoutedEventHandler(HandleColumnPinChanged));
+			attachedTable = (UIElement)ParentRow.ParentTable;
+			Loaded += HandlePanelLoaded;
+			Unloaded += HandlePanelUnloaded;
+		}
+
+		private void DetachTableHandlers()
+		{
+			if (attachedScrollViewer != null)
+			{
+				attachedScrollViewer.ScrollChanged -= HandleScrollChanged;
+				attachedScrollViewer = null;
+			}
+			if (attachedTable != null)
+			{
+				attachedTable.RemoveHandler(ColumnPresenter.PinChangedEvent, (Delegate)new RoutedEventHandler(HandleColumnPinChanged));
+				attachedTable = null;
+			}
+		}
+
+		private void HandlePanelLoaded(object sender, RoutedEventArgs e)
+		{
+			DetachTableHandlers();
+			if (ParentRow == null || ParentRow.ParentTable == null)
+			{
+				return;
+			}
+			attachedScrollViewer = ParentRow.ParentTable.ScrollViewer;
+			if (attachedScrollViewer != null)
+			{
+				attachedScrollViewer.ScrollChanged += HandleScrollChanged;
+			}
+			attachedTable = (UIElement)ParentRow.ParentTable;
+			attachedTable.AddHandler(ColumnPresenter.PinChangedEvent, (Delegate)new RoutedEventHandler(HandleColumnPinChanged));
+		}
+
+		private void HandlePanelUnloaded(object sender, RoutedEventArgs e)
+		{
+			DetachTableHandlers();
 		}
 
 		protected bool Measuring
