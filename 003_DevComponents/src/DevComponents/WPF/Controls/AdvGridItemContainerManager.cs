@@ -258,12 +258,12 @@ namespace DevComponents.WPF.Controls
 
             SetVisibleRange(0, ItemCount - 1);
 
-            if (scrollByItem)
+            if (scrollByItem || items == 0)
                 return desiredHeight;
 
             // This is the viewport size in rows, taken from the average row height. 300 available
-            // over 100 rows measuring 2000 gives 300 / 20 = 15. With no counted rows it is 0/0,
-            // which is NaN.
+            // over 100 rows measuring 2000 gives 300 / 20 = 15. With no counted rows the counted
+            // height above is returned instead.
             return availableHeight / (measuredHeight / items);
         }
 
