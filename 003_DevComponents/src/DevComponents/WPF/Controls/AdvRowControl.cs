@@ -535,7 +535,7 @@ namespace DevComponents.WPF.Controls
                     idx = CellDefinitions.IndexOf(CellDefinitions.ActiveColumn);
                 idx++;
                 // Past the last cell, focus goes to the next row down, which enters it from the
-                // right-moving direction and so keeps the active column position.
+                // right-moving direction and so lands on that row's first cell.
                 if (idx < CellDefinitions.Count)
                 {
                     var cell = CellPanel.GetCell(CellDefinitions[idx], true);
@@ -835,10 +835,10 @@ namespace DevComponents.WPF.Controls
                 return;
             }
 
-            // Right or Down keeps the active column index, Left takes the last cell, and Up (or no
+            // Up or Down keeps the active column index, Left takes the last cell, and Right (or no
             // active column) uses the first cell.
             int lastCellDefinition = 0;
-            if (navigationDirection == NavigationDirection.Right || navigationDirection == NavigationDirection.Down)
+            if (navigationDirection == NavigationDirection.Up || navigationDirection == NavigationDirection.Down)
             {
                 if (CellDefinitions.ActiveColumn != null)
                     lastCellDefinition = CellDefinitions.IndexOf(CellDefinitions.ActiveColumn);
