@@ -27,10 +27,11 @@ namespace DevComponents.WPF.Controls
         {
             // Free space beyond the base layout is shared equally among stretching children.
             // Desired size grows by that share, less whatever would push a child past its
-            // MaxWidth.
+            // maximum length along the orientation.
             Size constraintSize = base.MeasureOverride(constraint);
 
-            double availableSpace = constraint.Width - constraintSize.Width;
+            double availableSpace = Orientation == Orientation.Horizontal ? constraint.Width - constraintSize.Width : constraint.Height - constraintSize.Height;
+            _stretchArray = null;
             // Infinite constraints and leftover space under 1 unit give no stretching.
             if (!double.IsInfinity(availableSpace) && availableSpace >= 1)
             {
@@ -44,9 +45,11 @@ namespace DevComponents.WPF.Controls
                             // The as cast yields null only for non-FrameworkElement children, and
                             // those always keep a zero share in UpdateStretchArray.
                             FrameworkElement element = InternalChildren[i] as FrameworkElement;
-                            // This check uses MaxWidth even in vertical orientation.
-                            if (element.DesiredSize.Width + _stretchArray[i] > element.MaxWidth)
-                                stretch -= element.DesiredSize.Width + _stretchArray[i] - element.MaxWidth;
+                            // This check uses the length and maximum along the orientation.
+                            double desired = Orientation == Orientation.Horizontal ? element.DesiredSize.Width : element.DesiredSize.Height;
+                            double max = Orientation == Orientation.Horizontal ? element.MaxWidth : element.MaxHeight;
+                            if (desired + _stretchArray[i] > max)
+                                stretch -= desired + _stretchArray[i] - max;
                         }
                     }
 
