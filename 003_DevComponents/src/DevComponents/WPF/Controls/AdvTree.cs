@@ -206,7 +206,7 @@ namespace DevComponents.WPF.Controls
 					int firstVisibleIndex = FirstVisibleNodeIndex;
 					// Scanning goes down from the first visible row until a row is not realized or
 					// starts below the usable height. The row before that one is the last visible
-					// row. If the loop runs to the end without stopping, -1 is returned.
+					// row. If the loop runs to the end without stopping, the last row is returned.
 					for (int i = firstVisibleIndex + 1; i < LogicalExtent; i++)
 					{
 						AdvRowControl container = ContainerFromIndex(i);
@@ -222,7 +222,7 @@ namespace DevComponents.WPF.Controls
 					}		
 				}
 
-				return -1;
+				return LogicalExtent - 1;
 			}
 		}
 		
@@ -437,10 +437,10 @@ namespace DevComponents.WPF.Controls
 				
 				// Have to check after the scrollviewer notifies us of a scroll event, so use a dispatcher operation.
 				Dispatcher.BeginInvoke(new Action(()=>{
-					// In item scrolling the extent height is a count of rows, so extent minus 1 is
+					// The logical extent is a count of rows, so extent minus 1 is
 					// taken as the last row index. The lambda runs later, after ScrollToEnd has
 					// moved the viewport, so the extent read here is the current one.
-					var node = GetNodeAt((int)ScrollViewer.ExtentHeight - 1);
+					var node = GetNodeAt(LogicalExtent - 1);
 					if (node == null)
 						return;
 					node.IsSelected = true;
@@ -796,10 +796,6 @@ namespace DevComponents.WPF.Controls
 			if (select)
 				node.IsSelected = true;
 			
-			// The index is read before the ancestors are expanded, so it reflects the layout as it
-			// was before the expansion.
-			int nodeIndex = IndexFromContainer(node);
-			
 			AdvTreeNode parent = node.ParentNode;
 			while (parent != null)
 			{
@@ -810,6 +806,9 @@ namespace DevComponents.WPF.Controls
             // then pumped through Render so the panel lays out the newly expanded rows before the
             // node is scrolled into view.
             DispatcherHelper.WaitForPriority(DispatcherPriority.Render);
+
+			// The index is read after the ancestors are expanded, so it reflects the current layout.
+			int nodeIndex = IndexFromContainer(node);
 		
 			BringIntoView(nodeIndex);
 			
