@@ -256,15 +256,19 @@ namespace DevComponents.WPF.Controls
 
             if (count == 0) return items;
 
-            // Only rows inside the first node's expanded subtree are collected; a collapsed first
-            // node yields just itself.
+            // Rows inside the first node's expanded subtree are collected first, then the following
+            // siblings at each level up to the root until the range is filled.
             if (firstNode.IsExpanded)
             {
                 var icm = firstNode.ItemContainerManager;
                 _GetItemsByTreeIndex(icm, 0, ref count, items);
-                return items;
             }
-            else return items;
+            for (var node = firstNode; node != null && count > 0; node = node.ParentNode)
+            {
+                var parentIcm = node.ParentNode != null ? node.ParentNode.ItemContainerManager : (ItemContainerManager)this;
+                _GetItemsByTreeIndex(parentIcm, parentIcm.IndexFromContainer(node) + 1, ref count, items);
+            }
+            return items;
         }
 
         private void _GetItemsByTreeIndex(ItemContainerManager icm, int firstIndex, ref int count, List<object> itemList)
@@ -1067,12 +1071,15 @@ namespace DevComponents.WPF.Controls
                         for (int childIndex = record.Children.Count - 1; childIndex >= 0; childIndex--)
                         {
                             var childRecord = record.Children[childIndex];
-                            // Only the record at the removed index goes; sibling indices after it
-                            // are not shifted here.
+                            // The record at the removed index goes; sibling indices after it
+                            // are shifted down by one.
                             if (childRecord.childIndex == index)
                             {
                                 __Remove(childRecord);
-                                return;
+                            }
+                            else if (childRecord.childIndex > index)
+                            {
+                                childRecord.childIndex--;
                             }
                         }
                     }
@@ -1173,7 +1180,7 @@ namespace DevComponents.WPF.Controls
                     {
                         // Rows taken by expanded children before index are added. Example: index 3
                         // with an expanded child at 1 showing 4 rows gives 7.
-                        foreach (var record in rootRecord.Children.Where(r => r.childIndex < index))
+                        foreach (var record in rootRecord.Children.Where(r => !r.isDetached && r.childIndex < index))
                         {
                             sum += record.GetVisibleCount();
                         }
