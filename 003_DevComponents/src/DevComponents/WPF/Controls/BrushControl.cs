@@ -517,7 +517,7 @@ namespace DevComponents.WPF.Controls
             }
             // In gradient modes the color goes to the selected stop, which writes it into a cloned
             // brush.
-            if (_gsw != null)
+            if (_gsw != null && Brush is GradientBrush)
                 _gsw.Color = newValue;
         }
 
@@ -554,7 +554,7 @@ namespace DevComponents.WPF.Controls
 
             // Keeps one stop selected so color edits always have a target.
             var firstSelected = ActiveGradientStops.Where(ss => ss.IsSelected).FirstOrDefault();
-            if(firstSelected == null)
+            if(firstSelected == null && ActiveGradientStops.Count > 0)
             {
                 ActiveGradientStops[0].IsSelected = true;
             }
@@ -592,6 +592,8 @@ namespace DevComponents.WPF.Controls
                 _Color = c;
                 _Offset = o;
                 OnOffsetChanged();
+                OnPropertyChanged("Color");
+                OnPropertyChanged("Offset");
             }
 
             #region Properties
