@@ -637,7 +637,7 @@ namespace DevComponents.WPF.Controls
       /// This is a dependency property.
       /// </summary>
       public static readonly DependencyProperty IsLockedProperty =
-         DependencyProperty.Register("Locked", typeof(bool), typeof(ColumnDefinition),
+         DependencyProperty.Register("IsLocked", typeof(bool), typeof(ColumnDefinition),
          new UIPropertyMetadata(false));
 
       /// <summary>
@@ -824,8 +824,8 @@ namespace DevComponents.WPF.Controls
       /// </summary>
       public HorizontalAlignment VerticalContentAlignment
       {
-         get { return (HorizontalAlignment)GetValue(VerticalContentAlignmentProperty); }
-         set { SetCurrentValue(VerticalContentAlignmentProperty, value); }
+         get { return (HorizontalAlignment)(int)(VerticalAlignment)GetValue(VerticalContentAlignmentProperty); }
+         set { SetCurrentValue(VerticalContentAlignmentProperty, (VerticalAlignment)(int)value); }
       }
       /// <summary>
       /// Backing store for the <see cref="VerticalContentAlignment" /> property. This is
@@ -1017,7 +1017,7 @@ namespace DevComponents.WPF.Controls
          // Assign collection value indexed to this column instance
          if (Width.IsAuto)
             this.Width = new GridLength(width, GridUnitType.Pixel);
-         else if (Width.IsStar)
+         else if (Width.IsStar && ActualWidth > 0)
             this.Width = new GridLength(Width.Value * width / ActualWidth, GridUnitType.Star);
 
          // This is assigned last so the star rescale above sees the previous width. For a pixel
