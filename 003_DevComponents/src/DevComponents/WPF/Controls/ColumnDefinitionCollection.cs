@@ -236,10 +236,9 @@ namespace DevComponents.WPF.Controls
                     {
                         if (column.Width.IsAuto || column.Width.IsAbsolute)
                         {
-                            // A NaN target is left as NaN rather than reduced. Subtracting from
-                            // NaN would give NaN anyway, so the guard only skips pointless
-                            // arithmetic.
-                            if(!double.IsNaN(trimViewport))
+                            // A column not yet measured has a NaN width and is skipped, so the
+                            // target does not become NaN.
+                            if(!double.IsNaN(column.ActualWidth))
                                 trimViewport -= column.ActualWidth;
                         }
                         else
@@ -260,8 +259,7 @@ namespace DevComponents.WPF.Controls
                     // zero instead of going negative.
                     if (trimViewport < 0) trimViewport = 0;
                     // A star column whose ActualWidth is still NaN makes busyWidths NaN. Resetting
-                    // it to 0 makes the proportional branch divide by zero, and yields NaN or
-                    // infinity for those columns.
+                    // it to 0 makes the split fall back to the star factors below.
                     if (double.IsNaN(busyWidths)) busyWidths = 0;
 
                     foreach (ColumnDefinition column in Items)
@@ -274,7 +272,7 @@ namespace DevComponents.WPF.Controls
                                 // with factors 1 and 2 (oldSize 3) gives 200 and 400. Other
                                 // changes keep the current pixel proportions. For example, 300 and
                                 // 100 scaled into 600 give 450 and 150.
-                                if (isResize)
+                                if (isResize || busyWidths == 0)
                                     column.ActualWidth = trimViewport * column.Width.Value / oldSize;
                                 else
                                     column.ActualWidth = trimViewport * (column.ActualWidth / busyWidths);
@@ -388,9 +386,8 @@ namespace DevComponents.WPF.Controls
             if (_IgnoreCollectionChanged)
                 return; // we're in the midst of resetting collections and removing/adding items.
             
-            // ObservableCollection's Clear raises Reset with null OldItems. Columns removed by
-            // Clear therefore keep their PropertyChanged handler, parent link and logical-child
-            // link.
+            // ObservableCollection's Clear raises Reset with null OldItems. Clear therefore
+            // detaches the columns itself before clearing.
             if ((e.Action == NotifyCollectionChangedAction.Reset || e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace) && e.OldItems != null)
             {
                 foreach (ColumnDefinition column in e.OldItems)
@@ -453,7 +450,7 @@ namespace DevComponents.WPF.Controls
             _LinkColumnToCollection(ShowHeaderProperty, ColumnDefinition.ShowHeaderProperty, columnDefinition);
             _LinkColumnToCollection(HorizontalContentAlignmentProperty, ColumnDefinition.HorizontalContentAlignmentProperty, columnDefinition);
             // One collection property feeds two column properties, the header alignment and the
-            // cell alignment. The property-change path below re-links only the first of the pair.
+            // cell alignment. The property-change path below re-links both of the pair.
             _LinkColumnToCollection(HorizontalContentAlignmentProperty, ColumnDefinition.CellHorizontalContentAlignmentProperty, columnDefinition);
             _LinkColumnToCollection(VerticalContentAlignmentProperty, ColumnDefinition.VerticalContentAlignmentProperty, columnDefinition);
             _LinkColumnToCollection(VerticalContentAlignmentProperty, ColumnDefinition.CellVerticalContentAlignmentProperty, columnDefinition);
@@ -1304,6 +1301,14 @@ namespace DevComponents.WPF.Controls
                 foreach (ColumnDefinition columnDefinition in this)
                     _LinkColumnToCollection(property, columnProperty, columnDefinition);
             }
+
+            DependencyProperty cellProperty = property == HorizontalContentAlignmentProperty ? ColumnDefinition.CellHorizontalContentAlignmentProperty :
+                property == VerticalContentAlignmentProperty ? ColumnDefinition.CellVerticalContentAlignmentProperty : null;
+            if (cellProperty != null)
+            {
+                foreach (ColumnDefinition columnDefinition in this)
+                    _LinkColumnToCollection(property, cellProperty, columnDefinition);
+            }
         }
 
 
@@ -1395,6 +1400,12 @@ namespace DevComponents.WPF.Controls
         /// </summary>
         public void Clear()
         {
+            foreach (ColumnDefinition column in this.Items)
+            {
+                column.PropertyChanged -= new DependencyPropertyChangedEventHandler(Column_PropertyChanged);
+                column.ParentCollection = null;
+                this.RemoveLogicalChild(column);
+            }
             this.Items.Clear();
         }
 
