@@ -112,9 +112,10 @@ namespace DevComponents.WPF.Controls
             global::System.Windows.RoutedEventArgs args = new global::System.Windows.RoutedEventArgs(ColumnHeader.ClickEvent, this);
             base.RaiseEvent(args);
             global::System.Windows.Input.ICommand command = this.Command;
-            if (command != null && command.CanExecute(this.CommandParameter))
+            object parameter = base.GetValue(ColumnHeader.CommandParameterProperty);
+            if (command != null && command.CanExecute(parameter))
             {
-                command.Execute(this.CommandParameter);
+                command.Execute(parameter);
             }
         }
 
@@ -264,7 +265,7 @@ namespace DevComponents.WPF.Controls
             {
                 result = "Disabled";
             }
-            else if (base.IsMouseOver && this._owner.ParentColumns.HeaderClickBehavior != ColumnHeaderClickBehavior.None)
+            else if (base.IsMouseOver && this._owner != null && this._owner.ParentColumns.HeaderClickBehavior != ColumnHeaderClickBehavior.None)
             {
                 if (global::System.Windows.Input.Mouse.LeftButton == global::System.Windows.Input.MouseButtonState.Pressed)
                 {
@@ -282,7 +283,10 @@ namespace DevComponents.WPF.Controls
         {
             string visualState = this.GetVisualState();
             global::System.Windows.VisualStateManager.GoToState(this, visualState, true);
-            this.ApplyCustomStyling(visualState, this._owner.GetSelectionState());
+            if (this._owner != null)
+            {
+                this.ApplyCustomStyling(visualState, this._owner.GetSelectionState());
+            }
         }
 
         /// <summary>
