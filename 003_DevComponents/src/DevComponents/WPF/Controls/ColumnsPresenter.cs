@@ -306,7 +306,8 @@ namespace DevComponents.WPF.Controls
         {
             // Clearing first drops any binding left from a previous column set, so swapping
             // ItemsSource never leaves two sources bound to the same property.
-            ClearValue(targetProperty);
+            if (BindingOperations.IsDataBound(this, targetProperty))
+                ClearValue(targetProperty);
             // Whichever side already holds a value wins: if the collection has one set, this
             // presenter binds to it; otherwise the collection binds to this presenter, so a value
             // set here or by its style flows back into the collection instead of being overwritten
