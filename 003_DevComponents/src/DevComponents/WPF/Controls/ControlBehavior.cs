@@ -74,11 +74,13 @@ namespace DevComponents.WPF.Controls {
 				FrameworkElement control = (FrameworkElement)obj;
 				if (null != e.NewValue) {
 					// The property takes a container element but ends up holding the synchronizer,
-					// so GetContainerForUniformStretch casts a StretchSynchronizer to
-					// FrameworkElement once a container is set.
+					// so GetContainerForUniformStretch reads the container from the synchronizer.
+					StretchSynchronizer old = e.OldValue as StretchSynchronizer;
+					if (null != old) {
+						old.Detach();
+					}
 					StretchSynchronizer m = new StretchSynchronizer((FrameworkElement)e.NewValue, control);
-					// Replacing one container with another does not detach the first synchronizer;
-					// only a null value reaches Detach.
+					// Replacing one container with another detaches the first synchronizer above.
 					control.SetValue(ContainerForUniformStretchProperty, m);
 				} else {
 					StretchSynchronizer m = e.OldValue as StretchSynchronizer;
@@ -89,7 +91,9 @@ namespace DevComponents.WPF.Controls {
 			}));
 
 		public static FrameworkElement GetContainerForUniformStretch(DependencyObject obj) {
-			return (FrameworkElement)obj.GetValue(ContainerForUniformStretchProperty);
+			object value = obj.GetValue(ContainerForUniformStretchProperty);
+			StretchSynchronizer m = value as StretchSynchronizer;
+			return null != m ? m.Container : (FrameworkElement)value;
 		}
 
 		public static void SetContainerForUniformStretch(DependencyObject obj, FrameworkElement value) {
@@ -108,6 +112,10 @@ namespace DevComponents.WPF.Controls {
 
 			public void Detach() {
 				_container.SizeChanged -= new SizeChangedEventHandler(OnContainerSizeChanged);
+			}
+
+			public FrameworkElement Container {
+				get { return _container; }
 			}
 
 			private void OnContainerSizeChanged(object sender, SizeChangedEventArgs e) {
