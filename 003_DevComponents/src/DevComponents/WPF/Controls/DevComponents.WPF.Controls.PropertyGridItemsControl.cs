@@ -85,8 +85,11 @@ namespace DevComponents.WPF.Controls
 		public void BringToTop(PropertyGridProperty property)
 		{
 			PropertyGridItem obj = (PropertyGridItem)ItemContainerGenerator.ContainerFromItem(property);
-			_scrollViewer.ScrollToVerticalOffset(10000.0);
-			obj.BringIntoView();
+			if (obj != null)
+			{
+				_scrollViewer.ScrollToVerticalOffset(10000.0);
+				obj.BringIntoView();
+			}
 		}
 
 		public override void OnApplyTemplate()
