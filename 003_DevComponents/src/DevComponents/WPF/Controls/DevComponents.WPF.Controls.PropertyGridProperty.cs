@@ -773,7 +773,11 @@ namespace DevComponents.WPF.Controls
 				if (dependencyPropertyDescriptor != null)
 				{
 					dependencyPropertyDescriptor.ResetValue(Target);
-					Value = Property.GetValue(Target);
+					_value = Property.GetValue(Target);
+					if (SubProperties != null)
+					{
+						SubProperties.Load();
+					}
 					OnPropertyChanged("Value");
 					OnValueChanged();
 				}
