@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Input;
@@ -15,10 +17,10 @@ namespace DevComponents.WPF.Controls
     public class DialogWindow : Window
     {
         /// <summary>
-        /// Holds only the most recent element that raised a validation error; it is never cleared,
-        /// so OK is judged by that element's current error state alone.
+        /// Holds every element that raised a validation error; it is never cleared, so OK is
+        /// judged by these elements' current error state.
         /// </summary>
-        private DependencyObject _lastInvalidObject;
+        private readonly HashSet<DependencyObject> _invalidObjects = new HashSet<DependencyObject>();
 
         /// <summary>
         /// Indentifies the <see cref="Ok"/> dependency property.
@@ -69,10 +71,10 @@ namespace DevComponents.WPF.Controls
 
         void Close_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            // OK stays disabled while the last element that reported an error still has one; any
+            // OK stays disabled while any element that reported an error still has one; any
             // other parameter, including null, always allows closing.
-            if ((string) e.Parameter == "Ok" && _lastInvalidObject != null)
-                e.CanExecute = !Validation.GetHasError(_lastInvalidObject);
+            if ((string) e.Parameter == "Ok")
+                e.CanExecute = !_invalidObjects.Any(Validation.GetHasError);
             else
                 e.CanExecute = true;
         }
@@ -100,7 +102,8 @@ namespace DevComponents.WPF.Controls
 
         private void OnValidationError(object sender, ValidationErrorEventArgs e)
         {
-            _lastInvalidObject = e.OriginalSource as DependencyObject;
+            if (e.Action == ValidationErrorEventAction.Added)
+                _invalidObjects.Add((DependencyObject)e.OriginalSource);
         }
 
         /// <summary>
