@@ -330,12 +330,13 @@ namespace DevComponents.WPF.Controls
             bool originalAllowDrop = false;
 
             DragAdorner = CreateAdorner();
+            // The window hooks exist only to move the drag adorner, so they are attached only
+            // when an adorner was created. If DragSource is not in a Window, parentWindow is
+            // null and no window hooks are attached.
             if (DragAdorner != null)
-            {
-                // The window hooks exist only to move the drag adorner, so they are attached only
-                // when an adorner was created. If DragSource is not in a Window, parentWindow is
-                // null and the next line throws.
                 parentWindow = Window.GetWindow(DragSource);
+            if (parentWindow != null)
+            {
                 // The window's AllowDrop is saved so the finally block can restore it; without
                 // AllowDrop the window would get no drag events to move the adorner with.
                 originalAllowDrop = parentWindow.AllowDrop;
