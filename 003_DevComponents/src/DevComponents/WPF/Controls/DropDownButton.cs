@@ -497,10 +497,10 @@ namespace DevComponents.WPF.Controls
             if (!_templateApplied)
                 return;
             
-            // Builds a state name such as "PopupPlacementBottom" from the placement value; if the
+            // Builds a state name such as "DropDownGlyphPositionBottom" from the placement value; if the
             // template defines no state with that name, GoToState returns false and nothing
             // changes.
-            string templateStateName = "PopupPlacement" + PopupPlacement.ToString();
+            string templateStateName = "DropDownGlyphPosition" + PopupPlacement.ToString();
             VisualStateManager.GoToState(this, templateStateName, true);
         }
 
