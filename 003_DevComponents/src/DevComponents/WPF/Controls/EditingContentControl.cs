@@ -341,7 +341,7 @@ namespace DevComponents.WPF.Controls
                     bool focusResult = Focus();
                     // The flag is set on the shared pending args before committing, so the
                     // ChangeCommitted event raised by the commit carries it.
-                    _RaiseChangeCommittedEvent().CommittTriggeredByEnterKey = true;
+                    _RaiseChangeCommittedEvent(Content).CommittTriggeredByEnterKey = true;
                     _CommitPendingChanges(false);
                     IsEditing = false;
                     e.Handled = true;
@@ -716,7 +716,9 @@ namespace DevComponents.WPF.Controls
 				}
 				// A converter that returns a value of another type fails validation, even when no
 				// exception is thrown.
-				if (_owner.PropertyType.IsAssignableFrom(result.GetType()))
+				if (result == null
+					? !_owner.PropertyType.IsValueType || Nullable.GetUnderlyingType(_owner.PropertyType) != null
+					: _owner.PropertyType.IsAssignableFrom(result.GetType()))
 					return ValidationResult.ValidResult;
 				var message = string.Format("{0} is not a valid value;", text);
 				return new ValidationResult(false, message);
