@@ -268,6 +268,7 @@ namespace DevComponents.WPF.Controls
                 {
                     if (converter != null)
                     {
+                        bool converted = false;
                         if (converter.CanConvertFrom(context, value.GetType()))
                         {
                             try
@@ -275,14 +276,16 @@ namespace DevComponents.WPF.Controls
                                 // The culture is passed as null, and the culture parameter is not
                                 // used.
                                 returnValue = converter.ConvertFrom(context, null, value);
+                                converted = true;
                             }
                             catch
                             {
                             }
                         }
-                        // This runs even after the context conversion above succeeded, and its
+                        // This runs only when the context conversion above did not succeed, and its
                         // exception is not caught.
-                        returnValue = converter.ConvertFrom(value);
+                        if (!converted)
+                            returnValue = converter.ConvertFrom(value);
                     }
                     else if (value.GetType().GetInterface("IConvertible") != null)
                     {
