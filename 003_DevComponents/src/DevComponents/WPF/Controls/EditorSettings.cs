@@ -105,6 +105,8 @@ namespace DevComponents.WPF.Controls
                 if (_minValue != value)
                 {
                     _minValue = value;
+                    if (_enforceMinMax)
+                        EnforceMinMaxPropertyChanged();
                     OnPropertyChanged("MinValue");
                 }
             }
@@ -120,6 +122,8 @@ namespace DevComponents.WPF.Controls
                 if (value != _maxValue)
                 {
                     _maxValue = value;
+                    if (_enforceMinMax)
+                        EnforceMinMaxPropertyChanged();
                     OnPropertyChanged("MaxValue");
                 }
             }
@@ -169,8 +173,8 @@ namespace DevComponents.WPF.Controls
                     rule = new NumericRangeValidationRule();
                     ValidationRules.Add(rule);
                 }
-                // Bounds are copied when enforcement is switched on; later MinValue or MaxValue
-                // changes do not reach the rule until EnforceMinMax is toggled off and on again.
+                // Bounds are copied when enforcement is switched on and again whenever MinValue
+                // or MaxValue changes while enforcement is on.
                 rule.Minimum = MinValue;
                 rule.Maximum = MaxValue;
             }
