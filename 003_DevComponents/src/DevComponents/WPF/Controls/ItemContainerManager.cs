@@ -303,15 +303,17 @@ namespace DevComponents.WPF.Controls
         }
 
         /// <summary>
-        /// Returns the item a container is associated with. Implementation first tries to use the container's DataContext property but
-        /// falls back to the container itself if DataContext returns null.
+        /// Returns the item a container is associated with. A container that is itself an item in HostContainer.Items is returned as is;
+        /// otherwise implementation uses the container's DataContext property but falls back to the container itself if DataContext returns null.
         /// </summary>
         /// <param name="container">Container to find item for.</param>
         /// <returns>Item associated with the container.</returns>
         public virtual object ItemFromContainer(FrameworkElement container)
         {
-            // Falling back to the container itself covers items that are their own containers,
-            // which have no separate data item in DataContext.
+            // Items that are their own containers may inherit a DataContext that is not their
+            // item, so the container itself is checked against the items first.
+            if (HostContainer.IsItemItsOwnContainer(container) && Contains(container))
+                return container;
             return container.DataContext ?? container;
         }
 
