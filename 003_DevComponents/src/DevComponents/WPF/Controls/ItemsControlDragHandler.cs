@@ -56,7 +56,7 @@ namespace DevComponents.WPF.Controls
 
 			// Selected items arrive as an array and are removed one by one; a single item is
 			// removed directly.
-			if (Data is IEnumerable)
+			if (Data is IEnumerable && !(Data is string))
 			{
 				foreach (object item in (IEnumerable)Data)
 					RemoveItem(source, item);
