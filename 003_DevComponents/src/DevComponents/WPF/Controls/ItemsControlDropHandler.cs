@@ -208,7 +208,7 @@ namespace DevComponents.WPF.Controls
          }
 
          var scrollingPanel = this.GetScrollingPanel();
-         var pt = scrollingPanel.TranslatePoint(mousePosition, this.ItemsControl);
+         var pt = this.ItemsControl.TranslatePoint(mousePosition, scrollingPanel);
 
          // Rejects drops whose point falls outside the scroll panel along the list's axis.
          if (this.Orientation == Orientation.Vertical)
@@ -380,6 +380,12 @@ namespace DevComponents.WPF.Controls
             // past the end inserts there or after it.
             result = itemsControl.Items.Count - 1;
             container = itemsControl.ItemContainerGenerator.ContainerFromIndex(result) as UIElement;
+            if (container == null)
+            {
+               referenceContainer = null;
+               insertionPosition = position;
+               return itemsControl.Items.Count;
+            }
          }
 
          // The pointer's side of the container's midpoint picks the slot. The past half moves both
