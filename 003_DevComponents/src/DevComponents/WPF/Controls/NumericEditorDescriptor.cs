@@ -74,7 +74,7 @@ namespace DevComponents.WPF.Controls
 
 			// This must be computed before the Increment getter first runs, because the derived
 			// increment is cached and is not recalculated when the type is known later.
-			this._IsValueTypeNumeric = IsValueTypeNumeric(editor.Property.PropertyType);
+			this._IsValueTypeNumeric = editor.Property != null && IsValueTypeNumeric(editor.Property.PropertyType);
 			base.PrepareEditor(editor);
       }
 
