@@ -335,7 +335,15 @@ namespace DevComponents.WPF.Controls
                 this._txtBox.PreviewTextInput += new global::System.Windows.Input.TextCompositionEventHandler(this.HandleTextBoxPreviewTextInput);
                 this._txtBox.TextChanged += new global::System.Windows.Controls.TextChangedEventHandler(this.HandleTextBoxTextChanged);
                 // Value may have been set before the template existed, so the text is synced here.
-                this.UpdateTextBoxText(this.Value);
+                this._isUpdatingText = true;
+                try
+                {
+                    this.UpdateTextBoxText(this.Value);
+                }
+                finally
+                {
+                    this._isUpdatingText = false;
+                }
             }
         }
 
@@ -499,7 +507,17 @@ namespace DevComponents.WPF.Controls
 
         private void ProcessValueChange(object oldValue, object newValue)
         {
-            this.UpdateTextBoxText(newValue);
+            this.AssignValueType(newValue);
+            this._isUpdatingText = true;
+            try
+            {
+                this.UpdateTextBoxText(newValue);
+            }
+            finally
+            {
+                this._isUpdatingText = false;
+            }
+            this.OnValueChanged();
         }
 
         private void SetFocusOrSelection(bool isTextBoxReadOnly)
@@ -551,7 +569,7 @@ namespace DevComponents.WPF.Controls
         /// </summary>
         private void HandleTextBoxTextChanged(object sender, global::System.Windows.Controls.TextChangedEventArgs e)
         {
-            if (!this.RejectNonNumericCharacters)
+            if (!this.RejectNonNumericCharacters || this._isUpdatingText)
                 return;
             string stringValue = this._txtBox.Text;
             if (!stringValue.IsNumber(this.ValueType))
@@ -614,18 +632,20 @@ namespace DevComponents.WPF.Controls
                 // "F2" with 3.14159 gives "3.14".
                 if (this.ValueType.IsNumericIntegral())
                 {
-                    int valueInt = (int)value;
+                    global::System.IFormattable valueInt = (global::System.IFormattable)value;
                     this._txtBox.Text = valueInt.ToString(format, CultureInfo.CurrentUICulture);
                 }
                 else
                 {
-                    double valueDouble = (double)value;
+                    global::System.IFormattable valueDouble = (global::System.IFormattable)value;
                     this._txtBox.Text = valueDouble.ToString(format, CultureInfo.CurrentUICulture);
                 }
             }
         }
 
         private global::System.Windows.Controls.TextBox _txtBox;
+
+        private bool _isUpdatingText;
 
         public static readonly global::System.Windows.ComponentResourceKey ValueOutOfRangeExceptionStringKey;
 
