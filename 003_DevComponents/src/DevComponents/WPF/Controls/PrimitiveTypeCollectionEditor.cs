@@ -206,7 +206,7 @@ namespace DevComponents.WPF.Controls
                   _sb.AppendLine();
                _firstLine = false;
 
-               _sb.Append(_item.ToString());
+               _sb.Append(_item);
             }
 
             _textBox.Text = _sb.ToString();
@@ -244,7 +244,7 @@ namespace DevComponents.WPF.Controls
          }
 
          if (CollectionType.IsArray)
-            PopulateArray(_list);
+            PopulateArray(_list ?? new ArrayList());
          else if (CollectionType.IsGenericList())
             PopulateGenericList(_list);
          else if (CollectionType.IsList())
