@@ -170,7 +170,7 @@ namespace DevComponents.WPF.Controls
 		/// </summary>
 		private static void Merge(PropertyDefinition a, PropertyDefinition b)
 		{
-			if (a.PropertyGridPropertyType != null && b.PropertyGridPropertyType != null)
+			if (a.PropertyGridPropertyType == null && b.PropertyGridPropertyType != null)
 				a.PropertyGridPropertyType = b.PropertyGridPropertyType;
 
 			Merge(a, b, PropertyDefinition.CategorySortStringOverrideProperty);
