@@ -813,6 +813,11 @@ namespace DevComponents.WPF.Controls
         {
             int attempt = 0;
             PropertyGridItem container = null;
+            if (PropertyItemsControl == null)
+            {
+                return null;
+            }
+
             do
             {
                 container =
@@ -964,6 +969,12 @@ namespace DevComponents.WPF.Controls
                 // Clear raises Reset, which PropertyDefinitionsCollectionChanged ignores, so
                 // logical children are removed by the loop above instead.
                 PropertyDefinitions.Clear();
+                // The built-in string definition is put back after the clear.
+                PropertyDefinitions.Add(new PropertyDefinition()
+                {
+                    TargetPropertyType = typeof(string),
+                    ShowSubPropertiesOverride = false
+                });
             }
 
             if (newDefinitions != null)
