@@ -1171,7 +1171,7 @@ namespace DevComponents.WPF.Controls
                     state = EditorState.InCategory;
                 }
                 else if ((_toggleButton != null && !_toggleButton.IsChecked.HasValue) ||
-                         this.IsInCellEditingEnabled)
+                         !this.IsInCellEditingEnabled)
                 {
                     state = EditorState.InRowPinned;
                 }
