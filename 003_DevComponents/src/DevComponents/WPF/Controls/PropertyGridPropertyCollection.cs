@@ -447,9 +447,9 @@ namespace DevComponents.WPF.Controls
             get { return _target; }
             set
             {
-                // The handler is removed even when the same object is assigned again. In that case
-                // it is not re-added, so assigning the current target again stops live refresh.
-                if (_target != null)
+                // The handler is removed and re-added only when a different object is assigned, so
+                // assigning the current target again keeps live refresh.
+                if (_target != null && value != _target)
                 {
                     INotifyPropertyChanged npc = _target as INotifyPropertyChanged;
                     if (npc != null)
@@ -629,7 +629,7 @@ namespace DevComponents.WPF.Controls
         {
             // A reload is skipped only when exactly the current single target is reselected. Every
             // multi-selection always reloads.
-            if (this.OwnerGrid.SelectedObjects.Count != 1 || OwnerGrid.SelectedObjects[0] != Target)
+            if (this.OwnerGrid.SelectedObjects == null || this.OwnerGrid.SelectedObjects.Count != 1 || OwnerGrid.SelectedObjects[0] != Target)
             {
                 this.OwnerGrid.Dispatcher.BeginInvoke(new Action(UpdateProperties));
             }
