@@ -140,11 +140,11 @@ namespace DevComponents.WPF.Controls
                 CreateRatingItems();
             }
 
-            // An average of 0 means there is nothing to show, so the initial visuals are left as
-            // the template defines them.
-            if (AverageRating > 0)
+            // With no rating and an average of 0 there is nothing to show, so the initial visuals
+            // are left as the template defines them.
+            if (Rating > 0 || AverageRating > 0)
             {
-                GoToAverageState();
+                GoToNormalState();
             }
         }
 
@@ -268,7 +268,8 @@ namespace DevComponents.WPF.Controls
         {
             // Walks up from the element directly under the pointer to the nearest RatingItem. The
             // result is null when the pointer is not over any item.
-            RatingItem itemUnderMouse = ((UIElement)Mouse.DirectlyOver).GetVisualParent<RatingItem>();
+            UIElement elementUnderMouse = Mouse.DirectlyOver as UIElement;
+            RatingItem itemUnderMouse = elementUnderMouse != null ? elementUnderMouse.GetVisualParent<RatingItem>() : null;
             return itemUnderMouse;
         }
 
