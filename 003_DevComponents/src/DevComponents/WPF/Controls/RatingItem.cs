@@ -67,13 +67,13 @@ namespace DevComponents.WPF.Controls
 		}
 
 		/// <summary>
-		/// Only the new value is used. If b is null this dereferences it, so Data should not be
+		/// Only the new value is used. If b is null nothing is done, so Data may be
 		/// cleared to null. The style is looked up only when StyleKeySet is false and a key is
 		/// present. If the lookup fails, Style becomes null.
 		/// </summary>
 		private void OnDataChanged(RatingItemData a, RatingItemData b)
 		{
-			if (!b.StyleKeySet && b.StyleKey != null)
+			if (b != null && !b.StyleKeySet && b.StyleKey != null)
 			{
 				Style = TryFindResource(b.StyleKey) as Style;
 			}
