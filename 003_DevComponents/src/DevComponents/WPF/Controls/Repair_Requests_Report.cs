@@ -47,8 +47,8 @@ namespace DevComponents.WPF.Controls
             else if (valueType == typeof(Rect))
             {
                 Rect rectValue = (Rect)value;
-                return new Rect(rectValue.Left + doubleValue, rectValue.Top + doubleValue, rectValue.Right + doubleValue,
-                    rectValue.Bottom + doubleValue);
+                return new Rect(rectValue.Left + doubleValue, rectValue.Top + doubleValue, rectValue.Width + doubleValue,
+                    rectValue.Height + doubleValue);
             }
             else
             {
@@ -363,8 +363,8 @@ namespace DevComponents.WPF.Controls
             else if (valueType == typeof(Rect))
             {
                 Rect rectValue = (Rect)value;
-                return new Rect(rectValue.Left * doubleValue, rectValue.Top * doubleValue, rectValue.Right * doubleValue,
-                    rectValue.Bottom * doubleValue);
+                return new Rect(rectValue.Left * doubleValue, rectValue.Top * doubleValue, rectValue.Width * doubleValue,
+                    rectValue.Height * doubleValue);
             }
             else
             {
