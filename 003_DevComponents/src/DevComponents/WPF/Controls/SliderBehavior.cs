@@ -48,7 +48,7 @@ namespace DevComponents.WPF.Controls
             if (slider.CaptureMouse())
             {
                 slider.MouseMove += slider_MouseMove;
-                slider.MouseLeftButtonUp += slider_MouseUp;
+                slider.MouseUp += slider_MouseUp;
             }
         }
 
@@ -65,7 +65,7 @@ namespace DevComponents.WPF.Controls
             // Once the handlers are removed, pointer moves after release leave the value
             // unchanged.
             slider.MouseMove -= slider_MouseMove;
-            slider.MouseLeftButtonUp -= slider_MouseUp;
+            slider.MouseUp -= slider_MouseUp;
         }
 
         private static void AdjustSliderValue(Slider slider, Point point)
@@ -80,7 +80,7 @@ namespace DevComponents.WPF.Controls
             }
             else
             {
-                slider.Value = slider.Minimum + point.Y / (slider.ActualHeight - slider.BorderThickness.Top - slider.BorderThickness.Bottom)
+                slider.Value = slider.Maximum - point.Y / (slider.ActualHeight - slider.BorderThickness.Top - slider.BorderThickness.Bottom)
                                * (slider.Maximum - slider.Minimum);
             }
         }
