@@ -154,7 +154,12 @@ namespace DevComponents.WPF.Controls
                 // A string is skipped so that a name lookup does not make MemberType become
                 // string, which would filter out every property.
                 if (newValue != null && MemberType == null && !(newValue is string))
-                    MemberType = newValue.GetType();
+                {
+                    Type inferredType = newValue.GetType();
+                    while (inferredType != null && !KnownClassTypes.ContainsKey(inferredType))
+                        inferredType = inferredType.BaseType;
+                    MemberType = inferredType ?? newValue.GetType();
+                }
                 return;
             }
 
@@ -232,7 +237,7 @@ namespace DevComponents.WPF.Controls
                 // Pre-selects the item matching the current Value so a value set before binding is
                 // shown. The handler is attached afterwards, so this selection does not write
                 // Value back.
-                if (smValue.Value.Equals(Value))
+                if (smValue.Value.Equals(Value) || (Value is string && smValue.Value.ToString() == (string)Value))
                 {
                     smValue.IsSelected = true;
                     ValueString = smValue.DisplayName;
