@@ -414,9 +414,10 @@ namespace DevComponents.WPF.Controls
         private void RemoveUnknownStoredValues(AdvTreeNode node)
         {
             var parentItem = node != null ? node.Item : null;
+            var icm = node == null ? (ItemContainerManager)this : node.ItemContainerManager;
             foreach (var item in _StoredContainerValues.StoredItems(parentItem))
             {
-                if (!UnderlyingCollectionContains(item))
+                if (!icm.UnderlyingCollectionContains(item))
                     _StoredContainerValues.RemoveRecord(item);
             }
         }

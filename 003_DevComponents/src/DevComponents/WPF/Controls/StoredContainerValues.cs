@@ -39,10 +39,10 @@ namespace DevComponents.WPF.Controls
             int parentHashCode = itemsParent != null ? itemsParent.GetHashCode() : 0;
 
             // Copied to an array first so the caller can change the store while enumerating.
-            // Yields the records themselves, not their owners.
+            // Yields each record's owner, which is null once the item is collected.
             var values = _properties.Values.Where(h => h.ParentHashCode == parentHashCode).ToArray();
             foreach (ContainerRecord node in values)
-                yield return node;
+                yield return node.Owner;
         }
         public void StoreValues(object item, FrameworkElement container, params DependencyProperty[] properties)
         {
