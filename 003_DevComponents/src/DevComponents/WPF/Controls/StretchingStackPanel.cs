@@ -82,9 +82,9 @@ namespace DevComponents.WPF.Controls
             double setWidth = ( availableSize.Width - totalDesiredWidth ) / ( nonStretchingCount - stretchingCount );
             if( double.IsPositiveInfinity( setWidth ))
             {
-               // With unbounded width, the owning ItemsControl's MinWidth supplies the space. The
-               // panel must be an items host, because GetItemsOwner returns null otherwise.
-               var itemsCotrol = ItemsControl.GetItemsOwner( this );
+               // With unbounded width, the owning ItemsControl's MinWidth supplies the space. When
+               // the panel is not an items host, its own MinWidth and MinHeight are used instead.
+               var itemsCotrol = ItemsControl.GetItemsOwner( this ) ?? (FrameworkElement)this;
                if ( itemsCotrol.MinWidth > 0 )
                {
                   setWidth = ( itemsCotrol.MinWidth - totalDesiredWidth ) / ( nonStretchingCount - stretchingCount );
@@ -175,8 +175,8 @@ namespace DevComponents.WPF.Controls
             if ( double.IsPositiveInfinity( setHeight ) )
             {
                // Unbounded height falls back to the owner's MinHeight, then to its MinWidth as the
-               // width. This requires an ItemsControl owner.
-               var itemsCotrol = ItemsControl.GetItemsOwner( this );
+               // width. Without an ItemsControl owner, the panel's own values are used.
+               var itemsCotrol = ItemsControl.GetItemsOwner( this ) ?? (FrameworkElement)this;
                if ( itemsCotrol.MinHeight > 0 )
                {
                   setHeight = ( itemsCotrol.MinHeight - totalDesiredHeight ) / ( stretchingCount - nonStretchingCount );
