@@ -117,7 +117,7 @@ namespace DevComponents.WPF.Controls
 		{
 			// if an empty string we just say 0 because 0 is empty for a number (sort of)
 			if (string.IsNullOrWhiteSpace(str))
-				return 0;
+				return Convert.ChangeType(0, numberType == null ? typeof(double) : Nullable.GetUnderlyingType(numberType) ?? numberType, CultureInfo.InvariantCulture);
 
 			// assume double
 			if (numberType == null)
