@@ -122,6 +122,7 @@ namespace DevComponents.WPF.Controls
 
         private void HandleLoaded(object sender, RoutedEventArgs e)
         {
+            ((AdvTabularControl)HostContainer).Loaded -= HandleLoaded;
             OnLoaded();
         }
 
