@@ -492,7 +492,7 @@ namespace DevComponents.WPF.Controls
                // when there is any selection, it will replace the current cursor 
                // character with entered character.
                string text = this._textBox.Text;
-               text = text.Remove(pos, this._textBox.SelectionLength);
+               text = text.Remove(pos, Math.Min(this._textBox.SelectionLength, text.Length - pos));
                text = text.Insert(pos, e.Text);
 
                // First tries the whole edited text. If it fails to fit, the typed character
@@ -694,16 +694,15 @@ namespace DevComponents.WPF.Controls
 
 
          /// <summary>
-         /// Checks the current text plus the typed characters against the numeric type. It ignores
-         /// the caret and the selection, so the candidate is always the text with the input
-         /// appended.
+         /// Checks the current text plus the typed characters against the numeric type. The
+         /// candidate is the text with the selection replaced by the input at the caret.
          /// </summary>
          private void RejectingMaskKeyDown(object sender, TextCompositionEventArgs e)
          {
             TextBox textBox = (TextBox)sender;
             Type type = this._rejectType;
 
-            string newText = textBox.Text + e.Text;
+            string newText = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
 
             // Nothing has been added
             if (newText.Length == 0)
