@@ -144,7 +144,7 @@ namespace DevComponents.WPF.Controls
             base.OnPropertyChanged(e);
             if (e.Property == ValueProperty)
                 _OnValueChanged(e.OldValue, e.NewValue);
-            else if (e.Property == MinutesProperty || e.Property == HoursProperty || e.Property == SecondsProperty)
+            else if (e.Property == MinutesProperty || e.Property == HoursProperty || e.Property == SecondsProperty || e.Property == AmPmProperty)
                 _SetValue();
         }
 
@@ -362,8 +362,8 @@ namespace DevComponents.WPF.Controls
         }
 
         /// <summary>
-        /// Any value that is neither a DateTime nor a TimeSpan is shown as 00:00:00. AmPm is not
-        /// derived from the value here.
+        /// Any value that is neither a DateTime nor a TimeSpan is shown as 00:00:00. In 12-hour mode
+        /// AmPm is derived from the value here.
         /// </summary>
         private void _OnValueChanged(object oldValue, object newValue)
         {
@@ -377,6 +377,8 @@ namespace DevComponents.WPF.Controls
 
             // Converts to a 12-hour clock. For example, 15:30 becomes Hours 3, while 0 stays 0
             // rather than becoming 12.
+            if (Is24Hour == false)
+                AmPm = value.Hours > 12 ? CultureInfo.CurrentUICulture.DateTimeFormat.PMDesignator : CultureInfo.CurrentUICulture.DateTimeFormat.AMDesignator;
             if (Is24Hour == false && value.Hours > 12)
                 Hours = value.Hours - 12;
             else
