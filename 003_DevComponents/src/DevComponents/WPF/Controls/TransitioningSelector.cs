@@ -335,7 +335,10 @@ namespace DevComponents.WPF.Controls
             }
 
             if (previousItem == null)
+            {
+                addItemContent(ItemContainerGenerator.ItemFromContainer(currentItem));
                 return;
+            }
 
 
 
@@ -343,7 +346,7 @@ namespace DevComponents.WPF.Controls
             FrameworkElement previousContent = private_GetItemContentContainer(previousItem.Content);
             if (previousContent == null)
             {
-                addItemContent(currentItem);
+                addItemContent(ItemContainerGenerator.ItemFromContainer(currentItem));
                 return;
             }
 
@@ -354,9 +357,12 @@ namespace DevComponents.WPF.Controls
                 _selectedContentPanel.Children.Add(currentContent);
 
             var animator = this.Animator;
-            // Without an animator both contents stay in the panel and are left unhidden.
+            // Without an animator the previous content is hidden or removed at once.
             if (animator == null)
+            {
+                hideOrRemoveItemContent(previousContent);
                 return;
+            }
 
             var sb = animator.PrepareSimultaneousStoryboard(currentContent, previousContent, TransitionAnimationFlags.None);
             if (sb != null)
