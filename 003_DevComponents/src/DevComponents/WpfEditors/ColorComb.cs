@@ -480,9 +480,10 @@ namespace DevComponents.WpfEditors
                 routedEventArgs.Handled = true;
             }
 
-            // Runs for every event, including echoed ones and unselection, and takes the color of
+            // Runs for selection events, including echoed ones, and takes the color of
             // the event's source.
-            OnSelectionChanged(selectedElement, isSelected);
+            if (isSelected)
+                OnSelectionChanged(selectedElement, isSelected);
         }
 
         protected virtual void OnSelectionChanged(FrameworkElement selectedElement, bool isSelected)
