@@ -124,11 +124,11 @@ namespace DevComponents.WpfEditors
 
         /// <summary>
         /// Read-only to outside code, which can only read it; the internal setter writes through
-        /// this key. It starts Collapsed and changes only when a text, focus, behavior or enabled
-        /// change recomputes it.
+        /// this key. It starts Visible, matching the default enabled, unfocused HideOnFocus state,
+        /// and changes only when a text, focus, behavior or enabled change recomputes it.
         /// </summary>
         private static readonly DependencyPropertyKey _WatermarkVisibilityPropertyKey =
-            DependencyProperty.RegisterReadOnly("WatermarkVisibility", typeof(Visibility), typeof(FreeTextEntryBox), new UIPropertyMetadata(Visibility.Collapsed));
+            DependencyProperty.RegisterReadOnly("WatermarkVisibility", typeof(Visibility), typeof(FreeTextEntryBox), new UIPropertyMetadata(Visibility.Visible));
 
         public static readonly DependencyProperty WatermarkVisibilityProperty = _WatermarkVisibilityPropertyKey.DependencyProperty;
 
@@ -209,7 +209,7 @@ namespace DevComponents.WpfEditors
         /// <summary>
         /// Visible only when enabled and the active rule allows it. Any behavior other than
         /// HideNonEmpty or HideOnFocus leaves it collapsed. HideNonEmpty ignores focus. HideOnFocus
-        /// ignores text, so the watermark shows over typed text whenever the control is unfocused.
+        /// shows it only when the control is unfocused and the text is empty.
         /// </summary>
         private void _UpdateWatermarkVisibility()
         {
@@ -221,9 +221,9 @@ namespace DevComponents.WpfEditors
                     // Only display watermark when text is empty
                     vis = Visibility.Visible;
                 }
-                else if (this.WatermarkBehavior == eWatermarkBehavior.HideOnFocus && !this.IsFocused)
+                else if (this.WatermarkBehavior == eWatermarkBehavior.HideOnFocus && !this.IsFocused && String.IsNullOrEmpty(Text))
                 {
-                    // Only display watermark when control has no focus
+                    // Only display watermark when control has no focus and text is empty
                     vis = Visibility.Visible;
                 }
             }
