@@ -261,6 +261,8 @@ namespace DevComponents.WpfEditors
 				if (ShowUpDown)
 					pos++;
 
+				if (group.Items.Contains(_ClearValueButton))
+					group.Items.Remove(_ClearValueButton);
 				group.Items.Insert(pos, _ClearValueButton);
 			}
 			else
@@ -380,12 +382,12 @@ namespace DevComponents.WpfEditors
 
 		protected override bool FocusFirstInput()
 		{
-			// In free-text mode the text box is shown, and the result is whether it already has
-			// focus; the base focusing is not used.
+			// In free-text mode the text box is shown and focused, and the result is whether it
+			// got focus; the base focusing is not used.
 			if (SupportsFreeTextEntry && FreeTextEntryMode)
 			{
 				IsFreeTextBoxVisible = true;
-				return _FreeTextEdit.IsFocused;
+				return _FreeTextEdit.Focus();
 			}
 			return base.FocusFirstInput();
 		}
