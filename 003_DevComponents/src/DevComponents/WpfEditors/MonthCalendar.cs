@@ -854,8 +854,8 @@ namespace DevComponents.WpfEditors
                if(SelectionStart.HasValue)
                   start=SelectionStart.Value;
                DateTime end=start;
-               if(newValue.HasValue)
-                  end=newValue.Value;
+               if(SelectionEnd.HasValue)
+                  end=SelectionEnd.Value;
 
                 HighlightRange(start, end);
             }
@@ -1153,9 +1153,9 @@ namespace DevComponents.WpfEditors
                     if (this._CalendarGrid.Children.Contains(lastCalendar))
                     {
                         this._CalendarGrid.Children.Remove(lastCalendar);
-                        // Remove from collection
-                        this._BindableCalendars.Remove(lastCalendar);
                     }
+                    // Remove from collection
+                    this._BindableCalendars.Remove(lastCalendar);
                 }
             }
             if (totalCalendars > this._BindableCalendars.Count)
