@@ -232,8 +232,10 @@ namespace DevComponents.WpfEditors
             if (_Images.Count == 0) return;
             UIElement element = _GetUIElement();
             // Clearing the transform puts the first child back at its resting position. Opacity
-            // set to 0 for FadeIn is not reset here.
+            // set to 0 for FadeIn is restored to 1 here.
             element.RenderTransform = null;
+            if (this.AnimationType == eStateAnimationType.FadeIn)
+                element.Opacity = 1;
             Image image = _Images.Pop();
             this.Children.Remove(image);
         }
