@@ -681,7 +681,11 @@ namespace DevComponents.WpfEditors
         /// </summary>
         private static void OnSuperTabClosedHandler(object sender, RoutedEventArgs e)
         {
-            (sender as SuperTabControl).OnSuperTabClosed(e.Source as SuperTabItem);
+            SuperTabControl control = sender as SuperTabControl;
+            SuperTabItem item = e.Source as SuperTabItem;
+            if (item != null && control.ItemContainerGenerator.IndexFromContainer(item) < 0)
+                return;
+            control.OnSuperTabClosed(item);
         }
         /// <summary>
         /// Called by SuperTabItem when it is closed
@@ -694,7 +698,8 @@ namespace DevComponents.WpfEditors
             // tab itself, it can be chosen again.
             if (item == null || !item.IsSelected)
                 return;
-            SelectedItem = FindNextTab(SelectedIndex, 1);
+            TabItem next = FindNextTab(SelectedIndex, 1);
+            SelectedItem = next != null ? ItemContainerGenerator.ItemFromContainer(next) : null;
         }
         #endregion
 
