@@ -185,9 +185,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
                             // &"Arial,-"&11.
                             str = "&\"" + inline.FontFamily.ToString() + ",-\"";
                             str += "&" + inline.FontSize.ToString();
-                            // Any locally set weight counts as bold, even Normal; only the
-                            // presence of a local value is checked.
-                            if (inline.ReadLocalValue(Inline.FontWeightProperty) != DependencyProperty.UnsetValue)
+                            // Any locally set weight other than Normal counts as bold.
+                            if (inline.ReadLocalValue(Inline.FontWeightProperty) != DependencyProperty.UnsetValue
+                                && inline.FontWeight != FontWeights.Normal)
                             {
                                 if (!hadB)
                                 {
@@ -204,7 +204,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
                                 }
                                 hadB = false;
                             }
-                            if (inline.ReadLocalValue(Inline.FontStyleProperty) != DependencyProperty.UnsetValue)
+                            if (inline.ReadLocalValue(Inline.FontStyleProperty) != DependencyProperty.UnsetValue
+                                && inline.FontStyle != FontStyles.Normal)
                             {
                                 if (!hadI)
                                 {
@@ -335,17 +336,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
         {
             if (textBlock == null || richTextBox == null) return;
             FlowDocument fd = richTextBox.Document;
-            // Reuses the first paragraph of the document and clears its inlines; the document must
-            // start with a Paragraph.
+            // Reuses the first paragraph of the document, clears its inlines and removes the
+            // blocks after it; the document must start with a Paragraph.
             Paragraph paragraph = fd.Blocks.FirstBlock as Paragraph;
             paragraph.Inlines.Clear();
+            while (fd.Blocks.LastBlock != paragraph)
+                fd.Blocks.Remove(fd.Blocks.LastBlock);
             foreach (Inline inline in textBlock.Inlines)
             {
                 if (inline is LineBreak)
                 {
                     paragraph = new Paragraph();
-                    // Paragraphs after the first are appended, not replaced, so other blocks
-                    // already in the document remain.
+                    // Paragraphs after the first are appended after the reused one.
                     fd.Blocks.Add(paragraph);
                 }
                 else if (inline is Run)
