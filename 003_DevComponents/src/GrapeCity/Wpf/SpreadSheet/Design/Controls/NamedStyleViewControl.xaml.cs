@@ -165,7 +165,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
             {
                 case Key.Left:
                     {
-                        if (btnNewStyleInfo.IsFocused)
+                        if (btnNewStyleInfo.IsFocused || rowStyles == null)
                             return;
                         string previousStyle;
                         // At a row's left end the selection wraps to the row's last entry. Cells
