@@ -25,10 +25,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
             // Selecting the first item on focus gives keyboard users a current item, so Enter
             // works without clicking first. An empty gallery is skipped because index 0 would be
             // out of range.
-            this.GotFocus += ((a, b) => { if (this.btnShapeGallery.Items.Count > 0) { this.btnShapeGallery.SelectedIndex = 0; } });
+            this.GotFocus += ((a, b) => { if (this.btnShapeGallery.Items.Count > 0 && this.btnShapeGallery.SelectedIndex < 0) { this.btnShapeGallery.SelectedIndex = 0; } });
             // Leaving no item selected after focus is lost keeps a stale highlight from showing
             // the next time the gallery is opened.
-            this.LostFocus += ((a, b) => { this.btnShapeGallery.SelectedIndex = -1; });
+            this.LostFocus += ((a, b) => { if (!this.IsKeyboardFocusWithin) { this.btnShapeGallery.SelectedIndex = -1; } });
         }
 
         /// <summary>
@@ -88,9 +88,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
         {
             if (e.Key == Key.Enter)
             {
-                // The key event arguments are passed on, so OriginalSource is the focused element
-                // rather than a clicked item.
-                this.OnItemClicked(sender, e);
+                // The selected item is passed on as OriginalSource, so listeners get the same
+                // ShapeGalleryItem a click would give.
+                this.OnItemClicked(sender, new RoutedEventArgs(GalleryItem.ClickEvent, this.btnShapeGallery.SelectedItem));
             }
         }
 
