@@ -58,7 +58,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         private void MyFormulaBar_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // The last height before this change is kept so expanding again can restore it.
-            _previousHeight = e.PreviousSize.Height;
+            if (e.PreviousSize.Height > 0)
+            {
+                _previousHeight = e.PreviousSize.Height;
+            }
             if (formulaBar.Expanded)
             {
                 // Shrinking to exactly MinHeight collapses the bar, and any growth past it expands
