@@ -70,14 +70,23 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         window.Deactivated += OnWindowDeactivated;
       }
 
+      buttonBold.Click -= OnCommonButtonClick;
       buttonBold.Click += OnCommonButtonClick;
+      buttonItalic.Click -= OnCommonButtonClick;
       buttonItalic.Click += OnCommonButtonClick;
+      buttonTop.Click -= OnCommonButtonClick;
       buttonTop.Click += OnCommonButtonClick;
+      buttonMiddle.Click -= OnCommonButtonClick;
       buttonMiddle.Click += OnCommonButtonClick;
+      buttonBottom.Click -= OnCommonButtonClick;
       buttonBottom.Click += OnCommonButtonClick;
+      buttonLeft.Click -= OnCommonButtonClick;
       buttonLeft.Click += OnCommonButtonClick;
+      buttonCenter.Click -= OnCommonButtonClick;
       buttonCenter.Click += OnCommonButtonClick;
+      buttonRight.Click -= OnCommonButtonClick;
       buttonRight.Click += OnCommonButtonClick;
+      buttonWrapText.Click -= OnButtonWrapTextClick;
       buttonWrapText.Click += OnButtonWrapTextClick;
       cmbFontName.Command = new ValueCommand(BuiltInCommands.FontCommand, Spread, true);
       cmbFontSize.Command = new ValueCommand(BuiltInCommands.FontCommand, Spread, true);
@@ -273,8 +282,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
       cmbFontName.Text = ResolveFontName(Spread.Workbook);
       btnFillColorGallery.SelectedColor = defaultBackgroundColor;
       buttonFillColor.SelectedColor = defaultBackgroundColor;
+      buttonFillColor.PreviewKeyDown -= OnButtonFillColorPreviewKeyDown;
       buttonFillColor.PreviewKeyDown += OnButtonFillColorPreviewKeyDown;
 
+      buttonFontColor.PreviewKeyDown -= OnButtonForeColorPreviewKeyDown;
       buttonFontColor.PreviewKeyDown += OnButtonForeColorPreviewKeyDown;
       btnFontColorGallery.SelectedColor = defaultForeColor;
       btnFontColorGallery.IsForeColor = true;
