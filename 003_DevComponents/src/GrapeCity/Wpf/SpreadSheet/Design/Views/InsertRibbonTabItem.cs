@@ -111,6 +111,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // The main window stays disabled until the dialog's Closed handler enables it again.
             main.SetEnabledState(false);
             IDialog dialog = BuiltInDialogs.CreateTable(Spread);
+            if (dialog == null)
+            {
+                main.SetEnabledState(true);
+            }
             if (dialog != null)
             {
                 ((Window)dialog).Closed += (_, __) =>
@@ -447,28 +451,31 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             if (newType == ChartType.xlAdvanceCombo)
             {
                 GrapeCity.Spreadsheet.Charts.ChartCommand.ComboChartType type = (GrapeCity.Spreadsheet.Charts.ChartCommand.ComboChartType)parameter.Item1;
-                // For ClusteredColumnLine2ndAxis, every series becomes a clustered column on the
-                // secondary axis. For every other combo index, every series becomes a line on the
-                // primary axis.
-                ChartType secondaryAxisType = ChartType.xlColumnClustered;
+                // As the Insert Chart dialog's presets: the first half of the series (rounded up, or
+                // down for StackedAreaClusteredColumn) get the first type of the combination and the
+                // rest the second. For ClusteredColumnLine2ndAxis, the lines are on the secondary axis.
+                ChartType primaryType = ChartType.xlColumnClustered;
+                ChartType secondaryAxisType = ChartType.xlLine;
                 bool isSecondaryAxis = false;
                 if (type == GrapeCity.Spreadsheet.Charts.ChartCommand.ComboChartType.ClusteredColumnLine2ndAxis)
                 {
                     isSecondaryAxis = true;
                 }
-                else
+                else if (type == GrapeCity.Spreadsheet.Charts.ChartCommand.ComboChartType.StackedAreaClusteredColumn)
                 {
-                    secondaryAxisType = ChartType.xlLine;
+                    primaryType = ChartType.xlAreaStacked;
+                    secondaryAxisType = ChartType.xlColumnClustered;
                 }
                 var typeDatas = new List<GrapeCity.Spreadsheet.Charts.ChartCommand.SeriesChartTypeData>();
-                // The same setting is applied to every series. A chart with no series gets an
-                // empty array.
-                for (int i = 0, c = chart.Series.Count; i < c; i++)
+                // A chart with no series gets an empty array.
+                int c = chart.Series.Count;
+                int primaryCount = primaryType == ChartType.xlAreaStacked ? c / 2 : (c + 1) / 2;
+                for (int i = 0; i < c; i++)
                 {
                     var obj = new GrapeCity.Spreadsheet.Charts.ChartCommand.SeriesChartTypeData();
                     obj.SeriesIndex = i;
-                    obj.Type = secondaryAxisType;
-                    obj.IsSecondaryAxis = isSecondaryAxis;
+                    obj.Type = i < primaryCount ? primaryType : secondaryAxisType;
+                    obj.IsSecondaryAxis = i >= primaryCount && isSecondaryAxis;
                     typeDatas.Add(obj);
                 }
                 command = GrapeCity.Spreadsheet.Charts.ChartCommand.ChangeChartType(chart, typeDatas.ToArray());
