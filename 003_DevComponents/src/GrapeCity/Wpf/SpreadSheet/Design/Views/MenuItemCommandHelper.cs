@@ -35,17 +35,22 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         /// <summary>
         /// Only Fluent.MenuItem hosts are handled; any other element is ignored. Setting a new
-        /// command replaces the Tag without disposing the previous binding, so both stay
-        /// subscribed.
+        /// command disposes the previous binding before replacing the Tag, so only the new one
+        /// stays subscribed.
         /// </summary>
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Fluent.MenuItem clickCommandHost = d as Fluent.MenuItem;
-            ICommand clickCommand = GetCommand(clickCommandHost);
+            ICommand clickCommand = e.NewValue as ICommand;
             if (clickCommandHost != null)
             {
                 if (clickCommand != null)
                 {
+                    MenuItemCommandBinding oldBinding = clickCommandHost.Tag as MenuItemCommandBinding;
+                    if (oldBinding != null)
+                    {
+                        oldBinding.Dispose();
+                    }
                     clickCommandHost.Tag = new MenuItemCommandBinding(clickCommandHost, clickCommand);
                 }
                 else
