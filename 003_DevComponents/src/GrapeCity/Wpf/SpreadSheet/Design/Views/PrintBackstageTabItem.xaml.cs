@@ -321,6 +321,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 {
                     scalingItems.Add(new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images\\Print32.png", Header = ResourceHelper.GetString("Print_Scaling_Custom_ITEM") });
                 }
+                this.PrintScaling.ClearValue(ItemsControl.ItemsSourceProperty);
+                this.PrintScaling.ItemsSource = scalingItems;
                 this.PrintScaling.SelectedIndex = 4;
             }
         }
@@ -657,7 +659,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 List<PrintScalingOption> items = box.ItemsSource as List<PrintScalingOption>;
                 if (items != null && items.Count == 5)
                 {
+                    object selected = box.SelectedItem;
                     items.RemoveAt(4);
+                    box.ClearValue(ItemsControl.ItemsSourceProperty);
+                    box.ItemsSource = items;
+                    box.SelectedItem = selected;
                 }
             }
             UpdatePrintPreview();
