@@ -342,6 +342,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             else
             {
                 // 关闭
+                var tableName = this.TableName;
+                this.TableName = null;
                 this.tbTableName.Text = string.Empty;
                 ckbHeaderRow.IsChecked = false;
                 ckbTotalRow.IsChecked = false;
@@ -350,6 +352,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 ckbLastColumn.IsChecked = false;
                 ckbBandedColumns.IsChecked = false;
                 ckbFilterButton.IsChecked = false;
+                this.TableName = tableName;
             }
         }
 
@@ -556,10 +559,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         private void ckbHeaderRow_Unchecked(object sender, RoutedEventArgs e)
         {
             var sheet = (Worksheet)Spread.Workbook.ActiveSheet;
-            var table = sheet.Tables[this.TableName];
+            var table = string.IsNullOrEmpty(this.TableName) ? null : sheet.Tables[this.TableName];
             // The Handled flag is set only when headers were shown. The viewer flag is cleared in
             // every case.
-            if (table.ShowHeaders)
+            if (table != null && table.ShowHeaders)
             {
                 if (table != null && table.ShowHeaders)
                 {
