@@ -29,8 +29,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         }
 
         /// <summary>
-        /// The binding is stored in Tag, replacing its previous value; it is disposed only when the
-        /// command is set to null.
+        /// The binding is stored in Tag, replacing its previous value; a previous binding is disposed
+        /// when the command is changed or set to null.
         /// </summary>
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -41,6 +41,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             {
                 if (command != null)
                 {
+                    if (element.Tag is ToggleButtonCommandBinding previous)
+                    {
+                        previous.Dispose();
+                    }
                     element.Tag = new ToggleButtonCommandBinding(element, command);
                 }
                 else
