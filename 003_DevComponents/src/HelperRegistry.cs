@@ -40,9 +40,9 @@ internal class HelperRegistry<T>
       for (int i = _references.Count - 1; i >= 0; i--)
       {
          WeakReference reference = _references[i];
-         if (reference.IsAlive)
+         IElementProvider<T> helper = (IElementProvider<T>)reference.Target;
+         if (helper != null)
          {
-            IElementProvider<T> helper = (IElementProvider<T>)reference.Target;
             if (helper.Element.Equals(element))
             {
                return helper;
