@@ -495,11 +495,12 @@ internal class ModelItemCollection : ObservableCollection<ModelItem>
 
     protected override void InsertItem(int index, ModelItem viewModelItem)
     {
-        // Parent checks are repeated here; a circular insertion is not rejected on this path.
+        // Parent checks are repeated here, and a circular insertion is rejected as well.
         if (viewModelItem == null)
             throw new ArgumentNullException("The item can not be null!");
         if (viewModelItem.Parent != null)
             throw new ArgumentException("The item is already a child of another ViewModelItem!");
+        _checkItem(viewModelItem);
 
         // The parent is set before the base insert raises CollectionChanged, so handlers see a
         // consistent Parent.
@@ -527,6 +528,7 @@ internal class ModelItemCollection : ObservableCollection<ModelItem>
         //
         if (oldItem != viewModelItem)
         {
+            _checkItem(viewModelItem);
             oldItem.SetParent(null);
             viewModelItem.SetParent(Parent);
             base.SetItem(index, viewModelItem);
