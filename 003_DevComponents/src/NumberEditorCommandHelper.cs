@@ -37,6 +37,11 @@ internal class NumberEditorCommandHelper
         {
             if (command != null)
             {
+                NumberEditorCommandBinding oldHost = fontSizeComboBox.Tag as NumberEditorCommandBinding;
+                if (oldHost != null)
+                {
+                    oldHost.Dispose();
+                }
                 fontSizeComboBox.Tag = new NumberEditorCommandBinding(fontSizeComboBox, command);
             }
             else
@@ -76,6 +81,10 @@ internal class NumberEditorCommandHelper
         /// </summary>
         private void OnSpinUp(object sender, RoutedEventArgs e)
         {
+            if (!(sender as GcNumber).Value.HasValue)
+            {
+                return;
+            }
             (sender as GcNumber).Value = ((int)(sender as GcNumber).Value / 5 * 5) + 5;
         }
 
@@ -85,6 +94,10 @@ internal class NumberEditorCommandHelper
         /// </summary>
         private void OnSpinDown(object sender, RoutedEventArgs e)
         {
+            if (!(sender as GcNumber).Value.HasValue)
+            {
+                return;
+            }
             (sender as GcNumber).Value = (((int)(sender as GcNumber).Value + 4) / 5 * 5 - 5);
         }
 
