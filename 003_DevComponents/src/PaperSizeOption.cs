@@ -56,6 +56,8 @@ internal class PaperSizeOption : ICommandSource
               System.Printing.PageMediaSize current = enumerator.Current;
               // A media name with no known mapping gives null and is left out, so the list can be
               // shorter than what the printer reports, or empty.
+              if (!current.PageMediaSizeName.HasValue || !current.Width.HasValue || !current.Height.HasValue)
+                continue;
               Tuple<PaperSize, string> paperSize = PageSetupHelper.GetPaperSize(current.PageMediaSizeName.Value);
               if (paperSize != null)
               {
