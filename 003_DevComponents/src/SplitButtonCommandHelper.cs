@@ -36,6 +36,11 @@ internal class SplitButtonCommandHelper
         {
             if (command != null)
             {
+                SplitButtonCommandBinding oldBinding = pageOrientation.Tag as SplitButtonCommandBinding;
+                if (oldBinding != null)
+                {
+                    oldBinding.Dispose();
+                }
                 pageOrientation.Tag = new SplitButtonCommandBinding(pageOrientation, command);
             }
             else
