@@ -19,9 +19,11 @@ class WindowOwnerHelper
             ((App)System.Windows.Application.Current).IsVsixActivation)
         {
             var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-            // Unlike ReleaseOwner, the returned id is not checked for being positive before the
-            // process lookup.
+            // As in ReleaseOwner, a non-positive id means no host process was found, so ownership
+            // is skipped.
             int vsProcId = ProcessHelper._dqf(currentProcess);
+            if (vsProcId <= 0)
+                return;
 
             var vsProcess = Process.GetProcessById(vsProcId);
             SetOwner(vsProcess, window);
