@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using GrapeCity.Spreadsheet;
 using GrapeCity.Wpf.SpreadSheet.UI;
 using GrapeCity.Wpf.SpreadSheet.Views;
@@ -10,6 +11,7 @@ namespace GrapeCity.Wpf.SpreadSheet
     /// </summary>
     internal sealed class RowHeaderViewportData : ViewportData
     {
+        private readonly ConditionalWeakTable<CellData, object> _scaledCells = new ConditionalWeakTable<CellData, object>();
         public RowHeaderViewportData(Worksheet worksheet, BelnoRex spread) : base(worksheet, spread, Reference.Empty)
         {
         }
@@ -45,9 +47,10 @@ namespace GrapeCity.Wpf.SpreadSheet
                     }
 
                     int zoomScale = owner.View.ZoomScale;
-                    if (zoomScale != 100)
+                    if (zoomScale != 100 && !_scaledCells.TryGetValue(cellData, out _))
                     {
                         cellData.CellFormatInternal.Format.ScaleFont(zoomScale / 100d);
+                        _scaledCells.Add(cellData, null);
                     }
 
                     // The new data row shows no number; other rows show their 1-based model row,
@@ -66,9 +69,10 @@ namespace GrapeCity.Wpf.SpreadSheet
                 {
                     ClearNormalFill(header, cellData);
                     int zoomScale = owner.View.ZoomScale;
-                    if (zoomScale != 100)
+                    if (zoomScale != 100 && !_scaledCells.TryGetValue(cellData, out _))
                     {
                         cellData.CellFormatInternal.Format.ScaleFont(zoomScale / 100d);
+                        _scaledCells.Add(cellData, null);
                     }
                 }
                 return cellData;
