@@ -474,12 +474,9 @@ namespace GrapeCity.Windows.Text.Filters
         }
 
 
-        /// <summary>
-        /// Despite its name, this returns CharCase.IsSmallKana.
-        /// </summary>
         private bool _IsUpper_DBCSKatakana(char ch)
         { 
-            return CharCase.IsSmallKana(ch);
+            return !CharCase.IsSmallKana(ch);
         }
 
         #endregion // メソッド
