@@ -95,10 +95,10 @@ internal class ComboBoxTextEditor : GcComboBox, IAllowDropDownElement, IAllowSpi
 			// Cleared so the pending text is applied only once per SetEditText.
 			_initText = null;
 		}
-		// The saved range is re-selected only when the text length is at most start + length.
-		// Example: start 2, length 3 with text "abcd" (4 <= 5) re-selects; with text "abcdefg" (7
-		// > 5) it does not.
-		if (Text != null && sectionStart.HasValue && sectionLength.HasValue && Text.Length <= sectionStart + sectionLength)
+		// The saved range is re-selected only when start + length does not exceed the text length.
+		// Example: start 2, length 3 with text "abcdefg" (7 >= 5) re-selects; with text "abcd" (4
+		// < 5) it does not.
+		if (Text != null && sectionStart.HasValue && sectionLength.HasValue && Text.Length >= sectionStart + sectionLength)
 		{
 			((ITextEditor)this).Select(sectionStart.Value, sectionLength.Value);
 			return;
