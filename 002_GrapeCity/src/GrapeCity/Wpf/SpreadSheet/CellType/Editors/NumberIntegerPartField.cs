@@ -1560,7 +1560,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		writer.WriteStartElement("NumberIntegerPartField");
 		if (base._gbi(NumberIntegerPartField.GroupSeparatorProperty))
 		{
-			writer.WriteAttributeString("GroupSeparator", this.GroupSeparator.ToString());
+			writer.WriteAttributeString("GroupSeparator", this.GroupSeparator == '\0' ? string.Empty : this.GroupSeparator.ToString());
 		}
 		// GroupSizes is written only when non-empty. MinDigits and MaxDigits are always written.
 		if (this.GroupSizes.Count != 0)
@@ -1586,7 +1586,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 				{
 				case "GroupSeparator":
 					// Only the first character of the attribute is used.
-					this.GroupSeparator = reader.Value[0];
+					this.GroupSeparator = reader.Value.Length == 0 ? '\0' : reader.Value[0];
 					break;
 				case "GroupSizes":
 					NumberIntegerPartDisplayField.ParseGroupSizes(this.GroupSizes, reader.Value);
