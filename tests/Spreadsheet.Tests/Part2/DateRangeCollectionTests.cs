@@ -34,6 +34,17 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
+        public void AWideRangeTakesInEveryRangeItCovers()
+        {
+            DateRangeCollection dates = new DateRangeCollection();
+            dates.AddRange(Day(2), Day(3));
+            dates.AddRange(Day(5), Day(6));
+            dates.AddRange(Day(1), Day(10));
+            Assert.Single(dates.Ranges);
+            Assert.Equal(10, dates.Count);
+        }
+
+        [Fact]
         public void RemovingAnUnselectedDayReportsFalse()
         {
             DateRangeCollection dates = new DateRangeCollection();

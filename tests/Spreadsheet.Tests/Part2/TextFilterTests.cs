@@ -48,6 +48,14 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
+        public void LargeKanaFormatRefusesSmallKana()
+        {
+            TextFilter filter = new TextFilter { Format = "\uFF2E" };
+            Assert.Equal("\u30A2", Check(filter, "\u30A2"));
+            Assert.Equal("", Check(filter, "\u30A1"));
+        }
+
+        [Fact]
         public void BadFormatThrowsAndKeepsTheOldOne()
         {
             TextFilter filter = new TextFilter { Format = "9" };
