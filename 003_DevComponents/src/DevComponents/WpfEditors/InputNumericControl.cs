@@ -429,6 +429,8 @@ namespace DevComponents.WpfEditors
 				int pos = GetUpDownButtonInsertPosition();
 				if (ShowUpDown)
 					pos++;
+				if (group.Items.Contains(_FreeTextButton))
+					group.Items.Remove(_FreeTextButton);
 				group.Items.Insert(pos, _FreeTextButton);
 			}
 			else
