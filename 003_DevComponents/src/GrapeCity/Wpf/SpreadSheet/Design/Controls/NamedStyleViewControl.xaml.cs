@@ -185,7 +185,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                     }
                 case Key.Right:
                     {
-                        if (btnNewStyleInfo.IsFocused)
+                        if (btnNewStyleInfo.IsFocused || rowStyles == null)
                             return;
                         string nextStyle;
                         // At a row's right end the selection wraps to the row's first entry.
