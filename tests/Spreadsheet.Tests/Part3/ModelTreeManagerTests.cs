@@ -17,6 +17,16 @@ namespace Spreadsheet.Tests.Part3
         }
 
         [Fact]
+        public void AnItemCannotBecomeAChildOfItsOwnDescendant()
+        {
+            var parent = new ModelItem();
+            var child = new ModelItem();
+            parent.Children.Add(child);
+            Assert.Throws<ArgumentException>(() => child.Children.Add(parent));
+            Assert.Null(parent.Parent);
+        }
+
+        [Fact]
         public void SubtreesFollowTheirParentInAndOutOfTheTree()
         {
             var manager = new ModelTreeManager(null);
