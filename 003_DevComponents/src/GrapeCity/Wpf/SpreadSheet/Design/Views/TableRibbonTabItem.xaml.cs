@@ -37,17 +37,29 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// </summary>
         private void HookupEvents()
         {
+            ckbHeaderRow.Checked -= ckbHeaderRow_Checked;
             ckbHeaderRow.Checked += ckbHeaderRow_Checked;
+            ckbHeaderRow.Unchecked -= ckbHeaderRow_Unchecked;
             ckbHeaderRow.Unchecked += ckbHeaderRow_Unchecked;
+            ckbTotalRow.Checked -= ckbTotalRow_Checked;
             ckbTotalRow.Checked += ckbTotalRow_Checked;
+            ckbTotalRow.Unchecked -= ckbTotalRow_Unchecked;
             ckbTotalRow.Unchecked += ckbTotalRow_Unchecked;
+            ckbBandedRows.Checked -= ckbBandedRows_Checked;
             ckbBandedRows.Checked += ckbBandedRows_Checked;
+            ckbBandedRows.Unchecked -= ckbBandedRows_Unchecked;
             ckbBandedRows.Unchecked += ckbBandedRows_Unchecked;
+            ckbFirstColumn.Checked -= ckbFirstColumn_Checked;
             ckbFirstColumn.Checked += ckbFirstColumn_Checked;
+            ckbFirstColumn.Unchecked -= ckbFirstColumn_Unchecked;
             ckbFirstColumn.Unchecked += ckbFirstColumn_Unchecked;
+            ckbLastColumn.Checked -= ckbLastColumn_Checked;
             ckbLastColumn.Checked += ckbLastColumn_Checked;
+            ckbLastColumn.Unchecked -= ckbLastColumn_Unchecked;
             ckbLastColumn.Unchecked += ckbLastColumn_Unchecked;
+            ckbBandedColumns.Checked -= ckbBandedColumns_Checked;
             ckbBandedColumns.Checked += ckbBandedColumns_Checked;
+            ckbBandedColumns.Unchecked -= ckbBandedColumns_Unchecked;
             ckbBandedColumns.Unchecked += ckbBandedColumns_Unchecked;
         }
 
