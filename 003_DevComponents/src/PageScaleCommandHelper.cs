@@ -40,6 +40,11 @@ internal class PageScaleCommandHelper
         {
             if (command != null)
             {
+                PageScaleCommandBinding previous = comboBox.Tag as PageScaleCommandBinding;
+                if (previous != null)
+                {
+                    previous.Dispose();
+                }
                 comboBox.Tag = new PageScaleCommandBinding(comboBox, command);
             }
             else
@@ -186,6 +191,8 @@ internal class PageScaleCommandHelper
         {
             _comboBox.RemoveHandler(Fluent.ComboBox.PreviewKeyDownEvent, new KeyEventHandler(OnPreviewKeyDown));
             _comboBox.DropDownClosed -= OnDropDownClosed;
+            _comboBox.LostKeyboardFocus -= OnLostKeyboardFocus;
+            _comboBox.GotKeyboardFocus -= OnGotKeyboardFocus;
             _command.CanExecuteChanged -= _canExecuteChangedHandler;
             _canExecuteChangedHandler = null;
         }

@@ -42,6 +42,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             {
                 if (command != null)
                 {
+                    FontFamilyCommandBinding previous = comboBox.Tag as FontFamilyCommandBinding;
+                    if (previous != null)
+                    {
+                        previous.Dispose();
+                    }
                     comboBox.Tag = new FontFamilyCommandBinding(comboBox, command);
                 }
                 else
@@ -224,10 +229,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 }
             }
 
-            /// <summary>
-            /// LostKeyboardFocus, GotKeyboardFocus, DropDownOpened and ContextMenuOpening are not
-            /// detached here.
-            /// </summary>
             public void Dispose()
             {
                 if (_pendingUpdate != null)
@@ -238,6 +239,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
                 _comboBox.RemoveHandler(Fluent.ComboBox.PreviewKeyDownEvent, new KeyEventHandler(OnPreviewKeyDown));
                 _comboBox.DropDownClosed -= OnDropDownClosed;
+                _comboBox.DropDownOpened -= OnDropDownOpened;
+                _comboBox.LostKeyboardFocus -= OnLostKeyboardFocus;
+                _comboBox.GotKeyboardFocus -= OnGotKeyboardFocus;
+                _comboBox.ContextMenuOpening -= OnContextMenuOpening;
                 _command.CanExecuteChanged -= _canExecuteChangedHandler;
                 _canExecuteChangedHandler = null;
 
