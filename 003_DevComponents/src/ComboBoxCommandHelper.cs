@@ -37,7 +37,7 @@ internal class ComboBoxCommandHelper
     private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         Fluent.ComboBox fontSizeComboBox = d as Fluent.ComboBox;
-        ICommand command = GetCommand(fontSizeComboBox);
+        ICommand command = GetCommand(d);
         if (fontSizeComboBox != null)
         {
             if (command != null)

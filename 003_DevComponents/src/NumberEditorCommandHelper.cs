@@ -32,7 +32,7 @@ internal class NumberEditorCommandHelper
     private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         GcNumber fontSizeComboBox = d as GcNumber;
-        ICommand command = GetCommand(fontSizeComboBox);
+        ICommand command = GetCommand(d);
         if (fontSizeComboBox != null)
         {
             if (command != null)

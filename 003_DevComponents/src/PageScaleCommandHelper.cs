@@ -35,7 +35,7 @@ internal class PageScaleCommandHelper
     private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         Fluent.ComboBox comboBox = d as Fluent.ComboBox;
-        ICommand command = GetCommand(comboBox);
+        ICommand command = GetCommand(d);
         if (comboBox != null)
         {
             if (command != null)

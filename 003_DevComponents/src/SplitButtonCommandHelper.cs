@@ -31,7 +31,7 @@ internal class SplitButtonCommandHelper
     private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         var pageOrientation=d as SplitButton;
-        ICommand command = GetCommand(pageOrientation);
+        ICommand command = GetCommand(d);
         if (pageOrientation != null)
         {
             if (command != null)

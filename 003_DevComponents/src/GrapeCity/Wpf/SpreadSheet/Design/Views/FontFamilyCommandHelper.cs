@@ -37,7 +37,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Fluent.ComboBox comboBox = d as Fluent.ComboBox;
-            ICommand command = GetCommand(comboBox);
+            ICommand command = GetCommand(d);
             if (comboBox != null)
             {
                 if (command != null)
