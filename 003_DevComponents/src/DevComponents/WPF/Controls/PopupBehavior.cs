@@ -108,8 +108,8 @@ namespace DevComponents.WPF.Controls {
 			// popup, the one nearest the front of the list wins.
 			for (int i = _trackers.Count - 1; i >= 0; i--) {
 				WeakReference wr = _trackers[i];
-				if (wr.IsAlive) {
-					PopupTracker m = (PopupTracker)wr.Target;
+				PopupTracker m = (PopupTracker)wr.Target;
+				if (m != null) {
 					if (m.Popup == popup) {
 						result = m;
 					}
