@@ -552,11 +552,11 @@ namespace DevComponents.WPF.Controls
 
         private void HandleTextBoxPreviewTextInput(object sender, global::System.Windows.Input.TextCompositionEventArgs e)
         {
-            // The candidate text is the current text with the new input appended. Caret position
-            // and selection are not taken into account.
+            // The candidate text is the current text with the selection replaced by the new input
+            // at the caret.
             if (this.RejectNonNumericCharacters)
             {
-                string stringValue = this._txtBox.Text + e.Text;
+                string stringValue = this._txtBox.Text.Remove(this._txtBox.SelectionStart, this._txtBox.SelectionLength).Insert(this._txtBox.SelectionStart, e.Text);
                 if (string.IsNullOrEmpty(stringValue))
                     return;
                 e.Handled = !stringValue.IsNumber(this.ValueType);
