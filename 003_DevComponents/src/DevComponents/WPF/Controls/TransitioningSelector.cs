@@ -330,7 +330,8 @@ namespace DevComponents.WPF.Controls
             // Remove previous item
             if (currentItem == null || currentItem.Content == null)
             {
-                removeItemContent(previousItem);
+                if (previousItem != null)
+                    removeItemContent(ItemContainerGenerator.ItemFromContainer(previousItem));
                 return;
             }
 
