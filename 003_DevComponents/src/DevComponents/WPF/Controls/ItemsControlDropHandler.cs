@@ -120,7 +120,7 @@ namespace DevComponents.WPF.Controls
 
          var insertIndex = this.GetInsertionIndex(mousePosition);
          var data = this.Data;
-         var isList = this.Data is IEnumerable;
+         var isList = this.Data is IEnumerable && !(this.Data is string);
          if (internalMove)
          {
             if (isList)
@@ -187,7 +187,7 @@ namespace DevComponents.WPF.Controls
             }
 
             var itemType = listType.GetCollectionMemberType();
-            var isList = this.Data as IEnumerable;
+            var isList = this.Data is string ? null : this.Data as IEnumerable;
             if (isList != null)
             {
                foreach (var item in isList)
