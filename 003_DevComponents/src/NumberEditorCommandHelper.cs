@@ -32,11 +32,16 @@ internal class NumberEditorCommandHelper
     private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         GcNumber fontSizeComboBox = d as GcNumber;
-        ICommand command = GetCommand(fontSizeComboBox);
+        ICommand command = GetCommand(d);
         if (fontSizeComboBox != null)
         {
             if (command != null)
             {
+                NumberEditorCommandBinding oldHost = fontSizeComboBox.Tag as NumberEditorCommandBinding;
+                if (oldHost != null)
+                {
+                    oldHost.Dispose();
+                }
                 fontSizeComboBox.Tag = new NumberEditorCommandBinding(fontSizeComboBox, command);
             }
             else
@@ -76,6 +81,10 @@ internal class NumberEditorCommandHelper
         /// </summary>
         private void OnSpinUp(object sender, RoutedEventArgs e)
         {
+            if (!(sender as GcNumber).Value.HasValue)
+            {
+                return;
+            }
             (sender as GcNumber).Value = ((int)(sender as GcNumber).Value / 5 * 5) + 5;
         }
 
@@ -85,6 +94,10 @@ internal class NumberEditorCommandHelper
         /// </summary>
         private void OnSpinDown(object sender, RoutedEventArgs e)
         {
+            if (!(sender as GcNumber).Value.HasValue)
+            {
+                return;
+            }
             (sender as GcNumber).Value = (((int)(sender as GcNumber).Value + 4) / 5 * 5 - 5);
         }
 

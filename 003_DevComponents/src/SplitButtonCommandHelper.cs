@@ -31,11 +31,16 @@ internal class SplitButtonCommandHelper
     private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         var pageOrientation=d as SplitButton;
-        ICommand command = GetCommand(pageOrientation);
+        ICommand command = GetCommand(d);
         if (pageOrientation != null)
         {
             if (command != null)
             {
+                SplitButtonCommandBinding oldBinding = pageOrientation.Tag as SplitButtonCommandBinding;
+                if (oldBinding != null)
+                {
+                    oldBinding.Dispose();
+                }
                 pageOrientation.Tag = new SplitButtonCommandBinding(pageOrientation, command);
             }
             else

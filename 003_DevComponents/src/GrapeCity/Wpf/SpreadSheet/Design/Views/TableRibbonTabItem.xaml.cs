@@ -37,17 +37,29 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// </summary>
         private void HookupEvents()
         {
+            ckbHeaderRow.Checked -= ckbHeaderRow_Checked;
             ckbHeaderRow.Checked += ckbHeaderRow_Checked;
+            ckbHeaderRow.Unchecked -= ckbHeaderRow_Unchecked;
             ckbHeaderRow.Unchecked += ckbHeaderRow_Unchecked;
+            ckbTotalRow.Checked -= ckbTotalRow_Checked;
             ckbTotalRow.Checked += ckbTotalRow_Checked;
+            ckbTotalRow.Unchecked -= ckbTotalRow_Unchecked;
             ckbTotalRow.Unchecked += ckbTotalRow_Unchecked;
+            ckbBandedRows.Checked -= ckbBandedRows_Checked;
             ckbBandedRows.Checked += ckbBandedRows_Checked;
+            ckbBandedRows.Unchecked -= ckbBandedRows_Unchecked;
             ckbBandedRows.Unchecked += ckbBandedRows_Unchecked;
+            ckbFirstColumn.Checked -= ckbFirstColumn_Checked;
             ckbFirstColumn.Checked += ckbFirstColumn_Checked;
+            ckbFirstColumn.Unchecked -= ckbFirstColumn_Unchecked;
             ckbFirstColumn.Unchecked += ckbFirstColumn_Unchecked;
+            ckbLastColumn.Checked -= ckbLastColumn_Checked;
             ckbLastColumn.Checked += ckbLastColumn_Checked;
+            ckbLastColumn.Unchecked -= ckbLastColumn_Unchecked;
             ckbLastColumn.Unchecked += ckbLastColumn_Unchecked;
+            ckbBandedColumns.Checked -= ckbBandedColumns_Checked;
             ckbBandedColumns.Checked += ckbBandedColumns_Checked;
+            ckbBandedColumns.Unchecked -= ckbBandedColumns_Unchecked;
             ckbBandedColumns.Unchecked += ckbBandedColumns_Unchecked;
         }
 
@@ -342,6 +354,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             else
             {
                 // 关闭
+                var tableName = this.TableName;
+                this.TableName = null;
                 this.tbTableName.Text = string.Empty;
                 ckbHeaderRow.IsChecked = false;
                 ckbTotalRow.IsChecked = false;
@@ -350,6 +364,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 ckbLastColumn.IsChecked = false;
                 ckbBandedColumns.IsChecked = false;
                 ckbFilterButton.IsChecked = false;
+                this.TableName = tableName;
             }
         }
 
@@ -556,10 +571,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         private void ckbHeaderRow_Unchecked(object sender, RoutedEventArgs e)
         {
             var sheet = (Worksheet)Spread.Workbook.ActiveSheet;
-            var table = sheet.Tables[this.TableName];
+            var table = string.IsNullOrEmpty(this.TableName) ? null : sheet.Tables[this.TableName];
             // The Handled flag is set only when headers were shown. The viewer flag is cleared in
             // every case.
-            if (table.ShowHeaders)
+            if (table != null && table.ShowHeaders)
             {
                 if (table != null && table.ShowHeaders)
                 {
