@@ -19,7 +19,7 @@ namespace GrapeCity.Wpf.SpreadSheet
     /// <summary>
     /// Represents the Spreadsheet (SPREAD) control in GrapeCity.Wpf.SpreadSheet applications.
     /// </summary>
-    public partial class BelnoRex : Control, GenericAdorner<ResizingLine>.IAdornerLayout, IBackgroundHoverManager//#BugID494784
+    public partial class BelnoRex : Control, GenericAdorner<ResizingLine>.IAdornerLayout, IBackgroundHoverManager
     {
         #region internal member
 
