@@ -4,9 +4,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Ctrl+B and the view model's Bold: toggles bold on the selection.
 /// </summary>
-internal class SpreadCommandBinding1 : SpreadBuiltInCommandBinding
+internal class BoldCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding1()
+    public BoldCommandBinding()
         : base(DesignerCommands.ToggleBold, BuiltInCommands.FontBoldCommand, null, true)
     {
     }
