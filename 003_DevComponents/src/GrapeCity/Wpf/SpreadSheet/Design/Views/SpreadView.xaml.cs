@@ -31,7 +31,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			// Each binding is given the same spread control as its target; the order of the
 			// additions decides which binding is found first when two handle the same command.
 			this.CommandBindings.Add(new BoldCommandBinding() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding2() { Spread = this.spread });
+			this.CommandBindings.Add(new ItalicCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding3() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding4() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding5() { Spread = this.spread });

@@ -4,9 +4,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Ctrl+I and the view model's Italic: toggles italic on the selection.
 /// </summary>
-internal class SpreadCommandBinding2 : SpreadBuiltInCommandBinding
+internal class ItalicCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding2()
+    public ItalicCommandBinding()
         : base(DesignerCommands.ToggleItalic, BuiltInCommands.FontItalicCommand, null, true)
     {
     }
