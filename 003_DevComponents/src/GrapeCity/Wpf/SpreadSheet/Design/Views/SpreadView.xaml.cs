@@ -32,7 +32,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			// additions decides which binding is found first when two handle the same command.
 			this.CommandBindings.Add(new BoldCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new ItalicCommandBinding() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding3() { Spread = this.spread });
+			this.CommandBindings.Add(new UnderlineCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding4() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding5() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding6() { Spread = this.spread });

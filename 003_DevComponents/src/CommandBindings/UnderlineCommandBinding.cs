@@ -4,9 +4,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Ctrl+U and the view model's UnderLine: toggles underline on the selection.
 /// </summary>
-internal class SpreadCommandBinding3 : SpreadBuiltInCommandBinding
+internal class UnderlineCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding3()
+    public UnderlineCommandBinding()
         : base(DesignerCommands.ToggleUnderLine, BuiltInCommands.FontUnderlineCommand, null, true)
     {
     }
