@@ -4,9 +4,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Ctrl+X: cuts the selected cells (the built-in command's true argument means cut).
 /// </summary>
-internal class SpreadCommandBinding4 : SpreadBuiltInCommandBinding
+internal class CutCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding4()
+    public CutCommandBinding()
         : base(DesignerCommands.Cut, BuiltInCommands.CutSelectedCells, true, true)
     {
     }
