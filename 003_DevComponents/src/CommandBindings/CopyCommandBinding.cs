@@ -4,9 +4,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Ctrl+C: copies the selected cells; the workbook is unchanged.
 /// </summary>
-internal class SpreadCommandBinding5 : SpreadBuiltInCommandBinding
+internal class CopyCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding5()
+    public CopyCommandBinding()
         : base(DesignerCommands.Copy, BuiltInCommands.CopySelectedCells, null, false)
     {
     }
