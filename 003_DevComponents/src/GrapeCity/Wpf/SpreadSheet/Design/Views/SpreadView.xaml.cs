@@ -35,7 +35,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			this.CommandBindings.Add(new UnderlineCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new CutCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new CopyCommandBinding() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding6() { Spread = this.spread });
+			this.CommandBindings.Add(new PasteCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding7() { Spread = this.spread });
 			this.CommandBindings.Add(new ApplyPageMarginsCommand() { Spread = this.spread });
 			this.CommandBindings.Add(new PageOrientationCommand() { Spread = this.spread });

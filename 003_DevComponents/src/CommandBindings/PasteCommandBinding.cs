@@ -6,9 +6,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Paste: pastes everything the clipboard holds into the selection.
 /// </summary>
-internal class SpreadCommandBinding6 : SpreadBuiltInCommandBinding
+internal class PasteCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding6()
+    public PasteCommandBinding()
         : base(DesignerCommands.Paste, BuiltInCommands.PasteContentFromClipboard, ManipulationOptions.All, true)
     {
     }
