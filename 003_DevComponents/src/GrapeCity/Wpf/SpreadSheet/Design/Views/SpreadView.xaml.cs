@@ -36,7 +36,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			this.CommandBindings.Add(new CutCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new CopyCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new PasteCommandBinding() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding7() { Spread = this.spread });
+			this.CommandBindings.Add(new ClearContentsCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new ApplyPageMarginsCommand() { Spread = this.spread });
 			this.CommandBindings.Add(new PageOrientationCommand() { Spread = this.spread });
 			this.CommandBindings.Add(new PaperSizeCommand() { Spread = this.spread });

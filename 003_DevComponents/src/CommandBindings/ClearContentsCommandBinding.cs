@@ -4,9 +4,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Clears the contents of the selected cells and keeps their formats.
 /// </summary>
-internal class SpreadCommandBinding7 : SpreadBuiltInCommandBinding
+internal class ClearContentsCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding7()
+    public ClearContentsCommandBinding()
         : base(DesignerCommands.ClearContents, BuiltInCommands.Delete, null, true)
     {
     }
