@@ -7,9 +7,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// { "Add", reference } or { "Clear", Reference.Empty }. A print area is one block, so adding
 /// widens it to hold the reference too.
 /// </summary>
-internal class SpreadCommandBinding12 : PageCommandBinding
+internal class PrintAreaCommandBinding : PageCommandBinding
 {
-    public SpreadCommandBinding12()
+    public PrintAreaCommandBinding()
         : base(DesignerCommands.SetPageArea)
     {
     }
