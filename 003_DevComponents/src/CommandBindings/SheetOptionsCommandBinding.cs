@@ -5,9 +5,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// The sheet options check boxes: the parameter names the option to toggle.
 /// </summary>
-internal class SpreadCommandBinding13 : PageCommandBinding
+internal class SheetOptionsCommandBinding : PageCommandBinding
 {
-    public SpreadCommandBinding13()
+    public SheetOptionsCommandBinding()
         : base(DesignerCommands.SetSheetOptions)
     {
     }
