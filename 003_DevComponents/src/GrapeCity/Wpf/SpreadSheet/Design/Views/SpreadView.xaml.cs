@@ -43,7 +43,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			this.CommandBindings.Add(new EmptyCommand() { Spread = this.spread });
 			this.CommandBindings.Add(new PrintAreaCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new SheetOptionsCommandBinding() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding14() { Spread = this.spread });
+			this.CommandBindings.Add(new PrintScaleCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new PageSetupCommand() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding16() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding17() { Spread = this.spread });

@@ -6,9 +6,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// The scale spinner: the parameter is the print scale in percent, 10 to 400; printing at a scale
 /// turns fit-to-pages off.
 /// </summary>
-internal class SpreadCommandBinding14 : PageCommandBinding
+internal class PrintScaleCommandBinding : PageCommandBinding
 {
-    public SpreadCommandBinding14()
+    public PrintScaleCommandBinding()
         : base(DesignerCommands.SetPagePrintScale)
     {
     }
