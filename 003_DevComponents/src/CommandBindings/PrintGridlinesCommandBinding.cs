@@ -5,9 +5,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Print gridlines on or off: a bool parameter sets it, anything else toggles it.
 /// </summary>
-internal class SpreadCommandBinding16 : PageCommandBinding
+internal class PrintGridlinesCommandBinding : PageCommandBinding
 {
-    public SpreadCommandBinding16()
+    public PrintGridlinesCommandBinding()
         : base(DesignerCommands.PrintGridLine)
     {
     }
