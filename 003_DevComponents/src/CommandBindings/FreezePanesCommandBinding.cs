@@ -6,9 +6,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// The view model's FreezePanes: freezes the rows above and the columns left of the active cell,
 /// or unfreezes the panes when they are frozen.
 /// </summary>
-internal class SpreadCommandBinding17 : PageCommandBinding
+internal class FreezePanesCommandBinding : PageCommandBinding
 {
-    public SpreadCommandBinding17()
+    public FreezePanesCommandBinding()
         : base(DesignerCommands.FreezePanes)
     {
     }
