@@ -4,9 +4,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Clears contents and formats of the selected cells.
 /// </summary>
-internal class SpreadCommandBinding18 : SpreadBuiltInCommandBinding
+internal class ClearAllCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding18()
+    public ClearAllCommandBinding()
         : base(DesignerCommands.ClearAll, BuiltInCommands.ClearAll, null, true)
     {
     }
