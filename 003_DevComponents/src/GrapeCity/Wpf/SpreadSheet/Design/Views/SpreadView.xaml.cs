@@ -48,7 +48,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			this.CommandBindings.Add(new PrintGridlinesCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new FreezePanesCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new ClearAllCommandBinding() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding19() { Spread = this.spread });
+			this.CommandBindings.Add(new ClearFormatsCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new SpreadCommandBinding20() { Spread = this.spread });
 		}
 

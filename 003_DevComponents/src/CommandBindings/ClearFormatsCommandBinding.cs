@@ -4,9 +4,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// <summary>
 /// Clears the formats of the selected cells and keeps their contents.
 /// </summary>
-internal class SpreadCommandBinding19 : SpreadBuiltInCommandBinding
+internal class ClearFormatsCommandBinding : SpreadBuiltInCommandBinding
 {
-    public SpreadCommandBinding19()
+    public ClearFormatsCommandBinding()
         : base(DesignerCommands.ClearFormats, BuiltInCommands.ClearFormat, null, true)
     {
     }
