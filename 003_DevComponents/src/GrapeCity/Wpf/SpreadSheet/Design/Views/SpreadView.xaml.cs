@@ -49,7 +49,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			this.CommandBindings.Add(new FreezePanesCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new ClearAllCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new ClearFormatsCommandBinding() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding20() { Spread = this.spread });
+			this.CommandBindings.Add(new PageBreakCommandBinding() { Spread = this.spread });
 		}
 
 		private void InitializeContextMenu()

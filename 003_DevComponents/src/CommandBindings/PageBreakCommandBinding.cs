@@ -7,9 +7,9 @@ using GrapeCity.Wpf.SpreadSheet.Design.Views;
 /// "Remove" or "Reset". Breaks go above the active cell's row and left of its column; none goes
 /// above the first row or left of the first column.
 /// </summary>
-internal class SpreadCommandBinding20 : PageCommandBinding
+internal class PageBreakCommandBinding : PageCommandBinding
 {
-    public SpreadCommandBinding20()
+    public PageBreakCommandBinding()
         : base(DesignerCommands.SetPageBreak)
     {
     }
