@@ -303,11 +303,11 @@ internal class ScaledNumberFormatter
 		string str = string.Empty;
 
 		// Zero or negative means the scale never divides. The absolute value is passed to
-		// _hz._bap.
+		// DecimalRounding.RoundAwayFromZero.
 		if (CustomDecimalPointIndex <= 0)
 		{
 			// no digit at the right of point. round off the digit which is left to point instead of rounding to an integer 
-			worth = _hz._bap(worth, System.Math.Abs(this.CustomDecimalPointIndex));
+			worth = DecimalRounding.RoundAwayFromZero(worth, System.Math.Abs(this.CustomDecimalPointIndex));
 		}
 		else
 		{
@@ -315,10 +315,10 @@ internal class ScaledNumberFormatter
 			for (int i = 0; i < this.CustomDecimalPointIndex; i++)
 			{
 				// Divides once per scaled digit. With 3 scaled digits, 12345 becomes 12.345 before
-				// it is passed to _hz._bap with 0.
+				// it is passed to DecimalRounding.RoundAwayFromZero with 0.
 				worth /= new decimal(10);
 			}
-			worth = _hz._bap(worth, 0);
+			worth = DecimalRounding.RoundAwayFromZero(worth, 0);
 		}
 
 		int pointPos = pvintData.IndexOf(DotChar/*'.'*/);
