@@ -124,7 +124,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// These two are plain ICommand instances rather than routed commands, so they execute
         /// directly and do not bubble through the element tree.
         /// </summary>
-        public static ICommand FirstCustomCommand = new _gm();
+        public static ICommand FirstCustomCommand = new PrimaryHostCommand();
         public static ICommand SecondCustomCommand = new _gl();
         public static RoutedCommand Clear = new RoutedCommand();
         public static RoutedCommand ClearAll = new RoutedCommand();

@@ -7,7 +7,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
     /// DesignerCommands.FirstCustomCommand: runs the host's PrimaryCommand, and is disabled while
     /// the host has set none.
     /// </summary>
-    internal class _gm : ICommand
+    internal class PrimaryHostCommand : ICommand
     {
         public event EventHandler CanExecuteChanged
         {
