@@ -125,7 +125,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// directly and do not bubble through the element tree.
         /// </summary>
         public static ICommand FirstCustomCommand = new PrimaryHostCommand();
-        public static ICommand SecondCustomCommand = new _gl();
+        public static ICommand SecondCustomCommand = new SecondaryHostCommand();
         public static RoutedCommand Clear = new RoutedCommand();
         public static RoutedCommand ClearAll = new RoutedCommand();
         public static RoutedCommand ClearFormats = new RoutedCommand();

@@ -6,7 +6,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
     /// DesignerCommands.SecondCustomCommand: runs the host's SecondaryCommand, and is disabled while
     /// the host has set none.
     /// </summary>
-    internal class _gl : PrimaryHostCommand
+    internal class SecondaryHostCommand : PrimaryHostCommand
     {
         protected override ICommand HostCommand
         {
