@@ -180,13 +180,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// Commands a cell type gives back for a key it reserves.
         /// </summary>
-        internal static class bm
+        internal static class ReservedKeyCommands
         {
             /// <summary>
             /// Leaves the key to the cell's editor: the command never runs, so the spreadsheet
             /// stops handling the key and the editor gets it.
             /// </summary>
-            internal static readonly ICellTypeCommand _brt = new EditorKeyCommand();
+            internal static readonly ICellTypeCommand LeaveToEditor = new EditorKeyCommand();
         }
 
         private sealed class EditorKeyCommand : ICellTypeCommand

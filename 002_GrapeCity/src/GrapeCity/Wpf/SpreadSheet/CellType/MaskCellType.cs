@@ -1405,7 +1405,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             if (((e.Key == System.Windows.Input.Key.Tab) 
                         && (this.TabAction == TabAction.Field)))
             {
-                return BuiltinCellTypeBase.bm._brt;
+                return BuiltinCellTypeBase.ReservedKeyCommands.LeaveToEditor;
             }
             MaskCellType.MaskInlineEditor _effective = (inputElement as MaskCellType.MaskInlineEditor);
             if ((_effective != null))
@@ -1414,11 +1414,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                             && (e.Key == System.Windows.Input.Key.Enter) 
                             && System.Windows.Input.Keyboard.Modifiers.HasFlag(System.Windows.Input.ModifierKeys.Control))
                 {
-                    return BuiltinCellTypeBase.bm._brt;
+                    return BuiltinCellTypeBase.ReservedKeyCommands.LeaveToEditor;
                 }
                 if ((_effective.IsDropDownOpen == true))
                 {
-                    return BuiltinCellTypeBase.bm._brt;
+                    return BuiltinCellTypeBase.ReservedKeyCommands.LeaveToEditor;
                 }
             }
             return base.ProcessReversedKey(e, inputElement);
