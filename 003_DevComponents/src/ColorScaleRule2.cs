@@ -22,7 +22,7 @@ internal class ColorScaleRule2 : FormatRuleBase
     {
         get
         {
-            return ColorScale._ckr;
+            return ColorScale._minColor;
         }
     }
 
@@ -30,7 +30,7 @@ internal class ColorScaleRule2 : FormatRuleBase
     {
         get
         {
-            return ColorScale._cks;
+            return ColorScale._maxColor;
         }
     }
 
@@ -38,7 +38,7 @@ internal class ColorScaleRule2 : FormatRuleBase
     {
         get
         {
-            return ColorScale._cku;
+            return ColorScale._midColor;
         }
     }
 

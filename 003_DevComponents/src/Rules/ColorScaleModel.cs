@@ -1,19 +1,19 @@
 using System.Windows.Media;
 
 /// <summary>
-/// A three-colour scale: _ckr is the colour of the lowest value, _cks of the highest and _cku of
-/// the midpoint.
+/// A three-colour scale: _minColor is the colour of the lowest value, _maxColor of the highest and
+/// _midColor of the midpoint.
 /// </summary>
 internal class ColorScaleModel : RuleOwner
 {
-    internal Color _ckr;
-    internal Color _cks;
-    internal Color _cku;
+    internal Color _minColor;
+    internal Color _maxColor;
+    internal Color _midColor;
 
     public ColorScaleModel(Color minimum, Color midpoint, Color maximum)
     {
-        _ckr = minimum;
-        _cku = midpoint;
-        _cks = maximum;
+        _minColor = minimum;
+        _midColor = midpoint;
+        _maxColor = maximum;
     }
 }
