@@ -175,7 +175,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     /// <summary>
     /// Measures the size of one character in a text box's font.
     /// </summary>
-    internal static class TextMeasurer2
+    internal static class CharSizeMeasurer
     {
         /// <summary>
         /// The size of the widest common character ("W") in the control's font.
