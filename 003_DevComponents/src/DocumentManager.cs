@@ -442,8 +442,8 @@ class DocumentManager
         if (!fileExist)
         {
             MessageBox.Show(string.Format(ResourceHelper.GetString("File_NotFound", false), path), ResourceHelper.GetString("SpreadMessageBox_Caption", false), MessageBoxButton.OK, MessageBoxImage.Warning);
-            RecentFileList2.RemoveFile(path);
-            RecentFileList2.RemovePinnedFile(path);
+            RecentLists.RemoveFile(path);
+            RecentLists.RemovePinnedFile(path);
             return;
         }
 
@@ -528,7 +528,7 @@ class DocumentManager
 
             if (!skipHistory)
             {
-                RecentFileList2.AddFile(path);
+                RecentLists.AddFile(path);
             }
             UpdateTitle(path);
         }
@@ -761,7 +761,7 @@ class DocumentManager
 
             if (result)
             {
-                RecentFileList2.AddFile(_path);
+                RecentLists.AddFile(_path);
             }
         }
         else
@@ -914,7 +914,7 @@ class DocumentManager
             }
             if (!isExist)
             {
-                RecentFileList2.AddFile(pathTemp);
+                RecentLists.AddFile(pathTemp);
             }
             var mainWindow = MainWindow as MainWindow;
             if (mainWindow != null)

@@ -26,7 +26,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         private bool _isExpanded;
         private bool _lastIsDesignerTabActive;
         private bool _splitting;
-        private RecentFileList2 _recentFileList;
+        private RecentLists _recentFileList;
         private DocumentManager _documentManager;
 
         private bool _isDesignerTabActive = true;
@@ -118,7 +118,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         }
         private void SetupCommand()
         {
-            this._recentFileList = new RecentFileList2();
+            this._recentFileList = new RecentLists();
             this._documentManager = DocumentManager.Instance;
             this.CommandBindings.Add(new CommandBinding(DesignerCommands.GroupDesigner, GroupDesignerExecuted, GroupDesigerCanExecute));
             this.CommandBindings.Add(new CommandBinding(DesignerCommands.FreezeRows, ColumnDesignerExecuted, ColumnDesigerCanExecute));

@@ -114,8 +114,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.FilePath = filePath;
 			// The entry is moved out of the pinned list before the section lines are re-evaluated,
 			// so the line checks below see the counts after the move.
-			global::RecentFileList2._dgc(context.FilePath);
-			global::RecentFileList2._dge(context.FilePath);
+			global::RecentLists._dgc(context.FilePath);
+			global::RecentLists._dge(context.FilePath);
 			// Hide runs before show so that, when the last pinned file is unpinned, the unpinned
 			// line is re-shown by the "pinned list empty" rule in ShowUnpinnedFilesLine.
 			HidePinnedFilesLineIfEmpty();
@@ -136,8 +136,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.FilePath = filePath;
 			// Mirror of UnpinFile: the entry is added to the pinned list and removed from the
 			// recent list before the section lines are updated.
-			global::RecentFileList2._dfz(context.FilePath);
-			global::RecentFileList2._dgd(context.FilePath);
+			global::RecentLists._dfz(context.FilePath);
+			global::RecentLists._dgd(context.FilePath);
 			ShowPinnedFilesLine();
 			HideUnpinnedFilesLineIfEmpty();
 			PinnedRecentFiles.Dispatcher.BeginInvoke(new System.Action(context.LoadPinnedFiles), DispatcherPriority.Background);
@@ -153,8 +153,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.DirectoryPath = directoryPath;
 			// Places follow the same order as files: move the directory between lists, update the
 			// lines, then restore focus once the lists have been rebuilt.
-			global::RecentFileList2._dgi(context.DirectoryPath);
-			global::RecentFileList2._dgj(context.DirectoryPath);
+			global::RecentLists._dgi(context.DirectoryPath);
+			global::RecentLists._dgj(context.DirectoryPath);
 			HidePinnedPlacesLineIfEmpty();
 			ShowUnpinnedPlacesLine();
 			UnPinnedRecentPlaces.Dispatcher.BeginInvoke(new System.Action(context.LoadUnpinnedPlaces), DispatcherPriority.Background);
@@ -168,8 +168,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			var context = new PinnedPlaceContext();
 			context.Owner = this;
 			context.DirectoryPath = directoryPath;
-			global::RecentFileList2._dgg(context.DirectoryPath);
-			global::RecentFileList2._dgh(context.DirectoryPath);
+			global::RecentLists._dgg(context.DirectoryPath);
+			global::RecentLists._dgh(context.DirectoryPath);
 			ShowPinnedPlacesLine();
 			HideUnpinnedPlacesLineIfEmpty();
 			PinnedRecentPlaces.Dispatcher.BeginInvoke(new System.Action(context.LoadPinnedPlaces), DispatcherPriority.Background);
@@ -180,25 +180,25 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// After removal, focus moves to the first control left in the same list, then to any in
 		/// the grid, then to the navigate button.
 		/// </summary>
-		private void RemovePinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::RecentFileList2.RemovePinnedFile(fileInfo.FilePath); HidePinnedFilesLineIfEmpty(); ShowUnpinnedFilesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedFileRemoved), DispatcherPriority.Background); }
+		private void RemovePinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::RecentLists.RemovePinnedFile(fileInfo.FilePath); HidePinnedFilesLineIfEmpty(); ShowUnpinnedFilesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedFileRemoved), DispatcherPriority.Background); }
 		/// <summary>
 		/// The pinned line is collapsed directly, without a count check, because the list is known
 		/// to be empty after Clear.
 		/// </summary>
-		private void ClearPinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentFileList2.ClearFiles(true); PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedFilesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedFilesCleared), DispatcherPriority.Background); }
+		private void ClearPinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearFiles(true); PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedFilesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedFilesCleared), DispatcherPriority.Background); }
 		private void OpenUnpinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::DocumentManager.Instance.OpenDocument(fileInfo.FilePath, false, false, false, false); }
-		private void RemoveUnpinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::RecentFileList2.RemoveFile(fileInfo.FilePath); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFileRemoved), DispatcherPriority.Background); }
+		private void RemoveUnpinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::RecentLists.RemoveFile(fileInfo.FilePath); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFileRemoved), DispatcherPriority.Background); }
 		/// <summary>
 		/// Clearing the recent list leaves the pinned list intact, so only the unpinned line may
 		/// need hiding.
 		/// </summary>
-		private void ClearUnpinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentFileList2.ClearFiles(false); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFilesCleared), DispatcherPriority.Background); }
+		private void ClearUnpinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearFiles(false); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFilesCleared), DispatcherPriority.Background); }
 		private void OpenPinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::DocumentManager.Instance.OpenFromDialog(directory.DirectoryPath, true); }
-		private void RemovePinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentFileList2._dgi(directory.DirectoryPath); HidePinnedPlacesLineIfEmpty(); ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlaceRemoved), DispatcherPriority.Background); }
-		private void ClearPinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentFileList2.ClearPlaces(true); PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlacesCleared), DispatcherPriority.Background); }
+		private void RemovePinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentLists._dgi(directory.DirectoryPath); HidePinnedPlacesLineIfEmpty(); ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlaceRemoved), DispatcherPriority.Background); }
+		private void ClearPinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearPlaces(true); PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlacesCleared), DispatcherPriority.Background); }
 		private void OpenUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::DocumentManager.Instance.OpenFromDialog(directory.DirectoryPath, false); }
-		private void RemoveUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentFileList2._dgh(directory.DirectoryPath); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlaceRemoved), DispatcherPriority.Background); }
-		private void ClearUnpinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentFileList2.ClearPlaces(false); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlacesCleared), DispatcherPriority.Background); }
+		private void RemoveUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentLists._dgh(directory.DirectoryPath); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlaceRemoved), DispatcherPriority.Background); }
+		private void ClearUnpinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearPlaces(false); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlacesCleared), DispatcherPriority.Background); }
 
 		private void InitializeLabels()
 		{

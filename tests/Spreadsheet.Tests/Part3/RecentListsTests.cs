@@ -5,10 +5,10 @@ using Xunit;
 namespace Spreadsheet.Tests.Part3
 {
     /// <summary>
-    /// The recent page's Remove from list and Clear go through RecentFileList2, which changes the
+    /// The recent page's Remove from list and Clear go through RecentLists, which changes the
     /// filed list and saves it (the registry, which the test host lacks, takes nothing here).
     /// </summary>
-    public class RecentFileList2Tests
+    public class RecentListsTests
     {
         // Built without its constructor, whose icon parameter is a WPF type the tests can't name.
         private static RecentFileInfo File(string name)
@@ -31,18 +31,18 @@ namespace Spreadsheet.Tests.Part3
             AppServices.Services.SpreadContext.SetValue(new RecentFilesBinding(recent));
             AppServices.Services.SpreadContext.SetValue(new PinnedFilesBinding(pinned));
 
-            RecentFileList2.RemoveFile(@"C:\d\a.xlsx");
+            RecentLists.RemoveFile(@"C:\d\a.xlsx");
             Assert.Equal(new[] { "b.xlsx" }, recent.RecentFiles.Select(f => f.FileName));
             Assert.Equal(2, pinned.RecentFiles.Count);
 
-            RecentFileList2.RemovePinnedFile(@"C:\d\a.xlsx");
+            RecentLists.RemovePinnedFile(@"C:\d\a.xlsx");
             Assert.Equal(new[] { "p.xlsx" }, pinned.RecentFiles.Select(f => f.FileName));
 
-            RecentFileList2.ClearFiles(false);
+            RecentLists.ClearFiles(false);
             Assert.Empty(recent.RecentFiles);
             Assert.Single(pinned.RecentFiles);
 
-            RecentFileList2.ClearFiles(true);
+            RecentLists.ClearFiles(true);
             Assert.Empty(pinned.RecentFiles);
         }
 
@@ -58,18 +58,18 @@ namespace Spreadsheet.Tests.Part3
             AppServices.Services.SpreadContext.SetValue(new RecentPlacesBinding(recent));
             AppServices.Services.SpreadContext.SetValue(new PinnedPlacesBinding(pinned));
 
-            RecentFileList2._dgh(@"C:\a");
+            RecentLists._dgh(@"C:\a");
             Assert.Equal(new[] { "b" }, recent.Places.Select(p => p.DirectoryName));
             Assert.Equal(2, pinned.Places.Count);
 
-            RecentFileList2._dgi(@"C:\a");
+            RecentLists._dgi(@"C:\a");
             Assert.Equal(new[] { "p" }, pinned.Places.Select(p => p.DirectoryName));
 
-            RecentFileList2.ClearPlaces(false);
+            RecentLists.ClearPlaces(false);
             Assert.Empty(recent.Places);
             Assert.Single(pinned.Places);
 
-            RecentFileList2.ClearPlaces(true);
+            RecentLists.ClearPlaces(true);
             Assert.Empty(pinned.Places);
         }
     }

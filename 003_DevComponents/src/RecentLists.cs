@@ -4,7 +4,7 @@ using System.IO;
 /// Edits the four file-menu lists filed in AppServices' SpreadContext and writes each changed list
 /// back to the registry settings. Every method does nothing while its list is not filed yet.
 /// </summary>
-internal class RecentFileList2
+internal class RecentLists
 {
     /// <summary>
     /// Puts the file at the front of the recent files and its folder at the front of the recent
