@@ -1,6 +1,6 @@
 /// <summary>
 /// Something that can show a placeholder segment in place of its own text: the holder of the
-/// alternate text that AlternateTextManager2 picks among its segments.
+/// alternate text that SegmentAlternateTextManager picks among its segments.
 /// </summary>
 internal interface AlternateTextHolder2
 {

@@ -66,7 +66,7 @@ internal abstract class EditableSegment : EditorSegment
 
     public EditableSegment(FieldsEditor owner) : base(owner) { }
 
-    public AlternateTextManager2 AlternateManager { get { return Owner.AlternateTextManager; } }
+    public SegmentAlternateTextManager AlternateManager { get { return Owner.AlternateTextManager; } }
 
     public override string Text
     {

@@ -21,7 +21,7 @@ namespace GrapeCity.Windows.Views
         private static readonly List<Type> registeredFieldsTypes = new List<Type>();
 
         private SegmentActionExecutor _segmentsActionExecutor;
-        private AlternateTextManager2 _alternateTextManager;
+        private SegmentAlternateTextManager _alternateTextManager;
         private FieldsEditMode _fieldsEditMode = FieldsEditMode.Unfixed;
         private ShowLiterals _showLiterals = ShowLiterals.Always;
         private Field _activeField;
@@ -674,13 +674,13 @@ namespace GrapeCity.Windows.Views
             get { return null; }
         }
 
-        internal AlternateTextManager2 AlternateTextManager
+        internal SegmentAlternateTextManager AlternateTextManager
         {
             get
             {
                 if (_alternateTextManager == null)
                 {
-                    _alternateTextManager = new AlternateTextManager2(this, Segments);
+                    _alternateTextManager = new SegmentAlternateTextManager(this, Segments);
                 }
                 return _alternateTextManager;
             }

@@ -6,13 +6,13 @@ using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 /// <summary>
 /// Picks which placeholder segment is shown and reacts to the owner's edit results.
 /// </summary>
-internal class AlternateTextManager2
+internal class SegmentAlternateTextManager
 {
     private FieldsEditor _owner;
     private AlternateTextHolder2 _alternateTextHolder;
     private NotifyCollection<EditableSegment> _segments = new NotifyCollection<EditableSegment>();
 
-    public AlternateTextManager2(
+    public SegmentAlternateTextManager(
         FieldsEditor owner,
         AlternateTextHolder2 alternateTextHolder
     )
