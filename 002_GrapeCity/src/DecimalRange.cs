@@ -41,22 +41,22 @@ internal class DecimalRange
         _intervals.Clear();
 
         _currentIndex = 0;
-        _signState = SignState2.Mixed;
+        _signState = RangeSign.Mixed;
 
         decimal minValue = _minValue;
         decimal maxValue = _maxValue;
 
         if (minValue > 0)
         {
-            _signState = SignState2.Positive;
+            _signState = RangeSign.Positive;
         }
         else if (maxValue < 0)
         {
-            _signState = SignState2.Negative;
+            _signState = RangeSign.Negative;
         }
         else
         {
-            _signState = SignState2.Mixed;
+            _signState = RangeSign.Mixed;
         }
 
         // Out-of-zero ranges are matched on magnitudes, so a negative range such as -345 to -12 is
@@ -135,12 +135,12 @@ internal class DecimalRange
             return true;
         }
 
-        if (_signState == SignState2.Positive && value < 0)
+        if (_signState == RangeSign.Positive && value < 0)
         {
             return false;
         }
 
-        if (_signState == SignState2.Negative && value > 0)
+        if (_signState == RangeSign.Negative && value > 0)
         {
             return false;
         }
@@ -190,7 +190,7 @@ internal class DecimalRange
             return true;
         }
 
-        if (_signState == SignState2.Positive && value < 0)
+        if (_signState == RangeSign.Positive && value < 0)
         {
             // In an all-positive range, a negative entry can only ever lie below the minimum.
             lessThanMinValue = true;
@@ -198,7 +198,7 @@ internal class DecimalRange
             return false;
         }
 
-        if (_signState == SignState2.Negative && value > 0)
+        if (_signState == RangeSign.Negative && value > 0)
         {
             lessThanMinValue = false;
             // In an all-negative range, a positive entry can only ever lie above the maximum.
@@ -322,7 +322,7 @@ internal class DecimalRange
         private int _maxDecimalCount = -1;
     }
 
-    private enum SignState2
+    private enum RangeSign
     {
         Positive,
         Negative,
@@ -333,5 +333,5 @@ internal class DecimalRange
     private decimal _maxValue;
     private List<Interval> _intervals = new List<Interval>();
     private int _currentIndex = -1;
-    private SignState2 _signState = SignState2.Mixed;
+    private RangeSign _signState = RangeSign.Mixed;
 }
