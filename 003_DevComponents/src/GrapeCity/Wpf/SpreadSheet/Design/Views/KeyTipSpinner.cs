@@ -12,7 +12,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
     /// Focus is deferred to ContextIdle so the ribbon finishes its key tip handling before the
     /// spinner takes keyboard focus.
     /// </summary>
-    internal class MySpinner : Spinner, IKeyTipedControl
+    internal class KeyTipSpinner : Spinner, IKeyTipedControl
     {
         public void OnKeyTipPressed()
         {
