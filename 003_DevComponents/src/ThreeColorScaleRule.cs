@@ -1,9 +1,9 @@
 /// <summary>
 /// Wraps a colour-scale model so the rules list can bind to its description and its three colours.
 /// </summary>
-internal class ColorScaleRule2 : FormatRuleBase
+internal class ThreeColorScaleRule : FormatRuleBase
 {
-    public ColorScaleRule2(ColorScaleModel r)
+    public ThreeColorScaleRule(ColorScaleModel r)
         : base(r)
     {
     }
