@@ -12,8 +12,6 @@ internal class RecentPlaceTracker
 
     public ObservableCollection<RecentDirectory> Places => places;
 
-    public ObservableCollection<RecentDirectory> _cuo => places;
-
     public virtual void Insert(RecentDirectory directory)
     {
         DeleteCurrent(directory.DirectoryPath);
