@@ -9,6 +9,4 @@ internal class PinnedPlacesBinding
     }
 
     public PinnedPlaceTracker Tracker { get; }
-
-    public PinnedPlaceTracker _cvc => Tracker;
 }

@@ -83,7 +83,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			// Both pinned lines are hidden by default and shown here only when their lists already
 			// hold entries.
 			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible;
-			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>()._cvc.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible;
+			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible;
 			// DataContext is set after the line visibility is decided; ViewModel reads it back and
 			// yields null until this line has run.
 			base.DataContext = ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow)._eht;
@@ -324,8 +324,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// separator remains under the heading even with both lists empty.
 		/// </summary>
 		private void ShowUnpinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>()._cuw.RecentFiles.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count < 1) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
-		private void ShowPinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>()._cvc.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
-		private void HidePinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>()._cvc.Places.Count < 1) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
+		private void ShowPinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void HidePinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count < 1) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
 		/// Same rule as HideUnpinnedFilesLineIfEmpty, applied to places.
 		/// </summary>
@@ -333,7 +333,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// <summary>
 		/// Same rule as ShowUnpinnedFilesLine, applied to places.
 		/// </summary>
-		private void ShowUnpinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>()._cva.Places.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>()._cvc.Places.Count < 1) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void ShowUnpinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>()._cva.Places.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count < 1) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
 		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "9.0.0.0")]
 		public void InitializeComponent()
 		{
