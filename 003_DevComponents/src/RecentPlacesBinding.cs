@@ -9,6 +9,4 @@ internal class RecentPlacesBinding
     }
 
     public RecentPlaceTracker Tracker { get; }
-
-    public RecentPlaceTracker _cva => Tracker;
 }

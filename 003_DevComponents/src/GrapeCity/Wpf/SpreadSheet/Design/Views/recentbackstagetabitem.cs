@@ -329,11 +329,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// <summary>
 		/// Same rule as HideUnpinnedFilesLineIfEmpty, applied to places.
 		/// </summary>
-		private void HideUnpinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>()._cva.Places.Count < 1 && PinnedRecentPlacesLine.Visibility == System.Windows.Visibility.Visible) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
+		private void HideUnpinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>().Tracker.Places.Count < 1 && PinnedRecentPlacesLine.Visibility == System.Windows.Visibility.Visible) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
 		/// Same rule as ShowUnpinnedFilesLine, applied to places.
 		/// </summary>
-		private void ShowUnpinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>()._cva.Places.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count < 1) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void ShowUnpinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>().Tracker.Places.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count < 1) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
 		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "9.0.0.0")]
 		public void InitializeComponent()
 		{
