@@ -11,6 +11,4 @@ internal class PinnedFilesBinding
     public SortedRecentFileList FileList { get; }
 
     public SortedRecentFileList Source => FileList;
-
-    public SortedRecentFileList _cuy => FileList;
 }

@@ -82,7 +82,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			InitializeLabels();
 			// Both pinned lines are hidden by default and shown here only when their lists already
 			// hold entries.
-			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible;
+			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible;
 			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible;
 			// DataContext is set after the line visibility is decided; ViewModel reads it back and
 			// yields null until this line has run.
@@ -312,8 +312,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			return false;
 		}
 
-		private void ShowPinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
-		private void HidePinnedFilesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count < 1) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; }
+		private void ShowPinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void HidePinnedFilesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count < 1) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
 		/// The unpinned line is collapsed only while the pinned line is visible; with both lists
 		/// empty the unpinned line stays as the single separator under the heading.
@@ -323,7 +323,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// Shown when there are recent files, or when no files are pinned, so that exactly one
 		/// separator remains under the heading even with both lists empty.
 		/// </summary>
-		private void ShowUnpinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>()._cuw.RecentFiles.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count < 1) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void ShowUnpinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>()._cuw.RecentFiles.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count < 1) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
 		private void ShowPinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
 		private void HidePinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count < 1) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
