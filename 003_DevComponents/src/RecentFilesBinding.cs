@@ -9,6 +9,4 @@ internal class RecentFilesBinding
     }
 
     public RecentFileList FileList { get; }
-
-    public RecentFileList _cuw => FileList;
 }

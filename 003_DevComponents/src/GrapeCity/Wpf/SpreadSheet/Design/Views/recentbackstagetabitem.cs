@@ -318,12 +318,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// The unpinned line is collapsed only while the pinned line is visible; with both lists
 		/// empty the unpinned line stays as the single separator under the heading.
 		/// </summary>
-		private void HideUnpinnedFilesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>()._cuw.RecentFiles.Count < 1 && PinnedRecentFilesLine.Visibility == System.Windows.Visibility.Visible) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; }
+		private void HideUnpinnedFilesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>().FileList.RecentFiles.Count < 1 && PinnedRecentFilesLine.Visibility == System.Windows.Visibility.Visible) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
 		/// Shown when there are recent files, or when no files are pinned, so that exactly one
 		/// separator remains under the heading even with both lists empty.
 		/// </summary>
-		private void ShowUnpinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>()._cuw.RecentFiles.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count < 1) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void ShowUnpinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>().FileList.RecentFiles.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count < 1) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
 		private void ShowPinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
 		private void HidePinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count < 1) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
