@@ -27,6 +27,4 @@ internal class AppServices
     public ServiceStore ServiceContainer => serviceContainer;
 
     public ServiceStore CommandContext => serviceContainer;
-
-    public ServiceStore _ciy => serviceContainer;
 }
