@@ -36,6 +36,4 @@ internal class ServiceStore
     public T GetValue<T>() where T : class => GetValue(typeof(T)) as T;
 
     public T GetCommand<T>() where T : class => GetValue<T>();
-
-    public T _cln<T>() where T : class => GetValue<T>();
 }

@@ -228,7 +228,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// Opening an entry first resets the toggleable service so the UI leaves the backstage
 		/// page.
 		/// </summary>
-		private void SelectedHomeTab() => global::AppServices.Services.CommandContext._cln<global::IToggleable>().Reset();
+		private void SelectedHomeTab() => global::AppServices.Services.CommandContext.GetCommand<global::IToggleable>().Reset();
 
 		/// <summary>
 		/// Focuses the button whose Tag equals tag; when none is found, focus goes to the first tab
