@@ -113,7 +113,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// <summary>
         /// The view model the file menu binds to.
         /// </summary>
-        internal SpreadSheetDesignerViewModel _eht => viewModel;
+        internal SpreadSheetDesignerViewModel ViewModel => viewModel;
 
         internal static Uri UriRibbonResource()
         {

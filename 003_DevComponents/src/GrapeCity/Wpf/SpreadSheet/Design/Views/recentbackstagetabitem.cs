@@ -86,7 +86,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible;
 			// DataContext is set after the line visibility is decided; ViewModel reads it back and
 			// yields null until this line has run.
-			base.DataContext = ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow)._eht;
+			base.DataContext = ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow).ViewModel;
 		}
 		/// <summary>
 		/// The Tag of the clicked button carries the path; the second argument tells whether the
