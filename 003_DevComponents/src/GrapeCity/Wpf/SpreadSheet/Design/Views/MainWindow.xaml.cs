@@ -159,7 +159,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// <summary>
         /// After a workbook was opened from a recent place.
         /// </summary>
-        internal void _ehk()
+        internal void RefreshAfterOpen()
         {
             ribbonView.homeTabItem.RefreshStyles();
             UpdateWorkbookToWindow();
@@ -201,7 +201,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 DocumentManager.Instance.OpenDocument(app.FileName, false, false, isTempFile: true);
             }
             DocumentManager.Instance.OpenPath(app.FileName, ribbonView.IsActive);
-            _ehk();
+            RefreshAfterOpen();
         }
 
         private void OnClosing(object sender, CancelEventArgs e)

@@ -95,11 +95,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		private void OpenPinnedFile_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenPath(button.Tag as string, true); }
 		private void OpenUnpinnedFile_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenPath(button.Tag as string, false); }
 		/// <summary>
-		/// After the open dialog, the main window's _ehk is called; the menu-item variants of this
+		/// After the open dialog, the main window's RefreshAfterOpen is called; the menu-item variants of this
 		/// action do not make that call.
 		/// </summary>
-		private void OpenPinnedPlace_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenFromDialog(button.Tag as string, true); ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow)._ehk(); }
-		private void OpenUnpinnedPlace_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenFromDialog(button.Tag as string, false); ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow)._ehk(); }
+		private void OpenPinnedPlace_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenFromDialog(button.Tag as string, true); ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow).RefreshAfterOpen(); }
+		private void OpenUnpinnedPlace_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenFromDialog(button.Tag as string, false); ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow).RefreshAfterOpen(); }
 		private void UnpinFileButton_Click(object sender, RoutedEventArgs e) { Fluent.Button button = sender as Fluent.Button; UnpinFile(button.Tag as string); }
 		/// <summary>
 		/// Menu items get their entry from the DataContext the context menu inherits from the list
