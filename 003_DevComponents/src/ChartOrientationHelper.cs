@@ -30,7 +30,7 @@ internal static class ChartOrientationHelper
     /// Whether the menus' horizontal and vertical entries trade axis types: the same rule as
     /// IsHorizontal.
     /// </summary>
-    public static bool _cmb(ChartObject chart) => IsHorizontal(chart);
+    public static bool SwapsAxes(ChartObject chart) => IsHorizontal(chart);
 
     /// <summary>
     /// Whether the axis shown vertically (or horizontally) in the group has a title; depth asks for

@@ -480,7 +480,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 var tag = ((AxisType, AxisGroup))mi.Tag;
                 // Only this bool decides whether the horizontal and vertical menu choices trade
                 // axis types; the axis group from the tag is passed through unchanged.
-                bool swapXY = ChartOrientationHelper._cmb(co);
+                bool swapXY = ChartOrientationHelper.SwapsAxes(co);
                 // A Series (depth) axis is never remapped. When swapXY is true, Category and Value
                 // swap, so the menu labels keep matching the on-screen direction. For example,
                 // PrimaryHorizontal carries (Category, Primary) but toggles the Value axis title
