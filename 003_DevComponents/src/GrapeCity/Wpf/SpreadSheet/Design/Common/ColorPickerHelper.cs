@@ -48,7 +48,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
         /// <summary>
         /// The same, for a colour that may be missing: no colour shows a clear bar.
         /// </summary>
-        public static void _chd(Fluent.SplitButton button, string iconUri, Color? color)
+        public static void UpdateSplitButtonColor(Fluent.SplitButton button, string iconUri, Color? color)
         {
             UpdateSplitButtonColor(button, iconUri, color ?? Colors.Transparent);
         }
