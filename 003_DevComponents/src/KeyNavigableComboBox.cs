@@ -40,7 +40,7 @@ internal class KeyNavigableComboBox : Fluent.ComboBox
 	/// <summary>
 	/// While raised, losing focus does not apply the typed value.
 	/// </summary>
-	internal bool _efo;
+	internal bool _isLostFocusIgnored;
 
 	internal bool IsExecuting
 	{

@@ -610,9 +610,9 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         private void txtWidth_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            // No update is made while cmbWidth._efo is set. Focus moves to the spreadsheet only if
+            // No update is made while cmbWidth._isLostFocusIgnored is set. Focus moves to the spreadsheet only if
             // Enter is down when focus leaves.
-            if (!this.cmbWidth._efo)
+            if (!this.cmbWidth._isLostFocusIgnored)
                 this.UpdatePageSetupFromInputNumber(this.cmbWidth, Keyboard.IsKeyDown(Key.Enter));
             // Marking the event handled stops it from routing further than this text box.
             e.Handled = true;
@@ -630,7 +630,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         private void txtHeight_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             // The height box follows the same rule as the width box.
-            if (!cmbHeight._efo)
+            if (!cmbHeight._isLostFocusIgnored)
                 this.UpdatePageSetupFromInputNumber(this.cmbHeight, Keyboard.IsKeyDown(Key.Enter));
             e.Handled = true;
         }
