@@ -13,11 +13,11 @@ internal class AverageRule : FormatRuleBase
 
     protected override string GetRuleDescription()
     {
-        // If the owner is not an AverageRuleModel, rule is null and reading _cko throws.
+        // If the owner is not an AverageRuleModel, rule is null and reading _condition throws.
         AverageRuleModel rule = Owner as AverageRuleModel;
 
         // The condition is held as an object, so it is type-tested before the enum switch.
-        object op = rule._cko;
+        object op = rule._condition;
         switch (op)
         {
             // Only an AverageCondition value gets a description.

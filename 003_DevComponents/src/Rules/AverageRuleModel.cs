@@ -1,12 +1,12 @@
 /// <summary>
-/// An above- or below-average rule; _cko holds its AverageCondition.
+/// An above- or below-average rule; _condition holds its AverageCondition.
 /// </summary>
 internal class AverageRuleModel : RuleOwner
 {
-    internal object _cko;
+    internal object _condition;
 
     public AverageRuleModel(AverageCondition condition)
     {
-        _cko = condition;
+        _condition = condition;
     }
 }
