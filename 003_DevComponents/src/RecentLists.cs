@@ -12,18 +12,12 @@ internal class RecentLists
     /// </summary>
     public static void AddFile(string path)
     {
-        _dge(path);
-        _dgj(Path.GetDirectoryName(Path.GetFullPath(path)));
+        AddRecentFile(path);
+        AddRecentPlace(Path.GetDirectoryName(Path.GetFullPath(path)));
     }
 
-    /// <summary>Removes the file from the recent files.</summary>
-    public static void RemoveFile(string path) => _dgd(path);
-
-    /// <summary>Removes the file from the pinned files.</summary>
-    public static void RemovePinnedFile(string path) => _dgc(path);
-
     /// <summary>Adds the file to the pinned files.</summary>
-    public static void _dfz(string path)
+    public static void AddPinnedFile(string path)
     {
         var list = AppServices.Services.SpreadContext.GetValue<PinnedFilesBinding>()?.FileList;
         if (list != null)
@@ -34,7 +28,7 @@ internal class RecentLists
     }
 
     /// <summary>Removes the file from the pinned files.</summary>
-    public static void _dgc(string path)
+    public static void RemovePinnedFile(string path)
     {
         var list = AppServices.Services.SpreadContext.GetValue<PinnedFilesBinding>()?.FileList;
         if (list != null)
@@ -45,7 +39,7 @@ internal class RecentLists
     }
 
     /// <summary>Removes the file from the recent files.</summary>
-    public static void _dgd(string path)
+    public static void RemoveFile(string path)
     {
         var list = AppServices.Services.SpreadContext.GetValue<RecentFilesBinding>()?.FileList;
         if (list != null)
@@ -56,7 +50,7 @@ internal class RecentLists
     }
 
     /// <summary>Puts the file at the front of the recent files.</summary>
-    public static void _dge(string path)
+    public static void AddRecentFile(string path)
     {
         var list = AppServices.Services.SpreadContext.GetValue<RecentFilesBinding>()?.FileList;
         if (list != null)
@@ -67,7 +61,7 @@ internal class RecentLists
     }
 
     /// <summary>Adds the folder to the pinned places.</summary>
-    public static void _dgg(string path)
+    public static void AddPinnedPlace(string path)
     {
         var tracker = AppServices.Services.SpreadContext.GetValue<PinnedPlacesBinding>()?.Tracker;
         if (tracker != null)
@@ -78,7 +72,7 @@ internal class RecentLists
     }
 
     /// <summary>Removes the folder from the recent places.</summary>
-    public static void _dgh(string path)
+    public static void RemovePlace(string path)
     {
         var tracker = AppServices.Services.SpreadContext.GetValue<RecentPlacesBinding>()?.Tracker;
         if (tracker != null)
@@ -89,7 +83,7 @@ internal class RecentLists
     }
 
     /// <summary>Removes the folder from the pinned places.</summary>
-    public static void _dgi(string path)
+    public static void RemovePinnedPlace(string path)
     {
         var tracker = AppServices.Services.SpreadContext.GetValue<PinnedPlacesBinding>()?.Tracker;
         if (tracker != null)
@@ -100,7 +94,7 @@ internal class RecentLists
     }
 
     /// <summary>Puts the folder at the front of the recent places.</summary>
-    public static void _dgj(string path)
+    public static void AddRecentPlace(string path)
     {
         var tracker = AppServices.Services.SpreadContext.GetValue<RecentPlacesBinding>()?.Tracker;
         if (tracker != null && !string.IsNullOrEmpty(path))

@@ -58,11 +58,11 @@ namespace Spreadsheet.Tests.Part3
             AppServices.Services.SpreadContext.SetValue(new RecentPlacesBinding(recent));
             AppServices.Services.SpreadContext.SetValue(new PinnedPlacesBinding(pinned));
 
-            RecentLists._dgh(@"C:\a");
+            RecentLists.RemovePlace(@"C:\a");
             Assert.Equal(new[] { "b" }, recent.Places.Select(p => p.DirectoryName));
             Assert.Equal(2, pinned.Places.Count);
 
-            RecentLists._dgi(@"C:\a");
+            RecentLists.RemovePinnedPlace(@"C:\a");
             Assert.Equal(new[] { "p" }, pinned.Places.Select(p => p.DirectoryName));
 
             RecentLists.ClearPlaces(false);

@@ -114,8 +114,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.FilePath = filePath;
 			// The entry is moved out of the pinned list before the section lines are re-evaluated,
 			// so the line checks below see the counts after the move.
-			global::RecentLists._dgc(context.FilePath);
-			global::RecentLists._dge(context.FilePath);
+			global::RecentLists.RemovePinnedFile(context.FilePath);
+			global::RecentLists.AddRecentFile(context.FilePath);
 			// Hide runs before show so that, when the last pinned file is unpinned, the unpinned
 			// line is re-shown by the "pinned list empty" rule in ShowUnpinnedFilesLine.
 			HidePinnedFilesLineIfEmpty();
@@ -136,8 +136,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.FilePath = filePath;
 			// Mirror of UnpinFile: the entry is added to the pinned list and removed from the
 			// recent list before the section lines are updated.
-			global::RecentLists._dfz(context.FilePath);
-			global::RecentLists._dgd(context.FilePath);
+			global::RecentLists.AddPinnedFile(context.FilePath);
+			global::RecentLists.RemoveFile(context.FilePath);
 			ShowPinnedFilesLine();
 			HideUnpinnedFilesLineIfEmpty();
 			PinnedRecentFiles.Dispatcher.BeginInvoke(new System.Action(context.LoadPinnedFiles), DispatcherPriority.Background);
@@ -153,8 +153,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.DirectoryPath = directoryPath;
 			// Places follow the same order as files: move the directory between lists, update the
 			// lines, then restore focus once the lists have been rebuilt.
-			global::RecentLists._dgi(context.DirectoryPath);
-			global::RecentLists._dgj(context.DirectoryPath);
+			global::RecentLists.RemovePinnedPlace(context.DirectoryPath);
+			global::RecentLists.AddRecentPlace(context.DirectoryPath);
 			HidePinnedPlacesLineIfEmpty();
 			ShowUnpinnedPlacesLine();
 			UnPinnedRecentPlaces.Dispatcher.BeginInvoke(new System.Action(context.LoadUnpinnedPlaces), DispatcherPriority.Background);
@@ -168,8 +168,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			var context = new PinnedPlaceContext();
 			context.Owner = this;
 			context.DirectoryPath = directoryPath;
-			global::RecentLists._dgg(context.DirectoryPath);
-			global::RecentLists._dgh(context.DirectoryPath);
+			global::RecentLists.AddPinnedPlace(context.DirectoryPath);
+			global::RecentLists.RemovePlace(context.DirectoryPath);
 			ShowPinnedPlacesLine();
 			HideUnpinnedPlacesLineIfEmpty();
 			PinnedRecentPlaces.Dispatcher.BeginInvoke(new System.Action(context.LoadPinnedPlaces), DispatcherPriority.Background);
@@ -194,10 +194,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// </summary>
 		private void ClearUnpinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearFiles(false); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFilesCleared), DispatcherPriority.Background); }
 		private void OpenPinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::DocumentManager.Instance.OpenFromDialog(directory.DirectoryPath, true); }
-		private void RemovePinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentLists._dgi(directory.DirectoryPath); HidePinnedPlacesLineIfEmpty(); ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlaceRemoved), DispatcherPriority.Background); }
+		private void RemovePinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentLists.RemovePinnedPlace(directory.DirectoryPath); HidePinnedPlacesLineIfEmpty(); ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlaceRemoved), DispatcherPriority.Background); }
 		private void ClearPinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearPlaces(true); PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlacesCleared), DispatcherPriority.Background); }
 		private void OpenUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::DocumentManager.Instance.OpenFromDialog(directory.DirectoryPath, false); }
-		private void RemoveUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentLists._dgh(directory.DirectoryPath); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlaceRemoved), DispatcherPriority.Background); }
+		private void RemoveUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentLists.RemovePlace(directory.DirectoryPath); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlaceRemoved), DispatcherPriority.Background); }
 		private void ClearUnpinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearPlaces(false); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlacesCleared), DispatcherPriority.Background); }
 
 		private void InitializeLabels()
