@@ -16,16 +16,16 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
     [DesignTimeVisible(false)]
     internal partial class ConditionalFormatMenuItems : UserControl
     {
-        private Control _csv;
+        private Control _host;
 
         /// <summary>
         /// The host control is kept so that the owning window and the MainWindow spread can be
         /// found later. The menu text and galleries are built right after InitializeComponent,
         /// because the named elements exist only from that point on.
         /// </summary>
-        public ConditionalFormatMenuItems(Control csv)
+        public ConditionalFormatMenuItems(Control host)
         {
-            _csv = csv;
+            _host = host;
             InitializeComponent();
             InitConditionalFormatting();
         }
@@ -40,7 +40,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 // Spread is resolved on every call rather than cached, so the control must be
                 // hosted inside a MainWindow. Any other host makes the as-cast yield null, and the
                 // property access then throws NullReferenceException.
-                return (Window.GetWindow(_csv) as MainWindow).MainSpread;
+                return (Window.GetWindow(_host) as MainWindow).MainSpread;
             }
         }
         private void InitConditionalFormatting()
@@ -587,7 +587,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // the designer and lets the designer be reactivated when the dialog closes.
             if (cfDialog != null)
             {
-                cfDialog.Owner = Window.GetWindow(_csv);
+                cfDialog.Owner = Window.GetWindow(_host);
                 cfDialog.Show();
                 ((Window)cfDialog).Closed += ConditionalFormatMenuItems_Closed;
             }
@@ -600,7 +600,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         private void ConditionalFormatMenuItems_Closed(object? sender, EventArgs e)
         {
             ((Window)sender).Closed -= ConditionalFormatMenuItems_Closed;
-            Window.GetWindow(_csv).Activate();
+            Window.GetWindow(_host).Activate();
         }
 
         // Opens the dialog for the chosen Top/Bottom rule.
@@ -655,7 +655,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             }
             if (cfDialog != null)
             {
-                cfDialog.Owner = Window.GetWindow(_csv);
+                cfDialog.Owner = Window.GetWindow(_host);
                 cfDialog.Show();
                 ((Window)cfDialog).Closed += ConditionalFormatMenuItems_Closed;
             }
