@@ -124,8 +124,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// These two are plain ICommand instances rather than routed commands, so they execute
         /// directly and do not bubble through the element tree.
         /// </summary>
-        public static ICommand FirstCustomCommand = new _gm();
-        public static ICommand SecondCustomCommand = new _gl();
+        public static ICommand FirstCustomCommand = new PrimaryHostCommand();
+        public static ICommand SecondCustomCommand = new SecondaryHostCommand();
         public static RoutedCommand Clear = new RoutedCommand();
         public static RoutedCommand ClearAll = new RoutedCommand();
         public static RoutedCommand ClearFormats = new RoutedCommand();

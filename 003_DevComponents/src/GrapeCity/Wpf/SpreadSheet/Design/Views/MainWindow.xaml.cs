@@ -113,7 +113,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// <summary>
         /// The view model the file menu binds to.
         /// </summary>
-        internal SpreadSheetDesignerViewModel _eht => viewModel;
+        internal SpreadSheetDesignerViewModel ViewModel => viewModel;
 
         internal static Uri UriRibbonResource()
         {
@@ -159,7 +159,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         /// <summary>
         /// After a workbook was opened from a recent place.
         /// </summary>
-        internal void _ehk()
+        internal void RefreshAfterOpen()
         {
             ribbonView.homeTabItem.RefreshStyles();
             UpdateWorkbookToWindow();
@@ -201,7 +201,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 DocumentManager.Instance.OpenDocument(app.FileName, false, false, isTempFile: true);
             }
             DocumentManager.Instance.OpenPath(app.FileName, ribbonView.IsActive);
-            _ehk();
+            RefreshAfterOpen();
         }
 
         private void OnClosing(object sender, CancelEventArgs e)

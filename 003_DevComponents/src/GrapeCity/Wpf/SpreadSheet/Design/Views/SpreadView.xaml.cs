@@ -30,26 +30,26 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		{
 			// Each binding is given the same spread control as its target; the order of the
 			// additions decides which binding is found first when two handle the same command.
-			this.CommandBindings.Add(new SpreadCommandBinding1() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding2() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding3() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding4() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding5() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding6() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding7() { Spread = this.spread });
+			this.CommandBindings.Add(new BoldCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new ItalicCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new UnderlineCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new CutCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new CopyCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new PasteCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new ClearContentsCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new ApplyPageMarginsCommand() { Spread = this.spread });
 			this.CommandBindings.Add(new PageOrientationCommand() { Spread = this.spread });
 			this.CommandBindings.Add(new PaperSizeCommand() { Spread = this.spread });
 			this.CommandBindings.Add(new EmptyCommand() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding12() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding13() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding14() { Spread = this.spread });
+			this.CommandBindings.Add(new PrintAreaCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new SheetOptionsCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new PrintScaleCommandBinding() { Spread = this.spread });
 			this.CommandBindings.Add(new PageSetupCommand() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding16() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding17() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding18() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding19() { Spread = this.spread });
-			this.CommandBindings.Add(new SpreadCommandBinding20() { Spread = this.spread });
+			this.CommandBindings.Add(new PrintGridlinesCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new FreezePanesCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new ClearAllCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new ClearFormatsCommandBinding() { Spread = this.spread });
+			this.CommandBindings.Add(new PageBreakCommandBinding() { Spread = this.spread });
 		}
 
 		private void InitializeContextMenu()

@@ -82,11 +82,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			InitializeLabels();
 			// Both pinned lines are hidden by default and shown here only when their lists already
 			// hold entries.
-			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible;
-			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>()._cvc._cuo.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible;
+			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible;
+			if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible;
 			// DataContext is set after the line visibility is decided; ViewModel reads it back and
 			// yields null until this line has run.
-			base.DataContext = ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow)._eht;
+			base.DataContext = ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow).ViewModel;
 		}
 		/// <summary>
 		/// The Tag of the clicked button carries the path; the second argument tells whether the
@@ -95,11 +95,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		private void OpenPinnedFile_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenPath(button.Tag as string, true); }
 		private void OpenUnpinnedFile_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenPath(button.Tag as string, false); }
 		/// <summary>
-		/// After the open dialog, the main window's _ehk is called; the menu-item variants of this
+		/// After the open dialog, the main window's RefreshAfterOpen is called; the menu-item variants of this
 		/// action do not make that call.
 		/// </summary>
-		private void OpenPinnedPlace_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenFromDialog(button.Tag as string, true); ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow)._ehk(); }
-		private void OpenUnpinnedPlace_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenFromDialog(button.Tag as string, false); ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow)._ehk(); }
+		private void OpenPinnedPlace_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenFromDialog(button.Tag as string, true); ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow).RefreshAfterOpen(); }
+		private void OpenUnpinnedPlace_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); Fluent.Button button = sender as Fluent.Button; global::DocumentManager.Instance.OpenFromDialog(button.Tag as string, false); ((MainWindow)global::AppServices.Services.SpreadContext.GetValue<global::ApplicationInstance>().MainWindow).RefreshAfterOpen(); }
 		private void UnpinFileButton_Click(object sender, RoutedEventArgs e) { Fluent.Button button = sender as Fluent.Button; UnpinFile(button.Tag as string); }
 		/// <summary>
 		/// Menu items get their entry from the DataContext the context menu inherits from the list
@@ -114,8 +114,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.FilePath = filePath;
 			// The entry is moved out of the pinned list before the section lines are re-evaluated,
 			// so the line checks below see the counts after the move.
-			global::RecentFileList2._dgc(context.FilePath);
-			global::RecentFileList2._dge(context.FilePath);
+			global::RecentLists.RemovePinnedFile(context.FilePath);
+			global::RecentLists.AddRecentFile(context.FilePath);
 			// Hide runs before show so that, when the last pinned file is unpinned, the unpinned
 			// line is re-shown by the "pinned list empty" rule in ShowUnpinnedFilesLine.
 			HidePinnedFilesLineIfEmpty();
@@ -136,8 +136,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.FilePath = filePath;
 			// Mirror of UnpinFile: the entry is added to the pinned list and removed from the
 			// recent list before the section lines are updated.
-			global::RecentFileList2._dfz(context.FilePath);
-			global::RecentFileList2._dgd(context.FilePath);
+			global::RecentLists.AddPinnedFile(context.FilePath);
+			global::RecentLists.RemoveFile(context.FilePath);
 			ShowPinnedFilesLine();
 			HideUnpinnedFilesLineIfEmpty();
 			PinnedRecentFiles.Dispatcher.BeginInvoke(new System.Action(context.LoadPinnedFiles), DispatcherPriority.Background);
@@ -153,8 +153,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			context.DirectoryPath = directoryPath;
 			// Places follow the same order as files: move the directory between lists, update the
 			// lines, then restore focus once the lists have been rebuilt.
-			global::RecentFileList2._dgi(context.DirectoryPath);
-			global::RecentFileList2._dgj(context.DirectoryPath);
+			global::RecentLists.RemovePinnedPlace(context.DirectoryPath);
+			global::RecentLists.AddRecentPlace(context.DirectoryPath);
 			HidePinnedPlacesLineIfEmpty();
 			ShowUnpinnedPlacesLine();
 			UnPinnedRecentPlaces.Dispatcher.BeginInvoke(new System.Action(context.LoadUnpinnedPlaces), DispatcherPriority.Background);
@@ -168,8 +168,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			var context = new PinnedPlaceContext();
 			context.Owner = this;
 			context.DirectoryPath = directoryPath;
-			global::RecentFileList2._dgg(context.DirectoryPath);
-			global::RecentFileList2._dgh(context.DirectoryPath);
+			global::RecentLists.AddPinnedPlace(context.DirectoryPath);
+			global::RecentLists.RemovePlace(context.DirectoryPath);
 			ShowPinnedPlacesLine();
 			HideUnpinnedPlacesLineIfEmpty();
 			PinnedRecentPlaces.Dispatcher.BeginInvoke(new System.Action(context.LoadPinnedPlaces), DispatcherPriority.Background);
@@ -180,25 +180,25 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// After removal, focus moves to the first control left in the same list, then to any in
 		/// the grid, then to the navigate button.
 		/// </summary>
-		private void RemovePinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::RecentFileList2.RemovePinnedFile(fileInfo.FilePath); HidePinnedFilesLineIfEmpty(); ShowUnpinnedFilesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedFileRemoved), DispatcherPriority.Background); }
+		private void RemovePinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::RecentLists.RemovePinnedFile(fileInfo.FilePath); HidePinnedFilesLineIfEmpty(); ShowUnpinnedFilesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedFileRemoved), DispatcherPriority.Background); }
 		/// <summary>
 		/// The pinned line is collapsed directly, without a count check, because the list is known
 		/// to be empty after Clear.
 		/// </summary>
-		private void ClearPinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentFileList2.ClearFiles(true); PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedFilesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedFilesCleared), DispatcherPriority.Background); }
+		private void ClearPinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearFiles(true); PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedFilesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedFilesCleared), DispatcherPriority.Background); }
 		private void OpenUnpinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::DocumentManager.Instance.OpenDocument(fileInfo.FilePath, false, false, false, false); }
-		private void RemoveUnpinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::RecentFileList2.RemoveFile(fileInfo.FilePath); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFileRemoved), DispatcherPriority.Background); }
+		private void RemoveUnpinnedFileMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentFileInfo fileInfo = menuItem.DataContext as global::RecentFileInfo; global::RecentLists.RemoveFile(fileInfo.FilePath); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFileRemoved), DispatcherPriority.Background); }
 		/// <summary>
 		/// Clearing the recent list leaves the pinned list intact, so only the unpinned line may
 		/// need hiding.
 		/// </summary>
-		private void ClearUnpinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentFileList2.ClearFiles(false); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFilesCleared), DispatcherPriority.Background); }
+		private void ClearUnpinnedFilesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearFiles(false); HideUnpinnedFilesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedFilesCleared), DispatcherPriority.Background); }
 		private void OpenPinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::DocumentManager.Instance.OpenFromDialog(directory.DirectoryPath, true); }
-		private void RemovePinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentFileList2._dgi(directory.DirectoryPath); HidePinnedPlacesLineIfEmpty(); ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlaceRemoved), DispatcherPriority.Background); }
-		private void ClearPinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentFileList2.ClearPlaces(true); PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlacesCleared), DispatcherPriority.Background); }
+		private void RemovePinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentLists.RemovePinnedPlace(directory.DirectoryPath); HidePinnedPlacesLineIfEmpty(); ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlaceRemoved), DispatcherPriority.Background); }
+		private void ClearPinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearPlaces(true); PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; ShowUnpinnedPlacesLine(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterPinnedPlacesCleared), DispatcherPriority.Background); }
 		private void OpenUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { SelectedHomeTab(); MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::DocumentManager.Instance.OpenFromDialog(directory.DirectoryPath, false); }
-		private void RemoveUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentFileList2._dgh(directory.DirectoryPath); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlaceRemoved), DispatcherPriority.Background); }
-		private void ClearUnpinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentFileList2.ClearPlaces(false); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlacesCleared), DispatcherPriority.Background); }
+		private void RemoveUnpinnedPlaceMenuItem_Click(object sender, RoutedEventArgs e) { MenuItem menuItem = sender as MenuItem; global::RecentDirectory directory = menuItem.DataContext as global::RecentDirectory; global::RecentLists.RemovePlace(directory.DirectoryPath); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlaceRemoved), DispatcherPriority.Background); }
+		private void ClearUnpinnedPlacesMenuItem_Click(object sender, RoutedEventArgs e) { global::RecentLists.ClearPlaces(false); HideUnpinnedPlacesLineIfEmpty(); RecentFileGrid.Dispatcher.BeginInvoke(new System.Action(AfterUnpinnedPlacesCleared), DispatcherPriority.Background); }
 
 		private void InitializeLabels()
 		{
@@ -228,7 +228,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		/// Opening an entry first resets the toggleable service so the UI leaves the backstage
 		/// page.
 		/// </summary>
-		private void SelectedHomeTab() => global::AppServices.Services._ciy._cln<global::IToggleable>().Reset();
+		private void SelectedHomeTab() => global::AppServices.Services.CommandContext.GetCommand<global::IToggleable>().Reset();
 
 		/// <summary>
 		/// Focuses the button whose Tag equals tag; when none is found, focus goes to the first tab
@@ -312,28 +312,28 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 			return false;
 		}
 
-		private void ShowPinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
-		private void HidePinnedFilesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count < 1) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; }
+		private void ShowPinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count > 0) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void HidePinnedFilesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count < 1) PinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
 		/// The unpinned line is collapsed only while the pinned line is visible; with both lists
 		/// empty the unpinned line stays as the single separator under the heading.
 		/// </summary>
-		private void HideUnpinnedFilesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>()._cuw.RecentFiles.Count < 1 && PinnedRecentFilesLine.Visibility == System.Windows.Visibility.Visible) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; }
+		private void HideUnpinnedFilesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>().FileList.RecentFiles.Count < 1 && PinnedRecentFilesLine.Visibility == System.Windows.Visibility.Visible) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
 		/// Shown when there are recent files, or when no files are pinned, so that exactly one
 		/// separator remains under the heading even with both lists empty.
 		/// </summary>
-		private void ShowUnpinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>()._cuw.RecentFiles.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>()._cuy.RecentFiles.Count < 1) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
-		private void ShowPinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>()._cvc._cuo.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
-		private void HidePinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>()._cvc._cuo.Count < 1) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
+		private void ShowUnpinnedFilesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentFilesBinding>().FileList.RecentFiles.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedFilesBinding>().FileList.RecentFiles.Count < 1) UnPinnedRecentFilesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void ShowPinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count > 0) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void HidePinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count < 1) PinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
 		/// Same rule as HideUnpinnedFilesLineIfEmpty, applied to places.
 		/// </summary>
-		private void HideUnpinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>()._cva._cuo.Count < 1 && PinnedRecentPlacesLine.Visibility == System.Windows.Visibility.Visible) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
+		private void HideUnpinnedPlacesLineIfEmpty() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>().Tracker.Places.Count < 1 && PinnedRecentPlacesLine.Visibility == System.Windows.Visibility.Visible) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Collapsed; }
 		/// <summary>
 		/// Same rule as ShowUnpinnedFilesLine, applied to places.
 		/// </summary>
-		private void ShowUnpinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>()._cva._cuo.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>()._cvc._cuo.Count < 1) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
+		private void ShowUnpinnedPlacesLine() { if (global::AppServices.Services.SpreadContext.GetValue<global::RecentPlacesBinding>().Tracker.Places.Count > 0 || global::AppServices.Services.SpreadContext.GetValue<global::PinnedPlacesBinding>().Tracker.Places.Count < 1) UnPinnedRecentPlacesLine.Visibility = System.Windows.Visibility.Visible; }
 		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "9.0.0.0")]
 		public void InitializeComponent()
 		{

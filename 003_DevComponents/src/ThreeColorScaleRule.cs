@@ -1,9 +1,9 @@
 /// <summary>
 /// Wraps a colour-scale model so the rules list can bind to its description and its three colours.
 /// </summary>
-internal class ColorScaleRule2 : FormatRuleBase
+internal class ThreeColorScaleRule : FormatRuleBase
 {
-    public ColorScaleRule2(ColorScaleModel r)
+    public ThreeColorScaleRule(ColorScaleModel r)
         : base(r)
     {
     }
@@ -22,7 +22,7 @@ internal class ColorScaleRule2 : FormatRuleBase
     {
         get
         {
-            return ColorScale._ckr;
+            return ColorScale._minColor;
         }
     }
 
@@ -30,7 +30,7 @@ internal class ColorScaleRule2 : FormatRuleBase
     {
         get
         {
-            return ColorScale._cks;
+            return ColorScale._maxColor;
         }
     }
 
@@ -38,7 +38,7 @@ internal class ColorScaleRule2 : FormatRuleBase
     {
         get
         {
-            return ColorScale._cku;
+            return ColorScale._midColor;
         }
     }
 
