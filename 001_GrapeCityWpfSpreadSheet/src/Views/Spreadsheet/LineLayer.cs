@@ -5,9 +5,6 @@ using System.Windows.Controls;
 
 namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 {
-    // Inside the namespace so that the alias wins over the BelnoRex control class.
-    using BelnoRex = GrapeCity.Spreadsheet;
-
     /// <summary>
     /// Base layer for grid border lines. Each child is a RowBorderPresenter, kept sorted by
     /// RowIndex so FindRowPresenter can binary-search it. Each row's children are
@@ -132,8 +129,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             // the right edge of column i and the left edge of column i+1.
             for (int i = column; i < column2; i++)
             {
-                SplitVerticalBorder(context, row, i, BelnoRex.BordersIndex.EdgeRight, row, row);
-                SplitVerticalBorder(context, row, i + 1, BelnoRex.BordersIndex.EdgeLeft, row, row);
+                SplitVerticalBorder(context, row, i, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, row, row);
+                SplitVerticalBorder(context, row, i + 1, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, row, row);
             }
 
             LayoutModel rowLayoutModel = this.Viewport.Spread.LayoutData.GetRowLayoutModel(ViewportType.Cell);
@@ -156,11 +153,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 {
                     int rowIndex;
                     int cellPresenterIndex;
-                    if (FindFirstCellIndexContainsHorizontalBorder(i, j, BelnoRex.BordersIndex.EdgeBottom,
+                    if (FindFirstCellIndexContainsHorizontalBorder(i, j, GrapeCity.Spreadsheet.BordersIndex.EdgeBottom,
                         out rowIndex, out cellPresenterIndex))
                     {
                         var comboLine = ((CellBorderPresenter) ((RowBorderPresenter) base.Children[rowIndex])
-                            .Children[cellPresenterIndex])[BelnoRex.BordersIndex.EdgeBottom];
+                            .Children[cellPresenterIndex])[GrapeCity.Spreadsheet.BordersIndex.EdgeBottom];
                         if (comboLine.EndCol >= column)
                         {
                             // Clearing IsGetCellBorder makes GetBorderInformation read the border
@@ -180,11 +177,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 {
                     int rowIndex;
                     int cellPresenterIndex;
-                    if (FindFirstCellIndexContainsHorizontalBorder(i, j, BelnoRex.BordersIndex.EdgeTop,
+                    if (FindFirstCellIndexContainsHorizontalBorder(i, j, GrapeCity.Spreadsheet.BordersIndex.EdgeTop,
                         out rowIndex, out cellPresenterIndex))
                     {
                         var comboLine = ((CellBorderPresenter) ((RowBorderPresenter) base.Children[rowIndex])
-                            .Children[cellPresenterIndex])[BelnoRex.BordersIndex.EdgeTop];
+                            .Children[cellPresenterIndex])[GrapeCity.Spreadsheet.BordersIndex.EdgeTop];
                         if (comboLine.EndCol >= column)
                         {
                             comboLine.IsGetCellBorder = false;
@@ -203,11 +200,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 {
                     int rowIndex;
                     int cellPresenterIndex;
-                    if (FindFirstCellIndexContainsVerticalBorder(row - 1, j, BelnoRex.BordersIndex.EdgeRight,
+                    if (FindFirstCellIndexContainsVerticalBorder(row - 1, j, GrapeCity.Spreadsheet.BordersIndex.EdgeRight,
                         out rowIndex, out cellPresenterIndex))
                     {
                         var comboLine = ((CellBorderPresenter) ((RowBorderPresenter) base.Children[rowIndex])
-                            .Children[cellPresenterIndex])[BelnoRex.BordersIndex.EdgeRight];
+                            .Children[cellPresenterIndex])[GrapeCity.Spreadsheet.BordersIndex.EdgeRight];
                         if (comboLine.EndRow >= row - 1)
                         {
                             comboLine.IsGetCellBorder = false;
@@ -215,11 +212,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                         }
                     }
 
-                    if (FindFirstCellIndexContainsVerticalBorder(row - 1, j + 1, BelnoRex.BordersIndex.EdgeLeft,
+                    if (FindFirstCellIndexContainsVerticalBorder(row - 1, j + 1, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft,
                         out rowIndex, out cellPresenterIndex))
                     {
                         var comboLine = ((CellBorderPresenter) ((RowBorderPresenter) base.Children[rowIndex])
-                            .Children[cellPresenterIndex])[BelnoRex.BordersIndex.EdgeLeft];
+                            .Children[cellPresenterIndex])[GrapeCity.Spreadsheet.BordersIndex.EdgeLeft];
                         if (comboLine.EndRow >= row - 1)
                         {
                             comboLine.IsGetCellBorder = false;
@@ -236,11 +233,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 {
                     int rowIndex;
                     int cellPresenterIndex;
-                    if (FindFirstCellIndexContainsVerticalBorder(row + 1, j, BelnoRex.BordersIndex.EdgeRight,
+                    if (FindFirstCellIndexContainsVerticalBorder(row + 1, j, GrapeCity.Spreadsheet.BordersIndex.EdgeRight,
                         out rowIndex, out cellPresenterIndex))
                     {
                         var comboLine = ((CellBorderPresenter) ((RowBorderPresenter) base.Children[rowIndex])
-                            .Children[cellPresenterIndex])[BelnoRex.BordersIndex.EdgeRight];
+                            .Children[cellPresenterIndex])[GrapeCity.Spreadsheet.BordersIndex.EdgeRight];
                         if (comboLine.EndRow >= row + 1)
                         {
                             comboLine.IsGetCellBorder = false;
@@ -249,11 +246,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                     }
 
 
-                    if (FindFirstCellIndexContainsVerticalBorder(row + 1, j + 1, BelnoRex.BordersIndex.EdgeLeft,
+                    if (FindFirstCellIndexContainsVerticalBorder(row + 1, j + 1, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft,
                         out rowIndex, out cellPresenterIndex))
                     {
                         var comboLine = ((CellBorderPresenter) ((RowBorderPresenter) base.Children[rowIndex])
-                            .Children[cellPresenterIndex])[BelnoRex.BordersIndex.EdgeLeft];
+                            .Children[cellPresenterIndex])[GrapeCity.Spreadsheet.BordersIndex.EdgeLeft];
                         if (comboLine.EndRow >= row + 1)
                         {
                             comboLine.IsGetCellBorder = false;
@@ -270,14 +267,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                 CellBorderPresenter cellPresenter = this.FindCellPresenter(row, j);
                 if (cellPresenter != null)
                 {
-                    var comboLine = cellPresenter[BelnoRex.BordersIndex.DiagonalDown];
+                    var comboLine = cellPresenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalDown];
                     if (comboLine != null)
                     {
                         comboLine.IsGetCellBorder = false;
                         comboLine.GetBorderInformation(context);
                     }
 
-                    comboLine = cellPresenter[BelnoRex.BordersIndex.DiagonalUp];
+                    comboLine = cellPresenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalUp];
                     if (comboLine != null)
                     {
                         comboLine.IsGetCellBorder = false;
@@ -331,37 +328,37 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
             {
                 // Diagonals are owned only by this cell, so they are dropped outright rather than
                 // split.
-                presenter[BelnoRex.BordersIndex.DiagonalDown] = null;
-                presenter[BelnoRex.BordersIndex.DiagonalUp] = null;
+                presenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalDown] = null;
+                presenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalUp] = null;
             }
 
             // Row 0 has no row above it whose bottom edge could touch this cell.
             if (row > 0)
             {
-                SplitHorizontalBorder(context, row - 1, column, BelnoRex.BordersIndex.EdgeBottom, rangeCol,
+                SplitHorizontalBorder(context, row - 1, column, GrapeCity.Spreadsheet.BordersIndex.EdgeBottom, rangeCol,
                     rangeCol2);
             }
 
-            SplitHorizontalBorder(context, row, column, BelnoRex.BordersIndex.EdgeBottom, rangeCol, rangeCol2);
-            SplitHorizontalBorder(context, row, column, BelnoRex.BordersIndex.EdgeTop, rangeCol, rangeCol2);
+            SplitHorizontalBorder(context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeBottom, rangeCol, rangeCol2);
+            SplitHorizontalBorder(context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeTop, rangeCol, rangeCol2);
             // The last sheet row has no row below it.
             if (row < viewport.Spread.ActiveSheet.RowCount - 1)
             {
-                SplitHorizontalBorder(context, row + 1, column, BelnoRex.BordersIndex.EdgeTop, rangeCol,
+                SplitHorizontalBorder(context, row + 1, column, GrapeCity.Spreadsheet.BordersIndex.EdgeTop, rangeCol,
                     rangeCol2);
             }
 
-            SplitVerticalBorder(context, row, column, BelnoRex.BordersIndex.EdgeRight, rangeRow, rangeRow2);
-            SplitVerticalBorder(context, row, column, BelnoRex.BordersIndex.EdgeLeft, rangeRow, rangeRow2);
+            SplitVerticalBorder(context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, rangeRow, rangeRow2);
+            SplitVerticalBorder(context, row, column, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, rangeRow, rangeRow2);
             if (column > 0)
             {
-                SplitVerticalBorder(context, row, column - 1, BelnoRex.BordersIndex.EdgeRight, rangeRow,
+                SplitVerticalBorder(context, row, column - 1, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, rangeRow,
                     rangeRow2);
             }
 
             if (column < viewport.Spread.ActiveSheet.ColumnCount - 1)
             {
-                SplitVerticalBorder(context, row, column + 1, BelnoRex.BordersIndex.EdgeLeft, rangeRow,
+                SplitVerticalBorder(context, row, column + 1, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, rangeRow,
                     rangeRow2);
             }
 
@@ -466,7 +463,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
   /// </summary>
   private void ProcessMergeCell( PaintingContext context, int startRow, int startCol, int maxRow, int maxCol )
   {
-   BelnoRex.Reference[] displayMergeCells = this.Viewport.DisplayMergedCells;
+   GrapeCity.Spreadsheet.Reference[] displayMergeCells = this.Viewport.DisplayMergedCells;
    if( displayMergeCells != null )
    {
     ProcessMergeCell( context, startRow, startCol, maxRow, maxCol, displayMergeCells );
@@ -483,7 +480,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
   /// keeps its outline. The range is first clipped to the viewport rows and columns, so only the
   /// visible part is processed.
   /// </summary>
-  private void ProcessMergeCell( PaintingContext context, int startRow, int startCol, int maxRow, int maxCol, BelnoRex.Reference[] displayMergeCells )
+  private void ProcessMergeCell( PaintingContext context, int startRow, int startCol, int maxRow, int maxCol, GrapeCity.Spreadsheet.Reference[] displayMergeCells )
   {
    Viewport viewport = this.Viewport;
    int rStartRow = viewport.Row;
@@ -493,7 +490,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 
    for( int i = 0; i < displayMergeCells.Length; i++ )
    {
-    BelnoRex.Reference r = displayMergeCells[i];
+    GrapeCity.Spreadsheet.Reference r = displayMergeCells[i];
     if( r.IsIntersected( startRow, startCol, maxRow, maxCol ) )
     {
      int iStartRow = Math.Max( r.Row, rStartRow );
@@ -519,14 +516,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
        {
         if( col < iMaxCol )
         {
-         SplitVerticalBorder( context, iStartRow, col, BelnoRex.BordersIndex.EdgeRight, iStartRow, iMaxRow );
-         SplitVerticalBorder( context, iMaxRow, col, BelnoRex.BordersIndex.EdgeRight, iStartRow, iMaxRow );
+         SplitVerticalBorder( context, iStartRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, iStartRow, iMaxRow );
+         SplitVerticalBorder( context, iMaxRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, iStartRow, iMaxRow );
         }
 
         if( col > iStartCol )
         {
-         SplitVerticalBorder( context, iStartRow, col, BelnoRex.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
-         SplitVerticalBorder( context, iMaxRow, col, BelnoRex.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
+         SplitVerticalBorder( context, iStartRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
+         SplitVerticalBorder( context, iMaxRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
         }
        }
 
@@ -536,14 +533,14 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
        {
         if( row < iMaxRow )
         {
-         SplitHorizontalBorder( context, row, iStartCol, BelnoRex.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
-         SplitHorizontalBorder( context, row, iMaxCol, BelnoRex.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
+         SplitHorizontalBorder( context, row, iStartCol, GrapeCity.Spreadsheet.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
+         SplitHorizontalBorder( context, row, iMaxCol, GrapeCity.Spreadsheet.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
         }
 
         if( row > iStartRow )
         {
-         SplitHorizontalBorder( context, row, iStartCol, BelnoRex.BordersIndex.EdgeTop, iStartCol, iMaxCol );
-         SplitHorizontalBorder( context, row, iMaxCol, BelnoRex.BordersIndex.EdgeTop, iStartCol, iMaxCol );
+         SplitHorizontalBorder( context, row, iStartCol, GrapeCity.Spreadsheet.BordersIndex.EdgeTop, iStartCol, iMaxCol );
+         SplitHorizontalBorder( context, row, iMaxCol, GrapeCity.Spreadsheet.BordersIndex.EdgeTop, iStartCol, iMaxCol );
         }
        }
       }
@@ -556,23 +553,23 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         if( iMaxCol == iStartCol + 1 )
         {
          // left
-         SplitVerticalBorder( context, row, iStartCol, BelnoRex.BordersIndex.EdgeRight, iStartRow, iMaxRow );
+         SplitVerticalBorder( context, row, iStartCol, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, iStartRow, iMaxRow );
          // right
-         SplitVerticalBorder( context, row, iMaxCol, BelnoRex.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
+         SplitVerticalBorder( context, row, iMaxCol, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
         }
 
         if( row > iStartRow )
         {
          // top
-         SplitHorizontalBorder( context, row, iStartCol, BelnoRex.BordersIndex.EdgeTop, iStartCol, iMaxCol );
-         SplitHorizontalBorder( context, row, iMaxCol, BelnoRex.BordersIndex.EdgeTop, iStartCol, iMaxCol );
+         SplitHorizontalBorder( context, row, iStartCol, GrapeCity.Spreadsheet.BordersIndex.EdgeTop, iStartCol, iMaxCol );
+         SplitHorizontalBorder( context, row, iMaxCol, GrapeCity.Spreadsheet.BordersIndex.EdgeTop, iStartCol, iMaxCol );
         }
 
         if( row < iMaxRow )
         {
          // bottom
-         SplitHorizontalBorder( context, row, iStartCol, BelnoRex.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
-         SplitHorizontalBorder( context, row, iMaxCol, BelnoRex.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
+         SplitHorizontalBorder( context, row, iStartCol, GrapeCity.Spreadsheet.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
+         SplitHorizontalBorder( context, row, iMaxCol, GrapeCity.Spreadsheet.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
         }
        }
       }
@@ -586,26 +583,26 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
        if( iMaxRow == iStartRow + 1 )
        {
         // top
-        SplitHorizontalBorder( context, iStartRow, col, BelnoRex.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
+        SplitHorizontalBorder( context, iStartRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeBottom, iStartCol, iMaxCol );
         // bottom
-        SplitHorizontalBorder( context, iMaxRow, col, BelnoRex.BordersIndex.EdgeTop, iStartCol, iMaxCol );
+        SplitHorizontalBorder( context, iMaxRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeTop, iStartCol, iMaxCol );
        }
 
        if( col > iStartCol )
        {
-        SplitVerticalBorder( context, iStartRow, col, BelnoRex.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
+        SplitVerticalBorder( context, iStartRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
         if( iMaxRow == iStartRow + 1 )
         {
-         SplitVerticalBorder( context, iMaxRow, col, BelnoRex.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
+         SplitVerticalBorder( context, iMaxRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, iStartRow, iMaxRow );
         }
        }
 
        if( col < iMaxCol )
        {
-        SplitVerticalBorder( context, iStartRow, col, BelnoRex.BordersIndex.EdgeRight, iStartRow, iMaxRow );
+        SplitVerticalBorder( context, iStartRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, iStartRow, iMaxRow );
         if( iMaxRow == iStartRow + 1 )
         {
-         SplitVerticalBorder( context, iMaxRow, col, BelnoRex.BordersIndex.EdgeRight, iStartRow, iMaxRow );
+         SplitVerticalBorder( context, iMaxRow, col, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, iStartRow, iMaxRow );
         }
        }
       }
@@ -622,8 +619,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         CellBorderPresenter cellPresenter = FindCellPresenter( row, col );
         if( cellPresenter != null )
         {
-         cellPresenter[BelnoRex.BordersIndex.DiagonalDown] = null;
-         cellPresenter[BelnoRex.BordersIndex.DiagonalUp] = null;
+         cellPresenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalDown] = null;
+         cellPresenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalUp] = null;
         }
        }
       }
@@ -635,20 +632,20 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
     CellBorderPresenter presenter = FindCellPresenter( r.Row, r.Column );
     if( presenter != null )
     {
-     ComboLine comboLine = presenter[BelnoRex.BordersIndex.DiagonalDown];
+     ComboLine comboLine = presenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalDown];
      if( comboLine != null )
      {
       comboLine.EndRow = r.Row2;
       comboLine.EndCol = r.Column2;
       // Assigned back through the indexer, so the presenter sees the changed line.
-      presenter[BelnoRex.BordersIndex.DiagonalDown] = comboLine;
+      presenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalDown] = comboLine;
      }
-     comboLine = presenter[BelnoRex.BordersIndex.DiagonalUp];
+     comboLine = presenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalUp];
      if( comboLine != null )
      {
       comboLine.EndRow = r.Row2;
       comboLine.EndCol = r.Column2;
-      presenter[BelnoRex.BordersIndex.DiagonalUp] = comboLine;
+      presenter[GrapeCity.Spreadsheet.BordersIndex.DiagonalUp] = comboLine;
      }
     }
    }
@@ -1599,12 +1596,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
                     {
                         int startColumn = this.Viewport.Column;
                         int endColumn = this.Viewport.Column2;
-                        BelnoRex.Worksheet worksheet = this.Viewport.Spread.ActiveSheet;
+                        GrapeCity.Spreadsheet.Worksheet worksheet = this.Viewport.Spread.ActiveSheet;
                         for (int col = startColumn; col <= endColumn; col++)
                         {
-                            SplitVerticalBorder(context, row, col, BelnoRex.BordersIndex.EdgeLeft, fromRow,
+                            SplitVerticalBorder(context, row, col, GrapeCity.Spreadsheet.BordersIndex.EdgeLeft, fromRow,
                                 toRow);
-                            SplitVerticalBorder(context, row, col, BelnoRex.BordersIndex.EdgeRight, fromRow,
+                            SplitVerticalBorder(context, row, col, GrapeCity.Spreadsheet.BordersIndex.EdgeRight, fromRow,
                                 toRow);
                         }
                     }
