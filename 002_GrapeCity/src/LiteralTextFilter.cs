@@ -112,9 +112,9 @@ internal class LiteralTextFilter : TextFilter
 				{
 					throw new ArgumentException(SR.GetString(CultureInfo.CurrentUICulture, "Exception.TextFilter.Format.Invalid"));
 				}
-				// A format letter, or either kind of space, may not be escaped and throws. Any
-				// other escaped character becomes a literal.
-				if (_IsSpecialChar(format[i+1]) 
+				// A character that is a literal anyway, or either kind of space, may not be escaped
+				// and throws. An escaped format letter, '\' or '^' becomes a literal.
+				if (_IsLiteralChar(format[i+1]) 
 					|| (format[i+1] == (char)0x3000 || format[i+1] == ' '))	//'\' でエスケープできない文字は拡張文字とはみなさない。
 				{
 					throw new ArgumentException(SR.GetString(CultureInfo.CurrentUICulture, "Exception.TextFilter.Format.Invalid")); 
@@ -126,7 +126,7 @@ internal class LiteralTextFilter : TextFilter
 				}
 				i++;					
 			}
-			else if (_IsSpecialChar(ch))
+			else if (_IsLiteralChar(ch))
 			{
 				if(!this.LiteralChars.Contains(ch))
 				{
@@ -147,7 +147,7 @@ internal class LiteralTextFilter : TextFilter
 	/// Returns true for characters that should become literals, i.e. anything that is not a format
 	/// letter, '\', '^' or a space.
 	/// </summary>
-	private static bool _IsSpecialChar(char ch)
+	private static bool _IsLiteralChar(char ch)
 	{
 		if (ch == '\\' || ch == '^' || ch == ' ' || ch == (char)0x3000)
 		{
