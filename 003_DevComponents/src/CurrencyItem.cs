@@ -101,7 +101,7 @@ internal class CurrencyItem
 		{
 			case CurrencyItem.CurrencyLocale.None:
 				IsSpecialEntry = true;
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Currency.More", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Currency.More", false);
 				return;
 			case CurrencyItem.CurrencyLocale.EnUs:
 				_text = GetCurrencyLabel("en-US");

@@ -103,11 +103,11 @@ internal class NumberFormatItem : INotifyPropertyChanged
 		if (!isMore)
 		{
 			PredefinedFormat = (PredefinedNumberFormats)(-1);
-			_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.General", false);
-			PreviewFormating = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.NoSpecificFormat", false);
+			_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.General", false);
+			PreviewFormating = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.NoSpecificFormat", false);
 			return;
 		}
-		PreviewFormating = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.MoreNF", false);
+		PreviewFormating = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.MoreNF", false);
 		_isMoreFormat = true;
 	}
 
@@ -117,42 +117,42 @@ internal class NumberFormatItem : INotifyPropertyChanged
 		switch (format)
 		{
 			case PredefinedNumberFormats.Number:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Number", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Number", false);
 				break;
 			case PredefinedNumberFormats.Currency:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Currency", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Currency", false);
 				break;
 			case PredefinedNumberFormats.Accounting:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Accounting", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Accounting", false);
 				break;
 			// With useDateCategory set, short and long dates both show the generic Date caption.
 			case PredefinedNumberFormats.ShortDate:
 				_text = (useDateCategory
-					? ResourceHelper._bzv("FormatCellsDialog_CellType_General_Category_Date", false)
-					: ResourceHelper._bzv("HomeRibbonNumberFormat.Category.SDate", false));
+					? ResourceHelper.GetString("FormatCellsDialog_CellType_General_Category_Date", false)
+					: ResourceHelper.GetString("HomeRibbonNumberFormat.Category.SDate", false));
 				break;
 			case PredefinedNumberFormats.LongDate:
 				_text = (useDateCategory
-					? ResourceHelper._bzv("FormatCellsDialog_CellType_General_Category_Date", false)
-					: ResourceHelper._bzv("HomeRibbonNumberFormat.Category.LDate", false));
+					? ResourceHelper.GetString("FormatCellsDialog_CellType_General_Category_Date", false)
+					: ResourceHelper.GetString("HomeRibbonNumberFormat.Category.LDate", false));
 				break;
 			case PredefinedNumberFormats.Time:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Time", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Time", false);
 				break;
 			case PredefinedNumberFormats.Percentage:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Percentage", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Percentage", false);
 				break;
 			case PredefinedNumberFormats.Fraction:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Fraction", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Fraction", false);
 				break;
 			case PredefinedNumberFormats.Scientific:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Scientific", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Scientific", false);
 				break;
 			case PredefinedNumberFormats.Text:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.Text", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.Text", false);
 				break;
 			default:
-				_text = ResourceHelper._bzv("HomeRibbonNumberFormat.Category.General", false);
+				_text = ResourceHelper.GetString("HomeRibbonNumberFormat.Category.General", false);
 				break;
 		}
 		_formatter = formatter;

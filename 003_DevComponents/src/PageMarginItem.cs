@@ -79,7 +79,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
         {
             list.Add(new PageMarginItem()
             {
-                Header = ResourceHelper._bzv("Print_PrintMargins_LastCustomSetting", false),
+                Header = ResourceHelper.GetString("Print_PrintMargins_LastCustomSetting", false),
                 Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PageMarginCustom48.png",
                 TopContent = Math.Round(UnitConverter.PixelsToCentimeters(thickness.Top), 2) + " cm",
                 BottomContent = Math.Round(UnitConverter.PixelsToCentimeters(thickness.Bottom), 2) + " cm",
@@ -93,7 +93,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
             });
             list.Add(new PageMarginItem()
             {
-                Header = ResourceHelper._bzv("Print_PrintMargins_Normal", false),
+                Header = ResourceHelper.GetString("Print_PrintMargins_Normal", false),
                 Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PageMarginNormal48.png",
                 TopContent = Math.Round(UnitConverter.PixelsToCentimeters(NormalMargins.Top), 2) + " cm",
                 BottomContent = Math.Round(UnitConverter.PixelsToCentimeters(NormalMargins.Bottom), 2) + " cm",
@@ -107,7 +107,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
             });
             list.Add(new PageMarginItem()
             {
-                Header = ResourceHelper._bzv("Print_PrintMargins_Wide", false),
+                Header = ResourceHelper.GetString("Print_PrintMargins_Wide", false),
                 Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PageMarginWide48.png",
                 TopContent = Math.Round(UnitConverter.PixelsToCentimeters(WideMargins.Top), 2) + " cm",
                 BottomContent = Math.Round(UnitConverter.PixelsToCentimeters(WideMargins.Bottom), 2) + " cm",
@@ -121,7 +121,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
             });
             list.Add(new PageMarginItem()
             {
-                Header = ResourceHelper._bzv("Print_PrintMargins_Narrow", false),
+                Header = ResourceHelper.GetString("Print_PrintMargins_Narrow", false),
                 Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PageMarginNarrow48.png",
                 TopContent = Math.Round(UnitConverter.PixelsToCentimeters(NarrowMargins.Top), 2) + " cm",
                 BottomContent = Math.Round(UnitConverter.PixelsToCentimeters(NarrowMargins.Bottom), 2) + " cm",
@@ -140,7 +140,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
             // inch mark, so 72 px shows as 0.75".
             list.Add(new PageMarginItem()
             {
-                Header = ResourceHelper._bzv("Print_PrintMargins_LastCustomSetting", false),
+                Header = ResourceHelper.GetString("Print_PrintMargins_LastCustomSetting", false),
                 Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PageMarginCustom48.png",
                 TopContent = Math.Round(UnitConverter.PixelsToInches(thickness.Top), 2) + "\"",
                 BottomContent = Math.Round(UnitConverter.PixelsToInches(thickness.Bottom), 2) + "\"",
@@ -154,7 +154,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
             });
             list.Add(new PageMarginItem()
             {
-                Header = ResourceHelper._bzv("Print_PrintMargins_Normal", false),
+                Header = ResourceHelper.GetString("Print_PrintMargins_Normal", false),
                 Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PageMarginNormal48.png",
                 TopContent = Math.Round(UnitConverter.PixelsToInches(NormalMargins.Top), 2) + "\"",
                 BottomContent = Math.Round(UnitConverter.PixelsToInches(NormalMargins.Bottom), 2) + "\"",
@@ -168,7 +168,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
             });
             list.Add(new PageMarginItem()
             {
-                Header = ResourceHelper._bzv("Print_PrintMargins_Wide", false),
+                Header = ResourceHelper.GetString("Print_PrintMargins_Wide", false),
                 Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PageMarginWide48.png",
                 TopContent = Math.Round(UnitConverter.PixelsToInches(WideMargins.Top), 2) + "\"",
                 BottomContent = Math.Round(UnitConverter.PixelsToInches(WideMargins.Bottom), 2) + "\"",
@@ -182,7 +182,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
             });
             list.Add(new PageMarginItem()
             {
-                Header = ResourceHelper._bzv("Print_PrintMargins_Narrow", false),
+                Header = ResourceHelper.GetString("Print_PrintMargins_Narrow", false),
                 Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PageMarginNarrow48.png",
                 TopContent = Math.Round(UnitConverter.PixelsToInches(NarrowMargins.Top), 2) + "\"",
                 BottomContent = Math.Round(UnitConverter.PixelsToInches(NarrowMargins.Bottom), 2) + "\"",
@@ -236,16 +236,16 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
     {
         get
         {
-            if (ResourceHelper._bzv("Print_PrintMargins_LastCustomSetting", false) == this.header)
+            if (ResourceHelper.GetString("Print_PrintMargins_LastCustomSetting", false) == this.header)
             {
-                return string.Format(ResourceHelper._bzv("Print_PrintMargins_LastCustomSetting1", false), ResourceHelper._bzv("Ribbon_PageLayout_PageSetup_Margins", false));
+                return string.Format(ResourceHelper.GetString("Print_PrintMargins_LastCustomSetting1", false), ResourceHelper.GetString("Ribbon_PageLayout_PageSetup_Margins", false));
             }
-            else if (ResourceHelper._bzv("Print_PrintMargins_Normal", false) == this.header)
+            else if (ResourceHelper.GetString("Print_PrintMargins_Normal", false) == this.header)
             {
-                return string.Format(ResourceHelper._bzv("Print_PrintMargins_Normal1", false), ResourceHelper._bzv("Ribbon_PageLayout_PageSetup_Margins", false));
+                return string.Format(ResourceHelper.GetString("Print_PrintMargins_Normal1", false), ResourceHelper.GetString("Ribbon_PageLayout_PageSetup_Margins", false));
             }
             // Wide and Narrow, or any other header, fall through and use their own format string.
-            return string.Format(this.header, ResourceHelper._bzv("Ribbon_PageLayout_PageSetup_Margins", false));
+            return string.Format(this.header, ResourceHelper.GetString("Ribbon_PageLayout_PageSetup_Margins", false));
         }
     }
 
@@ -253,7 +253,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
     {
         get
         {
-            return ResourceHelper._bzv("Print_PrintMargins_TopHeader", false);
+            return ResourceHelper.GetString("Print_PrintMargins_TopHeader", false);
         }
     }
     private string topContent;
@@ -279,7 +279,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
     {
         get
         {
-            return ResourceHelper._bzv("Print_PrintMargins_BottomHeader", false);
+            return ResourceHelper.GetString("Print_PrintMargins_BottomHeader", false);
         }
     }
     private string bottomContent;
@@ -303,7 +303,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
     {
         get
         {
-            return ResourceHelper._bzv("Print_PrintMargins_LeftHeader", false);
+            return ResourceHelper.GetString("Print_PrintMargins_LeftHeader", false);
         }
     }
     private string leftContent;
@@ -327,7 +327,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
     {
         get
         {
-            return ResourceHelper._bzv("Print_PrintMargins_RightHeader", false);
+            return ResourceHelper.GetString("Print_PrintMargins_RightHeader", false);
         }
     }
     private string rightContent;
@@ -351,7 +351,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
     {
         get
         {
-            return ResourceHelper._bzv("Print_PrintMargins_HeaderHeader", false);
+            return ResourceHelper.GetString("Print_PrintMargins_HeaderHeader", false);
         }
     }
     private string headerContent;
@@ -375,7 +375,7 @@ class PageMarginItem : ICommandSource, INotifyPropertyChanged
     {
         get
         {
-            return ResourceHelper._bzv("Print_PrintMargins_FooterHeader", false);
+            return ResourceHelper.GetString("Print_PrintMargins_FooterHeader", false);
         }
     }
     private string footerContent;
@@ -444,10 +444,10 @@ class PrintScalingOption
     {
         return new List<PrintScalingOption>
         {
-            new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PrintNoScaling32.png", Header = ResourceHelper._bzv( "Print_IconHeader_NoScaling", false),  Content = ResourceHelper._bzv( "Print_IconHeader_NoScaling_Content", false)},
-            new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PrintFitSheetOnOnePage32.png", Header = ResourceHelper._bzv( "Print_Fit_Sheet", false),  Content = ResourceHelper._bzv( "Print_Fit_Sheet_Content", false)},
-            new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PrintFitAllColumnsOnPage32.png", Header = ResourceHelper._bzv("Print_FitColumn", false),  Content = ResourceHelper._bzv("Print_FitColumn_Content", false)},
-            new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PrintFitAllRowsOnPage32.png", Header = ResourceHelper._bzv("Print_FitRow", false),  Content = ResourceHelper._bzv("Print_FitRow_Content", false)}
+            new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PrintNoScaling32.png", Header = ResourceHelper.GetString( "Print_IconHeader_NoScaling", false),  Content = ResourceHelper.GetString( "Print_IconHeader_NoScaling_Content", false)},
+            new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PrintFitSheetOnOnePage32.png", Header = ResourceHelper.GetString( "Print_Fit_Sheet", false),  Content = ResourceHelper.GetString( "Print_Fit_Sheet_Content", false)},
+            new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PrintFitAllColumnsOnPage32.png", Header = ResourceHelper.GetString("Print_FitColumn", false),  Content = ResourceHelper.GetString("Print_FitColumn_Content", false)},
+            new PrintScalingOption { Icon = "pack://application:,,,/SpreadsheetDesigner;component\\Images/PrintFitAllRowsOnPage32.png", Header = ResourceHelper.GetString("Print_FitRow", false),  Content = ResourceHelper.GetString("Print_FitRow_Content", false)}
         };
     }
     public string Icon { get; set; }

@@ -169,7 +169,7 @@ internal class PageScaleCommandHelper
                 }
                 else
                 {
-                    _comboBox.Text = nums[index].ToString() + " " + GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper._bzv("Ribbon_PageLayout_ScaletoFit_pages", false);
+                    _comboBox.Text = nums[index].ToString() + " " + GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetString("Ribbon_PageLayout_ScaletoFit_pages", false);
                 }
 
             }

@@ -19,6 +19,5 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Common
         public static string GetLocalString(string key, bool nullIfMissing = false) => GetString(key, nullIfMissing);
         public static string GetResourceString(string key, bool nullIfMissing = false) => GetString(key, nullIfMissing);
         public static string GetUIElementName(string key, bool nullIfMissing = false) => GetString(key, nullIfMissing);
-        public static string _bzv(string key, bool nullIfMissing = false) => GetString(key, nullIfMissing);
     }
 }

@@ -413,7 +413,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
 
         public void LoadStyles(BelnoRex source, bool reload = false, string styleName = "")
         {
-            lblNewCellStyle.Content = ResourceHelper._bzv("Ribbon_Home_Styles_NamedStyleInfo_New");
+            lblNewCellStyle.Content = ResourceHelper.GetString("Ribbon_Home_Styles_NamedStyleInfo_New");
             // A name refreshes only that style and its existing cell; the layout is not rebuilt.
             if (!string.IsNullOrEmpty(styleName))
             {
@@ -776,7 +776,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                 {
                     if (customGroupName == null)
                     {
-                        customGroupName = ResourceHelper._bzv("Dialog_Colors_Custom");
+                        customGroupName = ResourceHelper.GetString("Dialog_Colors_Custom");
                     }
 
                     builtInStyles.Add(BuiltInStyle.Normal);
@@ -803,7 +803,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                 IWorkbook workbook = sheet.Workbook;
                 IStyles styles = workbook.Styles;
                 List<BuiltInStyle> list = new List<BuiltInStyle>();
-                string groupName = ResourceHelper._bzv("Ribbon_Home_NamedStyle_GoodBandNeutral");
+                string groupName = ResourceHelper.GetString("Ribbon_Home_NamedStyle_GoodBandNeutral");
                 IStyle style = styles[BuiltInStyle.Normal];
                 // A built-in style is listed only if the workbook has it and it is not hidden. The
                 // order of these checks is the gallery order, and an empty group is dropped.
@@ -836,7 +836,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                     list = new List<BuiltInStyle>();
                 }
 
-                groupName = ResourceHelper._bzv("Ribbon_Home_NamedStyle_DataModel");
+                groupName = ResourceHelper.GetString("Ribbon_Home_NamedStyle_DataModel");
                 if (styles[BuiltInStyle.Calculation] != null && !Styles.IsHidden(styles[BuiltInStyle.Calculation]))
                 {
                     list.Add(BuiltInStyle.Calculation);
@@ -883,7 +883,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                     list = new List<BuiltInStyle>();
                 }
 
-                groupName = ResourceHelper._bzv("Ribbon_Home_NamedStyle_TitlesHeadings");
+                groupName = ResourceHelper.GetString("Ribbon_Home_NamedStyle_TitlesHeadings");
                 if (styles[BuiltInStyle.Heading1] != null && !Styles.IsHidden(styles[BuiltInStyle.Heading1]))
                 {
                     list.Add(BuiltInStyle.Heading1);
@@ -920,7 +920,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                     list = new List<BuiltInStyle>();
                 }
 
-                groupName = ResourceHelper._bzv("Ribbon_Home_NamedStyle_ThemedCellStyles");
+                groupName = ResourceHelper.GetString("Ribbon_Home_NamedStyle_ThemedCellStyles");
                 if (styles[BuiltInStyle.Accent1_20] != null && !Styles.IsHidden(styles[BuiltInStyle.Accent1_20]))
                 {
                     list.Add(BuiltInStyle.Accent1_20);
@@ -1047,7 +1047,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
                     list = new List<BuiltInStyle>();
                 }
 
-                groupName = ResourceHelper._bzv("Ribbon_Home_NamedStyle_NumberFormat");
+                groupName = ResourceHelper.GetString("Ribbon_Home_NamedStyle_NumberFormat");
                 if (styles[BuiltInStyle.Comma] != null && !Styles.IsHidden(styles[BuiltInStyle.Comma]))
                 {
                     list.Add(BuiltInStyle.Comma);

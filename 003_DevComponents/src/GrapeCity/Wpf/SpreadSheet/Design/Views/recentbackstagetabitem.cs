@@ -71,11 +71,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 		private bool _contentLoaded;
 
 		private global::SpreadSheetDesignerViewModel ViewModel => base.DataContext as global::SpreadSheetDesignerViewModel;
-		public static string Open => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper._bzv("Ribbon_File_Recent_ContextMenu_Open", false);
-		public static string PinnedToList => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper._bzv("Ribbon_File_Recent_ContextMenu_PinnedToList", false);
-		public static string UnpinFromList => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper._bzv("Ribbon_File_Recent_ContextMenu_UnpinFromList", false);
-		public static string RemoveFromList => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper._bzv("Ribbon_File_Recent_ContextMenu_RemoveFromList", false);
-		public static string ClearAll => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper._bzv("Ribbon_File_Recent_ContextMenu_ClearAll", false);
+		public static string Open => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetString("Ribbon_File_Recent_ContextMenu_Open", false);
+		public static string PinnedToList => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetString("Ribbon_File_Recent_ContextMenu_PinnedToList", false);
+		public static string UnpinFromList => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetString("Ribbon_File_Recent_ContextMenu_UnpinFromList", false);
+		public static string RemoveFromList => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetString("Ribbon_File_Recent_ContextMenu_RemoveFromList", false);
+		public static string ClearAll => global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetString("Ribbon_File_Recent_ContextMenu_ClearAll", false);
 		public RecentBackstageTabItem()
 		{
 			InitializeComponent();
@@ -202,8 +202,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
 		private void InitializeLabels()
 		{
-			labelRecentFiles.Content = global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper._bzv("Ribbon_File_Recent_RecentDocuments", false);
-			labelRecentPlaces.Content = global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper._bzv("Ribbon_File_Recent_RecentPlaces", false);
+			labelRecentFiles.Content = global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetString("Ribbon_File_Recent_RecentDocuments", false);
+			labelRecentPlaces.Content = global::GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetString("Ribbon_File_Recent_RecentPlaces", false);
 		}
 
 		public void UpdateNavigateButtonVisibility()
