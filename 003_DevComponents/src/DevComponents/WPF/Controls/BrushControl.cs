@@ -28,7 +28,7 @@ namespace DevComponents.WPF.Controls
         /// Wrapper of the currently selected stop, or null when none is selected; color edits and
         /// Delete act on it.
         /// </summary>
-        private GradientStopWrapper _gsw;
+        private GradientStopWrapper _SelectedGradientStop;
         /// <summary>
         /// Created lazily; wrappers are kept in the same order as the brush's GradientStops, so
         /// StopIndex matches the list position.
@@ -235,8 +235,8 @@ namespace DevComponents.WPF.Controls
             {
                 // A gradient always keeps at least two stops, so Delete is ignored when only two
                 // are left.
-                if (ActiveGradientStops.Count > 2 && Brush is GradientBrush && _gsw != null)
-                    _gsw.Delete();
+                if (ActiveGradientStops.Count > 2 && Brush is GradientBrush && _SelectedGradientStop != null)
+                    _SelectedGradientStop.Delete();
             }
             else if (e.Key == Key.Right)
             {
@@ -269,12 +269,12 @@ namespace DevComponents.WPF.Controls
         {
             if (ss.IsSelected)
             {
-                _gsw = ss;
-                ActiveColor = _gsw.Color;
+                _SelectedGradientStop = ss;
+                ActiveColor = _SelectedGradientStop.Color;
             }
             else
             {
-                _gsw = null;
+                _SelectedGradientStop = null;
             }
         }
 
@@ -517,8 +517,8 @@ namespace DevComponents.WPF.Controls
             }
             // In gradient modes the color goes to the selected stop, which writes it into a cloned
             // brush.
-            if (_gsw != null && Brush is GradientBrush)
-                _gsw.Color = newValue;
+            if (_SelectedGradientStop != null && Brush is GradientBrush)
+                _SelectedGradientStop.Color = newValue;
         }
 
         /// <summary>
