@@ -83,12 +83,12 @@ class ButtonCommandHelper
 
         private void ButtonClick(object sender, RoutedEventArgs e)
         {
-            CommandExecutionHelper._dma(_command, _button.CommandParameter, _button);
+            CommandExecutionHelper.Execute(_command, _button.CommandParameter, _button);
         }
 
         private void CommandCanExecuteChanged()
         {
-            _button.IsEnabled = CommandExecutionHelper._dlz(_command, _button.CommandParameter, _button);
+            _button.IsEnabled = CommandExecutionHelper.CanExecute(_command, _button.CommandParameter, _button);
         }
 
         /// <summary>

@@ -157,7 +157,7 @@ internal class ComboBoxCommandHelper
         private void RefreshFontSize()
         {
             List<double> nums = new List<double>();
-            if (CommandExecutionHelper._dlz(_command, nums, _comboBox))
+            if (CommandExecutionHelper.CanExecute(_command, nums, _comboBox))
             {
                 _comboBox.IsEnabled = true;
                 string num = nums[0].ToString(System.Globalization.CultureInfo.InvariantCulture);

@@ -10,7 +10,7 @@ internal static class CommandExecutionHelper
     /// <summary>
     /// CanExecute; false for a null command.
     /// </summary>
-    public static bool _dlz(ICommand command, object parameter, IInputElement target)
+    public static bool CanExecute(ICommand command, object parameter, IInputElement target)
     {
         if (command == null)
         {
@@ -27,9 +27,9 @@ internal static class CommandExecutionHelper
     /// <summary>
     /// Execute, when the command can execute.
     /// </summary>
-    public static void _dma(ICommand command, object parameter, IInputElement target)
+    public static void Execute(ICommand command, object parameter, IInputElement target)
     {
-        if (!_dlz(command, parameter, target))
+        if (!CanExecute(command, parameter, target))
         {
             return;
         }

@@ -85,7 +85,7 @@ internal class SplitButtonCommandHelper
             {
                 args.IsChecked = false;
             }
-            CommandExecutionHelper._dma(_command, args, _splitButton);
+            CommandExecutionHelper.Execute(_command, args, _splitButton);
         }
 
         private void OnCanExecuteChanged(object sender, EventArgs e)
@@ -104,7 +104,7 @@ internal class SplitButtonCommandHelper
         private void UpdateState()
         {
             var args = new CheckCommandParameter();
-            _splitButton.IsEnabled = CommandExecutionHelper._dlz(_command, args, _splitButton);
+            _splitButton.IsEnabled = CommandExecutionHelper.CanExecute(_command, args, _splitButton);
             _splitButton.IsChecked = args.IsChecked;
 
         }

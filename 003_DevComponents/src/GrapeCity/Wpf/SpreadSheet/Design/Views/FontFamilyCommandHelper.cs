@@ -195,7 +195,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 {
                     return;
                 }
-                if (CommandExecutionHelper._dlz(_command, Parameter, _comboBox))
+                if (CommandExecutionHelper.CanExecute(_command, Parameter, _comboBox))
                 {
                     _comboBox.IsEnabled = true;
                     // An empty or blank Value, for example a selection with mixed fonts, leaves

@@ -92,7 +92,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                     cp.IsChecked = true;
                 else
                     cp.IsChecked = false;
-                CommandExecutionHelper._dma(_command, cp, _button);
+                CommandExecutionHelper.Execute(_command, cp, _button);
             }
 
             private void CommandCanExecuteChanged()
@@ -101,7 +101,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 // button's state, so a command that never sets it unchecks the button.
                 var cp = new CheckCommandParameter();
                 cp._erm = _button.CommandParameter;
-                _button.IsEnabled = CommandExecutionHelper._dlz(_command, cp, _button);
+                _button.IsEnabled = CommandExecutionHelper.CanExecute(_command, cp, _button);
                 _button.IsChecked = cp.IsChecked;
             }
 
