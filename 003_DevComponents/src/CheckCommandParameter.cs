@@ -1,10 +1,10 @@
 /// <summary>
-/// The parameter the ribbon's check-able controls pass to their command: _erm is the control's
-/// own CommandParameter, IsChecked its state.
+/// The parameter the ribbon's check-able controls pass to their command: CommandParameter is the
+/// control's own, IsChecked its state.
 /// </summary>
 internal class CheckCommandParameter : ICheckable
 {
-    internal object _erm;
+    internal object CommandParameter;
 
     public bool IsChecked { get; set; }
 

@@ -90,7 +90,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             private void MenuItemClick(object sender, RoutedEventArgs e)
             {
                 CheckCommandParameter args = new CheckCommandParameter();
-                args._erm = _menuItem.CommandParameter;
+                args.CommandParameter = _menuItem.CommandParameter;
                 if (_menuItem.IsChecked)
                 {
                     args.IsChecked = true;
@@ -111,7 +111,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             private void OnCanExecuteChanged(object sender, EventArgs e)
             {
                 CheckCommandParameter args = new CheckCommandParameter();
-                args._erm = _menuItem.CommandParameter;
+                args.CommandParameter = _menuItem.CommandParameter;
                 if (_command.CanExecute(args))
                 {
                     _menuItem.IsEnabled = true;

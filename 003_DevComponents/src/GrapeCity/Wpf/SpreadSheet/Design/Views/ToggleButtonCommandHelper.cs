@@ -86,7 +86,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 // The button's own parameter is wrapped so the command can read the state the
                 // click just produced.
                 var cp = new CheckCommandParameter();
-                cp._erm = _button.CommandParameter;
+                cp.CommandParameter = _button.CommandParameter;
                 // An indeterminate state (null) is passed as unchecked.
                 if (_button.IsChecked.HasValue && _button.IsChecked.Value)
                     cp.IsChecked = true;
@@ -100,7 +100,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 // CanExecute receives a fresh wrapper; whatever it leaves in IsChecked becomes the
                 // button's state, so a command that never sets it unchecks the button.
                 var cp = new CheckCommandParameter();
-                cp._erm = _button.CommandParameter;
+                cp.CommandParameter = _button.CommandParameter;
                 _button.IsEnabled = CommandExecutionHelper.CanExecute(_command, cp, _button);
                 _button.IsChecked = cp.IsChecked;
             }
