@@ -102,7 +102,7 @@ internal class ComboBoxCommandHelper
         private void OnContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             DependencyObject target = typeof(ContextMenuEventArgs).GetProperty("TargetElement", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(e, null) as DependencyObject;
-            if (target != _comboBox && ElementFinder._bxy<System.Windows.Controls.ComboBox>(target) != null)
+            if (target != _comboBox && ElementFinder.FindFromDependency<System.Windows.Controls.ComboBox>(target) != null)
             {
                 return;
             }

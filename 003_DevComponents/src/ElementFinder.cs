@@ -14,8 +14,6 @@ internal static class ElementFinder
         return element as T ?? TreeHelper.FindVisualParrent<T>(element);
     }
 
-    public static T _bxy<T>(DependencyObject element) where T : DependencyObject => FindFromDependency<T>(element);
-
     /// <summary>
     /// The outermost ancestor of type T, or null.
     /// </summary>
