@@ -25,7 +25,7 @@ internal static class ProcessHelper
     /// <summary>
     /// The id of the parent process, or 0 when it cannot be read.
     /// </summary>
-    public static int _dqf(Process process)
+    public static int GetParentProcessId(Process process)
     {
         try
         {

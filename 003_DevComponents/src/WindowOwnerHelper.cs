@@ -21,7 +21,7 @@ class WindowOwnerHelper
             var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
             // As in ReleaseOwner, a non-positive id means no host process was found, so ownership
             // is skipped.
-            int vsProcId = ProcessHelper._dqf(currentProcess);
+            int vsProcId = ProcessHelper.GetParentProcessId(currentProcess);
             if (vsProcId <= 0)
                 return;
 
@@ -35,7 +35,7 @@ class WindowOwnerHelper
             ((App)System.Windows.Application.Current).IsVsixActivation)
         {
             var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-            int vsProcId = ProcessHelper._dqf(currentProcess);
+            int vsProcId = ProcessHelper.GetParentProcessId(currentProcess);
             // A non-positive id means no host process was found, so only the focus step below
             // runs.
             if (vsProcId>0)
