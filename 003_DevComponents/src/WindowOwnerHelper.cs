@@ -41,7 +41,7 @@ class WindowOwnerHelper
             if (vsProcId>0)
             {
                 var vsProcess = Process.GetProcessById(vsProcId);
-                NativeWindowMethods._dqo(vsProcess.MainWindowHandle, true);
+                NativeWindowMethods.SetWindowEnabled(vsProcess.MainWindowHandle, true);
             }
             // Runs even without a host process so the window still gets focus handled on release.
             WindowFocusHelper._dqz(window);
