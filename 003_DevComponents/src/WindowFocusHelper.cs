@@ -15,7 +15,7 @@ internal static class WindowFocusHelper
     /// <summary>
     /// Makes the native window the owner of the WPF window, so it stays above it.
     /// </summary>
-    public static void _dqy(IntPtr ownerHandle, Window window)
+    public static void SetOwner(IntPtr ownerHandle, Window window)
     {
         new WindowInteropHelper(window).Owner = ownerHandle;
     }
@@ -23,7 +23,7 @@ internal static class WindowFocusHelper
     /// <summary>
     /// Brings the window's native owner to the foreground, if it has one.
     /// </summary>
-    public static void _dqz(Window window)
+    public static void ActivateOwner(Window window)
     {
         IntPtr owner = new WindowInteropHelper(window).Owner;
         if (owner != IntPtr.Zero)

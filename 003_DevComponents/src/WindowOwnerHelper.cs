@@ -44,7 +44,7 @@ class WindowOwnerHelper
                 NativeWindowMethods.SetWindowEnabled(vsProcess.MainWindowHandle, true);
             }
             // Runs even without a host process so the window still gets focus handled on release.
-            WindowFocusHelper._dqz(window);
+            WindowFocusHelper.ActivateOwner(window);
         }
     }
 
@@ -55,6 +55,6 @@ class WindowOwnerHelper
         // than attached to nothing.
         if (vsHandle == IntPtr.Zero)
             return;
-        WindowFocusHelper._dqy(vsHandle, window);
+        WindowFocusHelper.SetOwner(vsHandle, window);
     }
 }
