@@ -181,8 +181,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         public static RoutedCommand SetPagePrintScale = new RoutedCommand("SetPrintScale", typeof(DesignerCommands));
 
         /// <summary>
-        /// The page layout tab and the print settings bindings name the page commands above under
-        /// these names; each is the same instance, so a gallery pick reaches its binding.
+        /// The print settings bindings and the view model name the page commands above under these
+        /// names; each is the same instance, so a gallery pick reaches its binding.
         /// </summary>
         public static RoutedCommand SetHeaderFooterStyleCommand = SetPagePrintMargins;
         public static RoutedCommand SetPageOrientationCommand = SetPagePrintOrientation;
@@ -190,13 +190,6 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
         public static RoutedCommand PageMargins = SetPagePrintMargins;
         public static RoutedCommand PageOrientation = SetPagePrintOrientation;
         public static RoutedCommand PaperSize = SetPagePrintSize;
-        public static RoutedCommand _csc = SetPagePrintMargins;
-        public static RoutedCommand _csd = SetPagePrintOrientation;
-        public static RoutedCommand _cse = SetPagePrintSize;
-        public static RoutedCommand _csh = SetPageArea;
-        public static RoutedCommand _csi = SetPageBreak;
-        public static RoutedCommand _csj = SetSheetOptions;
-        public static RoutedCommand _csl = SetPagePrintScale;
         public static RoutedCommand Print = new RoutedCommand("Print", typeof(DesignerCommands));
 
         public static RoutedCommand EditRule = new RoutedCommand();

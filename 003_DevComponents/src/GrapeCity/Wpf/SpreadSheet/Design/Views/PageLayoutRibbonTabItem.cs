@@ -198,7 +198,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             for (int i = 0, count = 4; i < count; i++)
             {
                 PageMarginItem gallery = galleryItems[i];
-                gallery.Command = DesignerCommands._csc;
+                gallery.Command = DesignerCommands.SetPagePrintMargins;
                 gallery.CommandParameter = gallery;
             }
             this.marginsGallery.ClearValue(ItemsControl.ItemsSourceProperty);
@@ -217,7 +217,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             List<PrintOrientationOption> orientationItems = PrintOrientationOption.CreateOrientationOptions();
             foreach (PrintOrientationOption item in orientationItems)
             {
-                item.Command = DesignerCommands._csd;
+                item.Command = DesignerCommands.SetPagePrintOrientation;
                 item.CommandParameter = item;
             }
             this.orientationGallery.ItemsSource = orientationItems;
@@ -226,7 +226,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             List<PaperSizeOption> sizeItems = PaperSizeOption.GetAvailablePaperSizes() ?? new List<PaperSizeOption>();
             foreach (PaperSizeOption item in sizeItems)
             {
-                item.Command = DesignerCommands._cse;
+                item.Command = DesignerCommands.SetPagePrintSize;
                 item.CommandParameter = item;
             }
             this.sizeGallery.ItemsSource = sizeItems;
@@ -237,11 +237,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
             // The three break entries share one command, and the string parameter selects the
             // action.
-            this.insertPageBreakMenuItem.Command = DesignerCommands._csi;
+            this.insertPageBreakMenuItem.Command = DesignerCommands.SetPageBreak;
             this.insertPageBreakMenuItem.CommandParameter = "Insert";
-            this.removePageBreakMenuItem.Command = DesignerCommands._csi;
+            this.removePageBreakMenuItem.Command = DesignerCommands.SetPageBreak;
             this.removePageBreakMenuItem.CommandParameter = "Remove";
-            this.resetPageBreaksMenuItem.Command = DesignerCommands._csi;
+            this.resetPageBreaksMenuItem.Command = DesignerCommands.SetPageBreak;
             this.resetPageBreaksMenuItem.CommandParameter = "Reset";
             this.btnPrintTitles.Command = DesignerCommands.ShowPrintDialog;
             this.btnPrintTitles.CommandParameter = "SheetTabItem";
@@ -266,13 +266,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
             // The four checkboxes share one command, and the parameter names the sheet option to
             // toggle.
-            this.chkViewGridlines.Command = DesignerCommands._csj;
+            this.chkViewGridlines.Command = DesignerCommands.SetSheetOptions;
             this.chkViewGridlines.CommandParameter = "ViewGridlines";
-            this.chkViewHeadings.Command = DesignerCommands._csj;
+            this.chkViewHeadings.Command = DesignerCommands.SetSheetOptions;
             this.chkViewHeadings.CommandParameter = "ViewHeadings";
-            this.chkPrintGridlines.Command = DesignerCommands._csj;
+            this.chkPrintGridlines.Command = DesignerCommands.SetSheetOptions;
             this.chkPrintGridlines.CommandParameter = "PrintGridlines";
-            this.printHeadingsCheckBox.Command = DesignerCommands._csj;
+            this.printHeadingsCheckBox.Command = DesignerCommands.SetSheetOptions;
             this.printHeadingsCheckBox.CommandParameter = "PrintHeadings";
         }
 
@@ -545,7 +545,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             int persent = (int)this.scaleNumber.Value.Value;
             if ((persent >= 10) && (persent <= 400))
             {
-                DesignerCommands._csl.Execute(persent, sender as IInputElement);
+                DesignerCommands.SetPagePrintScale.Execute(persent, sender as IInputElement);
             }
         }
 
@@ -577,17 +577,17 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                         // A non-null selection sets the print area. For a single-cell selection
                         // the user is asked first, and Cancel leaves the print area unchanged.
                         if ((range != null) && !(range.RowCount == 1 && range.ColumnCount == 1 && System.Windows.MessageBox.Show(GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetStringValue("Ribbon_PageLayout_PageSetup_Confirm_PrintArea_SingleCell"), GrapeCity.Wpf.SpreadSheet.Design.Common.ResourceHelper.GetStringValue("Message_Title"), MessageBoxButton.OKCancel, MessageBoxImage.Warning) == MessageBoxResult.Cancel))
-                            DesignerCommands._csh.Execute((object)(new object[] { "Set", new GrapeCity.Spreadsheet.Reference(range.Row, range.Column, range.Row2, range.Column2) }), sender as IInputElement);
+                            DesignerCommands.SetPageArea.Execute((object)(new object[] { "Set", new GrapeCity.Spreadsheet.Reference(range.Row, range.Column, range.Row2, range.Column2) }), sender as IInputElement);
                     }
                     break;
                 case "btnClearPrintArea":
-                    DesignerCommands._csh.Execute((object)(new object[] { "Clear", GrapeCity.Spreadsheet.Reference.Empty}), sender as IInputElement);
+                    DesignerCommands.SetPageArea.Execute((object)(new object[] { "Clear", GrapeCity.Spreadsheet.Reference.Empty}), sender as IInputElement);
                     break;
                 case "btnAddToPrintArea":
                     {
                         GrapeCity.Spreadsheet.IRange range = Spread.Workbook.ActiveSheet.Selection;
                         if (range != null)
-                            DesignerCommands._csh.Execute((object)(new object[] { "Add", new GrapeCity.Spreadsheet.Reference(range.Row, range.Column, range.Row2, range.Column2) }), sender as IInputElement);
+                            DesignerCommands.SetPageArea.Execute((object)(new object[] { "Add", new GrapeCity.Spreadsheet.Reference(range.Row, range.Column, range.Row2, range.Column2) }), sender as IInputElement);
                     }
                     break;
             }
@@ -735,7 +735,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             if (this.scaleNumber.Value >= 10 && this.scaleNumber.Value <= 400)
             {
                 lastScale = this.scaleNumber.Value.Value;
-                DesignerCommands._csl.Execute((int)lastScale, sender as IInputElement);
+                DesignerCommands.SetPagePrintScale.Execute((int)lastScale, sender as IInputElement);
             }
             else
                 this.scaleNumber.Value = lastScale != -1 ? lastScale : 10;
