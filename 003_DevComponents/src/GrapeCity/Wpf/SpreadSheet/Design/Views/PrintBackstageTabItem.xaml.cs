@@ -114,21 +114,21 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
             // The custom buttons live inside each ComboBox's ControlTemplate and cannot be reached
             // by x:Name from code-behind. They are found in the visual tree once the template is
             // applied, and get their captions here.
-            var grid = VisualTreeExtensions2.FindChild<Grid>(PrintMargin, "MainGrid");
+            var grid = VisualChildFinder.FindChild<Grid>(PrintMargin, "MainGrid");
             if (grid != null)
             {
                 grid = (Grid)grid.FindName("SubGrid");
-                Fluent.Button button = VisualTreeExtensions2.FindChild<Fluent.Button>(grid, "btnCustomMargin");
+                Fluent.Button button = VisualChildFinder.FindChild<Fluent.Button>(grid, "btnCustomMargin");
                 if (button != null)
                 {
                     button.Header = ResourceHelper.GetString("Print_Margins_Custom");
                 }
             }
-            grid = VisualTreeExtensions2.FindChild<Grid>(PrintScaling, "MainGrid");
+            grid = VisualChildFinder.FindChild<Grid>(PrintScaling, "MainGrid");
             if (grid != null)
             {
                 grid = (Grid)grid.FindName("SubGrid");
-                Fluent.Button button = VisualTreeExtensions2.FindChild<Fluent.Button>(grid, "btnCustomScale");
+                Fluent.Button button = VisualChildFinder.FindChild<Fluent.Button>(grid, "btnCustomScale");
                 if (button != null)
                 {
                     button.Header = ResourceHelper.GetString("Print_Scaling_Custom");
@@ -673,7 +673,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 
         private void UpdateMarginSelectedItemContent(PageMarginItem selectedItem)
         {
-            TextBlock textBlock = VisualTreeExtensions2.FindChild<TextBlock>(this.PrintMargin, "selectedItemContent");
+            TextBlock textBlock = VisualChildFinder.FindChild<TextBlock>(this.PrintMargin, "selectedItemContent");
             if (textBlock != null && selectedItem != null)
             {
                 textBlock.Text = selectedItem.TopHeader + selectedItem.TopContent + " ";

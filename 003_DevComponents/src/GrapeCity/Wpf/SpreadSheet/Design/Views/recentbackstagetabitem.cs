@@ -11,7 +11,7 @@ using System.Windows.Threading;
 using System.ComponentModel;
 using UserControl = System.Windows.Controls.UserControl;
 
-internal static class VisualTreeExtensions2
+internal static class VisualChildFinder
 {
     /// <summary>
     /// Depth-first search for the first descendant of type T. When childName is non-empty, only
