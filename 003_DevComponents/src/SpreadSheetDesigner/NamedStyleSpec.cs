@@ -20,24 +20,30 @@ namespace SpreadSheetDesigner
         /// All Include flags start false, so a new spec applies none of the style's parts until a
         /// caller sets them.
         /// </summary>
-        private bool includeFont;
+        private bool includeNumber;
         private bool includeAlignment;
+        private bool includeFont;
         private bool includeBorder;
         private bool includeFill;
-        private bool includeNumberFormat;
-        private bool includeProtection;
         private bool includeIndent;
+        private bool includeProtection;
 
-        public bool IncludeFont
+        public bool IncludeNumber
         {
-            get { return includeFont; }
-            set { includeFont = value; }
+            get { return includeNumber; }
+            set { includeNumber = value; }
         }
 
         public bool IncludeAlignment
         {
             get { return includeAlignment; }
             set { includeAlignment = value; }
+        }
+
+        public bool IncludeFont
+        {
+            get { return includeFont; }
+            set { includeFont = value; }
         }
 
         public bool IncludeBorder
@@ -52,22 +58,16 @@ namespace SpreadSheetDesigner
             set { includeFill = value; }
         }
 
-        public bool IncludeNumberFormat
+        public bool IncludeIndent
         {
-            get { return includeNumberFormat; }
-            set { includeNumberFormat = value; }
+            get { return includeIndent; }
+            set { includeIndent = value; }
         }
 
         public bool IncludeProtection
         {
             get { return includeProtection; }
             set { includeProtection = value; }
-        }
-
-        public bool IncludeIndent
-        {
-            get { return includeIndent; }
-            set { includeIndent = value; }
         }
 
         /// <summary>

@@ -105,12 +105,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Controls
             {
                 var createStyleArgs = new NamedStyleSpec(this._useStyle, this.txtStyleName.Text.Trim(), this.OriginalStyleName);
 
-                createStyleArgs.IncludeFont = chkIncludeNumber.IsChecked.Value;
+                createStyleArgs.IncludeNumber = chkIncludeNumber.IsChecked.Value;
                 createStyleArgs.IncludeAlignment = chkIncludeAlignment.IsChecked.Value;
-                createStyleArgs.IncludeBorder = chkIncludeFont.IsChecked.Value;
-                createStyleArgs.IncludeFill = chkIncludeBorder.IsChecked.Value;
-                createStyleArgs.IncludeNumberFormat = chkIncludeFill.IsChecked.Value;
-                createStyleArgs.IncludeIndent = chkIncludeProtect.IsChecked.Value;
+                createStyleArgs.IncludeFont = chkIncludeFont.IsChecked.Value;
+                createStyleArgs.IncludeBorder = chkIncludeBorder.IsChecked.Value;
+                createStyleArgs.IncludeFill = chkIncludeFill.IsChecked.Value;
+                createStyleArgs.IncludeProtection = chkIncludeProtect.IsChecked.Value;
 
                 return createStyleArgs;
             }

@@ -1426,11 +1426,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
           var ctrl = (NamedStyleSpec)dialog.DialogControl.Value;
           var kind = CellStyleCommand.IncludeStyle.None;
           if (ctrl.IncludeAlignment) kind |= CellStyleCommand.IncludeStyle.Alignment;
-          if (ctrl.IncludeFill) kind |= CellStyleCommand.IncludeStyle.Border;
-          if (ctrl.IncludeBorder) kind |= CellStyleCommand.IncludeStyle.Font;
-          if (ctrl.IncludeFont) kind |= CellStyleCommand.IncludeStyle.Number;
-          if (ctrl.IncludeNumberFormat) kind |= CellStyleCommand.IncludeStyle.Patterns;
-          if (ctrl.IncludeIndent) kind |= CellStyleCommand.IncludeStyle.Protection;
+          if (ctrl.IncludeBorder) kind |= CellStyleCommand.IncludeStyle.Border;
+          if (ctrl.IncludeFont) kind |= CellStyleCommand.IncludeStyle.Font;
+          if (ctrl.IncludeNumber) kind |= CellStyleCommand.IncludeStyle.Number;
+          if (ctrl.IncludeFill) kind |= CellStyleCommand.IncludeStyle.Patterns;
+          if (ctrl.IncludeProtection) kind |= CellStyleCommand.IncludeStyle.Protection;
           var cmd = new CellStyleCommand(wb, content.OriginalStyleName, ctrl.StyleFormat, content.txtStyleName.Text, kind);
           wb.WorkbookSet.CommandManager.Execute(cmd, wb, true);
           wb = namedStyleViewControl.spread.Workbook;
@@ -1464,12 +1464,12 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
           style = spread.Workbook.Styles[info.Name];
         }
         ((GrapeCity.Spreadsheet.Styles)spread.Workbook.Styles).Modify(info.Name, info.StyleFormat, false);
-        style.IncludeNumber = info.IncludeFont;
+        style.IncludeNumber = info.IncludeNumber;
         style.IncludeAlignment = info.IncludeAlignment;
-        style.IncludeFont = info.IncludeBorder;
-        style.IncludeBorder = info.IncludeFill;
-        style.IncludePatterns = info.IncludeNumberFormat;
-        style.IncludeProtection = info.IncludeIndent;
+        style.IncludeFont = info.IncludeFont;
+        style.IncludeBorder = info.IncludeBorder;
+        style.IncludePatterns = info.IncludeFill;
+        style.IncludeProtection = info.IncludeProtection;
       }
     }
 
