@@ -17,7 +17,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The member path, the binding path of every element the column builds.
         /// </summary>
-        internal string _gmj = string.Empty;
+        internal string _memberPath = string.Empty;
 
         object _header;
         Style _headerStyle;
@@ -37,14 +37,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         public string MemberPath
         {
-            get { return _gmj; }
+            get { return _memberPath; }
             set
             {
                 value = value ?? string.Empty;
-                if (_gmj != value)
+                if (_memberPath != value)
                 {
-                    _gmj = value;
-                    _eoj("MemberPath");
+                    _memberPath = value;
+                    NotifyPropertyChanged("MemberPath");
                 }
             }
         }
@@ -60,7 +60,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 if (!Equals(_header, value))
                 {
                     _header = value;
-                    _eoj("Header");
+                    NotifyPropertyChanged("Header");
                 }
             }
         }
@@ -73,7 +73,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 if (_headerStyle != value)
                 {
                     _headerStyle = value;
-                    _eoj("HeaderStyle");
+                    NotifyPropertyChanged("HeaderStyle");
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 if (_subItemStyle != value)
                 {
                     _subItemStyle = value;
-                    _eoj("SubItemStyle");
+                    NotifyPropertyChanged("SubItemStyle");
                 }
             }
         }
@@ -99,7 +99,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 if (_elementStyle != value)
                 {
                     _elementStyle = value;
-                    _eoj("ElementStyle");
+                    NotifyPropertyChanged("ElementStyle");
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 if (_width != value)
                 {
                     _width = value;
-                    _eoj("Width");
+                    NotifyPropertyChanged("Width");
                 }
             }
         }
@@ -132,7 +132,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 if (_canUserSort != value)
                 {
                     _canUserSort = value;
-                    _eoj("CanUserSort");
+                    NotifyPropertyChanged("CanUserSort");
                 }
             }
         }
@@ -148,7 +148,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 if (_sortDirection != value)
                 {
                     _sortDirection = value;
-                    _eoj("SortDirection");
+                    NotifyPropertyChanged("SortDirection");
                 }
             }
         }
@@ -199,12 +199,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal object GetCellValue(object item)
         {
-            if (string.IsNullOrEmpty(_gmj))
+            if (string.IsNullOrEmpty(_memberPath))
             {
                 return item;
             }
             object value = item;
-            foreach (string name in _gmj.Split('.'))
+            foreach (string name in _memberPath.Split('.'))
             {
                 if (value == null)
                 {
@@ -223,7 +223,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Tells the owner that a column property changed, so shown headers and sub items follow.
         /// </summary>
-        internal void _eoj(string propertyName)
+        internal void NotifyPropertyChanged(string propertyName)
         {
             if (_owner != null)
             {
@@ -238,11 +238,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Writes the attributes every column has; only values that differ from the defaults.
         /// </summary>
-        internal void _glu(XmlWriter writer)
+        internal void WriteColumnAttributes(XmlWriter writer)
         {
-            if (!string.IsNullOrEmpty(_gmj))
+            if (!string.IsNullOrEmpty(_memberPath))
             {
-                writer.WriteAttributeString("MemberPath", _gmj);
+                writer.WriteAttributeString("MemberPath", _memberPath);
             }
             if (_header != null)
             {
@@ -257,7 +257,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Writes the child elements every column has: the width unless it is Auto.
         /// </summary>
-        internal void _glv(XmlWriter writer)
+        internal void WriteColumnElements(XmlWriter writer)
         {
             if (_width != ListBoxLength.Auto)
             {
@@ -266,9 +266,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// Reads one attribute written by <see cref="_glu"/>; others are ignored.
+        /// Reads one attribute written by <see cref="WriteColumnAttributes"/>; others are ignored.
         /// </summary>
-        internal void _glw(XmlReader reader)
+        internal void ReadColumnAttribute(XmlReader reader)
         {
             switch (reader.Name)
             {
@@ -279,10 +279,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// Reads one child element written by <see cref="_glv"/>, through to its own end; an
+        /// Reads one child element written by <see cref="WriteColumnElements"/>, through to its own end; an
         /// unknown element is passed over.
         /// </summary>
-        internal void _glx(XmlReader reader)
+        internal void ReadColumnElement(XmlReader reader)
         {
             if (reader.Name == "Width")
             {

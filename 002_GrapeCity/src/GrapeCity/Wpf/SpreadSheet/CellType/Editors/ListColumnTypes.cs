@@ -65,7 +65,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				if (_textTrimming != value)
 				{
 					_textTrimming = value;
-					_eoj("TextTrimming");
+					NotifyPropertyChanged("TextTrimming");
 				}
 			}
 		}
@@ -89,7 +89,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				if (_textWrapping != value)
 				{
 					_textWrapping = value;
-					_eoj("TextWrapping");
+					NotifyPropertyChanged("TextWrapping");
 				}
 			}
 		}
@@ -114,11 +114,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			set
 			{
 				// A nullable compare with NaN is never equal, so assigning NaN always stores it
-				// and calls _eoj again.
+				// and calls NotifyPropertyChanged again.
 				if (_fontSize != value)
 				{
 					_fontSize = value;
-					_eoj("FontSize");
+					NotifyPropertyChanged("FontSize");
 				}
 			}
 		}
@@ -134,7 +134,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				if (_fontStyle != value)
 				{
 					_fontStyle = value;
-					_eoj("FontStyle");
+					NotifyPropertyChanged("FontStyle");
 				}
 			}
 		}
@@ -150,7 +150,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				if (_fontWeight != value)
 				{
 					_fontWeight = value;
-					_eoj("FontWeight");
+					NotifyPropertyChanged("FontWeight");
 				}
 			}
 		}
@@ -166,7 +166,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				if (_foreground != value)
 				{
 					_foreground = value;
-					_eoj("Foreground");
+					NotifyPropertyChanged("Foreground");
 				}
 			}
 		}
@@ -182,13 +182,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		}
 
 		/// <summary>
-		/// The Reset methods go back to "unset" and still call _eoj, so shown elements can be
+		/// The Reset methods go back to "unset" and still call NotifyPropertyChanged, so shown elements can be
 		/// updated.
 		/// </summary>
 		void ResetFontSize()
 		{
 			_fontSize = null;
-			_eoj("FontSize");
+			NotifyPropertyChanged("FontSize");
 		}
 
 		internal bool HasFontStyle()
@@ -209,7 +209,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		void ResetTextTrimming()
 		{
 			_textTrimming = null;
-			_eoj("TextTrimming");
+			NotifyPropertyChanged("TextTrimming");
 		}
 
 		internal bool HasTextWrapping()
@@ -220,7 +220,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		void ResetTextWrapping()
 		{
 			_textWrapping = null;
-			_eoj("TextWrapping");
+			NotifyPropertyChanged("TextWrapping");
 		}
 
 		#endregion プロパティ
@@ -235,7 +235,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
 		static void OnFontFamilyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			((ListTextColumn)d)._eoj("FontFamily");
+			((ListTextColumn)d).NotifyPropertyChanged("FontFamily");
 		}
 
 		#endregion 依存プロパティ
@@ -277,8 +277,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				textBlock.Foreground = _foreground;
 
 			// OneWay binding makes the column display only, so edits in the element never write
-			// back through _gmj.
-			var binding = new Binding(_gmj)
+			// back through _memberPath.
+			var binding = new Binding(_memberPath)
 			{
 				Mode = BindingMode.OneWay
 			};
@@ -370,7 +370,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		internal override void WriteContent(XmlWriter writer)
 		{
 			writer.WriteStartElement("ListTextColumn");
-			_glu(writer);
+			WriteColumnAttributes(writer);
 
 			// FontFamily is saved only when set locally, so an inherited font is not saved into
 			// the column.
@@ -409,7 +409,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				writer.WriteAttributeString("TextWrapping", ((int)TextWrapping).ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 
-			_glv(writer);
+			WriteColumnElements(writer);
 			writer.WriteEndElement();
 		}
 
@@ -428,29 +428,29 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 					{
 						case "FontFamily": FontFamily = (FontFamily)new FontFamilyConverter().ConvertFromString(reader.Value); break;
 						// The values go through the public setters, so an undefined enum integer
-						// throws InvalidEnumArgumentException and each value set calls _eoj.
+						// throws InvalidEnumArgumentException and each value set calls NotifyPropertyChanged.
 						case "FontSize": FontSize = double.Parse(reader.Value, CultureInfo.InvariantCulture); break;
 						case "FontStyle": FontStyle = (FontStyle)new FontStyleConverter().ConvertFromString(reader.Value); break;
 						case "FontWeight": FontWeight = (FontWeight)new FontWeightConverter().ConvertFromString(reader.Value); break;
 						case "TextTrimming": TextTrimming = (TextTrimming)int.Parse(reader.Value); break;
 						case "TextWrapping": TextWrapping = (TextWrapping)int.Parse(reader.Value); break;
-						// Attributes that are not handled here are passed on to _glw, so the base
+						// Attributes that are not handled here are passed on to ReadColumnAttribute, so the base
 						// settings can be read in any attribute order.
-						default: _glw(reader); break;
+						default: ReadColumnAttribute(reader); break;
 					}
 				} while (reader.MoveToNextAttribute());
 			}
 
 			if (!isEmpty)
 			{
-				// This returns at the first EndElement, so _glx must read each child element
+				// This returns at the first EndElement, so ReadColumnElement must read each child element
 				// through to its own end. Otherwise a nested end tag would end the loop early.
 				while (reader.Read())
 				{
 					switch (reader.NodeType)
 					{
 						case XmlNodeType.EndElement: return;
-						case XmlNodeType.Element: _glx(reader); break;
+						case XmlNodeType.Element: ReadColumnElement(reader); break;
 					}
 				}
 			}
@@ -490,7 +490,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				VerticalAlignment = System.Windows.VerticalAlignment.Center,
 			};
 
-			var binding = new Binding(_gmj)
+			var binding = new Binding(_memberPath)
 			{
 				Mode = BindingMode.OneWay,
 				Converter = new global::CheckedStateConverter()
@@ -513,8 +513,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		internal override void WriteContent(XmlWriter writer)
 		{
 			writer.WriteStartElement("ListCheckBoxColumn");
-			_glu(writer);
-			_glv(writer);
+			WriteColumnAttributes(writer);
+			WriteColumnElements(writer);
 			writer.WriteEndElement();
 		}
 
@@ -526,7 +526,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			{
 				do
 				{
-					_glw(reader);
+					ReadColumnAttribute(reader);
 				} while (reader.MoveToNextAttribute());
 			}
 
@@ -537,7 +537,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 					switch (reader.NodeType)
 					{
 						case XmlNodeType.EndElement: return;
-						case XmlNodeType.Element: _glx(reader); break;
+						case XmlNodeType.Element: ReadColumnElement(reader); break;
 					}
 				}
 			}
@@ -580,7 +580,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				if (_stretch != value)
 				{
 					_stretch = value;
-					_eoj("Stretch");
+					NotifyPropertyChanged("Stretch");
 				}
 			}
 		}
@@ -614,7 +614,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		void ResetStretch()
 		{
 			_stretch = null;
-			_eoj("Stretch");
+			NotifyPropertyChanged("Stretch");
 		}
 
 		#endregion プロパティ
@@ -638,7 +638,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			// the Image default.
 			image.Stretch = Stretch;
 
-			var binding = new Binding(_gmj)
+			var binding = new Binding(_memberPath)
 			{
 				Mode = BindingMode.OneWay,
 				Converter = new global::ImageSourceConverter()
@@ -664,11 +664,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		internal override void WriteContent(XmlWriter writer)
 		{
 			writer.WriteStartElement("ListImageColumn");
-			_glu(writer);
+			WriteColumnAttributes(writer);
 			// Stretch is always written, even when unset. Reading it back marks it as set, so
 			// HasStretch becomes true after a save and load.
 			writer.WriteAttributeString("Stretch", ((int)Stretch).ToString(System.Globalization.CultureInfo.InvariantCulture));
-			_glv(writer);
+			WriteColumnElements(writer);
 			writer.WriteEndElement();
 		}
 
@@ -684,7 +684,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 					switch (name)
 					{
 						case "Stretch": Stretch = (Stretch)int.Parse(reader.Value); break;
-						default: _glw(reader); break;
+						default: ReadColumnAttribute(reader); break;
 					}
 				} while (reader.MoveToNextAttribute());
 			}
@@ -696,7 +696,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 					switch (reader.NodeType)
 					{
 						case XmlNodeType.EndElement: return;
-						case XmlNodeType.Element: _glx(reader); break;
+						case XmlNodeType.Element: ReadColumnElement(reader); break;
 					}
 				}
 			}
@@ -778,8 +778,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		internal override void WriteContent(XmlWriter writer)
 		{
 			writer.WriteStartElement("ListTemplateColumn");
-			_glu(writer);
-			_glv(writer);
+			WriteColumnAttributes(writer);
+			WriteColumnElements(writer);
 			writer.WriteEndElement();
 		}
 
@@ -791,7 +791,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			{
 				do
 				{
-					_glw(reader);
+					ReadColumnAttribute(reader);
 				} while (reader.MoveToNextAttribute());
 			}
 
@@ -802,7 +802,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 					switch (reader.NodeType)
 					{
 						case XmlNodeType.EndElement: return;
-						case XmlNodeType.Element: _glx(reader); break;
+						case XmlNodeType.Element: ReadColumnElement(reader); break;
 					}
 				}
 			}
@@ -846,8 +846,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		internal override void WriteContent(XmlWriter writer)
 		{
 			writer.WriteStartElement("ListSubItemColumn");
-			_glu(writer);
-			_glv(writer);
+			WriteColumnAttributes(writer);
+			WriteColumnElements(writer);
 			writer.WriteEndElement();
 		}
 
@@ -859,7 +859,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			{
 				do
 				{
-					_glw(reader);
+					ReadColumnAttribute(reader);
 				} while (reader.MoveToNextAttribute());
 			}
 
@@ -870,7 +870,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 					switch (reader.NodeType)
 					{
 						case XmlNodeType.EndElement: return;
-						case XmlNodeType.Element: _glx(reader); break;
+						case XmlNodeType.Element: ReadColumnElement(reader); break;
 					}
 				}
 			}
