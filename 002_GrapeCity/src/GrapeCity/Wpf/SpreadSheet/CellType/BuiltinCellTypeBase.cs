@@ -16,13 +16,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// The key that stands for the mask cell type in saved files.
         /// </summary>
-        internal static readonly Guid _bze = new Guid("3c5a8f1e-9d27-4b6a-a0e4-71f2c6b95d38");
+        internal static readonly Guid MaskCellTypeKey = new Guid("3c5a8f1e-9d27-4b6a-a0e4-71f2c6b95d38");
 
         /// <summary>
         /// The pixels a measured cell content needs beyond its own size: the grid line the cell
         /// shares with its neighbour, which the content never covers.
         /// </summary>
-        internal const double _byy = 1d;
+        internal const double GridLineWidth = 1d;
 
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
@@ -43,7 +43,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             BelnoRex.RegisterExtension(ComboBoxCellType.ComboBoxCellTypeKey, spread => new ComboBoxCellType());
             BelnoRex.RegisterExtension(DateTimeCellType.DateTimeCellTypeKey, spread => new DateTimeCellType());
             BelnoRex.RegisterExtension(ImageCellType.ImageCellTypeKey, spread => new ImageCellType());
-            BelnoRex.RegisterExtension(_bze, spread => new MaskCellType());
+            BelnoRex.RegisterExtension(MaskCellTypeKey, spread => new MaskCellType());
             BelnoRex.RegisterExtension(NumberCellType.NumberCellTypeKey, spread => new NumberCellType());
             BelnoRex.RegisterExtension(TextCellType.TextCellTypeKey, spread => new TextCellType());
         }
@@ -88,7 +88,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// Whether the setting of that name was set (and so is saved).
         /// </summary>
-        internal bool _bzo(string name)
+        internal bool IsValueSet(string name)
         {
             return this.values.ContainsKey(name);
         }
@@ -105,7 +105,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// Gives an element the settings the map names: a set setting goes to its property, an
         /// unset one clears the property back to the element's own default.
         /// </summary>
-        internal void _bzq(Dictionary<string, DependencyProperty> map, DependencyObject element)
+        internal void ApplyValues(Dictionary<string, DependencyProperty> map, DependencyObject element)
         {
             foreach (KeyValuePair<string, DependencyProperty> pair in map)
             {
@@ -125,7 +125,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// Copies the property's local value from source to target; a property source leaves
         /// unset stays unset on target.
         /// </summary>
-        internal static void _bzn(DependencyObject source, DependencyObject target, DependencyProperty property)
+        internal static void CopyLocalValue(DependencyObject source, DependencyObject target, DependencyProperty property)
         {
             object value = source.ReadLocalValue(property);
             if (value != DependencyProperty.UnsetValue)
@@ -138,7 +138,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// The attributes read from a file that no setting took (name to text), or null when
         /// there are none.
         /// </summary>
-        internal IDictionary<string, string> _bzp()
+        internal IDictionary<string, string> GetUnknownAttributes()
         {
             return this.unknownAttributes;
         }
@@ -148,7 +148,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// it: the base keeps it, so it is written back when the cell type is saved. Namespace
         /// declarations are the writer's business and are not kept.
         /// </summary>
-        internal virtual void _hbz(XmlReader reader)
+        internal virtual void ReadAttribute(XmlReader reader)
         {
             if (((reader.Prefix == "xmlns") 
                         || (reader.Name == "xmlns")))
@@ -166,7 +166,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// Writes the attributes of the base's own settings and the kept attributes into the
         /// element being written.
         /// </summary>
-        internal virtual void _hby(XmlWriter writer)
+        internal virtual void WriteAttributes(XmlWriter writer)
         {
             if (this.unknownAttributes != null)
             {

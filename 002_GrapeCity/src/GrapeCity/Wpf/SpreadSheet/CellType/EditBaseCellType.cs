@@ -241,7 +241,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// Reads the base's own attributes (IsReadOnly, TextTrimming); others are kept.
         /// </summary>
-        internal override void _hbz(XmlReader reader)
+        internal override void ReadAttribute(XmlReader reader)
         {
             switch (reader.Name)
             {
@@ -252,21 +252,21 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                     this.TextTrimming = ((TextTrimming)(int.Parse(reader.Value, CultureInfo.InvariantCulture)));
                     return;
             }
-            base._hbz(reader);
+            base.ReadAttribute(reader);
         }
 
-        internal override void _hby(XmlWriter writer)
+        internal override void WriteAttributes(XmlWriter writer)
         {
-            if (this._bzo("IsReadOnly"))
+            if (this.IsValueSet("IsReadOnly"))
             {
                 writer.WriteAttributeString("IsReadOnly", ((this.IsReadOnly == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("TextTrimming"))
+            if (this.IsValueSet("TextTrimming"))
             {
                 writer.WriteAttributeString("TextTrimming", ((int)(this.TextTrimming)).ToString(CultureInfo.InvariantCulture));
             }
-            base._hby(writer);
+            base.WriteAttributes(writer);
         }
 
         /// <summary>

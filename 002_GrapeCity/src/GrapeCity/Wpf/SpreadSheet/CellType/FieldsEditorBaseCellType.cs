@@ -50,7 +50,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         private void ApplyInputMethodSetting(FrameworkElement element, string name, DependencyProperty property)
         {
-            if (this._bzo(name))
+            if (this.IsValueSet(name))
             {
                 element.SetValue(property, this.GetValue(name, null));
             }

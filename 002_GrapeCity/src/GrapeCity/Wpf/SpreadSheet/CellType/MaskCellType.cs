@@ -375,7 +375,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 // The element gets a clone of the field set, so editing its fields does not change
                 // this cell type's fields.
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
-                this._bzq(formatPropertyMap, _effective);
+                this.ApplyValues(formatPropertyMap, _effective);
                 this._cbw(_effective);
             }
         }
@@ -473,32 +473,32 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             if ((source is MaskLiteralField))
             {
                 MaskLiteralField _effective = new MaskLiteralField();
-                BuiltinCellTypeBase._bzn(source, _effective, MaskLiteralField.TextProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskLiteralField.TextProperty);
                 return _effective;
             }
             if ((source is MaskEnumerationField))
             {
                 MaskEnumerationField _effective = new MaskEnumerationField();
-                BuiltinCellTypeBase._bzn(source, _effective, MaskEnumerationField.AutoConvertProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskEnumerationField.AutoOpenDropDownProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskEnumerationField.SpinIncrementProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskEnumerationField.AutoConvertProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskEnumerationField.AutoOpenDropDownProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskEnumerationField.SpinIncrementProperty);
                 if (((source as MaskEnumerationField).Items != null))
                 {
                     // The new collection holds the same StringItem instances as the source, not
                     // copies of them.
                     _effective.Items = new System.Collections.ObjectModel.ObservableCollection<StringItem>((source as MaskEnumerationField).Items);
                 }
-                BuiltinCellTypeBase._bzn(source, _effective, MaskEnumerationField.PromptCharProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskEnumerationField.PromptCharProperty);
                 return _effective;
             }
             if ((source is MaskPatternField))
             {
                 MaskPatternField _effective = new MaskPatternField();
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.AutoConvertProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.MaxLengthProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.MinLengthProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.PatternProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.PromptCharProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.AutoConvertProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.MaxLengthProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.MinLengthProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.PatternProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.PromptCharProperty);
                 return _effective;
             }
             throw new System.Exception();
@@ -515,8 +515,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             {
                 // Each display element gets its own clone of the field set.
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
-                this._bzq(formatPropertyMap, _effective);
-                this._bzq(editorPropertyMap, _effective);
+                this.ApplyValues(formatPropertyMap, _effective);
+                this.ApplyValues(editorPropertyMap, _effective);
                 _effective.SpinButtonVisibility = EditBaseCellType._cdf(this.SpinButtonVisibility, false);
                 _effective.SpinButtonStyle = this.SpinButtonStyle;
             }
@@ -530,7 +530,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             {
                 // The editor properties are applied before the field set is replaced, so the loop
                 // below compares each field with the editor's final AutoConvert.
-                this._bzq(editorPropertyMap, element);
+                this.ApplyValues(editorPropertyMap, element);
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
                 for (int index = 0; index < _effective.FieldSet.Fields.Count; index++)
                 {
@@ -829,7 +829,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 element.ApplyTemplate();
             }
             element.SpinButtonVisibility = EditBaseCellType._cdf(this.SpinButtonVisibility, false);
-            double size = BuiltinCellTypeBase._byy;
+            double size = BuiltinCellTypeBase.GridLineWidth;
             System.Windows.Size available = ((measureWidth == true) 
                         ? new System.Windows.Size(double.PositiveInfinity, constraint) : new System.Windows.Size(constraint, double.PositiveInfinity));
             System.Windows.Controls.TextBlock textBlock = element.displayText;
@@ -1184,7 +1184,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             get
             {
-                return BuiltinCellTypeBase._bze;
+                return BuiltinCellTypeBase.MaskCellTypeKey;
             }
         }
         
@@ -1194,7 +1194,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         protected override bool IsRequiredExport()
         {
             return ((this.FieldSet != null) 
-                        || (this._bzp() != null));
+                        || (this.GetUnknownAttributes() != null));
         }
         
         protected override void Import(System.Xml.XmlReader reader, ImportContext context)
@@ -1262,7 +1262,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                         default:
                             // Attributes this type does not know are passed on rather than
                             // dropped.
-                            this._hbz(reader);
+                            this.ReadAttribute(reader);
                             break;
                     }
                 }
@@ -1313,83 +1313,83 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             // Each attribute is written only when its own check passes, so properties left at
             // their defaults produce no attributes.
             writer.WriteStartElement("mct");
-            this._hby(writer);
-            if (this._bzo("AutoConvert"))
+            this.WriteAttributes(writer);
+            if (this.IsValueSet("AutoConvert"))
             {
                 // Booleans are written as "1" and "0", and Import reads them back through
                 // ReadAttributeAsBoolean.
                 writer.WriteAttributeString("AutoConvert", ((this.AutoConvert == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("DefaultActiveFieldIndex"))
+            if (this.IsValueSet("DefaultActiveFieldIndex"))
             {
                 // Numbers and enums are written with the invariant culture so a workbook saved
                 // under one locale reads back under another.
                 writer.WriteAttributeString("DefaultActiveFieldIndex", this.DefaultActiveFieldIndex.ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ExitOnLastChar"))
+            if (this.IsValueSet("ExitOnLastChar"))
             {
                 writer.WriteAttributeString("ExitOnLastChar", ((this.ExitOnLastChar == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("HighlightText"))
+            if (this.IsValueSet("HighlightText"))
             {
                 writer.WriteAttributeString("HighlightText", ((int)(this.HighlightText)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ImeConversionMode"))
+            if (this.IsValueSet("ImeConversionMode"))
             {
                 writer.WriteAttributeString("ImeConversionMode", ((int)(this.ImeConversionMode)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ImeSentenceMode"))
+            if (this.IsValueSet("ImeSentenceMode"))
             {
                 writer.WriteAttributeString("ImeSentenceMode", ((int)(this.ImeSentenceMode)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ImeState"))
+            if (this.IsValueSet("ImeState"))
             {
                 writer.WriteAttributeString("ImeState", ((int)(this.ImeState)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("IsInputMethodEnabled"))
+            if (this.IsValueSet("IsInputMethodEnabled"))
             {
                 writer.WriteAttributeString("IsInputMethodEnabled", ((this.IsInputMethodEnabled == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("PromptChar"))
+            if (this.IsValueSet("PromptChar"))
             {
                 writer.WriteAttributeString("PromptChar", this.PromptChar.ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("RecommendedValue"))
+            if (this.IsValueSet("RecommendedValue"))
             {
                 writer.WriteAttributeString("RecommendedValue", this.RecommendedValue.ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ShowLiterals"))
+            if (this.IsValueSet("ShowLiterals"))
             {
                 writer.WriteAttributeString("ShowLiterals", ((int)(this.ShowLiterals)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ShowRecommendedValue"))
+            if (this.IsValueSet("ShowRecommendedValue"))
             {
                 writer.WriteAttributeString("ShowRecommendedValue", ((this.ShowRecommendedValue == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("SpinButtonVisibility"))
+            if (this.IsValueSet("SpinButtonVisibility"))
             {
                 writer.WriteAttributeString("SpinButtonVisibility", ((int)(this.SpinButtonVisibility)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("TabAction"))
+            if (this.IsValueSet("TabAction"))
             {
                 writer.WriteAttributeString("TabAction", ((int)(this.TabAction)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("UseTextAsValue"))
+            if (this.IsValueSet("UseTextAsValue"))
             {
                 writer.WriteAttributeString("UseTextAsValue", ((this.UseTextAsValue == true) 
                                 ? "1" : "0"));
             }
             // The field set is written only when it has a field collection, even if the property
             // was set.
-            if ((this._bzo("FieldSet") && this.FieldSet.HasFieldCollection))
+            if ((this.IsValueSet("FieldSet") && this.FieldSet.HasFieldCollection))
             {
                 FieldSetSerializer._cgl(writer, this.FieldSet, "FieldSet");
             }
-            if (this._bzo("InputScope"))
+            if (this.IsValueSet("InputScope"))
             {
                 FieldSetSerializer._cfx(writer, this.InputScope, "InputScope");
             }
