@@ -18,11 +18,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         private readonly System.Collections.Generic.Dictionary<DependencyProperty, object> _pendingValues = new System.Collections.Generic.Dictionary<DependencyProperty, object>();
 
         // True while the field's value is coerced from its segment.
-        internal bool _gbv;
+        internal bool _isInternalCoerce;
         // True while the field copies its segment state (no property round trip).
         internal bool _gbx;
         // True while a default value must not be coerced from the segment.
-        internal bool _dxx;
+        internal bool _isValueUpdating;
 
         static NumberField()
         {
@@ -53,27 +53,27 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The executor the field's changes run through; null while detached.
         /// </summary>
-        internal SegmentActionExecutor _gay
+        internal SegmentActionExecutor SegmentsActionExecutor
         {
             get { return Editor == null ? null : Editor.SegmentsActionExecutor; }
         }
 
         internal SegmentActionExecutor _Editor
         {
-            get { return _gay; }
+            get { return SegmentsActionExecutor; }
         }
 
         /// <summary>
         /// The editor's signed number document; null while detached.
         /// </summary>
-        internal SignedNumericEditor _fzr
+        internal SignedNumericEditor NumberSegments
         {
             get { return Editor == null ? null : Editor.Segments as SignedNumericEditor; }
         }
 
         internal SignedNumericEditor _Cell
         {
-            get { return _fzr; }
+            get { return NumberSegments; }
         }
 
         internal System.Collections.Generic.List<TextRange2> _SelectionRanges
@@ -84,7 +84,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Attached to an editor.
         /// </summary>
-        internal bool _dyb
+        internal bool IsAttached
         {
             get { return Editor != null; }
         }
@@ -92,7 +92,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Still being initialized (between BeginInit and EndInit).
         /// </summary>
-        internal bool _dyc
+        internal bool IsInitializing
         {
             get { return !IsInitialized; }
         }
@@ -101,13 +101,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         #region Stored and pending values
 
-        internal static object _flk(object store)
+        internal static object GetStoredValue(object store)
         {
             StrongBox<object> box;
             return store != null && storedValues.TryGetValue(store, out box) ? box.Value : null;
         }
 
-        internal static void _flj(object store, object value)
+        internal static void SetStoredValue(object store, object value)
         {
             if (store == null)
             {
@@ -119,7 +119,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Whether the property has a locally set (or bound) value.
         /// </summary>
-        internal bool _gbi(DependencyProperty property)
+        internal bool IsLocalValueSet(DependencyProperty property)
         {
             return ReadLocalValue(property) != DependencyProperty.UnsetValue;
         }
@@ -132,7 +132,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Keeps a value set while detached, to apply once attached.
         /// </summary>
-        internal void _dwf(DependencyProperty property, object value)
+        internal void KeepPendingValue(DependencyProperty property, object value)
         {
             _pendingValues[property] = value;
         }
@@ -140,7 +140,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Takes a kept value out; false when none was kept.
         /// </summary>
-        internal bool _dwi(DependencyProperty property, out object value)
+        internal bool TakePendingValue(DependencyProperty property, out object value)
         {
             if (_pendingValues.TryGetValue(property, out value))
             {
@@ -152,55 +152,55 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal bool TryGetPendingValue(DependencyProperty property, out object value)
         {
-            return _dwi(property, out value);
+            return TakePendingValue(property, out value);
         }
 
         // The names the decimal part and the separator use for the same stores and flags.
         internal object GetBoxedValue(object store)
         {
-            return _flk(store);
+            return GetStoredValue(store);
         }
 
         internal void SetBoxedValue(object store, object value)
         {
-            _flj(store, value);
+            SetStoredValue(store, value);
         }
 
         internal void StoreLocalValue(DependencyProperty property, object value)
         {
-            _dwf(property, value);
+            KeepPendingValue(property, value);
         }
 
         internal void StorePendingValue(DependencyProperty property, object value)
         {
-            _dwf(property, value);
+            KeepPendingValue(property, value);
         }
 
         internal bool TryGetStoredValue(DependencyProperty property, out object value)
         {
-            return _dwi(property, out value);
+            return TakePendingValue(property, out value);
         }
 
         internal bool IsValueSet(DependencyProperty property)
         {
-            return _gbi(property);
+            return IsLocalValueSet(property);
         }
 
-        internal bool _bzo(DependencyProperty property)
+        internal bool IsPropertySet(DependencyProperty property)
         {
-            return _gbi(property);
+            return IsLocalValueSet(property);
         }
 
         internal bool IsInternalCoerce
         {
-            get { return _gbv; }
-            set { _gbv = value; }
+            get { return _isInternalCoerce; }
+            set { _isInternalCoerce = value; }
         }
 
         internal bool IsValueUpdating
         {
-            get { return _dxx; }
-            set { _dxx = value; }
+            get { return _isValueUpdating; }
+            set { _isValueUpdating = value; }
         }
 
         internal bool HasInvalidInput
@@ -211,22 +211,22 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal bool UsesDisplayValue
         {
-            get { return _dyb; }
+            get { return IsAttached; }
         }
 
         internal bool DefersValueSync
         {
-            get { return _dyc; }
+            get { return IsInitializing; }
         }
 
         internal SegmentActionExecutor SegmentsExecutor
         {
-            get { return _gay; }
+            get { return SegmentsActionExecutor; }
         }
 
         internal SignedNumericEditor SegmentList
         {
-            get { return _fzr; }
+            get { return NumberSegments; }
         }
 
         internal System.Collections.Generic.List<TextRange2> PendingRanges
@@ -265,7 +265,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Shows the segment's text again after an operation was refused while detached.
         /// </summary>
-        internal void _gbj()
+        internal void RestoreDisplayText()
         {
             RefreshDisplayText();
         }
@@ -282,7 +282,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
         }
 
-        internal static void _ftk()
+        internal static void EnsureBaseInitialized()
         {
         }
 
@@ -314,7 +314,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal new virtual bool HasLocalValue
         {
-            get { return _gbi(TextProperty); }
+            get { return IsLocalValueSet(TextProperty); }
         }
 
         internal virtual void LoadLocalSettings()

@@ -203,7 +203,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			{
 				if (this.groupSizesStore != null)
 				{
-					return (int[])_flk(this.groupSizesStore);
+					return (int[])GetStoredValue(this.groupSizesStore);
 				}
 				return null;
 			}
@@ -221,9 +221,9 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			}
 			if (base.Editor != null)
 			{
-				if (base._gay != null)
+				if (base.SegmentsActionExecutor != null)
 				{
-					base._gay._akc(delegate(ActionTarget target, OperationContext context)
+					base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
 					{
 						this.NumberSegmentView.GroupSizes = value;
 						((FieldEditHost)(object)target)._aiq();
@@ -235,11 +235,11 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 				}
 				// The store takes the segment's value back after the set, so it holds whatever the
 				// segment actually accepted.
-				_flj(this.groupSizesStore, this.NumberSegmentView.GroupSizes);
+				SetStoredValue(this.groupSizesStore, this.NumberSegmentView.GroupSizes);
 			}
 			else
 			{
-				_flj(this.groupSizesStore, value);
+				SetStoredValue(this.groupSizesStore, value);
 			}
 		}
 	}
@@ -266,7 +266,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			{
 				if (this.minDigitsStore != null)
 				{
-					return (int)_flk(this.minDigitsStore);
+					return (int)GetStoredValue(this.minDigitsStore);
 				}
 				return 0;
 			}
@@ -287,12 +287,12 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 					throw new ArgumentException(SR.GetString("ArgumentOutOfRangeException.InvalidBoundArgument", "MinDigits", value, 0, MaxDigits), "MinDigits");
 				}
 				this.SetDigitRange(value, MaxDigits);
-				_flj(this.minDigitsStore, this.NumberSegmentView.MinDigits);
+				SetStoredValue(this.minDigitsStore, this.NumberSegmentView.MinDigits);
 				base._nc.HandleTextCommit("MinDigits");
 			}
 			else
 			{
-				_flj(this.minDigitsStore, value);
+				SetStoredValue(this.minDigitsStore, value);
 			}
 		}
 	}
@@ -311,7 +311,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			{
 				if (this.maxDigitsStore != null)
 				{
-					return (int)_flk(this.maxDigitsStore);
+					return (int)GetStoredValue(this.maxDigitsStore);
 				}
 				return 28;
 			}
@@ -334,12 +334,12 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 					throw new ArgumentException(SR.GetString("ArgumentOutOfRangeException.InvalidLowBoundArgument", "MaxDigits", value, this.MinDigits), "MaxDigits");
 				}
 				this.SetDigitRange(MinDigits, value);
-				_flj(this.maxDigitsStore, this.NumberSegmentView.MaxDigits);
+				SetStoredValue(this.maxDigitsStore, this.NumberSegmentView.MaxDigits);
 				base._nc.HandleTextCommit("MaxDigits");
 			}
 			else
 			{
-				_flj(this.maxDigitsStore, value);
+				SetStoredValue(this.maxDigitsStore, value);
 			}
 		}
 	}
@@ -381,9 +381,9 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 	{
 		get
 		{
-			if (!base._gbi(NumberField.TextProperty))
+			if (!base.IsLocalValueSet(NumberField.TextProperty))
 			{
-				return base._gbi(NumberIntegerPartField.ValueProperty);
+				return base.IsLocalValueSet(NumberIntegerPartField.ValueProperty);
 			}
 			return true;
 		}
@@ -394,9 +394,9 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		// The comparison must run before the limits change, because MaxDigits reads from the
 		// segment afterwards.
 		bool flag = maxDigits != MaxDigits;
-		if (base._gay != null)
+		if (base.SegmentsActionExecutor != null)
 		{
-			base._gay._akc(delegate(ActionTarget target, OperationContext context)
+			base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
 			{
 				this.NumberSegmentView.SetDigitLimits(minDigits, maxDigits);
 				((FieldEditHost)(object)target)._aiq();
@@ -425,11 +425,11 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	internal void SyncValueWithSegment()
 	{
-		if (!base._dyb || base._dyc || base._gbx)
+		if (!base.IsAttached || base.IsInitializing || base._gbx)
 		{
-			base._gbv = true;
+			base._isInternalCoerce = true;
 			CoerceValue(NumberIntegerPartField.ValueProperty);
-			base._gbv = false;
+			base._isInternalCoerce = false;
 		}
 		else if (base._nc != null)
 		{
@@ -463,12 +463,12 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		object obj = null;
 		if (this.minDigitsStore != null)
 		{
-			obj = _flk(this.minDigitsStore);
+			obj = GetStoredValue(this.minDigitsStore);
 		}
 		object obj2 = null;
 		if (this.maxDigitsStore != null)
 		{
-			obj2 = _flk(this.maxDigitsStore);
+			obj2 = GetStoredValue(this.maxDigitsStore);
 		}
 		else
 		{
@@ -509,7 +509,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		object obj3 = null;
 		if (this.groupSizesStore != null)
 		{
-			obj3 = _flk(this.groupSizesStore);
+			obj3 = GetStoredValue(this.groupSizesStore);
 		}
 		if (obj3 != null)
 		{
@@ -624,9 +624,9 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 				hasPeriodExceedMaxDigits = obj3.SetNumericValue(value5, false);
 			}
 		}
-		if (base._gay != null)
+		if (base.SegmentsActionExecutor != null)
 		{
-			base._gay._akc(this.ApplyGroupSeparator, false, true, false);
+			base.SegmentsActionExecutor._akc(this.ApplyGroupSeparator, false, true, false);
 		}
 		if (Text != this.NumberSegmentView.Text)
 		{
@@ -681,9 +681,9 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 	{
 		if (base.Editor != null && increment != 0)
 		{
-			if (base._gay != null)
+			if (base.SegmentsActionExecutor != null)
 			{
-				base._gay._akc(delegate(ActionTarget target, OperationContext context)
+				base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
 				{
 					base.Editor.PerformSpinByField(this, increment, false);
 				}, false, true, true);
@@ -700,9 +700,9 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 	{
 		if (base.Editor != null && increment != 0)
 		{
-			if (base._gay != null)
+			if (base.SegmentsActionExecutor != null)
 			{
-				base._gay._akc(delegate(ActionTarget target, OperationContext context)
+				base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
 				{
 					base.Editor.PerformSpinByField(this, increment, true);
 				}, false, true, true);
@@ -997,7 +997,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		{
 			if (base.Editor != null)
 			{
-				return base._fzr.IntegerPart;
+				return base.NumberSegments.IntegerPart;
 			}
 			return null;
 		}
@@ -1025,7 +1025,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	static NumberIntegerPartField()
 	{
-		NumberField._ftk();
+		NumberField.EnsureBaseInitialized();
 		Type forType = typeof(NumberIntegerPartField);
 		NumberIntegerPartField.SpinIncrementProperty = FieldsEditorControl.SpinIncrementProperty.AddOwner(forType, new FrameworkPropertyMetadata(1, FrameworkPropertyMetadataOptions.Inherits, null, CoerceSpinIncrement));
 		NumberIntegerPartField.GroupSeparatorProperty = DependencyProperty.Register("GroupSeparator", typeof(char), forType, new FrameworkPropertyMetadata(Thread.CurrentThread.CurrentCulture.NumberFormat.NumberGroupSeparator[0], FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsRender, OnGroupSeparatorChanged, CoerceGroupSeparator), IsValidGroupSeparator);
@@ -1214,7 +1214,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	internal override void SyncDependencyProperties()
 	{
-		if (base._dwi(NumberIntegerPartField.GroupSeparatorProperty, out var storedSeparator))
+		if (base.TakePendingValue(NumberIntegerPartField.GroupSeparatorProperty, out var storedSeparator))
 		{
 			// When the stored separator equals the current one, SetValue would not raise a change,
 			// so the handler is called directly to push the separator to the segment.
@@ -1232,7 +1232,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			return;
 		}
 		object storedValue;
-		bool flag = base._dwi(NumberIntegerPartField.ValueProperty, out storedValue);
+		bool flag = base.TakePendingValue(NumberIntegerPartField.ValueProperty, out storedValue);
 		if (this.HasBoundValue)
 		{
 			((object)base.Editor.UiScope as GcNumber)._gul = true;
@@ -1251,11 +1251,11 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 					OnValueChanged(this, new DependencyPropertyChangedEventArgs(NumberIntegerPartField.ValueProperty, null, storedValue));
 				}
 			}
-			if (!base._gbi(NumberIntegerPartField.ValueProperty))
+			if (!base.IsLocalValueSet(NumberIntegerPartField.ValueProperty))
 			{
 				base.SetValue(NumberIntegerPartField.ValueProperty, this.Value);
 			}
-			if (!base._gbi(NumberField.TextProperty))
+			if (!base.IsLocalValueSet(NumberField.TextProperty))
 			{
 				base.SetValue(NumberField.TextProperty, Text);
 			}
@@ -1278,8 +1278,8 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 	private static object CoerceSpinIncrement(DependencyObject d, object value)
 	{
 		// An inherited, not locally set SpinIncrement is replaced by the editor's spin increment
-		// while _gbv is set.
-		if (d is NumberIntegerPartField numberIntegerPartField && numberIntegerPartField._gbv && numberIntegerPartField.Editor != null && numberIntegerPartField.ReadLocalValue(NumberIntegerPartField.SpinIncrementProperty) == DependencyProperty.UnsetValue)
+		// while _isInternalCoerce is set.
+		if (d is NumberIntegerPartField numberIntegerPartField && numberIntegerPartField._isInternalCoerce && numberIntegerPartField.Editor != null && numberIntegerPartField.ReadLocalValue(NumberIntegerPartField.SpinIncrementProperty) == DependencyProperty.UnsetValue)
 		{
 			return numberIntegerPartField.Editor.Spin._axv;
 		}
@@ -1291,16 +1291,16 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		if (d is NumberIntegerPartField numberIntegerPartField)
 		{
 			char newChar = (char)e.NewValue;
-			if (numberIntegerPartField._gay != null)
+			if (numberIntegerPartField.SegmentsActionExecutor != null)
 			{
-				numberIntegerPartField._gay._akc(delegate(ActionTarget target, OperationContext context)
+				numberIntegerPartField.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
 				{
 					numberIntegerPartField.SetGroupSeparatorInternal(newChar);
 				}, false, true, false);
 			}
 			else
 			{
-				numberIntegerPartField._dwf(NumberIntegerPartField.GroupSeparatorProperty, newChar);
+				numberIntegerPartField.KeepPendingValue(NumberIntegerPartField.GroupSeparatorProperty, newChar);
 			}
 			if (numberIntegerPartField._nc != null)
 			{
@@ -1327,23 +1327,23 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 	{
 		if (base.Editor == null)
 		{
-			this._dwf(NumberIntegerPartField.ValueProperty, e.NewValue);
+			this.KeepPendingValue(NumberIntegerPartField.ValueProperty, e.NewValue);
 			return;
 		}
 		ValueSource valueSource = DependencyPropertyHelper.GetValueSource(this, e.Property);
 		// A value coming only from the default, and not yet coerced, is coerced now so the segment
 		// content can supply it.
-		if (valueSource.BaseValueSource == BaseValueSource.Default && !valueSource.IsCoerced && !base._dxx)
+		if (valueSource.BaseValueSource == BaseValueSource.Default && !valueSource.IsCoerced && !base._isValueUpdating)
 		{
 			CoerceValue(e.Property);
 		}
-		if (base._gay != null && !this.IsCoercing && !base._gbv)
+		if (base.SegmentsActionExecutor != null && !this.IsCoercing && !base._isInternalCoerce)
 		{
 			OperationContext operationContext = null;
-			base._gay._akk();
+			base.SegmentsActionExecutor._akk();
 			try
 			{
-				operationContext = base._gay._akc(delegate(ActionTarget target, OperationContext context)
+				operationContext = base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
 				{
 					decimal? value = (decimal?)e.NewValue;
 					if (!value.HasValue)
@@ -1425,7 +1425,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			}
 			finally
 			{
-				base._gay._akl();
+				base.SegmentsActionExecutor._akl();
 			}
 			TextInternal = Segment.Text;
 			base.Editor.RaisePendingEvents(operationContext);
@@ -1443,7 +1443,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	private object CoerceValueCore(object value)
 	{
-		if (this._gbv || this.IsCoercing)
+		if (this._isInternalCoerce || this.IsCoercing)
 		{
 			if (this.NumberSegmentView == null)
 			{
@@ -1465,18 +1465,18 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 				return this.Value;
 			}
 		}
-		if (!base._dyb && base._dyc)
+		if (!base.IsAttached && base.IsInitializing)
 		{
 			return num;
 		}
 		decimal? num2 = num;
 		decimal? num3 = this.Value;
-		if (!(num2.GetValueOrDefault() == num3.GetValueOrDefault() && num2.HasValue == num3.HasValue) && base._gay != null)
+		if (!(num2.GetValueOrDefault() == num3.GetValueOrDefault() && num2.HasValue == num3.HasValue) && base.SegmentsActionExecutor != null)
 		{
-			OperationContext operationContext = base._gay._akh(true, true, true);
+			OperationContext operationContext = base.SegmentsActionExecutor._akh(true, true, true);
 			try
 			{
-				base._gay._ham(delegate(ActionTarget target, OperationContext context)
+				base.SegmentsActionExecutor._ham(delegate(ActionTarget target, OperationContext context)
 				{
 					bool flag = true;
 					if (num.HasValue)
@@ -1546,7 +1546,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 				}
 				else
 				{
-					_gbj();
+					RestoreDisplayText();
 				}
 				return this.Value;
 			}
@@ -1558,7 +1558,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 	internal override void WriteXml(XmlWriter writer)
 	{
 		writer.WriteStartElement("NumberIntegerPartField");
-		if (base._gbi(NumberIntegerPartField.GroupSeparatorProperty))
+		if (base.IsLocalValueSet(NumberIntegerPartField.GroupSeparatorProperty))
 		{
 			writer.WriteAttributeString("GroupSeparator", this.GroupSeparator == '\0' ? string.Empty : this.GroupSeparator.ToString());
 		}
@@ -1569,7 +1569,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		}
 		writer.WriteAttributeString("MinDigits", this.MinDigits.ToString(CultureInfo.InvariantCulture));
 		writer.WriteAttributeString("MaxDigits", this.MaxDigits.ToString(CultureInfo.InvariantCulture));
-		if (base._gbi(NumberIntegerPartField.SpinIncrementProperty))
+		if (base.IsLocalValueSet(NumberIntegerPartField.SpinIncrementProperty))
 		{
 			writer.WriteAttributeString("SpinIncrement", this.SpinIncrement.ToString(CultureInfo.InvariantCulture));
 		}
@@ -1610,7 +1610,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 	{
 		try
 		{
-			if (!base._bzo(NumberIntegerPartField.GroupSeparatorProperty))
+			if (!base.IsPropertySet(NumberIntegerPartField.GroupSeparatorProperty))
 			{
 				// Without a set separator, the current culture's first group separator character
 				// is used.
@@ -1625,7 +1625,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		{
 			// An invalid culture separator before initialization falls back to the segment's
 			// current separator. Otherwise the error is rethrown as a format error.
-			if (!((FrameworkElement)this.Editor.UiScope).IsInitialized && !base._bzo(NumberIntegerPartField.GroupSeparatorProperty))
+			if (!((FrameworkElement)this.Editor.UiScope).IsInitialized && !base.IsPropertySet(NumberIntegerPartField.GroupSeparatorProperty))
 			{
 				this.SetValue(NumberIntegerPartField.GroupSeparatorProperty, this.NumberSegmentView.GroupSeparator);
 			}

@@ -101,7 +101,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     {
         internal override ISegment Segment
         {
-            get { return _fzr == null ? null : _fzr.LeadingSign; }
+            get { return NumberSegments == null ? null : NumberSegments.LeadingSign; }
         }
     }
 
@@ -110,7 +110,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
     {
         internal override ISegment Segment
         {
-            get { return _fzr == null ? null : _fzr.TrailingSign; }
+            get { return NumberSegments == null ? null : NumberSegments.TrailingSign; }
         }
     }
 }
