@@ -1502,9 +1502,9 @@ internal class DateFieldsEditor : FieldsEditor
 			{
 				//因為 Literal 是在 OnPreparingDisplayItemContainer 時一起顯示，
 				//所以修改 Text 後需要 InvalidateMeasure 強制再呼叫OnPreparingDisplayItemContainer。
-				if( t.IsInputable && string.IsNullOrEmpty( t.aouc ) && t._gaz != null )
+				if( t.IsInputable && string.IsNullOrEmpty( t.aouc ) && t._visual != null )
 				{
-					t._gaz.InvalidateMeasure();
+					t._visual.InvalidateMeasure();
 				}
 			}
 		}
@@ -2143,9 +2143,9 @@ internal class DateFieldsEditor : FieldsEditor
 			{
 				//因為 Literal 是在 OnPreparingDisplayItemContainer 時一起顯示，
 				//所以修改 Text 後需要 InvalidateMeasure 強制再呼叫OnPreparingDisplayItemContainer。
-				if( t.IsInputable && t._gaz != null )
+				if( t.IsInputable && t._visual != null )
 				{
-					t._gaz.InvalidateMeasure();
+					t._visual.InvalidateMeasure();
 				}
 			}
 		}
@@ -2207,8 +2207,8 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			foreach(var field in Fields)
 			{
-				if(field._gaz != null) {
-					field._gaz._wb();
+				if(field._visual != null) {
+					field._visual._wb();
 				}
 			}
 		}
@@ -2220,9 +2220,9 @@ internal class DateFieldsEditor : FieldsEditor
 			{
 				foreach( var field in gc._ecd )
 				{
-					if( field._gaz != null )
+					if( field._visual != null )
 					{
-						field._gaz._wb();
+						field._visual._wb();
 					}
 				}
 			}
@@ -2281,8 +2281,8 @@ internal class DateFieldsEditor : FieldsEditor
 			container.InvalidateArrange();
 			foreach(var field in _owner._ecd)
 			{
-				if(field._gaz != null) {
-					field._gaz._wb();
+				if(field._visual != null) {
+					field._visual._wb();
 				}
 			}
 		}
@@ -2386,7 +2386,7 @@ internal class DateFieldsEditor : FieldsEditor
 
 		if( ci != null && EditMode == FieldsEditMode.Unfixed && InputMethod.Current.ImeState == InputMethodState.On )
 		{
-			ci._gaz.InvalidateMeasure();
+			ci._visual.InvalidateMeasure();
 		}
 	}
 

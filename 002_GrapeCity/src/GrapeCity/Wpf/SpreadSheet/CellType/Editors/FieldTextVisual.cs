@@ -60,14 +60,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal override System.Windows.Media.Drawing CreateBackgroundDrawing()
         {
             string text = OwnerField.DisplayText ?? string.Empty;
-            if (OwnerField._gby.Count == 0 || SelectionBrush == null)
+            if (OwnerField._selectionRanges.Count == 0 || SelectionBrush == null)
             {
                 return null;
             }
             DrawingGroup group = new DrawingGroup();
             group.Opacity = SelectionOpacity;
             double height = Math.Max(RenderSize.Height, TextSizeHelper.MeasureText(text, OwnerField).Height);
-            foreach (TextRange2 range in OwnerField._gby)
+            foreach (TextRange2 range in OwnerField._selectionRanges)
             {
                 int start = Math.Min(range.Start, text.Length);
                 int end = Math.Min(range.Start + range.Length, text.Length);

@@ -50,7 +50,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal System.Collections.Generic.List<TextRange2> SelectionRanges
         {
-            get { return _gby; }
+            get { return _selectionRanges; }
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal CellEditorVisual Mask
         {
-            get { return _gaz; }
+            get { return _visual; }
         }
 
         /// <summary>

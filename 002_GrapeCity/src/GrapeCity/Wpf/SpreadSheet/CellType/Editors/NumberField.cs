@@ -78,7 +78,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal System.Collections.Generic.List<TextRange2> _SelectionRanges
         {
-            get { return _gby; }
+            get { return _selectionRanges; }
         }
 
         /// <summary>
@@ -231,12 +231,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal System.Collections.Generic.List<TextRange2> PendingRanges
         {
-            get { return _gby; }
+            get { return _selectionRanges; }
         }
 
         internal CellEditorVisual Visual
         {
-            get { return _gaz; }
+            get { return _visual; }
         }
 
         /// <summary>

@@ -1087,9 +1087,9 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		{
 			base.RefreshImeText();
 		}
-		if (aouc == text && base._gaz != null)
+		if (aouc == text && base._visual != null)
 		{
-			base._gaz.Refresh();
+			base._visual.Refresh();
 		}
 	}
 
@@ -1194,7 +1194,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	internal override void RebuildSegmentRanges()
 	{
-		base._gby.Clear();
+		base._selectionRanges.Clear();
 		if (!this.HasActiveText || string.IsNullOrEmpty(this.fullText))
 		{
 			return;
@@ -1208,7 +1208,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		}
 		if (num > 0)
 		{
-			base._gby.Add(new TextRange2(0, num));
+			base._selectionRanges.Add(new TextRange2(0, num));
 		}
 	}
 
