@@ -621,7 +621,7 @@ internal class DateFieldsEditor : FieldsEditor
 	}
 
 	/// <summary>
-	/// Spins the whole value by a time span. With wrapping (_axx) on, stepping past high lands on
+	/// Spins the whole value by a time span. With wrapping (Wrap) on, stepping past high lands on
 	/// low and the reverse. With it off, it stops at the bound. A value outside the range first
 	/// snaps to the bound on the far side of the direction of travel.
 	/// </summary>
@@ -641,7 +641,7 @@ internal class DateFieldsEditor : FieldsEditor
 
 		if(DisplayMode != ValidateMode._ftg)
 		{
-			ValueHolder.ShiftValue(autoInc ? value : -(value), Spin._axx);
+			ValueHolder.ShiftValue(autoInc ? value : -(value), Spin.Wrap);
 		}
 		else
 		{
@@ -660,7 +660,7 @@ internal class DateFieldsEditor : FieldsEditor
 						if(ts.Ticks > 0)
 						{
 							if(Value.Value == high){
-								if(Spin._axx){
+								if(Spin.Wrap){
 									ValueHolder.Value = new DateTime?(low);
 								}else{
 									needLowerSegmentProcess = false;
@@ -668,13 +668,13 @@ internal class DateFieldsEditor : FieldsEditor
 							}else if(Value.Value > high || Value.Value < low){
 								ValueHolder.Value = new DateTime?(low);
 							}else{
-								ValueHolder.ShiftValue(autoInc ? value : -(value), Spin._axx);
+								ValueHolder.ShiftValue(autoInc ? value : -(value), Spin.Wrap);
 							}
 						}
 						else
 						{
 							if(Value.Value == low){
-								if(Spin._axx){
+								if(Spin.Wrap){
 									ValueHolder.Value = new DateTime?(high);
 								}else{
 									needLowerSegmentProcess = false;
@@ -682,7 +682,7 @@ internal class DateFieldsEditor : FieldsEditor
 							}else if(Value.Value < low || Value.Value > high){
 								ValueHolder.Value = new DateTime?(high);
 							}else{
-								ValueHolder.ShiftValue(autoInc ? value : -(value), Spin._axx);
+								ValueHolder.ShiftValue(autoInc ? value : -(value), Spin.Wrap);
 							}
 						}
 					}
@@ -706,7 +706,7 @@ internal class DateFieldsEditor : FieldsEditor
 							// A partly typed value is shifted first and only then clamped. The
 							// clamp goes through SetAdjustedValue, which nulls a result outside
 							// the owner's MinDate/MaxDate.
-							ValueHolder.ShiftValue(autoInc ? value : -(value), Spin._axx);
+							ValueHolder.ShiftValue(autoInc ? value : -(value), Spin.Wrap);
 							//交互操作后修正（不依赖结果的特有业务）
 							if(CheckRange(Value, false) != OperationResult.Success)
 							{
@@ -773,7 +773,7 @@ internal class DateFieldsEditor : FieldsEditor
 		CharPosition lastPos = Segments.SelectionEnd;
 		if(DisplayMode != ValidateMode._ftg)
 		{
-			field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+			field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 		}
 		else
 		{
@@ -796,7 +796,7 @@ internal class DateFieldsEditor : FieldsEditor
 								ValueHolder.Value = low;
 							}else if(Value.Value == high || ValueHolder.IsAtMaximum){
 								if(!isDateField) {
-									field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+									field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 									// This records whether the field spin pushed the value to or
 									// past high, so the final clamp can wrap to low instead of
 									// sticking at high.
@@ -804,11 +804,11 @@ internal class DateFieldsEditor : FieldsEditor
 								}
 								else
 								{
-									if (Spin._axx)
+									if (Spin.Wrap)
 									{
 										if (ValueHolder.IsAtMaximum)
 										{
-											field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+											field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 										}
 										else
 										{
@@ -821,7 +821,7 @@ internal class DateFieldsEditor : FieldsEditor
 									}
 								}
 							}else{
-								field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+								field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							}
 						}
 						else
@@ -830,16 +830,16 @@ internal class DateFieldsEditor : FieldsEditor
 								ValueHolder.Value = high;
 							}else if(Value.Value == low || ValueHolder.IsAtMinimum){
 								if(!isDateField) {
-									field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+									field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 									isLowerSegmentReached = Value.Value <= low;
 								}
 								else
 								{
-									if (Spin._axx)
+									if (Spin.Wrap)
 									{
 										if (ValueHolder.IsAtMinimum)
 										{
-											field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+											field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 										}
 										else
 										{
@@ -852,7 +852,7 @@ internal class DateFieldsEditor : FieldsEditor
 									}
 								}
 							}else{
-								field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+								field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							}
 						}
 					}
@@ -871,7 +871,7 @@ internal class DateFieldsEditor : FieldsEditor
 						}
 						else if(Segments.Status == SegmentStatus.Part || EditMode == FieldsEditMode.Unfixed)
 						{
-							field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+							field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							//交互操作后修正（不依赖结果的特有业务）
 							if(CheckRange(Value, false) != OperationResult.Success)
 							{
@@ -891,7 +891,7 @@ internal class DateFieldsEditor : FieldsEditor
                         // the nearer bound.
                         if (Value.Value > high)
                         {
-                            if (isLowerSegmentReached && Spin._axx)
+                            if (isLowerSegmentReached && Spin.Wrap)
                             {
                                 ValueHolder.Value = low;
                             }
@@ -902,7 +902,7 @@ internal class DateFieldsEditor : FieldsEditor
                         }
                         else if (Value.Value < low)
                         {
-                            if (isLowerSegmentReached && Spin._axx)
+                            if (isLowerSegmentReached && Spin.Wrap)
                             {
                                 ValueHolder.Value = high;
                             }
@@ -981,7 +981,7 @@ internal class DateFieldsEditor : FieldsEditor
 			if(hasValue)
 			{
 				delta = autoInc ? delta : -(delta);
-				if(Spin._axx == false)
+				if(Spin.Wrap == false)
 				{
 					if(Value == high && delta > TimeSpan.Zero)
 					{
@@ -1025,7 +1025,7 @@ internal class DateFieldsEditor : FieldsEditor
 			if(hasValue)
 			{
 				increment = autoInc ? increment : -increment;
-				if( Spin._axx == false )
+				if( Spin.Wrap == false )
 				{
 					if( Value != null && IsDateFieldSpinBounded(field as DateInputField) )
 					{
@@ -1214,7 +1214,7 @@ internal class DateFieldsEditor : FieldsEditor
 	#region Spininterval
 	internal void OnSpinIncrementChanged(DependencyPropertyChangedEventArgs e)
 	{
-		Spin._axv = (int)e.NewValue;
+		Spin.Increment = (int)e.NewValue;
 		if( HasFields )
 		{
 			foreach(var field in Fields)

@@ -138,7 +138,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             DateInputField field = (DateInputField)d;
             if (field._gbv && field.DateEditor != null && field.ReadLocalValue(SpinIncrementProperty) == DependencyProperty.UnsetValue)
             {
-                return field.DateEditor.Spin._axv;
+                return field.DateEditor.Spin.Increment;
             }
             return baseValue;
         }

@@ -1038,18 +1038,18 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 	internal static void OnSpinUpExecuted(object sender, ExecutedRoutedEventArgs e)
 	{
 		NumberIntegerPartField numberIntegerPartField = sender as NumberIntegerPartField;
-		if (numberIntegerPartField != null && numberIntegerPartField.Editor != null && !numberIntegerPartField.Editor.ReadOnly && numberIntegerPartField.Editor.Enabled && numberIntegerPartField.Editor.Spin._axu)
+		if (numberIntegerPartField != null && numberIntegerPartField.Editor != null && !numberIntegerPartField.Editor.ReadOnly && numberIntegerPartField.Editor.Enabled && numberIntegerPartField.Editor.Spin.AllowSpin)
 		{
-			numberIntegerPartField.DoSpinUp((e.Parameter == null) ? numberIntegerPartField.Editor.Spin._axv : ((int?)e.Parameter).Value);
+			numberIntegerPartField.DoSpinUp((e.Parameter == null) ? numberIntegerPartField.Editor.Spin.Increment : ((int?)e.Parameter).Value);
 		}
 	}
 
 	internal static void OnSpinDownExecuted(object sender, ExecutedRoutedEventArgs e)
 	{
 		NumberIntegerPartField numberIntegerPartField = sender as NumberIntegerPartField;
-		if (numberIntegerPartField != null && numberIntegerPartField.Editor != null && !numberIntegerPartField.Editor.ReadOnly && numberIntegerPartField.Editor.Enabled && numberIntegerPartField.Editor.Spin._axu)
+		if (numberIntegerPartField != null && numberIntegerPartField.Editor != null && !numberIntegerPartField.Editor.ReadOnly && numberIntegerPartField.Editor.Enabled && numberIntegerPartField.Editor.Spin.AllowSpin)
 		{
-			numberIntegerPartField.DoSpinDown((e.Parameter == null) ? numberIntegerPartField.Editor.Spin._axv : ((int?)e.Parameter).Value);
+			numberIntegerPartField.DoSpinDown((e.Parameter == null) ? numberIntegerPartField.Editor.Spin.Increment : ((int?)e.Parameter).Value);
 		}
 	}
 
@@ -1058,7 +1058,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		if (!e.Handled && sender is ISpinTarget && (e.Parameter == null || e.Parameter is int))
 		{
 			NumberIntegerPartField numberIntegerPartField = sender as NumberIntegerPartField;
-			if (numberIntegerPartField != null && numberIntegerPartField.Editor != null && !numberIntegerPartField.Editor.ReadOnly && numberIntegerPartField.Editor.Enabled && numberIntegerPartField.Editor.Spin._axu)
+			if (numberIntegerPartField != null && numberIntegerPartField.Editor != null && !numberIntegerPartField.Editor.ReadOnly && numberIntegerPartField.Editor.Enabled && numberIntegerPartField.Editor.Spin.AllowSpin)
 			{
 				e.CanExecute = numberIntegerPartField._nc.CanSpinByField(numberIntegerPartField, (e.Parameter == null) ? numberIntegerPartField.SpinIncrement : ((int?)e.Parameter).Value, FieldsEditingCommands.SpinUp == e.Command);
 				e.Handled = true;
@@ -1281,7 +1281,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		// while _isInternalCoerce is set.
 		if (d is NumberIntegerPartField numberIntegerPartField && numberIntegerPartField._isInternalCoerce && numberIntegerPartField.Editor != null && numberIntegerPartField.ReadLocalValue(NumberIntegerPartField.SpinIncrementProperty) == DependencyProperty.UnsetValue)
 		{
-			return numberIntegerPartField.Editor.Spin._axv;
+			return numberIntegerPartField.Editor.Spin.Increment;
 		}
 		return value;
 	}

@@ -50,23 +50,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return _allowSpin; }
         }
 
-        // Short names the field classes read.
-        internal bool _axu
-        {
-            get { return AllowSpin; }
-        }
-
-        internal int _axv
-        {
-            get { return Increment; }
-            set { Increment = value; }
-        }
-
-        internal bool _axx
-        {
-            get { return Wrap; }
-        }
-
         internal void RaiseSpinUp(FieldsEditor editor, EventArgs e)
         {
             EventHandler handler = SpinUp;
