@@ -122,7 +122,7 @@ internal class DateFieldsEditor : FieldsEditor
 								// Only the three listed modes are valid.
 								throw new ArgumentException("value");
 						}
-						parts._aiq();
+						parts.MoveToDefaultSelection();
 					}
 					if(oldValue != null)
 					{
@@ -268,7 +268,7 @@ internal class DateFieldsEditor : FieldsEditor
 			oc = SegmentsActionExecutor.Execute(new OperationCallback((segs, context) =>
 			{
 				ValueHolder.Value = value;
-				((FieldEditHost)segs)._aiq();
+				((FieldEditHost)segs).MoveToDefaultSelection();
 				context.OperationResult |= RaiseSegmentsMaxMinValidateEvnet(true);
 			}), true, true);
 		}
@@ -593,7 +593,7 @@ internal class DateFieldsEditor : FieldsEditor
 
 		// The spin is applied only when segments exist and the editor is writable or this is an
 		// auto-increment. The SpinUp event is raised either way.
-		if(Segments._hgr.Count > 0)
+		if(Segments.Fields.Count > 0)
 		{
 			if(autoInc == true || ReadOnly == false)
 			{
@@ -610,7 +610,7 @@ internal class DateFieldsEditor : FieldsEditor
 			SpinByTime(value, false);
 		};
 
-		if(Segments._hgr.Count > 0)
+		if(Segments.Fields.Count > 0)
 		{
 			if(autoInc == true || ReadOnly == false)
 			{
@@ -627,7 +627,7 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	private void SpinByTime(TimeSpan value, bool autoInc)
 	{
-		if(Segments._hgr.Count <= 0)
+		if(Segments.Fields.Count <= 0)
 		{
 			return;
 		}
@@ -737,7 +737,7 @@ internal class DateFieldsEditor : FieldsEditor
 		// Value rebuilds the segment text and would otherwise move it.
 		if(pos.SegmentIndex != -1)
 		{
-			pos = new CharPosition(pos.SegmentIndex, Segments._hgr[pos.SegmentIndex].SelectionEnd);
+			pos = new CharPosition(pos.SegmentIndex, Segments.Fields[pos.SegmentIndex].SelectionEnd);
 		}
 		else
 		{
@@ -918,7 +918,7 @@ internal class DateFieldsEditor : FieldsEditor
 
 		if(lastPos.SegmentIndex != -1)
 		{
-			lastPos = new CharPosition(lastPos.SegmentIndex, Segments._hgr[lastPos.SegmentIndex].SelectionEnd);
+			lastPos = new CharPosition(lastPos.SegmentIndex, Segments.Fields[lastPos.SegmentIndex].SelectionEnd);
 		}
 		else
 		{
@@ -963,7 +963,7 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	internal bool CanSpinByTime(TimeSpan delta, bool autoInc)
 	{
-		if(Segments._hgr.Count <= 0)
+		if(Segments.Fields.Count <= 0)
 		{
 			return false;
 		}
@@ -1863,7 +1863,7 @@ internal class DateFieldsEditor : FieldsEditor
 		var parts = Segments as FieldEditHost;
 		if(parts != null)
 		{
-			parts._aiq();
+			parts.MoveToDefaultSelection();
 		}
 	}
 
@@ -2419,7 +2419,7 @@ internal class DateFieldsEditor : FieldsEditor
 	private void SetNowCore(ActionTarget segs, OperationContext oc)
 	{
 		ValueHolder.Value = ClampValue(new DateTime?(DateTime.Now), false);
-		((FieldEditHost)segs)._aiq();
+		((FieldEditHost)segs).MoveToDefaultSelection();
 		oc.OperationResult |= RaiseSegmentsMaxMinValidateEvnet(false);
 	}
 

@@ -72,7 +72,7 @@ internal partial class FieldEditHost : AlternateTextHolder2
     /// </summary>
     internal void ClearSegmentsActionFlags()
     {
-        _aiq();
+        MoveToDefaultSelection();
     }
 
     internal SegmentCollection SegmentList

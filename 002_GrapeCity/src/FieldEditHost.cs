@@ -24,9 +24,9 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
 
     /// <summary>
     /// Set while the literals are shown in place of the input; the text is then read-only until
-    /// _gwz ends it.
+    /// HideLiterals ends it.
     /// </summary>
-    internal bool _hfx;
+    internal bool _isReadOnly;
 
     public FieldEditHost()
     {
@@ -37,14 +37,6 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
     public event EventHandler TextChanged;
 
     public override SegmentCollection Fields
-    {
-        get
-        {
-            return _segments;
-        }
-    }
-
-    internal SegmentCollection _hgr
     {
         get
         {
@@ -97,11 +89,11 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
     {
         get
         {
-            return _hfx;
+            return _isReadOnly;
         }
         protected set
         {
-            _hfx = value;
+            _isReadOnly = value;
         }
     }
 
@@ -125,7 +117,7 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
     /// <summary>
     /// Puts the caret at DefaultSelection.
     /// </summary>
-    internal void _aiq()
+    internal void MoveToDefaultSelection()
     {
         CharPosition position = DefaultSelection;
         SetSelection(position, position);
@@ -134,17 +126,17 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
     /// <summary>
     /// Ends the literal display started by ShowLiterals, so the text can be edited again.
     /// </summary>
-    internal void _gwz()
+    internal void HideLiterals()
     {
-        _hfx = false;
+        _isReadOnly = false;
     }
 
     /// <summary>
-    /// Shows the literals and makes the text read-only until _gwz.
+    /// Shows the literals and makes the text read-only until HideLiterals.
     /// </summary>
     internal void ShowLiterals()
     {
-        _hfx = true;
+        _isReadOnly = true;
     }
 
     public override void SetSelection(CharPosition start, CharPosition end)
@@ -346,7 +338,7 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
             segment.Clear();
         }
 
-        _aiq();
+        MoveToDefaultSelection();
         RaiseTextChanged();
     }
 
@@ -471,7 +463,7 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
             pair.Key.RestoreState(pair.Value);
         }
 
-        _hfx = documentState.ReadOnly;
+        _isReadOnly = documentState.ReadOnly;
         _haf(documentState.SelectionStart, documentState.SelectionEnd, false);
     }
 
@@ -489,7 +481,7 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
         {
             SelectionStart = target._selectionStart;
             SelectionEnd = target._selectionEnd;
-            ReadOnly = target._hfx;
+            ReadOnly = target._isReadOnly;
             SegmentStates = new List<KeyValuePair<ISnapable, object>>();
             foreach (ISegment segment in target._segments)
             {

@@ -63,15 +63,15 @@ internal partial class SignedNumericEditor : FieldEditHost
       _trailingSign = new SignSegment(string.Empty, string.Empty, SignState.Positive);
       // Segments are added in index order, so LeadingSignIndex through TrailingSignIndex match
       // their positions in the collection.
-      _hgr._fnk();
-      _hgr.Add(_leadingSign);
-      _hgr.Add(_integerPart);
-      _hgr.Add(_separator);
-      _hgr.Add(_fractionPart);
-      _hgr.Add(_trailingSign);
-      _hgr._fnj();
+      Fields._fnk();
+      Fields.Add(_leadingSign);
+      Fields.Add(_integerPart);
+      Fields.Add(_separator);
+      Fields.Add(_fractionPart);
+      Fields.Add(_trailingSign);
+      Fields._fnj();
       SetSign(SignState.Positive);
-      _aiq();
+      MoveToDefaultSelection();
     }
     #endregion
 
@@ -244,7 +244,7 @@ internal partial class SignedNumericEditor : FieldEditHost
 
     public override bool IsReadOnly
     {
-      get { return this._hfx; }
+      get { return this._isReadOnly; }
       protected set { }
     }
 
@@ -274,8 +274,8 @@ internal partial class SignedNumericEditor : FieldEditHost
           result = OperationResult.HasInvalid;
         }
       }
-      if (this._hfx)
-        this._gwz();
+      if (this._isReadOnly)
+        this.HideLiterals();
 
       var sign = this.CurrentSign;
       OperationResult signResult;
@@ -329,8 +329,8 @@ internal partial class SignedNumericEditor : FieldEditHost
           result = OperationResult.HasInvalid;
         a = t;
       }
-      if (this._hfx)
-        this._gwz();
+      if (this._isReadOnly)
+        this.HideLiterals();
 
       var e = string.IsNullOrEmpty(FilterInput(a, false, true, false));
       var f = Text == SelectedText;
@@ -381,9 +381,9 @@ internal partial class SignedNumericEditor : FieldEditHost
         }
         return OperationResult.Success;
       }
-      else if (_hfx)
+      else if (_isReadOnly)
       {
-        this._gwz();
+        this.HideLiterals();
         return OperationResult.Success;
       }
       else if (IsClearable && IntegerPart.Digits.Length == IntegerPart.MinDigits && string.IsNullOrEmpty(IntegerPart.Digits.TrimStart('0')) &&
@@ -418,12 +418,12 @@ internal partial class SignedNumericEditor : FieldEditHost
       // those before it.
       for (int i = e.SegmentIndex; i >= s.SegmentIndex; i--)
       {
-        result |= _hgr[i].Remove();
+        result |= Fields[i].Remove();
       }
 
       result |= this.RaiseEdit(null);
       // Puts the caret at the end of what is left in the first segment touched.
-      CharPosition si = new CharPosition(s.SegmentIndex, _hgr[s.SegmentIndex].SelectionEnd);
+      CharPosition si = new CharPosition(s.SegmentIndex, Fields[s.SegmentIndex].SelectionEnd);
       this._haf(si, si);
       return result;
     }
@@ -434,13 +434,13 @@ internal partial class SignedNumericEditor : FieldEditHost
       _fractionPart.Clear();
       _separator.Clear();
       _integerPart.Clear();
-      _aiq();
+      MoveToDefaultSelection();
     }
 
     public override OperationResult SetText(ref string value)
     {
-      if (this._hfx)
-        this._gwz();
+      if (this._isReadOnly)
+        this.HideLiterals();
 
       if (string.IsNullOrEmpty(value))
       {
@@ -533,7 +533,7 @@ internal partial class SignedNumericEditor : FieldEditHost
 
       if (result == OperationResult.Success)
       {
-        this._aiq();
+        this.MoveToDefaultSelection();
         return result;
       }
 
@@ -582,7 +582,7 @@ internal partial class SignedNumericEditor : FieldEditHost
         result |= this._separator.Remove();
         result |= this._integerPart.RemoveSelection(true);
         cpS = SelectionStart < SelectionEnd ? SelectionStart : SelectionEnd;
-        cpS.Offset = _hgr[cpS.SegmentIndex].SelectionEnd;
+        cpS.Offset = Fields[cpS.SegmentIndex].SelectionEnd;
       }
       
       int separatorIndex = t.IndexOf(this.Separator.DecimalSeparator);
@@ -914,7 +914,7 @@ internal partial class SignedNumericEditor : FieldEditHost
       OperationResult result = SetNumericText(value, isSetStartZero);
       if (result == OperationResult.Success)
       {
-        this._aiq();
+        this.MoveToDefaultSelection();
         return true;
       }
 

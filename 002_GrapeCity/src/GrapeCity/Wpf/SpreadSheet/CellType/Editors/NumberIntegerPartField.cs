@@ -226,7 +226,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 					base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
 					{
 						this.NumberSegmentView.GroupSizes = value;
-						((FieldEditHost)(object)target)._aiq();
+						((FieldEditHost)(object)target).MoveToDefaultSelection();
 					}, false, true, false);
 				}
 				else
@@ -399,7 +399,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
 			{
 				this.NumberSegmentView.SetDigitLimits(minDigits, maxDigits);
-				((FieldEditHost)(object)target)._aiq();
+				((FieldEditHost)(object)target).MoveToDefaultSelection();
 			}, false, true, false);
 		}
 		else
@@ -449,7 +449,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		try
 		{
 			this.NumberSegmentView.GroupSeparator = separator;
-			this._nc.NumberSegments._aiq();
+			this._nc.NumberSegments.MoveToDefaultSelection();
 		}
 		catch (ArgumentException)
 		{
