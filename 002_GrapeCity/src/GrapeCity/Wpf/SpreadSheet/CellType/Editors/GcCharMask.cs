@@ -35,9 +35,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             "AcceptsCrLf", typeof(CrLfMode), typeof(GcCharMask), new FrameworkPropertyMetadata(default(CrLfMode)));
 
         // The box presenter from the template.
-        internal CharBoxPresenter _gde;
+        internal CharBoxPresenter _charBoxPresenter;
         // The editor that types into the boxes.
-        internal MaskedTextEditor _gdf;
+        internal MaskedTextEditor _editor;
         // The boxes.
         internal CharBoxCollection _go = new CharBoxCollection();
 
@@ -53,17 +53,17 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         public GcCharMask()
         {
-            _gdf = new MaskedTextEditor(this);
+            _editor = new MaskedTextEditor(this);
         }
 
         internal new MaskedTextEditor Editor
         {
-            get { return _gdf; }
+            get { return _editor; }
         }
 
         internal CharBoxPresenter CharBoxPresenter
         {
-            get { return _gde; }
+            get { return _charBoxPresenter; }
         }
 
         internal CharBoxCollection CharBoxes
@@ -133,10 +133,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            _gde = GetTemplateChild(CharBoxPresenterPartName) as CharBoxPresenter;
-            if (_gde != null)
+            _charBoxPresenter = GetTemplateChild(CharBoxPresenterPartName) as CharBoxPresenter;
+            if (_charBoxPresenter != null)
             {
-                _gde.Owner = this;
+                _charBoxPresenter.Owner = this;
                 RefreshCharBoxes();
             }
         }
@@ -170,9 +170,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal void RefreshCharBoxes()
         {
-            if (_gde != null)
+            if (_charBoxPresenter != null)
             {
-                _gde.SyncCharBox();
+                _charBoxPresenter.SyncCharBox();
             }
         }
 
@@ -186,7 +186,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             mask._isSyncing = true;
             try
             {
-                mask._gdf.Value = (string)e.NewValue;
+                mask._editor.Value = (string)e.NewValue;
             }
             finally
             {
@@ -196,7 +196,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 string text = mask._pendingSelectedText;
                 mask._pendingSelectedText = null;
-                mask._gdf.SelectedText = text;
+                mask._editor.SelectedText = text;
             }
         }
 

@@ -121,9 +121,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                     }
 
                     InvalidateEditor();
-                    if (_y != null && _y._gde != null)
+                    if (_y != null && _y._charBoxPresenter != null)
                     {
-                        _y._gde.InvalidateArrange();
+                        _y._charBoxPresenter.InvalidateArrange();
                     }
                 }
             }
@@ -156,9 +156,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 {
                     _fontStretch = value;
                     InvalidateEditor();
-                    if (_y != null && _y._gde != null)
+                    if (_y != null && _y._charBoxPresenter != null)
                     {
-                        _y._gde.InvalidateArrange();
+                        _y._charBoxPresenter.InvalidateArrange();
                     }
                 }
             }
@@ -191,9 +191,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 {
                     _fontStyle = value;
                     InvalidateEditor();
-                    if (_y != null && _y._gde != null)
+                    if (_y != null && _y._charBoxPresenter != null)
                     {
-                        _y._gde.InvalidateArrange();
+                        _y._charBoxPresenter.InvalidateArrange();
                     }
                 }
             }
@@ -226,9 +226,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 {
                     _fontWeight = value;
                     InvalidateEditor();
-                    if (_y != null && _y._gde != null)
+                    if (_y != null && _y._charBoxPresenter != null)
                     {
-                        _y._gde.InvalidateArrange();
+                        _y._charBoxPresenter.InvalidateArrange();
                     }
                 }
             }
@@ -434,7 +434,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
             if (_y != null)
             {
-                _y._gdf.UpdateCaretVisual();
+                _y._editor.UpdateCaretVisual();
             }
         }
 
@@ -642,9 +642,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             // the font, which is when _fjm or _fjn is NaN.
             if (double.IsNaN(_fjm) || double.IsNaN(_fjn))
             {
-                if (_y != null && _y._gde != null)
+                if (_y != null && _y._charBoxPresenter != null)
                 {
-                    _y._gde.InvalidateMeasure();
+                    _y._charBoxPresenter.InvalidateMeasure();
                 }
             }
         }
@@ -777,9 +777,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             get
             {
-                if (_y != null && _y._gdf != null)
+                if (_y != null && _y._editor != null)
                 {
-                    return _y._gdf.GetRawCharAt(_y._go.IndexOf(this));
+                    return _y._editor.GetRawCharAt(_y._go.IndexOf(this));
                 }
                 else
                 {
@@ -800,9 +800,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             get
             {
-                if (_y != null && _y._gdf != null)
+                if (_y != null && _y._editor != null)
                 {
-                    var drvInput = _y._gdf;
+                    var drvInput = _y._editor;
 
                     CharMaskKind pos;
                     if (drvInput.InputDirection == Editors.CharMaskInputDirection.Default)
@@ -849,24 +849,24 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             get
             {
-                if (_y != null && _y._gdf != null)
+                if (_y != null && _y._editor != null)
                 {
                     var text = CellDisplayText;
                     // While editing is locked, each character is replaced by '*' if SuspendEditing
                     // is set, or by the placeholder character otherwise. The length is kept, so an
                     // empty value stays empty.
-                    if (_y._gdf.IsEditingLocked())
+                    if (_y._editor.IsEditingLocked())
                     {
                         var sb = new System.Text.StringBuilder();
                         for (int i = 0; i < text.Length; i++)
                         {
-                            if (_y._gdf.SuspendEditing)
+                            if (_y._editor.SuspendEditing)
                             {
                                 sb.Append('*');
                             }
                             else
                             {
-                                sb.Append(_y._gdf.PlaceholderChar);
+                                sb.Append(_y._editor.PlaceholderChar);
                             }
                         }
                         return sb.ToString();
