@@ -33,16 +33,16 @@ internal abstract class ActionTarget
     /// <summary>
     /// Sets the selection as given, and hands it on to the segments.
     /// </summary>
-    internal void _haf(CharPosition start, CharPosition end)
+    internal void SetRawSelection(CharPosition start, CharPosition end)
     {
-        _haf(start, end, true);
+        SetRawSelection(start, end, true);
     }
 
     /// <summary>
     /// Sets the selection as given; the segments' own selections follow only when
     /// updateSegments is true.
     /// </summary>
-    internal abstract void _haf(CharPosition start, CharPosition end, bool updateSegments);
+    internal abstract void SetRawSelection(CharPosition start, CharPosition end, bool updateSegments);
 
     public abstract OperationResult Insert(ref string text);
 

@@ -743,7 +743,7 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			pos = Segments.SelectionEnd;
 		}
-		Segments._haf(pos, pos);
+		Segments.SetRawSelection(pos, pos);
 	}
 
 	/// <summary>
@@ -924,7 +924,7 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			lastPos = Segments.SelectionEnd;
 		}
-		Segments._haf(lastPos, lastPos);
+		Segments.SetRawSelection(lastPos, lastPos);
 	}
 
 	/// <summary>
@@ -2462,7 +2462,7 @@ internal class DateFieldsEditor : FieldsEditor
 		}
 
 		var pos = CursorNavigator.GetLastPosition(segs, true, false);
-		segs._haf(pos, pos);
+		segs.SetRawSelection(pos, pos);
 	}
 
 	private void UpdateAlternateText(ActionTarget segs, OperationContext oc)

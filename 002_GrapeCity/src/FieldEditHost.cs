@@ -141,10 +141,10 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
 
     public override void SetSelection(CharPosition start, CharPosition end)
     {
-        _haf(Clamp(start), Clamp(end), true);
+        SetRawSelection(Clamp(start), Clamp(end), true);
     }
 
-    internal override void _haf(CharPosition start, CharPosition end, bool updateSegments)
+    internal override void SetRawSelection(CharPosition start, CharPosition end, bool updateSegments)
     {
         _selectionStart = start;
         _selectionEnd = end;
@@ -292,7 +292,7 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
             result |= OperationResult.HasUnprocessedInput;
         }
 
-        _haf(caret, caret, true);
+        SetRawSelection(caret, caret, true);
         RaiseTextChanged();
         return result;
     }
@@ -326,7 +326,7 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
         }
 
         CharPosition caret = new CharPosition(first.SegmentIndex, _segments[first.SegmentIndex].SelectionEnd);
-        _haf(caret, caret, true);
+        SetRawSelection(caret, caret, true);
         RaiseTextChanged();
         return result;
     }
@@ -464,7 +464,7 @@ internal partial class FieldEditHost : ActionTarget, ISnapable
         }
 
         _isReadOnly = documentState.ReadOnly;
-        _haf(documentState.SelectionStart, documentState.SelectionEnd, false);
+        SetRawSelection(documentState.SelectionStart, documentState.SelectionEnd, false);
     }
 
     /// <summary>

@@ -131,6 +131,6 @@ internal static class ActionTargetExtensions
     /// </summary>
     public static void SetSelection(this ActionTarget target, CharPosition start, CharPosition end, bool updateSegments)
     {
-        target._haf(start, end, updateSegments);
+        target.SetRawSelection(start, end, updateSegments);
     }
 }

@@ -424,7 +424,7 @@ internal partial class SignedNumericEditor : FieldEditHost
       result |= this.RaiseEdit(null);
       // Puts the caret at the end of what is left in the first segment touched.
       CharPosition si = new CharPosition(s.SegmentIndex, Fields[s.SegmentIndex].SelectionEnd);
-      this._haf(si, si);
+      this.SetRawSelection(si, si);
       return result;
     }
 
@@ -668,7 +668,7 @@ internal partial class SignedNumericEditor : FieldEditHost
       this._fractionPart.Refresh();
       if (cpS.SegmentIndex == 1)
         cpS.Offset = Math.Max(cpS.Offset, this._integerPart.Length - iDiff);
-      _haf(cpS, cpS);
+      SetRawSelection(cpS, cpS);
       value = string.Empty;
 
       return result;
@@ -794,7 +794,7 @@ internal partial class SignedNumericEditor : FieldEditHost
           cpE = new CharPosition(3, 0);
       }
       if (cpS != SelectionStart || cpE != SelectionEnd)
-         _haf(cpS, cpE);
+         SetRawSelection(cpS, cpE);
     }
 
     protected bool ExtractSign(ref string value, ref SignState sign, out OperationResult result)

@@ -846,7 +846,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			base._nc.NumberSegments.SetValue(value2, false);
 		}
 		CharPosition charPosition = new CharPosition(1, Math.Max(0, base.Segment.Length - num3));
-		base._nc.NumberSegments._haf(charPosition, charPosition);
+		base._nc.NumberSegments.SetRawSelection(charPosition, charPosition);
 	}
 
 	/// <summary>
@@ -1419,7 +1419,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 								start = charPosition;
 							}
 						}
-						target._haf(start, charPosition, false);
+						target.SetRawSelection(start, charPosition, false);
 					}
 				}, true, true);
 			}
