@@ -1222,9 +1222,9 @@ internal class DateFieldsEditor : FieldsEditor
 				var dateField = field as DateInputField;
 				if( dateField != null )
 				{
-					dateField._gbv = true;
+					dateField._isPushingSpinIncrement = true;
 					dateField.CoerceValue(DateInputField.SpinIncrementProperty);
-					dateField._gbv = false;
+					dateField._isPushingSpinIncrement = false;
 				}
 			}
 		}

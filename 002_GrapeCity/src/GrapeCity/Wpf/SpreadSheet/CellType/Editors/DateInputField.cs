@@ -25,7 +25,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Set while the editor pushes the control's SpinIncrement down to its fields.
         /// </summary>
-        internal bool _gbv;
+        internal bool _isPushingSpinIncrement;
 
         private DateTimeEntity _entity;
         private AbstractSegment _segment;
@@ -136,7 +136,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         private static object CoerceSpinIncrement(DependencyObject d, object baseValue)
         {
             DateInputField field = (DateInputField)d;
-            if (field._gbv && field.DateEditor != null && field.ReadLocalValue(SpinIncrementProperty) == DependencyProperty.UnsetValue)
+            if (field._isPushingSpinIncrement && field.DateEditor != null && field.ReadLocalValue(SpinIncrementProperty) == DependencyProperty.UnsetValue)
             {
                 return field.DateEditor.Spin.Increment;
             }
