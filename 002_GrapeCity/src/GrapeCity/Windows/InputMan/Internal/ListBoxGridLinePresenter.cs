@@ -132,9 +132,9 @@ namespace GrapeCity.Windows.InputMan.Internal
 
 		public void RefreshCore()
 		{
-			// Nothing is drawn until the owner and its _ern exist. In that case the layers keep
+			// Nothing is drawn until the owner and its _scrollViewer exist. In that case the layers keep
 			// whatever they showed before.
-			if (OwnerListBox == null || OwnerListBox._ern == null)
+			if (OwnerListBox == null || OwnerListBox._scrollViewer == null)
 				return;
 
 			_bounds = GetBounds();

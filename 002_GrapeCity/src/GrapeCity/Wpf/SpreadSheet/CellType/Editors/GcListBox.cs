@@ -45,7 +45,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// The scroll viewer of the template; nothing is laid out against the headers and grid
         /// lines until it exists.
         /// </summary>
-        internal ScrollViewer _ern;
+        internal ScrollViewer _scrollViewer;
 
         readonly ObservableCollection<ListColumn> _columns = new ObservableCollection<ListColumn>();
         readonly List<ListColumn> _generatedColumns = new List<ListColumn>();
@@ -143,11 +143,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             get
             {
-                if (_ern == null || _ern.Template == null)
+                if (_scrollViewer == null || _scrollViewer.Template == null)
                 {
                     return null;
                 }
-                return _ern.Template.FindName("PART_ScrollContentPresenter", _ern) as ScrollContentPresenter;
+                return _scrollViewer.Template.FindName("PART_ScrollContentPresenter", _scrollViewer) as ScrollContentPresenter;
             }
         }
 
@@ -190,14 +190,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            if (_ern != null)
+            if (_scrollViewer != null)
             {
-                _ern.ScrollChanged -= OnScrollChanged;
+                _scrollViewer.ScrollChanged -= OnScrollChanged;
             }
-            _ern = GetTemplateChild("PART_ScrollViewer") as ScrollViewer;
-            if (_ern != null)
+            _scrollViewer = GetTemplateChild("PART_ScrollViewer") as ScrollViewer;
+            if (_scrollViewer != null)
             {
-                _ern.ScrollChanged += OnScrollChanged;
+                _scrollViewer.ScrollChanged += OnScrollChanged;
             }
             _headerPanel = GetTemplateChild("PART_HeaderPanel") as StackPanel;
             Decorator gridLineHost = GetTemplateChild("PART_GridLines") as Decorator;
@@ -545,7 +545,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                         fixedWidth += GetColumnWidth(other);
                     }
                 }
-                double available = _ern != null ? _ern.ViewportWidth : ActualWidth;
+                double available = _scrollViewer != null ? _scrollViewer.ViewportWidth : ActualWidth;
                 if (double.IsNaN(available) || available <= fixedWidth || stars <= 0)
                 {
                     return MeasureContentWidth(column, true, true);
@@ -649,11 +649,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal double[] CalculateGridLineBaseLineV()
         {
             IList<ListColumn> columns = ShownColumns;
-            if (_ern == null || columns.Count == 0)
+            if (_scrollViewer == null || columns.Count == 0)
             {
                 return null;
             }
-            double offset = -_ern.HorizontalOffset;
+            double offset = -_scrollViewer.HorizontalOffset;
             List<double> lines = new List<double> { 0 };
             foreach (ListColumn column in columns)
             {
