@@ -17,22 +17,22 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         // The control the box belongs to.
         internal GcCharMask _y;
         // Alignment of the character in the box.
-        internal HorizontalAlignment _fjz = HorizontalAlignment.Stretch;
-        internal VerticalAlignment _fka = VerticalAlignment.Stretch;
+        internal HorizontalAlignment _horizontalAlignment = HorizontalAlignment.Stretch;
+        internal VerticalAlignment _verticalAlignment = VerticalAlignment.Stretch;
         // Fixed width and height of the box; NaN sizes the box from the font.
-        internal double _fjm = double.NaN;
-        internal double _fjn = double.NaN;
+        internal double _boxWidth = double.NaN;
+        internal double _boxHeight = double.NaN;
         // Padding inside the box and the margin around the character.
-        internal Thickness _fke;
-        internal Thickness _fjr;
+        internal Thickness _padding;
+        internal Thickness _margin;
         // The box size in characters and lines of the font.
-        internal double _fgr = 1.0;
-        internal double _fgs = 1.0;
+        internal double _widthInCharacters = 1.0;
+        internal double _heightInLines = 1.0;
         // The colour of typed characters.
-        internal Brush _fjq;
+        internal Brush _foreground;
 
         // The box's selection state.
-        internal CharBoxState _fkc = CharBoxState.Normal;
+        internal CharBoxState _state = CharBoxState.Normal;
         private Rect _contentBounds = Rect.Empty;
         private FrameworkElement[] _visuals;
 
@@ -46,7 +46,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal CharBoxState State
         {
-            get { return _fkc; }
+            get { return _state; }
         }
 
         /// <summary>
@@ -104,15 +104,15 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal virtual void CopyStateTo(CellEditorBase target)
         {
             target._y = _y;
-            target._fjz = _fjz;
-            target._fka = _fka;
-            target._fjm = _fjm;
-            target._fjn = _fjn;
-            target._fke = _fke;
-            target._fjr = _fjr;
-            target._fgr = _fgr;
-            target._fgs = _fgs;
-            target._fjq = _fjq;
+            target._horizontalAlignment = _horizontalAlignment;
+            target._verticalAlignment = _verticalAlignment;
+            target._boxWidth = _boxWidth;
+            target._boxHeight = _boxHeight;
+            target._padding = _padding;
+            target._margin = _margin;
+            target._widthInCharacters = _widthInCharacters;
+            target._heightInLines = _heightInLines;
+            target._foreground = _foreground;
         }
 
         internal abstract FrameworkElement[] CreateVisuals();
@@ -124,10 +124,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal virtual void ArrangeVisuals(Rect rect)
         {
-            double left = rect.X + _fjr.Left + _fke.Left;
-            double top = rect.Y + _fjr.Top + _fke.Top;
-            double width = Math.Max(0.0, rect.Width - _fjr.Left - _fjr.Right - _fke.Left - _fke.Right);
-            double height = Math.Max(0.0, rect.Height - _fjr.Top - _fjr.Bottom - _fke.Top - _fke.Bottom);
+            double left = rect.X + _margin.Left + _padding.Left;
+            double top = rect.Y + _margin.Top + _padding.Top;
+            double width = Math.Max(0.0, rect.Width - _margin.Left - _margin.Right - _padding.Left - _padding.Right);
+            double height = Math.Max(0.0, rect.Height - _margin.Top - _margin.Bottom - _padding.Top - _padding.Bottom);
             _contentBounds = new Rect(left, top, width, height);
         }
 
@@ -168,7 +168,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal virtual void SetState(CharBoxState state)
         {
-            _fkc = state;
+            _state = state;
         }
     }
 

@@ -40,8 +40,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             _textBlock.Text = _literal;
             _textBlock.TextAlignment = TextAlignment.Center;
-            _textBlock.HorizontalAlignment = _fjz == HorizontalAlignment.Stretch ? HorizontalAlignment.Center : _fjz;
-            _textBlock.VerticalAlignment = _fka == VerticalAlignment.Stretch ? VerticalAlignment.Center : _fka;
+            _textBlock.HorizontalAlignment = _horizontalAlignment == HorizontalAlignment.Stretch ? HorizontalAlignment.Center : _horizontalAlignment;
+            _textBlock.VerticalAlignment = _verticalAlignment == VerticalAlignment.Stretch ? VerticalAlignment.Center : _verticalAlignment;
             _selectionRect.Visibility = Visibility.Collapsed;
             UpdateForeground();
             return new FrameworkElement[] { _textBlock, _selectionRect };
@@ -53,8 +53,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal override Size ComputeDesiredSize(Size constraint)
         {
-            double width = _fjm;
-            double height = _fjn;
+            double width = _boxWidth;
+            double height = _boxHeight;
             if (double.IsNaN(width) || double.IsNaN(height))
             {
                 Size size = new Size(0.0, 0.0);
@@ -64,11 +64,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 }
                 if (double.IsNaN(width))
                 {
-                    width = System.Math.Ceiling(size.Width * _fgr * System.Math.Max(1, _literal.Length) + _fjr.Left + _fjr.Right + _fke.Left + _fke.Right);
+                    width = System.Math.Ceiling(size.Width * _widthInCharacters * System.Math.Max(1, _literal.Length) + _margin.Left + _margin.Right + _padding.Left + _padding.Right);
                 }
                 if (double.IsNaN(height))
                 {
-                    height = System.Math.Ceiling(size.Height * _fgs + _fjr.Top + _fjr.Bottom + _fke.Top + _fke.Bottom);
+                    height = System.Math.Ceiling(size.Height * _heightInLines + _margin.Top + _margin.Bottom + _padding.Top + _padding.Bottom);
                 }
             }
             return new Size(width, height);
@@ -85,7 +85,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             if (_y != null)
             {
-                _textBlock.Foreground = _y.IsEnabled ? (_fjq ?? _y.Foreground) : _y.DisabledForeground;
+                _textBlock.Foreground = _y.IsEnabled ? (_foreground ?? _y.Foreground) : _y.DisabledForeground;
             }
         }
 
@@ -104,7 +104,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal void ShowSelection()
         {
-            if ((_fkc & CharBoxState._eyy) == CharBoxState._eyy && _y != null)
+            if ((_state & CharBoxState._eyy) == CharBoxState._eyy && _y != null)
             {
                 _selectionRect.Fill = _y.SelectionBrush;
                 _selectionRect.Opacity = _y.SelectionOpacity;
@@ -114,7 +114,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal void HideSelection()
         {
-            if ((_fkc & CharBoxState._eyy) == CharBoxState._eyy)
+            if ((_state & CharBoxState._eyy) == CharBoxState._eyy)
             {
                 _selectionRect.Visibility = Visibility.Collapsed;
             }

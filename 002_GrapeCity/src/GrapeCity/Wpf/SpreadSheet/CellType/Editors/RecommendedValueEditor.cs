@@ -312,21 +312,21 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
             // Stretch is mapped to Center because the text block holds a single centred character
             // and should not fill the cell.
-            if (_fjz == System.Windows.HorizontalAlignment.Stretch)
+            if (_horizontalAlignment == System.Windows.HorizontalAlignment.Stretch)
             {
                 _textBlock.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
             }
             else
             {
-                _textBlock.HorizontalAlignment = _fjz;
+                _textBlock.HorizontalAlignment = _horizontalAlignment;
             }
-            if (_fka == System.Windows.VerticalAlignment.Stretch)
+            if (_verticalAlignment == System.Windows.VerticalAlignment.Stretch)
             {
                 _textBlock.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             }
             else
             {
-                _textBlock.VerticalAlignment = _fka;
+                _textBlock.VerticalAlignment = _verticalAlignment;
             }
 
             ApplyFont();
@@ -346,13 +346,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         /// <summary>
         /// Returns the fixed width and height when they are set. Any NaN dimension is derived from
-        /// the current font, with cached measurements, the _fgr or _fgs factor, margins and
+        /// the current font, with cached measurements, the _widthInCharacters or _heightInLines factor, margins and
         /// padding.
         /// </summary>
         internal override Size ComputeDesiredSize(Size a)
         {
-            double dV = _fjm;
-            double dH = _fjn;
+            double dV = _boxWidth;
+            double dH = _boxHeight;
             Size? sz = null;
 
             MeasureTextBox.FontSize = EditorFontSize;
@@ -361,7 +361,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             MeasureTextBox.FontWeight = EditorFontWeight;
             MeasureTextBox.FontStyle = EditorFontStyle;
 
-            var padding = _fke;
+            var padding = _padding;
 
             // The cache key joins all five font properties with no separator, so every property
             // that changes the measured size must be part of it. For example, "Arial", 11, Normal,
@@ -384,10 +384,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 {
                     sz = GetCachedSize(fontkey);
                 }
-                // For example, a measured width of 7.4 with _fgr 1, _fjr left and right of 1 each,
+                // For example, a measured width of 7.4 with _widthInCharacters 1, _margin left and right of 1 each,
                 // and padding of 2 each gives 13.4. The next line rounds this up to 14 so a
                 // fractional measure never clips the character.
-                dV = sz.Value.Width * _fgr + _fjr.Left + _fjr.Right + padding.Left + padding.Right;
+                dV = sz.Value.Width * _widthInCharacters + _margin.Left + _margin.Right + padding.Left + padding.Right;
                 dV = Math.Ceiling(dV);
             }
 
@@ -407,9 +407,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                         sz = GetCachedSize(fontkey);
                     }
                 }
-                // The height follows the same rule with _fgs, the top and bottom margins, and the
+                // The height follows the same rule with _heightInLines, the top and bottom margins, and the
                 // padding. For example, 15.2 + 2 + 4 = 21.2 is rounded up to 22.
-                dH = sz.Value.Height * _fgs + _fjr.Top + _fjr.Bottom + padding.Top + padding.Bottom;
+                dH = sz.Value.Height * _heightInLines + _margin.Top + _margin.Bottom + padding.Top + padding.Bottom;
                 dH = Math.Ceiling(dH);
             }
 
@@ -459,7 +459,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// When enabled, recommended text takes _y.Foreground and typed text takes _fjq.
+        /// When enabled, recommended text takes _y.Foreground and typed text takes _foreground.
         /// Recommended text is dimmed to RecommendedOpacity even when the editor is disabled.
         /// </summary>
         internal override void UpdateForeground()
@@ -474,7 +474,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                     }
                     else
                     {
-                        _textBlock.Foreground = _fjq;
+                        _textBlock.Foreground = _foreground;
                     }
                 }
                 else
@@ -496,26 +496,26 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal override void ApplyHorizontalAlignment()
         {
             base.ApplyHorizontalAlignment();
-            if (_fjz == System.Windows.HorizontalAlignment.Stretch)
+            if (_horizontalAlignment == System.Windows.HorizontalAlignment.Stretch)
             {
                 _textBlock.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
             }
             else
             {
-                _textBlock.HorizontalAlignment = _fjz;
+                _textBlock.HorizontalAlignment = _horizontalAlignment;
             }
         }
 
         internal override void ApplyVerticalAlignment()
         {
             base.ApplyVerticalAlignment();
-            if (_fka == System.Windows.VerticalAlignment.Stretch)
+            if (_verticalAlignment == System.Windows.VerticalAlignment.Stretch)
             {
                 _textBlock.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             }
             else
             {
-                _textBlock.VerticalAlignment = _fka;
+                _textBlock.VerticalAlignment = _verticalAlignment;
             }
         }
 
@@ -565,12 +565,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// This acts only while the _eyy bit is set in _fkc. It forces full opacity so selected
+        /// This acts only while the _eyy bit is set in _state. It forces full opacity so selected
         /// text is never dimmed, even when it is a recommended value.
         /// </summary>
         internal void ShowSelection()
         {
-            if ((_fkc & CharBoxState._eyy) == CharBoxState._eyy)
+            if ((_state & CharBoxState._eyy) == CharBoxState._eyy)
             {
                 _selectionRect.Visibility = Visibility.Visible;
                 _selectionRect.Fill = _y.SelectionBrush;
@@ -585,10 +585,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal void HideSelection()
         {
-            if ((_fkc & CharBoxState._eyy) == CharBoxState._eyy)
+            if ((_state & CharBoxState._eyy) == CharBoxState._eyy)
             {
                 _selectionRect.Visibility = Visibility.Collapsed;
-                _textBlock.Foreground = _fjq;
+                _textBlock.Foreground = _foreground;
                 _textBlock.Opacity = 1;
             }
         }
@@ -639,8 +639,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             _textBlock.FontWeight = EditorFontWeight;
 
             // A font change only requires a new measure when the width or height is derived from
-            // the font, which is when _fjm or _fjn is NaN.
-            if (double.IsNaN(_fjm) || double.IsNaN(_fjn))
+            // the font, which is when _boxWidth or _boxHeight is NaN.
+            if (double.IsNaN(_boxWidth) || double.IsNaN(_boxHeight))
             {
                 if (_y != null && _y._charBoxPresenter != null)
                 {
@@ -659,14 +659,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             {
                 if (_y.IsEnabled)
                 {
-                    if ((_fkc & CharBoxState._eyy) == CharBoxState._eyy)
+                    if ((_state & CharBoxState._eyy) == CharBoxState._eyy)
                     {
-                        _textBlock.Foreground = _fjq;
+                        _textBlock.Foreground = _foreground;
                         ShowSelection();
                     }
                     else
                     {
-                        _textBlock.Foreground = _fjq;
+                        _textBlock.Foreground = _foreground;
                         if (_showingRecommended)
                         {
                             _textBlock.Opacity = RecommendedOpacity;
