@@ -180,7 +180,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The size of the widest common character ("W") in the control's font.
         /// </summary>
-        internal static Size _fnc(Control control)
+        internal static Size MeasureCharacter(Control control)
         {
             Typeface typeface = new Typeface(control.FontFamily, control.FontStyle, control.FontWeight, control.FontStretch);
             FormattedText text = new FormattedText("W", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, control.FontSize, Brushes.Black, 1.0);

@@ -60,7 +60,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 Size size = new Size(0.0, 0.0);
                 if (_y != null)
                 {
-                    size = CharSizeMeasurer._fnc(_y);
+                    size = CharSizeMeasurer.MeasureCharacter(_y);
                 }
                 if (double.IsNaN(width))
                 {

@@ -377,7 +377,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 // same font.
                 if (GetCachedSize(fontkey) == Size.Empty)
                 {
-                    sz = CharSizeMeasurer._fnc(MeasureTextBox);
+                    sz = CharSizeMeasurer.MeasureCharacter(MeasureTextBox);
                     StoreCachedSize(fontkey, sz.Value);
                 }
                 else
@@ -399,7 +399,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 {
                     if (GetCachedSize(fontkey) == Size.Empty)
                     {
-                        sz = CharSizeMeasurer._fnc(MeasureTextBox);
+                        sz = CharSizeMeasurer.MeasureCharacter(MeasureTextBox);
                         StoreCachedSize(fontkey, sz.Value);
                     }
                     else
