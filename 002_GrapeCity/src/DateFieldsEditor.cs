@@ -1274,19 +1274,19 @@ internal class DateFieldsEditor : FieldsEditor
 		// Key bindings: F2 clears, F5 sets now, Ctrl+Up/Down toggles the era or month drop-down,
 		// Alt+Up/Down or F4 switches the control drop-down, and Ctrl+Enter applies the recommended
 		// value.
-		CommandHelper._brh(classType, FieldsEditingCommands.Clear, Key.F2, ModifierKeys.None, new ExecutedRoutedEventHandler(FieldsEditor.OnClearCommandExecuted), new CanExecuteRoutedEventHandler(FieldsEditor.OnClearCommandCanExecute));
-		CommandHelper._brh(classType, GcDateTime.SetNowCommand, Key.F5, ModifierKeys.None, ExecuteSetNow, CanExecuteSetNow);
-		CommandHelper._brh(classType, DateEraField._dgq, ExecuteDropDownToggle, CanExecuteDropDownToggle,
+		CommandHelper.RegisterClassHandler(classType, FieldsEditingCommands.Clear, Key.F2, ModifierKeys.None, new ExecutedRoutedEventHandler(FieldsEditor.OnClearCommandExecuted), new CanExecuteRoutedEventHandler(FieldsEditor.OnClearCommandCanExecute));
+		CommandHelper.RegisterClassHandler(classType, GcDateTime.SetNowCommand, Key.F5, ModifierKeys.None, ExecuteSetNow, CanExecuteSetNow);
+		CommandHelper.RegisterClassHandler(classType, DateEraField._dgq, ExecuteDropDownToggle, CanExecuteDropDownToggle,
 							new KeyGesture( Key.Up, ModifierKeys.Control ),
 							new KeyGesture( Key.Down, ModifierKeys.Control ) );
-		CommandHelper._brh(classType, DateMonthField._dgq, ExecuteDropDownToggle, CanExecuteDropDownToggle,
+		CommandHelper.RegisterClassHandler(classType, DateMonthField._dgq, ExecuteDropDownToggle, CanExecuteDropDownToggle,
 							new KeyGesture(Key.Up, ModifierKeys.Control),
 							new KeyGesture(Key.Down, ModifierKeys.Control));
-		CommandHelper._brh(classType, GcDateTime.SwitchDropDownCommand, ExecuteSwitchDropDown, CanExecuteSwitchDropDown, 
+		CommandHelper.RegisterClassHandler(classType, GcDateTime.SwitchDropDownCommand, ExecuteSwitchDropDown, CanExecuteSwitchDropDown, 
 							new KeyGesture(Key.Up, ModifierKeys.Alt),
 							new KeyGesture(Key.Down, ModifierKeys.Alt),
 							new KeyGesture(Key.F4, ModifierKeys.None));
-		CommandHelper._brh(classType, GcDateTime.ApplyRecommendedValueCommand, ExecuteApplyRecommended, CanExecuteApplyRecommended, CommandHelper._brj(Key.Enter, ModifierKeys.Control));
+		CommandHelper.RegisterClassHandler(classType, GcDateTime.ApplyRecommendedValueCommand, ExecuteApplyRecommended, CanExecuteApplyRecommended, CommandHelper.CreateKeyGesture(Key.Enter, ModifierKeys.Control));
 	}
 
     internal static void ExecuteSetNow(object sender, ExecutedRoutedEventArgs e) {

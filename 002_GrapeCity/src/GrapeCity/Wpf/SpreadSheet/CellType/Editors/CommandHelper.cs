@@ -51,22 +51,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             RegisterCommandHandler(controlType, command, executedHandler, canExecuteHandler, new InputGesture[] { CreateKeyGesture(key, modifierKeys) });
         }
 
-        // Short names the date editor registers its commands through.
-        internal static void _brh(Type controlType, RoutedCommand command, Key key, ModifierKeys modifierKeys, ExecutedRoutedEventHandler executedHandler, CanExecuteRoutedEventHandler canExecuteHandler)
-        {
-            RegisterClassHandler(controlType, command, key, modifierKeys, executedHandler, canExecuteHandler);
-        }
-
-        internal static void _brh(Type controlType, RoutedCommand command, ExecutedRoutedEventHandler executedHandler, CanExecuteRoutedEventHandler canExecuteHandler, params InputGesture[] inputGestures)
-        {
-            RegisterCommandHandler(controlType, command, executedHandler, canExecuteHandler, inputGestures);
-        }
-
-        internal static InputGesture _brj(Key key, ModifierKeys modifiers)
-        {
-            return CreateKeyGesture(key, modifiers);
-        }
-
         /// <summary>
         /// A key gesture for keys KeyGesture refuses alone (letters and digits need a modifier
         /// there); those fall back to a gesture that matches the key exactly.

@@ -1030,8 +1030,8 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		NumberIntegerPartField.SpinIncrementProperty = FieldsEditorControl.SpinIncrementProperty.AddOwner(forType, new FrameworkPropertyMetadata(1, FrameworkPropertyMetadataOptions.Inherits, null, CoerceSpinIncrement));
 		NumberIntegerPartField.GroupSeparatorProperty = DependencyProperty.Register("GroupSeparator", typeof(char), forType, new FrameworkPropertyMetadata(Thread.CurrentThread.CurrentCulture.NumberFormat.NumberGroupSeparator[0], FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsRender, OnGroupSeparatorChanged, CoerceGroupSeparator), IsValidGroupSeparator);
 		NumberIntegerPartField.ValueProperty = DependencyProperty.Register("Value", typeof(decimal?), forType, new FrameworkPropertyMetadata(new decimal(0), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, OnValueChanged, CoerceValueProperty, isAnimationProhibited: true, UpdateSourceTrigger.LostFocus));
-		CommandHelper._brh(forType, FieldsEditingCommands.SpinUp, OnSpinUpExecuted, OnCanSpinExecute, new KeyGesture(Key.Up, ModifierKeys.None));
-		CommandHelper._brh(forType, FieldsEditingCommands.SpinDown, OnSpinDownExecuted, OnCanSpinExecute, new KeyGesture(Key.Down, ModifierKeys.None));
+		CommandHelper.RegisterClassHandler(forType, FieldsEditingCommands.SpinUp, OnSpinUpExecuted, OnCanSpinExecute, new KeyGesture(Key.Up, ModifierKeys.None));
+		CommandHelper.RegisterClassHandler(forType, FieldsEditingCommands.SpinDown, OnSpinDownExecuted, OnCanSpinExecute, new KeyGesture(Key.Down, ModifierKeys.None));
 		FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(forType, new FrameworkPropertyMetadata(forType));
 	}
 
