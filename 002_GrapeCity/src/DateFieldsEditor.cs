@@ -245,7 +245,7 @@ internal class DateFieldsEditor : FieldsEditor
 			}
 			catch
 			{
-				_owner._dzp(Value);
+				_owner.SetValueFromEditor(Value);
 			}
 			finally
 			{
@@ -276,7 +276,7 @@ internal class DateFieldsEditor : FieldsEditor
 	}
 
 	/// <summary>
-	/// With no fields, the value is cleared when the owner's _gsi flag is set. The owner's Value
+	/// With no fields, the value is cleared when the owner's HasNoDateFields flag is set. The owner's Value
 	/// and Number are then synced, and the display text is reset when the scope is inactive.
 	/// </summary>
 	internal override void OnSetTextCompleted(OperationContext oc)
@@ -285,7 +285,7 @@ internal class DateFieldsEditor : FieldsEditor
 		if( !HasFields )
 		{
 			var val = ValueHolder.Value;
-			if( val.HasValue && DateEditor != null && DateEditor._gsi )
+			if( val.HasValue && DateEditor != null && DateEditor.HasNoDateFields )
 			{
 				ValueHolder.Value = null;
 			}
@@ -294,11 +294,11 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			if(Value != _owner.Value)
 			{
-				_owner._dzp( Value );
+				_owner.SetValueFromEditor( Value );
 			}
 			if(Number != _owner.Number)
 			{
-				_owner._dzr( Number );
+				_owner.SetNumberFromEditor( Number );
 			}
 		}
 
@@ -379,13 +379,13 @@ internal class DateFieldsEditor : FieldsEditor
 	}
 
 	/// <summary>
-	/// Clamps to the editor limits keeping the value's Kind. A null value, or a cleared owner _ecf
+	/// Clamps to the editor limits keeping the value's Kind. A null value, or a cleared owner HasInputFields
 	/// flag, passes through unless skipHasFieldsCheck forces the clamp. A null value that is forced
 	/// through stays null, because the comparisons with null are false.
 	/// </summary>
 	internal DateTime? ClampValue(DateTime? value, bool skipHasFieldsCheck)
 	{
-		if(value == null || !_owner._ecf)
+		if(value == null || !_owner.HasInputFields)
 		{
 			if(!skipHasFieldsCheck)
 			{
@@ -439,19 +439,19 @@ internal class DateFieldsEditor : FieldsEditor
 	private void SyncToDateEditor()
 	{
 		_previousValue = Value;
-		if((DateEditor._ecl == false && DateEditor._ecm == false) || !DateEditor.Value.Equals(Value) || DateEditor.Number != Number)
+		if((DateEditor.IsValueSet == false && DateEditor.IsNumberSet == false) || !DateEditor.Value.Equals(Value) || DateEditor.Number != Number)
 		{
 			if(DateEditor.Value != Value)
 			{
 				IsSyncingValue = true;
-				DateEditor._dzp(Value);
+				DateEditor.SetValueFromEditor(Value);
 				IsSyncingValue = false;
 			}
 
 			if(DateEditor.Number != Number)
 			{
 				IsSyncingNumber = true;
-				DateEditor._dzr(Number);
+				DateEditor.SetNumberFromEditor(Number);
 				IsSyncingNumber = false;
 			}
 		}
@@ -1161,9 +1161,9 @@ internal class DateFieldsEditor : FieldsEditor
 
 	internal void RefreshDisplayFields()
 	{
-		if(_owner._ecd != null)
+		if(_owner.DisplayFields != null)
 		{
-			foreach(DisplayField t in _owner._ecd)
+			foreach(DisplayField t in _owner.DisplayFields)
 			{
 				t._hcp();
 			}
@@ -1237,7 +1237,7 @@ internal class DateFieldsEditor : FieldsEditor
 		var field = DefaultActiveField;
 		if( field == null )
 		{
-			var date = _owner._dzu( _owner.DefaultActiveFieldIndex );
+			var date = _owner.GetInputField( _owner.DefaultActiveFieldIndex );
 			if( date != null )
 			{
 				DefaultActiveField = date;
@@ -1647,8 +1647,8 @@ internal class DateFieldsEditor : FieldsEditor
 		set
 		{
 			_cachedValue = value;
-			if( _owner._eco != null ) {
-				_owner._eco._bhv = value;
+			if( _owner.LastValidValue != null ) {
+				_owner.LastValidValue.Date = value;
 			}
 		}
 	}
@@ -2183,7 +2183,7 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			DisplayController.EnterAlternateMode();
 		}
-		foreach( var field in _owner._ecd )
+		foreach( var field in _owner.DisplayFields )
 		{
 			field._hcp();
 		}
@@ -2218,7 +2218,7 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			if( gc.DisplayFieldSet != null )
 			{
-				foreach( var field in gc._ecd )
+				foreach( var field in gc.DisplayFields )
 				{
 					if( field._visual != null )
 					{
@@ -2247,7 +2247,7 @@ internal class DateFieldsEditor : FieldsEditor
 			}
 			base.UpdateVisual();
 		}
-		else if(DisplayController.IsAlternateActive && UiScope.IsActive == false && this._owner._ecd != null && this._owner._ecd.Count > 0)
+		else if(DisplayController.IsAlternateActive && UiScope.IsActive == false && this._owner.DisplayFields != null && this._owner.DisplayFields.Count > 0)
 		{
 			{
 				//根据条件添加字符串 值不为空 的条件
@@ -2279,7 +2279,7 @@ internal class DateFieldsEditor : FieldsEditor
 			container.ShouldShowDisplayFields = true;
 			container.InvalidateMeasure(); //InputFields 显示绑定的displayfields 必要
 			container.InvalidateArrange();
-			foreach(var field in _owner._ecd)
+			foreach(var field in _owner.DisplayFields)
 			{
 				if(field._visual != null) {
 					field._visual._wb();
@@ -2402,8 +2402,8 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			list.Add(ie.Current);
 		}
-		if( _owner._ecd != null ) {
-			list.AddRange(_owner._ecd);
+		if( _owner.DisplayFields != null ) {
+			list.AddRange(_owner.DisplayFields);
 		}
 		if(list.Count == 0) {
 			return EmptyEnumerator.Instance;

@@ -238,12 +238,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return false; }
         }
 
-        // Short names the date editor reads.
+        // What the date editor reads and sets.
 
         /// <summary>
         /// Sets Value from the editor.
         /// </summary>
-        internal void _dzp(DateTime? value)
+        internal void SetValueFromEditor(DateTime? value)
         {
             SetCurrentValue(ValueProperty, value);
         }
@@ -251,7 +251,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Sets Number from the editor.
         /// </summary>
-        internal void _dzr(long value)
+        internal void SetNumberFromEditor(long value)
         {
             SetCurrentValue(NumberProperty, value);
         }
@@ -259,7 +259,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The input field at an index of the field set, or null.
         /// </summary>
-        internal Field _dzu(int index)
+        internal Field GetInputField(int index)
         {
             DateFieldSet set = FieldSet;
             if (set == null || index < 0 || index >= set.FieldsInternal.Count)
@@ -270,17 +270,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// The display fields in use, or null.
-        /// </summary>
-        internal DateDisplayFieldCollection _ecd
-        {
-            get { return DisplayFields; }
-        }
-
-        /// <summary>
         /// The field set has input fields, so typed dates are kept within MinDate..MaxDate.
         /// </summary>
-        internal bool _ecf
+        internal bool HasInputFields
         {
             get { return FieldSet != null && FieldSet.HasFields; }
         }
@@ -288,7 +280,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Value was set from outside since the control was made.
         /// </summary>
-        internal bool _ecl
+        internal bool IsValueSet
         {
             get { return _isValueSet; }
         }
@@ -296,7 +288,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Number was set from outside since the control was made.
         /// </summary>
-        internal bool _ecm
+        internal bool IsNumberSet
         {
             get { return _isNumberSet; }
         }
@@ -304,7 +296,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The last valid date, to go back to when a typed date is refused.
         /// </summary>
-        internal ValidValueCache _eco
+        internal ValidValueCache LastValidValue
         {
             get { return _validValueCache; }
         }
@@ -312,9 +304,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Neither input fields nor display fields could show a date, so the editor drops one.
         /// </summary>
-        internal bool _gsi
+        internal bool HasNoDateFields
         {
-            get { return !_ecf && (DisplayFieldSet == null || !DisplayFieldSet.HasFields); }
+            get { return !HasInputFields && (DisplayFieldSet == null || !DisplayFieldSet.HasFields); }
         }
 
         public override void OnApplyTemplate()
@@ -508,7 +500,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal sealed class ValidValueCache
         {
-            internal DateTime? _bhv;
+            internal DateTime? Date;
         }
     }
 }
