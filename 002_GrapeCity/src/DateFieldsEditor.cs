@@ -773,7 +773,7 @@ internal class DateFieldsEditor : FieldsEditor
 		CharPosition lastPos = Segments.SelectionEnd;
 		if(DisplayMode != ValidateMode._ftg)
 		{
-			field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
+			field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 		}
 		else
 		{
@@ -796,7 +796,7 @@ internal class DateFieldsEditor : FieldsEditor
 								ValueHolder.Value = low;
 							}else if(Value.Value == high || ValueHolder.IsAtMaximum){
 								if(!isDateField) {
-									field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
+									field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 									// This records whether the field spin pushed the value to or
 									// past high, so the final clamp can wrap to low instead of
 									// sticking at high.
@@ -808,7 +808,7 @@ internal class DateFieldsEditor : FieldsEditor
 									{
 										if (ValueHolder.IsAtMaximum)
 										{
-											field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
+											field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 										}
 										else
 										{
@@ -821,7 +821,7 @@ internal class DateFieldsEditor : FieldsEditor
 									}
 								}
 							}else{
-								field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
+								field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							}
 						}
 						else
@@ -830,7 +830,7 @@ internal class DateFieldsEditor : FieldsEditor
 								ValueHolder.Value = high;
 							}else if(Value.Value == low || ValueHolder.IsAtMinimum){
 								if(!isDateField) {
-									field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
+									field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 									isLowerSegmentReached = Value.Value <= low;
 								}
 								else
@@ -839,7 +839,7 @@ internal class DateFieldsEditor : FieldsEditor
 									{
 										if (ValueHolder.IsAtMinimum)
 										{
-											field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
+											field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 										}
 										else
 										{
@@ -852,7 +852,7 @@ internal class DateFieldsEditor : FieldsEditor
 									}
 								}
 							}else{
-								field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
+								field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							}
 						}
 					}
@@ -871,7 +871,7 @@ internal class DateFieldsEditor : FieldsEditor
 						}
 						else if(Segments.Status == SegmentStatus.Part || EditMode == FieldsEditMode.Unfixed)
 						{
-							field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
+							field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							//交互操作后修正（不依赖结果的特有业务）
 							if(CheckRange(Value, false) != OperationResult.Success)
 							{

@@ -13,9 +13,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         void OnSpinned(int increment, bool actualSelection);
 
-        // Short name the date editor spins a field through; the second argument says whether the
+        // The date editor spins a field through this; the second argument says whether the
         // value wraps at the ends.
-        void _hdw(int increment, bool wrap)
+        void SpinBy(int increment, bool wrap)
         {
             OnSpinned(increment, wrap);
         }
