@@ -3,7 +3,7 @@ using GrapeCity.Windows.Text;
 
 /// <summary>
 /// What the fields editors ask of the executor beyond running operations: the spin flag, update
-/// brackets, and the short names the number fields run their operations through.
+/// brackets, and the change scopes the number fields run their operations through.
 /// </summary>
 internal partial class SegmentActionExecutor
 {
@@ -69,29 +69,10 @@ internal partial class SegmentActionExecutor
         return Execute(action, commit, autoCorrection, canCanceled);
     }
 
-    // Short names the number fields call: run an operation, suspend and resume, open a change
-    // scope with the given flags and run its body.
-    internal OperationContext _akc(OperationCallback action, bool commit, bool autoCorrection)
-    {
-        return Execute(action, commit, autoCorrection);
-    }
-
-    internal OperationContext _akc(OperationCallback action, bool commit, bool autoCorrection, bool canCanceled)
-    {
-        return Execute(action, commit, autoCorrection, canCanceled);
-    }
-
-    internal void _akk()
-    {
-        Suspend();
-    }
-
-    internal void _akl()
-    {
-        Resume();
-    }
-
-    internal OperationContext _akh(bool commit, bool autoCorrection, bool canCanceled)
+    /// <summary>
+    /// Opens a change scope with the given flags; EndChange runs its body and closes it.
+    /// </summary>
+    internal OperationContext OpenChangeScope(bool commit, bool autoCorrection, bool canCanceled)
     {
         OperationContext context = CreateOperationContext(commit, autoCorrection, canCanceled);
         if (_actionExecutingDisableCount <= 0)
@@ -110,15 +91,10 @@ internal partial class SegmentActionExecutor
 
     internal OperationContext CreateContext(bool commit, bool autoCorrection, bool canCanceled)
     {
-        return _akh(commit, autoCorrection, canCanceled);
+        return OpenChangeScope(commit, autoCorrection, canCanceled);
     }
 
     internal OperationContext ExecuteInContext(OperationCallback action, OperationContext context)
-    {
-        return _ham(action, context);
-    }
-
-    internal OperationContext _ham(OperationCallback action, OperationContext context)
     {
         return EndChange(action, context);
     }

@@ -223,7 +223,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			{
 				if (base.SegmentsActionExecutor != null)
 				{
-					base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
+					base.SegmentsActionExecutor.Execute(delegate(ActionTarget target, OperationContext context)
 					{
 						this.NumberSegmentView.GroupSizes = value;
 						((FieldEditHost)(object)target).MoveToDefaultSelection();
@@ -396,7 +396,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		bool flag = maxDigits != MaxDigits;
 		if (base.SegmentsActionExecutor != null)
 		{
-			base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
+			base.SegmentsActionExecutor.Execute(delegate(ActionTarget target, OperationContext context)
 			{
 				this.NumberSegmentView.SetDigitLimits(minDigits, maxDigits);
 				((FieldEditHost)(object)target).MoveToDefaultSelection();
@@ -626,7 +626,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		}
 		if (base.SegmentsActionExecutor != null)
 		{
-			base.SegmentsActionExecutor._akc(this.ApplyGroupSeparator, false, true, false);
+			base.SegmentsActionExecutor.Execute(this.ApplyGroupSeparator, false, true, false);
 		}
 		if (Text != this.NumberSegmentView.Text)
 		{
@@ -683,7 +683,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		{
 			if (base.SegmentsActionExecutor != null)
 			{
-				base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
+				base.SegmentsActionExecutor.Execute(delegate(ActionTarget target, OperationContext context)
 				{
 					base.Editor.PerformSpinByField(this, increment, false);
 				}, false, true, true);
@@ -702,7 +702,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		{
 			if (base.SegmentsActionExecutor != null)
 			{
-				base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
+				base.SegmentsActionExecutor.Execute(delegate(ActionTarget target, OperationContext context)
 				{
 					base.Editor.PerformSpinByField(this, increment, true);
 				}, false, true, true);
@@ -1293,7 +1293,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			char newChar = (char)e.NewValue;
 			if (numberIntegerPartField.SegmentsActionExecutor != null)
 			{
-				numberIntegerPartField.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
+				numberIntegerPartField.SegmentsActionExecutor.Execute(delegate(ActionTarget target, OperationContext context)
 				{
 					numberIntegerPartField.SetGroupSeparatorInternal(newChar);
 				}, false, true, false);
@@ -1340,10 +1340,10 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		if (base.SegmentsActionExecutor != null && !this.IsCoercing && !base._isInternalCoerce)
 		{
 			OperationContext operationContext = null;
-			base.SegmentsActionExecutor._akk();
+			base.SegmentsActionExecutor.Suspend();
 			try
 			{
-				operationContext = base.SegmentsActionExecutor._akc(delegate(ActionTarget target, OperationContext context)
+				operationContext = base.SegmentsActionExecutor.Execute(delegate(ActionTarget target, OperationContext context)
 				{
 					decimal? value = (decimal?)e.NewValue;
 					if (!value.HasValue)
@@ -1425,7 +1425,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 			}
 			finally
 			{
-				base.SegmentsActionExecutor._akl();
+				base.SegmentsActionExecutor.Resume();
 			}
 			TextInternal = Segment.Text;
 			base.Editor.RaisePendingEvents(operationContext);
@@ -1473,10 +1473,10 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		decimal? num3 = this.Value;
 		if (!(num2.GetValueOrDefault() == num3.GetValueOrDefault() && num2.HasValue == num3.HasValue) && base.SegmentsActionExecutor != null)
 		{
-			OperationContext operationContext = base.SegmentsActionExecutor._akh(true, true, true);
+			OperationContext operationContext = base.SegmentsActionExecutor.OpenChangeScope(true, true, true);
 			try
 			{
-				base.SegmentsActionExecutor._ham(delegate(ActionTarget target, OperationContext context)
+				base.SegmentsActionExecutor.EndChange(delegate(ActionTarget target, OperationContext context)
 				{
 					bool flag = true;
 					if (num.HasValue)
