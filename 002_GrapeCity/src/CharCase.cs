@@ -258,96 +258,12 @@ internal static class CharCase
 
     #endregion
 
-    #region Short names used by the converted character sets
+    #region Used by the converted character sets
 
     /// <summary>Letter or digit, either width.</summary>
-    public static bool _bmz(char ch)
+    public static bool IsLetterOrDigit(char ch)
     {
         return IsUpperAlphabet(ch) || IsLowerAlphabet(ch) || IsNumber(ch);
-    }
-
-    /// <summary>Katakana, either width.</summary>
-    public static bool _aor(char ch)
-    {
-        return IsKatakana(ch);
-    }
-
-    /// <summary>Hiragana.</summary>
-    public static bool _aos(char ch)
-    {
-        return IsHiragana(ch);
-    }
-
-    /// <summary>Lower case.</summary>
-    public static bool _aom(char ch)
-    {
-        return IsLower(ch);
-    }
-
-    /// <summary>Full width.</summary>
-    public static bool _bmt(char ch)
-    {
-        return IsDBCSChar(ch);
-    }
-
-    /// <summary>To full width.</summary>
-    public static char _bne(char ch)
-    {
-        return SBCSToDBCS(ch);
-    }
-
-    /// <summary>Half-width kana (with sound mark) to full-width katakana.</summary>
-    public static char _bne(out bool joined, char[] chs)
-    {
-        return HalfKanaToFullKatakana(out joined, chs);
-    }
-
-    /// <summary>To half width.</summary>
-    public static char _bnf(char ch)
-    {
-        return DBCSToSBCS(ch);
-    }
-
-    /// <summary>Full-width katakana to half-width characters.</summary>
-    public static char[] _bng(char ch)
-    {
-        return FullKatakanaToHalf(ch);
-    }
-
-    /// <summary>Hiragana to katakana.</summary>
-    public static char _bnh(char ch)
-    {
-        return HiraganaToKatakana(ch);
-    }
-
-    /// <summary>Katakana to hiragana.</summary>
-    public static char _bni(char ch)
-    {
-        return KatakanaToHiragana(ch);
-    }
-
-    /// <summary>Small kana.</summary>
-    public static bool _bnb(char ch)
-    {
-        return IsSmallKana(ch);
-    }
-
-    /// <summary>Large kana that has a small form.</summary>
-    public static bool _bnc(char ch)
-    {
-        return HasSmallForm(ch);
-    }
-
-    /// <summary>Small kana to large.</summary>
-    public static char _bnn(char ch)
-    {
-        return ToLargeKana(ch);
-    }
-
-    /// <summary>Large kana to small.</summary>
-    public static char _bno(char ch)
-    {
-        return ToSmallKana(ch);
     }
 
     #endregion

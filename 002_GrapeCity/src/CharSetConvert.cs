@@ -83,10 +83,10 @@ internal abstract class ConvertedCharSet
 	/// <param name="ch">文字。</param>
 	public static ConvertedCharSet Create(char ch)
 	{
-		if(CharCase._bmz(ch))
+		if(CharCase.IsLetterOrDigit(ch))
 			return new AlphabetConvertedCharSet(ch);
 
-		if(CharCase._aor(ch) || CharCase._aos(ch))
+		if(CharCase.IsKatakana(ch) || CharCase.IsHiragana(ch))
 			return new KanaConvertedCharSet(ch);
 
 		return new SingleCharElement(ch);
@@ -99,10 +99,10 @@ internal abstract class ConvertedCharSet
 	/// <param name="nextch">文字２。</param>
 	public static ConvertedCharSet Create(char ch, char nextch)
 	{
-		if(CharCase._bmz(ch))
+		if(CharCase.IsLetterOrDigit(ch))
 			return new AlphabetConvertedCharSet(ch);
 
-		if(CharCase._aor(ch) || CharCase._aos(ch))
+		if(CharCase.IsKatakana(ch) || CharCase.IsHiragana(ch))
 			return new KanaConvertedCharSet(ch, nextch);
 
 		return new SingleCharElement(ch);
@@ -146,7 +146,7 @@ internal class AlphabetConvertedCharSet : ConvertedCharSet
 	/// <param name="ch">文字。</param>
 	public AlphabetConvertedCharSet(char ch)
 	{
-		if(!CharCase._bmz(ch))
+		if(!CharCase.IsLetterOrDigit(ch))
 			throw new ArgumentException(SR.GetString("AlphabetConvertedCharSetEnumerator.AlphabetConvertedCharSet"));
 		this.character = ch;
 	}
@@ -170,9 +170,9 @@ internal class AlphabetConvertedCharSet : ConvertedCharSet
 		{
 			// The comparison key is normalized in case and width, so every variant of a letter
 			// maps to one character.
-			char result = CharCase._aom(character) ? char.ToUpper(character, CultureInfo.InvariantCulture) : character;
+			char result = CharCase.IsLower(character) ? char.ToUpper(character, CultureInfo.InvariantCulture) : character;
 
-			return CharCase._bmt(result) ? result : CharCase._bne(result);
+			return CharCase.IsDBCSChar(result) ? result : CharCase.SBCSToDBCS(result);
 		}
 	}
 
@@ -221,12 +221,12 @@ internal class AlphabetConvertedCharSet : ConvertedCharSet
 					case ConversionStep.End:						// 列挙終了
 						return null;
 					case ConversionStep.CaseToggled:				// 大文字⇔小文字
-						return new char[]{CharCase._aom(owner.character) ? char.ToUpper(owner.character, CultureInfo.InvariantCulture) : char.ToLower(owner.character, CultureInfo.InvariantCulture)};
+						return new char[]{CharCase.IsLower(owner.character) ? char.ToUpper(owner.character, CultureInfo.InvariantCulture) : char.ToLower(owner.character, CultureInfo.InvariantCulture)};
 					case ConversionStep.Converted:					// 全角⇔半角
-						return new char[]{CharCase._bmt(owner.character) ? CharCase._bnf(owner.character) : CharCase._bne(owner.character)};
+						return new char[]{CharCase.IsDBCSChar(owner.character) ? CharCase.DBCSToSBCS(owner.character) : CharCase.SBCSToDBCS(owner.character)};
 					case ConversionStep.CaseToggledConverted:		// 大文字⇔小文字＋全角⇔半角
-						char ch = CharCase._aom(owner.character) ? char.ToUpper(owner.character, CultureInfo.InvariantCulture) : char.ToLower(owner.character, CultureInfo.InvariantCulture);
-						return new char[]{CharCase._bmt(ch) ? CharCase._bnf(ch) : CharCase._bne(ch)};
+						char ch = CharCase.IsLower(owner.character) ? char.ToUpper(owner.character, CultureInfo.InvariantCulture) : char.ToLower(owner.character, CultureInfo.InvariantCulture);
+						return new char[]{CharCase.IsDBCSChar(ch) ? CharCase.DBCSToSBCS(ch) : CharCase.SBCSToDBCS(ch)};
 					default:										// そのほか
 						return null;	
 				}
@@ -307,7 +307,7 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 	/// <param name="ch">文字。</param>
 	public KanaConvertedCharSet(char ch)
 	{
-		if(!CharCase._aos(ch) && !CharCase._aor(ch))
+		if(!CharCase.IsHiragana(ch) && !CharCase.IsKatakana(ch))
 			throw new ArgumentException(SR.GetString("KanaConvertedCharSetEnumerator.KanaConvertedCharSet"));
 		this.Initialize(new char[]{ch});
 	}
@@ -320,7 +320,7 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 	/// <param name="nextch">文字２。</param>
 	public KanaConvertedCharSet(char ch, char nextch)
 	{
-		if(!CharCase._aos(ch) && !CharCase._aor(ch))
+		if(!CharCase.IsHiragana(ch) && !CharCase.IsKatakana(ch))
 			throw new ArgumentException(SR.GetString("KanaConvertedCharSetEnumerator.KanaConvertedCharSet"));
 		this.Initialize(new char[]{ch, nextch});
 	}
@@ -333,10 +333,10 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 	{
 		// 合字可能文字なら合字する
 		bool isCompositechs = false;
-		// Two characters are kept only when the first is of the _aor kind, not _bmt, and _bne
+		// Two characters are kept only when the first is of the IsKatakana kind, not IsDBCSChar, and HalfKanaToFullKatakana
 		// reports that they join; otherwise only the first is kept.
-		if(chs.Length == 2 && CharCase._aor(chs[0]) && !CharCase._bmt(chs[0]))
-			CharCase._bne(out isCompositechs, chs);
+		if(chs.Length == 2 && CharCase.IsKatakana(chs[0]) && !CharCase.IsDBCSChar(chs[0]))
+			CharCase.HalfKanaToFullKatakana(out isCompositechs, chs);
 
 		// フィールドへ格納する
 		if(isCompositechs)
@@ -369,20 +369,20 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 			char result;
 				
 			// This value is always overwritten by one of the branches below.
-			if(CharCase._aos(this.characters[0]))
+			if(CharCase.IsHiragana(this.characters[0]))
 				result = this.characters[0];
 
-			if(!CharCase._bmt(this.characters[0]))
+			if(!CharCase.IsDBCSChar(this.characters[0]))
 			{
 				bool scch;
-				result = CharCase._bne(out scch, this.characters);
-				result = CharCase._bni(result);
+				result = CharCase.HalfKanaToFullKatakana(out scch, this.characters);
+				result = CharCase.KatakanaToHiragana(result);
 			}
 			else
-				result = CharCase._bni(this.characters[0]);
+				result = CharCase.KatakanaToHiragana(this.characters[0]);
 
-			if(CharCase._bnb(result))
-				return CharCase._bnn(result);
+			if(CharCase.IsSmallKana(result))
+				return CharCase.ToLargeKana(result);
 			else
 				return result;
 		}
@@ -423,10 +423,10 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 		private void AddHiraganaVariants(char ch, ArrayList list)
 		{
 			list.Add(new char[]{ch});
-			if(CharCase._bnb(ch))
-				list.Add(new char[]{CharCase._bnn(ch)});
-			else if(CharCase._bnc(ch))
-				list.Add(new char[]{CharCase._bno(ch)});
+			if(CharCase.IsSmallKana(ch))
+				list.Add(new char[]{CharCase.ToLargeKana(ch)});
+			else if(CharCase.HasSmallForm(ch))
+				list.Add(new char[]{CharCase.ToSmallKana(ch)});
 		}
 
 		/// <summary>
@@ -437,10 +437,10 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 		private void AddKatakanaVariants(char ch, ArrayList list)
 		{
 			list.Add(new char[]{ch});
-			if(CharCase._bnb(ch))
-				list.Add(new char[]{CharCase._bnn(ch)});
-			else if(CharCase._bnc(ch))
-				list.Add(new char[]{CharCase._bno(ch)});
+			if(CharCase.IsSmallKana(ch))
+				list.Add(new char[]{CharCase.ToLargeKana(ch)});
+			else if(CharCase.HasSmallForm(ch))
+				list.Add(new char[]{CharCase.ToSmallKana(ch)});
 		}
 
 		/// <summary>
@@ -454,14 +454,14 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 			// added is a second copy untouched by the change to ch[0].
 			ch = (char[])ch.Clone();
 			list.Add(ch.Clone());
-			if(CharCase._bnb(ch[0]))
+			if(CharCase.IsSmallKana(ch[0]))
 			{
-				ch[0] = CharCase._bnn(ch[0]);
+				ch[0] = CharCase.ToLargeKana(ch[0]);
 				list.Add(ch);
 			}
-			else if(CharCase._bnc(ch[0]))
+			else if(CharCase.HasSmallForm(ch[0]))
 			{
-				ch[0] = CharCase._bno(ch[0]);
+				ch[0] = CharCase.ToSmallKana(ch[0]);
 				list.Add(ch);
 			}
 		}
@@ -478,29 +478,29 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 			ArrayList valueList = new ArrayList();
 
 			// ひらがな
-			if(CharCase._aos(owner1.characters[0]))
+			if(CharCase.IsHiragana(owner1.characters[0]))
 			{
 				// ひらがな
 				char ch = owner1.characters[0];
 				this.AddHiraganaVariants(ch, valueList);
 			
 				// カタカナ
-				ch = CharCase._bnh(ch);
+				ch = CharCase.HiraganaToKatakana(ch);
 				this.AddKatakanaVariants(ch, valueList);
 
 				// 半角カナ
-				this.AddHalfWidthVariants(CharCase._bng(ch), valueList);
+				this.AddHalfWidthVariants(CharCase.FullKatakanaToHalf(ch), valueList);
 			}
 			else
 			{
 				// 半角カナ
-				if(!CharCase._bmt(owner1.characters[0]))
+				if(!CharCase.IsDBCSChar(owner1.characters[0]))
 				{
 					this.AddHalfWidthVariants(owner1.characters, valueList);
 
 					// 全角カタカナ
 					bool chk;
-					char ch = CharCase._bne(out chk, owner1.characters);
+					char ch = CharCase.HalfKanaToFullKatakana(out chk, owner1.characters);
 					this.AddKatakanaVariants(ch, valueList);
 
 					// "ヴ"は元の文字配列を参照して個別対応
@@ -510,7 +510,7 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 					}
 					else
 					{
-						ch = CharCase._bni(ch);
+						ch = CharCase.KatakanaToHiragana(ch);
 						this.AddHiraganaVariants(ch, valueList);
 
 					}
@@ -522,9 +522,9 @@ internal class KanaConvertedCharSet : ConvertedCharSet
 					this.AddKatakanaVariants(ch, valueList);
 
 					// 半角カナ
-					this.AddHalfWidthVariants(CharCase._bng(ch), valueList);
+					this.AddHalfWidthVariants(CharCase.FullKatakanaToHalf(ch), valueList);
 
-					ch = CharCase._bni(ch);
+					ch = CharCase.KatakanaToHiragana(ch);
 
 					this.AddHiraganaVariants(ch, valueList);
 				}
