@@ -233,7 +233,7 @@ internal static class CalendarHelper
 	public static DateTime GetPeriodStart(DateTime date, CalendarLevel level, int startMonth)
 	{
 		DateRange range = GetPeriodRange(date, level);
-		int year = range._baf.Year;
+		int year = range.Start.Year;
 		return new DateTime(year, startMonth, 1);
 	}
 

@@ -40,17 +40,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// Same as Start.
-        /// </summary>
-        internal DateTime _baf
-        {
-            get
-            {
-                return _start;
-            }
-        }
-
-        /// <summary>
         /// Number of calendar days the range covers, both ends included.
         /// </summary>
         public int DayCount
