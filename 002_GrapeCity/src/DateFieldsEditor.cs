@@ -1800,7 +1800,7 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	internal void ApplyOutOfRangeAction( DateTime? value, bool isForceAdjust, ChangeSource action )
 	{
-		if( UiScope._dyb == false && UiScope._dyc )
+		if( UiScope._isLoadingLayout == false && UiScope._isApplyingTemplate )
 		{
 			return;
 		}

@@ -42,10 +42,10 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         private bool _isSettingTextFromEditor;
         private int _initializingValue;
 
-        // Flags the field classes read while the control loads its layout (_dyb) or applies a
-        // template (_dyc); set by the derived controls.
-        internal bool _dyb;
-        internal bool _dyc;
+        // Flags the field classes read while the control loads its layout (_isLoadingLayout) or applies a
+        // template (_isApplyingTemplate); set by the derived controls.
+        internal bool _isLoadingLayout;
+        internal bool _isApplyingTemplate;
 
         static EditBase()
         {
@@ -131,7 +131,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal bool IsUpdatingLayout
         {
-            get { return _dyb; }
+            get { return _isLoadingLayout; }
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         internal virtual bool CanAdjustValue
         {
-            get { return !IsInitializingValue && !_dyb; }
+            get { return !IsInitializingValue && !_isLoadingLayout; }
         }
 
         /// <summary>
