@@ -108,7 +108,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// A new display element with the cell type's settings.
         /// </summary>
-        internal FrameworkElement _bzr()
+        internal FrameworkElement CreateDisplayElement()
         {
             FrameworkElement element = this.GenerateDisplayElement();
             this.PrepareDisplayElement(element);
@@ -118,7 +118,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// A new editor with the cell type's settings.
         /// </summary>
-        internal FrameworkElement _bzs()
+        internal FrameworkElement CreateEditElement()
         {
             FrameworkElement element = this.GenerateEditElement();
             this.PrepareEditElement(element);
@@ -233,7 +233,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// The foreground the element gives its text of its own (set on the element itself), or
         /// null when the text takes the cell's colour.
         /// </summary>
-        internal Brush _cdj(FrameworkElement element)
+        internal Brush GetOwnForeground(FrameworkElement element)
         {
             return (element.ReadLocalValue(Control.ForegroundProperty) as Brush);
         }
@@ -273,7 +273,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// Both the editor and the painted cell show the button exactly when the cell type says
         /// Visible; the flag tells which of them asks (true for the editor).
         /// </summary>
-        internal static ButtonVisibility _cdf(CellButtonVisibility visibility, bool forEditor)
+        internal static ButtonVisibility ToButtonVisibility(CellButtonVisibility visibility, bool forEditor)
         {
             if ((visibility == CellButtonVisibility.Visible))
             {
@@ -321,7 +321,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// the cell's fill, since it covers the cell; a painted cell stays transparent over the
         /// background painted beneath it. baseStyle, when given, lies under these.
         /// </summary>
-        internal static Style _cdg(bool forEditor, Style baseStyle, CellData data, PaintingContext paintingContext, TextAlignment defaultAlignment)
+        internal static Style CreateCellStyle(bool forEditor, Style baseStyle, CellData data, PaintingContext paintingContext, TextAlignment defaultAlignment)
         {
             Style style = ((baseStyle == null) 
                         ? new Style() : new Style(baseStyle.TargetType, baseStyle));
@@ -414,7 +414,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// Whether the style, or a style it is based on, sets the property.
         /// </summary>
-        internal static bool _cda(Style style, DependencyProperty property)
+        internal static bool StyleSetsProperty(Style style, DependencyProperty property)
         {
             for (Style current = style; (current != null); current = current.BasedOn)
             {
@@ -436,7 +436,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// (inCell), the spreadsheet moves between cells itself, so the editor's own move is
         /// cancelled; outside a cell the editor leaves as it would anywhere.
         /// </summary>
-        internal static void _cdh(FrameworkElement editor, bool inCell, EditStateInfo state)
+        internal static void DecideExitKey(FrameworkElement editor, bool inCell, EditStateInfo state)
         {
             if (((state == null) 
                         || (state.Key == ExitKey.None)))

@@ -399,7 +399,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             // A foreground brush is computed only when color is asked for, otherwise it is null.
             foreground = ((useColor == true) 
-                        ? this._cdj(_effective) : null);
+                        ? this.GetOwnForeground(_effective) : null);
             return @_effective.DisplayText;
         }
         
@@ -517,7 +517,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
                 this.ApplyValues(formatPropertyMap, _effective);
                 this.ApplyValues(editorPropertyMap, _effective);
-                _effective.SpinButtonVisibility = EditBaseCellType._cdf(this.SpinButtonVisibility, false);
+                _effective.SpinButtonVisibility = EditBaseCellType.ToButtonVisibility(this.SpinButtonVisibility, false);
                 _effective.SpinButtonStyle = this.SpinButtonStyle;
             }
             base.PrepareDisplayElement(element);
@@ -587,7 +587,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             if ((_effective != null))
             {
                 MaskField _effectiveValue = _effective.ActiveField;
-                _effective.SpinButtonVisibility = EditBaseCellType._cdf(this.SpinButtonVisibility, true);
+                _effective.SpinButtonVisibility = EditBaseCellType.ToButtonVisibility(this.SpinButtonVisibility, true);
                 _effective.SpinButtonStyle = this.SpinButtonStyle;
                 // Enumeration settings are copied by position, so this is done only when both
                 // field sets have the same number of fields.
@@ -811,7 +811,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             CellData data = CellData.Create(cellValue, cellFormat);
             InternalTextChanged element = this.GetMeasureElement();
             this.PrepareDisplayElement(element);
-            Style _effective = EditBaseCellType._cdg(false, this.DisplayElementStyle, data, paintingContext, TextAlignment.Right);
+            Style _effective = EditBaseCellType.CreateCellStyle(false, this.DisplayElementStyle, data, paintingContext, TextAlignment.Right);
             element.Style = _effective;
             // The measure element is wrapped and given its text block once, on first use. Later
             // calls reuse that tree.
@@ -828,7 +828,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 // before they are measured.
                 element.ApplyTemplate();
             }
-            element.SpinButtonVisibility = EditBaseCellType._cdf(this.SpinButtonVisibility, false);
+            element.SpinButtonVisibility = EditBaseCellType.ToButtonVisibility(this.SpinButtonVisibility, false);
             double size = BuiltinCellTypeBase.GridLineWidth;
             System.Windows.Size available = ((measureWidth == true) 
                         ? new System.Windows.Size(double.PositiveInfinity, constraint) : new System.Windows.Size(constraint, double.PositiveInfinity));
@@ -871,7 +871,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         public override System.Windows.UIElement PaintContent(PaintingContext paintingContext, int row, int column, CellData cellData)
         {
             HoverBackgroundDecorator _effectiveValue = new HoverBackgroundDecorator(paintingContext.HoverCellBackground);
-            InternalTextChanged _effective = (this._bzr() as InternalTextChanged);
+            InternalTextChanged _effective = (this.CreateDisplayElement() as InternalTextChanged);
             System.Windows.Controls.TextBlock _effectiveValue2 = new System.Windows.Controls.TextBlock();
             _effectiveValue2.IsHitTestVisible = false;
             _effectiveValue2.Focusable = false;
@@ -883,7 +883,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 _effectiveValue2.Foreground = _effectiveValue3;
             }
             _effectiveValue2.TextTrimming = this.TextTrimming;
-            Style _effectiveValue4 = EditBaseCellType._cdg(false, this.DisplayElementStyle, cellData, paintingContext, TextAlignment.Left);
+            Style _effectiveValue4 = EditBaseCellType.CreateCellStyle(false, this.DisplayElementStyle, cellData, paintingContext, TextAlignment.Left);
             _effectiveValue.Style = _effectiveValue4;
             _effective.Style = _effectiveValue4;
             _effectiveValue2.Style = _effectiveValue4;
@@ -961,7 +961,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 }
             }
 
-            var _effective2 = (this._bzs() as MaskCellType.MaskInlineEditor);
+            var _effective2 = (this.CreateEditElement() as MaskCellType.MaskInlineEditor);
             // A read-only cell always shows its value, even for a Backspace or typed trigger.
             if ((this.IsReadOnly || _effectiveValue))
             {
@@ -974,11 +974,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             EditRequest _effectiveValue2 = this.CreateEditRequest(triggerArgs);
             _effectiveValue2.NavigationKeys = ProcessNavigationKeys.Editor;
             this.ConfigureEditActivation(_effective2, _effectiveValue2);
-            Style _effective3 = EditBaseCellType._cdg(true, this.EditElementStyle, paintingData, paintingContext, TextAlignment.Left);
+            Style _effective3 = EditBaseCellType.CreateCellStyle(true, this.EditElementStyle, paintingData, paintingContext, TextAlignment.Left);
             _effective2.Style = _effective3;
             // The text decorations from the style setters are also set directly on the editor,
             // since the style alone is checked separately for that property here.
-            if (EditBaseCellType._cda(_effective3, System.Windows.Documents.Inline.TextDecorationsProperty))
+            if (EditBaseCellType.StyleSetsProperty(_effective3, System.Windows.Documents.Inline.TextDecorationsProperty))
             {
                 foreach (var _effectiveSetter in _effective3.Setters.OfType<Setter>())
                 {
@@ -1854,7 +1854,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             
             internal override void ApplyCellState(EditStateInfo state)
             {
-                EditBaseCellType._cdh(this, true, state);
+                EditBaseCellType.DecideExitKey(this, true, state);
             }
             
             /// <summary>
