@@ -31,11 +31,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             this.inputScopeCombo.ItemsSource = Enum.GetValues(typeof(InputScopeNameValue));
             foreach (string name in Enum.GetNames(typeof(ImeConversionModeValues)))
             {
-                this._cos.Items.Add(new FlagEnumItem(name));
+                this.conversionModeList.Items.Add(new FlagEnumItem(name));
             }
             foreach (string name in Enum.GetNames(typeof(ImeSentenceModeValues)))
             {
-                this._cou.Items.Add(new FlagEnumItem(name));
+                this.sentenceModeList.Items.Add(new FlagEnumItem(name));
             }
         }
     }

@@ -180,9 +180,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
 
 
             //设置Ime转换候补设置
-            for (int i = 0; i < this.imeUserControl._cos.Items.Count; i++)
+            for (int i = 0; i < this.imeUserControl.conversionModeList.Items.Count; i++)
             {
-                FlagEnumItem item = this.imeUserControl._cos.Items[i] as FlagEnumItem;
+                FlagEnumItem item = this.imeUserControl.conversionModeList.Items[i] as FlagEnumItem;
                 // Each FlagEnumItem name must match an ImeConversionModeValues member name
                 // exactly, or Enum.Parse throws.
                 ImeConversionModeValues a = (ImeConversionModeValues)Enum.Parse(typeof(ImeConversionModeValues), item.Name);
@@ -193,14 +193,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             }
             if (cellType.ImeSentenceMode == ImeSentenceModeValues.None)
             {
-                (imeUserControl._cou.Items[0] as FlagEnumItem).IsSelected = true;
+                (imeUserControl.sentenceModeList.Items[0] as FlagEnumItem).IsSelected = true;
             }
             else
             {
                 //注意,从ImeSentenceMode.Predict开始
-                for (int i = 1; i < this.imeUserControl._cou.Items.Count; i++)
+                for (int i = 1; i < this.imeUserControl.sentenceModeList.Items.Count; i++)
                 {
-                    FlagEnumItem item = this.imeUserControl._cou.Items[i] as FlagEnumItem;
+                    FlagEnumItem item = this.imeUserControl.sentenceModeList.Items[i] as FlagEnumItem;
                     // HasFlag with a zero flag is always true, which is why the None item at index
                     // 0 is skipped here and only selected through the branch above when the mode
                     // is exactly None.
@@ -303,9 +303,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             }
             //IME转换设定
             cellType.ImeConversionMode = 0;
-            for (int i = 0; i < this.imeUserControl._cos.Items.Count; i++)
+            for (int i = 0; i < this.imeUserControl.conversionModeList.Items.Count; i++)
             {
-                FlagEnumItem item = this.imeUserControl._cos.Items[i] as FlagEnumItem;
+                FlagEnumItem item = this.imeUserControl.conversionModeList.Items[i] as FlagEnumItem;
                 if (item.IsSelected)
                 {
                     cellType.ImeConversionMode |= (ImeConversionModeValues)Enum.Parse(typeof(ImeConversionModeValues), item.Name);
@@ -313,9 +313,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.CellTypeDialog
             }
             //IME文章模式设定
             cellType.ImeSentenceMode = ImeSentenceModeValues.None;
-            for (int i = 0; i < this.imeUserControl._cou.Items.Count; i++)
+            for (int i = 0; i < this.imeUserControl.sentenceModeList.Items.Count; i++)
             {
-                FlagEnumItem item = this.imeUserControl._cou.Items[i] as FlagEnumItem;
+                FlagEnumItem item = this.imeUserControl.sentenceModeList.Items[i] as FlagEnumItem;
                 if (item.IsSelected)
                 {
                     // Item names must match ImeSentenceModeValues member names, or Enum.Parse
