@@ -132,7 +132,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             {
                 // -1 is the default and means no default field; negative values select the first
                 // field in GetDefaultFieldRange.
-                ValueValidator._chg(value, -1, "DefaultActiveFieldIndex");
+                ValueValidator.CheckMinimum(value, -1, "DefaultActiveFieldIndex");
                 this.SetValue("DefaultActiveFieldIndex", value);
             }
         }
@@ -145,7 +145,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             set
             {
-                ValueValidator._chh(typeof(HighlightText), value, "HighlightText");
+                ValueValidator.CheckEnumValue(typeof(HighlightText), value, "HighlightText");
                 this.SetValue("HighlightText", value);
             }
         }
@@ -170,7 +170,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             set
             {
-                ValueValidator._chh(typeof(ShowLiterals), value, "ShowLiterals");
+                ValueValidator.CheckEnumValue(typeof(ShowLiterals), value, "ShowLiterals");
                 this.SetValue("ShowLiterals", value);
             }
         }
@@ -195,7 +195,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             set
             {
-                ValueValidator._chh(typeof(TabAction), value, "TabAction");
+                ValueValidator.CheckEnumValue(typeof(TabAction), value, "TabAction");
                 this.SetValue("TabAction", value);
             }
         }
@@ -260,7 +260,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             set
             {
-                ValueValidator._chh(typeof(CellButtonVisibility), value, "SpinButtonVisibility");
+                ValueValidator.CheckEnumValue(typeof(CellButtonVisibility), value, "SpinButtonVisibility");
                 this.SetValue("SpinButtonVisibility", value);
             }
         }

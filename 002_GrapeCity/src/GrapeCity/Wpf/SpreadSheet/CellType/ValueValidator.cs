@@ -12,7 +12,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// A value below minimum is refused.
         /// </summary>
-        internal static void _chg(int value, int minimum, string propertyName)
+        internal static void CheckMinimum(int value, int minimum, string propertyName)
         {
             if ((value < minimum))
             {
@@ -23,7 +23,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// A value the enum does not define is refused.
         /// </summary>
-        internal static void _chh(Type enumType, object value, string propertyName)
+        internal static void CheckEnumValue(Type enumType, object value, string propertyName)
         {
             if ((ControlBase.IsValidEnumValue(enumType, value) == false))
             {
