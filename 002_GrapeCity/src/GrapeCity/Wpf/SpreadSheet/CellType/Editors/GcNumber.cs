@@ -84,9 +84,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         // True while the control loads a saved layout; the fields keep their values then.
         internal bool wgcr;
         // True when the fields' own values take part in the value.
-        internal bool _hhn;
+        internal bool _useFieldValue;
         // True once a field's value is bound.
-        internal bool _gul;
+        internal bool _hasFieldBinding;
 
         static GcNumber()
         {
@@ -286,14 +286,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal bool UseFieldValue
         {
-            get { return _hhn; }
-            set { _hhn = value; }
+            get { return _useFieldValue; }
+            set { _useFieldValue = value; }
         }
 
         internal bool HasFieldBinding
         {
-            get { return _gul; }
-            set { _gul = value; }
+            get { return _hasFieldBinding; }
+            set { _hasFieldBinding = value; }
         }
 
         #endregion

@@ -1227,7 +1227,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 				OnGroupSeparatorChanged(this, new DependencyPropertyChangedEventArgs(NumberIntegerPartField.GroupSeparatorProperty, this.GroupSeparator, storedSeparator));
 			}
 		}
-		if (base.Editor == null || ((object)base.Editor.UiScope as GcNumber).wgcr || (!this.HasBoundValue && ((object)base.Editor.UiScope as GcNumber)._hhn))
+		if (base.Editor == null || ((object)base.Editor.UiScope as GcNumber).wgcr || (!this.HasBoundValue && ((object)base.Editor.UiScope as GcNumber)._useFieldValue))
 		{
 			return;
 		}
@@ -1235,7 +1235,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		bool flag = base.TakePendingValue(NumberIntegerPartField.ValueProperty, out storedValue);
 		if (this.HasBoundValue)
 		{
-			((object)base.Editor.UiScope as GcNumber)._gul = true;
+			((object)base.Editor.UiScope as GcNumber)._hasFieldBinding = true;
 			if (flag)
 			{
 				decimal? value = this.Value;
