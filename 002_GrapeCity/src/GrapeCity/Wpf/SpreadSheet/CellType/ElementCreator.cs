@@ -8,7 +8,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
     /// </summary>
     internal static class ElementCreator
     {
-        internal static ElementFactory<T> _chy<T>() where T : FrameworkElement, new()
+        internal static ElementFactory<T> CreateFactory<T>() where T : FrameworkElement, new()
         {
             return new ElementFactory<T>();
         }
@@ -49,7 +49,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// Whether the element may be used from the calling thread.
         /// </summary>
-        internal bool _ada
+        internal bool IsUsable
         {
             get
             {
@@ -60,7 +60,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// The element.
         /// </summary>
-        internal T _chr
+        internal T Element
         {
             get
             {

@@ -354,24 +354,24 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             if ((this.formatElementFactory == null))
             {
-                this.formatElementFactory = ElementCreator._chy<MaskEditElement>();
+                this.formatElementFactory = ElementCreator.CreateFactory<MaskEditElement>();
             }
             if (((this.formatElementHandle == null) 
-                        || (this.formatElementHandle._ada == false)))
+                        || (this.formatElementHandle.IsUsable == false)))
             {
                 this.formatElementHandle = this.formatElementFactory._vo();
                 this.UpdateFormatElement();
             }
-            var _effective = this.formatElementHandle._chr;
+            var _effective = this.formatElementHandle.Element;
             return _effective;
         }
         
         private void UpdateFormatElement()
         {
             if (((this.formatElementHandle != null) 
-                        && (this.formatElementHandle._ada == true)))
+                        && (this.formatElementHandle.IsUsable == true)))
             {
-                var _effective = this.formatElementHandle._chr;
+                var _effective = this.formatElementHandle.Element;
                 // The element gets a clone of the field set, so editing its fields does not change
                 // this cell type's fields.
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
@@ -779,14 +779,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             if ((this.displayElementFactory == null))
             {
-                this.displayElementFactory = ElementCreator._chy<InternalTextChanged>();
+                this.displayElementFactory = ElementCreator.CreateFactory<InternalTextChanged>();
             }
             if (((this.displayElementHandle == null) 
-                        || (this.displayElementHandle._ada == false)))
+                        || (this.displayElementHandle.IsUsable == false)))
             {
                 this.displayElementHandle = this.displayElementFactory._vo();
             }
-            return this.displayElementHandle._chr;
+            return this.displayElementHandle.Element;
         }
         
         protected internal override int GetPreferredWidth(PaintingContext paintingContext, object cellValue, ref CfExecutedResult cellFormat, double height)
