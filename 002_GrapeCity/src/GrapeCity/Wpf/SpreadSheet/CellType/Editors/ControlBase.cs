@@ -13,14 +13,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         public static bool IsValidEnumValue(Type enumType, object value)
         {
-            return _emo(enumType, value);
+            return IsDefinedEnumValue(enumType, value);
         }
 
         /// <summary>
         /// Whether the value is one the enum defines (for a flags enum, any combination of its
         /// flags).
         /// </summary>
-        internal static bool _emo(Type enumType, object value)
+        internal static bool IsDefinedEnumValue(Type enumType, object value)
         {
             if (value == null || !enumType.IsEnum)
             {

@@ -58,7 +58,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				const string parameterName = "value";
 				// The value is checked before the equality test, so an undefined value always
 				// throws, even when it equals the stored one.
-				if (!ControlBase._emo(typeof(TextTrimming), value))
+				if (!ControlBase.IsDefinedEnumValue(typeof(TextTrimming), value))
 				{
 					throw new InvalidEnumArgumentException(parameterName, (int)value, typeof(TextTrimming));
 				}
@@ -82,7 +82,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			set
 			{
 				const string parameterName = "value";
-				if (!ControlBase._emo(typeof(TextWrapping), value))
+				if (!ControlBase.IsDefinedEnumValue(typeof(TextWrapping), value))
 				{
 					throw new InvalidEnumArgumentException(parameterName, (int)value, typeof(TextWrapping));
 				}
@@ -576,7 +576,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			set
 			{
 				const string parameterName = "value";
-				if (!ControlBase._emo(typeof(Stretch), value)) throw new InvalidEnumArgumentException(parameterName, (int)value, typeof(Stretch));
+				if (!ControlBase.IsDefinedEnumValue(typeof(Stretch), value)) throw new InvalidEnumArgumentException(parameterName, (int)value, typeof(Stretch));
 				if (_stretch != value)
 				{
 					_stretch = value;
