@@ -755,7 +755,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             GcMask mask = (editElement as GcMask);
             if ((mask != null))
             {
-                mask._gtz();
+                mask.RefreshFieldText();
                 mask.ResetEditState();
             }
         }
@@ -1467,7 +1467,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 base.OnApplyTemplate();
                 // The presenter shows the shared text block instead of live fields, so displayText
                 // must be set before the template is applied.
-                this.fieldsPresenter = this.GetTemplateChild(_gak) as FieldsPresenter;
+                this.fieldsPresenter = this.GetTemplateChild(FieldsPresenterPartName) as FieldsPresenter;
                 this.fieldsPresenter.Margin = new Thickness(3, 1, 3, 1);
                 this.fieldsPresenter.Content = this.displayText;
                 this.spinButtonPanel = (this.GetTemplateChild("SpinButtonPanel") as System.Windows.Controls.Panel);
@@ -1665,7 +1665,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             public override void OnApplyTemplate()
             {
                 base.OnApplyTemplate();
-                EditHostBinder._ceu(this, this._gse);
+                EditHostBinder._ceu(this, this.TemplateInputContainer);
             }
             
             bool ITextEditor.CanGetCharacterIndexFromPoint
@@ -1839,7 +1839,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             
             void IEditElementInternal.ForceUpdateBinding(bool force)
             {
-                if ((this._gse != null)) { this._gse.CompleteTextInput(); }
+                if ((this.TemplateInputContainer != null)) { this.TemplateInputContainer.CompleteTextInput(); }
             }
             
             void IAllowSpinElement.SpinUp()

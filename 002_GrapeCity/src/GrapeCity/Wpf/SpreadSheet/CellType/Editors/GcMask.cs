@@ -48,7 +48,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The name of the template part that shows the input container.
         /// </summary>
-        internal const string _gak = "PART_FieldsPresenter";
+        internal const string FieldsPresenterPartName = "PART_FieldsPresenter";
 
         readonly FieldCollection _fields;
         MaskFieldSet _fieldSet;
@@ -249,7 +249,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The input container the template shows.
         /// </summary>
-        internal InputContainer _gse
+        internal InputContainer TemplateInputContainer
         {
             get { return _inputContainer; }
         }
@@ -262,7 +262,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// After a value was put in from outside: the fields show their segments' texts again.
         /// </summary>
-        internal void _gtz()
+        internal void RefreshFieldText()
         {
             _editor.UpdateFieldText();
             _editor.Refresh();
@@ -347,7 +347,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                     oldPresenter.Content = null;
                 }
             }
-            FieldsPresenter presenter = GetTemplateChild(_gak) as FieldsPresenter;
+            FieldsPresenter presenter = GetTemplateChild(FieldsPresenterPartName) as FieldsPresenter;
             if (presenter != null)
             {
                 presenter.Content = container;
