@@ -1665,7 +1665,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             public override void OnApplyTemplate()
             {
                 base.OnApplyTemplate();
-                EditHostBinder._ceu(this, this.TemplateInputContainer);
+                EditHostBinder.ForwardFocusToEditHost(this, this.TemplateInputContainer);
             }
             
             bool ITextEditor.CanGetCharacterIndexFromPoint

@@ -55,7 +55,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// For a mask made for a cell: keyboard focus given to the mask itself moves on to its
         /// input container, where typing happens.
         /// </summary>
-        public static void _ceu(Control owner, Control editHost)
+        public static void ForwardFocusToEditHost(Control owner, Control editHost)
         {
             if (editHost == null)
             {
