@@ -1276,10 +1276,10 @@ internal class DateFieldsEditor : FieldsEditor
 		// value.
 		CommandHelper.RegisterClassHandler(classType, FieldsEditingCommands.Clear, Key.F2, ModifierKeys.None, new ExecutedRoutedEventHandler(FieldsEditor.OnClearCommandExecuted), new CanExecuteRoutedEventHandler(FieldsEditor.OnClearCommandCanExecute));
 		CommandHelper.RegisterClassHandler(classType, GcDateTime.SetNowCommand, Key.F5, ModifierKeys.None, ExecuteSetNow, CanExecuteSetNow);
-		CommandHelper.RegisterClassHandler(classType, DateEraField._dgq, ExecuteDropDownToggle, CanExecuteDropDownToggle,
+		CommandHelper.RegisterClassHandler(classType, DateEraField.ToggleDropDownCommand, ExecuteDropDownToggle, CanExecuteDropDownToggle,
 							new KeyGesture( Key.Up, ModifierKeys.Control ),
 							new KeyGesture( Key.Down, ModifierKeys.Control ) );
-		CommandHelper.RegisterClassHandler(classType, DateMonthField._dgq, ExecuteDropDownToggle, CanExecuteDropDownToggle,
+		CommandHelper.RegisterClassHandler(classType, DateMonthField.ToggleDropDownCommand, ExecuteDropDownToggle, CanExecuteDropDownToggle,
 							new KeyGesture(Key.Up, ModifierKeys.Control),
 							new KeyGesture(Key.Down, ModifierKeys.Control));
 		CommandHelper.RegisterClassHandler(classType, GcDateTime.SwitchDropDownCommand, ExecuteSwitchDropDown, CanExecuteSwitchDropDown, 

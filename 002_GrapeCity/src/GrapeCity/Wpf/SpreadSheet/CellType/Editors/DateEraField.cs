@@ -13,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Opens or closes the list of eras (Ctrl+Up, Ctrl+Down).
         /// </summary>
-        internal static readonly RoutedCommand _dgq = new RoutedCommand("ToggleEraDropDown", typeof(DateEraField));
+        internal static readonly RoutedCommand ToggleDropDownCommand = new RoutedCommand("ToggleEraDropDown", typeof(DateEraField));
 
         private readonly EraPattern _pattern;
         private ChoiceListDropDown _dropDown;

@@ -12,7 +12,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Opens or closes the list of months (Ctrl+Up, Ctrl+Down).
         /// </summary>
-        internal static readonly RoutedCommand _dgq = new RoutedCommand("ToggleMonthDropDown", typeof(DateMonthField));
+        internal static readonly RoutedCommand ToggleDropDownCommand = new RoutedCommand("ToggleMonthDropDown", typeof(DateMonthField));
 
         private readonly MonthPattern _pattern;
         private ChoiceListDropDown _dropDown;
