@@ -33,7 +33,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// Writes the fields in order. Only the settings a field sets itself are written, so a
         /// field read back takes the same values from its mask as before.
         /// </summary>
-        internal static void _cgl(XmlWriter writer, MaskFieldSet fieldSet, string elementName)
+        internal static void WriteFieldSet(XmlWriter writer, MaskFieldSet fieldSet, string elementName)
         {
             writer.WriteStartElement(elementName);
             foreach (MaskField field in fieldSet.Fields)
@@ -84,7 +84,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// the fields it had, and leaves the reader on the element's end. Elements of no known
         /// field are skipped.
         /// </summary>
-        internal static void _cgm(XmlReader reader, MaskFieldSet fieldSet)
+        internal static void ReadFieldSet(XmlReader reader, MaskFieldSet fieldSet)
         {
             fieldSet.Fields.Clear();
             if (reader.IsEmptyElement)
@@ -227,7 +227,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// <summary>
         /// Writes the input scope's names in order.
         /// </summary>
-        internal static void _cfx(XmlWriter writer, InputScope inputScope, string elementName)
+        internal static void WriteInputScope(XmlWriter writer, InputScope inputScope, string elementName)
         {
             writer.WriteStartElement(elementName);
             if ((inputScope != null))
@@ -246,7 +246,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// Reads the input scope of the element the reader stands on and leaves the reader on
         /// the element's end; an element with no names gives null.
         /// </summary>
-        internal static InputScope _cfy(XmlReader reader)
+        internal static InputScope ReadInputScope(XmlReader reader)
         {
             InputScope inputScope = new InputScope();
             if ((reader.IsEmptyElement == false))

@@ -1291,12 +1291,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                                         // is created only when none is set.
                                         this.FieldSet = (_effectiveValue = new MaskFieldSet());
                                     }
-                                    FieldSetSerializer._cgm(reader, this.FieldSet);
+                                    FieldSetSerializer.ReadFieldSet(reader, this.FieldSet);
                                     // continue skips IgnoreReadingElement, which would otherwise
                                     // skip past content that was just read.
                                     continue;
                                 case "InputScope":
-                                    this.InputScope = FieldSetSerializer._cfy(reader);
+                                    this.InputScope = FieldSetSerializer.ReadInputScope(reader);
                                     continue;
                             }
                             // Child elements this type does not know are skipped with their
@@ -1387,11 +1387,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             // was set.
             if ((this.IsValueSet("FieldSet") && this.FieldSet.HasFieldCollection))
             {
-                FieldSetSerializer._cgl(writer, this.FieldSet, "FieldSet");
+                FieldSetSerializer.WriteFieldSet(writer, this.FieldSet, "FieldSet");
             }
             if (this.IsValueSet("InputScope"))
             {
-                FieldSetSerializer._cfx(writer, this.InputScope, "InputScope");
+                FieldSetSerializer.WriteInputScope(writer, this.InputScope, "InputScope");
             }
             writer.WriteEndElement();
         }

@@ -507,7 +507,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 }
                 if (reader.Name == "InputScope")
                 {
-                    this.inputScope = FieldSetSerializer._cfy(reader);
+                    this.inputScope = FieldSetSerializer.ReadInputScope(reader);
                     continue;
                 }
                 OpenXmlHelper.IgnoreReadingElement(reader);
@@ -561,7 +561,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             WriteEnum(writer, "ImeSentenceMode", (int)this.imeSentenceMode, (int)ImeSentenceModeValues.DoNotCare);
             if (this.inputScope != null && this.inputScope.Names.Count > 0)
             {
-                FieldSetSerializer._cfx(writer, this.inputScope, "InputScope");
+                FieldSetSerializer.WriteInputScope(writer, this.inputScope, "InputScope");
             }
             writer.WriteEndElement();
         }
