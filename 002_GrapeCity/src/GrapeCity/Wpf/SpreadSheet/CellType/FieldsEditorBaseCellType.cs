@@ -30,7 +30,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
 
         internal override void PrepareEditElement(FrameworkElement element)
         {
-            this._cbw(element);
+            this.ApplyInputMethodSettings(element);
             base.PrepareEditElement(element);
         }
 
@@ -39,7 +39,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// ImeState, ImeConversionMode, ImeSentenceMode, InputScope); those left unset are cleared
         /// back to the element's own.
         /// </summary>
-        internal void _cbw(FrameworkElement element)
+        internal void ApplyInputMethodSettings(FrameworkElement element)
         {
             this.ApplyInputMethodSetting(element, "IsInputMethodEnabled", InputMethod.IsInputMethodEnabledProperty);
             this.ApplyInputMethodSetting(element, "ImeState", InputMethod.PreferredImeStateProperty);
@@ -65,7 +65,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// move the caret and between fields and never leave; otherwise they leave the editor at
         /// either end of its text, so the spreadsheet moves to the next cell.
         /// </summary>
-        internal static void _cbs(EditBase editor, ProcessNavigationKeys keys)
+        internal static void ApplyNavigationKeys(EditBase editor, ProcessNavigationKeys keys)
         {
             if (((editor == null) 
                         || (editor.Editor == null)))

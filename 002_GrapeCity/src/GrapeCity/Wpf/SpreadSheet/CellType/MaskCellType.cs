@@ -376,7 +376,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 // this cell type's fields.
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
                 this.ApplyValues(formatPropertyMap, _effective);
-                this._cbw(_effective);
+                this.ApplyInputMethodSettings(_effective);
             }
         }
         
@@ -1636,7 +1636,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 {
                     this.processNavigationKeys = value;
                     // The navigation key mode is stored here and also passed to the shared helper.
-                    FieldsEditorBaseCellType._cbs(this, value);
+                    FieldsEditorBaseCellType.ApplyNavigationKeys(this, value);
                 }
             }
             
