@@ -122,7 +122,7 @@ internal class DateFieldsEditor : FieldsEditor
 								// Only the three listed modes are valid.
 								throw new ArgumentException("value");
 						}
-						parts._aiq();
+						parts.MoveToDefaultSelection();
 					}
 					if(oldValue != null)
 					{
@@ -245,7 +245,7 @@ internal class DateFieldsEditor : FieldsEditor
 			}
 			catch
 			{
-				_owner._dzp(Value);
+				_owner.SetValueFromEditor(Value);
 			}
 			finally
 			{
@@ -268,7 +268,7 @@ internal class DateFieldsEditor : FieldsEditor
 			oc = SegmentsActionExecutor.Execute(new OperationCallback((segs, context) =>
 			{
 				ValueHolder.Value = value;
-				((FieldEditHost)segs)._aiq();
+				((FieldEditHost)segs).MoveToDefaultSelection();
 				context.OperationResult |= RaiseSegmentsMaxMinValidateEvnet(true);
 			}), true, true);
 		}
@@ -276,7 +276,7 @@ internal class DateFieldsEditor : FieldsEditor
 	}
 
 	/// <summary>
-	/// With no fields, the value is cleared when the owner's _gsi flag is set. The owner's Value
+	/// With no fields, the value is cleared when the owner's HasNoDateFields flag is set. The owner's Value
 	/// and Number are then synced, and the display text is reset when the scope is inactive.
 	/// </summary>
 	internal override void OnSetTextCompleted(OperationContext oc)
@@ -285,7 +285,7 @@ internal class DateFieldsEditor : FieldsEditor
 		if( !HasFields )
 		{
 			var val = ValueHolder.Value;
-			if( val.HasValue && DateEditor != null && DateEditor._gsi )
+			if( val.HasValue && DateEditor != null && DateEditor.HasNoDateFields )
 			{
 				ValueHolder.Value = null;
 			}
@@ -294,11 +294,11 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			if(Value != _owner.Value)
 			{
-				_owner._dzp( Value );
+				_owner.SetValueFromEditor( Value );
 			}
 			if(Number != _owner.Number)
 			{
-				_owner._dzr( Number );
+				_owner.SetNumberFromEditor( Number );
 			}
 		}
 
@@ -379,13 +379,13 @@ internal class DateFieldsEditor : FieldsEditor
 	}
 
 	/// <summary>
-	/// Clamps to the editor limits keeping the value's Kind. A null value, or a cleared owner _ecf
+	/// Clamps to the editor limits keeping the value's Kind. A null value, or a cleared owner HasInputFields
 	/// flag, passes through unless skipHasFieldsCheck forces the clamp. A null value that is forced
 	/// through stays null, because the comparisons with null are false.
 	/// </summary>
 	internal DateTime? ClampValue(DateTime? value, bool skipHasFieldsCheck)
 	{
-		if(value == null || !_owner._ecf)
+		if(value == null || !_owner.HasInputFields)
 		{
 			if(!skipHasFieldsCheck)
 			{
@@ -439,19 +439,19 @@ internal class DateFieldsEditor : FieldsEditor
 	private void SyncToDateEditor()
 	{
 		_previousValue = Value;
-		if((DateEditor._ecl == false && DateEditor._ecm == false) || !DateEditor.Value.Equals(Value) || DateEditor.Number != Number)
+		if((DateEditor.IsValueSet == false && DateEditor.IsNumberSet == false) || !DateEditor.Value.Equals(Value) || DateEditor.Number != Number)
 		{
 			if(DateEditor.Value != Value)
 			{
 				IsSyncingValue = true;
-				DateEditor._dzp(Value);
+				DateEditor.SetValueFromEditor(Value);
 				IsSyncingValue = false;
 			}
 
 			if(DateEditor.Number != Number)
 			{
 				IsSyncingNumber = true;
-				DateEditor._dzr(Number);
+				DateEditor.SetNumberFromEditor(Number);
 				IsSyncingNumber = false;
 			}
 		}
@@ -593,7 +593,7 @@ internal class DateFieldsEditor : FieldsEditor
 
 		// The spin is applied only when segments exist and the editor is writable or this is an
 		// auto-increment. The SpinUp event is raised either way.
-		if(Segments._hgr.Count > 0)
+		if(Segments.Fields.Count > 0)
 		{
 			if(autoInc == true || ReadOnly == false)
 			{
@@ -610,7 +610,7 @@ internal class DateFieldsEditor : FieldsEditor
 			SpinByTime(value, false);
 		};
 
-		if(Segments._hgr.Count > 0)
+		if(Segments.Fields.Count > 0)
 		{
 			if(autoInc == true || ReadOnly == false)
 			{
@@ -621,13 +621,13 @@ internal class DateFieldsEditor : FieldsEditor
 	}
 
 	/// <summary>
-	/// Spins the whole value by a time span. With wrapping (_axx) on, stepping past high lands on
+	/// Spins the whole value by a time span. With wrapping (Wrap) on, stepping past high lands on
 	/// low and the reverse. With it off, it stops at the bound. A value outside the range first
 	/// snaps to the bound on the far side of the direction of travel.
 	/// </summary>
 	private void SpinByTime(TimeSpan value, bool autoInc)
 	{
-		if(Segments._hgr.Count <= 0)
+		if(Segments.Fields.Count <= 0)
 		{
 			return;
 		}
@@ -641,7 +641,7 @@ internal class DateFieldsEditor : FieldsEditor
 
 		if(DisplayMode != ValidateMode._ftg)
 		{
-			ValueHolder.ShiftValue(autoInc ? value : -(value), Spin._axx);
+			ValueHolder.ShiftValue(autoInc ? value : -(value), Spin.Wrap);
 		}
 		else
 		{
@@ -660,7 +660,7 @@ internal class DateFieldsEditor : FieldsEditor
 						if(ts.Ticks > 0)
 						{
 							if(Value.Value == high){
-								if(Spin._axx){
+								if(Spin.Wrap){
 									ValueHolder.Value = new DateTime?(low);
 								}else{
 									needLowerSegmentProcess = false;
@@ -668,13 +668,13 @@ internal class DateFieldsEditor : FieldsEditor
 							}else if(Value.Value > high || Value.Value < low){
 								ValueHolder.Value = new DateTime?(low);
 							}else{
-								ValueHolder.ShiftValue(autoInc ? value : -(value), Spin._axx);
+								ValueHolder.ShiftValue(autoInc ? value : -(value), Spin.Wrap);
 							}
 						}
 						else
 						{
 							if(Value.Value == low){
-								if(Spin._axx){
+								if(Spin.Wrap){
 									ValueHolder.Value = new DateTime?(high);
 								}else{
 									needLowerSegmentProcess = false;
@@ -682,7 +682,7 @@ internal class DateFieldsEditor : FieldsEditor
 							}else if(Value.Value < low || Value.Value > high){
 								ValueHolder.Value = new DateTime?(high);
 							}else{
-								ValueHolder.ShiftValue(autoInc ? value : -(value), Spin._axx);
+								ValueHolder.ShiftValue(autoInc ? value : -(value), Spin.Wrap);
 							}
 						}
 					}
@@ -706,7 +706,7 @@ internal class DateFieldsEditor : FieldsEditor
 							// A partly typed value is shifted first and only then clamped. The
 							// clamp goes through SetAdjustedValue, which nulls a result outside
 							// the owner's MinDate/MaxDate.
-							ValueHolder.ShiftValue(autoInc ? value : -(value), Spin._axx);
+							ValueHolder.ShiftValue(autoInc ? value : -(value), Spin.Wrap);
 							//交互操作后修正（不依赖结果的特有业务）
 							if(CheckRange(Value, false) != OperationResult.Success)
 							{
@@ -737,13 +737,13 @@ internal class DateFieldsEditor : FieldsEditor
 		// Value rebuilds the segment text and would otherwise move it.
 		if(pos.SegmentIndex != -1)
 		{
-			pos = new CharPosition(pos.SegmentIndex, Segments._hgr[pos.SegmentIndex].SelectionEnd);
+			pos = new CharPosition(pos.SegmentIndex, Segments.Fields[pos.SegmentIndex].SelectionEnd);
 		}
 		else
 		{
 			pos = Segments.SelectionEnd;
 		}
-		Segments._haf(pos, pos);
+		Segments.SetRawSelection(pos, pos);
 	}
 
 	/// <summary>
@@ -773,7 +773,7 @@ internal class DateFieldsEditor : FieldsEditor
 		CharPosition lastPos = Segments.SelectionEnd;
 		if(DisplayMode != ValidateMode._ftg)
 		{
-			field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+			field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 		}
 		else
 		{
@@ -796,7 +796,7 @@ internal class DateFieldsEditor : FieldsEditor
 								ValueHolder.Value = low;
 							}else if(Value.Value == high || ValueHolder.IsAtMaximum){
 								if(!isDateField) {
-									field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+									field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 									// This records whether the field spin pushed the value to or
 									// past high, so the final clamp can wrap to low instead of
 									// sticking at high.
@@ -804,11 +804,11 @@ internal class DateFieldsEditor : FieldsEditor
 								}
 								else
 								{
-									if (Spin._axx)
+									if (Spin.Wrap)
 									{
 										if (ValueHolder.IsAtMaximum)
 										{
-											field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+											field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 										}
 										else
 										{
@@ -821,7 +821,7 @@ internal class DateFieldsEditor : FieldsEditor
 									}
 								}
 							}else{
-								field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+								field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							}
 						}
 						else
@@ -830,16 +830,16 @@ internal class DateFieldsEditor : FieldsEditor
 								ValueHolder.Value = high;
 							}else if(Value.Value == low || ValueHolder.IsAtMinimum){
 								if(!isDateField) {
-									field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+									field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 									isLowerSegmentReached = Value.Value <= low;
 								}
 								else
 								{
-									if (Spin._axx)
+									if (Spin.Wrap)
 									{
 										if (ValueHolder.IsAtMinimum)
 										{
-											field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+											field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 										}
 										else
 										{
@@ -852,7 +852,7 @@ internal class DateFieldsEditor : FieldsEditor
 									}
 								}
 							}else{
-								field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+								field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							}
 						}
 					}
@@ -871,7 +871,7 @@ internal class DateFieldsEditor : FieldsEditor
 						}
 						else if(Segments.Status == SegmentStatus.Part || EditMode == FieldsEditMode.Unfixed)
 						{
-							field._hdw(autoInc ? spinIncrement : -(spinIncrement), Spin._axx);
+							field.SpinBy(autoInc ? spinIncrement : -(spinIncrement), Spin.Wrap);
 							//交互操作后修正（不依赖结果的特有业务）
 							if(CheckRange(Value, false) != OperationResult.Success)
 							{
@@ -891,7 +891,7 @@ internal class DateFieldsEditor : FieldsEditor
                         // the nearer bound.
                         if (Value.Value > high)
                         {
-                            if (isLowerSegmentReached && Spin._axx)
+                            if (isLowerSegmentReached && Spin.Wrap)
                             {
                                 ValueHolder.Value = low;
                             }
@@ -902,7 +902,7 @@ internal class DateFieldsEditor : FieldsEditor
                         }
                         else if (Value.Value < low)
                         {
-                            if (isLowerSegmentReached && Spin._axx)
+                            if (isLowerSegmentReached && Spin.Wrap)
                             {
                                 ValueHolder.Value = high;
                             }
@@ -918,13 +918,13 @@ internal class DateFieldsEditor : FieldsEditor
 
 		if(lastPos.SegmentIndex != -1)
 		{
-			lastPos = new CharPosition(lastPos.SegmentIndex, Segments._hgr[lastPos.SegmentIndex].SelectionEnd);
+			lastPos = new CharPosition(lastPos.SegmentIndex, Segments.Fields[lastPos.SegmentIndex].SelectionEnd);
 		}
 		else
 		{
 			lastPos = Segments.SelectionEnd;
 		}
-		Segments._haf(lastPos, lastPos);
+		Segments.SetRawSelection(lastPos, lastPos);
 	}
 
 	/// <summary>
@@ -963,7 +963,7 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	internal bool CanSpinByTime(TimeSpan delta, bool autoInc)
 	{
-		if(Segments._hgr.Count <= 0)
+		if(Segments.Fields.Count <= 0)
 		{
 			return false;
 		}
@@ -981,7 +981,7 @@ internal class DateFieldsEditor : FieldsEditor
 			if(hasValue)
 			{
 				delta = autoInc ? delta : -(delta);
-				if(Spin._axx == false)
+				if(Spin.Wrap == false)
 				{
 					if(Value == high && delta > TimeSpan.Zero)
 					{
@@ -1025,7 +1025,7 @@ internal class DateFieldsEditor : FieldsEditor
 			if(hasValue)
 			{
 				increment = autoInc ? increment : -increment;
-				if( Spin._axx == false )
+				if( Spin.Wrap == false )
 				{
 					if( Value != null && IsDateFieldSpinBounded(field as DateInputField) )
 					{
@@ -1161,9 +1161,9 @@ internal class DateFieldsEditor : FieldsEditor
 
 	internal void RefreshDisplayFields()
 	{
-		if(_owner._ecd != null)
+		if(_owner.DisplayFields != null)
 		{
-			foreach(DisplayField t in _owner._ecd)
+			foreach(DisplayField t in _owner.DisplayFields)
 			{
 				t._hcp();
 			}
@@ -1214,7 +1214,7 @@ internal class DateFieldsEditor : FieldsEditor
 	#region Spininterval
 	internal void OnSpinIncrementChanged(DependencyPropertyChangedEventArgs e)
 	{
-		Spin._axv = (int)e.NewValue;
+		Spin.Increment = (int)e.NewValue;
 		if( HasFields )
 		{
 			foreach(var field in Fields)
@@ -1222,9 +1222,9 @@ internal class DateFieldsEditor : FieldsEditor
 				var dateField = field as DateInputField;
 				if( dateField != null )
 				{
-					dateField._gbv = true;
+					dateField._isPushingSpinIncrement = true;
 					dateField.CoerceValue(DateInputField.SpinIncrementProperty);
-					dateField._gbv = false;
+					dateField._isPushingSpinIncrement = false;
 				}
 			}
 		}
@@ -1237,7 +1237,7 @@ internal class DateFieldsEditor : FieldsEditor
 		var field = DefaultActiveField;
 		if( field == null )
 		{
-			var date = _owner._dzu( _owner.DefaultActiveFieldIndex );
+			var date = _owner.GetInputField( _owner.DefaultActiveFieldIndex );
 			if( date != null )
 			{
 				DefaultActiveField = date;
@@ -1274,19 +1274,19 @@ internal class DateFieldsEditor : FieldsEditor
 		// Key bindings: F2 clears, F5 sets now, Ctrl+Up/Down toggles the era or month drop-down,
 		// Alt+Up/Down or F4 switches the control drop-down, and Ctrl+Enter applies the recommended
 		// value.
-		CommandHelper._brh(classType, FieldsEditingCommands.Clear, Key.F2, ModifierKeys.None, new ExecutedRoutedEventHandler(FieldsEditor.OnClearCommandExecuted), new CanExecuteRoutedEventHandler(FieldsEditor.OnClearCommandCanExecute));
-		CommandHelper._brh(classType, GcDateTime.SetNowCommand, Key.F5, ModifierKeys.None, ExecuteSetNow, CanExecuteSetNow);
-		CommandHelper._brh(classType, DateEraField._dgq, ExecuteDropDownToggle, CanExecuteDropDownToggle,
+		CommandHelper.RegisterClassHandler(classType, FieldsEditingCommands.Clear, Key.F2, ModifierKeys.None, new ExecutedRoutedEventHandler(FieldsEditor.OnClearCommandExecuted), new CanExecuteRoutedEventHandler(FieldsEditor.OnClearCommandCanExecute));
+		CommandHelper.RegisterClassHandler(classType, GcDateTime.SetNowCommand, Key.F5, ModifierKeys.None, ExecuteSetNow, CanExecuteSetNow);
+		CommandHelper.RegisterClassHandler(classType, DateEraField.ToggleDropDownCommand, ExecuteDropDownToggle, CanExecuteDropDownToggle,
 							new KeyGesture( Key.Up, ModifierKeys.Control ),
 							new KeyGesture( Key.Down, ModifierKeys.Control ) );
-		CommandHelper._brh(classType, DateMonthField._dgq, ExecuteDropDownToggle, CanExecuteDropDownToggle,
+		CommandHelper.RegisterClassHandler(classType, DateMonthField.ToggleDropDownCommand, ExecuteDropDownToggle, CanExecuteDropDownToggle,
 							new KeyGesture(Key.Up, ModifierKeys.Control),
 							new KeyGesture(Key.Down, ModifierKeys.Control));
-		CommandHelper._brh(classType, GcDateTime.SwitchDropDownCommand, ExecuteSwitchDropDown, CanExecuteSwitchDropDown, 
+		CommandHelper.RegisterClassHandler(classType, GcDateTime.SwitchDropDownCommand, ExecuteSwitchDropDown, CanExecuteSwitchDropDown, 
 							new KeyGesture(Key.Up, ModifierKeys.Alt),
 							new KeyGesture(Key.Down, ModifierKeys.Alt),
 							new KeyGesture(Key.F4, ModifierKeys.None));
-		CommandHelper._brh(classType, GcDateTime.ApplyRecommendedValueCommand, ExecuteApplyRecommended, CanExecuteApplyRecommended, CommandHelper._brj(Key.Enter, ModifierKeys.Control));
+		CommandHelper.RegisterClassHandler(classType, GcDateTime.ApplyRecommendedValueCommand, ExecuteApplyRecommended, CanExecuteApplyRecommended, CommandHelper.CreateKeyGesture(Key.Enter, ModifierKeys.Control));
 	}
 
     internal static void ExecuteSetNow(object sender, ExecutedRoutedEventArgs e) {
@@ -1502,9 +1502,9 @@ internal class DateFieldsEditor : FieldsEditor
 			{
 				//因為 Literal 是在 OnPreparingDisplayItemContainer 時一起顯示，
 				//所以修改 Text 後需要 InvalidateMeasure 強制再呼叫OnPreparingDisplayItemContainer。
-				if( t.IsInputable && string.IsNullOrEmpty( t.aouc ) && t._gaz != null )
+				if( t.IsInputable && string.IsNullOrEmpty( t.aouc ) && t._visual != null )
 				{
-					t._gaz.InvalidateMeasure();
+					t._visual.InvalidateMeasure();
 				}
 			}
 		}
@@ -1647,8 +1647,8 @@ internal class DateFieldsEditor : FieldsEditor
 		set
 		{
 			_cachedValue = value;
-			if( _owner._eco != null ) {
-				_owner._eco._bhv = value;
+			if( _owner.LastValidValue != null ) {
+				_owner.LastValidValue.Date = value;
 			}
 		}
 	}
@@ -1800,7 +1800,7 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	internal void ApplyOutOfRangeAction( DateTime? value, bool isForceAdjust, ChangeSource action )
 	{
-		if( UiScope._dyb == false && UiScope._dyc )
+		if( UiScope._isLoadingLayout == false && UiScope._isApplyingTemplate )
 		{
 			return;
 		}
@@ -1863,7 +1863,7 @@ internal class DateFieldsEditor : FieldsEditor
 		var parts = Segments as FieldEditHost;
 		if(parts != null)
 		{
-			parts._aiq();
+			parts.MoveToDefaultSelection();
 		}
 	}
 
@@ -2143,9 +2143,9 @@ internal class DateFieldsEditor : FieldsEditor
 			{
 				//因為 Literal 是在 OnPreparingDisplayItemContainer 時一起顯示，
 				//所以修改 Text 後需要 InvalidateMeasure 強制再呼叫OnPreparingDisplayItemContainer。
-				if( t.IsInputable && t._gaz != null )
+				if( t.IsInputable && t._visual != null )
 				{
-					t._gaz.InvalidateMeasure();
+					t._visual.InvalidateMeasure();
 				}
 			}
 		}
@@ -2183,7 +2183,7 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			DisplayController.EnterAlternateMode();
 		}
-		foreach( var field in _owner._ecd )
+		foreach( var field in _owner.DisplayFields )
 		{
 			field._hcp();
 		}
@@ -2207,8 +2207,8 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			foreach(var field in Fields)
 			{
-				if(field._gaz != null) {
-					field._gaz._wb();
+				if(field._visual != null) {
+					field._visual._wb();
 				}
 			}
 		}
@@ -2218,11 +2218,11 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			if( gc.DisplayFieldSet != null )
 			{
-				foreach( var field in gc._ecd )
+				foreach( var field in gc.DisplayFields )
 				{
-					if( field._gaz != null )
+					if( field._visual != null )
 					{
-						field._gaz._wb();
+						field._visual._wb();
 					}
 				}
 			}
@@ -2247,7 +2247,7 @@ internal class DateFieldsEditor : FieldsEditor
 			}
 			base.UpdateVisual();
 		}
-		else if(DisplayController.IsAlternateActive && UiScope.IsActive == false && this._owner._ecd != null && this._owner._ecd.Count > 0)
+		else if(DisplayController.IsAlternateActive && UiScope.IsActive == false && this._owner.DisplayFields != null && this._owner.DisplayFields.Count > 0)
 		{
 			{
 				//根据条件添加字符串 值不为空 的条件
@@ -2279,10 +2279,10 @@ internal class DateFieldsEditor : FieldsEditor
 			container.ShouldShowDisplayFields = true;
 			container.InvalidateMeasure(); //InputFields 显示绑定的displayfields 必要
 			container.InvalidateArrange();
-			foreach(var field in _owner._ecd)
+			foreach(var field in _owner.DisplayFields)
 			{
-				if(field._gaz != null) {
-					field._gaz._wb();
+				if(field._visual != null) {
+					field._visual._wb();
 				}
 			}
 		}
@@ -2386,7 +2386,7 @@ internal class DateFieldsEditor : FieldsEditor
 
 		if( ci != null && EditMode == FieldsEditMode.Unfixed && InputMethod.Current.ImeState == InputMethodState.On )
 		{
-			ci._gaz.InvalidateMeasure();
+			ci._visual.InvalidateMeasure();
 		}
 	}
 
@@ -2402,8 +2402,8 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			list.Add(ie.Current);
 		}
-		if( _owner._ecd != null ) {
-			list.AddRange(_owner._ecd);
+		if( _owner.DisplayFields != null ) {
+			list.AddRange(_owner.DisplayFields);
 		}
 		if(list.Count == 0) {
 			return EmptyEnumerator.Instance;
@@ -2419,7 +2419,7 @@ internal class DateFieldsEditor : FieldsEditor
 	private void SetNowCore(ActionTarget segs, OperationContext oc)
 	{
 		ValueHolder.Value = ClampValue(new DateTime?(DateTime.Now), false);
-		((FieldEditHost)segs)._aiq();
+		((FieldEditHost)segs).MoveToDefaultSelection();
 		oc.OperationResult |= RaiseSegmentsMaxMinValidateEvnet(false);
 	}
 
@@ -2462,7 +2462,7 @@ internal class DateFieldsEditor : FieldsEditor
 		}
 
 		var pos = CursorNavigator.GetLastPosition(segs, true, false);
-		segs._haf(pos, pos);
+		segs.SetRawSelection(pos, pos);
 	}
 
 	private void UpdateAlternateText(ActionTarget segs, OperationContext oc)

@@ -102,7 +102,7 @@ internal class ComboBoxCommandHelper
         private void OnContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             DependencyObject target = typeof(ContextMenuEventArgs).GetProperty("TargetElement", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(e, null) as DependencyObject;
-            if (target != _comboBox && ElementFinder._bxy<System.Windows.Controls.ComboBox>(target) != null)
+            if (target != _comboBox && ElementFinder.FindFromDependency<System.Windows.Controls.ComboBox>(target) != null)
             {
                 return;
             }
@@ -157,7 +157,7 @@ internal class ComboBoxCommandHelper
         private void RefreshFontSize()
         {
             List<double> nums = new List<double>();
-            if (CommandExecutionHelper._dlz(_command, nums, _comboBox))
+            if (CommandExecutionHelper.CanExecute(_command, nums, _comboBox))
             {
                 _comboBox.IsEnabled = true;
                 string num = nums[0].ToString(System.Globalization.CultureInfo.InvariantCulture);

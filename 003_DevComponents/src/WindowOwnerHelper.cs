@@ -21,7 +21,7 @@ class WindowOwnerHelper
             var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
             // As in ReleaseOwner, a non-positive id means no host process was found, so ownership
             // is skipped.
-            int vsProcId = ProcessHelper._dqf(currentProcess);
+            int vsProcId = ProcessHelper.GetParentProcessId(currentProcess);
             if (vsProcId <= 0)
                 return;
 
@@ -35,16 +35,16 @@ class WindowOwnerHelper
             ((App)System.Windows.Application.Current).IsVsixActivation)
         {
             var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-            int vsProcId = ProcessHelper._dqf(currentProcess);
+            int vsProcId = ProcessHelper.GetParentProcessId(currentProcess);
             // A non-positive id means no host process was found, so only the focus step below
             // runs.
             if (vsProcId>0)
             {
                 var vsProcess = Process.GetProcessById(vsProcId);
-                NativeWindowMethods._dqo(vsProcess.MainWindowHandle, true);
+                NativeWindowMethods.SetWindowEnabled(vsProcess.MainWindowHandle, true);
             }
             // Runs even without a host process so the window still gets focus handled on release.
-            WindowFocusHelper._dqz(window);
+            WindowFocusHelper.ActivateOwner(window);
         }
     }
 
@@ -55,6 +55,6 @@ class WindowOwnerHelper
         // than attached to nothing.
         if (vsHandle == IntPtr.Zero)
             return;
-        WindowFocusHelper._dqy(vsHandle, window);
+        WindowFocusHelper.SetOwner(vsHandle, window);
     }
 }

@@ -132,7 +132,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             {
                 // -1 is the default and means no default field; negative values select the first
                 // field in GetDefaultFieldRange.
-                ValueValidator._chg(value, -1, "DefaultActiveFieldIndex");
+                ValueValidator.CheckMinimum(value, -1, "DefaultActiveFieldIndex");
                 this.SetValue("DefaultActiveFieldIndex", value);
             }
         }
@@ -145,7 +145,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             set
             {
-                ValueValidator._chh(typeof(HighlightText), value, "HighlightText");
+                ValueValidator.CheckEnumValue(typeof(HighlightText), value, "HighlightText");
                 this.SetValue("HighlightText", value);
             }
         }
@@ -170,7 +170,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             set
             {
-                ValueValidator._chh(typeof(ShowLiterals), value, "ShowLiterals");
+                ValueValidator.CheckEnumValue(typeof(ShowLiterals), value, "ShowLiterals");
                 this.SetValue("ShowLiterals", value);
             }
         }
@@ -195,7 +195,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             set
             {
-                ValueValidator._chh(typeof(TabAction), value, "TabAction");
+                ValueValidator.CheckEnumValue(typeof(TabAction), value, "TabAction");
                 this.SetValue("TabAction", value);
             }
         }
@@ -260,7 +260,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             set
             {
-                ValueValidator._chh(typeof(CellButtonVisibility), value, "SpinButtonVisibility");
+                ValueValidator.CheckEnumValue(typeof(CellButtonVisibility), value, "SpinButtonVisibility");
                 this.SetValue("SpinButtonVisibility", value);
             }
         }
@@ -354,29 +354,29 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             if ((this.formatElementFactory == null))
             {
-                this.formatElementFactory = ElementCreator._chy<MaskEditElement>();
+                this.formatElementFactory = ElementCreator.CreateFactory<MaskEditElement>();
             }
             if (((this.formatElementHandle == null) 
-                        || (this.formatElementHandle._ada == false)))
+                        || (this.formatElementHandle.IsUsable == false)))
             {
                 this.formatElementHandle = this.formatElementFactory._vo();
                 this.UpdateFormatElement();
             }
-            var _effective = this.formatElementHandle._chr;
+            var _effective = this.formatElementHandle.Element;
             return _effective;
         }
         
         private void UpdateFormatElement()
         {
             if (((this.formatElementHandle != null) 
-                        && (this.formatElementHandle._ada == true)))
+                        && (this.formatElementHandle.IsUsable == true)))
             {
-                var _effective = this.formatElementHandle._chr;
+                var _effective = this.formatElementHandle.Element;
                 // The element gets a clone of the field set, so editing its fields does not change
                 // this cell type's fields.
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
-                this._bzq(formatPropertyMap, _effective);
-                this._cbw(_effective);
+                this.ApplyValues(formatPropertyMap, _effective);
+                this.ApplyInputMethodSettings(_effective);
             }
         }
         
@@ -399,7 +399,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             }
             // A foreground brush is computed only when color is asked for, otherwise it is null.
             foreground = ((useColor == true) 
-                        ? this._cdj(_effective) : null);
+                        ? this.GetOwnForeground(_effective) : null);
             return @_effective.DisplayText;
         }
         
@@ -473,32 +473,32 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             if ((source is MaskLiteralField))
             {
                 MaskLiteralField _effective = new MaskLiteralField();
-                BuiltinCellTypeBase._bzn(source, _effective, MaskLiteralField.TextProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskLiteralField.TextProperty);
                 return _effective;
             }
             if ((source is MaskEnumerationField))
             {
                 MaskEnumerationField _effective = new MaskEnumerationField();
-                BuiltinCellTypeBase._bzn(source, _effective, MaskEnumerationField.AutoConvertProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskEnumerationField.AutoOpenDropDownProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskEnumerationField.SpinIncrementProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskEnumerationField.AutoConvertProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskEnumerationField.AutoOpenDropDownProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskEnumerationField.SpinIncrementProperty);
                 if (((source as MaskEnumerationField).Items != null))
                 {
                     // The new collection holds the same StringItem instances as the source, not
                     // copies of them.
                     _effective.Items = new System.Collections.ObjectModel.ObservableCollection<StringItem>((source as MaskEnumerationField).Items);
                 }
-                BuiltinCellTypeBase._bzn(source, _effective, MaskEnumerationField.PromptCharProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskEnumerationField.PromptCharProperty);
                 return _effective;
             }
             if ((source is MaskPatternField))
             {
                 MaskPatternField _effective = new MaskPatternField();
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.AutoConvertProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.MaxLengthProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.MinLengthProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.PatternProperty);
-                BuiltinCellTypeBase._bzn(source, _effective, MaskPatternField.PromptCharProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.AutoConvertProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.MaxLengthProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.MinLengthProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.PatternProperty);
+                BuiltinCellTypeBase.CopyLocalValue(source, _effective, MaskPatternField.PromptCharProperty);
                 return _effective;
             }
             throw new System.Exception();
@@ -515,9 +515,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             {
                 // Each display element gets its own clone of the field set.
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
-                this._bzq(formatPropertyMap, _effective);
-                this._bzq(editorPropertyMap, _effective);
-                _effective.SpinButtonVisibility = EditBaseCellType._cdf(this.SpinButtonVisibility, false);
+                this.ApplyValues(formatPropertyMap, _effective);
+                this.ApplyValues(editorPropertyMap, _effective);
+                _effective.SpinButtonVisibility = EditBaseCellType.ToButtonVisibility(this.SpinButtonVisibility, false);
                 _effective.SpinButtonStyle = this.SpinButtonStyle;
             }
             base.PrepareDisplayElement(element);
@@ -530,7 +530,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             {
                 // The editor properties are applied before the field set is replaced, so the loop
                 // below compares each field with the editor's final AutoConvert.
-                this._bzq(editorPropertyMap, element);
+                this.ApplyValues(editorPropertyMap, element);
                 _effective.FieldSet = MaskCellType.CloneFieldSet(this.FieldSet);
                 for (int index = 0; index < _effective.FieldSet.Fields.Count; index++)
                 {
@@ -587,7 +587,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             if ((_effective != null))
             {
                 MaskField _effectiveValue = _effective.ActiveField;
-                _effective.SpinButtonVisibility = EditBaseCellType._cdf(this.SpinButtonVisibility, true);
+                _effective.SpinButtonVisibility = EditBaseCellType.ToButtonVisibility(this.SpinButtonVisibility, true);
                 _effective.SpinButtonStyle = this.SpinButtonStyle;
                 // Enumeration settings are copied by position, so this is done only when both
                 // field sets have the same number of fields.
@@ -755,7 +755,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             GcMask mask = (editElement as GcMask);
             if ((mask != null))
             {
-                mask._gtz();
+                mask.RefreshFieldText();
                 mask.ResetEditState();
             }
         }
@@ -779,14 +779,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             if ((this.displayElementFactory == null))
             {
-                this.displayElementFactory = ElementCreator._chy<InternalTextChanged>();
+                this.displayElementFactory = ElementCreator.CreateFactory<InternalTextChanged>();
             }
             if (((this.displayElementHandle == null) 
-                        || (this.displayElementHandle._ada == false)))
+                        || (this.displayElementHandle.IsUsable == false)))
             {
                 this.displayElementHandle = this.displayElementFactory._vo();
             }
-            return this.displayElementHandle._chr;
+            return this.displayElementHandle.Element;
         }
         
         protected internal override int GetPreferredWidth(PaintingContext paintingContext, object cellValue, ref CfExecutedResult cellFormat, double height)
@@ -811,7 +811,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             CellData data = CellData.Create(cellValue, cellFormat);
             InternalTextChanged element = this.GetMeasureElement();
             this.PrepareDisplayElement(element);
-            Style _effective = EditBaseCellType._cdg(false, this.DisplayElementStyle, data, paintingContext, TextAlignment.Right);
+            Style _effective = EditBaseCellType.CreateCellStyle(false, this.DisplayElementStyle, data, paintingContext, TextAlignment.Right);
             element.Style = _effective;
             // The measure element is wrapped and given its text block once, on first use. Later
             // calls reuse that tree.
@@ -828,8 +828,8 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 // before they are measured.
                 element.ApplyTemplate();
             }
-            element.SpinButtonVisibility = EditBaseCellType._cdf(this.SpinButtonVisibility, false);
-            double size = BuiltinCellTypeBase._byy;
+            element.SpinButtonVisibility = EditBaseCellType.ToButtonVisibility(this.SpinButtonVisibility, false);
+            double size = BuiltinCellTypeBase.GridLineWidth;
             System.Windows.Size available = ((measureWidth == true) 
                         ? new System.Windows.Size(double.PositiveInfinity, constraint) : new System.Windows.Size(constraint, double.PositiveInfinity));
             System.Windows.Controls.TextBlock textBlock = element.displayText;
@@ -871,7 +871,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         public override System.Windows.UIElement PaintContent(PaintingContext paintingContext, int row, int column, CellData cellData)
         {
             HoverBackgroundDecorator _effectiveValue = new HoverBackgroundDecorator(paintingContext.HoverCellBackground);
-            InternalTextChanged _effective = (this._bzr() as InternalTextChanged);
+            InternalTextChanged _effective = (this.CreateDisplayElement() as InternalTextChanged);
             System.Windows.Controls.TextBlock _effectiveValue2 = new System.Windows.Controls.TextBlock();
             _effectiveValue2.IsHitTestVisible = false;
             _effectiveValue2.Focusable = false;
@@ -883,7 +883,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 _effectiveValue2.Foreground = _effectiveValue3;
             }
             _effectiveValue2.TextTrimming = this.TextTrimming;
-            Style _effectiveValue4 = EditBaseCellType._cdg(false, this.DisplayElementStyle, cellData, paintingContext, TextAlignment.Left);
+            Style _effectiveValue4 = EditBaseCellType.CreateCellStyle(false, this.DisplayElementStyle, cellData, paintingContext, TextAlignment.Left);
             _effectiveValue.Style = _effectiveValue4;
             _effective.Style = _effectiveValue4;
             _effectiveValue2.Style = _effectiveValue4;
@@ -961,7 +961,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 }
             }
 
-            var _effective2 = (this._bzs() as MaskCellType.MaskInlineEditor);
+            var _effective2 = (this.CreateEditElement() as MaskCellType.MaskInlineEditor);
             // A read-only cell always shows its value, even for a Backspace or typed trigger.
             if ((this.IsReadOnly || _effectiveValue))
             {
@@ -974,11 +974,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             EditRequest _effectiveValue2 = this.CreateEditRequest(triggerArgs);
             _effectiveValue2.NavigationKeys = ProcessNavigationKeys.Editor;
             this.ConfigureEditActivation(_effective2, _effectiveValue2);
-            Style _effective3 = EditBaseCellType._cdg(true, this.EditElementStyle, paintingData, paintingContext, TextAlignment.Left);
+            Style _effective3 = EditBaseCellType.CreateCellStyle(true, this.EditElementStyle, paintingData, paintingContext, TextAlignment.Left);
             _effective2.Style = _effective3;
             // The text decorations from the style setters are also set directly on the editor,
             // since the style alone is checked separately for that property here.
-            if (EditBaseCellType._cda(_effective3, System.Windows.Documents.Inline.TextDecorationsProperty))
+            if (EditBaseCellType.StyleSetsProperty(_effective3, System.Windows.Documents.Inline.TextDecorationsProperty))
             {
                 foreach (var _effectiveSetter in _effective3.Setters.OfType<Setter>())
                 {
@@ -1184,7 +1184,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             get
             {
-                return BuiltinCellTypeBase._bze;
+                return BuiltinCellTypeBase.MaskCellTypeKey;
             }
         }
         
@@ -1194,7 +1194,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         protected override bool IsRequiredExport()
         {
             return ((this.FieldSet != null) 
-                        || (this._bzp() != null));
+                        || (this.GetUnknownAttributes() != null));
         }
         
         protected override void Import(System.Xml.XmlReader reader, ImportContext context)
@@ -1262,7 +1262,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                         default:
                             // Attributes this type does not know are passed on rather than
                             // dropped.
-                            this._hbz(reader);
+                            this.ReadAttribute(reader);
                             break;
                     }
                 }
@@ -1291,12 +1291,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                                         // is created only when none is set.
                                         this.FieldSet = (_effectiveValue = new MaskFieldSet());
                                     }
-                                    FieldSetSerializer._cgm(reader, this.FieldSet);
+                                    FieldSetSerializer.ReadFieldSet(reader, this.FieldSet);
                                     // continue skips IgnoreReadingElement, which would otherwise
                                     // skip past content that was just read.
                                     continue;
                                 case "InputScope":
-                                    this.InputScope = FieldSetSerializer._cfy(reader);
+                                    this.InputScope = FieldSetSerializer.ReadInputScope(reader);
                                     continue;
                             }
                             // Child elements this type does not know are skipped with their
@@ -1313,85 +1313,85 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             // Each attribute is written only when its own check passes, so properties left at
             // their defaults produce no attributes.
             writer.WriteStartElement("mct");
-            this._hby(writer);
-            if (this._bzo("AutoConvert"))
+            this.WriteAttributes(writer);
+            if (this.IsValueSet("AutoConvert"))
             {
                 // Booleans are written as "1" and "0", and Import reads them back through
                 // ReadAttributeAsBoolean.
                 writer.WriteAttributeString("AutoConvert", ((this.AutoConvert == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("DefaultActiveFieldIndex"))
+            if (this.IsValueSet("DefaultActiveFieldIndex"))
             {
                 // Numbers and enums are written with the invariant culture so a workbook saved
                 // under one locale reads back under another.
                 writer.WriteAttributeString("DefaultActiveFieldIndex", this.DefaultActiveFieldIndex.ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ExitOnLastChar"))
+            if (this.IsValueSet("ExitOnLastChar"))
             {
                 writer.WriteAttributeString("ExitOnLastChar", ((this.ExitOnLastChar == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("HighlightText"))
+            if (this.IsValueSet("HighlightText"))
             {
                 writer.WriteAttributeString("HighlightText", ((int)(this.HighlightText)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ImeConversionMode"))
+            if (this.IsValueSet("ImeConversionMode"))
             {
                 writer.WriteAttributeString("ImeConversionMode", ((int)(this.ImeConversionMode)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ImeSentenceMode"))
+            if (this.IsValueSet("ImeSentenceMode"))
             {
                 writer.WriteAttributeString("ImeSentenceMode", ((int)(this.ImeSentenceMode)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ImeState"))
+            if (this.IsValueSet("ImeState"))
             {
                 writer.WriteAttributeString("ImeState", ((int)(this.ImeState)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("IsInputMethodEnabled"))
+            if (this.IsValueSet("IsInputMethodEnabled"))
             {
                 writer.WriteAttributeString("IsInputMethodEnabled", ((this.IsInputMethodEnabled == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("PromptChar"))
+            if (this.IsValueSet("PromptChar"))
             {
                 writer.WriteAttributeString("PromptChar", this.PromptChar.ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("RecommendedValue"))
+            if (this.IsValueSet("RecommendedValue"))
             {
                 writer.WriteAttributeString("RecommendedValue", this.RecommendedValue.ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ShowLiterals"))
+            if (this.IsValueSet("ShowLiterals"))
             {
                 writer.WriteAttributeString("ShowLiterals", ((int)(this.ShowLiterals)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("ShowRecommendedValue"))
+            if (this.IsValueSet("ShowRecommendedValue"))
             {
                 writer.WriteAttributeString("ShowRecommendedValue", ((this.ShowRecommendedValue == true) 
                                 ? "1" : "0"));
             }
-            if (this._bzo("SpinButtonVisibility"))
+            if (this.IsValueSet("SpinButtonVisibility"))
             {
                 writer.WriteAttributeString("SpinButtonVisibility", ((int)(this.SpinButtonVisibility)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("TabAction"))
+            if (this.IsValueSet("TabAction"))
             {
                 writer.WriteAttributeString("TabAction", ((int)(this.TabAction)).ToString(CultureInfo.InvariantCulture));
             }
-            if (this._bzo("UseTextAsValue"))
+            if (this.IsValueSet("UseTextAsValue"))
             {
                 writer.WriteAttributeString("UseTextAsValue", ((this.UseTextAsValue == true) 
                                 ? "1" : "0"));
             }
             // The field set is written only when it has a field collection, even if the property
             // was set.
-            if ((this._bzo("FieldSet") && this.FieldSet.HasFieldCollection))
+            if ((this.IsValueSet("FieldSet") && this.FieldSet.HasFieldCollection))
             {
-                FieldSetSerializer._cgl(writer, this.FieldSet, "FieldSet");
+                FieldSetSerializer.WriteFieldSet(writer, this.FieldSet, "FieldSet");
             }
-            if (this._bzo("InputScope"))
+            if (this.IsValueSet("InputScope"))
             {
-                FieldSetSerializer._cfx(writer, this.InputScope, "InputScope");
+                FieldSetSerializer.WriteInputScope(writer, this.InputScope, "InputScope");
             }
             writer.WriteEndElement();
         }
@@ -1467,7 +1467,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 base.OnApplyTemplate();
                 // The presenter shows the shared text block instead of live fields, so displayText
                 // must be set before the template is applied.
-                this.fieldsPresenter = this.GetTemplateChild(_gak) as FieldsPresenter;
+                this.fieldsPresenter = this.GetTemplateChild(FieldsPresenterPartName) as FieldsPresenter;
                 this.fieldsPresenter.Margin = new Thickness(3, 1, 3, 1);
                 this.fieldsPresenter.Content = this.displayText;
                 this.spinButtonPanel = (this.GetTemplateChild("SpinButtonPanel") as System.Windows.Controls.Panel);
@@ -1636,7 +1636,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 {
                     this.processNavigationKeys = value;
                     // The navigation key mode is stored here and also passed to the shared helper.
-                    FieldsEditorBaseCellType._cbs(this, value);
+                    FieldsEditorBaseCellType.ApplyNavigationKeys(this, value);
                 }
             }
             
@@ -1665,7 +1665,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             public override void OnApplyTemplate()
             {
                 base.OnApplyTemplate();
-                EditHostBinder._ceu(this, this._gse);
+                EditHostBinder.ForwardFocusToEditHost(this, this.TemplateInputContainer);
             }
             
             bool ITextEditor.CanGetCharacterIndexFromPoint
@@ -1839,7 +1839,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             
             void IEditElementInternal.ForceUpdateBinding(bool force)
             {
-                if ((this._gse != null)) { this._gse.CompleteTextInput(); }
+                if ((this.TemplateInputContainer != null)) { this.TemplateInputContainer.CompleteTextInput(); }
             }
             
             void IAllowSpinElement.SpinUp()
@@ -1854,7 +1854,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
             
             internal override void ApplyCellState(EditStateInfo state)
             {
-                EditBaseCellType._cdh(this, true, state);
+                EditBaseCellType.DecideExitKey(this, true, state);
             }
             
             /// <summary>

@@ -86,13 +86,13 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 // The button's own parameter is wrapped so the command can read the state the
                 // click just produced.
                 var cp = new CheckCommandParameter();
-                cp._erm = _button.CommandParameter;
+                cp.CommandParameter = _button.CommandParameter;
                 // An indeterminate state (null) is passed as unchecked.
                 if (_button.IsChecked.HasValue && _button.IsChecked.Value)
                     cp.IsChecked = true;
                 else
                     cp.IsChecked = false;
-                CommandExecutionHelper._dma(_command, cp, _button);
+                CommandExecutionHelper.Execute(_command, cp, _button);
             }
 
             private void CommandCanExecuteChanged()
@@ -100,8 +100,8 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
                 // CanExecute receives a fresh wrapper; whatever it leaves in IsChecked becomes the
                 // button's state, so a command that never sets it unchecks the button.
                 var cp = new CheckCommandParameter();
-                cp._erm = _button.CommandParameter;
-                _button.IsEnabled = CommandExecutionHelper._dlz(_command, cp, _button);
+                cp.CommandParameter = _button.CommandParameter;
+                _button.IsEnabled = CommandExecutionHelper.CanExecute(_command, cp, _button);
                 _button.IsChecked = cp.IsChecked;
             }
 
