@@ -25,11 +25,11 @@ class CalendarNames
     #endregion
 
     #region ctor
-    private Calendar2 calendar;
+    private EraCalendarBase calendar;
     private CultureInfo culture;
     private System.Globalization.DateTimeFormatInfo dateTimeFormat;
 
-    public CalendarNames(Calendar2 calendar)
+    public CalendarNames(EraCalendarBase calendar)
     {
         if (calendar == null)
         {
@@ -327,7 +327,7 @@ class CalendarNames
     /// Non-virtual callers in this class go through this getter, so subclasses that shadow it with
     /// new are not used here.
     /// </summary>
-    public virtual Calendar2 Calendar
+    public virtual EraCalendarBase Calendar
     {
         get
         {

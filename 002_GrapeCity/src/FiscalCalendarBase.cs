@@ -4,7 +4,7 @@ using System.Globalization;
 /// <summary>
 /// Gregorian calendar with one A.D. era (id 1) covering every date.
 /// </summary>
-internal class FiscalCalendarBase : Calendar2
+internal class FiscalCalendarBase : EraCalendarBase
 {
     private static readonly EraInfo[] GregorianEras = new EraInfo[]
     {

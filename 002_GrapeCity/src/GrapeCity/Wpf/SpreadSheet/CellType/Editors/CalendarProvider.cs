@@ -39,7 +39,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// The Japanese era calendar when the current culture counts years in eras, otherwise the
         /// Gregorian one.
         /// </summary>
-        public static Calendar2 Current
+        public static EraCalendarBase Current
         {
             get
             {
@@ -54,7 +54,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Calendar of the era year fields.
         /// </summary>
-        public static Calendar2 EraCalendar
+        public static EraCalendarBase EraCalendar
         {
             get
             {
@@ -65,7 +65,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Calendar of the plain year fields.
         /// </summary>
-        public static Calendar2 YearCalendar
+        public static EraCalendarBase YearCalendar
         {
             get
             {

@@ -20,7 +20,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal override string FormatPart(DateTime date)
         {
-            Calendar2 calendar = CalendarProvider.EraCalendar;
+            EraCalendarBase calendar = CalendarProvider.EraCalendar;
             EraInfo era = calendar._gye(date);
             // Dates outside every era fall in the table's row of era 0, which is no era.
             if (era == null || era.EraId == 0)

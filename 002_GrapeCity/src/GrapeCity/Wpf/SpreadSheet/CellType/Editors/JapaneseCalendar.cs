@@ -1,6 +1,6 @@
 namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
-	internal class JapaneseCalendar : Calendar2
+	internal class JapaneseCalendar : EraCalendarBase
 	{
 		private const int MaxEraYear = 99;
 

@@ -5,11 +5,11 @@ using System.Globalization;
 /// Calendar whose eras are <see cref="EraInfo"/> rows. Era years count from 1 in the calendar
 /// year an era starts; era id 0 marks plain A.D. rows, whose years are Gregorian years.
 /// </summary>
-internal abstract class Calendar2
+internal abstract class EraCalendarBase
 {
     private readonly EraInfo[] _eras;
 
-    protected Calendar2(EraInfo[] eras)
+    protected EraCalendarBase(EraInfo[] eras)
     {
         _eras = eras;
     }
