@@ -91,14 +91,6 @@ internal abstract class EraCalendarBase
     }
 
     /// <summary>
-    /// Same as GetEraInfo(DateTime).
-    /// </summary>
-    public EraInfo _gye(DateTime time)
-    {
-        return GetEraInfo(time);
-    }
-
-    /// <summary>
     /// The named (non-zero) era with the id, or null.
     /// </summary>
     public EraInfo GetEraInfo(int era)

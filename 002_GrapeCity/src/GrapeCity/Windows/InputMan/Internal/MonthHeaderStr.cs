@@ -202,7 +202,7 @@ namespace GrapeCity.Windows.InputMan.Internal
 			if (arrayList.Count > 0)
 			{
 				CalendarNames calendarNames = CalendarProvider._bkr;
-				EraInfo eraInfo = calendarNames.Calendar._gye(dateTime);
+				EraInfo eraInfo = calendarNames.Calendar.GetEraInfo(dateTime);
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					HeaderItem headerItem = (HeaderItem)arrayList[i];

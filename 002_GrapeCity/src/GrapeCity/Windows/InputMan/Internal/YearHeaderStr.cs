@@ -222,7 +222,7 @@ namespace GrapeCity.Windows.InputMan.Internal
 			if (arrayList.Count > 0)
 			{
 				CalendarNames calendar = CalendarProvider._bkr;
-				EraInfo eraInfo = calendar.Calendar._gye(dateTime);
+				EraInfo eraInfo = calendar.Calendar.GetEraInfo(dateTime);
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					YearFormatItem headerItem = (YearFormatItem)arrayList[i];

@@ -23,7 +23,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
         internal override string FormatPart(DateTime date)
         {
-            EraInfo era = CalendarProvider.EraCalendar._gye(date);
+            EraInfo era = CalendarProvider.EraCalendar.GetEraInfo(date);
             // Dates outside every era fall in the table's row of era 0, which is no era.
             if (era == null || era.EraId == 0)
             {

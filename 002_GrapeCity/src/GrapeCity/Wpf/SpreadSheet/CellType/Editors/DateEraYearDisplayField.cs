@@ -21,7 +21,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         internal override string FormatPart(DateTime date)
         {
             EraCalendarBase calendar = CalendarProvider.EraCalendar;
-            EraInfo era = calendar._gye(date);
+            EraInfo era = calendar.GetEraInfo(date);
             // Dates outside every era fall in the table's row of era 0, which is no era.
             if (era == null || era.EraId == 0)
             {
