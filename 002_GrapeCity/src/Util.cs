@@ -411,7 +411,7 @@ internal class DateTimeModel : ISnapable
 			// The upper limit may not go below the lower limit; set both limits in an order that
 			// keeps this true or the setter throws.
 			if (value < this.MinValue)
-				throw new ArgumentOutOfRangeException("MaxValue", SR.GetString("ArgumentOutOfRangeException.InvalidLowBoundArgument", new object[] { "MaxValue", CalendarProvider._bko(value), CalendarProvider._bko(this.MinValue) }));
+				throw new ArgumentOutOfRangeException("MaxValue", SR.GetString("ArgumentOutOfRangeException.InvalidLowBoundArgument", new object[] { "MaxValue", CalendarProvider.FormatDateTime(value), CalendarProvider.FormatDateTime(this.MinValue) }));
 			if (value != maxValue) 
 			{
 				maxValue = value;
@@ -432,7 +432,7 @@ internal class DateTimeModel : ISnapable
 		{
 			// The lower limit may not go above the upper limit.
 			if (value > this.MaxValue)
-				throw new ArgumentOutOfRangeException("MinValue", SR.GetString("ArgumentOutOfRangeException.InvalidHighBoundArgument", new object[] { "MinValue", CalendarProvider._bko(value), CalendarProvider._bko(this.MaxValue) }));
+				throw new ArgumentOutOfRangeException("MinValue", SR.GetString("ArgumentOutOfRangeException.InvalidHighBoundArgument", new object[] { "MinValue", CalendarProvider.FormatDateTime(value), CalendarProvider.FormatDateTime(this.MaxValue) }));
 			if (value != minValue) 
 			{
 				minValue = value;
@@ -582,7 +582,7 @@ internal class DateTimeModel : ISnapable
 	/// </summary>
 	public Calendar Calendar
 	{
-		get { return CalendarProvider._bku; }
+		get { return CalendarProvider.SystemGregorianCalendar; }
 	}
 
 	#region エディタ値セット機能

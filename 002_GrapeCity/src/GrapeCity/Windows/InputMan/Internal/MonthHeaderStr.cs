@@ -201,7 +201,7 @@ namespace GrapeCity.Windows.InputMan.Internal
 			}
 			if (arrayList.Count > 0)
 			{
-				CalendarNames calendarNames = CalendarProvider._bkr;
+				CalendarNames calendarNames = CalendarProvider.JapaneseCalendarNames;
 				EraInfo eraInfo = calendarNames.Calendar.GetEraInfo(dateTime);
 				for (int i = 0; i < arrayList.Count; i++)
 				{

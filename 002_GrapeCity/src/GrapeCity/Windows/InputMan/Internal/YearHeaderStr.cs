@@ -217,11 +217,11 @@ namespace GrapeCity.Windows.InputMan.Internal
 			{
 				dateTime = new DateTime(year, month, DateTime.DaysInMonth(year, month));
 			}
-			CalendarNames calendarNames = CalendarProvider._bkr;
+			CalendarNames calendarNames = CalendarProvider.JapaneseCalendarNames;
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			if (arrayList.Count > 0)
 			{
-				CalendarNames calendar = CalendarProvider._bkr;
+				CalendarNames calendar = CalendarProvider.JapaneseCalendarNames;
 				EraInfo eraInfo = calendar.Calendar.GetEraInfo(dateTime);
 				for (int i = 0; i < arrayList.Count; i++)
 				{

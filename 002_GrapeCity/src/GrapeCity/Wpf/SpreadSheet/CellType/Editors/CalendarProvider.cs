@@ -76,7 +76,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Era and month names of the Japanese calendar, used by the calendar headers.
         /// </summary>
-        public static CalendarNames _bkr
+        public static CalendarNames JapaneseCalendarNames
         {
             get
             {
@@ -91,7 +91,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The framework Gregorian calendar the date model counts in.
         /// </summary>
-        public static System.Globalization.Calendar _bku
+        public static System.Globalization.Calendar SystemGregorianCalendar
         {
             get
             {
@@ -102,14 +102,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public static string FormatDateTime(DateTime value)
         {
             return value.ToString(CultureInfo.CurrentCulture);
-        }
-
-        /// <summary>
-        /// Same as FormatDateTime.
-        /// </summary>
-        public static string _bko(DateTime value)
-        {
-            return FormatDateTime(value);
         }
     }
 }
