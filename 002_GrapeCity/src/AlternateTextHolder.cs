@@ -5,7 +5,7 @@ using GrapeCity.Windows.Views;
 /// Tracks two separate things: which segment, if any, supplies the substitute text, and whether
 /// alternate mode is on.
 /// </summary>
-internal class AlternateTextHolder : AlternateTextHolder2
+internal class AlternateTextHolder : IAlternateTextHolder
 {
     private FieldsEditor _owner;
     private bool _isAlternateActive;

@@ -762,7 +762,7 @@ internal class DateFieldsEditor : FieldsEditor
 		// segments cannot clear it, the spin is abandoned.
 		if(Segments.ShowsAlternateText)
 		{
-			var segs = Segments as AlternateTextHolder2;
+			var segs = Segments as IAlternateTextHolder;
 			if(segs == null)
 			{
 				return;
@@ -2430,7 +2430,7 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	private void ExitOnLastCharCore(ActionTarget segs, OperationContext oc)
 	{
-		var seg = segs as AlternateTextHolder2;
+		var seg = segs as IAlternateTextHolder;
 		if(seg != null && seg.HasAlternateText)
 		{
 			seg.ClearAlternateText();

@@ -4,7 +4,7 @@ using GrapeCity.Windows.Text;
 /// The segment document is the holder of the editor's alternate text (the watermark shown while
 /// nothing is typed); a change of that text redraws the document.
 /// </summary>
-internal partial class FieldEditHost : AlternateTextHolder2
+internal partial class FieldEditHost : IAlternateTextHolder
 {
     private EditorSegment _alternateText;
 

@@ -2482,7 +2482,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
 
     private void CommitTextCore(ActionTarget target, OperationContext context)
     {
-        AlternateTextHolder2 holder = target as AlternateTextHolder2;
+        IAlternateTextHolder holder = target as IAlternateTextHolder;
         if (holder != null && holder.HasAlternateText)
         {
             holder.ClearAlternateText();

@@ -9,12 +9,12 @@ using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 internal class SegmentAlternateTextManager
 {
     private FieldsEditor _owner;
-    private AlternateTextHolder2 _alternateTextHolder;
+    private IAlternateTextHolder _alternateTextHolder;
     private NotifyCollection<EditableSegment> _segments = new NotifyCollection<EditableSegment>();
 
     public SegmentAlternateTextManager(
         FieldsEditor owner,
-        AlternateTextHolder2 alternateTextHolder
+        IAlternateTextHolder alternateTextHolder
     )
     {
         if (owner == null) { throw new ArgumentNullException("owner"); }
@@ -29,7 +29,7 @@ internal class SegmentAlternateTextManager
 
     public EditorSegment ActiveSegment { get { return Holder.AlternateText; } }
 
-    public AlternateTextHolder2 Holder { get { return _alternateTextHolder; } }
+    public IAlternateTextHolder Holder { get { return _alternateTextHolder; } }
 
     public NotifyCollection<EditableSegment> Segments { get { return _segments; } }
 

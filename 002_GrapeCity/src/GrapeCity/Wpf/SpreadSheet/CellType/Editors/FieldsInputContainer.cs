@@ -252,7 +252,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             }
             else
             {
-                var segs = FieldsEditor.Segments as AlternateTextHolder2;
+                var segs = FieldsEditor.Segments as IAlternateTextHolder;
                 if (segs != null && segs.IsAlternateTextShown)
                 {
                     field = WatermarkHolder;

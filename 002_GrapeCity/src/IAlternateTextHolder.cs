@@ -2,7 +2,7 @@
 /// Something that can show a placeholder segment in place of its own text: the holder of the
 /// alternate text that SegmentAlternateTextManager picks among its segments.
 /// </summary>
-internal interface AlternateTextHolder2
+internal interface IAlternateTextHolder
 {
     EditorSegment AlternateText { get; }
 
