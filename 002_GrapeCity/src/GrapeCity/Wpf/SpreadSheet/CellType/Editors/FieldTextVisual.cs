@@ -67,7 +67,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             DrawingGroup group = new DrawingGroup();
             group.Opacity = SelectionOpacity;
             double height = Math.Max(RenderSize.Height, TextSizeHelper.MeasureText(text, OwnerField).Height);
-            foreach (TextRange2 range in OwnerField._selectionRanges)
+            foreach (DisplayTextRun range in OwnerField._selectionRanges)
             {
                 int start = Math.Min(range.Start, text.Length);
                 int end = Math.Min(range.Start + range.Length, text.Length);

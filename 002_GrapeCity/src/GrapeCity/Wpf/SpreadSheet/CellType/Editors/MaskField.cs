@@ -48,7 +48,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The ranges of the shown text the field highlights.
         /// </summary>
-        internal System.Collections.Generic.List<TextRange2> SelectionRanges
+        internal System.Collections.Generic.List<DisplayTextRun> SelectionRanges
         {
             get { return _selectionRanges; }
         }

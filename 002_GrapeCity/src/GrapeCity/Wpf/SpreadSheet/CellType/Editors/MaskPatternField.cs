@@ -629,11 +629,11 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                     // offset 2 puts position 3 at 5.
                     if (position >= SelectionStart)
                     {
-                        SelectionRanges.Add(new TextRange2(position + offset, 1));
+                        SelectionRanges.Add(new DisplayTextRun(position + offset, 1));
                     }
                     else
                     {
-                        SelectionRanges.Add(new TextRange2(position, 1));
+                        SelectionRanges.Add(new DisplayTextRun(position, 1));
                     }
                 }
             }

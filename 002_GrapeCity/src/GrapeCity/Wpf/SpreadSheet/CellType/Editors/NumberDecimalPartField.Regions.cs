@@ -851,7 +851,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             if (Editor.IsInIMEProcessing)
                 length += SelectionLength;
             if (length > 0)
-                PendingRanges.Add(new TextRange2(PresentedText.Length - length, length));
+                PendingRanges.Add(new DisplayTextRun(PresentedText.Length - length, length));
         }
 
         internal override void WriteXml(XmlWriter writer)

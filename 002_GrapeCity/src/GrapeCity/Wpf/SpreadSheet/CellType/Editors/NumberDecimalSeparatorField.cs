@@ -321,7 +321,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 // The whole separator is selected when the segment is empty, or when the IME is
                 // composing over a selection.
                 if( Segment.CurrentLength == 0 || Editor.IsInIMEProcessing && SelectionLength > 0 )
-                    _SelectionRanges.Add( new TextRange2( 0, DisplayText.Length ) );
+                    _SelectionRanges.Add( new DisplayTextRun( 0, DisplayText.Length ) );
             }
         }
 

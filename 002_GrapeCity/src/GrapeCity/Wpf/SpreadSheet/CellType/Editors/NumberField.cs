@@ -76,7 +76,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return NumberSegments; }
         }
 
-        internal System.Collections.Generic.List<TextRange2> _SelectionRanges
+        internal System.Collections.Generic.List<DisplayTextRun> _SelectionRanges
         {
             get { return _selectionRanges; }
         }
@@ -229,7 +229,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
             get { return NumberSegments; }
         }
 
-        internal System.Collections.Generic.List<TextRange2> PendingRanges
+        internal System.Collections.Generic.List<DisplayTextRun> PendingRanges
         {
             get { return _selectionRanges; }
         }

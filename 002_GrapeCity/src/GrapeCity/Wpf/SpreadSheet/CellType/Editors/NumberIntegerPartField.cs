@@ -1208,7 +1208,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		}
 		if (num > 0)
 		{
-			base._selectionRanges.Add(new TextRange2(0, num));
+			base._selectionRanges.Add(new DisplayTextRun(0, num));
 		}
 	}
 
