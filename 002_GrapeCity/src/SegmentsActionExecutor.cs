@@ -1310,7 +1310,7 @@ internal class ActionTypeRegistry : Dictionary<string, Type>
         Add(ShowLiteralsActionName, typeof(ShowLiteralsAction));
         Add(InsertActionActionName, typeof(InsertAction));
         Add(RemoveActionActionName, typeof(RemoveAction));
-        Add(ReplaceActionActionName, typeof(ReplaceAction2));
+        Add(ReplaceActionActionName, typeof(ReplaceSelectionAction));
         Add(SetTextActionActionName, typeof(SetTextAction));
         Add(ClearActionActionName, typeof(ClearAction));
         Add(DeleteLeftActionActionName, typeof(DeleteLeftAction));

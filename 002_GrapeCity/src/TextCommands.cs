@@ -48,11 +48,11 @@ internal class RemoveAction : CommandBase
 /// <summary>
 /// Replaces the selected text with new text.
 /// </summary>
-internal class ReplaceAction2 : CommandBase
+internal class ReplaceSelectionAction : CommandBase
 {
     private readonly string _text;
 
-    public ReplaceAction2(string text)
+    public ReplaceSelectionAction(string text)
     {
         _text = text ?? string.Empty;
     }
