@@ -1103,7 +1103,7 @@ internal partial class SegmentActionExecutor : ISnapable, IUndoableEditor
         {
             // Each access captures a new snapshot. Reading it twice, as ClearUndo does, produces
             // two independent snapshots of the same state.
-            return new TextSnapshot2(((SegmentSnapshot)this.SaveState()).Clone(), string.Empty);
+            return new ExecutorSnapshot(((SegmentSnapshot)this.SaveState()).Clone(), string.Empty);
         }
         set
         {

@@ -1,12 +1,12 @@
 /// <summary>
 /// Holds a state captured by SegmentActionExecutor for undo and RevertToBase.
 /// </summary>
-internal class TextSnapshot2 : ISnapshot
+internal class ExecutorSnapshot : ISnapshot
 {
     private readonly object _state;
     private readonly string _text;
 
-    public TextSnapshot2(object state, string text)
+    public ExecutorSnapshot(object state, string text)
     {
         _state = state;
         _text = text ?? string.Empty;
