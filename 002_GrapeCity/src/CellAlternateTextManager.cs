@@ -1,7 +1,7 @@
 /// <summary>
 /// Variant whose owner must be a DateFieldsEditor; the behaviour is otherwise the same as the base.
 /// </summary>
-internal class CellAlternateTextManager : AlternateTextManager3
+internal class CellAlternateTextManager : EditorAlternateTextManager
 {
     public CellAlternateTextManager(DateFieldsEditor owner, AlternateTextHolder alternateTextHolder)
         : base(owner, alternateTextHolder)

@@ -28,7 +28,7 @@ internal class DateFieldsEditor : FieldsEditor
 	private static List<Type> _registeredTypes = null;
 	private const string NumberFormat = "yyyyMMddHHmmss";
 	private DateDisplayController _displayController;
-	private AlternateTextManager3 _displayAlternateTextManager;
+	private EditorAlternateTextManager _displayAlternateTextManager;
 	private bool _isSyncingValue;
 	private bool _isSyncingNumber;
 	private bool _suppressEvents;
@@ -57,7 +57,7 @@ internal class DateFieldsEditor : FieldsEditor
 		MaxDateLimit = value.MaxDate;
 		MinDateLimit = value.MinDate;
 		_displayController = new DateDisplayController(this);
-		_displayAlternateTextManager = new AlternateTextManager3(this, _displayController);
+		_displayAlternateTextManager = new EditorAlternateTextManager(this, _displayController);
 	}
 
 	#region Value
@@ -200,7 +200,7 @@ internal class DateFieldsEditor : FieldsEditor
 		}
 	}
 
-	public override AlternateTextManager3 DisplayAlternateTextManager
+	public override EditorAlternateTextManager DisplayAlternateTextManager
 	{
 		get
 		{

@@ -10,7 +10,7 @@ internal abstract class ManagedTextEditor : EditorSegment
     {
     }
 
-    public AlternateTextManager3 Manager => Owner.DisplayAlternateTextManager;
+    public EditorAlternateTextManager Manager => Owner.DisplayAlternateTextManager;
 
     public override string Text
     {

@@ -27,7 +27,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
     private decimal maxValue;
     private decimal minValue;
     private NumberOverrideController displayController;
-    private AlternateTextManager3 displayAlternateTextManager;
+    private EditorAlternateTextManager displayAlternateTextManager;
     private bool fieldsActive;
     private decimal committedValue;
     private bool isSettingCommittedValue;
@@ -99,7 +99,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
         this.minValueLimit = MinNumericValue;
         this.maxValueLimit = MaxNumericValue;
         this.displayController = new NumberOverrideController(this);
-        this.displayAlternateTextManager = new AlternateTextManager3(this, this.displayController);
+        this.displayAlternateTextManager = new EditorAlternateTextManager(this, this.displayController);
         this.lastValue = Value;
     }
 
@@ -553,7 +553,7 @@ internal partial class NumberFieldsEditor : FieldsEditor
         }
     }
 
-    public override AlternateTextManager3 DisplayAlternateTextManager
+    public override EditorAlternateTextManager DisplayAlternateTextManager
     {
         get
         {

@@ -669,7 +669,7 @@ namespace GrapeCity.Windows.Views
             get { return null; }
         }
 
-        public virtual AlternateTextManager3 DisplayAlternateTextManager
+        public virtual EditorAlternateTextManager DisplayAlternateTextManager
         {
             get { return null; }
         }

@@ -5,13 +5,13 @@ using GrapeCity.Wpf.SpreadSheet.CellType.Editors;
 /// <summary>
 /// Holds the alternate-text editors of one FieldsEditor and decides which of them the holder shows.
 /// </summary>
-internal class AlternateTextManager3
+internal class EditorAlternateTextManager
 {
     private FieldsEditor _owner;
     private AlternateTextHolder _controller;
     private NotifyCollection<ManagedTextEditor> _displayAlternateTexts = new();
 
-    public AlternateTextManager3(FieldsEditor owner, AlternateTextHolder alternateTextHolder)
+    public EditorAlternateTextManager(FieldsEditor owner, AlternateTextHolder alternateTextHolder)
     {
         if (owner == null)
         {
