@@ -55,7 +55,7 @@ internal class AmPmEditor : DateEntityBase
     public override int TypeId => _TypeId;
 
     /// <summary>Represents the segment that is internally used to show the AM-PM segment.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.HourField;
+    internal override DateModelField Field => this.Owner.InnerModel.HourField;
 
     /// <summary>Represents the segment that stores the day.</summary>
     internal override DateTimeEntity LinkedEntity => this.Owner.GetField(DayEditor._TypeId);
@@ -84,7 +84,7 @@ internal class AmPmEditor : DateEntityBase
     {
         // An unset or invalid hour, or a non-contextual mode, falls back to plain wrapping;
         // otherwise the hour field moves by 12 per step.
-        if (Field.Value == DateField2.UnsetValue || Field.Value == DateField2.InvalidValue || this.ValidationMode != ValidateMode.Contextual)
+        if (Field.Value == DateModelField.UnsetValue || Field.Value == DateModelField.InvalidValue || this.ValidationMode != ValidateMode.Contextual)
         {
             AdvanceWrapping(amount, focusError);
         }
@@ -101,11 +101,11 @@ internal class AmPmEditor : DateEntityBase
     /// <returns>The AM-PM value of the current segment.</returns>
     internal override int ConvertFromField(int value)
     {
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
@@ -123,11 +123,11 @@ internal class AmPmEditor : DateEntityBase
         // them is missing, the field is invalid.
         if (hour12.Value == DateTimeEntity.UnsetValue && value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (hour12.Value == DateTimeEntity.InvalidValue || hour12.Value == DateTimeEntity.UnsetValue || value == DateTimeEntity.InvalidValue || value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         int num = hour12.Value;
         // In Hour0As12 mode the shown 12 stands for hour 0, so 12 PM gives 0 + 12 * 1 = 12 and 12

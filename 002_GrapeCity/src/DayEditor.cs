@@ -20,7 +20,7 @@ internal class DayEditor : IntegerEntityBase
     public override int TypeId => _TypeId;
 
     /// <summary>Represents the segment that is internally used to show the day.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.DayField;
+    internal override DateModelField Field => this.Owner.InnerModel.DayField;
 
     /// <summary>Represents the segment that stores the month.</summary>
     internal override DateTimeEntity LinkedEntity => this.Owner.GetField(MonthEditor._TypeId);
@@ -84,11 +84,11 @@ internal class DayEditor : IntegerEntityBase
     /// <returns>The day value of the current segment.</returns>
     internal override int ConvertFromField(int value)
     {
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
@@ -102,11 +102,11 @@ internal class DayEditor : IntegerEntityBase
     {
         if (value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (value == DateTimeEntity.InvalidValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         return value;
     }
@@ -116,14 +116,14 @@ internal class DayEditor : IntegerEntityBase
     protected override void OnFieldStateChanged(object sender, EventArgs e)
     {
         int num = this.Field.Value;
-        if (num == DateField2.InvalidValue)
+        if (num == DateModelField.InvalidValue)
         {
             // An invalid field value is rebuilt from the entity so it can still be clamped.
             num = ReadValueForField();
         }
         // Only contextual mode clamps, for example the day 31 goes down to 30 once the field max
         // is 30.
-        if (this.ValidationMode == ValidateMode.Contextual && num != DateField2.UnsetValue && num != DateField2.InvalidValue)
+        if (this.ValidationMode == ValidateMode.Contextual && num != DateModelField.UnsetValue && num != DateModelField.InvalidValue)
         {
             if (num > this.Field.MaxValue)
             {

@@ -72,7 +72,7 @@ internal class Hour12Editor : DateEntityBase
     public override int TypeId => _TypeId;
 
     /// <summary>Represents the segment that is internally used to show the hour.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.HourField;
+    internal override DateModelField Field => this.Owner.InnerModel.HourField;
 
     /// <summary>Represents the segment that stores the AM-PM value.</summary>
     internal override DateTimeEntity LinkedEntity => this.Owner.GetField(AmPmEditor._TypeId);
@@ -131,11 +131,11 @@ internal class Hour12Editor : DateEntityBase
     /// <returns>The hour value of the current segment.</returns>
     internal override int ConvertFromField(int value)
     {
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
@@ -159,23 +159,23 @@ internal class Hour12Editor : DateEntityBase
         // them is missing, the field is invalid.
         if (amPm.Value == DateTimeEntity.UnsetValue && value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (amPm.Value == DateTimeEntity.InvalidValue || amPm.Value == DateTimeEntity.UnsetValue || value == DateTimeEntity.InvalidValue || value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         if (HourMode == Hour12Mode.Hour0As12)
         {
             // Hour0As12 accepts 1 through 12; the other mode accepts 0 through 11.
             if (value <= 0 || value > 12)
             {
-                return DateField2.InvalidValue;
+                return DateModelField.InvalidValue;
             }
         }
         else if (value < 0 || value >= 12)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         // 12 becomes 0 through the modulo; for example 12 with PM (1) gives 12, and 3 with PM
         // gives 15.

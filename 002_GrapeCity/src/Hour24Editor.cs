@@ -37,7 +37,7 @@ internal class Hour24Editor : DateEntityBase
     public override int TypeId => _TypeId;
 
     /// <summary>Represents the segment that is internally used to show the 24-hour clock.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.HourField;
+    internal override DateModelField Field => this.Owner.InnerModel.HourField;
 
     /// <summary>Represents the segment that stores the day.</summary>
     internal override DateTimeEntity LinkedEntity => this.Owner.GetField(DayEditor._TypeId);
@@ -78,11 +78,11 @@ internal class Hour24Editor : DateEntityBase
     /// <returns>The value of the 24-hour.</returns>
     internal override int ConvertFromField(int value)
     {
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
@@ -101,11 +101,11 @@ internal class Hour24Editor : DateEntityBase
     {
         if (value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (value == DateTimeEntity.InvalidValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         if (Use24HourClock)
         {
@@ -113,12 +113,12 @@ internal class Hour24Editor : DateEntityBase
             // below stores 24 as 0.
             if (value <= 0 || value > 24)
             {
-                return DateField2.InvalidValue;
+                return DateModelField.InvalidValue;
             }
         }
         else if (value < 0 || value >= 24)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         return value % 24;
     }

@@ -18,7 +18,7 @@ internal class HourEditor : DateEntityBase
     public override int TypeId => _TypeId;
 
     /// <summary>Represents the segment that is internally used to show the minute.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.MinuteField;
+    internal override DateModelField Field => this.Owner.InnerModel.MinuteField;
 
     /// <summary>Represents the segment that stores the 12-hour clock or 24-hour clock.</summary>
     internal override DateTimeEntity LinkedEntity
@@ -40,13 +40,13 @@ internal class HourEditor : DateEntityBase
     /// <returns>The minute value of the current segment.</returns>
     internal override int ConvertFromField(int value)
     {
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
         // Only the unset and invalid markers are mapped; any other value is passed on with no
         // range check.
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
@@ -60,11 +60,11 @@ internal class HourEditor : DateEntityBase
     {
         if (value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (value == DateTimeEntity.InvalidValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         return value;
     }

@@ -17,7 +17,7 @@ internal class MillisecondEditor : DateEntityBase
     public override int TypeId => _TypeId;
 
     /// <summary>Represents the segment that is internally used to show milliseconds.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.MillisecondField;
+    internal override DateModelField Field => this.Owner.InnerModel.MillisecondField;
 
     /// <summary>Represents the segment that stores seconds.</summary>
     internal override DateTimeEntity LinkedEntity => this.Owner.GetField(MinuteEditor._TypeId);
@@ -31,11 +31,11 @@ internal class MillisecondEditor : DateEntityBase
     internal override int ConvertFromField(int value)
     {
         // An invalid field keeps the current entity value; other values are passed on unchanged.
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
@@ -51,11 +51,11 @@ internal class MillisecondEditor : DateEntityBase
         // range check.
         if (value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (value == DateTimeEntity.InvalidValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         return value;
     }

@@ -18,7 +18,7 @@ internal class MinuteEditor : DateEntityBase
     public override int TypeId => _TypeId;
 
     /// <summary>Represents the segment that is internally used to show the second.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.SecondField;
+    internal override DateModelField Field => this.Owner.InnerModel.SecondField;
 
     /// <summary>Represents the segment that stores the minute-clock.</summary>
     internal override DateTimeEntity LinkedEntity => this.Owner.GetField(HourEditor._TypeId);
@@ -29,11 +29,11 @@ internal class MinuteEditor : DateEntityBase
     internal override int ConvertFromField(int value)
     {
         // An invalid field keeps the current entity value; other values are passed on unchanged.
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
@@ -47,11 +47,11 @@ internal class MinuteEditor : DateEntityBase
     {
         if (value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (value == DateTimeEntity.InvalidValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         return value;
     }

@@ -43,7 +43,7 @@ internal class MonthEditor : IntegerEntityBase
     public override int TypeId => _TypeId;
 
     /// <summary>Represents the segment that is internally used to show the month.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.MonthField;
+    internal override DateModelField Field => this.Owner.InnerModel.MonthField;
 
     /// <summary>Represents the segment that stores the year.</summary>
     internal override DateTimeEntity LinkedEntity
@@ -64,11 +64,11 @@ internal class MonthEditor : IntegerEntityBase
     /// <returns>The month value of the current segment.</returns>
     internal override int ConvertFromField(int value)
     {
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
@@ -82,11 +82,11 @@ internal class MonthEditor : IntegerEntityBase
     {
         if (value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (value == DateTimeEntity.InvalidValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         return value;
     }
@@ -133,14 +133,14 @@ internal class MonthEditor : IntegerEntityBase
     protected override void OnFieldStateChanged(object sender, System.EventArgs e)
     {
         int num = this.Field.Value;
-        if (num == DateField2.InvalidValue)
+        if (num == DateModelField.InvalidValue)
         {
             // An invalid field value is rebuilt from the entity so it can still be clamped.
             num = ReadValueForField();
         }
         // Clamping only happens in contextual mode, so in other modes an out-of-range month stays
         // as it is.
-        if (this.ValidationMode == ValidateMode.Contextual && num != DateField2.UnsetValue && num != DateField2.InvalidValue)
+        if (this.ValidationMode == ValidateMode.Contextual && num != DateModelField.UnsetValue && num != DateModelField.InvalidValue)
         {
             if (num > this.Field.MaxValue)
             {

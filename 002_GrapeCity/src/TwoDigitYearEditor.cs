@@ -152,7 +152,7 @@ internal class TwoDigitYearEditor : IntegerEntityBase
     }
 
     /// <summary>Represents the segment that is internally used to show the year.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.YearField;
+    internal override DateModelField Field => this.Owner.InnerModel.YearField;
 
     /// <summary>The year has no linked segment.</summary>
     internal override DateTimeEntity LinkedEntity => null;
@@ -161,11 +161,11 @@ internal class TwoDigitYearEditor : IntegerEntityBase
     /// <returns>The year value of the current segment.</returns>
     internal override int ConvertFromField(int value)
     {
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             return Value;
         }
@@ -184,11 +184,11 @@ internal class TwoDigitYearEditor : IntegerEntityBase
     {
         if (value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (value == DateTimeEntity.InvalidValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         if (DigitType == YearDigitType.TwoDigitYear)
         {

@@ -18,12 +18,12 @@ internal sealed class DayField : CalendarFieldBase
 		{
 			// Without a month the day limit cannot be known, so the widest possible day count is
 			// allowed until a month is entered.
-			if (this.Owner.MonthField.Value == DateField2.UnsetValue || this.Owner.MonthField.Value == DateField2.InvalidValue)
+			if (this.Owner.MonthField.Value == DateModelField.UnsetValue || this.Owner.MonthField.Value == DateModelField.InvalidValue)
 				return DateTime.MaxValue.Day;
 
 			// With the month known but no year, a leap year is used so that 29 stays enterable in
 			// February.
-			if (this.Owner.YearField.Value == DateField2.UnsetValue || this.Owner.YearField.Value == DateField2.InvalidValue)
+			if (this.Owner.YearField.Value == DateModelField.UnsetValue || this.Owner.YearField.Value == DateModelField.InvalidValue)
 				// 年が未入力の場合、うるう年の値を使用する（2000年はうるう年）
 				return this.Owner.Calendar.GetDaysInMonth(s_dummyYear, this.Owner.MonthField.Value);
 
@@ -49,14 +49,14 @@ internal sealed class DayField : CalendarFieldBase
 		get { return this.Owner.YearField.Value == this.Owner.MinValue.Year && this.Owner.MonthField.Value == this.Owner.MinValue.Month ? this.Owner.MinValue.Day : base.MinValue; }
 	}
 
-	public override DateField2 Parent
+	public override DateModelField Parent
 	{
 		get { return this.Owner.MonthField; }
 	}
 
 	public override int ToFieldValue(DateTime? value)
 	{
-		return value == null ? DateField2.UnsetValue : value.Value.Day;
+		return value == null ? DateModelField.UnsetValue : value.Value.Day;
 	}
 
 	public sealed override DateTime AddUnits(DateTime current, int value)
@@ -196,14 +196,14 @@ internal sealed class HourField : SpinFieldBase
 		get { return DateTime.MinValue.Hour; }
 	}
 
-	public override DateField2 Parent
+	public override DateModelField Parent
 	{
 		get { return this.Owner.DayField; }
 	}
 
 	public override int ToFieldValue(DateTime? value)
 	{
-		return value == null ? DateField2.UnsetValue : value.Value.Hour;
+		return value == null ? DateModelField.UnsetValue : value.Value.Hour;
 	}
 
 	public sealed override DateTime AddUnits(DateTime current, int value)
@@ -271,14 +271,14 @@ internal sealed class MinuteField : SpinFieldBase
 		get { return DateTime.MinValue.Minute; }
 	}
 
-	public override DateField2 Parent
+	public override DateModelField Parent
 	{
 		get { return this.Owner.HourField; }
 	}
 
 	public override int ToFieldValue(DateTime? value)
 	{
-		return value == null ? DateField2.UnsetValue : value.Value.Minute;
+		return value == null ? DateModelField.UnsetValue : value.Value.Minute;
 	}
 
 	public sealed override DateTime AddUnits(DateTime current, int value)
@@ -306,14 +306,14 @@ internal sealed class SecondField : SpinFieldBase
 		get { return DateTime.MinValue.Second; }
 	}
 
-	public override DateField2 Parent
+	public override DateModelField Parent
 	{
 		get { return this.Owner.MinuteField; }
 	}
 
 	public override int ToFieldValue(DateTime? value)
 	{
-		return value == null ? DateField2.UnsetValue : value.Value.Second;
+		return value == null ? DateModelField.UnsetValue : value.Value.Second;
 	}
 
 	public sealed override DateTime AddUnits(DateTime current, int value)
@@ -341,14 +341,14 @@ internal sealed class MillisecondField : SpinFieldBase
 		get { return DateTime.MinValue.Millisecond; }
 	}
 
-	public override DateField2 Parent
+	public override DateModelField Parent
 	{
 		get { return this.Owner.SecondField; }
 	}
 
 	public override int ToFieldValue(DateTime? value)
 	{
-		return value == null ? DateField2.UnsetValue : value.Value.Millisecond;
+		return value == null ? DateModelField.UnsetValue : value.Value.Millisecond;
 	}
 
 	public sealed override DateTime AddUnits(DateTime current, int value)
@@ -613,25 +613,25 @@ internal class DateTimeModel : ISnapable
 	protected virtual void ApplyDefaults(bool value)
 	{
 		// 初期設定
-		if (YearField.Value == DateField2.UnsetValue)
+		if (YearField.Value == DateModelField.UnsetValue)
 			YearField.AssignValue(value ? YearField.MinValue : YearField.MaxValue, false);
 
-		if (MonthField.Value == DateField2.UnsetValue)
+		if (MonthField.Value == DateModelField.UnsetValue)
 			MonthField.AssignValue(value ? MonthField.MinValue : MonthField.MaxValue, false);
 
-		if (DayField.Value == DateField2.UnsetValue)
+		if (DayField.Value == DateModelField.UnsetValue)
 			DayField.AssignValue(value ? DayField.MinValue : DayField.MaxValue, false);
 
-		if (HourField.Value == DateField2.UnsetValue)
+		if (HourField.Value == DateModelField.UnsetValue)
 			HourField.AssignValue(value ? HourField.MinValue : HourField.MaxValue);
 
-		if (MinuteField.Value == DateField2.UnsetValue)
+		if (MinuteField.Value == DateModelField.UnsetValue)
 			MinuteField.AssignValue(value ? MinuteField.MinValue : MinuteField.MaxValue);
 
-		if (SecondField.Value == DateField2.UnsetValue)
+		if (SecondField.Value == DateModelField.UnsetValue)
 			SecondField.AssignValue(value ? SecondField.MinValue : SecondField.MaxValue);
 
-		if (MillisecondField.Value == DateField2.UnsetValue)
+		if (MillisecondField.Value == DateModelField.UnsetValue)
 			MillisecondField.AssignValue(value ? MillisecondField.MinValue : MillisecondField.MaxValue);
 	}
 
@@ -713,7 +713,7 @@ internal class DateTimeModel : ISnapable
 
 			// 日の値を最大・最小値の範囲に収める
 			if (DayField.IsAttached == false
-				&& DayField.Value != DateField2.InvalidValue && DayField.Value != DateField2.UnsetValue)
+				&& DayField.Value != DateModelField.InvalidValue && DayField.Value != DateModelField.UnsetValue)
 			{
 				// The day is clamped first so a month change, such as 31 moving to a 30-day month,
 				// does not make the DateTime constructor throw.
@@ -726,13 +726,13 @@ internal class DateTimeModel : ISnapable
 
 			try
 			{
-				if (YearField.Value == DateField2.UnsetValue  || YearField.Value == DateField2.InvalidValue 
-					|| MonthField.Value == DateField2.UnsetValue || MonthField.Value == DateField2.InvalidValue
-					|| DayField.Value == DateField2.UnsetValue || DayField.Value == DateField2.InvalidValue
-					|| HourField.Value == DateField2.UnsetValue || HourField.Value == DateField2.InvalidValue
-					|| MinuteField.Value == DateField2.UnsetValue || MinuteField.Value == DateField2.InvalidValue
-					|| SecondField.Value == DateField2.UnsetValue || SecondField.Value == DateField2.InvalidValue
-					|| MillisecondField.Value == DateField2.UnsetValue || MillisecondField.Value == DateField2.InvalidValue)
+				if (YearField.Value == DateModelField.UnsetValue  || YearField.Value == DateModelField.InvalidValue 
+					|| MonthField.Value == DateModelField.UnsetValue || MonthField.Value == DateModelField.InvalidValue
+					|| DayField.Value == DateModelField.UnsetValue || DayField.Value == DateModelField.InvalidValue
+					|| HourField.Value == DateModelField.UnsetValue || HourField.Value == DateModelField.InvalidValue
+					|| MinuteField.Value == DateModelField.UnsetValue || MinuteField.Value == DateModelField.InvalidValue
+					|| SecondField.Value == DateModelField.UnsetValue || SecondField.Value == DateModelField.InvalidValue
+					|| MillisecondField.Value == DateModelField.UnsetValue || MillisecondField.Value == DateModelField.InvalidValue)
 				{
 					// Any empty or invalid part leaves the whole value empty instead of a partial
 					// date.

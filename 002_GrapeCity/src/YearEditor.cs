@@ -64,7 +64,7 @@ internal class YearEditor : IntegerEntityBase
 
     public override int TypeId => _TypeId;
     /// <summary>Represents the segment that is internally used to show the year.</summary>
-    internal override DateField2 Field => this.Owner.InnerModel.YearField;
+    internal override DateModelField Field => this.Owner.InnerModel.YearField;
     /// <summary>Represents the segment that stores the era.</summary>
     internal override DateTimeEntity LinkedEntity => this.Owner.GetField(EraEntity._TypeId);
     /// <summary>Returns the era segment of the owner, creating a hidden one when the owner has none.</summary>
@@ -139,11 +139,11 @@ internal class YearEditor : IntegerEntityBase
     /// <returns>The year within the era.</returns>
     internal override int ConvertFromField(int value)
     {
-        if (value == DateField2.UnsetValue)
+        if (value == DateModelField.UnsetValue)
         {
             return DateTimeEntity.UnsetValue;
         }
-        if (value == DateField2.InvalidValue)
+        if (value == DateModelField.InvalidValue)
         {
             // An invalid field keeps the current entity value, so the year the user typed is not
             // lost.
@@ -183,11 +183,11 @@ internal class YearEditor : IntegerEntityBase
         // missing, the field is invalid.
         if (era.Value == DateTimeEntity.UnsetValue && value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
         if (era.Value == DateTimeEntity.InvalidValue || era.Value == DateTimeEntity.UnsetValue || value == DateTimeEntity.InvalidValue || value == DateTimeEntity.UnsetValue)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
         try
         {
@@ -197,7 +197,7 @@ internal class YearEditor : IntegerEntityBase
         }
         catch (ArgumentOutOfRangeException)
         {
-            return DateField2.InvalidValue;
+            return DateModelField.InvalidValue;
         }
     }
 

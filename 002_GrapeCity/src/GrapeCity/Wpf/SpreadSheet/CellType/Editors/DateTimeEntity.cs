@@ -2,7 +2,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 {
 	/// <summary>
 	/// One editable date part (era, year and so on) in a DateTimeEditor. It keeps its own value in
-	/// part units and maps it to and from the shared DateField2 via ConvertFromField and
+	/// part units and maps it to and from the shared DateModelField via ConvertFromField and
 	/// ConvertToField.
 	/// </summary>
 	internal abstract class DateTimeEntity : System.IDisposable, GrapeCity.Windows.Text.ISnapable
@@ -69,7 +69,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			get;
 		}
 
-		internal abstract DateField2 Field
+		internal abstract DateModelField Field
 		{
 			get;
 		}
@@ -626,7 +626,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 		{
 			// Without a real field value the field cannot step, so the entity's own wrapping is
 			// used.
-			if (Field.Value == DateField2.UnsetValue || Field.Value == DateField2.InvalidValue)
+			if (Field.Value == DateModelField.UnsetValue || Field.Value == DateModelField.InvalidValue)
 			{
 				AdvanceWrapping(step, wrap);
 			}

@@ -71,7 +71,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			}
 		}
 
-		internal override DateField2 Field
+		internal override DateModelField Field
 		{
 			get
 			{
@@ -148,13 +148,13 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			EraInfo eraInfo = CalendarProvider.JapaneseInstance.GetEraInfo(era);
 			if (eraInfo == null)
 			{
-				dateTimeEntityManager.YearField.AssignValue(year == UnsetValue ? DateField2.UnsetValue : DateField2.InvalidValue);
+				dateTimeEntityManager.YearField.AssignValue(year == UnsetValue ? DateModelField.UnsetValue : DateModelField.InvalidValue);
 				return;
 			}
 
 			if (year == UnsetValue || year == InvalidValue)
 			{
-				dateTimeEntityManager.YearField.AssignValue(DateField2.InvalidValue);
+				dateTimeEntityManager.YearField.AssignValue(DateModelField.InvalidValue);
 				return;
 			}
 
@@ -166,12 +166,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				minYear = eraInfo.StartDate.Year;
 				dateTimeEntityManager.YearField.AssignValue(minYear, false);
 
-				if (dateTimeEntityManager.MonthField.Value != DateField2.UnsetValue)
+				if (dateTimeEntityManager.MonthField.Value != DateModelField.UnsetValue)
 				{
 					if (dateTimeEntityManager.MonthField.Value <= eraInfo.StartDate.Month)
 					{
 						dateTimeEntityManager.MonthField.AssignValue(eraInfo.StartDate.Month, false);
-						if (dateTimeEntityManager.DayField.Value != DateField2.UnsetValue)
+						if (dateTimeEntityManager.DayField.Value != DateModelField.UnsetValue)
 						{
 							if (dateTimeEntityManager.DayField.Value < eraInfo.StartDate.Day)
 							{
@@ -186,12 +186,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 				minYear = eraInfo.EndDate.Year;
 				dateTimeEntityManager.YearField.AssignValue(minYear, false);
 
-				if (dateTimeEntityManager.MonthField.Value != DateField2.UnsetValue)
+				if (dateTimeEntityManager.MonthField.Value != DateModelField.UnsetValue)
 				{
 					if (dateTimeEntityManager.MonthField.Value >= eraInfo.EndDate.Month)
 					{
 						dateTimeEntityManager.MonthField.AssignValue(eraInfo.EndDate.Month, false);
-						if (dateTimeEntityManager.DayField.Value != DateField2.UnsetValue)
+						if (dateTimeEntityManager.DayField.Value != DateModelField.UnsetValue)
 						{
 							if (dateTimeEntityManager.DayField.Value > eraInfo.EndDate.Day)
 							{
@@ -213,12 +213,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
 		internal override int ConvertFromField(int fieldValue)
 		{
-			if (fieldValue == DateField2.UnsetValue)
+			if (fieldValue == DateModelField.UnsetValue)
 			{
 				return UnsetValue;
 			}
 
-			if (fieldValue == DateField2.InvalidValue)
+			if (fieldValue == DateModelField.InvalidValue)
 			{
 				// An invalid field keeps the current era rather than losing it.
 				return Value;
@@ -380,12 +380,12 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 
 			if (xInfo.Value == UnsetValue && value == UnsetValue)
 			{
-				return DateField2.UnsetValue;
+				return DateModelField.UnsetValue;
 			}
 
 			if (xInfo.Value == InvalidValue || xInfo.Value == UnsetValue || value == InvalidValue || value == UnsetValue)
 			{
-				return DateField2.InvalidValue;
+				return DateModelField.InvalidValue;
 			}
 
 			try
@@ -394,7 +394,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
 			}
 			catch (System.ArgumentOutOfRangeException)
 			{
-				return DateField2.InvalidValue;
+				return DateModelField.InvalidValue;
 			}
 		}
 

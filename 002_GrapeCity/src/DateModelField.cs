@@ -6,7 +6,7 @@ using System;
 /// One date part of a DateTimeModel; UnsetValue (-1) and InvalidValue (-2) are sentinels outside
 /// every part range.
 /// </summary>
-abstract partial class DateField2
+abstract partial class DateModelField
 {
     #region field
     private EventHandler internalChanged;
@@ -23,7 +23,7 @@ abstract partial class DateField2
     public static readonly int InvalidValue = -2;
     #endregion
     #region ctor
-    public DateField2(DateTimeModel context)
+    public DateModelField(DateTimeModel context)
     {
         if (context == null)
         {
@@ -338,7 +338,7 @@ abstract partial class DateField2
         // parent is attached and holds a real value.
         if (uprounds != 0 && this.PropagatesCarry && this.Parent != null && this.Parent.AcceptsCarry)
         {
-            if (this.Parent.Value != DateField2.UnsetValue && this.Parent.Value != DateField2.InvalidValue && this.Parent.IsAttached)
+            if (this.Parent.Value != DateModelField.UnsetValue && this.Parent.Value != DateModelField.InvalidValue && this.Parent.IsAttached)
             {
                 var result = this.Parent.ApplyIncrement(uprounds, wrap);
                 if (!result)
@@ -359,7 +359,7 @@ abstract partial class DateField2
     }
     #endregion
 
-    public abstract DateField2 Parent { get; }
+    public abstract DateModelField Parent { get; }
 
     #region abstract
     public abstract int AbsoluteMaximum { get; }
@@ -370,11 +370,11 @@ abstract partial class DateField2
     public abstract DateTime AddUnits(DateTime date, int units);
     #endregion
 
-    private int currentValue = DateField2.UnsetValue;
+    private int currentValue = DateModelField.UnsetValue;
 }
 
 
-abstract class SpinFieldBase : DateField2
+abstract class SpinFieldBase : DateModelField
 {
     public SpinFieldBase(DateTimeModel context) : base(context)
     {
@@ -382,7 +382,7 @@ abstract class SpinFieldBase : DateField2
 }
 
 
-abstract class CalendarFieldBase : DateField2
+abstract class CalendarFieldBase : DateModelField
 {
     public CalendarFieldBase(DateTimeModel context) : base(context)
     {
@@ -428,7 +428,7 @@ sealed class YearField : CalendarFieldBase
         }
     }
 
-    public override DateField2 Parent
+    public override DateModelField Parent
     {
         get
         {
@@ -440,7 +440,7 @@ sealed class YearField : CalendarFieldBase
     {
         if (!date.HasValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
 
         return date.Value.Year;
@@ -549,7 +549,7 @@ sealed class MonthField : CalendarFieldBase
         }
     }
 
-    public override DateField2 Parent
+    public override DateModelField Parent
     {
         get
         {
@@ -561,7 +561,7 @@ sealed class MonthField : CalendarFieldBase
     {
         if (!date.HasValue)
         {
-            return DateField2.UnsetValue;
+            return DateModelField.UnsetValue;
         }
 
         return date.Value.Month;
@@ -625,7 +625,7 @@ sealed class MonthField : CalendarFieldBase
 
         if (uprounds != 0 && this.PropagatesCarry && this.Parent != null && this.Parent.AcceptsCarry)
         {
-            if (this.Parent.Value != DateField2.UnsetValue && this.Parent.Value != DateField2.InvalidValue && this.Parent.IsAttached)
+            if (this.Parent.Value != DateModelField.UnsetValue && this.Parent.Value != DateModelField.InvalidValue && this.Parent.IsAttached)
             {
                 var result = this.Parent.ApplyIncrement(uprounds, wrap);
                 if (!result)

@@ -1,7 +1,7 @@
 /// <summary>
 /// Short names the date editor reads when it walks up the parts a carry passes through.
 /// </summary>
-abstract partial class DateField2
+abstract partial class DateModelField
 {
     /// <summary>
     /// The part takes a carry from the part below it.
