@@ -1065,7 +1065,7 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			var seg = field._hhv;
 			while(seg != null && seg.LinkedEntity != null) {
-				if( seg.Field._abt && seg.LinkedEntity.Field._abs ) {
+				if( seg.Field.PassesCarry && seg.LinkedEntity.Field.TakesCarry ) {
 					seg = seg.LinkedEntity;
 				}
 				else {
@@ -1076,8 +1076,8 @@ internal class DateFieldsEditor : FieldsEditor
 				result = false;
 			}
 
-			if( !( seg is EraEntity && seg.Field._abs && seg.Field._abt ) &&
-				!( seg is TwoDigitYearEditor && seg.Field._abs && seg.Field._abt ) ) {
+			if( !( seg is EraEntity && seg.Field.TakesCarry && seg.Field.PassesCarry ) &&
+				!( seg is TwoDigitYearEditor && seg.Field.TakesCarry && seg.Field.PassesCarry ) ) {
 				result = false;
 			}
 		}

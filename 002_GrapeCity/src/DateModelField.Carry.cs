@@ -1,12 +1,12 @@
 /// <summary>
-/// Short names the date editor reads when it walks up the parts a carry passes through.
+/// Read-only carry flags the date editor reads when it walks up the parts a carry passes through.
 /// </summary>
 abstract partial class DateModelField
 {
     /// <summary>
     /// The part takes a carry from the part below it.
     /// </summary>
-    internal bool _abs
+    internal bool TakesCarry
     {
         get { return AcceptsCarry; }
     }
@@ -14,7 +14,7 @@ abstract partial class DateModelField
     /// <summary>
     /// The part hands a carry on to the part above it.
     /// </summary>
-    internal bool _abt
+    internal bool PassesCarry
     {
         get { return PropagatesCarry; }
     }
