@@ -1029,7 +1029,7 @@ internal class MaskedTextEditor : TextEditorBase
     /// </summary>
     public override void Undo()
     {
-        UndoAction2 command = new UndoAction2();
+        UndoLastEditAction command = new UndoLastEditAction();
         command.Execute(this);
     }
 
@@ -3498,7 +3498,7 @@ internal class MaskedTextEditor : TextEditorBase
             }
             if (this.Modifiers == ModifierKeys.Alt)
             {
-                return new UndoAction2().Execute(editor);
+                return new UndoLastEditAction().Execute(editor);
             }
             if ((this.Modifiers & ModifierKeys.Alt) != 0)
             {
@@ -3573,7 +3573,7 @@ internal class MaskedTextEditor : TextEditorBase
         }
     }
 
-    private class UndoAction2 : IEditAction
+    private class UndoLastEditAction : IEditAction
     {
         /// <summary>
         /// Takes the newest undo record and applies its inverse through CaretDirection. Delete
@@ -3613,7 +3613,7 @@ internal class MaskedTextEditor : TextEditorBase
             return false;
         }
 
-        public UndoAction2()
+        public UndoLastEditAction()
         {
         }
     }
