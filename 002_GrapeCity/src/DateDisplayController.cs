@@ -134,7 +134,7 @@ internal class DateDisplayController : DisplayFieldHolder
                     {
                         // Parsed fields are bound to this editor and flagged as alternate fields
                         // before they are cached.
-                        array[j]._gal(Owner);
+                        array[j].Attach(Owner);
                         array[j].IsAlternateField = true;
                         _dateFields.Add(array[j]);
                     }

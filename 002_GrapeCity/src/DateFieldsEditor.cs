@@ -1165,7 +1165,7 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			foreach(DisplayField t in _owner.DisplayFields)
 			{
-				t._hcp();
+				t.UpdateText();
 			}
 		}
 	}
@@ -2163,7 +2163,7 @@ internal class DateFieldsEditor : FieldsEditor
 			foreach( var item in e.OldItems )
 			{
 				var field = item as DisplayField;
-				field._hfa();
+				field.Detach();
 			}
 		}
 		if( e.NewItems != null )
@@ -2171,7 +2171,7 @@ internal class DateFieldsEditor : FieldsEditor
 			foreach( var item in e.NewItems )
 			{
 				var field = item as DisplayField;
-				field._gal( this );
+				field.Attach( this );
 			}
 		}
 		DisplayAlternateTextManager.SelectActiveEditor();
@@ -2185,7 +2185,7 @@ internal class DateFieldsEditor : FieldsEditor
 		}
 		foreach( var field in _owner.DisplayFields )
 		{
-			field._hcp();
+			field.UpdateText();
 		}
 		Refresh();
 	}
