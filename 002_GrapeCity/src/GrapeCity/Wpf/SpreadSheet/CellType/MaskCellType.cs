@@ -87,7 +87,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 enumField = (field as MaskEnumerationField);
                 if ((enumField != null))
                 {
-                    MaskEnumerationField enumCopy = new MaskEnumerationField(enumField._fbw);
+                    MaskEnumerationField enumCopy = new MaskEnumerationField(enumField._initialItems);
                     enumCopy.AllowDropDownOpen = enumField.AllowDropDownOpen;
                     enumCopy.AutoConvert = enumField.AutoConvert;
                     enumCopy.AutoOpenDropDown = enumField.AutoOpenDropDown;

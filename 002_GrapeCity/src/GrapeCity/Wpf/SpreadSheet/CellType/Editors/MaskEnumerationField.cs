@@ -44,7 +44,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The texts the field was made with.
         /// </summary>
-        internal string[] _fbw;
+        internal string[] _initialItems;
 
         public MaskEnumerationField()
         {
@@ -56,7 +56,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// </summary>
         public MaskEnumerationField(string[] items)
         {
-            _fbw = items;
+            _initialItems = items;
             ObservableCollection<StringItem> list = new ObservableCollection<StringItem>();
             if (items != null)
             {
