@@ -1649,14 +1649,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 System.Windows.Size _effective = base.ArrangeOverride(finalSize);
                 if ((((ITextEditor)(this)).MouseEventArgs != null))
                 {
-                    TextEditorMouseHelper._bzw(this, this.mouseEventArgs);
+                    TextEditorMouseHelper.TryTranslatePointToTextBox(this, this.mouseEventArgs);
                     this.mouseEventArgs = null;
                 }
                 else
                 {
                     if ((((ITextEditor)(this)).TouchEventArgs != null))
                     {
-                        TextEditorMouseHelper._bzx(this, ((ITextEditor)(this)).TouchEventArgs);
+                        TextEditorMouseHelper.TryTranslatePointToTextBox(this, ((ITextEditor)(this)).TouchEventArgs);
                     }
                 }
                 return _effective;

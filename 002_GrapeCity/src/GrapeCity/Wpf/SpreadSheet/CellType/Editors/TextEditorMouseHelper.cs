@@ -33,7 +33,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// For an editor whose typing part is a text box inside it (not named as the edit host,
         /// as in the mask): the caret goes where the mouse that opened the editor lies.
         /// </summary>
-        internal static bool _bzw(Control editor, MouseEventArgs e)
+        internal static bool TryTranslatePointToTextBox(Control editor, MouseEventArgs e)
         {
             TextBox textBox = (FindEditHost(editor) as TextBox) ?? FindTextBox(editor);
             if (textBox == null)
@@ -44,9 +44,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         }
 
         /// <summary>
-        /// As <see cref="_bzw"/>, for the touch that opened the editor.
+        /// As <see cref="TryTranslatePointToTextBox(Control, MouseEventArgs)"/>, for the touch that opened the editor.
         /// </summary>
-        internal static bool _bzx(Control editor, TouchEventArgs e)
+        internal static bool TryTranslatePointToTextBox(Control editor, TouchEventArgs e)
         {
             TextBox textBox = (FindEditHost(editor) as TextBox) ?? FindTextBox(editor);
             if (textBox == null)
