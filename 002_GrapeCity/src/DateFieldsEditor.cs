@@ -2333,7 +2333,7 @@ internal class DateFieldsEditor : FieldsEditor
 				rest = rest - dateField.aouc.Length;
 				if(rest > 0)
 				{
-					var size = TextMeasurer._bxd(new string(dateField.PromptChar, rest), dateField);
+					var size = TextMeasurer.MeasureText(new string(dateField.PromptChar, rest), dateField);
 					p = new Point(p.X - size.Width, p.Y);
 				}
 			}

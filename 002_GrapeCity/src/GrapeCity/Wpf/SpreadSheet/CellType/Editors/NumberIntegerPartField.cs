@@ -1105,7 +1105,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		double x = result.X;
 		if (num > 0)
 		{
-			x = TextMeasurer._bxd(gr.Substring(0, num + base.SelectionStart), this).Width;
+			x = TextMeasurer.MeasureText(gr.Substring(0, num + base.SelectionStart), this).Width;
 		}
 		return new Rect(new Point(x, 0.0), result.Size);
 	}

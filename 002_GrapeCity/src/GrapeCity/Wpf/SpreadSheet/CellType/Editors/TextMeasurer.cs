@@ -12,10 +12,5 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         {
             return TextSizeHelper.MeasureText(text, control);
         }
-
-        internal static Size _bxd(string text, Control control)
-        {
-            return TextSizeHelper.MeasureText(text, control);
-        }
     }
 }
