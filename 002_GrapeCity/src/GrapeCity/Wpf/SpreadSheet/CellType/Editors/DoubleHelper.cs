@@ -13,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// True when the two values are equal within a relative tolerance of about ten machine
         /// epsilons.
         /// </summary>
-        public static bool _brn(double value1, double value2)
+        public static bool AreClose(double value1, double value2)
         {
             if (value1 == value2)
             {

@@ -111,9 +111,9 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
                 case ListBoxLengthUnitType.SizeToHeader:
                     return "SizeToHeader";
                 case ListBoxLengthUnitType.Star:
-                    // A star weight for which DoubleHelper._brn(1.0, Value) holds prints as a bare
+                    // A star weight for which DoubleHelper.AreClose(1.0, Value) holds prints as a bare
                     // "*", which ConvertFrom reads back as weight 1.0.
-                    if (DoubleHelper._brn(1.0, listBoxLength.Value))
+                    if (DoubleHelper.AreClose(1.0, listBoxLength.Value))
                     {
                         return ListBoxLengthConverter.starSuffix;
                     }
