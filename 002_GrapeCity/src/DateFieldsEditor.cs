@@ -945,9 +945,9 @@ internal class DateFieldsEditor : FieldsEditor
 
 	internal override bool CanSpin(bool autoInc)
 	{
-		if(SpinState._ayc == DateSpinMode.Value)
+		if(SpinState.SpinMode == DateSpinMode.Value)
 		{
-			return CanSpinByTime(this.SpinState._ayd, autoInc);
+			return CanSpinByTime(this.SpinState.SpinInterval, autoInc);
 		}
 		else
 		{
@@ -1086,9 +1086,9 @@ internal class DateFieldsEditor : FieldsEditor
 
 	protected override void ProcessSpin(bool autoInc)
 	{
-		if(SpinState._ayc == DateSpinMode.Value)
+		if(SpinState.SpinMode == DateSpinMode.Value)
 		{
-			SpinByTime(this.SpinState._ayd, autoInc);
+			SpinByTime(this.SpinState.SpinInterval, autoInc);
 		}
 		else
 		{

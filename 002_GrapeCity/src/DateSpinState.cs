@@ -10,13 +10,13 @@ internal class DateSpinState : SpinBase
     private DateSpinMode _spinMode = DateSpinMode.Field;
     private TimeSpan _spinInterval = TimeSpan.FromDays(1);
 
-    // Short names the date editor reads.
-    internal DateSpinMode _ayc
+    // Read by the date editor.
+    internal DateSpinMode SpinMode
     {
         get { return _spinMode; }
     }
 
-    internal TimeSpan _ayd
+    internal TimeSpan SpinInterval
     {
         get { return _spinInterval; }
     }
