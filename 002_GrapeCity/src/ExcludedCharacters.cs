@@ -13,7 +13,7 @@ internal static class ExcludedCharacters
     /// <summary>
     /// Line breaks.
     /// </summary>
-    public static readonly List<char> _aok = new List<char>(new char[] { '\r', '\n' });
+    public static readonly List<char> LineBreaks = new List<char>(new char[] { '\r', '\n' });
 
     /// <summary>
     /// Line and paragraph breaks, which make a text multi-line.

@@ -27,7 +27,7 @@ internal class LiteralSegment : AbstractSegment
         {
             // The exclusion test runs before the null fallback below, so a null value throws
             // before it is ever stored.
-            if (value == null || value.IndexOfAny(ExcludedCharacters._aok.ToArray()) != -1)
+            if (value == null || value.IndexOfAny(ExcludedCharacters.LineBreaks.ToArray()) != -1)
             {
                 throw new ArgumentException(String.Format("The literal text cannot be null or contains new line ({0})", value));
             }

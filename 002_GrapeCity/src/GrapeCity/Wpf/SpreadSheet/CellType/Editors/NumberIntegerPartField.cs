@@ -1012,7 +1012,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	private static bool IsValidGroupSeparator(object value)
 	{
-		if (value == null || ExcludedCharacters._aok.Contains((char)value))
+		if (value == null || ExcludedCharacters.LineBreaks.Contains((char)value))
 		{
 			return false;
 		}
