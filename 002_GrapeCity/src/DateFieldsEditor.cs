@@ -1436,9 +1436,9 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	protected override void SegmentsActionExecutor_AfterExecuteAction( object sender, OperationEventArgs e )
 	{
-		if( e._amc.Canceled == false && ( e._amc.OperationResult & OperationResult.Fail ) != OperationResult.Fail )
+		if( e.Context.Canceled == false && ( e.Context.OperationResult & OperationResult.Fail ) != OperationResult.Fail )
 		{
-			if( e._amc.NotifyTextChanging || e._amc.OriginalText != Segments.Text )
+			if( e.Context.NotifyTextChanging || e.Context.OriginalText != Segments.Text )
 			{
 				if(DisplayAlternateTextManager != null)
 				{
