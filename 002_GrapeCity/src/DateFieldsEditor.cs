@@ -1063,7 +1063,7 @@ internal class DateFieldsEditor : FieldsEditor
 		bool result = true;
 		if( field != null )
 		{
-			var seg = field._hhv;
+			var seg = field.Entity;
 			while(seg != null && seg.LinkedEntity != null) {
 				if( seg.Field.PassesCarry && seg.LinkedEntity.Field.TakesCarry ) {
 					seg = seg.LinkedEntity;

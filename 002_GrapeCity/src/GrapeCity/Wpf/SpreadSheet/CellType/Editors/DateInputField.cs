@@ -45,7 +45,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The part's entity in the editor's date model, or null while detached.
         /// </summary>
-        internal DateTimeEntity _hhv
+        internal DateTimeEntity Entity
         {
             get { return _entity; }
         }
