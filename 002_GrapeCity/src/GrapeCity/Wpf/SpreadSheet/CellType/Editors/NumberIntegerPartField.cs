@@ -648,7 +648,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	internal override void ClearFieldValue()
 	{
-		Field._gbk(this, NumberIntegerPartField.ValueProperty);
+		Field.ResetLocalValue(this, NumberIntegerPartField.ValueProperty);
 	}
 
 	internal override int GetTextLength()
