@@ -52,16 +52,6 @@ internal class SegmentCollection : ObservableCollection<ISegment>
         }
     }
 
-    internal void _fnk()
-    {
-        BeginUpdate();
-    }
-
-    internal void _fnj()
-    {
-        EndUpdate();
-    }
-
     public IDisposable DisableTextUpdateScope()
     {
         _textUpdateDisabledCount++;

@@ -63,13 +63,13 @@ internal partial class SignedNumericEditor : FieldEditHost
       _trailingSign = new SignSegment(string.Empty, string.Empty, SignState.Positive);
       // Segments are added in index order, so LeadingSignIndex through TrailingSignIndex match
       // their positions in the collection.
-      Fields._fnk();
+      Fields.BeginUpdate();
       Fields.Add(_leadingSign);
       Fields.Add(_integerPart);
       Fields.Add(_separator);
       Fields.Add(_fractionPart);
       Fields.Add(_trailingSign);
-      Fields._fnj();
+      Fields.EndUpdate();
       SetSign(SignState.Positive);
       MoveToDefaultSelection();
     }
