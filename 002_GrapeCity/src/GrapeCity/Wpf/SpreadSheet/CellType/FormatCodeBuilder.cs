@@ -13,7 +13,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         /// "@", since such a cell type shows text it makes itself, which no number format code
         /// can describe.
         /// </summary>
-        internal static string _cfl(IFormatter formatter)
+        internal static string GetFormatCode(IFormatter formatter)
         {
             if (formatter.IsGeneral())
             {

@@ -1003,7 +1003,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             get
             {
-                return FormatCodeBuilder._cfl(this);
+                return FormatCodeBuilder.GetFormatCode(this);
             }
         }
         
