@@ -6,7 +6,7 @@ using System.Diagnostics;
 internal static class AssertHelper
 {
     [Conditional("DEBUG")]
-    public static void _abq(bool condition)
+    public static void Assert(bool condition)
     {
         Debug.Assert(condition);
     }

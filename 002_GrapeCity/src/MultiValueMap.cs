@@ -25,7 +25,7 @@ internal class MultiValueMap<TValue> : Dictionary<int, List<TValue>>
 		// error.
 		if (!ContainsKey(Index))
 		{
-			AssertHelper._abq(false);
+			AssertHelper.Assert(false);
 		}
 		else
 		{
