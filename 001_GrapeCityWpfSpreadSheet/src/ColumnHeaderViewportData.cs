@@ -79,7 +79,7 @@ namespace GrapeCity.Wpf.SpreadSheet
                         // The letter is built from a 1-based index, shifted by the sheet's
                         // auto-label start when there is one. Model column 0 with no UI data gives
                         // index 1.
-                        cellData.Value = SuperHelper.IndexToLetter(colIndex + (uiData == null ? 1 : uiData.ColumnHeaderAutoLabelIndex + 1));
+                        cellData.Value = HeaderText.IndexToLetter(colIndex + (uiData == null ? 1 : uiData.ColumnHeaderAutoLabelIndex + 1));
                     }
 
                     // Caching the caption cell keeps it from being rebuilt on every read.

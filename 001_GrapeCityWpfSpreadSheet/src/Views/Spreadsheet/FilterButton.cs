@@ -327,7 +327,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 			// from the header cell data.
 			if (row < 0)
 			{
-				columnTitle = SuperHelper.GetColumnFilterTitle(worksheet, this.ColumnModelIndex, _filterHeaderCellData);
+				columnTitle = HeaderText.GetColumnFilterTitle(worksheet, this.ColumnModelIndex, _filterHeaderCellData);
 			}
 			else
 			{
@@ -336,7 +336,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
 				{
 					// An empty header cell falls back to the column's generic title in
 					// parentheses.
-					columnTitle = "(" + SuperHelper.GetColumnFilterTitle(worksheet, this.ColumnModelIndex, null) + ")";
+					columnTitle = "(" + HeaderText.GetColumnFilterTitle(worksheet, this.ColumnModelIndex, null) + ")";
 				}
 			}
 			AutoFilterHelper.AddClearFilter(autoFilter, _contextMenu, columnModelIndex, columnTitle);

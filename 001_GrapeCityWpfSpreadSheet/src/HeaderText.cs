@@ -5,7 +5,7 @@ namespace GrapeCity.Wpf.SpreadSheet
     /// <summary>
     /// Small text rules of the control's headers.
     /// </summary>
-    internal static partial class SuperHelper
+    internal static partial class HeaderText
     {
         /// <summary>
         /// The column letters of a 1-based column number: 1 gives "A", 26 "Z", 27 "AA", 16384

@@ -2,7 +2,7 @@ using GrapeCity.Spreadsheet;
 
 namespace GrapeCity.Wpf.SpreadSheet
 {
-    internal static partial class SuperHelper
+    internal static partial class HeaderText
     {
         /// <summary>
         /// The title of a filtered column in the filter menu: the text of its header cell, or

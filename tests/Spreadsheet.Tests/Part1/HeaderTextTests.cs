@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Spreadsheet.Tests.Part1
 {
-    public class SuperHelperTests
+    public class HeaderTextTests
     {
         [Theory]
         [InlineData(1, "A")]
@@ -16,7 +16,7 @@ namespace Spreadsheet.Tests.Part1
         [InlineData(0, "")]
         public void ColumnNumbersBecomeHeaderLetters(int number, string letters)
         {
-            Assert.Equal(letters, SuperHelper.IndexToLetter(number));
+            Assert.Equal(letters, HeaderText.IndexToLetter(number));
         }
     }
 }
