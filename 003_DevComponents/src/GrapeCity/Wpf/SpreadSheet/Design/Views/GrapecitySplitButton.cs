@@ -27,11 +27,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 						// Tag names the target of the swatch and must be non-null. Auto is shown
 						// as black and empty as white; any other colour is resolved through the
 						// sheet's shared objects.
-						ColorPickerHelper.UpdateSplitButtonColor(this, base.Tag.ToString(), (System.Windows.Media.Color?)System.Windows.Media.Colors.Black);
+						ColorPickerHelper.UpdateSplitButtonColor(this, base.Tag.ToString(), System.Windows.Media.Colors.Black);
 					}
 					else if (value.IsEmpty())
 					{
-						ColorPickerHelper.UpdateSplitButtonColor(this, base.Tag.ToString(), (System.Windows.Media.Color?)System.Windows.Media.Colors.White);
+						ColorPickerHelper.UpdateSplitButtonColor(this, base.Tag.ToString(), System.Windows.Media.Colors.White);
 					}
 					else
 					{
