@@ -292,7 +292,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
                 // Re-selects the current selection range, so AddChart picks up that range as its
                 // data source.
                 _spreadPreview.Workbook.ActiveSheet.Cells[range.Row, range.Column, range.Row2, range.Column2].Select();
-                var chartObject = _spreadPreview.Workbook.ActiveSheet.Shapes.AddChart(chartType == ChartType.Combo ? ChartType.ClusteredColumn : chartType, 0, 0, (double)_spreadPreview.Width, (double)_spreadPreview.Height, true);
+                var chartObject = _spreadPreview.Workbook.ActiveSheet.Shapes.AddChart(chartType == ChartType.Combo ? ChartType.ClusteredColumn : chartType, 0, 0, _spreadPreview.Width, _spreadPreview.Height, true);
                 // _activeChart stays null when AddChart returns null, and callers check for that
                 // null.
                 _activeChart = chartObject == null ? null : _spreadPreview.Workbook.ActiveSheet.ChartObjects[0].Chart;
