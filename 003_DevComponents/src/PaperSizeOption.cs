@@ -70,14 +70,14 @@ internal class PaperSizeOption : ICommandSource
                   // Width and Height are device-independent pixels at 96 per inch. For example,
                   // 816 px is 8.5 in, which is 21.59 cm. Midpoint values round away from zero
                   // here, unlike the helpers below, which use the default banker's rounding.
-                  size = new Size(Math.Round(GrapeCity.Spreadsheet.IO.OpenXml.UnitConverter.PixelsToCentimeters((double)current.Width.Value), 2, MidpointRounding.AwayFromZero), Math.Round(GrapeCity.Spreadsheet.IO.OpenXml.UnitConverter.PixelsToCentimeters((double)current.Height.Value), 2, MidpointRounding.AwayFromZero));
+                  size = new Size(Math.Round(GrapeCity.Spreadsheet.IO.OpenXml.UnitConverter.PixelsToCentimeters(current.Width.Value), 2, MidpointRounding.AwayFromZero), Math.Round(GrapeCity.Spreadsheet.IO.OpenXml.UnitConverter.PixelsToCentimeters(current.Height.Value), 2, MidpointRounding.AwayFromZero));
                   // The label uses the current culture's number format, so the decimal separator
                   // can be a comma.
                   option.Content = string.Format("{0} cm x {1} cm", (object) size.Width, (object) size.Height);
                 }
                 else
                 {
-                  size = new Size(Math.Round(GrapeCity.Spreadsheet.IO.OpenXml.UnitConverter.PixelsToInches((double)current.Width.Value), 2, MidpointRounding.AwayFromZero), Math.Round(GrapeCity.Spreadsheet.IO.OpenXml.UnitConverter.PixelsToInches((double)current.Height.Value), 2, MidpointRounding.AwayFromZero));
+                  size = new Size(Math.Round(GrapeCity.Spreadsheet.IO.OpenXml.UnitConverter.PixelsToInches(current.Width.Value), 2, MidpointRounding.AwayFromZero), Math.Round(GrapeCity.Spreadsheet.IO.OpenXml.UnitConverter.PixelsToInches(current.Height.Value), 2, MidpointRounding.AwayFromZero));
                   // The inch label puts a space on both sides of the quote mark, for example "8.5
                   // \" x 11 \"".
                   option.Content = string.Format("{0} \" x {1} \"", (object) size.Width, (object) size.Height);
