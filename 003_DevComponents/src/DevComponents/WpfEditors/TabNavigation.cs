@@ -47,7 +47,7 @@ namespace DevComponents.WpfEditors
 		/// </summary>
 		public static readonly DependencyProperty AnimationEnabledProperty =
 				DependencyProperty.Register("AnimationEnabled", typeof(bool), typeof(TabNavigation),
-											new UIPropertyMetadata((bool) true));
+											new UIPropertyMetadata(true));
 
 		/// <summary>
 		/// Gets or sets whether animation is enabled when tab selection changes.
