@@ -97,7 +97,7 @@ namespace DevComponents.WPF.Controls
             if (max == 0)
                 s = 0.0f;
             else
-                s = diff / (double)max;
+                s = diff / max;
 
             // Grays (diff of 0) get hue 0, which also keeps the divisions by diff below from
             // dividing by zero.
@@ -166,8 +166,8 @@ namespace DevComponents.WPF.Controls
                 }
                 // i is the 60-degree sector (0..5) and f is the position within it (0..1).
                 // Example: h=90 gives i=1, f=0.5.
-                var i = (int)Math.Truncate((double)m_hsvValue);
-                var f = (double)m_hsvValue - i;
+                var i = (int)Math.Truncate(m_hsvValue);
+                var f = m_hsvValue - i;
 
                 // p, q and t are the three channel levels that can occur within a sector; which
                 // channel takes which level depends on i.
