@@ -1013,8 +1013,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             // 0.5, so the result is raised to 1.
             var underlineThickness = Math.Max(1,
                 Math.Round(fontUnderlineThickness * emSize * 2, MidpointRounding.AwayFromZero) / 2);
-            var collection = CreateUnderlineDouble(underlineThickness, aboveOffset, belowOffset, isSignle);
-            return collection;
+            return CreateUnderlineDouble(underlineThickness, aboveOffset, belowOffset, isSignle);
         }
 
         private void UpdateFontPreview()
