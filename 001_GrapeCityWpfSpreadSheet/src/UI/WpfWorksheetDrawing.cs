@@ -41,8 +41,7 @@ namespace GrapeCity.Wpf.SpreadSheet.UI
 			var graphicFrame = drawingObject as GraphicFrame;
 			if (graphicFrame != null)
 			{
-				var rect = GetDisplayRectangle(graphicFrame, paintingRectangle, true, false);
-				return rect;
+				return GetDisplayRectangle(graphicFrame, paintingRectangle, true, false);
 			}
 
 			// An inverted painting rectangle is returned unchanged rather than measured.
