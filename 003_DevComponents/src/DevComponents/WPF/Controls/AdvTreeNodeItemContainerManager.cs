@@ -98,8 +98,7 @@ public class AdvTreeNodeItemContainerManager : ItemContainerManager
     {
         if (manager.IndexFromItem(item) >= 0)
         {
-            var value = manager.ContainerFromItem(item, create) as AdvTreeNode;
-            return value;
+            return manager.ContainerFromItem(item, create) as AdvTreeNode;
         }
         int i = 0;
         while (i < manager.ItemCount)
