@@ -841,8 +841,7 @@ namespace DevComponents.WPF.Controls
 				DefaultValueAttribute attribute = ReflectionExtensions.GetAttribute<DefaultValueAttribute>(Property);
 				if (attribute != null && attribute.Value != null && typeConverter.CanConvertFrom(attribute.Value.GetType()))
 				{
-					object result = typeConverter.ConvertFrom(attribute.Value);
-					return result;
+					return typeConverter.ConvertFrom(attribute.Value);
 				}
 			}
 			// When no DefaultValue attribute converts, the default is read from a fresh instance
@@ -854,8 +853,7 @@ namespace DevComponents.WPF.Controls
 				if (constructor != null)
 				{
 					object target = constructor.Invoke(null);
-					object value = Property.GetValue(target);
-					return value;
+					return Property.GetValue(target);
 				}
 			}
 			return null;
