@@ -28,7 +28,7 @@ internal class DateFieldsEditor : FieldsEditor
 	private static List<Type> _registeredTypes = null;
 	private const string NumberFormat = "yyyyMMddHHmmss";
 	private DateDisplayController _displayController;
-	private AlternateTextManager3 _displayAlternateTextManager;
+	private EditorAlternateTextManager _displayAlternateTextManager;
 	private bool _isSyncingValue;
 	private bool _isSyncingNumber;
 	private bool _suppressEvents;
@@ -57,7 +57,7 @@ internal class DateFieldsEditor : FieldsEditor
 		MaxDateLimit = value.MaxDate;
 		MinDateLimit = value.MinDate;
 		_displayController = new DateDisplayController(this);
-		_displayAlternateTextManager = new AlternateTextManager3(this, _displayController);
+		_displayAlternateTextManager = new EditorAlternateTextManager(this, _displayController);
 	}
 
 	#region Value
@@ -200,7 +200,7 @@ internal class DateFieldsEditor : FieldsEditor
 		}
 	}
 
-	public override AlternateTextManager3 DisplayAlternateTextManager
+	public override EditorAlternateTextManager DisplayAlternateTextManager
 	{
 		get
 		{
@@ -762,7 +762,7 @@ internal class DateFieldsEditor : FieldsEditor
 		// segments cannot clear it, the spin is abandoned.
 		if(Segments.ShowsAlternateText)
 		{
-			var segs = Segments as AlternateTextHolder2;
+			var segs = Segments as IAlternateTextHolder;
 			if(segs == null)
 			{
 				return;
@@ -945,9 +945,9 @@ internal class DateFieldsEditor : FieldsEditor
 
 	internal override bool CanSpin(bool autoInc)
 	{
-		if(SpinState._ayc == DateSpinMode.Value)
+		if(SpinState.SpinMode == DateSpinMode.Value)
 		{
-			return CanSpinByTime(this.SpinState._ayd, autoInc);
+			return CanSpinByTime(this.SpinState.SpinInterval, autoInc);
 		}
 		else
 		{
@@ -1063,9 +1063,9 @@ internal class DateFieldsEditor : FieldsEditor
 		bool result = true;
 		if( field != null )
 		{
-			var seg = field._hhv;
+			var seg = field.Entity;
 			while(seg != null && seg.LinkedEntity != null) {
-				if( seg.Field._abt && seg.LinkedEntity.Field._abs ) {
+				if( seg.Field.PassesCarry && seg.LinkedEntity.Field.TakesCarry ) {
 					seg = seg.LinkedEntity;
 				}
 				else {
@@ -1076,8 +1076,8 @@ internal class DateFieldsEditor : FieldsEditor
 				result = false;
 			}
 
-			if( !( seg is EraEntity && seg.Field._abs && seg.Field._abt ) &&
-				!( seg is TwoDigitYearEditor && seg.Field._abs && seg.Field._abt ) ) {
+			if( !( seg is EraEntity && seg.Field.TakesCarry && seg.Field.PassesCarry ) &&
+				!( seg is TwoDigitYearEditor && seg.Field.TakesCarry && seg.Field.PassesCarry ) ) {
 				result = false;
 			}
 		}
@@ -1086,9 +1086,9 @@ internal class DateFieldsEditor : FieldsEditor
 
 	protected override void ProcessSpin(bool autoInc)
 	{
-		if(SpinState._ayc == DateSpinMode.Value)
+		if(SpinState.SpinMode == DateSpinMode.Value)
 		{
-			SpinByTime(this.SpinState._ayd, autoInc);
+			SpinByTime(this.SpinState.SpinInterval, autoInc);
 		}
 		else
 		{
@@ -1165,7 +1165,7 @@ internal class DateFieldsEditor : FieldsEditor
 		{
 			foreach(DisplayField t in _owner.DisplayFields)
 			{
-				t._hcp();
+				t.UpdateText();
 			}
 		}
 	}
@@ -1436,9 +1436,9 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	protected override void SegmentsActionExecutor_AfterExecuteAction( object sender, OperationEventArgs e )
 	{
-		if( e._amc.Canceled == false && ( e._amc.OperationResult & OperationResult.Fail ) != OperationResult.Fail )
+		if( e.Context.Canceled == false && ( e.Context.OperationResult & OperationResult.Fail ) != OperationResult.Fail )
 		{
-			if( e._amc.NotifyTextChanging || e._amc.OriginalText != Segments.Text )
+			if( e.Context.NotifyTextChanging || e.Context.OriginalText != Segments.Text )
 			{
 				if(DisplayAlternateTextManager != null)
 				{
@@ -2163,7 +2163,7 @@ internal class DateFieldsEditor : FieldsEditor
 			foreach( var item in e.OldItems )
 			{
 				var field = item as DisplayField;
-				field._hfa();
+				field.Detach();
 			}
 		}
 		if( e.NewItems != null )
@@ -2171,7 +2171,7 @@ internal class DateFieldsEditor : FieldsEditor
 			foreach( var item in e.NewItems )
 			{
 				var field = item as DisplayField;
-				field._gal( this );
+				field.Attach( this );
 			}
 		}
 		DisplayAlternateTextManager.SelectActiveEditor();
@@ -2185,7 +2185,7 @@ internal class DateFieldsEditor : FieldsEditor
 		}
 		foreach( var field in _owner.DisplayFields )
 		{
-			field._hcp();
+			field.UpdateText();
 		}
 		Refresh();
 	}
@@ -2333,7 +2333,7 @@ internal class DateFieldsEditor : FieldsEditor
 				rest = rest - dateField.aouc.Length;
 				if(rest > 0)
 				{
-					var size = TextMeasurer._bxd(new string(dateField.PromptChar, rest), dateField);
+					var size = TextMeasurer.MeasureText(new string(dateField.PromptChar, rest), dateField);
 					p = new Point(p.X - size.Width, p.Y);
 				}
 			}
@@ -2430,7 +2430,7 @@ internal class DateFieldsEditor : FieldsEditor
 	/// </summary>
 	private void ExitOnLastCharCore(ActionTarget segs, OperationContext oc)
 	{
-		var seg = segs as AlternateTextHolder2;
+		var seg = segs as IAlternateTextHolder;
 		if(seg != null && seg.HasAlternateText)
 		{
 			seg.ClearAlternateText();

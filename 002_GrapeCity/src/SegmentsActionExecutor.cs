@@ -1103,7 +1103,7 @@ internal partial class SegmentActionExecutor : ISnapable, IUndoableEditor
         {
             // Each access captures a new snapshot. Reading it twice, as ClearUndo does, produces
             // two independent snapshots of the same state.
-            return new TextSnapshot2(((SegmentSnapshot)this.SaveState()).Clone(), string.Empty);
+            return new ExecutorSnapshot(((SegmentSnapshot)this.SaveState()).Clone(), string.Empty);
         }
         set
         {
@@ -1310,7 +1310,7 @@ internal class ActionTypeRegistry : Dictionary<string, Type>
         Add(ShowLiteralsActionName, typeof(ShowLiteralsAction));
         Add(InsertActionActionName, typeof(InsertAction));
         Add(RemoveActionActionName, typeof(RemoveAction));
-        Add(ReplaceActionActionName, typeof(ReplaceAction2));
+        Add(ReplaceActionActionName, typeof(ReplaceSelectionAction));
         Add(SetTextActionActionName, typeof(SetTextAction));
         Add(ClearActionActionName, typeof(ClearAction));
         Add(DeleteLeftActionActionName, typeof(DeleteLeftAction));

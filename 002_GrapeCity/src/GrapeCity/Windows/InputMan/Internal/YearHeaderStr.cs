@@ -217,12 +217,12 @@ namespace GrapeCity.Windows.InputMan.Internal
 			{
 				dateTime = new DateTime(year, month, DateTime.DaysInMonth(year, month));
 			}
-			CalendarNames calendarNames = CalendarProvider._bkr;
+			CalendarNames calendarNames = CalendarProvider.JapaneseCalendarNames;
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			if (arrayList.Count > 0)
 			{
-				CalendarNames calendar = CalendarProvider._bkr;
-				EraInfo eraInfo = calendar.Calendar._gye(dateTime);
+				CalendarNames calendar = CalendarProvider.JapaneseCalendarNames;
+				EraInfo eraInfo = calendar.Calendar.GetEraInfo(dateTime);
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					YearFormatItem headerItem = (YearFormatItem)arrayList[i];

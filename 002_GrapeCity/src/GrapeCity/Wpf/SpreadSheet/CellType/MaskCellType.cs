@@ -87,7 +87,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 enumField = (field as MaskEnumerationField);
                 if ((enumField != null))
                 {
-                    MaskEnumerationField enumCopy = new MaskEnumerationField(enumField._fbw);
+                    MaskEnumerationField enumCopy = new MaskEnumerationField(enumField._initialItems);
                     enumCopy.AllowDropDownOpen = enumField.AllowDropDownOpen;
                     enumCopy.AutoConvert = enumField.AutoConvert;
                     enumCopy.AutoOpenDropDown = enumField.AutoOpenDropDown;
@@ -1003,7 +1003,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
         {
             get
             {
-                return FormatCodeBuilder._cfl(this);
+                return FormatCodeBuilder.GetFormatCode(this);
             }
         }
         
@@ -1649,14 +1649,14 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType
                 System.Windows.Size _effective = base.ArrangeOverride(finalSize);
                 if ((((ITextEditor)(this)).MouseEventArgs != null))
                 {
-                    TextEditorMouseHelper._bzw(this, this.mouseEventArgs);
+                    TextEditorMouseHelper.TryTranslatePointToTextBox(this, this.mouseEventArgs);
                     this.mouseEventArgs = null;
                 }
                 else
                 {
                     if ((((ITextEditor)(this)).TouchEventArgs != null))
                     {
-                        TextEditorMouseHelper._bzx(this, ((ITextEditor)(this)).TouchEventArgs);
+                        TextEditorMouseHelper.TryTranslatePointToTextBox(this, ((ITextEditor)(this)).TouchEventArgs);
                     }
                 }
                 return _effective;

@@ -39,7 +39,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// The Japanese era calendar when the current culture counts years in eras, otherwise the
         /// Gregorian one.
         /// </summary>
-        public static Calendar2 Current
+        public static EraCalendarBase Current
         {
             get
             {
@@ -54,7 +54,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Calendar of the era year fields.
         /// </summary>
-        public static Calendar2 EraCalendar
+        public static EraCalendarBase EraCalendar
         {
             get
             {
@@ -65,7 +65,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Calendar of the plain year fields.
         /// </summary>
-        public static Calendar2 YearCalendar
+        public static EraCalendarBase YearCalendar
         {
             get
             {
@@ -76,7 +76,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// Era and month names of the Japanese calendar, used by the calendar headers.
         /// </summary>
-        public static CalendarNames _bkr
+        public static CalendarNames JapaneseCalendarNames
         {
             get
             {
@@ -91,7 +91,7 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         /// <summary>
         /// The framework Gregorian calendar the date model counts in.
         /// </summary>
-        public static System.Globalization.Calendar _bku
+        public static System.Globalization.Calendar SystemGregorianCalendar
         {
             get
             {
@@ -102,14 +102,6 @@ namespace GrapeCity.Wpf.SpreadSheet.CellType.Editors
         public static string FormatDateTime(DateTime value)
         {
             return value.ToString(CultureInfo.CurrentCulture);
-        }
-
-        /// <summary>
-        /// Same as FormatDateTime.
-        /// </summary>
-        public static string _bko(DateTime value)
-        {
-            return FormatDateTime(value);
         }
     }
 }

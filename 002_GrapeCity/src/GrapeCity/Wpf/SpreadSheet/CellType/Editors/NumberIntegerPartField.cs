@@ -648,7 +648,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	internal override void ClearFieldValue()
 	{
-		Field._gbk(this, NumberIntegerPartField.ValueProperty);
+		Field.ResetLocalValue(this, NumberIntegerPartField.ValueProperty);
 	}
 
 	internal override int GetTextLength()
@@ -1012,7 +1012,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 
 	private static bool IsValidGroupSeparator(object value)
 	{
-		if (value == null || ExcludedCharacters._aok.Contains((char)value))
+		if (value == null || ExcludedCharacters.LineBreaks.Contains((char)value))
 		{
 			return false;
 		}
@@ -1105,7 +1105,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		double x = result.X;
 		if (num > 0)
 		{
-			x = TextMeasurer._bxd(gr.Substring(0, num + base.SelectionStart), this).Width;
+			x = TextMeasurer.MeasureText(gr.Substring(0, num + base.SelectionStart), this).Width;
 		}
 		return new Rect(new Point(x, 0.0), result.Size);
 	}
@@ -1208,7 +1208,7 @@ public class NumberIntegerPartField : NumberField, ISpinable, ISpinTarget, INoti
 		}
 		if (num > 0)
 		{
-			base._selectionRanges.Add(new TextRange2(0, num));
+			base._selectionRanges.Add(new DisplayTextRun(0, num));
 		}
 	}
 
