@@ -279,9 +279,9 @@ internal sealed class BorderLineLayoutEngine
     y2_2 = y2;
     y2_3 = y2;
 
-    // 0 means the offsets below act on x; 1 means they act on y. Only the coordinate along the
+    // HORIZONTAL means the offsets below act on x; VERTICAL, on y. Only the coordinate along the
     // line is adjusted.
-    int direction = bordersIndex == BordersIndex.EdgeTop || bordersIndex == BordersIndex.EdgeBottom ? 0 : 1;
+    int direction = bordersIndex == BordersIndex.EdgeTop || bordersIndex == BordersIndex.EdgeBottom ? HORIZONTAL : VERTICAL;
 
     bool isDoubleBreaker1 = IsDoubleLine(previousBreaker1);
     bool isDoubleBreaker2 = IsDoubleLine(previousBreaker2);
@@ -291,59 +291,59 @@ internal sealed class BorderLineLayoutEngine
     // neighbour is a T. Anything else, at most a double neighbour, is treated as connected.
     if (isDoubleBreaker1 && isDoubleBreaker2 && isDoubleLine)
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4CrossRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, ref x1_1, ref x1_3);
+        Layout4CrossRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, ref x1_1, ref x1_3);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4CrossRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, ref y1_1, ref y1_3);
+        Layout4CrossRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, ref y1_1, ref y1_3);
       }
     }
     else if (isDoubleBreaker1 && !isDoubleBreaker2)
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
         // With breaker 1 double, rails are passed swapped, 3 then 1, so the turn bends toward the
         // breaker-1 side. The breaker-2 case keeps the order 1 then 3.
-        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, 1, ref x1_3, ref x1_1);
+        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, 1, ref x1_3, ref x1_1);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, 1, ref y1_3, ref y1_1);
+        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, 1, ref y1_3, ref y1_1);
       }
     }
     else if (!isDoubleBreaker1 && isDoubleBreaker2)
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, 2, ref x1_1, ref x1_3);
+        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, 2, ref x1_1, ref x1_3);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, 2, ref y1_1, ref y1_3);
+        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, 2, ref y1_1, ref y1_3);
       }
     }
     else if (isDoubleBreaker1 && isDoubleBreaker2 && !isDoubleLine)
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4TRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, ref x1_1, ref x1_3);
+        Layout4TRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, ref x1_1, ref x1_3);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4TRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, ref y1_1, ref y1_3);
+        Layout4TRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, ref y1_1, ref y1_3);
       }
     }
     else
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4Connected(direction, mainLine, previousLine, nextLine, previousBreaker1, nextBreaker1, previousBreaker2, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, ref x1_1, ref x1_3);
+        Layout4Connected(direction, mainLine, previousLine, nextLine, previousBreaker1, nextBreaker1, previousBreaker2, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, ref x1_1, ref x1_3);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4Connected(direction, mainLine, previousLine, nextLine, previousBreaker1, nextBreaker1, previousBreaker2, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, -1, ref y1_1, ref y1_3);
+        Layout4Connected(direction, mainLine, previousLine, nextLine, previousBreaker1, nextBreaker1, previousBreaker2, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, PREVIOUS, ref y1_1, ref y1_3);
       }
     }
 
@@ -354,63 +354,63 @@ internal sealed class BorderLineLayoutEngine
     bool isDoubleNext = IsDoubleLine(nextLine);
     if (isDoubleBreaker1 && isDoubleBreaker2 && isDoubleNext)
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4CrossRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, ref x2_1, ref x2_3);
+        Layout4CrossRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, ref x2_1, ref x2_3);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4CrossRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, ref y2_1, ref y2_3);
+        Layout4CrossRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, ref y2_1, ref y2_3);
       }
     }
     else if (isDoubleBreaker1 && !isDoubleBreaker2)
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, 1, ref x2_3, ref x2_1);
+        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, 1, ref x2_3, ref x2_1);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, 1, ref y2_3, ref y2_1);
+        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, 1, ref y2_3, ref y2_1);
       }
     }
     else if (!isDoubleBreaker1 && isDoubleBreaker2)
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, 2, ref x2_1, ref x2_3);
+        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, 2, ref x2_1, ref x2_3);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, 2, ref y2_1, ref y2_3);
+        Layout4TurnRoad(direction, mainLine, previousLine, nextLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, 2, ref y2_1, ref y2_3);
       }
     }
     else if (isDoubleBreaker1 && isDoubleBreaker2 && !isDoubleNext)
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4TRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, ref x2_1, ref x2_3);
+        Layout4TRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, ref x2_1, ref x2_3);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4TRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, ref y2_1, ref y2_3);
+        Layout4TRoad(direction, mainLine, previousBreaker1, previousBreaker2, nextBreaker1, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, ref y2_1, ref y2_3);
       }
     }
     else
     {
-      if (direction == 0)
+      if (direction == HORIZONTAL)
       {
-        Layout4Connected(direction, mainLine, previousLine, nextLine, previousBreaker1, nextBreaker1, previousBreaker2, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, ref x2_1, ref x2_3);
+        Layout4Connected(direction, mainLine, previousLine, nextLine, previousBreaker1, nextBreaker1, previousBreaker2, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, ref x2_1, ref x2_3);
       }
-      else if (direction == 1)
+      else if (direction == VERTICAL)
       {
-        Layout4Connected(direction, mainLine, previousLine, nextLine, previousBreaker1, nextBreaker1, previousBreaker2, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, 1, ref y2_1, ref y2_3);
+        Layout4Connected(direction, mainLine, previousLine, nextLine, previousBreaker1, nextBreaker1, previousBreaker2, nextBreaker2, previousDiagonalDown, previousDiagonalUp, nextDiagonalDown, nextDiagonalUp, NEXT, ref y2_1, ref y2_3);
       }
     }
 
     // The middle rail is set last because both ends may have moved rails 1 and 3. Example: x1_1 =
     // -2 and x1_3 = 2 give x1_2 = 0.
-    if (direction == 0)
+    if (direction == HORIZONTAL)
     {
       x1_2 = (x1_1 + x1_3) / 2;
       x2_2 = (x2_1 + x2_3) / 2;
@@ -575,11 +575,11 @@ internal sealed class BorderLineLayoutEngine
 
     if (mainLine.Equals(prevDiagonal))
     {
-      o1 -= direction == 0 ? type * 3 : type;
+      o1 -= direction == HORIZONTAL ? type * 3 : type;
     }
     if (mainLine.Equals(nextDiagonal))
     {
-      o3 -= direction == 0 ? type * 3 : type;
+      o3 -= direction == HORIZONTAL ? type * 3 : type;
     }
   }
 
@@ -621,11 +621,11 @@ internal sealed class BorderLineLayoutEngine
     BorderLine nextDiagonal = GetNextDiagonal(nextDiagonalDown, nextDiagonalUp, type);
     if (mainLine.Equals(prevDiagonal))
     {
-      o1 -= direction == 0 ? type * 3 : type;
+      o1 -= direction == HORIZONTAL ? type * 3 : type;
     }
     if (mainLine.Equals(nextDiagonal))
     {
-      o3 -= direction == 0 ? type * 3 : type;
+      o3 -= direction == HORIZONTAL ? type * 3 : type;
     }
   }
 
@@ -661,7 +661,7 @@ internal sealed class BorderLineLayoutEngine
     //添加对角线引起的布局偏移
     if (mainLine.Equals(diagonal))
     {
-      o3 -= direction == 0 ? type * 3 : type;
+      o3 -= direction == HORIZONTAL ? type * 3 : type;
     }
     if (isNeighborDouble)
     {
@@ -715,11 +715,11 @@ internal sealed class BorderLineLayoutEngine
     BorderLine nextDiagonal = GetNextDiagonal(nextDiagonalDown, nextDiagonalUp, type);
     if (mainLine.Equals(prevDiagonal))
     {
-      o1 -= direction == 0 ? type * 3 : type;
+      o1 -= direction == HORIZONTAL ? type * 3 : type;
     }
     if (mainLine.Equals(nextDiagonal))
     {
-      o3 -= direction == 0 ? type * 3 : type;
+      o3 -= direction == HORIZONTAL ? type * 3 : type;
     }
   }
 
@@ -765,7 +765,7 @@ internal sealed class BorderLineLayoutEngine
     // The stronger of the two breakers crossing the top end decides how far the line reaches into
     // the junction.
     BorderLine breaker = Max(previousBreaker1, previousBreaker2);
-    if (!IsAllowExtend(mainLine, previousLine, previousBreaker1, previousBreaker2, nextLine, nextBreaker1, nextBreaker2, -1))
+    if (!IsAllowExtend(mainLine, previousLine, previousBreaker1, previousBreaker2, nextLine, nextBreaker1, nextBreaker2, PREVIOUS))
     {
       // Blocked by two double lines, so the line stops 1 px inside.
       y1 += 1;
