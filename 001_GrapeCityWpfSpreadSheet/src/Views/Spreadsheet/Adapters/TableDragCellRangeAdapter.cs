@@ -37,8 +37,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet.Adapters
         internal override TableSelection TableSelection
         {
             get {
-                var tableSelection = _isRow ? TableSelection.Row : TableSelection.Column;
-                return tableSelection;
+                return _isRow ? TableSelection.Row : TableSelection.Column;
             }
         }
 
