@@ -420,8 +420,7 @@ namespace DevComponents.WPF.Controls
             // stays false.
             if (_generatedContainers.ContainsKey(index))
             {
-                FrameworkElement existing = _generatedContainers[index];
-                return existing;
+                return _generatedContainers[index];
             }
 
             if (!create)
@@ -591,8 +590,7 @@ namespace DevComponents.WPF.Controls
 
         internal bool IsInPanel(FrameworkElement container)
         {
-            bool exists = Panel.Children.Contains(container);
-            return exists;
+            return Panel.Children.Contains(container);
         }
 
         internal void SetVisibleRange(int firstVisible, int lastVisible)
