@@ -22,8 +22,7 @@ namespace DevComponents.WPF.Controls
             // The entering door starts swung open (±120 degrees) and the storyboard closes it to
             // 0.
             SetupOpeningDoor(target, false);
-            Storyboard sb = GetEnteringViewStoryboardInternal();
-            return sb;
+            return GetEnteringViewStoryboardInternal();
         }
 
         /// <summary>
@@ -36,8 +35,7 @@ namespace DevComponents.WPF.Controls
         {
             // The leaving door starts closed at 0 and the storyboard swings it to ±120 degrees.
             SetupOpeningDoor(target, true);
-            Storyboard sb = GetLeavingViewStoryboardInternal();
-            return sb;
+            return GetLeavingViewStoryboardInternal();
         }
 
         /// <summary>
@@ -52,8 +50,7 @@ namespace DevComponents.WPF.Controls
             // Only the entering view is animated; the leaving target is passed on but this setup
             // never uses it.
             SetupOpeningDoor(targetEntering, false, targetLeaving);
-            Storyboard sb = GetEnteringViewStoryboardInternal();
-            return sb;
+            return GetEnteringViewStoryboardInternal();
         }
         #endregion
         #region Private Methods
