@@ -22,8 +22,7 @@ namespace DevComponents.WPF.Controls
             // Calls this class's own SetupOpeningDoor, which registers the extra translate and
             // camera names the storyboards below need.
             SetupOpeningDoor(target, false);
-            Storyboard sb = GetEnteringViewStoryboardInternal(target);
-            return sb;
+            return GetEnteringViewStoryboardInternal(target);
         }
 
         /// <summary>
@@ -35,8 +34,7 @@ namespace DevComponents.WPF.Controls
         protected override Storyboard GetLeavingViewStoryboard(Viewport2DVisual3D target, TransitionAnimationFlags flags = TransitionAnimationFlags.None)
         {
             SetupOpeningDoor(target, true);
-            Storyboard sb = GetLeavingViewStoryboardInternal(target);
-            return sb;
+            return GetLeavingViewStoryboardInternal(target);
         }
 
         /// <summary>
