@@ -589,11 +589,11 @@ namespace GrapeCity.Wpf.SpreadSheet.Controls
                 if (horizontal)
                 {
                     // Without level buttons the corner takes no space along the bar.
-                    this.CornerSize = new System.Windows.Size(CornerSize.Width, 0);
+                    this.CornerSize = new System.Windows.Size(0, CornerSize.Height);
                 }
                 else
                 {
-                    this.CornerSize = new System.Windows.Size(0, CornerSize.Height);
+                    this.CornerSize = new System.Windows.Size(CornerSize.Width, 0);
                 }
             }
             this.ButtonSize = new System.Windows.Size(buttonSize, buttonSize);
