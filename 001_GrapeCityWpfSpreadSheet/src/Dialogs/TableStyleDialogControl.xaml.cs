@@ -291,17 +291,15 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
       {
          var item = tableStyleTypeListView.SelectedItem as TableStyleListViewItem;
          var styleFormat = item.Format;
-         // A solid fill has its two colors swapped before it goes to the Format Cells dialog, and
-         // the swapped fill is the one stored back.
+         // Taken before the swap: a fill the user leaves alone is stored back as it was.
+         var oldFill = styleFormat.Fill;
+         // A solid fill has its two colors swapped before it goes to the Format Cells dialog.
          if (styleFormat.Fill.PatternType == PatternType.Solid)
          {
             Fill newFill = styleFormat.Fill;
             newFill.SwapColors();
             styleFormat.Fill = newFill;
          }
-         // Taken after the swap. GetFill builds the new fill from this one, so parts the user left
-         // alone keep their values.
-         var oldFill = styleFormat.Fill;
          var dialog = BuiltInDialogs.FormatCells(previewSpread, null, styleFormat, previewSpread.FormatCellsRecentTab, 0, null, true);
          if (dialog.ShowDialog())
          {
@@ -320,6 +318,10 @@ namespace GrapeCity.Wpf.SpreadSheet.Dialogs
             if (content.FillView.IsChanged())
             {
                styleFormat.Fill = content.FillView.GetFill(oldFill);
+            }
+            else
+            {
+               styleFormat.Fill = oldFill;
             }
             UpdateStyle(item.ElementType, styleFormat, -1, false);
             // This follows the same rule as HasFormat in the TableStyle setter: a format, or a
