@@ -70,6 +70,7 @@ namespace GrapeCity.Wpf.SpreadSheet.Views.Spreadsheet
         internal void CancelAction()
         {
             _isPress = false;
+            this.ReleaseMouseCapture();
         }
 
 
