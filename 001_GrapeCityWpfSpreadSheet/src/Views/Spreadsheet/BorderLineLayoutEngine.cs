@@ -87,9 +87,9 @@ internal sealed class BorderLineLayoutEngine
   }
 
   /// <summary>
-  /// Double lines always lose here: a non-double borderLine2 beats a double borderLine1 regardless
-  /// of weight. Otherwise true when borderLine2 outranks borderLine1 by CompareGreater; a tie
-  /// returns false.
+  /// Double lines always win here: a double borderLine2 beats a non-double borderLine1, and a double
+  /// borderLine1 is kept against a non-double borderLine2, regardless of weight. Otherwise true when
+  /// borderLine2 outranks borderLine1 by CompareGreater; a tie returns false.
   /// </summary>
   public bool CompareBorderLine(BorderLine borderLine1, BorderLine borderLine2)
   {
