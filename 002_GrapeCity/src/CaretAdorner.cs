@@ -68,17 +68,17 @@ internal class CaretAdorner : Adorner
     }
     internal void Show()
     {
-        if (base.Visibility != Visibility.Hidden)
+        if (base.Visibility != Visibility.Visible)
         {
-            base.Visibility = Visibility.Hidden;
+            base.Visibility = Visibility.Visible;
         }
         base.InvalidateVisual();
     }
     internal void Hide()
     {
-        if (base.Visibility != Visibility.Visible)
+        if (base.Visibility != Visibility.Hidden)
         {
-            base.Visibility = Visibility.Visible;
+            base.Visibility = Visibility.Hidden;
         }
         base.InvalidateVisual();
     }
