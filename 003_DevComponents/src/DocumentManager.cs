@@ -778,9 +778,9 @@ class DocumentManager
         {
             if (string.IsNullOrEmpty(a))
             {
-                // With no stored extension, the raw extension is used. That case matches none of
-                // the formats in the stream overload, which then writes nothing and reports false.
-                a = System.IO.Path.GetExtension(path);
+                // With no stored extension, the format follows the path's extension in any case
+                // (.xlsx for any other), so the file emptied below is always written.
+                a = GetExtension(path);
             }
 
             // File.Create truncates any existing file before writing.
