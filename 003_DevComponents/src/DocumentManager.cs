@@ -101,12 +101,20 @@ class DocumentManager
                 // OpenExcel reads from the current position.
                 stream.Seek(0, SeekOrigin.Begin);
                 // Calculation features are switched off only when the host's set holds a single
-                // workbook, so that workbook's formulas are not re-evaluated while it is reopened.
-                if (instance.hostSpread.Workbook.WorkbookSet.Workbooks.Count == 1)
+                // workbook, so that workbook's formulas are not re-evaluated while it is reopened;
+                // the host's own features are put back once it is open.
+                var calcEngine = instance.hostSpread.Workbook.WorkbookSet.CalculationEngine;
+                var calcFeatures = calcEngine.CalcFeatures;
+                bool isSingleWorkbook = instance.hostSpread.Workbook.WorkbookSet.Workbooks.Count == 1;
+                if (isSingleWorkbook)
                 {
-                    instance.hostSpread.Workbook.WorkbookSet.CalculationEngine.CalcFeatures = GrapeCity.Spreadsheet.CalcFeatures.None;
+                    calcEngine.CalcFeatures = GrapeCity.Spreadsheet.CalcFeatures.None;
                 }
                 instance.hostSpread.OpenExcel(stream);
+                if (isSingleWorkbook)
+                {
+                    calcEngine.CalcFeatures = calcFeatures;
+                }
 
                 if (Spread is not null)
                 {
