@@ -35,8 +35,8 @@ internal class ValueCommand : ICommand
 
     public void Execute(object parameter)
     {
-        // Callers run it without asking CanExecute (a combo box's Enter on a typed or empty text
-        // gives null), so a command that refuses the value is skipped here.
+        // Callers run it without asking CanExecute (a combo box's Enter with no entry picked may
+        // give null), so a command that refuses the value is skipped here.
         if (!CanExecute(parameter))
         {
             return;

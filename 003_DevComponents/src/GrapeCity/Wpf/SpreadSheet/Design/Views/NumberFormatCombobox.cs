@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -20,6 +21,18 @@ namespace GrapeCity.Wpf.SpreadSheet.Design.Views
 				if (base.SelectedItem != null)
 				{
 					return new NumberFormat(((NumberFormatItem)base.SelectedItem).CurrentFormatCode);
+				}
+				// With no entry picked, a typed code is applied as it is; one the spreadsheet
+				// can't read, like an empty box, applies nothing.
+				if (!string.IsNullOrEmpty(base.Text))
+				{
+					try
+					{
+						return new NumberFormat(base.Text);
+					}
+					catch (ArgumentException)
+					{
+					}
 				}
 				return null;
 			}
