@@ -101,12 +101,20 @@ class DocumentManager
                 // OpenExcel reads from the current position.
                 stream.Seek(0, SeekOrigin.Begin);
                 // Calculation features are switched off only when the host's set holds a single
-                // workbook, so that workbook's formulas are not re-evaluated while it is reopened.
-                if (instance.hostSpread.Workbook.WorkbookSet.Workbooks.Count == 1)
+                // workbook, so that workbook's formulas are not re-evaluated while it is reopened;
+                // the host's own features are put back once it is open.
+                var calcEngine = instance.hostSpread.Workbook.WorkbookSet.CalculationEngine;
+                var calcFeatures = calcEngine.CalcFeatures;
+                bool isSingleWorkbook = instance.hostSpread.Workbook.WorkbookSet.Workbooks.Count == 1;
+                if (isSingleWorkbook)
                 {
-                    instance.hostSpread.Workbook.WorkbookSet.CalculationEngine.CalcFeatures = GrapeCity.Spreadsheet.CalcFeatures.None;
+                    calcEngine.CalcFeatures = GrapeCity.Spreadsheet.CalcFeatures.None;
                 }
                 instance.hostSpread.OpenExcel(stream);
+                if (isSingleWorkbook)
+                {
+                    calcEngine.CalcFeatures = calcFeatures;
+                }
 
                 if (Spread is not null)
                 {
@@ -778,9 +786,9 @@ class DocumentManager
         {
             if (string.IsNullOrEmpty(a))
             {
-                // With no stored extension, the raw extension is used. That case matches none of
-                // the formats in the stream overload, which then writes nothing and reports false.
-                a = System.IO.Path.GetExtension(path);
+                // With no stored extension, the format follows the path's extension in any case
+                // (.xlsx for any other), so the file emptied below is always written.
+                a = GetExtension(path);
             }
 
             // File.Create truncates any existing file before writing.
