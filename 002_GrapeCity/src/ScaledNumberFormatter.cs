@@ -195,7 +195,7 @@ internal class ScaledNumberFormatter
 	private void Parser(string strFormat, int leftMarkIndex, int colonIndex)
 	{
 		#region Search decimal position.
-		int decIndex = strFormat.IndexOf(DotChar/*'.'*/);
+		int decIndex = strFormat.IndexOf(DotChar/*'.'*/, 0, colonIndex);
 		if (decIndex != -1)
 		{
 			// Gives the power of ten to scale by. For "0[000:K]" it is 5-1-1 = 3, so 12345 is

@@ -15,6 +15,14 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
+        public void PointInTheSuffixIsNoDecimalPoint()
+        {
+            ScaledNumberFormatter formatter = new ScaledNumberFormatter("0[000:K.]");
+            Assert.True(formatter.IsValid);
+            Assert.Equal("12K.", formatter.Format(12345m));
+        }
+
+        [Fact]
         public void GroupSeparatorFollowsThePattern()
         {
             ScaledNumberFormatter formatter = new ScaledNumberFormatter("#,##0[000:K]");
