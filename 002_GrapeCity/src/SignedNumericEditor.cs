@@ -320,6 +320,7 @@ internal partial class SignedNumericEditor : FieldEditHost
         result = OperationResult.Fail;
         if (!string.IsNullOrEmpty(a))
           result |= OperationResult.HasInvalid;
+        return result;
       }
       else
       {

@@ -17,6 +17,19 @@ namespace Spreadsheet.Tests.Part2
         }
 
         [Fact]
+        public void PasteWithoutDigitsOrSignsLeavesAnEmptyEditorAlone()
+        {
+            SignedNumericEditor editor = new SignedNumericEditor();
+            editor.Clear();
+            bool valueChanged = false;
+            editor.ValueChanged += (sender, e) => valueChanged = true;
+            string text = "abc";
+            Assert.Equal(OperationResult.Fail | OperationResult.HasInvalid, editor.InsertWithSign(ref text));
+            Assert.Null(editor.Value);
+            Assert.False(valueChanged);
+        }
+
+        [Fact]
         public void BackspaceRemovesTheLastDigit()
         {
             SignedNumericEditor editor = new SignedNumericEditor();
