@@ -107,7 +107,7 @@ internal class ListSorter
 
     /// <summary>
     /// Arguments are positions in Order. Nulls and DBNull sort first, and values that are not
-    /// IComparable count as equal.
+    /// both IComparable and of one type count as equal.
     /// </summary>
     protected virtual int CompareIndices(int xIndex, int yIndex)
     {
@@ -127,7 +127,7 @@ internal class ListSorter
                 IComparable xComparable = xItem as IComparable;
                 IComparable yComparable = yItem as IComparable;
 
-                if (xComparable != null || yComparable != null)
+                if (xComparable != null && yComparable != null && xItem.GetType() == yItem.GetType())
                     result = Comparer.Compare(xItem, yItem);
             }
         }
