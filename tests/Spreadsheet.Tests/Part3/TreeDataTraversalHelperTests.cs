@@ -13,6 +13,11 @@ namespace Spreadsheet.Tests.Part3
             public List<Node> Children { get; set; } = new List<Node>();
         }
 
+        public class Holder
+        {
+            public List<int> Numbers { get; set; } = new List<int>();
+        }
+
         [Fact]
         public void FindsNestedItemAndStacksPathWithRootOnTop()
         {
@@ -35,6 +40,19 @@ namespace Spreadsheet.Tests.Part3
 
             Assert.Null(new TreeDataTraversalHelper().FindItemInTree<Node>(new[] { root }, n => n.Name == "x", ref path));
             Assert.Empty(path);
+        }
+
+        [Fact]
+        public void ValueTypeSearchGoesPastNestedListsWithoutAMatch()
+        {
+            var first = new Holder { Numbers = { 1, 2 } };
+            var second = new Holder { Numbers = { 5 } };
+            var path = new Stack();
+
+            var found = new TreeDataTraversalHelper().FindItemInTree<int>(new[] { first, second }, n => n == 5, ref path);
+
+            Assert.Equal(5, found);
+            Assert.Equal(new object[] { second, 5 }, path.ToArray());
         }
     }
 }

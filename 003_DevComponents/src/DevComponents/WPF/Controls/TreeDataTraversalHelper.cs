@@ -31,10 +31,11 @@ public class TreeDataTraversalHelper
                 // Strings and other enumerable values are searched too. Cyclic object graphs are
                 // not guarded against.
                 if (prop.GetValue(item, null) is not IEnumerable subRoot) continue;
+                var depth = path.Count;
                 var foundItem = this.FindItemInTree(subRoot, itemMatch, ref path);
-                // This null test means a match that equals default(T) for value types counts as
-                // not found.
-                if (foundItem == null) continue;
+                // Only a match pushes onto the path, so an unchanged path means not found; a null
+                // test would never fail for value types.
+                if (path.Count == depth) continue;
                 path.Push(item);
                 return foundItem;
             }
