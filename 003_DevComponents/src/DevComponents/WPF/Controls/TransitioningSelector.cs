@@ -150,10 +150,25 @@ namespace DevComponents.WPF.Controls
             var unselectCommandBinding = new CommandBinding(TransitioningSelector.UnselectCommand, this.OnUnselectCommand, this.OnCanUnselectCommand);
             this.CommandBindings.Add(selectCommandBinding);
             this.CommandBindings.Add(unselectCommandBinding);
-            // Registering the bindings on Window as well lets the commands run from anywhere in
-            // the window, not only from inside this control.
-            CommandManager.RegisterClassCommandBinding(typeof(Window), selectCommandBinding);
-            CommandManager.RegisterClassCommandBinding(typeof(Window), unselectCommandBinding);
+            // Adding the bindings to the window while loaded lets the commands run from anywhere in
+            // the window, not only from inside this control; unloading takes them out again.
+            Window window = null;
+            this.Loaded += (s, e) =>
+            {
+                window = Window.GetWindow(this);
+                if (window == null)
+                    return;
+                window.CommandBindings.Add(selectCommandBinding);
+                window.CommandBindings.Add(unselectCommandBinding);
+            };
+            this.Unloaded += (s, e) =>
+            {
+                if (window == null)
+                    return;
+                window.CommandBindings.Remove(selectCommandBinding);
+                window.CommandBindings.Remove(unselectCommandBinding);
+                window = null;
+            };
         }
 
         #endregion  Instance Constructors and Destructors
