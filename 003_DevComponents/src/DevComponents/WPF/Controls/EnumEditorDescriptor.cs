@@ -186,10 +186,11 @@ namespace DevComponents.WPF.Controls
             if (enumType == null) return DisplayNames;
             var values = (Array)enumType.GetEnumValues();
             List<string> names = new List<string>(values.Length);
-            // Each value is unboxed as int, so enums with another underlying type throw here.
-            foreach (int value in values)
+            // Each value is converted to int, so enums with another underlying type (byte, long) are
+            // listed too.
+            foreach (Enum value in values)
             {
-                names.Add(GetEnumDisplayName(enumType, value, DisplayNames, values));
+                names.Add(GetEnumDisplayName(enumType, System.Convert.ToInt32(value), DisplayNames, values));
             }
 
             return names;
