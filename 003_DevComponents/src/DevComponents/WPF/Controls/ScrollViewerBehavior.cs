@@ -87,11 +87,12 @@ namespace DevComponents.WPF.Controls {
 				_registry = new HelperRegistry<ScrollViewer>();
 			}
 			ScrollBarFader fader = _registry.FindHelper(scrollViewer) as ScrollBarFader;
-			// Newly created faders are not added to the registry in GetFader, so a later lookup
-			// may not find them.
+			// Newly created faders are added to the registry, so a later change or reset of the
+			// period finds the same fader.
 			if ((null == fader)
 					& create) {
 				fader = new ScrollBarFader(scrollViewer);
+				_registry.Register(fader);
 			}
 			return fader;
 		}
@@ -120,11 +121,17 @@ namespace DevComponents.WPF.Controls {
 					return _fadeOutPeriod;
 				}
 				set {
+					bool isAttached = _fadeOutPeriod.HasTimeSpan && _fadeOutPeriod.TimeSpan.TotalSeconds > 0;
 					_fadeOutPeriod = value;
-					// Each positive value calls Attach again, so event handlers and scroll bars
-					// can be added more than once.
+					// Only the first positive value calls Attach, so event handlers and scroll bars
+					// are added once; a later one just changes the timer's interval.
 					if (_fadeOutPeriod.TimeSpan.TotalSeconds > 0) {
-						Attach();
+						if (null != _timer) {
+							_timer.Interval = _fadeOutPeriod.TimeSpan;
+						}
+						if (!isAttached) {
+							Attach();
+						}
 					} else {
 						Detach();
 					}
@@ -141,8 +148,7 @@ namespace DevComponents.WPF.Controls {
 				_scrollViewer.PreviewMouseMove += new MouseEventHandler(OnPreviewMouseMove);
 				if (null == _timer) {
 					_timer = new DispatcherTimer(DispatcherPriority.ContextIdle, _scrollViewer.Dispatcher);
-					// The interval is read only when the timer is first built; a later period
-					// change does not alter it.
+					// A later period change sets the interval in FadeOutPeriod.
 					_timer.Interval = FadeOutPeriod.TimeSpan;
 					_timer.Tick += new EventHandler(OnTimerTick);
 				}
@@ -158,9 +164,15 @@ namespace DevComponents.WPF.Controls {
 			}
 
 			private void Detach() {
+				_scrollViewer.Loaded -= new RoutedEventHandler(OnLoaded);
+				// The timer is stopped and dropped, so a later Attach builds it afresh with its Tick
+				// handler.
 				if (null != _timer) {
+					_timer.Stop();
 					_timer.Tick -= new EventHandler(OnTimerTick);
+					_timer = null;
 				}
+				_isVisible = false;
 				_scrollViewer.PreviewMouseMove -= new MouseEventHandler(OnPreviewMouseMove);
 				foreach (ScrollBar scrollBar in _scrollBars) {
 					scrollBar.MouseEnter -= new MouseEventHandler(OnScrollBarMouseEnter);
