@@ -64,7 +64,7 @@ namespace DevComponents.WPF.Controls {
 				ScrollViewer scrollViewer = (ScrollViewer)obj;
 				// A fader is created only for a positive period; a zero or default period just
 				// detaches an existing one.
-				ScrollBarFader fader = GetFader(scrollViewer, period.TimeSpan.TotalSeconds > 0);
+				ScrollBarFader fader = GetFader(scrollViewer, period.HasTimeSpan && period.TimeSpan.TotalSeconds > 0);
 				if (null != fader) {
 					fader.FadeOutPeriod = period;
 				}
@@ -125,7 +125,7 @@ namespace DevComponents.WPF.Controls {
 					_fadeOutPeriod = value;
 					// Only the first positive value calls Attach, so event handlers and scroll bars
 					// are added once; a later one just changes the timer's interval.
-					if (_fadeOutPeriod.TimeSpan.TotalSeconds > 0) {
+					if (_fadeOutPeriod.HasTimeSpan && _fadeOutPeriod.TimeSpan.TotalSeconds > 0) {
 						if (null != _timer) {
 							_timer.Interval = _fadeOutPeriod.TimeSpan;
 						}
