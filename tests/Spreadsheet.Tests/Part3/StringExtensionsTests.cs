@@ -22,5 +22,14 @@ namespace Spreadsheet.Tests.Part3
             Assert.False("300".IsNumber(typeof(byte)));
             Assert.False("1.5".IsNumber(typeof(int)));
         }
+
+        [Fact]
+        public void NullableNumberTypeChecksAndConvertsAsItsUnderlyingType()
+        {
+            Assert.True("5".IsNumber(typeof(int?)));
+            Assert.False("x".IsNumber(typeof(int?)));
+            Assert.Equal(5, "5".ToNumber(typeof(int?)));
+            Assert.Equal(0, "".ToNumber(typeof(int?)));
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace DevComponents.WPF.Controls
 			if (numberType == null)
 				return IsNumber(str, false);
 
-			TypeCode typeCode = Type.GetTypeCode(numberType);
+			TypeCode typeCode = Type.GetTypeCode(Nullable.GetUnderlyingType(numberType) ?? numberType);
 			switch (typeCode)
 			{
 				// The integral types and Single parse with the current culture and default styles,
@@ -123,7 +123,7 @@ namespace DevComponents.WPF.Controls
 			if (numberType == null)
 				numberType = typeof(double);
 
-			TypeCode typeCode = Type.GetTypeCode(numberType);
+			TypeCode typeCode = Type.GetTypeCode(Nullable.GetUnderlyingType(numberType) ?? numberType);
 			switch (typeCode)
 			{
 				case TypeCode.Byte:
