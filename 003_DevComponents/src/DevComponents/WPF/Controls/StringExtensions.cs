@@ -112,7 +112,7 @@ namespace DevComponents.WPF.Controls
 		/// </summary>
 		/// <param name="str">The string to convert to a number.</param>
 		/// <param name="numberType">A type of number, such as typeof(double) or typeof(int).</param>
-		/// <returns>A number or 0.0 if the string could not be converted.</returns>
+		/// <returns>A number, 0 for empty text, or null if the string could not be converted.</returns>
 		public static object ToNumber(this string str, Type numberType)
 		{
 			// if an empty string we just say 0 because 0 is empty for a number (sort of)
