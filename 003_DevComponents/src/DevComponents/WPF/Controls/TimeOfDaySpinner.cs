@@ -375,10 +375,10 @@ namespace DevComponents.WPF.Controls
             else
                 value = new TimeSpan(0, 0, 0);
 
-            // Converts to a 12-hour clock. For example, 15:30 becomes Hours 3, while 0 stays 0
-            // rather than becoming 12.
+            // Converts to a 12-hour clock. For example, 15:30 becomes Hours 3 PM and 12:00 stays
+            // 12 PM, while 0 stays 0 rather than becoming 12.
             if (Is24Hour == false)
-                AmPm = value.Hours > 12 ? CultureInfo.CurrentUICulture.DateTimeFormat.PMDesignator : CultureInfo.CurrentUICulture.DateTimeFormat.AMDesignator;
+                AmPm = value.Hours >= 12 ? CultureInfo.CurrentUICulture.DateTimeFormat.PMDesignator : CultureInfo.CurrentUICulture.DateTimeFormat.AMDesignator;
             if (Is24Hour == false && value.Hours > 12)
                 Hours = value.Hours - 12;
             else
@@ -399,8 +399,9 @@ namespace DevComponents.WPF.Controls
             int hours = Hours;
             int minutes = Minutes;
             int seconds = Seconds;
-            // Adds 12 in PM, so 12 PM gives 24 and is rejected by the range check below, leaving
-            // Value unchanged.
+            // 12 counts as 0 before 12 is added in PM, so 12 AM is midnight and 12 PM is noon.
+            if (Is24Hour == false && hours == 12)
+                hours = 0;
             if (Is24Hour == false && AmPm == CultureInfo.CurrentUICulture.DateTimeFormat.PMDesignator)
                 hours = hours + 12;
 
