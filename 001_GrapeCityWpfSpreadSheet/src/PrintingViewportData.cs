@@ -25,7 +25,6 @@ namespace GrapeCity.Wpf.SpreadSheet
             _blackAndWhite = pageSetupInfo.BlackAndWhite;
             _draft = pageSetupInfo.Draft;
             _printErrors = pageSetupInfo.PrintErrors;
-            _showFormulas = worksheet.View.DisplayFormulas;
             _printOutline = pageSetupInfo.PrintGridlines || pageSetupInfo.PrintHeadings;
         }
 
