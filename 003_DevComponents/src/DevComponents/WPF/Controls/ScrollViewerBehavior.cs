@@ -180,6 +180,7 @@ namespace DevComponents.WPF.Controls {
 					scrollBar.MouseMove -= new MouseEventHandler(OnScrollBarMouseMove);
 					scrollBar.Opacity = (double)1;
 				}
+				_scrollBars.Clear();
 				if (null != _fadeInStoryboard) {
 					_fadeInStoryboard.Stop(_scrollViewer);
 				}
