@@ -385,7 +385,7 @@ namespace DevComponents.WPF.Controls
             // rounded to nearest, with ties to even.
             if (this.ValueType != null)
             {
-                this.Value = Convert.ChangeType(newValue, this.ValueType, CultureInfo.CurrentUICulture);
+                this.Value = Convert.ChangeType(newValue, Nullable.GetUnderlyingType(this.ValueType) ?? this.ValueType, CultureInfo.CurrentUICulture);
                 return;
             }
             this.Value = newValue;
@@ -423,7 +423,7 @@ namespace DevComponents.WPF.Controls
             }
             if (this.ValueType != null)
             {
-                this.Value = Convert.ChangeType(newValue, this.ValueType, CultureInfo.CurrentUICulture);
+                this.Value = Convert.ChangeType(newValue, Nullable.GetUnderlyingType(this.ValueType) ?? this.ValueType, CultureInfo.CurrentUICulture);
                 return;
             }
             this.Value = newValue;
